@@ -1,0 +1,857 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Data;
+using System.Linq;
+using System.Reflection;
+using System.Collections;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+using Telerik;
+using Telerik.Web.UI;
+using framework_library;
+using framework_business;
+using System.Data.SqlClient;
+
+
+public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_form : ISurfaceBase
+{
+    /// <summary>
+    /// Switches one repeater row between edit and view. In edit mode the inputs are filled from the
+    /// stored field data. In view mode the inputs are read back into oSurfaceFieldData records,
+    /// which are appended to surfaceData, and the labels are refreshed. A field adds at most one
+    /// record, and only when it already has a stored data row for this item.
+    /// </summary>
+    private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, bool editMode, ref ArrayList surfaceData)
+    {
+        try
+        {
+            // Fields come back ordered by sequence, so the records appended to surfaceData follow
+            // the same order.
+            ArrayList fields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId", surfaceItem.surfaceId.ToString(), "sequence");
+            // The stored values are limited to this surface and this item through a combined
+            // criteria string of the form "surfaceId,surfaceItemId".
+            DataTable fieldsData = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId", surfaceItem.surfaceId + "," + surfaceItem.recId.ToString(), "recId");
+            oSetup setup = handler.ReturnSetup(false);
+            DataTable singleRowTable = new DataTable();
+            // Clone copies only the schema. The table is cleared and refilled for each field.
+            singleRowTable = fieldsData.Clone();
+
+            // Find the controls in the repeater item
+            Label lblControlValue = null;
+            LinkButton lnkEdit = (LinkButton)repeaterItem.FindControl("lnkEdit");
+            LinkButton lnkSaveRow = (LinkButton)repeaterItem.FindControl("lnkSaveRow");
+            LinkButton lnkRemove = (LinkButton)repeaterItem.FindControl("lnkRemove");
+            LinkButton lnkCancel = (LinkButton)repeaterItem.FindControl("lnkCancel");
+            LinkButton lnkView = (LinkButton)repeaterItem.FindControl("lnkView");
+
+            // The header cells are looked up under the first child control of the repeater, the
+            // header template item. If the repeater has no items, the indexing throws and the
+            // catch handles it.
+            HtmlTableCell thEdit = (HtmlTableCell)repeaterItem.Parent.Controls[0].Controls[0].FindControl("thEdit");
+            HtmlTableCell thDelete = (HtmlTableCell)repeaterItem.Parent.Controls[0].Controls[0].FindControl("thDelete");
+
+            if (editMode)
+            {
+                if (thEdit != null)
+                    thEdit.InnerText = "Save";
+                if (thDelete != null)
+                    thDelete.InnerText = "Cancel";
+
+                if (lblControlValue != null)
+                    lblControlValue.AddCssClass("noShow");
+                if (lnkEdit != null)
+                    lnkEdit.AddCssClass("noShow");
+                if (lnkSaveRow != null)
+                    lnkSaveRow.RemoveCssClass("noShow");
+                if (lnkRemove != null)
+                    lnkRemove.AddCssClass("noShow");
+                if (lnkCancel != null)
+                    lnkCancel.RemoveCssClass("noShow");
+                if (lnkView != null)
+                    lnkView.AddCssClass("noShow");
+                // For setup code "STUD-1", the form-level buttons are hidden while a row is
+                // edited. The update panel is refreshed so the change reaches the page on a
+                // partial postback.
+                if (setup.code == "STUD-1")
+                {
+                    pnlFormButtons.Visible = false;
+                    upButtons.Update();
+                }
+            }
+            else
+            {
+                if (thEdit != null)
+                    thEdit.InnerText = "Edit";
+                if (thDelete != null)
+                    thDelete.InnerText = "Delete";
+
+                if (lblControlValue != null)
+                    lblControlValue.RemoveCssClass("noShow");
+                if (lnkEdit != null)
+                    lnkEdit.RemoveCssClass("noShow");
+                if (lnkSaveRow != null)
+                    lnkSaveRow.AddCssClass("noShow");
+                if (lnkRemove != null)
+                    lnkRemove.RemoveCssClass("noShow");
+                if (lnkCancel != null)
+                    lnkCancel.AddCssClass("noShow");
+                if (lnkView != null)
+                    lnkView.RemoveCssClass("noShow");
+                if (setup.code == "STUD-1")
+                {
+                    pnlFormButtons.Visible = true;
+                    upButtons.Update();
+                }
+            }
+
+            // Every other row hides its edit, remove and view links while this row is in edit
+            // mode, so only one row can be edited at a time. Leaving edit mode shows them again.
+            foreach (RepeaterItem ri in ((Repeater)repeaterItem.Parent).Items)
+            {
+                if (ri != repeaterItem)
+                {
+                    LinkButton lnkEdit1 = (LinkButton)ri.FindControl("lnkEdit");
+                    LinkButton lnkRemove1 = (LinkButton)ri.FindControl("lnkRemove");
+                    LinkButton lnkView1 = (LinkButton)ri.FindControl("lnkView");
+
+                    if (editMode)
+                    {
+                        if (lnkEdit1 != null)
+                            lnkEdit1.AddCssClass("noShow");
+                        if (lnkRemove1 != null)
+                            lnkRemove1.AddCssClass("noShow");
+                        if (lnkView1 != null)
+                            lnkView1.AddCssClass("noShow");
+                    }
+                    else
+                    {
+                        if (lnkEdit1 != null)
+                            lnkEdit1.RemoveCssClass("noShow");
+                        if (lnkRemove1 != null)
+                            lnkRemove1.RemoveCssClass("noShow");
+                        if (lnkView1 != null)
+                            lnkView1.RemoveCssClass("noShow");
+                    }
+                }
+            }
+
+            foreach (oSurfaceField field in fields)
+            {
+                // oldRow is the first stored row for the field, or null when there is none. Each
+                // type then falls back to an empty value or its default.
+                DataRow oldRow = fieldsData.AsEnumerable().Where(x => x.Field<int>("surfaceFieldId").Equals(field.recId)).FirstOrDefault();
+                singleRowTable.Clear();
+                // CopyToDataTable refills the shared clone with this field's rows. When the field
+                // has no stored rows, nothing is copied, the loop below does not run, and the
+                // field contributes no record.
+                fieldsData.AsEnumerable().Where(x => x.Field<int>("surfaceFieldId").Equals(field.recId)).CopyToDataTable(singleRowTable, LoadOption.OverwriteChanges);
+                foreach (oSurfaceFieldData fd in framework_library.utils.ConvertDataTableToList(singleRowTable, typeof(oSurfaceFieldData)))
+                { 
+                    fd.surfaceFieldID = field.recId;
+                    fd.surfaceId = surfaceItem.surfaceId;
+                    fd.surfaceItemId = surfaceItem.recId;
+                    lblControlValue = (Label)repeaterItem.FindControl("lbl" + field.surfaceFieldName);
+                    if (editMode)
+                    {
+                        if (lblControlValue != null)
+                            lblControlValue.AddCssClass("noShow");
+                    }
+                    else
+                    {
+                        if (lblControlValue != null)
+                            lblControlValue.RemoveCssClass("noShow");
+                    }
+
+                    // && binds tighter than ||, so a field named ParentSurfaceItemId is processed
+                    // even when it is not a grid field, is inactive, or has an excluded type.
+                    // Excluded types still get a record in surfaceData, but their controls are
+                    // left untouched.
+                    if (field.isGrid && field.isActive
+                        && field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.HyperLink) && field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.fileSurfaceField) 
+                        && field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.fileSurfaceMedia) 
+                        && field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.Image) && field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.View)
+                        && field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.Copy) && field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.DropDownList_Altered)
+                         && field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.DropDownList_Dynamic) && field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.ButtonOrderUp)
+                         && field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.ButtonOrderDown)
+                         && field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.Label)
+                        && field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.Relationship) && field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.Static) &&
+                         field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.File) && field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.FileMP3) && field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.pdfSignatureForm)
+                         && field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.Barcode) 
+                        || field.surfaceFieldName == "ParentSurfaceItemId"
+                        )
+                    {
+                        //Label 
+                        Label lblToSort = (Label)repeaterItem.FindControl("lblToSort" + field.surfaceFieldName);
+                        Label lblToView = (Label)repeaterItem.FindControl("lbl" + field.surfaceFieldName);
+                        // Enum.ToObject does not check that the id is defined. An id with no
+                        // matching case falls through the switch and leaves the controls
+                        // unchanged.
+                        switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), field.surfaceFieldTypeId))
+                        {
+                            case pNums.FieldType.Text:
+                                TextBox txt = (TextBox)repeaterItem.FindControl(field.surfaceFieldName);
+                                if (txt != null)
+                                {
+                                    if (editMode)
+                                    {
+                                        txt.RemoveCssClass("noShow");
+
+                                        string old = String.Empty;
+                                        string final = String.Empty;
+                                        if (oldRow != null)
+                                            old = oldRow["surfaceFieldValueChar"].ToString();
+
+                                        // Splitting on commas, reversing and de-duplicating keeps
+                                        // the text after the last comma. For example, "a,b,c"
+                                        // becomes "c" and "x,y" becomes "y". An empty string still
+                                        // yields one empty element, so remD is never empty here.
+                                        List<string> remD = old.Split(',').Reverse().Distinct().ToList();
+                                        if (remD.Count > 0)
+                                            final = remD[0].Replace(",,,,", "").Replace(",,,,,", "");
+
+                                        txt.Text = final;
+                                        lblToView.Text = HttpUtility.HtmlEncode(final);
+                                        lblToSort.Text = HttpUtility.HtmlEncode(final);
+
+                                    }
+                                    else
+                                    {
+                                        txt.AddCssClass("noShow");
+                                        List<string> remD = txt.Text.Split(',').Reverse().Distinct().ToList();
+                                        if (remD.Count > 0)
+                                            fd.surfaceFieldValueChar = remD[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                        else
+                                            fd.surfaceFieldValueChar = String.Empty;
+
+                                        lblToView.Text = HttpUtility.HtmlEncode(fd.surfaceFieldValueChar);
+                                        lblToSort.Text = HttpUtility.HtmlEncode(fd.surfaceFieldValueChar);
+                                    }
+                                }
+                                break;
+
+                            case pNums.FieldType.Number:
+                                TextBox menum = (TextBox)repeaterItem.FindControl(field.surfaceFieldName);
+                                if (menum != null)
+                                {
+                                    if (editMode)
+                                    {
+                                        menum.RemoveCssClass("noShow");
+
+                                        string old = String.Empty;
+                                        if (oldRow != null)
+                                            old = oldRow["surfaceFieldValueNum"].ToString();
+
+                                        menum.Text = old;
+                                        lblToView.Text = old;
+                                        lblToSort.Text = old;
+                                    }
+                                    else
+                                    {
+                                        menum.AddCssClass("noShow");
+                                        int numVal = 0;
+                                        List<string> remD = menum.Text.Split(',').Reverse().Distinct().ToList();
+                                        if (remD.Count > 0)
+                                            int.TryParse(remD[0].Replace(",,,,", "").Replace(",,,,,", ""), out numVal);
+
+                                        fd.surfaceFieldValueNum = numVal;
+
+                                        //Value and sorting display on the label
+                                        lblToView.Text = fd.surfaceFieldValueNum.ToString();
+                                        lblToSort.Text = fd.surfaceFieldValueNum.ToString();
+                                    }
+                                }
+                                break;
+
+                            case pNums.FieldType.Decimal:
+                                TextBox menumdec = (TextBox)repeaterItem.FindControl(field.surfaceFieldName);
+                                if (menumdec != null)
+                                {
+
+                                    // A currency decimal sits inside an HtmlGenericControl wrapper
+                                    // with an input-group layout. Visibility is switched on the
+                                    // wrapper divs instead of on the textbox. lblToView is assumed
+                                    // to have a matching wrapper as its parent.
+                                    if (field.isCurrency && menumdec.Parent.GetType() == typeof(HtmlGenericControl))
+                                    {
+                                        HtmlGenericControl divtxt = (HtmlGenericControl)menumdec.Parent;
+                                        HtmlGenericControl divlbl = (HtmlGenericControl)lblToView.Parent;
+                                        if (divtxt != null && divlbl != null)
+                                        {
+                                            if (editMode)
+                                            {
+                                                divtxt.Attributes.Remove("class");
+                                                divtxt.Attributes.Add("class", "input-group");
+                                                divlbl.Attributes.Remove("class");
+                                                divlbl.Attributes.Add("class", "input-group noShow");
+                                                string old = String.Empty;
+                                                string final = String.Empty;
+                                                if (oldRow != null)
+                                                    old = oldRow["surfaceFieldValueDecimal"].ToString();
+
+
+                                                List<string> remD = old.Split(',').Reverse().Distinct().ToList();
+                                                if (remD.Count > 0)
+                                                    final = remD[0].Replace(",,,,", "").Replace(",,,,,", "");
+
+                                                var test = final;
+                                                menumdec.Text = test;
+                                                lblToView.Text = test;
+                                                lblToSort.Text = test;
+                                            }
+                                            else
+                                            {
+                                                divtxt.Attributes.Remove("class");
+                                                divtxt.Attributes.Add("class", "input-group noShow");
+                                                divlbl.Attributes.Remove("class");
+                                                divlbl.Attributes.Add("class", "input-group");
+
+                                                string check = String.Empty;
+                                                List<string> remD = menumdec.Text.Split(',').Reverse().Distinct().ToList();
+                                                if (remD.Count > 0)
+                                                    check = remD[0].Replace(",,,,", "").Replace(",,,,,", "");
+
+                                                else
+                                                    check = String.Empty;
+
+                                                decimal dobj = 0;
+
+                                                // A failed parse leaves dobj at 0, so unparseable
+                                                // text is saved as 0.
+                                                decimal.TryParse(check, out dobj);
+                                                fd.surfaceFieldValueDecimal = dobj;
+
+                                                // The label shows the formatted decimal instead of
+                                                // the raw text typed by the user.
+                                                lblToView.Text = framework_library.utils.returnFormattedDecimal(Convert.ToString(fd.surfaceFieldValueDecimal), false);
+                                                lblToSort.Text = framework_library.utils.returnFormattedDecimal(Convert.ToString(fd.surfaceFieldValueDecimal), false);
+                                            }
+                                        }
+                                    }
+                                    else
+                                    {
+                                        if (editMode)
+                                        {
+                                            menumdec.RemoveCssClass("noShow");
+
+                                            string old = String.Empty;
+
+                                            if (oldRow != null)
+                                                old = oldRow["surfaceFieldValueDecimal"].ToString();
+
+                                            menumdec.Text = old;
+                                            lblToView.Text = old;
+                                            lblToSort.Text = old;
+                                        }
+                                        else
+                                        {
+                                            menumdec.AddCssClass("noShow");
+
+                                            // As with the currency branch, text that does not
+                                            // parse as a decimal is stored as zero.
+                                            decimal dobj1 = default(decimal);
+
+                                            decimal.TryParse(menumdec.Text, out dobj1);
+                                            fd.surfaceFieldValueDecimal = dobj1;
+
+                                            lblToView.Text = framework_library.utils.returnFormattedDecimal(Convert.ToString(fd.surfaceFieldValueDecimal), false);
+                                            lblToSort.Text = framework_library.utils.returnFormattedDecimal(Convert.ToString(fd.surfaceFieldValueDecimal), false);
+                                        }
+                                    }
+                                }
+                                break;
+
+
+                            case pNums.FieldType.DropDownList:
+                                HtmlGenericControl replace = (HtmlGenericControl)repeaterItem.FindControl("div" + field.surfaceFieldName);
+                                DropDownList dd = (DropDownList)repeaterItem.FindControl(field.surfaceFieldName);
+                                TextBox backd = (TextBox)repeaterItem.FindControl("reason" + field.surfaceFieldName);
+                                TextBox selectedValue = (TextBox)repeaterItem.FindControl("sel" + field.surfaceFieldName);
+                    
+                                if (dd != null && replace != null && selectedValue != null)
+                                {
+                                    if (editMode)
+                                    {
+                                        string oldLookUp = String.Empty;
+                                        string old = String.Empty;
+
+                                        if (oldRow != null)
+                                            oldLookUp = oldRow["surfaceFieldLookupID"].ToString();
+
+                                        List<string> remD = oldLookUp.Split(',').Reverse().Distinct().ToList();
+                                        if (remD.Count > 0)
+                                            old = remD[0].Replace(",,,,", "").Replace(",,,,,", "");
+
+                                        // The selection changes only when the stored lookup id is
+                                        // one of the list values. Otherwise the dropdown keeps
+                                        // whatever selection it already had.
+                                        if (dd.Items.FindByValue(old) != null)
+                                        {
+                                            dd.ClearSelection();
+                                            dd.Items.FindByValue(old).Selected = true;
+                                            // The reason box is enabled only when the record
+                                            // already holds a text value. Its content is reduced
+                                            // to the text after the last comma.
+                                            if (backd != null)
+                                                if (fd.surfaceFieldValueChar != String.Empty)
+                                                {
+                                                    String valueFromRecords = fd.surfaceFieldValueChar;
+                                                    String finalDisp = String.Empty;
+
+                                                    List<string> remDDT = valueFromRecords.Split(',').Reverse().Distinct().ToList();
+                                                    if (remDDT.Count > 0)
+                                                        finalDisp = remDDT[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                                    backd.Enabled = true;
+                                                    backd.Text = finalDisp;
+                                                }
+                                                else
+                                                {
+                                                    backd.Enabled = false;
+                                                    backd.Text = String.Empty;
+                                                }
+                                        }
+                                        replace.Attributes.Remove("class");
+                                    }
+                                    else
+                                    {
+                                        replace.Attributes.Add("class", "noShow");
+
+                                        int lkpID = 0;
+
+                                        int.TryParse(dd.SelectedValue, out lkpID);
+
+                                        // A non-positive selection, or one equal to the stored
+                                        // lookup, falls back to the value posted in the hidden
+                                        // "sel" box. Client-side changes carried in that box
+                                        // therefore still count when the dropdown itself reports
+                                        // nothing new.
+                                        if (lkpID <= 0 || lkpID == fd.surfaceFieldLookupID)
+                                        {
+                                            string oldLookUp = String.Empty;
+                                            List<string> remD = selectedValue.Text.Split(',').Reverse().Distinct().ToList();
+
+                                            if (remD.Count > 0)
+                                                oldLookUp = remD[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                            else
+                                                oldLookUp = String.Empty;
+
+                                            int.TryParse(oldLookUp, out lkpID);
+                                        }
+
+                                        // A positive lookup id is stored. Any reason text takes
+                                        // precedence over the item text, both for the label and
+                                        // for the stored char value.
+                                        if (lkpID > 0)
+                                        {
+                                            fd.surfaceFieldLookupID = lkpID;
+                                            if (backd != null && backd.Text != String.Empty)
+                                            {
+                                                List<string> remDD = backd.Text.Split(',').Reverse().Distinct().ToList();
+
+                                                if (remDD.Count > 0)
+                                                    fd.surfaceFieldValueChar = remDD[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                                else
+                                                    fd.surfaceFieldValueChar = String.Empty;
+
+                                                lblToView.Text = HttpUtility.HtmlEncode(backd.Text);
+                                                lblToSort.Text = HttpUtility.HtmlEncode(backd.Text);
+                                            }
+                                            else
+                                            {
+                                                // When the id is not one of the list values, the
+                                                // label is blank even though the id is still stored.
+                                                lblToView.Text = dd.Items.FindByValue(lkpID.ToString()) != null ? HttpUtility.HtmlEncode(dd.Items.FindByValue(lkpID.ToString()).Text) : String.Empty;
+                                                lblToSort.Text = dd.Items.FindByValue(lkpID.ToString()) != null ? HttpUtility.HtmlEncode(dd.Items.FindByValue(lkpID.ToString()).Text) : String.Empty;
+                                                fd.surfaceFieldValueChar = String.Empty;
+
+                                            }
+                                        }
+                                        else
+                                        {
+                                            // With no usable lookup id, the lookup and text are
+                                            // cleared to 0 and empty.
+                                            fd.surfaceFieldLookupID = 0;
+                                            lblToView.Text = String.Empty;
+                                            lblToSort.Text = String.Empty;
+                                            fd.surfaceFieldValueChar = String.Empty;
+                                        }
+                                    }
+
+                                }
+                                break;
+
+                            case pNums.FieldType.DropDownListSearchable:
+                                HtmlGenericControl replaceSearchable = (HtmlGenericControl)repeaterItem.FindControl("div" + field.surfaceFieldName);
+                                DropDownList ddSearchable = (DropDownList)repeaterItem.FindControl(field.surfaceFieldName);
+                                TextBox backdSearchable = (TextBox)repeaterItem.FindControl("reason" + field.surfaceFieldName);
+                                TextBox selectedValueSearchable = (TextBox)repeaterItem.FindControl("sel" + field.surfaceFieldName);
+
+                                if (ddSearchable != null && replaceSearchable != null && selectedValueSearchable != null)
+                                {
+                                    if (editMode)
+                                    {
+                                        string oldLookUp = String.Empty;
+                                        string old = String.Empty;
+
+                                        if (oldRow != null)
+                                            oldLookUp = oldRow["surfaceFieldLookupID"].ToString();
+
+                                        List<string> remD = oldLookUp.Split(',').Reverse().Distinct().ToList();
+                                        if (remD.Count > 0)
+                                            old = remD[0].Replace(",,,,", "").Replace(",,,,,", "");
+
+                                        if (ddSearchable.Items.FindByValue(old) != null)
+                                        {
+                                            ddSearchable.ClearSelection();
+                                            ddSearchable.Items.FindByValue(old).Selected = true;
+                                            if (backdSearchable != null)
+                                                if (fd.surfaceFieldValueChar != String.Empty)
+                                                {
+                                                    String valueFromRecords = fd.surfaceFieldValueChar;
+                                                    String finalDisp = String.Empty;
+
+                                                    List<string> remDDT = valueFromRecords.Split(',').Reverse().Distinct().ToList();
+                                                    if (remDDT.Count > 0)
+                                                        finalDisp = remDDT[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                                    backdSearchable.Enabled = true;
+                                                    backdSearchable.Text = finalDisp;
+                                                }
+                                                else
+                                                {
+                                                    backdSearchable.Enabled = false;
+                                                    backdSearchable.Text = String.Empty;
+                                                }
+                                        }
+                                        // Only the searchable dropdown writes the stored lookup
+                                        // back into its "sel" box. This gives the fallback read in
+                                        // view mode a starting value.
+                                        selectedValueSearchable.Text = old;
+                                        replaceSearchable.Attributes.Remove("class");
+                                    }
+                                    else
+                                    {
+                                        replaceSearchable.Attributes.Add("class", "noShow");
+
+                                        int lkpID = 0;
+
+                                        int.TryParse(ddSearchable.SelectedValue, out lkpID);
+
+                                        if (lkpID <= 0 || lkpID == fd.surfaceFieldLookupID)
+                                        {
+                                            string oldLookUp = String.Empty;
+                                            List<string> remD = selectedValueSearchable.Text.Split(',').Reverse().Distinct().ToList();
+
+                                            if (remD.Count > 0)
+                                                oldLookUp = remD[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                            else
+                                                oldLookUp = String.Empty;
+
+                                            int.TryParse(oldLookUp, out lkpID);
+                                        }
+
+                                        // The rules here match the plain dropdown: a positive id
+                                        // is kept, and reason text wins over the item text.
+                                        if (lkpID > 0)
+                                        {
+                                            fd.surfaceFieldLookupID = lkpID;
+                                            if (backdSearchable != null && backdSearchable.Text != String.Empty)
+                                            {
+                                                List<string> remDD = backdSearchable.Text.Split(',').Reverse().Distinct().ToList();
+
+                                                if (remDD.Count > 0)
+                                                    fd.surfaceFieldValueChar = remDD[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                                else
+                                                    fd.surfaceFieldValueChar = String.Empty;
+
+                                                lblToView.Text = HttpUtility.HtmlEncode(fd.surfaceFieldValueChar);
+                                                lblToSort.Text = HttpUtility.HtmlEncode(fd.surfaceFieldValueChar);
+                                            }
+                                            else
+                                            {
+                                                lblToView.Text = ddSearchable.Items.FindByValue(lkpID.ToString()) != null ? HttpUtility.HtmlEncode(ddSearchable.Items.FindByValue(lkpID.ToString()).Text) : String.Empty;
+                                                lblToSort.Text = ddSearchable.Items.FindByValue(lkpID.ToString()) != null ? HttpUtility.HtmlEncode(ddSearchable.Items.FindByValue(lkpID.ToString()).Text) : String.Empty;
+                                                fd.surfaceFieldValueChar = String.Empty;
+                                            }
+                                        }
+                                        else
+                                        {
+                                            // With no usable lookup id, the stored lookup and text
+                                            // are reset.
+                                            fd.surfaceFieldLookupID = 0;
+                                            lblToView.Text = String.Empty;
+                                            lblToSort.Text = String.Empty;
+                                            fd.surfaceFieldValueChar = String.Empty;
+                                        }
+                                    }
+
+                                }
+                                break;
+                            case pNums.FieldType.ListBox:
+                                ListBox lstValue = (ListBox)repeaterItem.FindControl(field.surfaceFieldName);
+                                if (lstValue != null)
+                                {
+                                    if (editMode)
+                                    {
+                                        // The ListBox selection is rebuilt from the label text,
+                                        // not from stored data. Items are split on ';' and matched
+                                        // by trimmed display text, so a label of "Red; Blue"
+                                        // selects the items whose text is "Red" and "Blue". In
+                                        // view mode the list is only hidden, and fd is not changed
+                                        // for this type.
+                                        string oldLookUp = lblToView.Text;
+                                        lstValue.ClearSelection();
+                                        foreach (String t in oldLookUp.Split(';'))
+                                        {
+                                            foreach (ListItem itm in lstValue.Items)
+                                            {
+                                                if (itm.Text.Trim() == t.Trim()) itm.Selected = true;
+                                            }
+                                        }
+                                        lstValue.Visible = true;
+
+                                    }
+                                    else
+                                    {
+                                        lstValue.Visible = false;
+                                    }
+                                }
+                                break;
+                            case pNums.FieldType.Date:
+
+                                HtmlGenericControl replaceDate = (HtmlGenericControl)repeaterItem.FindControl("dvdt" + field.surfaceFieldName);
+                                TextBox tbdt = (TextBox)repeaterItem.FindControl(field.surfaceFieldName);
+
+                                if (tbdt != null)
+                                {
+                                    string dateFormat = "";
+                                    // The display format follows the date type. Year gives "2020",
+                                    // month and year gives "March 2020", and anything else gives
+                                    // day/month/year.
+                                    if (field.surfaceDateTypeId == ((int)pNums.SurfaceDateType.Year))
+                                        dateFormat = "yyyy";
+                                    else if (field.surfaceDateTypeId == ((int)pNums.SurfaceDateType.MonthAndYear))
+                                        dateFormat = "MMMM yyyy";
+                                    else
+                                        dateFormat = "dd/MM/yyyy";
+
+                                    //Edit mode
+                                    if (editMode)
+                                    {
+                                        replaceDate.Attributes.Remove("class");
+                                        replaceDate.Attributes.Add("class", "input-group date ");
+                                        tbdt.RemoveCssClass("noShow");
+                                        // The script key makes the date picker setup run once per
+                                        // request, however many date fields or rows call this.
+                                        ScriptManager.RegisterStartupScript(this.Page, Page.GetType(), "myGridDatePicker", "SetDatePicker();", true);
+
+                                        String old = String.Empty;
+
+                                        // The edit value starts from the field default, the
+                                        // current date or the configured default value. A
+                                        // non-empty stored date replaces it.
+                                        if (field.defaultToCurrent)
+                                            old = DateTime.Now.ToString(dateFormat);
+                                        else if (field.defaultValue != "")
+                                            old = field.defaultValue;
+                                        else
+                                            old = "";
+
+                                        if (oldRow != null)
+                                        {
+                                            if (oldRow["surfaceFieldValueDate"].ToString() != string.Empty)
+                                                old = Convert.ToDateTime(oldRow["surfaceFieldValueDate"].ToString()).ToString(dateFormat);
+                                        }
+
+                                        tbdt.Text = old;
+                                        lblToView.Text = HttpUtility.HtmlEncode(old);
+                                        lblToSort.Text = HttpUtility.HtmlEncode(old);
+
+                                    }
+                                    //Read mode
+                                    else
+                                    {
+                                        replaceDate.Attributes.Remove("class");
+                                        replaceDate.Attributes.Add("class", "input-group date noShow");
+
+                                        tbdt.AddCssClass("noShow");
+                                        // When the date box is empty, fd keeps the date it was
+                                        // loaded with, and the labels are not changed.
+                                        if (tbdt.Text != String.Empty)
+                                        {
+                                            List<string> remDD = tbdt.Text.Split(',').Reverse().Distinct().ToList();
+
+                                            if (remDD.Count > 0)
+                                                if (field.surfaceDateTypeId == ((int)pNums.SurfaceDateType.Year))
+                                                    fd.surfaceFieldValueDate = framework_library.utils.formatStringToDate(remDD[0].Replace(",,,,", "").Replace(",,,,,", "") + "/01/01");
+                                                else
+                                                    fd.surfaceFieldValueDate = framework_library.utils.formatStringToDate(remDD[0].Replace(",,,,", "").Replace(",,,,,", ""));
+
+                                            // The label shows the parsed date in the field format,
+                                            // not the raw text that was posted.
+                                            lblToView.Text = fd.surfaceFieldValueDate.ToString(dateFormat);
+                                            lblToSort.Text = fd.surfaceFieldValueDate.ToString(dateFormat);
+                                        }
+                                    }
+
+                                }
+                                break;
+
+                            case pNums.FieldType.CheckBox:
+                                // The control named after the field must exist, or GetType throws
+                                // into the catch. Its runtime type, ASP.NET CheckBox or
+                                // HtmlInputCheckBox, decides which branch handles it.
+                                if (repeaterItem.FindControl(field.surfaceFieldName).GetType().Name == "CheckBox")
+                                {
+                                    CheckBox cb = (CheckBox)repeaterItem.FindControl(field.surfaceFieldName);
+
+                                    CheckBox lblCB = (CheckBox)repeaterItem.FindControl("lblchk" + field.surfaceFieldName);
+                                    if (cb != null && lblCB != null)
+                                    {
+                                        // A control with Visible false is not rendered. In view
+                                        // mode cb.Checked therefore comes from the state restored
+                                        // on postback, not from fresh browser input.
+                                        cb.Visible = editMode;
+
+                                        if (editMode)
+                                        {
+                                            lblCB.AddCssClass("noShow");
+                                            cb.RemoveCssClass("noShow");
+
+                                            bool old = false;
+                                            if (oldRow != null)
+                                                old = Convert.ToBoolean(oldRow["surfaceFieldValueBool"].ToString());
+
+                                            cb.Checked = old;
+                                            lblCB.Checked = old;
+
+                                            if (old)
+                                                lblToSort.Text = "Yes";
+                                            else
+                                                lblToSort.Text = "No";
+
+                                        }
+                                        else
+                                        {
+                                            lblCB.RemoveCssClass("noShow");
+                                            cb.AddCssClass("noShow");
+                                            // The view-mode checkbox mirrors the edited value.
+                                            // lblToSort holds "Yes" or "No" for sorting.
+                                            fd.surfaceFieldValueBool = cb.Checked;
+                                            lblCB.Checked = cb.Checked;
+
+                                            if (fd.surfaceFieldValueBool)
+                                                lblToSort.Text = "Yes";
+                                            else
+                                                lblToSort.Text = "No";
+                                        }
+                                    }
+                                }
+                                else if (repeaterItem.FindControl(field.surfaceFieldName).GetType().Name == "HtmlInputCheckBox")
+                                {
+                                    HtmlInputCheckBox cb = (HtmlInputCheckBox)repeaterItem.FindControl(field.surfaceFieldName);
+
+                                    HtmlInputCheckBox lblCB = (HtmlInputCheckBox)repeaterItem.FindControl("lblchk" + field.surfaceFieldName);
+
+                                    if (cb != null && lblCB != null)
+                                    {
+                                        cb.Visible = editMode;
+                                        if (editMode)
+                                        {
+                                            // HtmlInputCheckBox has no CSS helper, so the class
+                                            // attribute is replaced outright. This removes any
+                                            // other classes on the element.
+                                            lblCB.Attributes.Add("class", "noShow");
+                                            cb.Attributes.Remove("class");
+
+                                            bool old = false;
+                                            if (oldRow != null)
+                                                old = Convert.ToBoolean(oldRow["surfaceFieldValueBool"].ToString());
+
+                                            cb.Checked = old;
+                                            lblCB.Checked = old;
+
+                                            if (old)
+                                                lblToSort.Text = "Yes";
+                                            else
+                                                lblToSort.Text = "No";
+
+                                        }
+                                        else
+                                        {
+                                            lblCB.Attributes.Remove("class");
+                                            cb.Attributes.Add("class", "noShow");
+                                            fd.surfaceFieldValueBool = cb.Checked;
+
+                                            lblCB.Checked = cb.Checked;
+
+                                            if (fd.surfaceFieldValueBool)
+                                                lblToSort.Text = "Yes";
+                                            else
+                                                lblToSort.Text = "No";
+                                        }
+                                    }
+                                }
+                                break;
+
+
+                            case pNums.FieldType.FieldFormatter:
+                                TextBox menumFormatter = (TextBox)repeaterItem.FindControl(field.surfaceFieldName);
+                                if (menumFormatter != null)
+                                {
+                                    if (editMode)
+                                    {
+                                        menumFormatter.RemoveCssClass("noShow");
+                                        // A read-only formatter field is shown but disabled, so
+                                        // its posted text is not editable.
+                                        menumFormatter.Enabled = !field.isReadOnly;
+
+                                        string old = String.Empty;
+                                        string final = String.Empty;
+                                        if (oldRow != null)
+                                            old = oldRow["surfaceFieldValueChar"].ToString();
+
+                                        List<string> remD = old.Split(',').Reverse().Distinct().ToList();
+                                        if (remD.Count > 0)
+                                            final = remD[0].Replace(",,,,", "").Replace(",,,,,", "");
+
+                                        menumFormatter.Text = final;
+                                        lblToView.Text = HttpUtility.HtmlEncode(final);
+                                        lblToSort.Text = HttpUtility.HtmlEncode(final);
+
+                                    }
+                                    else
+                                    {
+                                        menumFormatter.AddCssClass("noShow");
+                                        List<string> remD = menumFormatter.Text.Split(',').Reverse().Distinct().ToList();
+                                        if (remD.Count > 0)
+                                            fd.surfaceFieldValueChar = remD[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                        else
+                                            fd.surfaceFieldValueChar = String.Empty;
+
+                                        lblToView.Text = HttpUtility.HtmlEncode(fd.surfaceFieldValueChar);
+                                        lblToSort.Text = HttpUtility.HtmlEncode(fd.surfaceFieldValueChar);
+                                    }
+                                }
+                                break;
+
+                        }
+                    }
+                    surfaceData.Add(fd);
+                    // Only the first stored data row of a field is used. The break stops after one
+                    // record, so duplicate rows for the same field never reach surfaceData.
+                    break;
+                }
+            }
+        }
+        catch (Exception ex)
+        {
+            // The exception is logged and a redirect to the error page is issued. Passing false
+            // means the response is not ended at once. Records already added to surfaceData before
+            // the failure stay there.
+            exception.HandleException("surface:", MethodBase.GetCurrentMethod().Name, ex, Session["user"]); Response.Redirect("/error", false);
+        }
+
+    }
+}

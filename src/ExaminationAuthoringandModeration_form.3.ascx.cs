@@ -1,0 +1,804 @@
+using System;
+using System.Data;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using System.Web.UI.HtmlControls;
+using Telerik.Web.UI;
+using framework_library;
+using framework_business;
+using pNums = framework_business.pNums;
+
+public partial class controls_surface_custom_ExaminationAuthoringandModeration_form : ISurfaceBase
+{
+    /// <summary>
+    /// Switches one repeater row between edit and view. In edit mode it loads stored values into
+    /// the row's inputs. In view mode it reads the inputs back into oSurfaceFieldData records and
+    /// appends them to surfaceData, so a caller can persist only what was collected on a view-mode
+    /// pass. Per field, at most one record is added, and only when a stored data row exists for
+    /// that field.
+    /// </summary>
+    private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, Boolean editMode, ref ArrayList surfaceData)
+    {
+        try
+        {
+            // Field definitions come back ordered by "sequence". Each definition's recId is
+            // matched against surfaceFieldId in the data table below.
+            ArrayList fieldList = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId", surfaceItem.surfaceId.ToString(), "sequence", "pal_", false);
+            // All stored values for this item, one table for every field. Rows are split per field
+            // inside the loop further down.
+            DataTable currentRow = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId", surfaceItem.surfaceId + "," + surfaceItem.recId, "recId", "pal_", false);
+            oSetup handlerSetup = handler.ReturnSetup(false);
+
+            // create a table for filtering
+            DataTable dtSt1 = new DataTable();
+            // Clone copies only the schema, so dtSt1 starts empty and can be refilled per field
+            // with the same columns.
+            dtSt1 = currentRow.Clone();
+
+            // lb is still null when the mode block below runs, so its null checks skip it there.
+            // It only receives a label inside the field loop, where it is looked up per field.
+            Label lb = null;
+            LinkButton lbRowEdit = null;
+            LinkButton lbRowSave = null;
+            LinkButton lbRowCancel = null;
+            LinkButton lbRowRemove = null;
+            LinkButton lbRowView = null;
+
+            lbRowEdit = (LinkButton)repeaterItem.FindControl("lnkEdit");
+            lbRowSave = (LinkButton)repeaterItem.FindControl("lnkSaveRow");
+            lbRowRemove = (LinkButton)repeaterItem.FindControl("lnkRemove");
+            lbRowCancel = (LinkButton)repeaterItem.FindControl("lnkCancel");
+            lbRowView = (LinkButton)repeaterItem.FindControl("lnkView");
+
+            // The header cells are looked up through the repeater's first child, which is assumed
+            // to be the header template. If the repeater has no items, Controls[0] throws, and the
+            // catch below redirects to the error page.
+            HtmlTableCell thEdit = (HtmlTableCell)repeaterItem.Parent.Controls[0].Controls[0].FindControl("thEdit");
+            HtmlTableCell thRemove = (HtmlTableCell)repeaterItem.Parent.Controls[0].Controls[0].FindControl("thDelete");
+
+            // The header captions follow the mode of this row. The column that shows
+            // "Edit"/"Delete" in view mode shows "Save"/"Cancel" in edit mode.
+            if (editMode)
+            {
+                if (thEdit != null) thEdit.InnerText = "Save";
+                if (thRemove != null) thRemove.InnerText = "Cancel";
+                if (lb != null) lb.AddCssClass("noShow");
+                if (lbRowEdit != null) lbRowEdit.AddCssClass("noShow");
+                if (lbRowSave != null) lbRowSave.RemoveCssClass("noShow");
+                if (lbRowRemove != null) lbRowRemove.AddCssClass("noShow");
+                if (lbRowCancel != null) lbRowCancel.RemoveCssClass("noShow");
+                if (lbRowView != null) lbRowView.AddCssClass("noShow");
+                // Only for setup code "STUD-1", the form-level buttons are hidden during a row
+                // edit and shown again afterwards. The update panel is refreshed so a partial
+                // postback re-renders them.
+                if (handlerSetup.code == "STUD-1")
+                {
+                    this.pnlFormButtons.Visible = false;
+                    this.upButtons.Update();
+                }
+            }
+            else
+            {
+                if (thEdit != null) thEdit.InnerText = "Edit";
+                if (thRemove != null) thRemove.InnerText = "Delete";
+                if (lb != null) lb.RemoveCssClass("noShow");
+                if (lbRowEdit != null) lbRowEdit.RemoveCssClass("noShow");
+                if (lbRowSave != null) lbRowSave.AddCssClass("noShow");
+                if (lbRowRemove != null) lbRowRemove.RemoveCssClass("noShow");
+                if (lbRowCancel != null) lbRowCancel.AddCssClass("noShow");
+                if (lbRowView != null) lbRowView.RemoveCssClass("noShow");
+                if (handlerSetup.code == "STUD-1")
+                {
+                    this.pnlFormButtons.Visible = true;
+                    this.upButtons.Update();
+                }
+            }
+
+            // While one row is being edited, every other row loses its edit, remove and view
+            // links, so only one row can be in edit mode at a time. Leaving edit mode restores
+            // them.
+            foreach (RepeaterItem otherRepeaterItem in ((Repeater)repeaterItem.Parent).Items)
+            {
+                if (otherRepeaterItem != repeaterItem)
+                {
+                    LinkButton lbEdit, lbRemove, lbView;
+                    lbEdit = (LinkButton)otherRepeaterItem.FindControl("lnkEdit");
+                    lbRemove = (LinkButton)otherRepeaterItem.FindControl("lnkRemove");
+                    lbView = (LinkButton)otherRepeaterItem.FindControl("lnkView");
+
+                    if (editMode)
+                    {
+                        if (lbEdit != null) lbEdit.AddCssClass("noShow");
+                        if (lbRemove != null) lbRemove.AddCssClass("noShow");
+                        if (lbView != null) lbView.AddCssClass("noShow");
+                    }
+                    else
+                    {
+                        if (lbEdit != null) lbEdit.RemoveCssClass("noShow");
+                        if (lbRemove != null) lbRemove.RemoveCssClass("noShow");
+                        if (lbView != null) lbView.RemoveCssClass("noShow");
+                    }
+                }
+            }
+
+            foreach (oSurfaceField field in fieldList)
+            {
+                // dtSt1 is reused for every field, so it must be cleared first, or rows of earlier
+                // fields would remain. OverwriteChanges then loads only the rows for the current
+                // field.
+                dtSt1.Clear();
+                // CopyToDataTable with a target table adds nothing when no row matches. The field
+                // then gets no record, and nothing is added to surfaceData for it.
+                currentRow.AsEnumerable().Where(row => row.Field<int>("surfaceFieldId").Equals(field.recId)).CopyToDataTable<DataRow>(dtSt1, LoadOption.OverwriteChanges);
+
+                // Only the first stored row of a field is handled, because of the break at the end
+                // of this loop. Duplicate rows for the same field are ignored.
+                foreach (oSurfaceFieldData fieldData in framework_library.utils.ConvertDataTableToList(dtSt1, typeof(oSurfaceFieldData)))
+                {
+                    // The keys are restamped from the field definition and the item, so the record
+                    // points at this item even if the stored row disagrees.
+                    fieldData.surfaceFieldID = field.recId;
+                    fieldData.surfaceId = surfaceItem.surfaceId;
+                    fieldData.surfaceItemId = surfaceItem.recId;
+
+                    // The display label is found by the naming convention "lbl" plus field name.
+                    // Several branches below write to lb and lbToSort without a null check, so
+                    // both controls must exist for every grid field handled by the switch.
+                    lb = (Label)repeaterItem.FindControl("lbl" + field.surfaceFieldName);
+
+                    if (editMode)
+                    {
+                        if (lb != null) lb.AddCssClass("noShow");
+                    }
+                    else
+                    {
+                        if (lb != null) lb.RemoveCssClass("noShow");
+                    }
+
+                    // && binds tighter than ||. A field named "ParentSurfaceItemId" therefore
+                    // enters the switch even when it is not a grid or active field, or has an
+                    // excluded type id. Every other field must be a grid field, be active, and
+                    // have a type id outside the listed set.
+                    if (field.isGrid && field.isActive
+                        && field.surfaceFieldTypeId != 1 && field.surfaceFieldTypeId != 2 && field.surfaceFieldTypeId != 16
+                        && field.surfaceFieldTypeId != 12 && field.surfaceFieldTypeId != 10 && field.surfaceFieldTypeId != 24
+                        && field.surfaceFieldTypeId != 18 && field.surfaceFieldTypeId != 28 && field.surfaceFieldTypeId != 22
+                        && field.surfaceFieldTypeId != 14 && field.surfaceFieldTypeId != 11 && field.surfaceFieldTypeId != 29
+                        && field.surfaceFieldTypeId != 23 && field.surfaceFieldTypeId != 21 && field.surfaceFieldTypeId != 19
+                        && field.surfaceFieldTypeId != 13 && field.surfaceFieldTypeId != 27
+                        || field.surfaceFieldName == "ParentSurfaceItemId")
+                    {
+                        Label lbToSort = (Label)repeaterItem.FindControl("lblToSort" + field.surfaceFieldName);
+
+                        // The integer type id is cast to pNums.FieldType. Ids with no matching
+                        // case go to default and only have their record collected.
+                        switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), field.surfaceFieldTypeId))
+                        {
+                            case pNums.FieldType.Text:
+
+                                TextBox txtField = (TextBox)repeaterItem.FindControl(field.surfaceFieldName);
+                                if (txtField != null)
+                                {
+                                    if (editMode)
+                                    {
+                                        txtField.RemoveCssClass("noShow");
+
+                                        string inputCharacter = string.Empty;
+                                        string inputFilteredCharacter = string.Empty;
+                                        if (dtSt1.Rows.Count > 0) inputCharacter = dtSt1.Rows[0]["surfaceFieldValueChar"].ToString();
+                                        // Comma-joined duplicates collapse to a single value. The
+                                        // text is split on ',' and reversed, so the last segment
+                                        // wins. Example: "a,b,b" gives ["b","a"] and yields "b". A
+                                        // plain value with no comma passes through unchanged.
+                                        List<String> inputCharacterFiltered = inputCharacter.Split(',').Reverse().Distinct().ToList();
+                                        // Split on ',' always yields at least one element, even
+                                        // for an empty string, so this count test always passes.
+                                        if (inputCharacterFiltered.Count > 0) inputFilteredCharacter = inputCharacterFiltered[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                        txtField.Text = inputFilteredCharacter;
+                                        lb.Text = inputFilteredCharacter;
+                                        lbToSort.Text = inputFilteredCharacter;
+                                    }
+                                    else
+                                    {
+                                        txtField.AddCssClass("noShow");
+
+                                        // The posted text may carry repeated comma-joined copies
+                                        // of the value. Only the last segment is kept as the
+                                        // stored text, so a value whose own content contains
+                                        // commas keeps only its final part.
+                                        List<String> inputCharacterFiltered = txtField.Text.Split(',').Reverse().Distinct().ToList();
+                                        if (inputCharacterFiltered.Count > 0) fieldData.surfaceFieldValueChar = inputCharacterFiltered[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                        else fieldData.surfaceFieldValueChar = string.Empty;
+                                        lb.Text = fieldData.surfaceFieldValueChar;
+                                        lbToSort.Text = fieldData.surfaceFieldValueChar;
+                                    }
+                                }
+
+                                break;
+                            case pNums.FieldType.Number:
+
+                                TextBox txtNumber = (TextBox)repeaterItem.FindControl(field.surfaceFieldName);
+                                if (txtNumber != null)
+                                {
+                                    if (editMode)
+                                    {
+                                        txtNumber.RemoveCssClass("noShow");
+
+                                        string inputCharacter = string.Empty;
+
+                                        // The stored number is shown as it comes from the data
+                                        // table, without the comma filtering used by the other
+                                        // types.
+                                        if (dtSt1.Rows.Count > 0) inputCharacter = dtSt1.Rows[0]["surfaceFieldValueNum"].ToString();
+                                        txtNumber.Text = inputCharacter;
+                                        lb.Text = inputCharacter;
+                                        lbToSort.Text = inputCharacter;
+                                    }
+                                    else
+                                    {
+                                        txtNumber.AddCssClass("noShow");
+
+                                        int inputValue = 0;
+                                        List<String> inputCharacterFiltered = txtNumber.Text.Split(',').Reverse().Distinct().ToList();
+                                        // If the last segment does not parse as an integer,
+                                        // TryParse leaves inputValue at 0, so the number is saved
+                                        // as 0. For example, "12.5" becomes 0.
+                                        if (inputCharacterFiltered.Count > 0) int.TryParse(inputCharacterFiltered[0].Replace(",,,,", "").Replace(",,,,,", ""), out inputValue);
+                                        fieldData.surfaceFieldValueNum = inputValue;
+                                        lb.Text = fieldData.surfaceFieldValueNum.ToString();
+                                        lbToSort.Text = fieldData.surfaceFieldValueNum.ToString();
+                                    }
+
+                                }
+
+                                break;
+                            case pNums.FieldType.Currency:
+
+                                TextBox txtCurrency = (TextBox)repeaterItem.FindControl(field.surfaceFieldName);
+                                if (txtCurrency != null)
+                                {
+                                    // This branch applies only when the textbox sits directly
+                                    // inside an HtmlGenericControl wrapper. The edit wrapper and
+                                    // the label's wrapper are then toggled as a pair by rewriting
+                                    // their class attribute. The cast on lb.Parent assumes the
+                                    // label also has a generic-control parent.
+                                    if (field.isCurrency && txtCurrency.Parent.GetType() == typeof(HtmlGenericControl))
+                                    {
+                                        HtmlGenericControl divChild = (HtmlGenericControl)txtCurrency.Parent;
+                                        HtmlGenericControl divParent = (HtmlGenericControl)lb.Parent;
+
+                                        if (divChild != null && divParent != null)
+                                        {
+                                            if (editMode)
+                                            {
+                                                // Remove and then Add replaces the whole class
+                                                // value, so any other classes on the wrapper are
+                                                // dropped.
+                                                divChild.Attributes.Remove("class");
+                                                divChild.Attributes.Add("class", "input-group");
+                                                divParent.Attributes.Remove("class");
+                                                divParent.Attributes.Add("class", "input-group noShow");
+
+                                                string inputCharacter = string.Empty;
+                                                string inputCharacterOutput = string.Empty;
+                                                if (dtSt1.Rows.Count > 0) inputCharacter = dtSt1.Rows[0]["surfaceFieldValueDecimal"].ToString();
+                                                List<String> inputCharacterFiltered = inputCharacter.Split(',').Reverse().Distinct().ToList();
+                                                if (inputCharacterFiltered.Count > 0) inputCharacterOutput = inputCharacterFiltered[0].Replace(",,,,", "").Replace(",,,,,", "");
+
+                                                string OutputValue = inputCharacterOutput;
+                                                txtCurrency.Text = OutputValue;
+                                                lb.Text = OutputValue;
+                                                lbToSort.Text = OutputValue;
+                                            }
+                                            else
+                                            {
+                                                divChild.Attributes.Remove("class");
+                                                divChild.Attributes.Add("class", "input-group noShow");
+                                                divParent.Attributes.Remove("class");
+                                                divParent.Attributes.Add("class", "input-group");
+
+                                                string inputCharacter = string.Empty;
+
+                                                List<String> inputCharacterFiltered = txtCurrency.Text.Split(',').Reverse().Distinct().ToList();
+                                                if (inputCharacterFiltered.Count > 0) inputCharacter = inputCharacterFiltered[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                                else inputCharacter = string.Empty;
+
+                                                // A value that fails to parse is stored as 0. The
+                                                // label shows the formatted decimal, not the typed
+                                                // text.
+                                                decimal inputValue = 0;
+                                                decimal.TryParse(inputCharacter, out inputValue);
+                                                fieldData.surfaceFieldValueDecimal = inputValue;
+                                                lb.Text = utils.returnFormattedDecimal(Convert.ToString(fieldData.surfaceFieldValueDecimal), false);
+                                                lbToSort.Text = utils.returnFormattedDecimal(Convert.ToString(fieldData.surfaceFieldValueDecimal), false);
+                                            }
+                                        }
+                                    }
+                                    else
+                                    {
+                                        if (editMode)
+                                        {
+                                            txtCurrency.RemoveCssClass("noShow");
+
+                                            string inputCharacter = string.Empty;
+
+                                            if (dtSt1.Rows.Count > 0) inputCharacter = dtSt1.Rows[0]["surfaceFieldValueDecimal"].ToString();
+                                            txtCurrency.Text = inputCharacter;
+                                            lb.Text = inputCharacter;
+                                            lbToSort.Text = inputCharacter;
+                                        }
+                                        else
+                                        {
+                                            txtCurrency.AddCssClass("noShow");
+
+                                            decimal inputValue = 0;
+                                            // In this path the raw text is parsed without the
+                                            // comma filtering. Example: "1,2" fails to parse and
+                                            // is stored as 0.
+                                            decimal.TryParse(txtCurrency.Text, out inputValue);
+                                            fieldData.surfaceFieldValueDecimal = inputValue;
+                                            lb.Text = utils.returnFormattedDecimal(Convert.ToString(fieldData.surfaceFieldValueDecimal), false);
+                                            lbToSort.Text = utils.returnFormattedDecimal(Convert.ToString(fieldData.surfaceFieldValueDecimal), false);
+                                        }
+                                    }
+                                }
+
+                                break;
+                            case pNums.FieldType.Lookup:
+
+                                HtmlGenericControl divLK = (HtmlGenericControl)repeaterItem.FindControl("div" + field.surfaceFieldName);
+                                DropDownList drpLookup = (DropDownList)repeaterItem.FindControl(field.surfaceFieldName);
+                                TextBox reasonLK = (TextBox)repeaterItem.FindControl("reason" + field.surfaceFieldName);
+                                TextBox selLk = (TextBox)repeaterItem.FindControl("sel" + field.surfaceFieldName);
+                                if (drpLookup != null && divLK != null && selLk != null)
+                                {
+                                    if (editMode)
+                                    {
+                                        string inputCharacter = string.Empty;
+                                        string inputCharacterOutput = string.Empty;
+
+
+                                        // The stored lookup id is selected in the drop-down only
+                                        // if an item with that value exists. Otherwise the
+                                        // previous selection stays.
+                                        if (dtSt1.Rows.Count > 0) inputCharacter = dtSt1.Rows[0]["surfaceFieldLookupID"].ToString();
+                                        List<String> inputCharacterFiltered = inputCharacter.Split(',').Reverse().Distinct().ToList();
+                                        if (inputCharacterFiltered.Count > 0) inputCharacterOutput = inputCharacterFiltered[0].Replace(",,,,", "").Replace(",,,,,", "");
+
+                                        if (drpLookup.Items.FindByValue(inputCharacterOutput) != null)
+                                        {
+                                            drpLookup.ClearSelection();
+                                            drpLookup.Items.FindByValue(inputCharacterOutput).Selected = true;
+
+                                            // This if has no braces, so the else binds to the
+                                            // inner if. A non-empty stored reason enables the
+                                            // reason box and fills it. An empty reason disables
+                                            // and clears the box.
+                                            if (reasonLK != null)
+                                                if (fieldData.surfaceFieldValueChar != string.Empty)
+                                                {
+                                                    string input = fieldData.surfaceFieldValueChar;
+                                                    string inputCharacterOut = string.Empty;
+                                                    var inputCharactersOutput = input.Split(',').Reverse().Distinct().ToList();
+                                                    if (inputCharactersOutput.Count > 0) inputCharacterOut = inputCharactersOutput[0].Replace(",,,,", "").Replace(",,,,,", "");
+
+                                                    reasonLK.Enabled = true; reasonLK.Text = inputCharacterOut;
+                                                }
+                                                else { reasonLK.Enabled = false; reasonLK.Text = string.Empty; }
+                                        }
+                                        // Removing the class shows the lookup wrapper while
+                                        // editing. View mode adds "noShow" back.
+                                        divLK.Attributes.Remove("class");
+                                    }
+                                    else
+                                    {
+                                        divLK.Attributes.Add("class", "noShow");
+
+                                        int inputLookupID = 0;
+                                        // A selection that is not a number, or is empty, leaves
+                                        // inputLookupID at 0.
+                                        int.TryParse(drpLookup.SelectedValue, out inputLookupID);
+
+                                        // When nothing valid is selected, or the selection equals
+                                        // the stored id, the hidden "sel" textbox is used instead.
+                                        // Its value, when parsed, overrides the drop-down value.
+                                        if (inputLookupID <= 0 || inputLookupID == fieldData.surfaceFieldLookupID)
+                                        {
+                                            string inputCharacter = string.Empty;
+                                            var inputCharacterFiltered = selLk.Text.Split(',').Reverse().Distinct().ToList();
+                                            if (inputCharacterFiltered.Count > 0) inputCharacter = inputCharacterFiltered[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                            else inputCharacter = string.Empty;
+
+                                            int.TryParse(inputCharacter, out inputLookupID);
+                                        }
+
+                                        // An id of 0 or below counts as no selection. The record
+                                        // is then cleared to id 0 with empty text and empty
+                                        // labels.
+                                        if (inputLookupID > 0)
+                                        {
+                                            fieldData.surfaceFieldLookupID = inputLookupID;
+                                            // A non-empty reason takes priority for display and is
+                                            // saved as the value text. The label shows the raw
+                                            // reason text, not the filtered one.
+                                            if (reasonLK != null && reasonLK.Text != string.Empty)
+                                            {
+                                                var inputCharactersOutput = reasonLK.Text.Split(',').Reverse().Distinct().ToList();
+                                                if (inputCharactersOutput.Count > 0) fieldData.surfaceFieldValueChar = inputCharactersOutput[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                                else fieldData.surfaceFieldValueChar = string.Empty;
+
+                                                lb.Text = reasonLK.Text;
+                                                lbToSort.Text = reasonLK.Text;
+                                            }
+                                            else
+                                            {
+                                                // With no reason given, the label shows the selected
+                                                // item's text, or is blank if the id is not among
+                                                // the items. The value text is cleared.
+                                                lb.Text = (drpLookup.Items.FindByValue(inputLookupID.ToString()) != null ? drpLookup.Items.FindByValue(inputLookupID.ToString()).Text : string.Empty);
+                                                lbToSort.Text = (drpLookup.Items.FindByValue(inputLookupID.ToString()) != null ? drpLookup.Items.FindByValue(inputLookupID.ToString()).Text : string.Empty);
+                                                fieldData.surfaceFieldValueChar = string.Empty;
+                                            }
+                                        }
+                                        else
+                                        {
+                                            fieldData.surfaceFieldLookupID = 0;
+                                            lb.Text = string.Empty;
+                                            lbToSort.Text = string.Empty;
+                                            fieldData.surfaceFieldValueChar = string.Empty;
+                                        }
+                                    }
+
+                                }
+
+                                break;
+                            case pNums.FieldType.LookupMandatory:
+
+                                HtmlGenericControl divLookup = (HtmlGenericControl)repeaterItem.FindControl("div" + field.surfaceFieldName);
+                                DropDownList drpLookupMandatory = (DropDownList)repeaterItem.FindControl(field.surfaceFieldName);
+                                TextBox reasonLookup = (TextBox)repeaterItem.FindControl("reason" + field.surfaceFieldName);
+                                TextBox selLookup = (TextBox)repeaterItem.FindControl("sel" + field.surfaceFieldName);
+                                if (drpLookupMandatory != null && divLookup != null && selLookup != null)
+                                {
+                                    if (editMode)
+                                    {
+                                        string lookupCharacter = string.Empty;
+                                        string lookupCharacterOutput = string.Empty;
+
+                                        if (dtSt1.Rows.Count > 0) lookupCharacter = dtSt1.Rows[0]["surfaceFieldLookupID"].ToString();
+                                        List<String> lookupCharacterFiltered = lookupCharacter.Split(',').Reverse().Distinct().ToList();
+                                        if (lookupCharacterFiltered.Count > 0) lookupCharacterOutput = lookupCharacterFiltered[0].Replace(",,,,", "").Replace(",,,,,", "");
+
+                                        if (drpLookupMandatory.Items.FindByValue(lookupCharacterOutput) != null)
+                                        {
+                                            drpLookupMandatory.ClearSelection();
+                                            drpLookupMandatory.Items.FindByValue(lookupCharacterOutput).Selected = true;
+
+                                            if (reasonLookup != null)
+                                                if (fieldData.surfaceFieldValueChar != string.Empty)
+                                                {
+                                                    string reasonInput = fieldData.surfaceFieldValueChar;
+                                                    string reasonOut = string.Empty;
+                                                    var reasonFiltered = reasonInput.Split(',').Reverse().Distinct().ToList();
+                                                    if (reasonFiltered.Count > 0) reasonOut = reasonFiltered[0].Replace(",,,,", "").Replace(",,,,,", "");
+
+                                                    reasonLookup.Enabled = true; reasonLookup.Text = reasonOut;
+                                                }
+                                                else { reasonLookup.Enabled = false; reasonLookup.Text = string.Empty; }
+                                        }
+                                        // Unlike the plain Lookup case, the hidden "sel" box is
+                                        // seeded with the stored id in edit mode, so view mode can
+                                        // fall back to it even when the drop-down posts no usable
+                                        // value.
+                                        selLookup.Text = lookupCharacterOutput;
+                                        divLookup.Attributes.Remove("class");
+                                    }
+                                    else
+                                    {
+                                        divLookup.Attributes.Add("class", "noShow");
+
+                                        int selectedLookupID = 0;
+                                        int.TryParse(drpLookupMandatory.SelectedValue, out selectedLookupID);
+
+                                        // The fallback rule is the same as for Lookup: a missing
+                                        // selection, or one equal to the stored id, is replaced by
+                                        // the parsed "sel" value.
+                                        if (selectedLookupID <= 0 || selectedLookupID == fieldData.surfaceFieldLookupID)
+                                        {
+                                            string lookupCharacter = string.Empty;
+                                            var lookupCharacterFiltered = selLookup.Text.Split(',').Reverse().Distinct().ToList();
+                                            if (lookupCharacterFiltered.Count > 0) lookupCharacter = lookupCharacterFiltered[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                            else lookupCharacter = string.Empty;
+
+                                            int.TryParse(lookupCharacter, out selectedLookupID);
+                                        }
+
+                                        if (selectedLookupID > 0)
+                                        {
+                                            fieldData.surfaceFieldLookupID = selectedLookupID;
+                                            if (reasonLookup != null && reasonLookup.Text != string.Empty)
+                                            {
+                                                var reasonFiltered = reasonLookup.Text.Split(',').Reverse().Distinct().ToList();
+                                                if (reasonFiltered.Count > 0) fieldData.surfaceFieldValueChar = reasonFiltered[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                                else fieldData.surfaceFieldValueChar = string.Empty;
+
+                                                // This differs from Lookup: the label shows the
+                                                // filtered reason, which is the same text that is
+                                                // stored.
+                                                lb.Text = fieldData.surfaceFieldValueChar;
+                                                lbToSort.Text = fieldData.surfaceFieldValueChar;
+                                            }
+                                            else
+                                            {
+                                                lb.Text = (drpLookupMandatory.Items.FindByValue(selectedLookupID.ToString()) != null ? drpLookupMandatory.Items.FindByValue(selectedLookupID.ToString()).Text : string.Empty);
+                                                lbToSort.Text = (drpLookupMandatory.Items.FindByValue(selectedLookupID.ToString()) != null ? drpLookupMandatory.Items.FindByValue(selectedLookupID.ToString()).Text : string.Empty);
+                                                fieldData.surfaceFieldValueChar = string.Empty;
+                                            }
+                                        }
+                                        else
+                                        {
+                                            fieldData.surfaceFieldLookupID = 0;
+                                            lb.Text = string.Empty;
+                                            lbToSort.Text = string.Empty;
+                                            fieldData.surfaceFieldValueChar = string.Empty;
+                                        }
+                                    }
+                                }
+
+                                break;
+                            case pNums.FieldType.DateTime:
+
+                                // divDT is used without a null check in both modes. The wrapper
+                                // "dvdt" plus field name must exist whenever the date textbox
+                                // exists.
+                                HtmlGenericControl divDT = (HtmlGenericControl)repeaterItem.FindControl("dvdt" + field.surfaceFieldName);
+                                TextBox dpDateTime = (TextBox)repeaterItem.FindControl(field.surfaceFieldName);
+                                if (dpDateTime != null)
+                                {
+                                    string dtType = "";
+                                    // The display format follows the field's date type. Example: a
+                                    // year-only field formats a date in 2024 as "2024", month-year
+                                    // as "March 2024", and the others as "dd/MM/yyyy".
+                                    if (field.surfaceDateTypeId == (int)pNums.SurfaceDateType.yyyyOnly)
+                                        dtType = "yyyy";
+                                    else if (field.surfaceDateTypeId == (int)pNums.SurfaceDateType.mmyyOnly)
+                                        dtType = "MMMM yyyy";
+                                    else
+                                        dtType = "dd/MM/yyyy";
+
+                                    if (editMode)
+                                    {
+                                        divDT.Attributes.Remove("class");
+                                        divDT.Attributes.Add("class", "input-group date ");
+                                        dpDateTime.RemoveCssClass("noShow");
+
+                                        // The startup script uses a fixed key, so many date fields
+                                        // in one row register SetDatePicker() only once per
+                                        // response.
+                                        ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "myGridDatePicker", "SetDatePicker();", true);
+
+                                        string inputDate = string.Empty;
+                                        // The default applies only when no stored date exists. A
+                                        // stored non-empty date always wins over defaultToCurrent
+                                        // and defaultValue.
+                                        if (field.defaultToCurrent) inputDate = DateTime.Now.ToString(dtType);
+                                        else if (field.defaultValue != "") inputDate = field.defaultValue;
+                                        else inputDate = "";
+
+                                        if (dtSt1.Rows.Count > 0 && dtSt1.Rows[0]["surfaceFieldValueDate"].ToString() != string.Empty) inputDate = Convert.ToDateTime(dtSt1.Rows[0]["surfaceFieldValueDate"].ToString()).ToString(dtType);
+
+                                        dpDateTime.Text = inputDate;
+                                        lb.Text = inputDate;
+                                        lbToSort.Text = inputDate;
+                                    }
+                                    else
+                                    {
+                                        divDT.Attributes.Remove("class");
+                                        divDT.Attributes.Add("class", "input-group date noShow");
+                                        dpDateTime.AddCssClass("noShow");
+
+                                        // An empty date box leaves the record's date as it was
+                                        // loaded, and leaves the labels unchanged.
+                                        if (dpDateTime.Text != string.Empty)
+                                        {
+                                            List<String> inputCharacterFiltered = dpDateTime.Text.Split(',').Reverse().Distinct().ToList();
+                                            if (inputCharacterFiltered.Count > 0)
+                                                if (field.surfaceDateTypeId == (int)pNums.SurfaceDateType.yyyyOnly)
+                                                    fieldData.surfaceFieldValueDate = utils.formatStringToDate(inputCharacterFiltered[0].Replace(",,,,", "").Replace(",,,,,", "") + "/01/01");
+                                                else
+                                                    fieldData.surfaceFieldValueDate = utils.formatStringToDate(inputCharacterFiltered[0].Replace(",,,,", "").Replace(",,,,,", ""));
+
+                                            lb.Text = fieldData.surfaceFieldValueDate.ToString(dtType);
+                                            lbToSort.Text = fieldData.surfaceFieldValueDate.ToString(dtType);
+                                        }
+                                    }
+                                }
+
+                                break;
+                            case pNums.FieldType.CheckBox:
+
+                                // FindControl's result is dereferenced before any null check, so a
+                                // missing control throws here. The type name decides between the
+                                // server and HTML checkbox variants. Any other control type does
+                                // nothing.
+                                if (repeaterItem.FindControl(field.surfaceFieldName).GetType().Name == "CheckBox")
+                                {
+                                    CheckBox checkBox = (CheckBox)repeaterItem.FindControl(field.surfaceFieldName);
+                                    CheckBox lblCheckBox = (CheckBox)repeaterItem.FindControl("lblchk" + field.surfaceFieldName);
+                                    if (checkBox != null && lblCheckBox != null)
+                                    {
+                                        // The input checkbox renders only in edit mode. A
+                                        // read-only companion checkbox, "lblchk", mirrors the
+                                        // value for display.
+                                        checkBox.Visible = editMode;
+
+                                        if (editMode)
+                                        {
+                                            lblCheckBox.AddCssClass("noShow");
+                                            checkBox.RemoveCssClass("noShow");
+
+                                            bool inputValue = false;
+                                            // Convert.ToBoolean on the stored text accepts only
+                                            // "True"/"False", ignoring case. Any other text throws
+                                            // and leads to the error redirect.
+                                            if (dtSt1.Rows.Count > 0) inputValue = Convert.ToBoolean(dtSt1.Rows[0]["surfaceFieldValueBool"].ToString());
+                                            checkBox.Checked = inputValue;
+                                            lblCheckBox.Checked = inputValue;
+
+                                            // lbToSort is not null-checked here. The label holds
+                                            // "Yes"/"No" so sorting by text works for boolean
+                                            // columns.
+                                            if (inputValue) lbToSort.Text = "Yes"; else lbToSort.Text = "No";
+                                        }
+                                        else
+                                        {
+                                            lblCheckBox.RemoveCssClass("noShow");
+                                            checkBox.AddCssClass("noShow");
+
+                                            fieldData.surfaceFieldValueBool = checkBox.Checked;
+                                            lblCheckBox.Checked = checkBox.Checked;
+
+                                            if (fieldData.surfaceFieldValueBool) lbToSort.Text = "Yes"; else lbToSort.Text = "No";
+                                        }
+                                    }
+                                }
+                                else if (repeaterItem.FindControl(field.surfaceFieldName).GetType().Name == "HtmlInputCheckBox")
+                                {
+                                    HtmlInputCheckBox checkBox = (HtmlInputCheckBox)repeaterItem.FindControl(field.surfaceFieldName);
+                                    HtmlInputCheckBox lblCheckBox = (HtmlInputCheckBox)repeaterItem.FindControl("lblchk" + field.surfaceFieldName);
+                                    if (checkBox != null && lblCheckBox != null)
+                                    {
+                                        checkBox.Visible = editMode;
+
+                                        if (editMode)
+                                        {
+                                            // Add with the key "class" replaces the whole
+                                            // attribute value, so other classes on the companion
+                                            // checkbox are lost.
+                                            lblCheckBox.Attributes.Add("class", "noShow");
+                                            checkBox.Attributes.Remove("class");
+
+                                            bool inputValue = false;
+                                            if (dtSt1.Rows.Count > 0) inputValue = Convert.ToBoolean(dtSt1.Rows[0]["surfaceFieldValueBool"].ToString());
+                                            checkBox.Checked = inputValue;
+                                            lblCheckBox.Checked = inputValue;
+
+                                            if (inputValue) lbToSort.Text = "Yes"; else lbToSort.Text = "No";
+                                        }
+                                        else
+                                        {
+                                            lblCheckBox.Attributes.Remove("class");
+                                            checkBox.Attributes.Add("class", "noShow");
+
+                                            fieldData.surfaceFieldValueBool = checkBox.Checked;
+                                            lblCheckBox.Checked = checkBox.Checked;
+
+                                            if (fieldData.surfaceFieldValueBool) lbToSort.Text = "Yes"; else lbToSort.Text = "No";
+                                        }
+                                    }
+                                }
+
+                                break;
+                            case pNums.FieldType.TextEditor:
+
+                                TextBox txtEditorText = (TextBox)repeaterItem.FindControl(field.surfaceFieldName);
+                                if (txtEditorText != null)
+                                {
+                                    if (editMode)
+                                    {
+                                        txtEditorText.RemoveCssClass("noShow");
+                                        // Read-only fields stay visible but disabled while
+                                        // editing.
+                                        txtEditorText.Enabled = !field.isReadOnly;
+
+
+                                        string inputCharacter = string.Empty;
+                                        string inputCharacterOutput = string.Empty;
+                                        if (dtSt1.Rows.Count > 0) inputCharacter = dtSt1.Rows[0]["surfaceFieldValueChar"].ToString();
+                                        List<String> inputCharacterFiltered = inputCharacter.Split(',').Reverse().Distinct().ToList();
+                                        if (inputCharacterFiltered.Count > 0) inputCharacterOutput = inputCharacterFiltered[0].Replace(",,,,", "").Replace(",,,,,", "");
+
+
+                                        txtEditorText.Text = inputCharacterOutput;
+                                        lb.Text = inputCharacterOutput;
+                                        lbToSort.Text = inputCharacterOutput;
+                                    }
+                                    else
+                                    {
+                                        txtEditorText.AddCssClass("noShow");
+
+
+                                        List<String> inputCharacterFiltered = txtEditorText.Text.Split(',').Reverse().Distinct().ToList();
+                                        if (inputCharacterFiltered.Count > 0) fieldData.surfaceFieldValueChar = inputCharacterFiltered[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                        else fieldData.surfaceFieldValueChar = string.Empty;
+
+                                        lb.Text = fieldData.surfaceFieldValueChar;
+                                        lbToSort.Text = fieldData.surfaceFieldValueChar;
+                                    }
+
+                                }
+                                break;
+                            case pNums.FieldType.ListBox:
+
+                                ListBox ddlLookup = (ListBox)repeaterItem.FindControl(field.surfaceFieldName);
+
+                                if (ddlLookup != null)
+                                {
+                                    if (editMode)
+                                    {
+                                        // The selection is rebuilt from the display label, which
+                                        // holds ';'-separated item texts. Items are matched by
+                                        // trimmed text, not by value. A text matching several
+                                        // items selects all of them.
+                                        ddlLookup.ClearSelection();
+                                        foreach (string selectedText in lb.Text.Split(';'))
+                                        {
+                                            foreach (ListItem li in ddlLookup.Items)
+                                            {
+                                                if (li.Text.Trim() == selectedText.Trim()) li.Selected = true;
+                                            }
+                                        }
+                                        ddlLookup.Visible = true;
+                                    }
+                                    else
+                                    {
+                                        // View mode only hides the list. Nothing is read back into
+                                        // the record, so the record keeps the values that were
+                                        // loaded.
+                                        ddlLookup.Visible = false;
+                                    }
+
+                                }
+
+                                break;
+                            default:
+
+                                break;
+                        }
+                    }
+
+                    // The record is added in both modes, so callers must not treat an edit-mode
+                    // pass as having edited values.
+                    surfaceData.Add(fieldData);
+                    // This ends the loop after the first stored row for the field.
+                    break;
+                }
+            }
+        }
+        catch (Exception ex)
+        {
+            // Any failure in the method is logged with the current user and sends the browser to
+            // the error page. The false argument keeps the current request from being ended by
+            // Response.Redirect.
+            exception.HandleException("surface:", MethodBase.GetCurrentMethod().Name, ex, Session["user"], true);
+            Response.Redirect("/error", false);
+        }
+    }
+}

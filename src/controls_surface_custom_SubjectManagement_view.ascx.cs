@@ -1,0 +1,386 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Reflection;
+using System.Web;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+using framework_library;
+using framework_business;
+
+public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBase
+{
+
+    private void SetRowMode(System.Web.UI.WebControls.RepeaterItem repeaterItem, oSurfaceItem surfaceItem, bool editMode, ref ArrayList surfaceData)
+    {
+        try
+        {
+            ArrayList surfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId", surfaceItem.surfaceId.ToString(), "sequence", "pal_", false);
+            DataTable surfaceFieldData = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId", surfaceItem.surfaceId + "," + surfaceItem.recId, "recId", "pal_", false);
+            DataTable surfaceFieldDataItem = new DataTable();
+            surfaceFieldDataItem = surfaceFieldData.Clone();
+            System.Web.UI.WebControls.Label label = null;
+            System.Web.UI.WebControls.LinkButton lnkEdit = null;
+            System.Web.UI.WebControls.LinkButton lnkSave = null;
+            System.Web.UI.WebControls.LinkButton lnkRemove = null;
+            System.Web.UI.WebControls.LinkButton lnkCancel = null;
+            System.Web.UI.WebControls.LinkButton lnkView = null;
+            lnkEdit = ((System.Web.UI.WebControls.LinkButton)(repeaterItem.FindControl("lnkEdit")));
+            lnkSave = ((System.Web.UI.WebControls.LinkButton)(repeaterItem.FindControl("lnkSaveRow")));
+            lnkRemove = ((System.Web.UI.WebControls.LinkButton)(repeaterItem.FindControl("lnkRemove")));
+            lnkCancel = ((System.Web.UI.WebControls.LinkButton)(repeaterItem.FindControl("lnkCancel")));
+            lnkView = ((System.Web.UI.WebControls.LinkButton)(repeaterItem.FindControl("lnkView")));
+
+            HtmlTableCell htmlTableCell1 = ((HtmlTableCell)(repeaterItem.Parent.Controls[0].Controls[0].FindControl("thEdit")));
+            HtmlTableCell htmlTableCell2 = ((HtmlTableCell)(repeaterItem.Parent.Controls[0].Controls[0].FindControl("thDelete")));
+            if (editMode)
+            {
+                if (htmlTableCell1 != null)
+                    htmlTableCell1.InnerText = "Save";
+                if (htmlTableCell2 != null)
+                    htmlTableCell2.InnerText = "Cancel";
+                if (label != null)
+                    label.AddCssClass("noShow");
+                if (lnkEdit != null)
+                    lnkEdit.AddCssClass("noShow");
+                if (lnkSave != null)
+                    lnkSave.RemoveCssClass("noShow");
+                if (lnkRemove != null)
+                    lnkRemove.AddCssClass("noShow");
+                if (lnkCancel != null)
+                    lnkCancel.RemoveCssClass("noShow");
+                if (lnkView != null)
+                    lnkView.AddCssClass("noShow");
+            }
+            else
+            {
+                if (htmlTableCell1 != null)
+                    htmlTableCell1.InnerText = "Edit";
+                if (htmlTableCell2 != null)
+                    htmlTableCell2.InnerText = "Delete";
+                if (label != null)
+                    label.RemoveCssClass("noShow");
+                if (lnkEdit != null)
+                    lnkEdit.RemoveCssClass("noShow");
+                if (lnkSave != null)
+                    lnkSave.AddCssClass("noShow");
+                if (lnkRemove != null)
+                    lnkRemove.RemoveCssClass("noShow");
+                if (lnkCancel != null)
+                    lnkCancel.AddCssClass("noShow");
+                if (lnkView != null)
+                    lnkView.RemoveCssClass("noShow");
+            }
+            foreach (RepeaterItem item in ((Repeater)repeaterItem.Parent).Items)
+            {
+                if (item != repeaterItem)
+                {
+                    System.Web.UI.WebControls.LinkButton otherEdit = ((System.Web.UI.WebControls.LinkButton)(item.FindControl("lnkEdit")));
+                    System.Web.UI.WebControls.LinkButton otherRemove = ((System.Web.UI.WebControls.LinkButton)(item.FindControl("lnkRemove")));
+                    System.Web.UI.WebControls.LinkButton otherView = ((System.Web.UI.WebControls.LinkButton)(item.FindControl("lnkView")));
+                    if (editMode)
+                    {
+                        if (otherEdit != null)
+                            otherEdit.AddCssClass("noShow");
+                        if (otherRemove != null)
+                            otherRemove.AddCssClass("noShow");
+                        if (otherView != null)
+                            otherView.AddCssClass("noShow");
+                    }
+                    else
+                    {
+                        if (otherEdit != null)
+                            otherEdit.RemoveCssClass("noShow");
+                        if (otherRemove != null)
+                            otherRemove.RemoveCssClass("noShow");
+                        if (otherView != null)
+                            otherView.RemoveCssClass("noShow");
+                    }
+                }
+            }
+            foreach (oSurfaceField field in surfaceFields)
+            {
+                surfaceFieldDataItem.Clear();
+                surfaceFieldData.AsEnumerable().Where(x => x.Field<int>("surfaceFieldID") == field.recId).CopyToDataTable(surfaceFieldDataItem, LoadOption.OverwriteChanges);
+                foreach (oSurfaceFieldData itemField in utils.ConvertDataTableToList(surfaceFieldDataItem, typeof(oSurfaceFieldData)))
+                {
+                    itemField.surfaceFieldID = field.recId;
+                    itemField.surfaceId = surfaceItem.surfaceId;
+                    itemField.surfaceItemId = surfaceItem.recId;
+
+                    label = ((System.Web.UI.WebControls.Label)(repeaterItem.FindControl("lbl" + field.surfaceFieldName)));
+                    if (editMode)
+                    {
+                        if (label != null)
+                            label.AddCssClass("noShow");
+                    }
+                    else
+                    {
+                        if (label != null)
+                            label.RemoveCssClass("noShow");
+                    }
+                    if ((field.isGrid && field.isActive && field.surfaceFieldTypeId != 1 && field.surfaceFieldTypeId != 2 && field.surfaceFieldTypeId != 16 && field.surfaceFieldTypeId != 12 && field.surfaceFieldTypeId != 10 && field.surfaceFieldTypeId != 24 && field.surfaceFieldTypeId != 18 && field.surfaceFieldTypeId != 28 && field.surfaceFieldTypeId != 22 && field.surfaceFieldTypeId != 14 && field.surfaceFieldTypeId != 11 && field.surfaceFieldTypeId != 29 && field.surfaceFieldTypeId != 23 && field.surfaceFieldTypeId != 21 && field.surfaceFieldTypeId != 19 && field.surfaceFieldTypeId != 13 && field.surfaceFieldTypeId != 27) || field.surfaceFieldName == "ParentSurfaceItemId")
+                    {
+                        System.Web.UI.WebControls.Label labelToSort = ((System.Web.UI.WebControls.Label)(repeaterItem.FindControl("lblToSort" + field.surfaceFieldName)));
+                        System.Web.UI.WebControls.Label labelSort = ((System.Web.UI.WebControls.Label)(repeaterItem.FindControl("lbl" + field.surfaceFieldName)));
+                        pNums.FieldType recType = (pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), field.surfaceFieldTypeId);
+                        switch (recType)
+                        {
+                            case pNums.FieldType.Text:
+                                TextBox txtBox = ((TextBox)(repeaterItem.FindControl(field.surfaceFieldName)));
+                                if (txtBox == null)
+                                    break;
+                                string txtValue;
+                                if (editMode)
+                                {
+                                    txtBox.RemoveCssClass("noShow");
+                                    txtValue = string.Empty;
+                                    if (surfaceFieldDataItem.Rows.Count > 0)
+                                        txtValue = surfaceFieldDataItem.Rows[0]["surfaceFieldValueChar"].ToString();
+                                    txtBox.Text = txtValue;
+                                    labelSort.Text = HttpUtility.HtmlEncode(txtValue);
+                                    labelToSort.Text = HttpUtility.HtmlEncode(txtValue);
+                                }
+                                else
+                                {
+                                    txtBox.AddCssClass("noShow");
+                                    itemField.surfaceFieldValueChar = txtBox.Text;
+                                    labelSort.Text = HttpUtility.HtmlEncode(itemField.surfaceFieldValueChar);
+                                    labelToSort.Text = HttpUtility.HtmlEncode(itemField.surfaceFieldValueChar);
+                                }
+                                break;
+                            case pNums.FieldType.NumberDecimal:
+                                TextBox txtBoxDecimal = ((TextBox)(repeaterItem.FindControl(field.surfaceFieldName)));
+                                if (txtBoxDecimal == null)
+                                    break;
+                                string txtValueDecimal;
+                                if (editMode)
+                                {
+                                    txtBoxDecimal.RemoveCssClass("noShow");
+                                    txtValueDecimal = string.Empty;
+                                    if (surfaceFieldDataItem.Rows.Count > 0)
+                                        txtValueDecimal = surfaceFieldDataItem.Rows[0]["surfaceFieldValueDecimal"].ToString();
+                                    txtBoxDecimal.Text = txtValueDecimal;
+                                    labelSort.Text = txtValueDecimal;
+                                    labelToSort.Text = txtValueDecimal;
+                                }
+                                else
+                                {
+                                    txtBoxDecimal.AddCssClass("noShow");
+                                    decimal result = 0;
+                                    decimal.TryParse(txtBoxDecimal.Text, out result);
+                                    itemField.surfaceFieldValueDecimal = result;
+                                    labelSort.Text = utils.returnFormattedDecimal(Convert.ToString(itemField.surfaceFieldValueDecimal), false);
+                                    labelToSort.Text = utils.returnFormattedDecimal(Convert.ToString(itemField.surfaceFieldValueDecimal), false);
+                                }
+                                break;
+                            case pNums.FieldType.NumberInt:
+                                TextBox txtBoxInt = ((TextBox)(repeaterItem.FindControl(field.surfaceFieldName)));
+                                if (txtBoxInt == null)
+                                    break;
+                                string txtValueInt;
+                                if (editMode)
+                                {
+                                    txtBoxInt.RemoveCssClass("noShow");
+                                    txtValueInt = string.Empty;
+                                    if (surfaceFieldDataItem.Rows.Count > 0)
+                                        txtValueInt = surfaceFieldDataItem.Rows[0]["surfaceFieldValueNum"].ToString();
+                                    txtBoxInt.Text = txtValueInt;
+                                    labelSort.Text = txtValueInt;
+                                    labelToSort.Text = txtValueInt;
+                                }
+                                else
+                                {
+                                    txtBoxInt.AddCssClass("noShow");
+                                    int result = 0;
+                                    int.TryParse(txtBoxInt.Text, out result);
+                                    itemField.surfaceFieldValueNum = result;
+                                    labelSort.Text = itemField.surfaceFieldValueNum.ToString();
+                                    labelToSort.Text = itemField.surfaceFieldValueNum.ToString();
+                                }
+                                break;
+                            case pNums.FieldType.Lookup:
+                                DropDownList ddlBox = ((DropDownList)(repeaterItem.FindControl(field.surfaceFieldName)));
+                                if (ddlBox == null)
+                                    break;
+                                string ddlValue;
+                                if (editMode)
+                                {
+                                    ddlBox.RemoveCssClass("noShow");
+                                    ddlValue = string.Empty;
+                                    if (surfaceFieldDataItem.Rows.Count > 0)
+                                        ddlValue = surfaceFieldDataItem.Rows[0]["surfaceFieldLookupID"].ToString();
+                                    if (ddlBox.Items.FindByValue(ddlValue) != null)
+                                        ddlBox.SelectedValue = ddlValue;
+                                    labelSort.Text = HttpUtility.HtmlEncode(ddlBox.SelectedItem.Text);
+                                    labelToSort.Text = HttpUtility.HtmlEncode(ddlBox.SelectedItem.Text);
+                                }
+                                else
+                                {
+                                    ddlBox.AddCssClass("noShow");
+                                    int result = 0;
+                                    int.TryParse(ddlBox.SelectedValue, out result);
+                                    itemField.surfaceFieldLookupID = result;
+                                    labelSort.Text = HttpUtility.HtmlEncode(ddlBox.SelectedItem.Text);
+                                    labelToSort.Text = HttpUtility.HtmlEncode(ddlBox.SelectedItem.Text);
+                                }
+                                break;
+                            case pNums.FieldType.Date:
+                                TextBox dateBox = ((TextBox)(repeaterItem.FindControl(field.surfaceFieldName)));
+                                if (dateBox == null)
+                                    break;
+                                string dateValue;
+                                if (editMode)
+                                {
+                                    dateBox.RemoveCssClass("noShow");
+                                    dateValue = string.Empty;
+                                    if (surfaceFieldDataItem.Rows.Count > 0)
+                                        dateValue = Convert.ToDateTime(surfaceFieldDataItem.Rows[0]["surfaceFieldValueDate"].ToString()).ToString("dd/MM/yyyy");
+                                    dateBox.Text = dateValue;
+                                    labelSort.Text = dateValue;
+                                    labelToSort.Text = dateValue;
+                                }
+                                else
+                                {
+                                    dateBox.AddCssClass("noShow");
+                                    if (dateBox.Text != string.Empty)
+                                    {
+                                        itemField.surfaceFieldValueDate = utils.formatStringToDate(dateBox.Text);
+
+                                        labelSort.Text = itemField.surfaceFieldValueDate.ToString("dd/MM/yyyy");
+                                        labelToSort.Text = itemField.surfaceFieldValueDate.ToString("dd/MM/yyyy");
+                                    }
+                                }
+                                break;
+                            case pNums.FieldType.CheckBox:
+                                if (repeaterItem.FindControl(field.surfaceFieldName).GetType().Name == "CheckBox")
+                                {
+                                    CheckBox chkBox = ((CheckBox)(repeaterItem.FindControl(field.surfaceFieldName)));
+                                    CheckBox chkLabelBox = ((CheckBox)(repeaterItem.FindControl("lblchk" + field.surfaceFieldName)));
+                                    if (chkBox == null || chkLabelBox == null)
+                                        break;
+                                    chkBox.Visible = editMode;
+                                    if (editMode)
+                                    {
+                                        chkLabelBox.AddCssClass("noShow");
+                                        chkBox.RemoveCssClass("noShow");
+                                        bool chkValue = false;
+                                        if (surfaceFieldDataItem.Rows.Count > 0)
+                                            chkValue = Convert.ToBoolean(surfaceFieldDataItem.Rows[0]["surfaceFieldValueBool"].ToString());
+                                        chkBox.Checked = chkValue;
+                                        chkLabelBox.Checked = chkValue;
+                                        if (chkValue)
+                                            labelToSort.Text = "Yes";
+                                        else
+                                            labelToSort.Text = "No";
+                                    }
+                                    else
+                                    {
+                                        chkLabelBox.RemoveCssClass("noShow");
+                                        chkBox.AddCssClass("noShow");
+                                        itemField.surfaceFieldValueBool = chkBox.Checked;
+                                        chkLabelBox.Checked = chkBox.Checked;
+                                        if (itemField.surfaceFieldValueBool)
+                                            labelToSort.Text = "Yes";
+                                        else
+                                            labelToSort.Text = "No";
+                                    }
+                                }
+                                else if (repeaterItem.FindControl(field.surfaceFieldName).GetType().Name == "HtmlInputCheckBox")
+                                {
+                                    HtmlInputCheckBox chkBox = ((HtmlInputCheckBox)(repeaterItem.FindControl(field.surfaceFieldName)));
+                                    HtmlInputCheckBox chkLabelBox = ((HtmlInputCheckBox)(repeaterItem.FindControl("lblchk" + field.surfaceFieldName)));
+                                    if (chkBox == null || chkLabelBox == null)
+                                        break;
+                                    chkBox.Visible = editMode;
+                                    if (editMode)
+                                    {
+                                        chkLabelBox.Attributes.Add("class", "noShow");
+                                        chkBox.Attributes.Remove("class");
+                                        bool chkValue = false;
+                                        if (surfaceFieldDataItem.Rows.Count > 0)
+                                            chkValue = Convert.ToBoolean(surfaceFieldDataItem.Rows[0]["surfaceFieldValueBool"].ToString());
+                                        chkBox.Checked = chkValue;
+                                        chkLabelBox.Checked = chkValue;
+                                        if (chkValue)
+                                            labelToSort.Text = "Yes";
+                                        else
+                                            labelToSort.Text = "No";
+                                    }
+                                    else
+                                    {
+                                        chkLabelBox.Attributes.Remove("class");
+                                        chkBox.Attributes.Add("class", "noShow");
+                                        itemField.surfaceFieldValueBool = chkBox.Checked;
+                                        chkLabelBox.Checked = chkBox.Checked;
+                                        if (itemField.surfaceFieldValueBool)
+                                            labelToSort.Text = "Yes";
+                                        else
+                                            labelToSort.Text = "No";
+                                    }
+                                }
+                                break;
+                            case pNums.FieldType.Lookup_Multi:
+                                //listbox
+                                ListBox ltxtBox = ((ListBox)(repeaterItem.FindControl(field.surfaceFieldName)));
+                                if (ltxtBox == null)
+                                    break;
+
+                                if (editMode)
+                                {
+                                    string setValue = labelSort.Text;
+                                    ltxtBox.ClearSelection();
+                                    foreach (string val in setValue.Split(new char[] { ';' }))
+                                    {
+                                        foreach (ListItem lvl in ltxtBox.Items)
+                                        {
+                                            if (lvl.Text.Trim() == val.Trim())
+                                                lvl.Selected=true;
+                                        }
+                                    }
+                                    ltxtBox.Visible = true;
+                                }else
+                                    ltxtBox.Visible = false;
+                                break;
+                            case pNums.FieldType.HTML_important:
+                                HtmlTextArea txtImportantHTMLBox = ((HtmlTextArea)(repeaterItem.FindControl(field.surfaceFieldName)));
+                                if (txtImportantHTMLBox != null)
+                                {
+                                    if (editMode)
+                                    {
+                                        txtImportantHTMLBox.Attributes["class"] = (txtImportantHTMLBox.Attributes["class"] ?? string.Empty).Replace("noShow", "");
+                                        string htmlValue = string.Empty;
+                                        if (surfaceFieldDataItem.Rows.Count > 0)
+                                            htmlValue = surfaceFieldDataItem.Rows[0]["surfaceFieldValueChar"].ToString();
+                                        txtImportantHTMLBox.Value = htmlValue;
+                                        labelSort.Text = htmlValue;
+                                        labelToSort.Text = htmlValue;
+                                    }
+                                    else
+                                    {
+                                        txtImportantHTMLBox.Attributes.Add("class", "noShow");
+                                        itemField.surfaceFieldValueChar = txtImportantHTMLBox.Value;
+                                        labelSort.Text = itemField.surfaceFieldValueChar;
+                                        labelToSort.Text = itemField.surfaceFieldValueChar;
+                                    }
+                                }
+                                break;
+                            default:
+                                break;
+                        }
+                    }
+                    surfaceData.Add(itemField);
+                    break;
+                }
+            }
+        }
+        catch (Exception ex)
+        {
+
+            exception.HandleException("surface:", MethodBase.GetCurrentMethod().Name, ex, base.Session["user"], true);
+            Response.Redirect("/error", false);
+        }
+    }
+}

@@ -1,0 +1,837 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Data;
+using System.Web.UI.WebControls;
+using System.Web.UI.HtmlControls;
+using System.Web.UI;
+using System.Web;
+using System.Reflection;
+
+using framework_business;
+using framework_library;
+
+public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod_form : ISurfaceBase {
+
+
+    #region SetRowMode
+    /// <summary>
+    /// Switches one repeater row between view and edit mode. Entering edit mode fills the row's
+    /// inputs from stored field data. Leaving it reads the inputs back into oSurfaceFieldData
+    /// records, updates the row's display labels, and appends those records to surfaceData for the
+    /// caller to save.
+    /// </summary>
+    private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, Boolean editMode, ref ArrayList surfaceData)
+    {
+        try
+        {
+            // Field definitions for this surface, ordered by "sequence"; each one drives one
+            // column of the row below.
+            ArrayList fields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId", surfaceItem.surfaceId.ToString(), "sequence", "pal_");
+            // All stored values for this one row, keyed by surface and item; each field picks its
+            // own rows out of this table in the loop below.
+            DataTable surfaceDataTable = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId", surfaceItem.surfaceId + "," + surfaceItem.recId, "recId", "pal_");
+            oSetup Setup = handler.ReturnSetup();
+            DataTable MyTable = new DataTable();
+            // Clone copies only the schema, so MyTable starts empty and can be refilled per field
+            // without touching surfaceDataTable.
+            MyTable = surfaceDataTable.Clone();
+
+            Label lblValue = null;
+            LinkButton lnkEdit = null;
+            LinkButton lnkSaveRow = null;
+            LinkButton lnkDelete = null;
+            LinkButton lnkCancel = null;
+            LinkButton lnkView = null;
+            lnkEdit = ((LinkButton)repeaterItem.FindControl("lnkEdit"));
+            lnkSaveRow = ((LinkButton)repeaterItem.FindControl("lnkSaveRow"));
+            lnkDelete = ((LinkButton)repeaterItem.FindControl("lnkRemove"));
+            lnkCancel = ((LinkButton)repeaterItem.FindControl("lnkCancel"));
+            lnkView = ((LinkButton)repeaterItem.FindControl("lnkView"));
+            // Header cells sit in the repeater's first child (the header template), not in the
+            // item, so they are looked up from the parent; either may be absent, hence the null
+            // checks.
+            HtmlTableCell hasEdit = ((HtmlTableCell)repeaterItem.Parent.Controls[0].Controls[0].FindControl("thEdit"));
+            HtmlTableCell hasDelete = ((HtmlTableCell)repeaterItem.Parent.Controls[0].Controls[0].FindControl("thDelete"));
+
+            if (editMode)
+            {
+                if (hasEdit != null)
+                {
+                    hasEdit.InnerText = "Save";
+                }
+                if (hasDelete != null)
+                {
+                    hasDelete.InnerText = "Cancel";
+                }
+                if (lblValue != null)
+                {
+                    lblValue.AddCssClass("noShow");
+                }
+                if (lnkEdit != null)
+                {
+                    lnkEdit.AddCssClass("noShow");
+                }
+                if (lnkSaveRow != null)
+                {
+                    lnkSaveRow.RemoveCssClass("noShow");
+                }
+                if (lnkDelete != null)
+                {
+                    lnkDelete.AddCssClass("noShow");
+                }
+                if (lnkCancel != null)
+                {
+                    lnkCancel.RemoveCssClass("noShow");
+                }
+                if (lnkView != null)
+                {
+                    lnkView.AddCssClass("noShow");
+                }
+                // Under the "STUD-1" setup the page-level form buttons are hidden while a row is
+                // being edited and shown again afterwards; Update refreshes their update panel
+                // within the partial postback.
+                if (Setup.code == "STUD-1")
+                {
+                    pnlFormButtons.Visible = false;
+                    upButtons.Update();
+                }
+
+            }
+            else
+            {
+                if (hasEdit != null)
+                {
+                    hasEdit.InnerText = "Edit";
+                }
+                if (hasDelete != null)
+                {
+                    hasDelete.InnerText = "Delete";
+                }
+                if (lblValue != null)
+                {
+                    lblValue.RemoveCssClass("noShow");
+                }
+                if (lnkEdit != null)
+                {
+                    lnkEdit.RemoveCssClass("noShow");
+                }
+                if (lnkSaveRow != null)
+                {
+                    lnkSaveRow.AddCssClass("noShow");
+                }
+                if (lnkDelete != null)
+                {
+                    lnkDelete.RemoveCssClass("noShow");
+                }
+                if (lnkCancel != null)
+                {
+                    lnkCancel.AddCssClass("noShow");
+                }
+                if (lnkView != null)
+                {
+                    lnkView.RemoveCssClass("noShow");
+                }
+                if (Setup.code == "STUD-1")
+                {
+                    pnlFormButtons.Visible = true;
+                    upButtons.Update();
+                }
+
+            }
+
+            //hide everything else
+            foreach (RepeaterItem ri in ((Repeater)repeaterItem.Parent).Items)
+            {
+                // Every other row loses its edit, delete and view links while this row is in edit
+                // mode and gets them back on leaving it, so only one row can be edited at a time.
+                if (ri != repeaterItem)
+                {
+                    LinkButton otherlnkEdit = null;
+                    LinkButton otherlnkDelete = null;
+                    LinkButton otherwithSelectedGrade = null;
+                    otherlnkEdit = ((LinkButton)ri.FindControl("lnkEdit"));
+                    otherlnkDelete = ((LinkButton)ri.FindControl("lnkRemove"));
+                    otherwithSelectedGrade = ((LinkButton)ri.FindControl("lnkView"));
+                    if (editMode)
+                    {
+                        if (otherlnkEdit != null)
+                        {
+                            otherlnkEdit.AddCssClass("noShow");
+                        }
+
+                        if (otherlnkDelete != null)
+                        {
+                            otherlnkDelete.AddCssClass("noShow");
+                        }
+                        if (otherwithSelectedGrade != null)
+                        {
+                            otherwithSelectedGrade.AddCssClass("noShow");
+                        }
+
+                    }
+                    else
+                    {
+                        if (otherlnkEdit != null)
+                        {
+                            otherlnkEdit.RemoveCssClass("noShow");
+                        }
+
+                        if (otherlnkDelete != null)
+                        {
+                            otherlnkDelete.RemoveCssClass("noShow");
+                        }
+
+                        if (otherwithSelectedGrade != null)
+                        {
+                            otherwithSelectedGrade.RemoveCssClass("noShow");
+                        }
+                    }
+                }
+            }
+
+            //Ok so need to fill the values here
+            foreach (oSurfaceField field in fields)
+            {
+                //need to show only the columns that have data
+                MyTable.Clear();
+                // Refills MyTable with only this field's stored rows; OverwriteChanges replaces
+                // any values still held from the previous field.
+                surfaceDataTable.AsEnumerable().Where(row => row.Field<int>("surfaceFieldID") == field.recId).CopyToDataTable(MyTable, LoadOption.OverwriteChanges);
+                //for each row
+                foreach (oSurfaceFieldData data in framework_library.utils.ConvertDataTableToList(MyTable, typeof(oSurfaceFieldData)))
+                {
+                    // Stamps the keys onto the record so it is saved against this field, surface
+                    // and item even if the stored row lacked them.
+                    data.surfaceFieldID = field.recId;
+                    data.surfaceId = surfaceItem.surfaceId;
+                    data.surfaceItemId = surfaceItem.recId;
+                    lblValue = ((Label)repeaterItem.FindControl("lbl" + field.surfaceFieldName));
+
+                    if (editMode)
+                    {
+                        if (lblValue != null)
+                        {
+                            lblValue.AddCssClass("noShow");
+                        }
+                    }
+                    else
+                    {
+                        if (lblValue != null)
+                        {
+                            lblValue.RemoveCssClass("noShow");
+                        }
+                    }
+                    // Only active grid fields with editable input types are bound here; links,
+                    // labels, groups, attachments and similar types are skipped. A field named
+                    // "ParentSurfaceItemId" always passes whatever its type or flags.
+                    if(field.isGrid && field.isActive && (field.surfaceFieldTypeId != pNums.FieldType.autocomplete.GetHashCode() && field.surfaceFieldTypeId != pNums.FieldType.inlineCheckBox.GetHashCode() && field.surfaceFieldTypeId != pNums.FieldType.theLabel.GetHashCode() && field.surfaceFieldTypeId != pNums.FieldType.link.GetHashCode() && field.surfaceFieldTypeId != pNums.FieldType.frequency.GetHashCode() && field.surfaceFieldTypeId != pNums.FieldType.UseValue.GetHashCode() && field.surfaceFieldTypeId != pNums.FieldType.attachment.GetHashCode() && field.surfaceFieldTypeId != pNums.FieldType.editLink.GetHashCode() && field.surfaceFieldTypeId != pNums.FieldType.confirmLink.GetHashCode() && field.surfaceFieldTypeId != pNums.FieldType.rejectLink.GetHashCode() &&
+                       field.surfaceFieldTypeId != pNums.FieldType.unlockLink.GetHashCode() && field.surfaceFieldTypeId != pNums.FieldType.group.GetHashCode() && field.surfaceFieldTypeId != pNums.FieldType.showConfirm.GetHashCode() && field.surfaceFieldTypeId != pNums.FieldType.surveyGroup.GetHashCode() && field.surfaceFieldTypeId != pNums.FieldType.autocompleteCheck.GetHashCode() && field.surfaceFieldTypeId != pNums.FieldType.amendLink.GetHashCode() && field.surfaceFieldTypeId != pNums.FieldType.viewLink.GetHashCode()) || field.surfaceFieldName == "ParentSurfaceItemId")
+                    {
+                        Label lblToSort = ((Label)repeaterItem.FindControl("lblToSort" + field.surfaceFieldName));
+                        Label lblValue2 = ((Label)repeaterItem.FindControl("lbl" + field.surfaceFieldName));
+
+                        //if we need to switch this to a text label do it 
+                        switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), field.surfaceFieldTypeId))
+                        {
+                            case pNums.FieldType.html:
+                            case pNums.FieldType.mRadioButtonsCompare:
+                            case pNums.FieldType.mRadioButtons:
+                            //don't care (not in grid)
+                                break;
+                            case pNums.FieldType.textbox:
+                                TextBox t = ((TextBox)repeaterItem.FindControl(field.surfaceFieldName));
+                                if (t != null)
+                                {
+                                    if (editMode)
+                                    {
+                                        t.RemoveCssClass("noShow");
+                                        string val = string.Empty;
+                                        string fvalue = string.Empty;
+                                        if (MyTable.Rows.Count > 0)
+                                            val = MyTable.Rows[0]["surfaceFieldValueChar"].ToString();
+                                        // A posted or stored value can carry several comma-joined
+                                        // copies. Reversing and taking the first entry keeps the
+                                        // last segment, so "a,b" becomes "b", and an empty value
+                                        // yields one empty string.
+                                        List<string> vals = val.Split(',').Reverse().Distinct().ToList<string>(); // in case of orphans
+                                        if (vals.Count > 0)
+                                            fvalue = vals[0].Replace(",,,,", "").Replace(",,,,,","");
+                                        t.Text = fvalue; //bind values
+                                        lblValue2.Text = HttpUtility.HtmlEncode(fvalue);
+                                        lblToSort.Text = HttpUtility.HtmlEncode(fvalue);
+
+                                    }
+                                    else
+                                    {
+                                        t.AddCssClass("noShow");
+                                        // Reads back the entered text with the same rule: the last
+                                        // comma segment is stored, e.g. "x,y" is saved as "y".
+                                        List<string> vals = t.Text.Split(',').Reverse().Distinct().ToList<string>(); // in case of orphans
+                                        if (vals.Count > 0)
+                                            data.surfaceFieldValueChar = vals[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                        else
+                                            data.surfaceFieldValueChar = string.Empty;
+                                        lblValue2.Text = HttpUtility.HtmlEncode(data.surfaceFieldValueChar);
+                                        lblToSort.Text = HttpUtility.HtmlEncode(data.surfaceFieldValueChar);
+                                    }
+
+                                }
+                                break;
+                            case pNums.FieldType.numerictextbox:
+                                TextBox nt = ((TextBox)repeaterItem.FindControl(field.surfaceFieldName));
+
+                                if (nt != null)
+                                {
+                                    if (editMode)
+                                    {
+                                        nt.RemoveCssClass("noShow");
+
+                                        string val = string.Empty;
+                                        if (MyTable.Rows.Count > 0)
+                                            val = MyTable.Rows[0]["surfaceFieldValueNum"].ToString();
+                                        nt.Text = val; //bind values
+                                        lblValue2.Text = val;
+                                        lblToSort.Text = val;
+                                    }
+                                    else
+                                    {
+                                        nt.AddCssClass("noShow");
+                                        // A value that does not parse as an int is stored as 0.
+                                        int i = 0;
+                                        List<string> vals = nt.Text.Split(',').Reverse().Distinct().ToList<string>();// in case of orphans
+                                        if(vals.Count > 0)
+                                        int.TryParse(vals[0].Replace(",,,,","").Replace(",,,,,",""), out i);
+                                        data.surfaceFieldValueNum = i;
+                                        lblValue2.Text = data.surfaceFieldValueNum.ToString();
+                                        lblToSort.Text = data.surfaceFieldValueNum.ToString();
+                                    }
+                                }
+                                break;
+                            case pNums.FieldType.currency:
+                                TextBox c = ((TextBox)repeaterItem.FindControl(field.surfaceFieldName));
+                                if (c != null)
+                                {
+                                    // Currency inputs wrapped in an HtmlGenericControl have the
+                                    // whole class attribute of the wrapper and of the label's
+                                    // parent replaced, so "input-group" and "noShow" are toggled
+                                    // together on the wrapper rather than on the input.
+                                    if (field.isCurrency && (c.Parent.GetType() == typeof(System.Web.UI.HtmlControls.HtmlGenericControl)))
+                                    {
+                                        HtmlGenericControl cparent = (HtmlGenericControl)c.Parent;
+                                        HtmlGenericControl cparentLabel = (HtmlGenericControl)lblValue2.Parent;
+
+                                        if (cparent != null && cparentLabel != null)
+                                        {
+                                            if (editMode)
+                                            {
+                                                cparent.Attributes.Remove("class");
+                                                cparent.Attributes.Add("class", "input-group");
+                                                cparentLabel.Attributes.Remove("class");
+                                                cparentLabel.Attributes.Add("class", "input-group noShow");
+                                                string val = string.Empty;
+                                                string fval = string.Empty;
+                                                if (MyTable.Rows.Count > 0)
+                                                    val = MyTable.Rows[0]["surfaceFieldValueDecimal"].ToString();
+                                                List<string> vals = val.Split(',').Reverse().Distinct().ToList<string>();// in case of orphans
+                                                if (vals.Count > 0)
+                                                    fval = vals[0].Replace(",,,,","").Replace(",,,,,","");
+                                                string tofval = fval;
+                                                c.Text = tofval; //bind values
+                                                lblValue2.Text = tofval;
+                                                lblToSort.Text = tofval;
+                                            }
+                                            else
+                                            {
+                                                cparent.Attributes.Remove("class");
+                                                cparent.Attributes.Add("class", "input-group noShow");
+                                                cparentLabel.Attributes.Remove("class");
+                                                cparentLabel.Attributes.Add("class", "input-group");
+                                                string val = string.Empty;
+                                                List<string> vals = c.Text.Split(',').Reverse().Distinct().ToList<string>(); // in case of orphans
+                                                if (vals.Count > 0)
+                                                    val = vals[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                                else
+                                                    val = string.Empty;
+                                                // An unparseable amount is stored as 0 and then
+                                                // shown through returnFormattedDecimal.
+                                                decimal cparsedValue = default(decimal);
+                                                decimal.TryParse(val, out cparsedValue);
+                                                data.surfaceFieldValueDecimal = cparsedValue;
+                                                lblValue2.Text = framework_library.utils.returnFormattedDecimal(Convert.ToString(data.surfaceFieldValueDecimal),false);
+                                                lblToSort.Text = framework_library.utils.returnFormattedDecimal(Convert.ToString(data.surfaceFieldValueDecimal), false);
+                                            }
+                                        }
+                                    }
+                                    else
+                                    {
+
+                                        if (editMode)
+                                        {
+                                            c.RemoveCssClass("noShow");
+
+                                            string val = string.Empty;
+                                            if (MyTable.Rows.Count > 0)
+                                                val = MyTable.Rows[0]["surfaceFieldValueDecimal"].ToString();
+                                            c.Text = val; //bind values
+                                            lblValue2.Text = val;
+                                            lblToSort.Text = val;
+                                        }
+                                        else
+                                        {
+                                            c.AddCssClass("noShow");
+                                            // Without a wrapper the raw text is parsed directly,
+                                            // so a comma-joined value will not parse and is stored
+                                            // as 0.
+                                            decimal i = 0;
+                                            decimal.TryParse(c.Text, out i);
+                                            data.surfaceFieldValueDecimal = i;
+
+                                            lblValue2.Text = framework_library.utils.returnFormattedDecimal(Convert.ToString(data.surfaceFieldValueDecimal), false);
+                                            lblToSort.Text = framework_library.utils.returnFormattedDecimal(Convert.ToString(data.surfaceFieldValueDecimal), false);
+                                        }
+                                    }
+                                }
+                                break;
+                            case pNums.FieldType.loadList:
+                                HtmlGenericControl cldvexisting = (HtmlGenericControl)repeaterItem.FindControl("div" + field.surfaceFieldName);
+                                DropDownList cldlistexisting = ((DropDownList)repeaterItem.FindControl(field.surfaceFieldName));// as dropdown list
+                                TextBox cldloadlisttextboxexisting = ((TextBox)repeaterItem.FindControl("reason" + field.surfaceFieldName));//as textbox
+                                TextBox cldloadlisttextboxexistingselected = ((TextBox)repeaterItem.FindControl("sel" + field.surfaceFieldName));//as textbox
+
+                                // The dropdown, its wrapper div and the hidden "sel" textbox must
+                                // all exist; the "reason" textbox is optional.
+                                if (cldlistexisting != null && cldvexisting != null && cldloadlisttextboxexistingselected != null)
+                                {
+                                    if (editMode)
+                                    {
+                                        //set dropdown to the selected item
+                                        string cldlistexistingselvalue = string.Empty;
+                                        string localVal = string.Empty;
+                                        if (MyTable.Rows.Count > 0)
+                                            cldlistexistingselvalue = MyTable.Rows[0]["surfaceFieldLookupID"].ToString();
+                                        List<string> vals = cldlistexistingselvalue.Split(',').Reverse().Distinct().ToList<string>();// in case of orphans
+                                        if (vals.Count > 0)
+                                            localVal = vals[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                        //set seleceted item and textbox disable/enable as need be based on "other" 
+                                        if (cldlistexisting.Items.FindByValue(localVal) != null)
+                                        {
+                                            cldlistexisting.ClearSelection();
+                                            cldlistexisting.Items.FindByValue(localVal).Selected = true;
+                                            if (cldloadlisttextboxexisting != null)
+                                            {
+                                                // The reason textbox is enabled and filled only when
+                                                // the record already holds free text; otherwise it
+                                                // is cleared and disabled.
+                                                if (data.surfaceFieldValueChar != string.Empty)
+                                                {
+                                                    string localSFVC = data.surfaceFieldValueChar;
+                                                    vals = localSFVC.Split(',').Reverse().Distinct().ToList<string>();// in case of orphans
+                                                    if (vals.Count > 0)
+                                                        localVal = vals[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                                    cldloadlisttextboxexisting.Enabled = true;
+                                                    cldloadlisttextboxexisting.Text = localVal;
+                                                }
+                                                else
+                                                {
+                                                    cldloadlisttextboxexisting.Enabled = false;
+                                                    cldloadlisttextboxexisting.Text = string.Empty;
+                                                }
+                                            }
+                                        }
+                                        cldvexisting.Attributes.Remove("class");
+                                    }
+                                    else
+                                    {
+
+                                        cldvexisting.Attributes.Add("class", "noShow");
+                                        int lcdlistvalue = 0;
+                                        int.TryParse(cldlistexisting.SelectedValue, out lcdlistvalue);
+                                        // When the dropdown yields nothing, a non-positive value,
+                                        // or the same ID already on the record, the value in the
+                                        // hidden "sel" textbox is used instead, e.g. a value set
+                                        // on the client side.
+                                        if (lcdlistvalue <= 0 || lcdlistvalue == data.surfaceFieldLookupID)
+                                        {
+                                            string localVal = string.Empty;
+                                            List<string> vals = cldloadlisttextboxexistingselected.Text.Split(',').Reverse().Distinct().ToList<string>();// in case of orphans
+                                            if (vals.Count > 0)
+                                                localVal = vals[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                            else
+                                                localVal = string.Empty;
+                                            int.TryParse(localVal, out lcdlistvalue);
+                                        }
+                                        // A positive lookup ID is kept. Any reason text then
+                                        // becomes both the stored text and the label; without
+                                        // reason text, the label shows the list item's text and
+                                        // the stored text is cleared.
+                                        if (lcdlistvalue > 0)
+                                        {
+                                            data.surfaceFieldLookupID = lcdlistvalue;
+                                            if (cldloadlisttextboxexisting != null && cldloadlisttextboxexisting.Text != string.Empty)
+                                            {
+                                                List<string> vals = cldloadlisttextboxexisting.Text.Split(',').Reverse().Distinct().ToList<string>();// in case of orphans
+                                                if (vals.Count > 0)
+                                                    data.surfaceFieldValueChar = vals[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                                else
+                                                    data.surfaceFieldValueChar = string.Empty;
+                                                lblValue2.Text = HttpUtility.HtmlEncode(cldloadlisttextboxexisting.Text);
+                                                lblToSort.Text = HttpUtility.HtmlEncode(cldloadlisttextboxexisting.Text);
+                                            }
+                                            else
+                                            {
+                                                lblValue2.Text = cldlistexisting.Items.FindByValue(lcdlistvalue.ToString()) != null ? HttpUtility.HtmlEncode(cldlistexisting.Items.FindByValue(lcdlistvalue.ToString()).Text) : string.Empty;
+                                                lblToSort.Text = cldlistexisting.Items.FindByValue(lcdlistvalue.ToString()) != null ? HttpUtility.HtmlEncode(cldlistexisting.Items.FindByValue(lcdlistvalue.ToString()).Text) : string.Empty;
+                                                data.surfaceFieldValueChar = string.Empty;
+                                            }
+                                        }
+                                        else
+                                        {
+                                            // No usable selection clears the lookup, the text and
+                                            // both labels.
+                                            data.surfaceFieldLookupID = 0;
+                                            lblValue2.Text = string.Empty;
+                                            lblToSort.Text = string.Empty;
+                                            data.surfaceFieldValueChar = string.Empty;
+                                        }
+                                    }
+                                }
+                                break;
+                            case pNums.FieldType.combobox:
+                                HtmlGenericControl cbdvexisting = (HtmlGenericControl)repeaterItem.FindControl("div" + field.surfaceFieldName);
+                                DropDownList cblistexisting = ((DropDownList)repeaterItem.FindControl(field.surfaceFieldName));// as dropdown list
+                                TextBox cbreasontextbox = ((TextBox)repeaterItem.FindControl("reason" + field.surfaceFieldName));//as textbox
+                                TextBox cbselectedtextbox = ((TextBox)repeaterItem.FindControl("sel" + field.surfaceFieldName));//as textbox
+
+                                if (cblistexisting != null && cbdvexisting != null && cbselectedtextbox != null)
+                                {
+                                    if (editMode)
+                                    {
+                                        //set dropdown to the selected item
+                                        string cbselvalue = string.Empty;
+                                        string cbVal = string.Empty;
+                                        if (MyTable.Rows.Count > 0)
+                                            cbselvalue = MyTable.Rows[0]["surfaceFieldLookupID"].ToString();
+                                        List<string> vals = cbselvalue.Split(',').Reverse().Distinct().ToList<string>();// in case of orphans
+                                        if (vals.Count > 0)
+                                            cbVal = vals[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                        if (cblistexisting.Items.FindByValue(cbVal) != null)
+                                        {
+                                            cblistexisting.ClearSelection();
+                                            cblistexisting.Items.FindByValue(cbVal).Selected = true;
+                                            if (cbreasontextbox != null)
+                                            {
+                                                if (data.surfaceFieldValueChar != string.Empty)
+                                                {
+                                                    string reasonVal = string.Empty;
+                                                    List<string> reasons = data.surfaceFieldValueChar.Split(',').Reverse().Distinct().ToList<string>();// in case of orphans
+                                                    if (reasons.Count > 0)
+                                                        reasonVal = reasons[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                                    cbreasontextbox.Enabled = true;
+                                                    cbreasontextbox.Text = reasonVal;
+                                                }
+                                                else
+                                                {
+                                                    cbreasontextbox.Enabled = false;
+                                                    cbreasontextbox.Text = string.Empty;
+                                                }
+                                            }
+                                        }
+                                        // The chosen lookup ID is also copied into the hidden
+                                        // "sel" textbox, which leaving edit mode reads back as a
+                                        // fallback.
+                                        cbselectedtextbox.Text = cbVal;
+                                        cbdvexisting.Attributes.Remove("class");
+                                    }
+                                    else
+                                    {
+                                        cbdvexisting.Attributes.Add("class", "noShow");
+                                        int cblistvalue = 0;
+                                        int.TryParse(cblistexisting.SelectedValue, out cblistvalue);
+                                        // Uses the same fallback as the load list: the hidden
+                                        // "sel" textbox is read when the dropdown gives no new
+                                        // positive value.
+                                        if (cblistvalue <= 0 || cblistvalue == data.surfaceFieldLookupID)
+                                        {
+                                            string selVal = string.Empty;
+                                            List<string> vals = cbselectedtextbox.Text.Split(',').Reverse().Distinct().ToList<string>();// in case of orphans
+                                            if (vals.Count > 0)
+                                                selVal = vals[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                            else
+                                                selVal = string.Empty;
+                                            int.TryParse(selVal, out cblistvalue);
+                                        }
+                                        if (cblistvalue > 0)
+                                        {
+                                            data.surfaceFieldLookupID = cblistvalue;
+                                            if (cbreasontextbox != null && cbreasontextbox.Text != string.Empty)
+                                            {
+                                                List<string> vals = cbreasontextbox.Text.Split(',').Reverse().Distinct().ToList<string>();// in case of orphans
+                                                if (vals.Count > 0)
+                                                    data.surfaceFieldValueChar = vals[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                                else
+                                                    data.surfaceFieldValueChar = string.Empty;
+                                                lblValue2.Text = HttpUtility.HtmlEncode(data.surfaceFieldValueChar);
+                                                lblToSort.Text = HttpUtility.HtmlEncode(data.surfaceFieldValueChar);
+                                            }
+                                            else
+                                            {
+                                                lblValue2.Text = cblistexisting.Items.FindByValue(cblistvalue.ToString()) != null ? HttpUtility.HtmlEncode(cblistexisting.Items.FindByValue(cblistvalue.ToString()).Text) : string.Empty;
+                                                lblToSort.Text = cblistexisting.Items.FindByValue(cblistvalue.ToString()) != null ? HttpUtility.HtmlEncode(cblistexisting.Items.FindByValue(cblistvalue.ToString()).Text) : string.Empty;
+                                                data.surfaceFieldValueChar = string.Empty;
+                                            }
+                                        }
+                                        else
+                                        {
+                                            data.surfaceFieldLookupID = 0;
+                                            lblValue2.Text = string.Empty;
+                                            lblToSort.Text = string.Empty;
+                                            data.surfaceFieldValueChar = string.Empty;
+                                        }
+                                    }
+                                }
+                                break;
+                            case pNums.FieldType.listbox:
+                                ListBox l = ((ListBox)repeaterItem.FindControl(field.surfaceFieldName));
+                                if (l != null)
+                                {
+                                    if (editMode)
+                                    {
+                                        // Selection is restored from the label's display text,
+                                        // split on ';' and matched on trimmed item text, so items
+                                        // whose text changed since saving are not reselected.
+                                        string localLblValue2Text = lblValue2.Text;
+                                        l.ClearSelection();
+                                        foreach (string item in localLblValue2Text.Split(';')) //for each of our selected items
+                                        {
+                                            foreach (ListItem li in l.Items) //for each of the items in our list
+                                            {
+                                                if (li.Text.Trim() == item.Trim()) //if they should be selected then select them
+                                                    li.Selected = true;
+                                            }
+                                        }
+                                        // Visible=false stops the list from rendering at all,
+                                        // unlike the "noShow" class used for the other inputs.
+                                        l.Visible = true;
+                                    }
+                                    else
+                                    {
+                                        l.Visible = false;
+                                    }
+                                }
+                                break;
+                            case pNums.FieldType.datePopup:
+                                //so if its a year it has to come back in as a date || month = date || day = date..can kinda work it out
+                                //y = '2012-01-01'
+                                //m = '2012-12-01'
+                                //d = '2012-12-20'
+                                HtmlGenericControl dt = (HtmlGenericControl)repeaterItem.FindControl("dvdt" + field.surfaceFieldName);
+                                TextBox d = ((TextBox)repeaterItem.FindControl(field.surfaceFieldName));
+
+                                if (d != null)
+                                {
+                                    //decide if is year/month/date
+                                    string displayFormat = "";
+                                    // The field's date type sets the display format; any type
+                                    // other than year or month falls back to day/month/year.
+                                    if (field.surfaceDateTypeId == pNums.SurfaceDateType.year.GetHashCode())
+                                        displayFormat = "yyyy";
+                                    else if (field.surfaceDateTypeId == pNums.SurfaceDateType.month.GetHashCode())
+                                        displayFormat = "MMMM yyyy";
+                                    else
+                                        displayFormat = "dd/MM/yyyy";
+
+                                    if (editMode)
+                                    {
+
+                                        dt.Attributes.Remove("class");
+                                        dt.Attributes.Add("class", "input-group date ");
+                                        d.RemoveCssClass("noShow");
+                                        // The fixed script key registers SetDatePicker() once per
+                                        // response, however many date fields are in the row.
+                                        ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "myGridDatePicker", "SetDatePicker();", true);
+                                        string dvalue = string.Empty;
+                                        // Precedence: the stored date overrides the default, and
+                                        // the default is the current date if defaultToCurrent is
+                                        // set, otherwise defaultValue.
+                                        if (field.defaultToCurrent)
+                                            dvalue = DateTime.Now.ToString(displayFormat);
+                                        else
+                                            if (field.defaultValue != "")
+                                                dvalue = field.defaultValue;
+                                            else
+                                                dvalue = "";
+
+                                        if (MyTable.Rows.Count > 0 && MyTable.Rows[0]["surfaceFieldValueDate"].ToString() != string.Empty)
+                                            dvalue = Convert.ToDateTime(MyTable.Rows[0]["surfaceFieldValueDate"].ToString()).ToString(displayFormat);
+                                        d.Text = dvalue; //bind value into label - formats however is needed on HtmlControls
+                                        lblValue2.Text = HttpUtility.HtmlEncode(dvalue);
+                                        lblToSort.Text = HttpUtility.HtmlEncode(dvalue);
+                                    }
+                                    else
+                                    {
+                                        dt.Attributes.Remove("class");
+                                        dt.Attributes.Add("class", "input-group date noShow");
+                                        d.AddCssClass("noShow");
+                                        // An empty date box leaves the record's date and the
+                                        // labels untouched.
+                                        if (d.Text != string.Empty)
+                                        {
+                                            List<string> vals = d.Text.Split(',').Reverse().Distinct().ToList<string>();// in case of orphans
+                                            if (vals.Count > 0)
+                                                //set the date const
+                                                if (field.surfaceDateTypeId == pNums.SurfaceDateType.year.GetHashCode())
+                                                    data.surfaceFieldValueDate = framework_library.utils.formatStringToDate(vals[0].Replace(",,,,", "").Replace(",,,,,", "") + "/01/01");
+                                                else
+                                                    data.surfaceFieldValueDate = framework_library.utils.formatStringToDate(vals[0].Replace(",,,,", "").Replace(",,,,,", "")); //convert their string to a date
+                                            lblValue2.Text = data.surfaceFieldValueDate.ToString(displayFormat); //bind value into label - put back in their original format so they are back to where they started
+                                            lblToSort.Text = data.surfaceFieldValueDate.ToString(displayFormat); //bind value into label - put back in their original format so they are back to where they started
+                                        }
+                                    }
+                                }
+                                break;
+                            case pNums.FieldType.check:
+                                // Two checkbox kinds are supported, told apart by the runtime type
+                                // name of the control.
+                                if (repeaterItem.FindControl(field.surfaceFieldName).GetType().Name == "CheckBox")
+                                {
+                                    CheckBox cb = ((CheckBox)repeaterItem.FindControl(field.surfaceFieldName));
+                                    CheckBox lbl = ((CheckBox)repeaterItem.FindControl("lblchk" + field.surfaceFieldName));
+
+                                    if (cb != null && lbl != null)
+                                    {
+                                        // The editable checkbox renders only in edit mode; the
+                                        // "lblchk" checkbox shows the value in view mode.
+                                        cb.Visible = editMode; //leave irregardless
+
+                                        if (editMode)
+                                        {
+                                            lbl.AddCssClass("noShow");
+                                            cb.RemoveCssClass("noShow");
+
+                                            Boolean bvalue = false;
+                                            if (MyTable.Rows.Count > 0)
+                                                bvalue = Convert.ToBoolean(MyTable.Rows[0]["surfaceFieldValueBool"].ToString());
+                                            cb.Checked = bvalue; //bind values
+                                            lbl.Checked = bvalue;// current value
+                                            // The sort label holds "Yes" or "No" so the column
+                                            // sorts on text.
+                                            if (bvalue)
+                                                lblToSort.Text = "Yes";
+                                            else
+                                                lblToSort.Text = "No";
+                                        }
+                                        else
+                                        {
+                                            lbl.RemoveCssClass("noShow");
+                                            cb.AddCssClass("noShow");
+
+                                            data.surfaceFieldValueBool = cb.Checked;
+                                            lbl.Checked = cb.Checked;// current value
+                                            if (data.surfaceFieldValueBool)
+                                                lblToSort.Text = "Yes";//put back in their original format so they are back to where they started
+                                            else
+                                                lblToSort.Text = "No";
+                                        }
+                                    }
+                                }
+                                else if (repeaterItem.FindControl(field.surfaceFieldName).GetType().Name == "HtmlInputCheckBox")//our new input checkbox
+                                {
+                                    HtmlInputCheckBox cb = ((HtmlInputCheckBox)repeaterItem.FindControl(field.surfaceFieldName));
+                                    HtmlInputCheckBox lbl = ((HtmlInputCheckBox)repeaterItem.FindControl("lblchk" + field.surfaceFieldName));
+
+                                    if (cb != null && lbl != null)
+                                    {
+
+                                        cb.Visible = editMode; //leave irregardless
+
+                                        if (editMode)
+                                        {
+                                            lbl.Attributes.Add("class", "noShow");
+                                            cb.Attributes.Remove("class");
+                                            Boolean bvalue = false;
+                                            if (MyTable.Rows.Count > 0)
+                                                bvalue = Convert.ToBoolean(MyTable.Rows[0]["surfaceFieldValueBool"].ToString());
+                                            cb.Checked = bvalue; //bind values
+                                            lbl.Checked = bvalue;// current value
+                                            if (bvalue)
+                                                lblToSort.Text = "Yes";
+                                            else
+                                                lblToSort.Text = "No";
+                                        }
+                                        else
+                                        {
+                                            lbl.Attributes.Remove("class");
+                                            cb.Attributes.Add("class", "noShow");
+                                            data.surfaceFieldValueBool = cb.Checked;
+                                            lbl.Checked = cb.Checked;// current value
+                                            if (data.surfaceFieldValueBool)
+                                                lblToSort.Text = "Yes";//put back in their original format so they are back to where they started
+                                            else
+                                                lblToSort.Text = "No";
+                                        }
+                                    }
+                                }
+                                break;
+                            case pNums.FieldType.encryptedText:
+                                {
+                                    TextBox e = ((TextBox)repeaterItem.FindControl(field.surfaceFieldName));
+                                    if (e != null)
+                                    {
+                                        if (editMode)
+                                        {
+                                            e.RemoveCssClass("noShow");
+                                            // A read-only field is shown but disabled while
+                                            // editing.
+                                            e.Enabled = !field.isReadOnly;
+                                            string encrypted = string.Empty;
+                                            string jendecoded = string.Empty;
+                                            if (MyTable.Rows.Count > 0)
+                                                encrypted = MyTable.Rows[0]["surfaceFieldValueChar"].ToString();
+                                            List<string> encrypts = encrypted.Split(',').Reverse().Distinct().ToList<string>(); // in case of orphans
+                                            if(encrypts.Count > 0)
+                                            jendecoded = encrypts[0].Replace(",,,,", "").Replace(",,,,,","");
+                                            e.Text = jendecoded; //bind values
+                                            lblValue2.Text = HttpUtility.HtmlEncode(jendecoded);
+                                            lblToSort.Text = HttpUtility.HtmlEncode(jendecoded);
+                                        }
+                                        else
+                                        {
+                                            e.AddCssClass("noShow");
+                                            List<string> jen = e.Text.Split(',').Reverse().Distinct().ToList<string>();// in case of orphans
+                                            if (jen.Count > 0)
+                                                data.surfaceFieldValueChar = jen[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                            else
+                                                data.surfaceFieldValueChar = string.Empty;
+                                            lblValue2.Text = HttpUtility.HtmlEncode(data.surfaceFieldValueChar);
+                                            lblToSort.Text = HttpUtility.HtmlEncode(data.surfaceFieldValueChar);
+                                        }
+                                    }
+                                }
+                                break;
+                        }
+
+                    }
+                    //and finally
+                    surfaceData.Add(data);
+
+                    // Only the first stored row for each field is processed and added; any further
+                    // rows for the same field are ignored.
+                    break;
+                }
+            }
+
+        }
+        catch (Exception ex)
+        {
+            // Log/Handle Exception
+            exception.HandleException("surface:", MethodInfo.GetCurrentMethod().Name, ex, Session["user"], true);
+            // endResponse false ends the request without the ThreadAbortException that a plain
+            // Redirect throws.
+            Response.Redirect("/error",false);
+        }
+    }
+    #endregion
+
+}
