@@ -1,0 +1,1 @@
+<%@ Application Language="C#" ClassName="SiteApplication" Inherits="ASP.global_asax" %>
