@@ -16,6 +16,8 @@ using System.Net.Mail;
 using framework_business;
 using framework_library;
 using Telerik.Web.UI;
+using static framework_business.pNums;
+using static framework_library._enum;
 
 public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_form : ISurfaceBase
 {

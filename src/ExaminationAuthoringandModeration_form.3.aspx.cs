@@ -1,10 +1,8 @@
 using System;
 using System.Web.UI;
 using framework_business;
-using controls_module;
 using pNums = framework_business.pNums;
 using framework_library;
-using controls_admin;
 using examNums = exam_business.examNums;
 using System.Web;
 using System.Reflection;

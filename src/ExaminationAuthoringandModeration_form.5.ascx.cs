@@ -18,7 +18,8 @@ using Telerik.Web.UI;
 
 using framework_business;
 using framework_library;
-using framework_business.pNums;
+using static framework_business.pNums;
+using oModule = framework_business.oModule;
 
 public partial class controls_surface_custom_ExaminationAuthoringandModeration_form : ISurfaceBase
 {

@@ -1,5 +1,4 @@
 #region
-using controls.module_custom;
 using framework_business;
 using framework_library;
 using System;

@@ -11,11 +11,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Reflection;
 using Telerik.Web.UI;
-using Telerik.Web.UI.GridExcelBuilder;
 using System.IO;
-using iTextSharp.text;
-using iTextSharp.text.pdf;
-using iTextSharp.awt.geom;
 using System.Drawing.Configuration;
 using framework_business;
 

@@ -8,7 +8,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using Telerik.Web.UI;
-using Telerik.Web.UI.Calendar;
 using System.IO;
 
 using framework_business;

@@ -9,6 +9,7 @@ using System.Reflection;
 using framework_library;
 using framework_business;
 using System.Web.UI.HtmlControls;
+using exam_business;
 
 public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod_form : ISurfaceBase
 {

@@ -9,7 +9,6 @@ using System.Web.UI.WebControls.WebParts;
 using framework_business;
 using framework_library;
 using Telerik.Web.UI;
-using Telerik.Web.UI.Calendar;
 using System.Reflection;
 using System.Net.Mail;
 

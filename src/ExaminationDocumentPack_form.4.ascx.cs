@@ -21,7 +21,7 @@ using Telerik.Web.UI;
 
 using framework_business;
 using framework_library;
-using framework_business.pNums;
+using static framework_business.pNums;
 
 using System.Reflection;
 

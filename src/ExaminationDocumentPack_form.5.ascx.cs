@@ -6,7 +6,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using Telerik.Web.UI;
 using System.Linq;
-using FenveVio.UserControls.Modules;
 using System.Collections;
 using System.Net.Mail;
 using framework_library;

@@ -8,7 +8,6 @@ using System.IO;
 using System.Reflection;
 using System.Data;
 
-using BusObj;
 using framework_business;
 using framework_library;
 

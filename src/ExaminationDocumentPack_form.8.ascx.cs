@@ -12,7 +12,6 @@ using System.Reflection;
 using framework_business;
 using framework_library;
 
-using controls_surface;
 
 using System.Web.UI.HtmlControls;
 using System.Security.Cryptography;

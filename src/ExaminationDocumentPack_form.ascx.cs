@@ -10,7 +10,6 @@ using System.Reflection;
 using System.Web.UI.HtmlControls;
 using framework_business;
 using framework_library;
-using framework_library.parser;
 using System.Timers;
 using System.Net.Mail;
 using System.Web.Profile;

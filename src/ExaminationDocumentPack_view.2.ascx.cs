@@ -1,4 +1,3 @@
-using framework_library.surfaceMethodologies;
 using System;
 using System.Linq;
 using System.Web;

@@ -9,9 +9,7 @@ using Telerik.Web.UI;
 using System.Linq;
 using framework_library;
 using framework_business;
-using controls_administration;
 using System.Collections.Generic;
-using framework_library.extension;
 using System.Reflection;
 
 public partial class controls_surface_custom_ExaminationDocumentPack_view : ISurfaceBase

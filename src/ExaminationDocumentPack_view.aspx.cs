@@ -11,10 +11,7 @@ using Telerik.Web.UI;
 using framework_business;
 using System.Reflection;
 using System.IO;
-using dbOperations;
 using framework_library;
-using Telerik.Web.UI.GridExcelBuilder;
-using controls_module.surface;
 
 public partial class controls_surface_custom_ExaminationDocumentPack_view : ISurfaceBase
 {

@@ -6,7 +6,9 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using framework_business;
-using framework_business.pNums;
+using static framework_business.pNums;
+using exam_business;
+using oModule = framework_business.oModule;
 
 public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod_form : ISurfaceBase
 {

@@ -18,7 +18,6 @@ using System.Reflection;
 using System.Security.Policy;
 using System.Data.SqlClient;
 using ListItem = System.Web.UI.WebControls.ListItem;
-using framework_business.mInterfaces;
 using System.Dynamic;
 
 

@@ -13,8 +13,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 
 using Telerik.Web.UI;
-using Telerik.Web.UI.Calendar;
-using Telerik.Web.UI.GridExcelBuilder;
 
 using framework_business;
 

@@ -866,7 +866,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 									foreach (oSurfaceGridOptions _surfOpt in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridOptions), "surfaceId", oSurf.recId.ToString()))
 									{
 										//Editable inline
-										if (_surfOpt.allowEdit == true && _surfOpt.surfaceGridEditTypeId == (int)pNums.SurfaceGridEditType.editType.editInline)
+										if (_surfOpt.allowEdit == true && _surfOpt.surfaceGridEditTypeId == (int)pNums.SurfaceGridEditType.editType)
 										{
 											//set the first one to the one created
 											int editIdx = int.Parse(_surfaceData.Rows[0]["itemId"].ToString());

@@ -1,6 +1,5 @@
 using framework_business;
-using framework_business.Impl;
-using framework_business.pNums;
+using static framework_business.pNums;
 using framework_library;
 using System;
 using System.Collections;

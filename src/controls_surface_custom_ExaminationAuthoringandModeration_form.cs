@@ -16,11 +16,7 @@ using System.Linq;
 using framework_library;
 using framework_business;
 using Telerik.Web.UI;
-using Telerik.Charting.Data;
-using Telerik.Charting;
-using Telerik.Charting.Primitives;
 using Telerik.Web;
-using Telerik.Charting.Styles;
 
 public partial class controls_surface_custom_ExaminationAuthoringandModeration_form : ISurfaceBase
 {

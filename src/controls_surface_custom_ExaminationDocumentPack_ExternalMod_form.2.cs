@@ -9,17 +9,11 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using framework_business.pList;
-using framework_business.rData;
 using framework_library;
 using Telerik.Web.UI;
 using System.Web.Configuration;
 using framework_business;
 using System.Reflection;
-using framework_library.FCKeditor.Core;
-using framework_library.FCKeditor;
-using pControls;
-using pControls.IExtensions;
  
 public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod_form : ISurfaceBase
 {

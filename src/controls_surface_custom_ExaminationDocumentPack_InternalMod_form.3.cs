@@ -15,6 +15,7 @@ using framework_business;
 using framework_library;
 using Telerik.Web.UI;
 using FieldType = framework_business.pNums.FieldType;
+using UserType = framework_business.pNums.UserType;
 
 public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod_form : ISurfaceBase
 {

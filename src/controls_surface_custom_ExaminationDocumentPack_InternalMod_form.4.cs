@@ -16,7 +16,6 @@ using System.Web.Services;
 using framework_library;
 using framework_business;
 using Telerik.Web.UI;
-using controls.module;
 
 public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod_form : ISurfaceBase {
 	/**

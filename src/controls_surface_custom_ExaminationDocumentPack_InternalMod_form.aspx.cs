@@ -5,12 +5,12 @@ using framework_business;
 using framework_library;
 using System.Data;
 using Telerik.Web.UI;
-using xDB_commands;
-using examNums;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using System.Web.UI;
 using System.Reflection;
+using exam_business;
+using static exam_business.examNums;
 
 public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod_form : ISurfaceBase {
 

@@ -13,6 +13,7 @@ using framework_library;
 using Telerik.Web.UI;
 using constants = framework_business.constants;
 using FieldType = framework_business.pNums.FieldType;
+using SurfaceDateType = framework_business.pNums.SurfaceDateType;
 
 public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod_form : ISurfaceBase
 {

@@ -6,7 +6,6 @@ using System.Collections;
 using System.Configuration;
 using System.IO;
 using System.Text.RegularExpressions;
-using atdColl = framework_business.aCollection;
 using engine = framework_business.xData;
 using PackEnums = framework_business.pNums;
 using xUtils = framework_library.utils;

@@ -11,7 +11,7 @@ using Telerik.Web.UI;
 
 using framework_business;
 using framework_library;
-using framework_user_interface;
+using userType = framework_business.pNums.userType;
 
 public partial class controls_surface_custom_ExaminationDocumentPack_form : ISurfaceBase
 {

@@ -1,5 +1,4 @@
 using framework_business;
-using framework_business.interfaces;
 using framework_library;
 using System;
 using System.Collections;

@@ -13,6 +13,7 @@ using Telerik.Web.UI;
 using framework_business;
 using framework_library;
 using System.Reflection;
+using static framework_business.pNums;
 
 public partial class controls_surface_custom_ExaminationDocumentPack_form : ISurfaceBase
 {

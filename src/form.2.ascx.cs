@@ -7,7 +7,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 	/// module and record id replace the field's own, but the control name still uses this field's
 	/// surfaceFieldName.
 	/// </summary>
-	private void SetSurfaceControlState(global::oSurfaceItem _surfaceItem, global::System.Collections.ArrayList surfaceFieldData, global::oSurfaceField field, global::oSurfaceField relatedField = null)
+	private void SetSurfaceControlState(global::framework_business.oSurfaceItem _surfaceItem, global::System.Collections.ArrayList surfaceFieldData, global::framework_business.oSurfaceField field, global::framework_business.oSurfaceField relatedField = null)
 	{
 		int fieldRecId = field.recId;
 		string text = field.surfaceFieldName;
@@ -23,18 +23,18 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 		string text6 = string.Empty;
 		// If several modules match, the last one wins. If none match, module and control name stay
 		// empty and only the final FindControl with an empty id is tried.
-		foreach (object typedByCriteriaSpecific in global::framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(global::oModule), "recId", text3, "", "pal_", false))
+		foreach (object typedByCriteriaSpecific in global::framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(global::framework_business.oModule), "recId", text3, "", "pal_", false))
 		{
-			text4 = ((global::oModule)typedByCriteriaSpecific).module;
-			text6 = ((global::oModule)typedByCriteriaSpecific).objectName + text;
+			text4 = ((global::framework_business.oModule)typedByCriteriaSpecific).module;
+			text6 = ((global::framework_business.oModule)typedByCriteriaSpecific).objectName + text;
 		}
 
-		global::oSurfaceFieldData oSurfaceFieldData = new global::oSurfaceFieldData();
+		global::framework_business.oSurfaceFieldData oSurfaceFieldData = new global::framework_business.oSurfaceFieldData();
 		if (surfaceFieldData != null && surfaceFieldData.Count > 0 && !this.IsClone)
 		{
 			// Copying the matches into a new list lets surfaceFieldData change while this loop
 			// runs. When several rows match, the last one is used.
-			foreach (global::oSurfaceFieldData oSurfaceFieldData2 in new global::System.Collections.ArrayList(global::System.Linq.Enumerable.ToList<global::oSurfaceFieldData>(global::System.Linq.Enumerable.Where<global::oSurfaceFieldData>(global::System.Linq.Enumerable.Cast<global::oSurfaceFieldData>(surfaceFieldData), (global::oSurfaceFieldData item) => item.surfaceFieldID == fieldRecId))))
+			foreach (global::framework_business.oSurfaceFieldData oSurfaceFieldData2 in new global::System.Collections.ArrayList(global::System.Linq.Enumerable.ToList<global::framework_business.oSurfaceFieldData>(global::System.Linq.Enumerable.Where<global::framework_business.oSurfaceFieldData>(global::System.Linq.Enumerable.Cast<global::framework_business.oSurfaceFieldData>(surfaceFieldData), (global::framework_business.oSurfaceFieldData item) => item.surfaceFieldID == fieldRecId))))
 			{
 				if (fieldRecId == oSurfaceFieldData2.surfaceFieldID)
 				{
@@ -90,7 +90,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 		}
 	}
 
-	private void SetSurfaceControlState(global::oSurfaceItem _surfaceItem, global::System.Data.EnumerableRowCollection<global::System.Data.DataRow> fieldDataTableEnum, global::System.Data.DataRow fieldRow, global::oSurfaceField relatedField = null)
+	private void SetSurfaceControlState(global::framework_business.oSurfaceItem _surfaceItem, global::System.Data.EnumerableRowCollection<global::System.Data.DataRow> fieldDataTableEnum, global::System.Data.DataRow fieldRow, global::framework_business.oSurfaceField relatedField = null)
 	{
 		string text = fieldRow["surfaceFieldName"].ToString();
 		bool flag = false;
@@ -108,13 +108,13 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
 		string text4 = string.Empty;
 		string text6 = string.Empty;
-		foreach (object typedByCriteriaSpecific in global::framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(global::oModule), "recId", text3, "", "pal_", false))
+		foreach (object typedByCriteriaSpecific in global::framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(global::framework_business.oModule), "recId", text3, "", "pal_", false))
 		{
-			text4 = ((global::oModule)typedByCriteriaSpecific).module;
-			text6 = ((global::oModule)typedByCriteriaSpecific).objectName + text;
+			text4 = ((global::framework_business.oModule)typedByCriteriaSpecific).module;
+			text6 = ((global::framework_business.oModule)typedByCriteriaSpecific).objectName + text;
 		}
 
-		global::oSurfaceFieldData oSurfaceFieldData = new global::oSurfaceFieldData();
+		global::framework_business.oSurfaceFieldData oSurfaceFieldData = new global::framework_business.oSurfaceFieldData();
 		// Each matching row overwrites all values, so the last match wins. Any DBNull or bad value
 		// makes the Parse calls throw, for example an empty surfaceFieldValueDate.
 		foreach (global::System.Data.DataRow dataRow in global::System.Linq.Enumerable.ToList<global::System.Data.DataRow>(global::System.Data.EnumerableRowCollectionExtensions.Where<global::System.Data.DataRow>(fieldDataTableEnum, (global::System.Data.DataRow row) => int.Parse(row["surfaceFieldID"].ToString()) == fieldRecId)))

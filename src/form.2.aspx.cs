@@ -4,13 +4,8 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
-using framework_business.Components.wfSurface;
-using framework_business.Components.wfUser;
-using framework_business.Services;
 using framework_library;
-using framework_library.Static;
 using framework_business;
-using framework_business.Services.Bug;
 using System.Reflection;
 
 public partial class controls_surface_custom_ExaminationAuthoringandModeration_form : framework_business.ISurfaceBase

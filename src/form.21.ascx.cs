@@ -5,7 +5,6 @@ using System.Configuration;
 using framework_business;
 using framework_library;
 using System.Collections;
-using framework_library.fieldTypeHandler;
 using System.Reflection;
 using System.Text.RegularExpressions;
 

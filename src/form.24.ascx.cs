@@ -9,9 +9,7 @@ using System.Data;
 
 using framework_library;
 using framework_business;
-using framework_business.BusinessRules;
-using framework_business.pNums;
-using framework_business.serviceClient;
+using static framework_business.pNums;
 using System.Collections.Generic;
 using System.Linq;
 

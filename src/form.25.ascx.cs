@@ -9,6 +9,7 @@ using framework_library;
 using Telerik.Web.UI;
 using System.Linq;
 using System.Web.UI.HtmlControls;
+using static framework_business.pNums;
 
 
 

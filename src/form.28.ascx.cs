@@ -10,7 +10,7 @@ using System.Reflection;
 
 using framework_library;
 using framework_business;
-using framework_business.pNums;
+using static framework_business.pNums;
 using Telerik.Web.UI;
 
 

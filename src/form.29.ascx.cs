@@ -7,7 +7,6 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Linq;
 using System.Collections;
-using this_application.ModuleBusiness;
 using framework_business;
 
 public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBase

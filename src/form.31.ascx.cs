@@ -15,6 +15,7 @@ using System.Reflection;
 using framework_business;
 using framework_library;
 using Telerik.Web.UI;
+using static framework_business.pNums;
 
 public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBase
 {

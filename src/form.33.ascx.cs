@@ -8,11 +8,8 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using Telerik.Web.UI;
-using talnoza;
 using System.Reflection.Emit;
 using System.Web.Script.Serialization;
-using controls_surface_custom;
-using controls_module_custom;
 
 public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBase
 {

@@ -11,6 +11,7 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using static framework_business.pNums;
+using oModule = framework_business.oModule;
 
 public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_form : ISurfaceBase
 {

@@ -4,6 +4,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using framework_library;
 using framework_business;
+using exam_business;
 
 public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_form : ISurfaceBase
 {

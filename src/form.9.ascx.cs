@@ -13,7 +13,6 @@ using Telerik.Web.UI;
 using framework_business;
 using framework_library;
 
-using pal;
 using System.Collections;
 using System.Data.SqlClient;
 
@@ -2367,7 +2366,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                             // signInDate descending and the loop breaks after the first. A
                             // sign-out year after 1900 shows "In Progress". Otherwise the status
                             // is "Pending".
-                            foreach (oMedicalPatientVisitLog mVisitLog in xData.GetTypedByCriteriaSpecific("recId", typeof(pal.oMedicalPatientVisitLog), "surfaceItemId", SurfaceAppItemId.ToString(), "signInDate DESC", "pal_", false))
+                            foreach (oMedicalPatientVisitLog mVisitLog in xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientVisitLog), "surfaceItemId", SurfaceAppItemId.ToString(), "signInDate DESC", "pal_", false))
                             {
                                 if (mVisitLog.signOutDate.Year > 1900)
                                 {

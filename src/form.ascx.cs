@@ -18,7 +18,6 @@ using System.Linq;
 
 using Telerik.Web.UI;
 using System.Web.UI.DataVisualization.Charting;
-using ClosedXML.Excel;
 using System.Net.Mail;
 using System.Net.Sockets;
 

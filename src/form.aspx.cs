@@ -1,4 +1,3 @@
-using Telerik.Web.UI.Calendar;
 using Telerik.Web.UI;
 using System;
 using System.Collections.Generic;
@@ -10,19 +9,10 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Linq;
-using Telerik.Web.UI.HtmlChart;
-using Telerik.Web.UI.TreeView;
 using System.Reflection;
 
 using framework_library;
 using framework_business;
-using oRole = framework_library.oRole;
-using appManagement = framework_business.appManagement;
-using surfaceManagement = framework_business.surfaceManagement;
-using moduleManagement = framework_business.moduleManagement;
-using mediaManagement = framework_business.mediaManagement;
-using userManagement = framework_business.userManagement;
-using roleManagement = framework_business.roleManagement;
 using util = framework_library.utils;
 
 public partial class controls_surface_custom_ExaminationAuthoringandModeration_form : ISurfaceBase

@@ -8,11 +8,6 @@ using framework_business;
 using System.Web.UI;
 using framework_library;
 using Telerik.Web.UI;
-using Telerik.Web.UI.GridExcelBuilder;
-using Telerik.Web.UI.GridExport;
-using Telerik.Web.UI.PdfExport.Metadata;
-using app_framework;
-using controls_module;
 
 public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISurfaceBase
 {

@@ -434,15 +434,15 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
         {
         if (e.Item.FindControl("thUserLink") != null)
           {
-          ((System.Web.UI.HtmlControls.HtmlTableCell)e.Item.FindControl("thUserLink")).Visible = this.SurfaceApp.linkUser && lUser.userType == (int)oUser.userType.userPortal;
+          ((System.Web.UI.HtmlControls.HtmlTableCell)e.Item.FindControl("thUserLink")).Visible = this.SurfaceApp.linkUser && lUser.userType == (int)pNums.UserType.Admin;
           }
 
         foreach (oSurfaceField f in MainFieldTable.Select("surfaceFieldTypeId=" + (int)oSurfaceField.surfaceFieldType.PassWord).AsEnumerable().Cast<oSurfaceField>())
           {
           if (e.Item.FindControl("th" + f.surfaceFieldName) != null)
             {
-            ((System.Web.UI.HtmlControls.HtmlTableCell)e.Item.FindControl("th" + f.surfaceFieldName)).Visible = (lUser.userType >= f.accessLevel && lUser.userType != (int)oUser.userType.Mimic) ||
-                                                                                                                  (lUser.mimicUserType >= f.accessLevel && lUser.userType == (int)oUser.userType.Mimic);
+            ((System.Web.UI.HtmlControls.HtmlTableCell)e.Item.FindControl("th" + f.surfaceFieldName)).Visible = (lUser.userType >= f.accessLevel && lUser.userType != (int)pNums.UserType.Mimic) ||
+                                                                                                                  (lUser.mimicUserType >= f.accessLevel && lUser.userType == (int)pNums.UserType.Mimic);
             }
           }
 
@@ -453,26 +453,26 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
 
         if (e.Item.FindControl("thEdit") != null)
           {
-          ((System.Web.UI.HtmlControls.HtmlTableCell)e.Item.FindControl("thEdit")).Visible = this.MainGridOptions.allowEdit && ((lUser.userType >= this.MainGridOptions.editAccessType && lUser.userType != (int)oUser.userType.Mimic) ||
-                                                                                             (lUser.mimicUserType >= this.MainGridOptions.editAccessType && lUser.userType == (int)oUser.userType.Mimic));
+          ((System.Web.UI.HtmlControls.HtmlTableCell)e.Item.FindControl("thEdit")).Visible = this.MainGridOptions.allowEdit && ((lUser.userType >= this.MainGridOptions.editAccessType && lUser.userType != (int)pNums.UserType.Mimic) ||
+                                                                                             (lUser.mimicUserType >= this.MainGridOptions.editAccessType && lUser.userType == (int)pNums.UserType.Mimic));
           }
 
         if (e.Item.FindControl("thView") != null)
           {
-          ((System.Web.UI.HtmlControls.HtmlTableCell)e.Item.FindControl("thView")).Visible = this.MainGridOptions.allowView && ((lUser.userType >= this.MainGridOptions.viewAccessType && lUser.userType != (int)oUser.userType.Mimic) ||
-                                                                                             (lUser.mimicUserType >= this.MainGridOptions.viewAccessType && lUser.userType == (int)oUser.userType.Mimic));
+          ((System.Web.UI.HtmlControls.HtmlTableCell)e.Item.FindControl("thView")).Visible = this.MainGridOptions.allowView && ((lUser.userType >= this.MainGridOptions.viewAccessType && lUser.userType != (int)pNums.UserType.Mimic) ||
+                                                                                             (lUser.mimicUserType >= this.MainGridOptions.viewAccessType && lUser.userType == (int)pNums.UserType.Mimic));
           }
 
         if (e.Item.FindControl("thRemove") != null)
           {
-          ((System.Web.UI.HtmlControls.HtmlTableCell)e.Item.FindControl("thRemove")).Visible = this.MainGridOptions.allowRemove && ((lUser.userType >= this.MainGridOptions.removeAccessType && lUser.userType != (int)oUser.userType.Mimic) ||
-                                                                                               (lUser.mimicUserType >= this.MainGridOptions.removeAccessType && lUser.userType == (int)oUser.userType.Mimic));
+          ((System.Web.UI.HtmlControls.HtmlTableCell)e.Item.FindControl("thRemove")).Visible = this.MainGridOptions.allowRemove && ((lUser.userType >= this.MainGridOptions.removeAccessType && lUser.userType != (int)pNums.UserType.Mimic) ||
+                                                                                               (lUser.mimicUserType >= this.MainGridOptions.removeAccessType && lUser.userType == (int)pNums.UserType.Mimic));
           }
 
         if (e.Item.FindControl("thClone") != null)
           {
-          ((System.Web.UI.HtmlControls.HtmlTableCell)e.Item.FindControl("thClone")).Visible = this.MainGridOptions.allowClone && ((lUser.userType >= this.MainGridOptions.cloneAccessType && lUser.userType != (int)oUser.userType.Mimic) ||
-                                                                                              (lUser.mimicUserType >= this.MainGridOptions.cloneAccessType && lUser.userType == (int)oUser.userType.Mimic));
+          ((System.Web.UI.HtmlControls.HtmlTableCell)e.Item.FindControl("thClone")).Visible = this.MainGridOptions.allowClone && ((lUser.userType >= this.MainGridOptions.cloneAccessType && lUser.userType != (int)pNums.UserType.Mimic) ||
+                                                                                              (lUser.mimicUserType >= this.MainGridOptions.cloneAccessType && lUser.userType == (int)pNums.UserType.Mimic));
           }
         }
 
@@ -481,15 +481,15 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
         {
         if (e.Item.FindControl("tfUserLink") != null)
           {
-          ((System.Web.UI.HtmlControls.HtmlTableCell)e.Item.FindControl("tfUserLink")).Visible = this.SurfaceApp.linkUser && lUser.userType == (int)oUser.userType.userPortal;
+          ((System.Web.UI.HtmlControls.HtmlTableCell)e.Item.FindControl("tfUserLink")).Visible = this.SurfaceApp.linkUser && lUser.userType == (int)pNums.UserType.Admin;
           }
 
         foreach (oSurfaceField f in MainFieldTable.Select("surfaceFieldTypeId=" + (int)oSurfaceField.surfaceFieldType.PassWord).AsEnumerable().Cast<oSurfaceField>())
           {
           if (e.Item.FindControl("tf" + f.surfaceFieldName) != null)
             {
-            ((System.Web.UI.HtmlControls.HtmlTableCell)e.Item.FindControl("tf" + f.surfaceFieldName)).Visible = (lUser.userType >= f.accessLevel && lUser.userType != (int)oUser.userType.Mimic) ||
-                                                                                                                  (lUser.mimicUserType >= f.accessLevel && lUser.userType == (int)oUser.userType.Mimic);
+            ((System.Web.UI.HtmlControls.HtmlTableCell)e.Item.FindControl("tf" + f.surfaceFieldName)).Visible = (lUser.userType >= f.accessLevel && lUser.userType != (int)pNums.UserType.Mimic) ||
+                                                                                                                  (lUser.mimicUserType >= f.accessLevel && lUser.userType == (int)pNums.UserType.Mimic);
             }
           }
 
@@ -500,26 +500,26 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
 
         if (e.Item.FindControl("tfEdit") != null)
           {
-          ((System.Web.UI.HtmlControls.HtmlTableCell)e.Item.FindControl("tfEdit")).Visible = this.MainGridOptions.allowEdit && ((lUser.userType >= this.MainGridOptions.editAccessType && lUser.userType != (int)oUser.userType.Mimic) ||
-                                                                                             (lUser.mimicUserType >= this.MainGridOptions.editAccessType && lUser.userType == (int)oUser.userType.Mimic));
+          ((System.Web.UI.HtmlControls.HtmlTableCell)e.Item.FindControl("tfEdit")).Visible = this.MainGridOptions.allowEdit && ((lUser.userType >= this.MainGridOptions.editAccessType && lUser.userType != (int)pNums.UserType.Mimic) ||
+                                                                                             (lUser.mimicUserType >= this.MainGridOptions.editAccessType && lUser.userType == (int)pNums.UserType.Mimic));
           }
 
         if (e.Item.FindControl("tfView") != null)
           {
-          ((System.Web.UI.HtmlControls.HtmlTableCell)e.Item.FindControl("tfView")).Visible = this.MainGridOptions.allowView && ((lUser.userType >= this.MainGridOptions.viewAccessType && lUser.userType != (int)oUser.userType.Mimic) ||
-                                                                                             (lUser.mimicUserType >= this.MainGridOptions.viewAccessType && lUser.userType == (int)oUser.userType.Mimic));
+          ((System.Web.UI.HtmlControls.HtmlTableCell)e.Item.FindControl("tfView")).Visible = this.MainGridOptions.allowView && ((lUser.userType >= this.MainGridOptions.viewAccessType && lUser.userType != (int)pNums.UserType.Mimic) ||
+                                                                                             (lUser.mimicUserType >= this.MainGridOptions.viewAccessType && lUser.userType == (int)pNums.UserType.Mimic));
           }
 
         if (e.Item.FindControl("tfRemove") != null)
           {
-          ((System.Web.UI.HtmlControls.HtmlTableCell)e.Item.FindControl("tfRemove")).Visible = this.MainGridOptions.allowRemove && ((lUser.userType >= this.MainGridOptions.removeAccessType && lUser.userType != (int)oUser.userType.Mimic) ||
-                                                                                               (lUser.mimicUserType >= this.MainGridOptions.removeAccessType && lUser.userType == (int)oUser.userType.Mimic));
+          ((System.Web.UI.HtmlControls.HtmlTableCell)e.Item.FindControl("tfRemove")).Visible = this.MainGridOptions.allowRemove && ((lUser.userType >= this.MainGridOptions.removeAccessType && lUser.userType != (int)pNums.UserType.Mimic) ||
+                                                                                               (lUser.mimicUserType >= this.MainGridOptions.removeAccessType && lUser.userType == (int)pNums.UserType.Mimic));
           }
 
         if (e.Item.FindControl("tfClone") != null)
           {
-          ((System.Web.UI.HtmlControls.HtmlTableCell)e.Item.FindControl("tfClone")).Visible = this.MainGridOptions.allowClone && ((lUser.userType >= this.MainGridOptions.cloneAccessType && lUser.userType != (int)oUser.userType.Mimic) ||
-                                                                                              (lUser.mimicUserType >= this.MainGridOptions.cloneAccessType && lUser.userType == (int)oUser.userType.Mimic));
+          ((System.Web.UI.HtmlControls.HtmlTableCell)e.Item.FindControl("tfClone")).Visible = this.MainGridOptions.allowClone && ((lUser.userType >= this.MainGridOptions.cloneAccessType && lUser.userType != (int)pNums.UserType.Mimic) ||
+                                                                                              (lUser.mimicUserType >= this.MainGridOptions.cloneAccessType && lUser.userType == (int)pNums.UserType.Mimic));
           }
         }
 
@@ -529,7 +529,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
 
         if (this.SurfaceApp.linkUser && e.Item.FindControl("lnkUserLink") != null)
           {
-          ((System.Web.UI.HtmlControls.HtmlTableCell)e.Item.FindControl("tdUserLink")).Visible = lUser.userType == (int)oUser.userType.userPortal;
+          ((System.Web.UI.HtmlControls.HtmlTableCell)e.Item.FindControl("tdUserLink")).Visible = lUser.userType == (int)pNums.UserType.Admin;
           LinkButton linkUser = (LinkButton)e.Item.FindControl("lnkUserLink");
           int itemId = System.Convert.ToInt32(linkUser.CommandArgument.ToString());
           foreach (oSurfaceItem lItem in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", itemId.ToString(), string.Empty, "pal_", false))

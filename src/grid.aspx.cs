@@ -10,7 +10,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel.Design;
 using System.Data.OleDb;
-using controls_surface;
 using System.Data.SqlClient;
 using System.Reflection;
 using Telerik.Web.UI;
@@ -21,7 +20,6 @@ using xData = framework_business.xData;
 using System.Security.Cryptography;
 using System.Net.Mail;
 
-using framework_library.qs.core;
 
 public partial class controls_surface_custom_ExaminationAuthoringandModeration_grid : ISurfaceBase
 {

@@ -9,9 +9,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using framework_library;
 using framework_business;
-using controls.module;
-using controls.admin;
-using controls.surface_custom;
 
 public partial class controls_surface_custom_ExaminationDocumentPack_view : ISurfaceBase
 {

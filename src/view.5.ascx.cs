@@ -13,7 +13,6 @@ using framework_business;
 
 using Telerik.Web;
 using Telerik.Web.UI;
-using Telerik.Web.UI.Calendar;
 
 public partial class controls_surface_custom_ExaminationDocumentPack_view : ISurfaceBase
 {

@@ -11,26 +11,10 @@ using Telerik.Web.UI;
 
 using framework_library;
 
-using API = framework_business.APIs.XeroAPI;
-using xEnums = framework_business.xEnums;
-using xStr = framework_business.xStr;
 using xData = framework_business.xData;
-using xSession = framework_business.xSession;
 using pNums = framework_business.pNums;
-using control = framework_business.control;
-using xParse = framework_business.xParse;
-using xObj = framework_business.xObj;
 using oUser = framework_business.oUser;
-using oGenPage = framework_business.oGenPage;
-using xLogs = framework_business.xLogs;
-using xDataSync = framework_business.xDataSync;
 using xExceptions = framework_library.exception;
-using xRTTI = framework_business.xRTTI;
-using xConfigs = framework_business.xConfigs;
-using DocuSign_Models = framework_business.DocuSign_Models;
-using DocuSignAPI = framework_business.DocuSignAPI;
-using SurfaceTasks = framework_business.xSurfaceTasks;
-using Chk = framework_library.qmCheck;
 
 using System.Linq.Expressions;
 

@@ -5,14 +5,17 @@ using System.Web.Routing;
 namespace ASP
 {
     /// <summary>
-    /// the application: routes the site's pages
+    /// the site's application (Global.asax inherits it, so the surfaces' casts of
+    /// Context.ApplicationInstance to ASP.global_asax hold): routes the site's pages
     /// </summary>
     public class global_asax : HttpApplication
     {
         protected void Application_Start(object sender, EventArgs e)
         {
-            RouteTable.Routes.MapPageRoute("home", "home", "~/pages/home.aspx");
             RouteTable.Routes.MapPageRoute("signin", "signin", "~/pages/signin.aspx");
+            RouteTable.Routes.MapPageRoute("home", "home", "~/pages/home.aspx");
+            RouteTable.Routes.MapPageRoute("error", "error", "~/pages/error.aspx");
+            RouteTable.Routes.MapPageRoute("canvas", "pages/{canvas-title}", "~/pages/surface.aspx");
         }
     }
 }

@@ -1,0 +1,62 @@
+using System;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using framework_business;
+using framework_library;
+
+/// <summary>
+/// the page behind /pages/{canvas-title}: finds the canvas and its surface and shows the surface's grid,
+/// or its form or view for ?mode=form / ?mode=view (the control takes its parcel from the session)
+/// </summary>
+public partial class pages_surface : Page
+{
+    private const string customPath = "~/controls/surface/custom/";
+
+    protected Label lblMessage;
+    protected PlaceHolder plcSurface;
+
+    protected override void OnInit(EventArgs e)
+    {
+        base.OnInit(e);
+
+        if (handler.ReturnUser().recId == 0)
+        {
+            Response.Redirect("/signin", false);
+            return;
+        }
+
+        // a canvas is named after its surface: the surface's name in lower case, perhaps followed by
+        // a status the grid presets as a filter
+        string title = handler.GetRoutedData("canvas-title");
+        oSurface surface = null;
+        foreach (oCanvas canvas in xData.GetTypedByCriteriaSpecific("recId", typeof(oCanvas), "name", title))
+            foreach (oSurface candidate in xData.GetTypedCollection("recId", typeof(oSurface), "recId"))
+                if (title.StartsWith(candidate.name.ToLower()) && (surface == null || candidate.name.Length > surface.name.Length))
+                    surface = candidate;
+        if (surface == null)
+        {
+            lblMessage.Text = "There is no canvas named " + Server.HtmlEncode(title) + ".";
+            return;
+        }
+
+        string kind = Request.QueryString["mode"] == "form" || Request.QueryString["mode"] == "view" ? Request.QueryString["mode"] : "grid";
+
+        // a form or view shows the parcel's surface (a child surface's form is reached on its
+        // parent's canvas); on a postback the surface shown before is kept
+        string surfaceName = surface.name;
+        if (kind != "grid")
+        {
+            if (IsPostBack && !string.IsNullOrEmpty(Request.Form["hostSurface"]))
+                surfaceName = Request.Form["hostSurface"];
+            else if (utils.verifySession("SurfaceControlParcel") && ((oSurfaceControlParcel)Session["SurfaceControlParcel"]).SurfaceApp != null)
+                surfaceName = ((oSurfaceControlParcel)Session["SurfaceControlParcel"]).SurfaceApp.name;
+        }
+        ClientScript.RegisterHiddenField("hostSurface", surfaceName);
+
+        ISurfaceBase control = (ISurfaceBase)LoadControl(customPath + surfaceName + "_" + kind + ".ascx");
+        control.ID = "surface";
+        plcSurface.Controls.Add(control);
+        if (kind == "grid")
+            control.SurfaceApp = surface;
+    }
+}
