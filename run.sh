@@ -9,8 +9,8 @@ DATA="$ROOT/.data"
 PGBIN="$(ls -d /usr/lib/postgresql/*/bin 2>/dev/null | sort -V | tail -1)"
 # the database port is the one the site's connection string names (web/web.config)
 DB_PORT="$(sed -n 's/.*Port=\([0-9]*\).*/\1/p' "$ROOT/web/web.config" | head -1)"
-SITE_PORT=8080
-FCGI_PORT=9000
+SITE_PORT="${SITE_PORT:-8080}"
+FCGI_PORT="${FCGI_PORT:-9000}"
 export MONO_IOMAP=all
 
 pg() { runuser -u postgres -- "$@"; }
@@ -24,7 +24,7 @@ start_db() {
   pg "$PGBIN/pg_ctl" -D "$DATA/pg" -l "$DATA/pg/server.log" -w \
      -o "-p $DB_PORT -k $DATA/pg -c listen_addresses=127.0.0.1" start >/dev/null || { cat "$DATA/pg/server.log"; return 1; }
   psql -h 127.0.0.1 -p "$DB_PORT" -U postgres -q -c "DROP DATABASE IF EXISTS surfaces WITH (FORCE)" -c "CREATE DATABASE surfaces" >/dev/null
-  for f in "$ROOT"/db/schema.sql "$ROOT"/db/seed*.sql; do
+  for f in "$ROOT"/db/schema*.sql "$ROOT"/db/seed*.sql; do
     psql -h 127.0.0.1 -p "$DB_PORT" -U postgres -d surfaces -q -v ON_ERROR_STOP=1 -f "$f" >/dev/null || return 1
   done
 }
@@ -99,7 +99,7 @@ case "${1:-start}" in
     mkdir -p "$DATA/runner"
     cp "$(ls -d ~/.nuget/packages/xunit.runner.console/*/tools/net48 | sort -V | tail -1)"/* "$DATA/runner/"
     cp "$ROOT/web/web.config" "$DATA/runner/xunit.console.exe.config"
-    mono "$DATA/runner/xunit.console.exe" "$ROOT/tests/bin/Tests.dll" -xml "$DATA/results.xml" -noshadow -appdomains denied
+    SITE_URL="http://127.0.0.1:$SITE_PORT" mono "$DATA/runner/xunit.console.exe" "$ROOT/tests/bin/Tests.dll" -xml "$DATA/results.xml" -noshadow -appdomains denied "${@:2}"
     rc=$?
     python3 - "$DATA/results.xml" <<'PY'
 import sys, xml.etree.ElementTree as ET

@@ -35,6 +35,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
 
   #region " Properties and Fields "
 
+#if DUPLICATE_PIECE // built once: the fuller MainGridOptions and MainFieldTable stand in controls_surface_custom_SubjectManagement_grid.ascx.cs
   public oSurfaceGridOptions MainGridOptions
     {
     set;
@@ -47,6 +48,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
     set;
     }
 
+#endif
   #endregion
 
   #region " methods "
