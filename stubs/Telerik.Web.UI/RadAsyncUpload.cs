@@ -52,9 +52,10 @@ namespace Telerik.Web.UI
         public bool LoadPostData(string postDataKey, NameValueCollection postCollection)
         {
             uploadedFiles.Clear();
-            foreach (HttpPostedFile file in Page.Request.Files.GetMultiple(UniqueID))
-                if (file != null && file.ContentLength > 0 && !string.IsNullOrEmpty(file.FileName))
-                    uploadedFiles.Add(new UploadedFile(file));
+            HttpFileCollection files = Page.Request.Files;
+            for (int i = 0; i < files.Count; i++)
+                if (files.GetKey(i) == UniqueID && files[i].ContentLength > 0 && !string.IsNullOrEmpty(files[i].FileName))
+                    uploadedFiles.Add(new UploadedFile(files[i]));
             return uploadedFiles.Count > 0;
         }
 
