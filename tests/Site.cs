@@ -8,6 +8,9 @@ using System.Text;
 using HtmlAgilityPack;
 using Xunit;
 
+// the tests share one site and database: they run one at a time
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 /// <summary>
 /// A browser for the tests: drives the running site over HTTP as a person does, keeping the session
 /// cookie and posting WebForms postbacks (view state, the page's inputs, __EVENTTARGET). The site's
