@@ -133,10 +133,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
             DocumentPackInformation_DocumentPack.Enabled = false;
             DocumentPackInformation_Revision.Enabled = false;
             int revisionCount = 0;
-            // A revision of "0" marks a new pack. It becomes the count of active packs under the
-            // same parent plus one. For example, 2 active packs give revision 3, and no packs give
-            // revision 1.
-            if (DocumentPackInformation_Revision.Text == "0") 
+            // A revision of "0" (empty on the field-data path) marks a new pack. It becomes the
+            // count of active packs under the same parent plus one. For example, 2 active packs
+            // give revision 3, and no packs give revision 1.
+            if (DocumentPackInformation_Revision.Text == "0" || DocumentPackInformation_Revision.Text == string.Empty) 
             {
                 //get revisionCount
                 var docPacks = xData.GetCustomTypedTable("Select Count (*) FROM publ_ExaminationDocumentPack where ParentSurfaceItemId = " + base.ParentSurfaceItemId.ToString()+" AND isActive = 1 ", false).Rows;
@@ -233,7 +233,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 }
             }
             //create the document pack id
-            if(SurfaceAppItem.recId == 0)
+            if(SurfaceAppItem == null || SurfaceAppItem.recId == 0)
                 PerformSave(false, false, false, false, "");
           }
         catch (Exception ex)

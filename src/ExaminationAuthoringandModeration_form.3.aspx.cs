@@ -207,7 +207,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
             SubjectOverview_SubjectInformation_CopyToClipboard.OnClientClick = "copyToClipboard('#" + SubjectOverview_SubjectInformation_DocumentPassword.ClientID + "'); return false;";
             // Once the item exists, the fields that identify the subject are locked; they can only
             // be chosen at creation.
-            if (SurfaceAppItem.recId>0)
+            if (SurfaceAppItem != null && SurfaceAppItem.recId>0)
             {
                 SubjectOverview_SubjectInformation_Level.Enabled = false;
                 SubjectOverview_SubjectInformation_Paper.Enabled = false;

@@ -21,7 +21,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
     /// ParentSurfaceItemId is always included. Inserts and updates are batched per row. Any
     /// exception is handled and the response is redirected to /error without ending the request.
     /// </summary>
-    private void SaveSurfaceGrid(Repeater rptEdit, int surfaceId, bool isChildSurface, int parentSurfaceItemId = 0)
+    private void SaveSurfaceGrid(Repeater rptEdit, int surfaceId, bool isChildSurface = false, int parentSurfaceItemId = 0)
     {
         try
         {

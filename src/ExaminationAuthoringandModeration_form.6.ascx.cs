@@ -472,7 +472,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
         }
     }
 
-    private void SetTabsVisibleNoWizard(ArrayList fieldTabs, bool isPageLoad)
+    private void SetTabsVisibleNoWizard(ArrayList fieldTabs, bool isPageLoad = false)
     {
         try
         {

@@ -167,7 +167,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
                         }
                     break;
-                case (pNums.FieldType.Number):
+                case (pNums.FieldType.Number): {
                         TextBox numberBox = (TextBox)this.pnlSurfaceForm.FindControl(field.surfaceFieldName);
                         if (numberBox != null)
                         {
@@ -238,7 +238,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                             }
 
                         }
-                    break;
+                    break; }
                 case (pNums.FieldType.Decimal):
                         TextBox decimalBox = (TextBox)this.pnlSurfaceForm.FindControl(field.surfaceFieldName);
                         if (decimalBox != null)
@@ -709,7 +709,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                 {
                     // The .ascx is generated when missing, so LoadControl below can find it.
                     if (!System.IO.File.Exists(Server.MapPath(surfacePath + subSurface.name + ".ascx")))
-                        this.BuildControl(subSurface);
+                        BuildControl(subSurface);
                     ISurfaceBase formControl = (ISurfaceBase)Page.LoadControl(surfacePath + subSurface.name + ".ascx");
                     // Adding the item id to the ID keeps controls for different child items from
                     // clashing.

@@ -475,7 +475,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
     #region tab layout
 
-    private void SetTabsVisibleNoWizard(ArrayList fieldTabs, bool isPageLoad)
+    private void SetTabsVisibleNoWizard(ArrayList fieldTabs, bool isPageLoad = false)
     {
         try
         {

@@ -19,7 +19,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
     /// clone, wizard and group-expansion rules. Nothing is reloaded after a save click, so posted
     /// values survive. Any exception is logged and the user is sent to /error.
     /// </summary>
-    private void PopulateSurfaceForm(oSurfaceItem _surfaceItem, bool isNew)
+    private void PopulateSurfaceForm(oSurfaceItem _surfaceItem, bool isNew = false)
     {
         bool wizardCompleted = false;
         try
@@ -340,7 +340,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                             if (!foundData)
                             {
                                 if (_relationalSurface != _surfaceItem.surfaceId.ToString() &&
-                                    this.ParentSurfaceItemId > 0) _parentItemId = this.ParentSurfaceItemId.ToString();
+                                    base.ParentSurfaceItemId > 0) _parentItemId = base.ParentSurfaceItemId.ToString();
                             }
 
                             foreach (oSurfaceField _surfField in xData.GetTypedByCriteriaSpecific("recId",

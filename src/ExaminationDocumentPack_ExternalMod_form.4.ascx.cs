@@ -389,8 +389,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
         if (!showOutOfNumbersModal)
         {
             // Published surfaces use the custom layout; unpublished ones use the generic form.
-            if (SurfaceApp.isPublished) PopulateSurfaceFormCustom(item);
-            else PopulateSurfaceForm(item);
+            if (SurfaceApp.isPublished) PopulateSurfaceFormCustom(item, true);
+            else PopulateSurfaceForm(item, true);
 
             TogglePanels("pnlSurfaceForm");
             if (SurfaceApp.isModal) ScriptManager.RegisterStartupScript(Page, Page.GetType(), "showSurfaceFormModal", "$('#modSurfaceForm" + SurfaceApp.name + "').modal();", true);

@@ -21,7 +21,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
     /// a postback that follows a save, so the values the user just saved are not overwritten from
     /// the store.
     /// </summary>
-    private void PopulateSurfaceFormCustom(oSurfaceItem _surfaceItem, Boolean isNew)
+    private void PopulateSurfaceFormCustom(oSurfaceItem _surfaceItem, Boolean isNew = false)
     {
         // Declared outside the try so the wizard branch further down can read it; it stays false
         // unless the surface is a wizard and an app item is loaded.

@@ -116,7 +116,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
             // The same lookup repeats for each MainSurface entry. It does not depend on s.
             foreach (oSurface s in this.MainSurface)
             {
-                var lst = MainFieldTable.AsEnumerable().Where(r => r.Field<string>("surfaceFieldName") == childSurface.name).ToList<DataRow>();
+                var lst = MainFieldTable.AsEnumerable().Where(r => r.Field<string>("relationalSurface") == childSurface.name).ToList<DataRow>();
 
                 foreach (DataRow r in lst)
                 {

@@ -13,7 +13,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 {
     #region Surface Methods
     //Specific Surface Grid Save
-    private void SaveSurfaceGrid(Repeater rptEdit, int surfaceId, bool isChildSurface, int parentSurfaceItemId = 0)
+    private void SaveSurfaceGrid(Repeater rptEdit, int surfaceId, bool isChildSurface = true, int parentSurfaceItemId = 0)
     {
         // Any failure in the save is logged with the session user and sends the browser to the
         // error page. Rows saved before the failure stay saved, because each row is written on its

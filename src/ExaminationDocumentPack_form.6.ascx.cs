@@ -380,7 +380,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
     /// Rebuilds the surface template from the control of each module record that matches the
     /// Surface_Form module id.
     /// </summary>
-    private static void BuildControl(oSurface surface)
+    private void BuildControl(oSurface surface)
     {
         foreach (oModule module in xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", pNums.Module.Surface_Form.GetHashCode().ToString())) surfaceHandler.BuildSurfaceAppTemplate(surface, controlPath + module.control, surfacePath, true);
     }

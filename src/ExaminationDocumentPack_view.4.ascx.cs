@@ -773,7 +773,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : fram
     /// Builds the surface template with the control of module 10. If that module does not exist,
     /// nothing is built.
     /// </summary>
-    private static void BuildControl(oSurface surface)
+    private void BuildControl(oSurface surface)
     {
         int moduleId = 10;
         foreach (oModule _module in xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", moduleId.ToString(), ""))

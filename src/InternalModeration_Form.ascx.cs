@@ -135,7 +135,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 _oItem.InternalModeration_IMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_IMDateModerationComplete = DateTime.Now;
                                 // The panel holding the moderation summary is refreshed on its own
                                 // here, because the save happens inside a partial postback.
-                                this.lblModerationSummary.Text = this.examHandler.ReturnComplianceSummary(_oItem, _user, false);
+                                this.lblModerationSummary.Text = examHandler.ReturnComplianceSummary(_oItem, _user, false);
                                 this.upInternalModeration_IMMODERATIONSUMMARY.Update();
                             }
                             break;

@@ -23,7 +23,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
     /// control events, grids, attachments and notes, and finally tabs and buttons. Any exception is
     /// logged and the response is redirected to /error without ending the request.
     /// </summary>
-    private void PopulateSurfaceFormCustom(oSurfaceItem _surfaceItem, bool isNew)
+    private void PopulateSurfaceFormCustom(oSurfaceItem _surfaceItem, bool isNew = false)
     {
         bool isWizardCompleted = false;
         try

@@ -84,6 +84,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                                 surfaceDataItem.surfaceFieldValueDecimal = value;
                             }
                             break;
+                        case pNums.FieldType.Dropdown: // a pick list (type 6); the framework gives Lookup a value of its own
                         case pNums.FieldType.Lookup:
                             DropDownList ddlField = (DropDownList)pnlBulkUpdate.FindControl("bulk_" + bulkField.surfaceFieldName);
 

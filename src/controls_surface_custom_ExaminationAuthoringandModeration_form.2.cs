@@ -18,7 +18,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 	/// Fills the form from one surface item. It runs only when the page was not repopulated from a
 	/// save, and any exception is logged and redirects to the error page instead of propagating.
 	/// </summary>
-	private void PopulateSurfaceFormCustom(oSurfaceItem _surfaceItem, bool isNew)
+	private void PopulateSurfaceFormCustom(oSurfaceItem _surfaceItem, bool isNew = false)
 	{
 		try
 		{

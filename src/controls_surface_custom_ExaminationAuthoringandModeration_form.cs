@@ -28,7 +28,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
     /// instead of being reloaded. Any exception is logged and the user is sent to the error page
     /// rather than seeing a half-filled form.
     /// </summary>
-    private void PopulateSurfaceForm(oSurfaceItem _surfaceItem, bool isNew)
+    private void PopulateSurfaceForm(oSurfaceItem _surfaceItem, bool isNew = false)
     {
         // Set only in the wizard branch, where it carries the item's wizard-completed flag; when
         // true it switches off the wizard-only button layout.

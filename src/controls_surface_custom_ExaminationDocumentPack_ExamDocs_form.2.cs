@@ -20,7 +20,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
         /// the parent ids collected while calculated fields are filled. Any exception is logged and
         /// the user is sent to the error page.
         /// </summary>
-        private void PopulateSurfaceFormCustom(oSurfaceItem _surfaceItem, Boolean isNew)
+        private void PopulateSurfaceFormCustom(oSurfaceItem _surfaceItem, Boolean isNew = false)
         {
             Boolean isTofilUsers = false;
             try

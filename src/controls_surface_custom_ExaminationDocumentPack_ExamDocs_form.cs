@@ -41,9 +41,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
         }
         oSurfaceFieldData fieldData = new oSurfaceFieldData();
         if (surfaceFieldData != null && surfaceFieldData.Count > 0 && !IsClone) {
-            // Rows are filtered on xSurface.surfaceFieldName, not on this field's name, and then
-            // matched by surfaceFieldID. When several rows match, the last one is kept.
-            foreach (oSurfaceFieldData _surfaceFieldData in new ArrayList(surfaceFieldData.Cast<oSurfaceFieldData>().Where(p => p.surfaceFieldName == xSurface.surfaceFieldName).ToList())) {
+            // Rows are filtered on this field's name and then matched by surfaceFieldID. When
+            // several rows match, the last one is kept.
+            foreach (oSurfaceFieldData _surfaceFieldData in new ArrayList(surfaceFieldData.Cast<oSurfaceFieldData>().Where(p => p.surfaceFieldName == surfaceFieldName).ToList())) {
                 if (fieldRecId == _surfaceFieldData.surfaceFieldID) {
                     fieldData = _surfaceFieldData;
                 }
@@ -114,7 +114,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
         }
         oSurfaceFieldData fieldData = new oSurfaceFieldData();
         EnumerableRowCollection<DataRow> surfaceFieldDataRows =
-            fieldDataTableEnum.Where(p => p.Field<string>("surfaceFieldName") == xSurface.surfaceFieldName);
+            fieldDataTableEnum.Where(p => p.Field<string>("surfaceFieldName") == surfaceFieldName);
         // Every matching row overwrites fieldData, so the last row wins and there is no match on
         // surfaceFieldID. Each column is parsed strictly, so a DBNull or empty value in any date,
         // number or bool column throws here.

@@ -23,7 +23,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 	* 	Manipulate the form for existing item or in a specific status
 	*   @param _surfaceItem - the surface item requesting the populate event
 	*/
-	private void PopulateSurfaceFormCustom(oSurfaceItem _surfaceItem, bool isNew) {
+	private void PopulateSurfaceFormCustom(oSurfaceItem _surfaceItem, bool isNew = false) {
 		// Only the wizard branch near the end sets this, and only when SurfaceAppItem is not null.
 		// In every other case it stays false.
 		bool isWizardCompleted = false;

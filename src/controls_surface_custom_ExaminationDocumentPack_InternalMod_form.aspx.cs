@@ -31,10 +31,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
             DocumentPackInformation_Revision.Enabled = false;
 
             int nextRevision = 0;
-            // A revision of "0" marks a pack that has not been numbered yet. It takes the count of
-            // active packs under the same parent plus one, so with two active siblings it becomes
-            // 3.
-            if (DocumentPackInformation_Revision.Text == "0") {
+            // A revision of "0" (or an empty box, as the field-data path leaves a new pack's) marks
+            // a pack that has not been numbered yet. It takes the count of active packs under the
+            // same parent plus one, so with two active siblings it becomes 3.
+            if (DocumentPackInformation_Revision.Text == "0" || DocumentPackInformation_Revision.Text == string.Empty) {
                 DataTable parentItemCount = xData.GetCustomTypedTable("Select Count (*) FROM publ_ExaminationDocumentPack where ParentSurfaceItemId = " + ParentSurfaceItemId + " AND isActive = 1 ", false);
 
                 // The count query returns one row. If it returns no rows, nextRevision stays 0 and
@@ -147,9 +147,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
             } else {
                 SetState(false);
             }
-            // A new item is saved once so it has a record id before sub surfaces and the summary
-            // use Entity.
-            if (SurfaceAppItem.recId == 0)
+            // A new item (none yet, as New leaves it, or one without a record id) is saved once so
+            // it has a record id before sub surfaces and the summary use Entity.
+            if (SurfaceAppItem == null || SurfaceAppItem.recId == 0)
                 PerformSave(false, false, false, false, "");
             // sub surfaces
 

@@ -23,7 +23,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
     /// ends up with a value to listGroupReadOnlyIds, and the Groups block near the end reads that
     /// list. So every filling block must run before the Groups block.
     /// </summary>
-    private void PopulateSurfaceForm(oSurfaceItem _surfaceItem, bool isNew)
+    private void PopulateSurfaceForm(oSurfaceItem _surfaceItem, bool isNew = false)
     {
         bool isSeniorProgramAdmin = false;
         try
@@ -42,8 +42,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 string SurfaceItemsIds = "";
 
                 // rows2 holds every stored value for this surface and item. The blocks below match
-                // on its surfaceFieldTypeId column against the field's recId, together with
-                // surfaceFieldName, so a column named for a type carries a field id here.
+                // on its surfaceFieldID column against the field's recId, together with
+                // surfaceFieldName.
                 rows2 =
                     framework_business.xData.GetTypedByCriteriaSpecificTable("recId",
                         typeof(oSurfaceFieldData),
@@ -714,7 +714,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             if (!IsClone || (IsClone && isCloneable))
                             {
 
-                                foreach (DataRow labelData in rows2.Where(childRecord => childRecord.Field<int>("surfaceFieldTypeId") == fields && childRecord.Field<string>("surfaceFieldName") == name).ToList())
+                                foreach (DataRow labelData in rows2.Where(childRecord => childRecord.Field<int>("surfaceFieldID") == fields && childRecord.Field<string>("surfaceFieldName") == name).ToList())
                                 {
                                     myText.Text = labelData["surfaceFieldValueChar"].ToString();
                                     break;
@@ -927,7 +927,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             }
                             else
                             {
-                                foreach (DataRow labelData in rows2.Where(childRecord => childRecord.Field<int>("surfaceFieldTypeId") == fields && childRecord.Field<string>("surfaceFieldName") == name).ToList())
+                                foreach (DataRow labelData in rows2.Where(childRecord => childRecord.Field<int>("surfaceFieldID") == fields && childRecord.Field<string>("surfaceFieldName") == name).ToList())
                                 {
                                     myText.Text = labelData["surfaceFieldValueNum"].ToString();
                                     break;
@@ -1051,7 +1051,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                         }
                         else if (!IsClone || (IsClone && isCloneable))
                         {
-                            foreach (DataRow childRecord in rows2.Where(crds => crds.Field<int>("surfaceFieldTypeId").Equals(fields) && crds.Field<string>("surfaceFieldName").Equals(name)).ToList())
+                            foreach (DataRow childRecord in rows2.Where(crds => crds.Field<int>("surfaceFieldID").Equals(fields) && crds.Field<string>("surfaceFieldName").Equals(name)).ToList())
                             {
                                 myt.Text = utils.returnFormattedDecimal(childRecord["surfaceFieldValueDecimal"].ToString());
                                 break;
@@ -1252,7 +1252,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             var findChildRecords =
                             rows2.Where(
                                 expr =>
-                                    expr.Field<int>("surfaceFieldTypeId").Equals(fields) &&
+                                    expr.Field<int>("surfaceFieldID").Equals(fields) &&
                                     expr.Field<string>("surfaceFieldName").Equals(name));
 
                             // Only the first stored record is used; the loop breaks at the end.
@@ -1502,7 +1502,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                         var findChildRecords =
                             rows2.Where(
                                 expr =>
-                                    expr.Field<int>("surfaceFieldTypeId").Equals(fields) &&
+                                    expr.Field<int>("surfaceFieldID").Equals(fields) &&
                                     expr.Field<string>("surfaceFieldName").Equals(name));
 
                         if (!IsClone || (IsClone && isCloneable))
@@ -1594,7 +1594,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                         // is cloneable.
                         if (!IsClone || (IsClone && !defaultToCurrent) || (IsClone && isCloneable))
                         {
-                            foreach (DataRow childRecord in rows2.Where(expr => expr.Field<int>("surfaceFieldTypeId").Equals(fields) && expr.Field<string>("surfaceFieldName").Equals(name)).ToList())
+                            foreach (DataRow childRecord in rows2.Where(expr => expr.Field<int>("surfaceFieldID").Equals(fields) && expr.Field<string>("surfaceFieldName").Equals(name)).ToList())
                             {
                                 if (childRecord["surfaceFieldValueDate"].ToString() != "")
                                 {
@@ -1658,7 +1658,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
                         if (!IsClone || (IsClone && isCloneable))
                         {
-                            foreach (DataRow childRecord in rows2.Where(expr => expr.Field<int>("surfaceFieldTypeId").Equals(fields) && expr.Field<string>("surfaceFieldName").Equals(name)).ToList())
+                            foreach (DataRow childRecord in rows2.Where(expr => expr.Field<int>("surfaceFieldID").Equals(fields) && expr.Field<string>("surfaceFieldName").Equals(name)).ToList())
                             {
                                 // bool.Parse throws on an empty stored bool.
                                 myBox.Checked = bool.Parse(childRecord["surfaceFieldValueBool"].ToString());
@@ -1771,7 +1771,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             var findChildRecords =
                             rows2.Where(
                                 expr =>
-                                    expr.Field<int>("surfaceFieldTypeId").Equals(fields) &&
+                                    expr.Field<int>("surfaceFieldID").Equals(fields) &&
                                     expr.Field<string>("surfaceFieldName").Equals(name));
 
                             if (findChildRecords.Count() > 0)
@@ -1926,7 +1926,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                     {
                         myText.Text = "";
 
-                        var findChildRecords = rows2.Where(crds => crds.Field<int>("surfaceFieldTypeId").Equals(fields) && crds.Field<string>("surfaceFieldName").Equals(name));
+                        var findChildRecords = rows2.Where(crds => crds.Field<int>("surfaceFieldID").Equals(fields) && crds.Field<string>("surfaceFieldName").Equals(name));
                         if (findChildRecords.Count() > 0)
                         {
                             // The last stored record wins for caps text; other types stop at the
@@ -2040,7 +2040,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                         }
                         else if (!IsClone || (IsClone && isCloneable))
                         {
-                            var findChildRecords = rows2.Where(childRecord => childRecord.Field<int>("surfaceFieldTypeId") == fields && childRecord.Field<string>("surfaceFieldName") == name);
+                            var findChildRecords = rows2.Where(childRecord => childRecord.Field<int>("surfaceFieldID") == fields && childRecord.Field<string>("surfaceFieldName") == name);
                             if (findChildRecords.Count() > 0)
                             {
                                 foreach (DataRow childRecord in findChildRecords.ToList())
@@ -2211,7 +2211,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
                         if (!IsClone || (IsClone && isCloneable))
                         {
-                            var findChildRecords = rows2.Where(childRecords => childRecords.Field<int>("surfaceFieldTypeId").Equals(fields) && childRecords.Field<string>("surfaceFieldName").Equals(name));
+                            var findChildRecords = rows2.Where(childRecords => childRecords.Field<int>("surfaceFieldID").Equals(fields) && childRecords.Field<string>("surfaceFieldName").Equals(name));
                             if (findChildRecords.Count() > 0)
                             {
                                 foreach (DataRow childRecord in findChildRecords.ToList())
@@ -2324,7 +2324,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
                             if (!IsClone || (IsClone && isCloneable))
                             {
-                                var findChildRecords = rows2.Where(childRecord => childRecord.Field<int>("surfaceFieldTypeId") == fields && childRecord.Field<string>("surfaceFieldName") == name);
+                                var findChildRecords = rows2.Where(childRecord => childRecord.Field<int>("surfaceFieldID") == fields && childRecord.Field<string>("surfaceFieldName") == name);
                                 if (findChildRecords.Count() > 0)
                                 {
                                     foreach (DataRow childRecord in findChildRecords.ToList())

@@ -87,7 +87,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : fram
     {
         try
         {
-            int customerCode = framework_business.handler.ReturnSetup().code;
+            string customerCode = framework_business.handler.ReturnSetup().code;
             // The criteria values are joined with commas in the same order as the field list:
             // isActive=1, userType=Scheme, then customerCode.
             DataTable usersTable = framework_business.xData.GetTypedByCriteriaSpecificTable("recId", typeof(oUser), "isActive,userType,customerCode", "1," + ((int)framework_business.pNums.UserType.Scheme).ToString() + "," + (customerCode.ToString() ?? ""), "name", "pal_", true);

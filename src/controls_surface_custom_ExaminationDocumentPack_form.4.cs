@@ -350,7 +350,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
     /// the configured save action, and for non-draft saves also writes the query table and child
     /// grids. Returns true only when the item row itself was saved.
     /// </summary>
-    private bool PerformSave(bool finish, bool draft, bool isClosing, bool OnlyCurrentTab = false, string grpName = "")
+    private bool PerformSave(bool finish = false, bool draft = false, bool isClosing = false, bool OnlyCurrentTab = false, string grpName = "")
     {
         bool itemSaved = false;
         bool _bubbleParent = false;

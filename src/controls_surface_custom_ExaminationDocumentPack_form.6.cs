@@ -23,7 +23,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
     /// order matters. Any exception is handled by the exception handler and the user is redirected
     /// to /error without ending the response.
     /// </summary>
-    private void PopulateSurfaceFormCustom(oSurfaceItem _surfaceItem, bool isNew)
+    private void PopulateSurfaceFormCustom(oSurfaceItem _surfaceItem, bool isNew = false)
     {
         // Stays false unless a wizard surface has an app item whose wizard is completed; it
         // decides between the wizard button set and the form button set.
@@ -328,9 +328,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                     if (!bGetDataFromParent)
                                     {
                                         // Try to get From current...
-                                        if ((relationalSurface != _surfaceItem.surfaceId.ToString()) && (ParentSurfaceItemId > 0))
+                                        if ((relationalSurface != _surfaceItem.surfaceId.ToString()) && (base.ParentSurfaceItemId > 0))
                                         {
-                                            surfaceItemId = ParentSurfaceItemId.ToString();
+                                            surfaceItemId = base.ParentSurfaceItemId.ToString();
                                         }
                                     }
 

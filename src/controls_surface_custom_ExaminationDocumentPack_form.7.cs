@@ -27,16 +27,16 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
 
             oExaminationDocumentPack _form = new oExaminationDocumentPack();
             // An existing Entity is updated in place, which keeps its recId and any fields this
-            // form does not set. Without an Entity, a new pack is created and gets its recId on
-            // insert.
-            if (Entity != null)
+            // form does not set. Without an Entity, or for a clone (whose Entity is the original's
+            // row), a new pack is created and gets its recId on insert.
+            if (Entity != null && !IsClone)
                 _form = (oExaminationDocumentPack)Entity;
             
 
             _form.itemID = _surfaceItem.recId;
             _form.surfaceId = _surfaceItem.surfaceId;
             _form.isActive = true;
-            _form.ParentSurfaceItemId = ParentSurfaceItemId;
+            _form.ParentSurfaceItemId = base.ParentSurfaceItemId;
             _form.DocumentPackInformation_DocumentPack = DocumentPackInformation_DocumentPack.Text;
 
             // An empty selection leaves the stored compliance value as it was instead of clearing
@@ -252,7 +252,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                 // ParentSurfaceItemId is joined into the SQL text, so it has to hold a plain
                 // numeric id for the query to be valid. The count query returns a single row, and
                 // a value that does not parse leaves count at 0, which makes the revision 1.
-                foreach (DataRow dr in xData.GetCustomTypedTable("Select Count (*) FROM publ_ExaminationDocumentPack where ParentSurfaceItemId = " + ParentSurfaceItemId + " AND isActive = 1 ", false).Rows)
+                foreach (DataRow dr in xData.GetCustomTypedTable("Select Count (*) FROM publ_ExaminationDocumentPack where ParentSurfaceItemId = " + base.ParentSurfaceItemId + " AND isActive = 1 ", false).Rows)
                 {
                     int.TryParse((dr[0].ToString()), out count);
                 }
@@ -275,7 +275,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                 // "2023-Y-G12-P1-MATH-Rev3". If no row matches ParentSurfaceItemId the text stays
                 // empty, and the next populate tries again. If several rows match, the segments of
                 // each row are appended in turn and the text box keeps the whole string.
-                foreach (oExaminationAuthoringandModeration _authorAndMod in xData.GetTypedByCriteriaSpecific("recId", typeof(oExaminationAuthoringandModeration), "itemID", ParentSurfaceItemId.ToString(), "", "publ_", false))
+                foreach (oExaminationAuthoringandModeration _authorAndMod in xData.GetTypedByCriteriaSpecific("recId", typeof(oExaminationAuthoringandModeration), "itemID", base.ParentSurfaceItemId.ToString(), "", "publ_", false))
                 {
                     aCode = aCode + _authorAndMod.SubjectOverview_SubjectInformation_Year.Year.ToString() + "-";
                     // Term lookup: only a display of "year-end" (case-insensitive) gives "Y";
@@ -331,9 +331,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                 }
             }
 
-            // A new surface item is saved straight away so that it gets a recId before the user
-            // edits it. The revision and pack code worked out above are stored by that save.
-            if(SurfaceAppItem.recId == 0)
+            // A new surface item (none yet, as after New, or one without a recId) is saved straight
+            // away so that it gets a recId before the user edits it. The revision and pack code
+            // worked out above are stored by that save.
+            if(SurfaceAppItem == null || SurfaceAppItem.recId == 0)
             {
                 PerformSave();
             }

@@ -33,8 +33,9 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
             oSubjectManagement _entity = new oSubjectManagement();
             // Reuses the loaded entity so that an existing recId sends this save down the update
-            // path. A fresh entity keeps its default recId and is inserted.
-            if (this.Entity != null) { _entity = (oSubjectManagement)this.Entity; }
+            // path. A fresh entity keeps its default recId and is inserted; so does a clone, whose
+            // loaded entity is the cloned item's row.
+            if (this.Entity != null && !IsClone) { _entity = (oSubjectManagement)this.Entity; }
 
             _entity.itemID = _surfaceItem.recId;
             _entity.surfaceId = _surfaceItem.surfaceId;

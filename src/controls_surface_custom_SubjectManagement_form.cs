@@ -528,6 +528,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                 { }
                                 break;
 
+                            case pNums.FieldType.Dropdown: // a pick list (type 6); the framework gives DropDown a value of its own
                             case pNums.FieldType.DropDown:
                                 
                                 DropDownList dropDown = (DropDownList)pnlSurfaceForm.FindControl(surfaceField.surfaceFieldName);

@@ -83,10 +83,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                         sfd = sfdItem;
                         break;
                     }
-                    // These keys are set even on an existing row so that a newly built object is
-                    // tied to this field and item. On a new item the recId is 0, so the data
+                    // These keys (and the field's name, which the populate code matches values by)
+                    // are set even on an existing row so that a newly built object is tied to this
+                    // field and item. On a new item the recId is 0, so the data
                     // carries surfaceItemId 0 until it is linked.
                     sfd.surfaceFieldID = field.recId;
+                    sfd.surfaceFieldName = field.surfaceFieldName;
                     sfd.surfaceId = _surfaceItem.surfaceId;
                     sfd.surfaceItemId = _surfaceItem.recId;
 

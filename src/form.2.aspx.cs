@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Data;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
@@ -91,7 +92,11 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                     // The "0" item is the first choice, because lists filled by
                     // PopulateSubjectsFromLevel put "Select" with value "0" at the top. The empty
                     // value is tried next. If neither item exists, the selection is left as it is.
-                    if (pckField.Items.FindByValue("0") != null)
+                    // A custom-source list is only cleared (its top item shows): the populate that
+                    // follows binds it again, and a value set here would have to be in its new items.
+                    if (isCustomSource)
+                        pckField.ClearSelection();
+                    else if (pckField.Items.FindByValue("0") != null)
                         pckField.SelectedValue = "0";
                     else if (pckField.Items.FindByValue("") != null)
                         pckField.SelectedValue = "";

@@ -381,7 +381,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
     /// itself was written. The returnBool filled by the form save only decides whether the parent
     /// is notified. It is not returned.
     /// </summary>
-    private bool PerformSave(bool finish, bool draft, bool isClosing, bool OnlyCurrentTab = false, string grpName = "")
+    private bool PerformSave(bool finish = false, bool draft = false, bool isClosing = false, bool OnlyCurrentTab = false, string grpName = "")
     {
         bool returnBool = false;
         bool blnSaved = false;

@@ -797,7 +797,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
     /// Sets the left and right arrow links for non-wizard tabs and numbers the visible tabs.
     /// isPageLoad is not read.
     /// </summary>
-    private void SetTabsVisibleNoWizard(ArrayList fieldTabs, bool isPageLoad)
+    private void SetTabsVisibleNoWizard(ArrayList fieldTabs, bool isPageLoad = false)
     {
         try
         {

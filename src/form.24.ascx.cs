@@ -120,7 +120,7 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
     // constants for custom file upload
     const string surfacePath = "~/controls/surface/";
     const string controlPath = "~/controls/";
-    const string tempPath = "~/upload/temp/";
+    readonly string tempPath = "~/upload/temp/";
 
     #region Handle User and Profile Requests - DO NOT EDIT
     protected DefaultProfile Profile { get { return (DefaultProfile)Context.Profile; } }

@@ -23,7 +23,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
     /// edit link first gets a fresh surface item. Any exception is logged and the response is
     /// redirected to the error page without ending it, so rows already saved stay saved.
     /// </summary>
-    private void SaveSurfaceGrid(Repeater rptEdit, int surfaceId, bool isChildSurface, int parentSurfaceItemId = 0)
+    private void SaveSurfaceGrid(Repeater rptEdit, int surfaceId, bool isChildSurface = false, int parentSurfaceItemId = 0)
     {
         try
         {

@@ -419,7 +419,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
         }
     }
 
-    private void SetTabsVisibleNoWizard(ArrayList fieldTabs, bool isPageLoad)
+    private void SetTabsVisibleNoWizard(ArrayList fieldTabs, bool isPageLoad = false)
     {
         try
         {

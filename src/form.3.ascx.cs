@@ -122,7 +122,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
             foreach (oSurface surface in this.MainSurface)
             {
                 // ReSharper disable once PossibleInvalidCastExceptionInForeachLoop
-                foreach (DataRow dr in this.MainFieldTable.AsEnumerable().Where(myRow => myRow["surfaceId"].ToString() == childSurface.recId.ToString()).ToList())
+                foreach (DataRow dr in this.MainFieldTable.AsEnumerable().Where(myRow => myRow["relationalSurface"].ToString() == childSurface.name).ToList())
                 {
                     int surfaceId = int.Parse(dr["surfaceId"].ToString());
                     bool isControlled = false;

@@ -15,7 +15,7 @@ using oModule = framework_business.oModule;
 
 public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_form : ISurfaceBase
 {
-    private void PopulateSurfaceForm(oSurfaceItem _surfaceItem, bool isNew)
+    private void PopulateSurfaceForm(oSurfaceItem _surfaceItem, bool isNew = false)
     {
         bool wizardCompleted = false;
         try

@@ -145,7 +145,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                     parcel.SurfaceApp = SurfaceApp;
                     parcel.SurfaceAppItem = SurfaceAppItem;
                     parcel.ParentSurfaceId = ParentSurfaceId;
-                    parcel.ParentSurfaceItemId = ParentSurfaceItemId;
+                    parcel.ParentSurfaceItemId = base.ParentSurfaceItemId;
                     parcel.ChildParentSurfaceId = ChildParentSurfaceId;
                     parcel.ChildParentSurfaceItemId = ChildParentSurfaceItemId;
                     parcel.IsChildSurface = IsChildSurface;
@@ -163,7 +163,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                     parcel.SurfaceApp = SurfaceApp;
                     parcel.SurfaceAppItem = SurfaceAppItem;
                     parcel.ParentSurfaceId = ParentSurfaceId;
-                    parcel.ParentSurfaceItemId = ParentSurfaceItemId;
+                    parcel.ParentSurfaceItemId = base.ParentSurfaceItemId;
                     parcel.IsChildSurface = IsChildSurface;
                     parcel.IsClone = IsClone;
 
@@ -350,7 +350,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                 parcel.SurfaceApp = SurfaceApp;
                                 parcel.SurfaceAppItem = SurfaceAppItem;
                                 parcel.ParentSurfaceId = ParentSurfaceId;
-                                parcel.ParentSurfaceItemId = ParentSurfaceItemId;
+                                parcel.ParentSurfaceItemId = base.ParentSurfaceItemId;
                                 parcel.ChildParentSurfaceId = ChildParentSurfaceId;
                                 parcel.ChildParentSurfaceItemId = ChildParentSurfaceItemId;
                                 parcel.IsChildSurface = IsChildSurface;
@@ -366,7 +366,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                 parcel.SurfaceApp = SurfaceApp;
                                 parcel.SurfaceAppItem = SurfaceAppItem;
                                 parcel.ParentSurfaceId = ParentSurfaceId;
-                                parcel.ParentSurfaceItemId = ParentSurfaceItemId;
+                                parcel.ParentSurfaceItemId = base.ParentSurfaceItemId;
                                 parcel.IsChildSurface = IsChildSurface;
                                 parcel.IsClone = IsClone;
 

@@ -26,7 +26,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
     /// /error. Because endResponse is false, the rest of the page request still runs after the
     /// redirect is set.
     /// </summary>
-    private void PopulateSurfaceForm(oSurfaceItem _surfaceItem, bool isNew)
+    private void PopulateSurfaceForm(oSurfaceItem _surfaceItem, bool isNew = false)
     {
         try
         {

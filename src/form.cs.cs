@@ -22,7 +22,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
     /// added to by every pass and read at the end to choose which groups start expanded. Any
     /// exception leads to the error page.
     /// </summary>
-    private void PopulateSurfaceForm(oSurfaceItem _surfaceItem, bool isNew)
+    private void PopulateSurfaceForm(oSurfaceItem _surfaceItem, bool isNew = false)
     {
         bool isStudentApplications = false;
         

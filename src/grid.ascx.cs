@@ -227,7 +227,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
         get
         {
             if (this.ViewState["mainFieldTable"] == null)
-                return xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceField), "surfaceId,isActive", "" + base.SurfaceApp.recId.ToString() + ",0", "surfaceId", "pal_");
+                return xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceField), "surfaceId,isActive", "" + base.SurfaceApp.recId.ToString() + ",1", "surfaceId", "pal_");
             else
                 return (System.Data.DataTable)this.ViewState["mainFieldTable"];
         }

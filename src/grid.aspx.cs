@@ -51,7 +51,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                     // CopyToDataTable is used with an existing target table because the
                     // parameterless overload throws when the query returns no rows. With this
                     // overload, a field that has no saved data just leaves the table empty.
-                    dt.AsEnumerable().Where(r => r.Field<string>("surfaceFieldID") == bulkField.recId.ToString()).CopyToDataTable(selectDt, LoadOption.OverwriteChanges);
+                    dt.AsEnumerable().Where(r => r["surfaceFieldID"].ToString() == bulkField.recId.ToString()).CopyToDataTable(selectDt, LoadOption.OverwriteChanges);
                     // Only the first matching row is kept. If there is none, a new record is sent
                     // with only the fields set below.
                     foreach(oSurfaceFieldData SD in utils.ConvertDataTableToList(selectDt, typeof(oSurfaceFieldData)))

@@ -203,6 +203,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                                 }
                             }
                             break;
+                        case pNums.FieldType.Dropdown: // a pick list (type 6); the framework gives Lookup a value of its own
                         case pNums.FieldType.Lookup:
                             Label ddlLookup = (Label)this.pnlSurfaceView.FindControl("lblv" + strSurfaceId + _field.surfaceFieldName);
                             if (ddlLookup != null)

@@ -91,11 +91,11 @@ namespace framework_business
         }
 
         /// <summary>
-        /// The ClientID (or name) of the tab that is open on the form.
+        /// The ClientID (or name) of the tab that is open on the form (empty when none is).
         /// </summary>
         public string ActiveTabPanel
         {
-            get { return (string)GetState("ActiveTabPanel"); }
+            get { return (string)GetState("ActiveTabPanel") ?? string.Empty; }
             set { SetState("ActiveTabPanel", value); }
         }
 

@@ -123,11 +123,14 @@ namespace framework_business
         }
 
         /// <summary>
-        /// removes an item's row from its surface's publ_ table
+        /// removes an item's row from its surface's publ_ table (a surface without one has none to
+        /// remove)
         /// </summary>
         public static void DeletePublishedSurfaceItem(int surfaceId, int surfaceItemId)
         {
             SurfaceSource source = PublishedSource(surfaceId);
+            if (source.Columns.Count == 0)
+                return;
             Execute("DELETE FROM " + source.Table + " WHERE itemId = @itemId", new NpgsqlParameter("@itemId", surfaceItemId));
         }
 

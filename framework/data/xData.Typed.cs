@@ -113,8 +113,9 @@ namespace framework_business
         }
 
         /// <summary>
-        /// updates every instance of the collection by its key (in one transaction); true when each
-        /// one updated its row
+        /// updates every instance of the collection by its key (in one transaction); an instance whose
+        /// key is still 0 (one the caller made new among the loaded ones) is inserted; true when each
+        /// one updated or inserted its row
         /// </summary>
         public static bool UpdateTypedCollection(string keyField, Type type, IEnumerable items, string prefix = defaultPrefix, bool cache = false)
         {
@@ -126,7 +127,9 @@ namespace framework_business
                 foreach (object item in items)
                 {
                     string keyValue = key == null ? string.Empty : Convert.ToString(key.GetValue(item, null), System.Globalization.CultureInfo.InvariantCulture);
-                    if (!Update(connection, transaction, keyField, keyValue, type, item, prefix))
+                    if (key != null && keyValue == "0")
+                        Insert(connection, transaction, keyField, type, item, prefix);
+                    else if (!Update(connection, transaction, keyField, keyValue, type, item, prefix))
                         all = false;
                 }
                 transaction.Commit();
@@ -155,7 +158,7 @@ namespace framework_business
                         names.Append(", ");
                         values.Append(", ");
                     }
-                    names.Append(columns[i].Name);
+                    names.Append(ColumnName(columns[i].Name));
                     values.Append("@p" + i);
                     command.Parameters.AddWithValue("@p" + i, ToDbValue(columns[i].GetValue(item, null)));
                 }
@@ -186,7 +189,7 @@ namespace framework_business
                 {
                     if (i > 0)
                         set.Append(", ");
-                    set.Append(columns[i].Name + " = @p" + i);
+                    set.Append(ColumnName(columns[i].Name) + " = @p" + i);
                     command.Parameters.AddWithValue("@p" + i, ToDbValue(columns[i].GetValue(item, null)));
                 }
                 command.CommandText = "UPDATE " + TableName(type, prefix) + " SET " + set

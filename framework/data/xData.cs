@@ -171,13 +171,29 @@ namespace framework_business
         }
 
         /// <summary>
+        /// the column of a property: its name, or for a name longer than PostgreSQL keeps (names that
+        /// would otherwise be cut to the same 63 characters) its first 54 characters, "_" and the first
+        /// 8 hex digits of the name's MD5; a schema names such a column the same way
+        /// </summary>
+        public static string ColumnName(string name)
+        {
+            if (name.Length <= maxIdentifierLength)
+                return name;
+            using (System.Security.Cryptography.MD5 md5 = System.Security.Cryptography.MD5.Create())
+            {
+                byte[] hash = md5.ComputeHash(Encoding.UTF8.GetBytes(name));
+                return name.Substring(0, maxIdentifierLength - 9) + "_" + BitConverter.ToString(hash, 0, 4).Replace("-", "").ToLowerInvariant();
+            }
+        }
+
+        /// <summary>
         /// gives the columns of a typed table the spelling of the type's properties
         /// </summary>
         private static void NameColumns(DataTable table, Type type)
         {
             foreach (PropertyInfo p in MappedProperties(type))
             {
-                int i = table.Columns.IndexOf(p.Name);
+                int i = table.Columns.IndexOf(ColumnName(p.Name));
                 if (i >= 0)
                     table.Columns[i].ColumnName = p.Name;
             }
@@ -193,6 +209,8 @@ namespace framework_business
             foreach (PropertyInfo p in MappedProperties(type))
             {
                 int i = row.Table.Columns.IndexOf(p.Name);
+                if (i < 0)
+                    i = row.Table.Columns.IndexOf(ColumnName(p.Name));
                 if (i < 0 || row.IsNull(i))
                     continue;
                 p.SetValue(item, ChangeType(row[i], p.PropertyType), null);
@@ -264,9 +282,14 @@ namespace framework_business
         private static string CompareColumn(Type type, string field, string value, NpgsqlCommand command, string parameterName)
         {
             PropertyInfo property = FindProperty(type, field);
-            string column = property != null ? property.Name : field.Trim();
+            string column = property != null ? ColumnName(property.Name) : field.Trim();
             Type t = property == null ? null : (Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType);
             string v = value ?? string.Empty;
+
+            // a value written "~<>v" asks for the rows whose column is not v (the forms' uniqueness
+            // checks leave the item itself out this way)
+            if (v.StartsWith("~<>"))
+                return "NOT (" + CompareColumn(type, field, v.Substring(3), command, parameterName) + ")";
 
             if (t != null && (t == typeof(int) || t == typeof(long) || t == typeof(short) || t == typeof(byte) || t.IsEnum))
             {

@@ -1,4 +1,3 @@
-namespace ASP {
     using System;
     using System.Data;
     using System.Web;
@@ -574,6 +573,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
             return ((global::ASP.global_asax)(this.Context.ApplicationInstance));
         }
     }
+#if DUPLICATE_PIECE // built once: the fuller SurfaceGridTotals and SurfaceGridAverages stand in ExaminationAuthoringandModeration_form.12.ascx.cs
     /// <summary>
     /// These are keyed by surface field name. SetAggregates fills them with zeros before summing,
     /// and they are read for the grid totals display.
@@ -584,6 +584,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
     /// totals.
     /// </summary>
     public Dictionary<string, decimal> SurfaceGridAverages { get; set; }
+#endif
 
     #endregion
     /// <summary>
@@ -702,5 +703,4 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
         }
         //End setAggregates()
     }
-}
 }

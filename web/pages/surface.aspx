@@ -8,6 +8,19 @@
         <p><a href="/home">Home</a></p>
         <asp:Label ID="lblMessage" runat="server" />
         <asp:PlaceHolder ID="plcSurface" runat="server" />
+        <%-- the child surfaces a surface opens (it looks them up on its parent: this page) --%>
+        <asp:UpdatePanel ID="upChildApp" runat="server" UpdateMode="Conditional">
+            <ContentTemplate>
+                <h2><asp:Label ID="lblChildAppTitle" runat="server" /></h2>
+                <asp:PlaceHolder ID="plcChildApp" runat="server" />
+            </ContentTemplate>
+        </asp:UpdatePanel>
+        <asp:UpdatePanel ID="upChildAppSub" runat="server" UpdateMode="Conditional">
+            <ContentTemplate>
+                <h3><asp:Label ID="lblChildAppTitleSub" runat="server" /></h3>
+                <asp:PlaceHolder ID="plcChildAppSub" runat="server" />
+            </ContentTemplate>
+        </asp:UpdatePanel>
     </form>
 </body>
 </html>

@@ -14,6 +14,8 @@ public partial class pages_surface : Page
 
     protected Label lblMessage;
     protected PlaceHolder plcSurface;
+    protected PlaceHolder plcChildApp;
+    protected PlaceHolder plcChildAppSub;
 
     protected override void OnInit(EventArgs e)
     {
@@ -58,5 +60,29 @@ public partial class pages_surface : Page
         plcSurface.Controls.Add(control);
         if (kind == "grid")
             control.SurfaceApp = surface;
+
+        // a child surface opened in a placeholder during the last request is loaded again, so that
+        // its view state and its events find it
+        if (IsPostBack)
+            foreach (PlaceHolder placeHolder in new[] { plcChildApp, plcChildAppSub })
+            {
+                string[] child = (Request.Form["host" + placeHolder.ID] ?? string.Empty).Split('|');
+                if (child.Length == 2)
+                {
+                    Control childControl = LoadControl(child[0]);
+                    childControl.ID = child[1];
+                    placeHolder.Controls.Add(childControl);
+                }
+            }
+    }
+
+    protected override void OnPreRender(EventArgs e)
+    {
+        base.OnPreRender(e);
+        foreach (PlaceHolder placeHolder in new[] { plcChildApp, plcChildAppSub })
+        {
+            UserControl child = placeHolder.Controls.Count > 0 ? placeHolder.Controls[0] as UserControl : null;
+            ScriptManager.RegisterHiddenField(this, "host" + placeHolder.ID, child == null ? string.Empty : child.AppRelativeVirtualPath + "|" + child.ID);
+        }
     }
 }

@@ -79,7 +79,7 @@ public partial class controls_admin_surfaceField : UserControl
     /// is edited. isReloadLookups only refills the picklists (after the picklist or category modal
     /// closed), keeping the field and what was typed.
     /// </summary>
-    public void ReloadControl(bool isNew, oSurfaceField field, bool isReloadLookups)
+    public void ReloadControl(bool isNew, oSurfaceField field, bool isReloadLookups = false)
     {
         if (isReloadLookups)
         {

@@ -1,0 +1,250 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Text;
+using Xunit;
+
+/// <summary>
+/// The exam documents form of a pack (ExaminationDocumentPack_ExamDocs_form, surface 4), reached as
+/// a person reaches it: the pack grid, a pack's form and its "exam documents" link (the pack grid's
+/// own ?i=&amp;c=0&amp;v=0&amp;s=4 entry: the form for a new item of surface 4 under the item i). Under
+/// the pack's authoring and moderation item (4001, db/seed_ExaminationDocumentPack_ExamDocs.sql:
+/// examiner Sam Staff, reviewer Pat Proxy) the same entry opens a new pack revision with its code.
+/// </summary>
+public class ExaminationDocumentPack_ExamDocsTests
+{
+    private const string Canvas = "/pages/examinationdocumentpack";
+    private const int AuthoringItem = 4001;
+
+    /// <summary>
+    /// signs in, opens the pack grid, edits a pack (one with a pack code when the page shows one) and
+    /// follows the pack form's exam documents link
+    /// </summary>
+    private static SitePage OpenFromPackForm(Site site, string user, out int packItemId)
+    {
+        site.SignIn(user);
+        var grid = site.Get(Canvas);
+        var row = grid.Doc.DocumentNode.SelectSingleNode("//tr[.//a[contains(@id,'lnkEdit')] and contains(., '2024-')]")
+            ?? grid.Node("//tr[.//a[contains(@id,'lnkEdit')]]");
+        site.PostBack(grid.EventTargetOf(row.XPath + "//a[contains(@id,'lnkEdit')]"));
+        string link = WebUtility.HtmlDecode(site.Page.Node("//a[@id='lnkChildExamDocs']").GetAttributeValue("href", ""));
+        packItemId = int.Parse(link.Substring(link.IndexOf("i=") + 2).Split('&')[0]);
+        return site.Get(link);
+    }
+
+    /// <summary>
+    /// opens the exam documents form as user, from a pack's form or as a new pack revision of the
+    /// authoring item; item is the surface item the form opened with (saved at once)
+    /// </summary>
+    private static SitePage Open(Site site, string user, out int item, bool fromPackForm = true)
+    {
+        SitePage form;
+        if (fromPackForm)
+        {
+            int pack;
+            form = OpenFromPackForm(site, user, out pack);
+        }
+        else
+        {
+            site.SignIn(user);
+            form = site.Get(Canvas + "?i=" + AuthoringItem + "&c=0&v=0&s=4");
+        }
+        Assert.Equal("ExaminationDocumentPack_ExamDocs", form.Node("//input[@name='hostSurface']").GetAttributeValue("value", ""));
+        item = Convert.ToInt32(Db.Scalar("SELECT max(i.recId) FROM pal_surfaceItem i JOIN pal_user u ON u.recId = i.createdBy WHERE i.surfaceId = 4 AND u.name = @p0", user));
+        return form;
+    }
+
+    [Fact]
+    public void The_pack_form_opens_the_exam_documents_of_the_pack()
+    {
+        var site = new Site();
+        int packItemId;
+        var form = OpenFromPackForm(site, "Ada", out packItemId);
+
+        Assert.Equal("ExaminationDocumentPack_ExamDocs", form.Node("//input[@name='hostSurface']").GetAttributeValue("value", ""));
+        Assert.Contains("Document pack information", form.Text);
+        Assert.True(form.Has("pnlSurfaceGrid_4_ExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid"));
+        // the form saved its item under the pack at once (the exam documents record of the pack)
+        int item = Convert.ToInt32(Db.Scalar("SELECT max(itemID) FROM publ_ExaminationDocumentPack WHERE surfaceId = 4 AND ParentSurfaceItemId = @p0", packItemId));
+        Assert.True(item > 0);
+        Assert.Equal(1L, Convert.ToInt64(Db.Scalar("SELECT count(*) FROM pal_surfaceItem WHERE recId = @p0 AND surfaceId = 4", item)));
+    }
+
+    [Fact]
+    public void A_document_added_shows_in_the_documents_grid_and_can_be_removed()
+    {
+        var site = new Site();
+        int item;
+        var form = Open(site, "Sam", out item);
+        string name = Db.Unique("Question paper ");
+
+        site.PostBack(form.TargetOf("btnNewChild_3038_ExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid"));
+        var added = site.Click(site.Page.NameOf("btnAddExamDoc"), new Dictionary<string, string> { { site.Page.NameOf("ExaminationDocuments_ExaminationDocumentDetails_DocumentName"), name } });
+
+        Assert.Contains(name, added.Text);
+        int document = Convert.ToInt32(Db.Scalar("SELECT surfaceItemId FROM pal_surfaceFieldData WHERE surfaceFieldID = 42 AND surfaceFieldValueChar = @p0", name));
+        Assert.Equal(item, Convert.ToInt32(Db.Scalar("SELECT surfaceFieldValueNum FROM pal_surfaceFieldData WHERE surfaceFieldID = 45 AND surfaceItemId = @p0", document)));
+
+        var row = added.Node("//tr[contains(., '" + name + "')]");
+        site.PostBack(added.EventTargetOf(row.XPath + "//a[contains(@id,'lnkRemove')]"));
+        Assert.Contains("the selected item was deleted successfully", site.Page.Text);
+        Assert.Equal(true, Db.Scalar("SELECT isDeleted FROM pal_surfaceItem WHERE recId = @p0", document));
+        Assert.DoesNotContain(name, site.PostBack(site.Page.TargetOf("lnkRefresh")).Text);
+    }
+
+    [Fact]
+    public void A_file_uploaded_to_the_pack_is_listed_and_served()
+    {
+        var site = new Site();
+        int item;
+        var form = Open(site, "Sam", out item);
+
+        site.PostBack(form.TargetOf("ExaminationDocuments_ExaminationDocuments_Files"));
+        Assert.Equal("ExaminationDocuments_ExaminationDocuments_Files", site.Page.ById("hfFieldNameFile").GetAttributeValue("value", ""));
+        string radUpload = site.Page.NameOf("radUpload");
+        byte[] content = Encoding.ASCII.GetBytes("%PDF-1.4 memo " + Guid.NewGuid());
+        site.Upload(radUpload, radUpload, "Memo.pdf", content, "application/pdf");
+        var listed = site.Click(site.Page.NameOf("btnCloseFileModal"));
+
+        Assert.Equal(1L, Convert.ToInt64(Db.Scalar("SELECT count(*) FROM pal_attachment WHERE moduleId = 10 AND entityId = @p0 AND fieldName = 'ExaminationDocuments_ExaminationDocuments_Files' AND display = 'Memo'", item)));
+        var link = listed.Node("//*[contains(@id,'ExaminationDocuments_ExaminationDocuments_FilesfAttachments')]//a[contains(., 'Memo')]");
+        Assert.Equal(Encoding.ASCII.GetString(content), site.Get(WebUtility.HtmlDecode(link.GetAttributeValue("href", ""))).Html);
+    }
+
+    [Fact]
+    public void Notes_are_kept_with_and_without_a_file()
+    {
+        var site = new Site();
+        int item;
+        var form = Open(site, "Sam", out item);
+        string text = Db.Unique("Checked against the syllabus ");
+
+        site.PostBack(form.TargetOf("ExaminationDocuments_ExaminationDocuments_Notes"));
+        var saved = site.Click(site.Page.NameOf("btnSaveNote"), new Dictionary<string, string> { { site.Page.NameOf("radNewNote"), text } });
+        Assert.Contains(text, saved.ById("ExaminationDocuments_ExaminationDocuments_NotesfNotes").InnerText);
+        Assert.Equal(1L, Convert.ToInt64(Db.Scalar("SELECT count(*) FROM pal_note WHERE moduleId = 10 AND typeId = 1 AND entityId = @p0 AND caption = @p1", item, text)));
+
+        // a file chosen with a note saves the note with it, the save button then lists both
+        string second = Db.Unique("Scan attached ");
+        site.PostBack(saved.TargetOf("ExaminationDocuments_ExaminationDocuments_Notes"));
+        string radUploadNotes = site.Page.NameOf("radUploadNotes");
+        site.Upload(radUploadNotes, radUploadNotes, "Scan.txt", Encoding.ASCII.GetBytes("scan"), "text/plain",
+            new Dictionary<string, string> { { site.Page.NameOf("radNewNote"), second } });
+        var withFile = site.Click(site.Page.NameOf("btnSaveNote"));
+        int note = Convert.ToInt32(Db.Scalar("SELECT recId FROM pal_note WHERE entityId = @p0 AND caption = @p1", item, second));
+        Assert.Equal(1L, Convert.ToInt64(Db.Scalar("SELECT count(*) FROM pal_attachment WHERE moduleId = 17 AND entityId = @p0 AND display = 'Scan'", note)));
+        var notes = withFile.ById("ExaminationDocuments_ExaminationDocuments_NotesfNotes").InnerText;
+        Assert.Contains(second, notes);
+        Assert.Contains("Scan", notes);
+    }
+
+    [Fact]
+    public void Save_writes_the_pack_and_refresh_reads_it_back()
+    {
+        var site = new Site();
+        int item;
+        var form = Open(site, "Ada", out item, false);
+        string code = form.ById("DocumentPackInformation_DocumentPack").GetAttributeValue("value", "");
+
+        var saved = site.Click(form.NameOf("btnSave"));
+        Assert.Contains("your item was updated successfully.", saved.Text);
+        Assert.Equal(4, Convert.ToInt32(Db.Scalar("SELECT updatedBy FROM pal_surfaceItem WHERE recId = @p0", item)));
+        Assert.Equal(code, Db.Scalar("SELECT DocumentPackInformation_DocumentPack FROM publ_ExaminationDocumentPack WHERE itemID = @p0", item));
+        Assert.Equal(AuthoringItem, Convert.ToInt32(Db.Scalar("SELECT ParentSurfaceItemId FROM publ_ExaminationDocumentPack WHERE itemID = @p0", item)));
+
+        var refreshed = site.PostBack(saved.TargetOf("lnkRefresh"));
+        Assert.Equal(code, refreshed.ById("DocumentPackInformation_DocumentPack").GetAttributeValue("value", ""));
+        // the exam documents link keeps the same pack
+        var again = site.PostBack(refreshed.TargetOf("lnkExamDocuments"));
+        Assert.Equal(code, again.ById("DocumentPackInformation_DocumentPack").GetAttributeValue("value", ""));
+    }
+
+    [Fact]
+    public void A_new_revision_is_numbered_and_coded_from_its_exam()
+    {
+        long packs = Convert.ToInt64(Db.Scalar("SELECT count(*) FROM publ_ExaminationDocumentPack WHERE ParentSurfaceItemId = @p0 AND isActive", AuthoringItem));
+
+        int item;
+        var form = Open(new Site(), "Ada", out item, false);
+
+        // year - year-end - grade 12 - paper 2 - subject code - revision: the active packs of the exam plus one
+        string expected = "2024-Y-G12-P2-MATH-Rev" + (packs + 1);
+        Assert.Equal(expected, form.ById("DocumentPackInformation_DocumentPack").GetAttributeValue("value", ""));
+        Assert.Equal((packs + 1).ToString(), form.ById("DocumentPackInformation_Revision").GetAttributeValue("value", ""));
+        Assert.Equal(expected, Db.Scalar("SELECT DocumentPackInformation_DocumentPack FROM publ_ExaminationDocumentPack WHERE itemID = @p0", item));
+    }
+
+    [Fact]
+    public void Only_the_examiner_or_reviewer_adds_documents_and_completes_the_upload()
+    {
+        // Sam Staff is the exam's examiner: the upload sets "examination documents uploaded" (1)
+        int item;
+        var site = new Site();
+        var examiner = Open(site, "Sam", out item, false);
+        Assert.True(examiner.Has("btnNewChild_3038_ExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid"));
+        Db.Scalar("UPDATE publ_ExaminationAuthoringandModeration SET SubjectOverview_SubjectInformation_Status = 0 WHERE itemID = @p0", AuthoringItem);
+        var done = site.Click(examiner.NameOf("ExaminationDocuments_ExaminationDocuments_DocumentUploadComplete"));
+        Assert.Contains("Internal Collaboration Log updated", done.Text);
+        Assert.Equal(1, Convert.ToInt32(Db.Scalar("SELECT SubjectOverview_SubjectInformation_Status FROM publ_ExaminationAuthoringandModeration WHERE itemID = @p0", AuthoringItem)));
+        string log = Convert.ToString(Db.Scalar("SELECT caption FROM pal_note WHERE entityId = @p0 AND fieldName = '3' ORDER BY recId DESC LIMIT 1", AuthoringItem));
+        Assert.Contains("Examination documents uploaded", log);
+        Assert.Contains(examiner.ById("DocumentPackInformation_DocumentPack").GetAttributeValue("value", ""), log);
+
+        // Pat Proxy is the reviewer: "revised examination documents uploaded" (2)
+        site = new Site();
+        var reviewer = Open(site, "Pat", out item, false);
+        site.Click(reviewer.NameOf("ExaminationDocuments_ExaminationDocuments_DocumentUploadComplete"));
+        Assert.Equal(2, Convert.ToInt32(Db.Scalar("SELECT SubjectOverview_SubjectInformation_Status FROM publ_ExaminationAuthoringandModeration WHERE itemID = @p0", AuthoringItem)));
+
+        // Ada Admin is neither: no new document, no upload completion
+        var other = Open(new Site(), "Ada", out item, false);
+        Assert.False(other.Has("btnNewChild_3038_ExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid"));
+        Assert.False(other.Has("ExaminationDocuments_ExaminationDocuments_DocumentUploadComplete"));
+    }
+
+    [Fact]
+    public void Design_mode_is_offered_to_administrators_and_their_mimics_only()
+    {
+        int item;
+        foreach (var user in new[] { "Sam", "Pat" })
+            Assert.False(Open(new Site(), user, out item, false).Has("chkToggleLayout"));
+
+        foreach (var user in new[] { "Ada", "Mia" })
+        {
+            var site = new Site();
+            var form = Open(site, user, out item, false);
+            Assert.True(form.Has("chkToggleLayout"));
+            Assert.False(form.Has("btnNewField"));
+            string box = form.NameOf("chkToggleLayout");
+            var design = site.PostBack(box, new Dictionary<string, string> { { box, "on" } });
+            Assert.True(design.Has("btnNewField"));
+            Assert.True(design.Has("lnkInEdDocumentPackInformation_DocumentPack"));
+        }
+    }
+
+    [Fact]
+    public void The_field_data_path_saves_and_reads_the_pack_when_the_surface_is_not_published()
+    {
+        Db.Scalar("UPDATE pal_surface SET isPublished = false WHERE recId = 4");
+        try
+        {
+            var site = new Site();
+            int item;
+            var form = Open(site, "Ada", out item, false);
+            string revision = form.ById("DocumentPackInformation_Revision").GetAttributeValue("value", "");
+
+            // the new pack was saved at once as field data, not as a published row
+            Assert.Equal(revision, Convert.ToString(Db.Scalar("SELECT surfaceFieldValueNum FROM pal_surfaceFieldData WHERE surfaceItemId = @p0 AND surfaceFieldID = 4004", item)));
+            Assert.Equal(0L, Convert.ToInt64(Db.Scalar("SELECT count(*) FROM publ_ExaminationDocumentPack WHERE itemID = @p0", item)));
+
+            var saved = site.Click(form.NameOf("btnSave"));
+            Assert.Contains("your item was updated successfully.", saved.Text);
+            var again = site.PostBack(saved.TargetOf("lnkExamDocuments"));
+            Assert.Equal(revision, again.ById("DocumentPackInformation_Revision").GetAttributeValue("value", ""));
+        }
+        finally
+        {
+            Db.Scalar("UPDATE pal_surface SET isPublished = true WHERE recId = 4");
+        }
+    }
+}
