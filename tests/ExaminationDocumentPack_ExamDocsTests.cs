@@ -33,22 +33,13 @@ public class ExaminationDocumentPack_ExamDocsTests
     }
 
     /// <summary>
-    /// opens the exam documents form as user, from a pack's form or as a new pack revision of the
-    /// authoring item; item is the surface item the form opened with (saved at once)
+    /// signs in and opens the exam documents form through the pack grid's entry for a new pack
+    /// revision of the authoring item; item is the surface item the form saved at once
     /// </summary>
-    private static SitePage Open(Site site, string user, out int item, bool fromPackForm = true)
+    private static SitePage Open(Site site, string user, out int item)
     {
-        SitePage form;
-        if (fromPackForm)
-        {
-            int pack;
-            form = OpenFromPackForm(site, user, out pack);
-        }
-        else
-        {
-            site.SignIn(user);
-            form = site.Get(Canvas + "?i=" + AuthoringItem + "&c=0&v=0&s=4");
-        }
+        site.SignIn(user);
+        var form = site.Get(Canvas + "?i=" + AuthoringItem + "&c=0&v=0&s=4");
         Assert.Equal("ExaminationDocumentPack_ExamDocs", form.Node("//input[@name='hostSurface']").GetAttributeValue("value", ""));
         item = Convert.ToInt32(Db.Scalar("SELECT max(i.recId) FROM pal_surfaceItem i JOIN pal_user u ON u.recId = i.createdBy WHERE i.surfaceId = 4 AND u.name = @p0", user));
         return form;
@@ -71,7 +62,7 @@ public class ExaminationDocumentPack_ExamDocsTests
     }
 
     [Fact]
-    public void A_document_added_shows_in_the_documents_grid_and_can_be_removed()
+    public void A_document_added_shows_in_the_documents_grid_is_linked_to_a_user_and_removed()
     {
         var site = new Site();
         int item;
@@ -85,8 +76,15 @@ public class ExaminationDocumentPack_ExamDocsTests
         int document = Convert.ToInt32(Db.Scalar("SELECT surfaceItemId FROM pal_surfaceFieldData WHERE surfaceFieldID = 42 AND surfaceFieldValueChar = @p0", name));
         Assert.Equal(item, Convert.ToInt32(Db.Scalar("SELECT surfaceFieldValueNum FROM pal_surfaceFieldData WHERE surfaceFieldID = 45 AND surfaceItemId = @p0", document)));
 
+        // the document's user link: the user-link control reloads for the row's item and links a user
         var row = added.Node("//tr[contains(., '" + name + "')]");
-        site.PostBack(added.EventTargetOf(row.XPath + "//a[contains(@id,'lnkRemove')]"));
+        var linking = site.PostBack(added.EventTargetOf(row.XPath + "//a[contains(@id,'lnkUserLinkChild')]"));
+        var linked = site.Click(linking.NameOf("btnLinkUser"), new Dictionary<string, string> { { linking.NameOf("ddUsers"), "2" } });
+        Assert.Contains("Sam Staff", linked.ById("lblLinkedUser").InnerText);
+        Assert.Equal(2, Convert.ToInt32(Db.Scalar("SELECT userLink FROM pal_surfaceItem WHERE recId = @p0", document)));
+
+        row = linked.Node("//tr[contains(., '" + name + "')]");
+        site.PostBack(linked.EventTargetOf(row.XPath + "//a[contains(@id,'lnkRemove')]"));
         Assert.Contains("the selected item was deleted successfully", site.Page.Text);
         Assert.Equal(true, Db.Scalar("SELECT isDeleted FROM pal_surfaceItem WHERE recId = @p0", document));
         Assert.DoesNotContain(name, site.PostBack(site.Page.TargetOf("lnkRefresh")).Text);
@@ -143,7 +141,7 @@ public class ExaminationDocumentPack_ExamDocsTests
     {
         var site = new Site();
         int item;
-        var form = Open(site, "Ada", out item, false);
+        var form = Open(site, "Ada", out item);
         string code = form.ById("DocumentPackInformation_DocumentPack").GetAttributeValue("value", "");
 
         var saved = site.Click(form.NameOf("btnSave"));
@@ -165,7 +163,7 @@ public class ExaminationDocumentPack_ExamDocsTests
         long packs = Convert.ToInt64(Db.Scalar("SELECT count(*) FROM publ_ExaminationDocumentPack WHERE ParentSurfaceItemId = @p0 AND isActive", AuthoringItem));
 
         int item;
-        var form = Open(new Site(), "Ada", out item, false);
+        var form = Open(new Site(), "Ada", out item);
 
         // year - year-end - grade 12 - paper 2 - subject code - revision: the active packs of the exam plus one
         string expected = "2024-Y-G12-P2-MATH-Rev" + (packs + 1);
@@ -180,7 +178,7 @@ public class ExaminationDocumentPack_ExamDocsTests
         // Sam Staff is the exam's examiner: the upload sets "examination documents uploaded" (1)
         int item;
         var site = new Site();
-        var examiner = Open(site, "Sam", out item, false);
+        var examiner = Open(site, "Sam", out item);
         Assert.True(examiner.Has("btnNewChild_3038_ExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid"));
         Db.Scalar("UPDATE publ_ExaminationAuthoringandModeration SET SubjectOverview_SubjectInformation_Status = 0 WHERE itemID = @p0", AuthoringItem);
         var done = site.Click(examiner.NameOf("ExaminationDocuments_ExaminationDocuments_DocumentUploadComplete"));
@@ -192,12 +190,12 @@ public class ExaminationDocumentPack_ExamDocsTests
 
         // Pat Proxy is the reviewer: "revised examination documents uploaded" (2)
         site = new Site();
-        var reviewer = Open(site, "Pat", out item, false);
+        var reviewer = Open(site, "Pat", out item);
         site.Click(reviewer.NameOf("ExaminationDocuments_ExaminationDocuments_DocumentUploadComplete"));
         Assert.Equal(2, Convert.ToInt32(Db.Scalar("SELECT SubjectOverview_SubjectInformation_Status FROM publ_ExaminationAuthoringandModeration WHERE itemID = @p0", AuthoringItem)));
 
         // Ada Admin is neither: no new document, no upload completion
-        var other = Open(new Site(), "Ada", out item, false);
+        var other = Open(new Site(), "Ada", out item);
         Assert.False(other.Has("btnNewChild_3038_ExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid"));
         Assert.False(other.Has("ExaminationDocuments_ExaminationDocuments_DocumentUploadComplete"));
     }
@@ -207,18 +205,36 @@ public class ExaminationDocumentPack_ExamDocsTests
     {
         int item;
         foreach (var user in new[] { "Sam", "Pat" })
-            Assert.False(Open(new Site(), user, out item, false).Has("chkToggleLayout"));
+            Assert.False(Open(new Site(), user, out item).Has("chkToggleLayout"));
 
         foreach (var user in new[] { "Ada", "Mia" })
         {
             var site = new Site();
-            var form = Open(site, user, out item, false);
+            var form = Open(site, user, out item);
             Assert.True(form.Has("chkToggleLayout"));
             Assert.False(form.Has("btnNewField"));
             string box = form.NameOf("chkToggleLayout");
             var design = site.PostBack(box, new Dictionary<string, string> { { box, "on" } });
             Assert.True(design.Has("btnNewField"));
             Assert.True(design.Has("lnkInEdDocumentPackInformation_DocumentPack"));
+        }
+
+        // in design mode a new field of the form is saved to the surface
+        string field = Db.Unique("ExaminationDocuments_ExaminationDocuments_Comment");
+        try
+        {
+            var site = new Site();
+            var form = Open(site, "Ada", out item);
+            site.PostBack(form.NameOf("chkToggleLayout"), new Dictionary<string, string> { { form.NameOf("chkToggleLayout"), "on" } });
+            var editor = site.Click(site.Page.NameOf("btnNewField"));
+            site.Click(editor.NameOf("btnSaveField"), new Dictionary<string, string> {
+                { editor.NameOf("txtFieldName"), field }, { editor.NameOf("txtFieldDisplay"), "Comment" },
+                { editor.NameOf("ddlFieldType"), "20" }, { editor.NameOf("ddlFieldParent"), "4005" } });
+            Assert.Equal(1L, Convert.ToInt64(Db.Scalar("SELECT count(*) FROM pal_surfaceField WHERE surfaceId = 4 AND parentId = 4005 AND surfaceFieldTypeId = 20 AND surfaceFieldName = @p0", field)));
+        }
+        finally
+        {
+            Db.Scalar("DELETE FROM pal_surfaceField WHERE surfaceFieldName = @p0", field);
         }
     }
 
@@ -230,7 +246,7 @@ public class ExaminationDocumentPack_ExamDocsTests
         {
             var site = new Site();
             int item;
-            var form = Open(site, "Ada", out item, false);
+            var form = Open(site, "Ada", out item);
             string revision = form.ById("DocumentPackInformation_Revision").GetAttributeValue("value", "");
 
             // the new pack was saved at once as field data, not as a published row

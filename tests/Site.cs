@@ -220,7 +220,8 @@ public class SitePage
         }
         foreach (var select in form.SelectNodes(".//select[@name]") ?? Enumerable.Empty<HtmlNode>())
         {
-            var option = select.SelectSingleNode(".//option[@selected]") ?? select.SelectSingleNode(".//option");
+            // a list of several choices with none chosen posts nothing; a drop-down posts its first
+            var option = select.SelectSingleNode(".//option[@selected]") ?? (select.Attributes["multiple"] == null ? select.SelectSingleNode(".//option") : null);
             if (option != null)
                 fields[WebUtility.HtmlDecode(select.GetAttributeValue("name", ""))] = WebUtility.HtmlDecode(option.GetAttributeValue("value", option.InnerText));
         }

@@ -82,17 +82,20 @@
                                 <table class="surface-child-grid">
                                     <tr>
                                         <th>Document</th>
+                                        <th>User</th>
                                         <th id="thRemove" runat="server"></th>
                                     </tr>
                             </HeaderTemplate>
                             <ItemTemplate>
                                     <tr>
                                         <td><%# Server.HtmlEncode(Convert.ToString(Eval("ExaminationDocuments_ExaminationDocumentDetails_DocumentName"))) %></td>
+                                        <td><asp:LinkButton ID="lnkUserLinkChild" runat="server" Text="User" CommandArgument='<%# Eval("itemId") %>' OnClick="lnkUserLinkChild_Click" CausesValidation="false" /></td>
                                         <td id="tdRemove" runat="server"><asp:LinkButton ID="lnkRemove" runat="server" Text="Remove" CommandArgument='<%# Eval("itemId") %>' OnClick="lnkRemove_Click" CausesValidation="false" /></td>
                                     </tr>
                             </ItemTemplate>
                             <FooterTemplate>
                                     <tr>
+                                        <td></td>
                                         <td></td>
                                         <td id="tfRemove" runat="server"></td>
                                     </tr>

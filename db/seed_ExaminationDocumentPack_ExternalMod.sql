@@ -1,0 +1,248 @@
+-- The ExaminationDocumentPack_ExternalMod surface (pal_surface 5): the external moderation form of a
+-- pack. Generated with the form's markup (web/controls/surface/custom/ExaminationDocumentPack_ExternalMod_form.ascx)
+-- from one field list. It is published: the form reads and writes the pack's row of
+-- publ_ExaminationDocumentPack (db/schema_ExaminationDocumentPack.sql) through its item, the pack's
+-- pal_surfaceItem (its parcel: SurfaceApp this surface, SurfaceAppItem the pack's item,
+-- ParentSurfaceItemId the pack's ExaminationAuthoringandModeration item); the field-data path
+-- (isPublished false) keeps the values of an item of this surface in pal_surfaceFieldData.
+-- The criteria's ratings use the pack's lookups (categories 3001 compliance, 3002 summary of
+-- db/seed_ExaminationDocumentPack.sql). A criterion's child rows (compliance feedback, evidence
+-- requirements, Flesch readability) are items of the child surfaces 5001-5014, linked to the pack's
+-- item through their ParentSurfaceItemId field; surface 5015 holds criterion 1's technical criteria
+-- (rows without a parent, shown for every pack) whose numbers criterion 1's feedback offers.
+UPDATE pal_surface SET isPublished = true, isWizzard = false, columnCount = 2 WHERE recId = 5;
+
+INSERT INTO pal_surface (recId, name, surface, columnCount) VALUES
+ (5001, 'EMComplianceFeedbackCRITERION1', 'Compliance feedback: criterion 1', 1),
+ (5002, 'EMComplianceFeedbackCRITERION2', 'Compliance feedback: criterion 2', 1),
+ (5003, 'EMComplianceFeedbackCRITERION3', 'Compliance feedback: criterion 3', 1),
+ (5004, 'EMComplianceFeedbackCRITERION4', 'Compliance feedback: criterion 4', 1),
+ (5005, 'EMComplianceFeedbackCRITERION5', 'Compliance feedback: criterion 5', 1),
+ (5006, 'EMComplianceFeedbackCRITERION6', 'Compliance feedback: criterion 6', 1),
+ (5007, 'EMComplianceFeedbackCRITERION7', 'Compliance feedback: criterion 7', 1),
+ (5008, 'EMComplianceFeedbackCRITERION8', 'Compliance feedback: criterion 8', 1),
+ (5009, 'EMComplianceFeedbackCRITERION9', 'Compliance feedback: criterion 9', 1),
+ (5010, 'EMComplianceFeedbackCRITERION10', 'Compliance feedback: criterion 10', 1),
+ (5011, 'EMComplianceFeedbackCRITERION11', 'Compliance feedback: criterion 11', 1),
+ (5012, 'EMEvidenceRequirementsCRITERION3', 'Evidence requirements: criterion 3', 1),
+ (5013, 'EMEvidenceRequirementsCRITERION5', 'Evidence requirements: criterion 5', 1),
+ (5014, 'EMFleschReadabilityCRITERION6', 'Flesch readability: criterion 6', 1),
+ (5015, 'EMCRITERION1TECHNICALCRITERIA', 'Criterion 1: technical criteria', 1);
+
+-- the question numbers a criterion's row refers to (criteria other than 1), and the subject details
+-- the pack's code is built from
+INSERT INTO pal_surfaceLookupCategory (recId, lookupCategory, isActive) VALUES
+ (5001, 'Moderation question numbers', true),
+ (5002, 'External moderation subject details', true);
+INSERT INTO pal_surfaceLookup (recId, categoryId, display, customCode, wantsReason, isActive) VALUES
+ (5001, 5001, '1.1', '', false, true),
+ (5002, 5001, '1.2', '', false, true),
+ (5003, 5001, '2.1', '', false, true),
+ (5004, 5001, '2.2', '', false, true),
+ (5005, 5001, '3.1', '', false, true),
+ (5011, 5002, 'Year-end', 'Y', false, true),
+ (5012, 5002, 'Grade 12', 'G12', false, true),
+ (5013, 5002, 'Paper 1', 'P1', false, true);
+
+-- The form's fields (the revision is controlled at -1: a new item shows 0, "not numbered yet", and
+-- the form numbers it): 1 tab, 2 group, 3 text, 4 whole number, 9 radio list, 10 button, 11 child grid,
+-- 20 text area, 21 notes, 29 label (pNums.FieldType); the child surfaces' fields: 4, 3, 5 decimal,
+-- 6 pick list, 20.
+INSERT INTO pal_surfaceField (recId, surfaceId, parentId, sequence, surfaceFieldTypeId, surfaceFieldName, surfaceFieldDisplay, accessLevel, isActive, isReadOnly, isControlled, controlledValue, required, isCloneable, isHidden, defaultToCurrent, lookupCategory, relationalSurface, relationalFields, relationalValues) VALUES
+ (5001, 5, 0, 1, 1, 'ExternalModeration', 'External moderation', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
+ (5002, 5, 5001, 2, 2, 'ExternalModeration_DocumentPackInformation', 'Document pack information', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
+ (5003, 5, 5002, 3, 3, 'DocumentPackInformation_DocumentPack', 'Document pack', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
+ (5004, 5, 5002, 4, 4, 'DocumentPackInformation_Revision', 'Revision', 1, true, false, true, '-1', false, true, false, false, 0, '', '', ''),
+ (5005, 5, 5001, 5, 2, 'ExternalModeration_EMGENERALINSTRUCTIONS', 'General instructions', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
+ (5006, 5, 5005, 6, 29, 'ExternalModeration_EMGENERALINSTRUCTIONS_ExternalModerationInstructions', 'External moderation instructions', 1, true, false, false, '', false, true, false, false, 0, 'static', '', 'Rate each criterion, record your feedback per question and save your progress; save the moderation when the overall compliance is decided.'),
+ (5007, 5, 5001, 7, 2, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER', 'Part A: moderation of the question paper', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
+ (5008, 5, 5007, 8, 9, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION1Compliance', 'Criterion 1 compliance', 1, true, false, false, '', false, true, false, false, 3001, '', '', ''),
+ (5009, 5, 5007, 9, 11, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION1TECHNICALCRITERIA', 'Criterion 1 technical criteria', 1, true, true, false, '', false, true, false, true, 0, 'EMCRITERION1TECHNICALCRITERIA', '', '0'),
+ (5010, 5, 5007, 10, 11, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION1ComplianceFeedback', 'Criterion 1 compliance feedback', 1, true, false, false, '', false, true, false, false, 0, 'EMComplianceFeedbackCRITERION1', '', '0'),
+ (5011, 5, 5007, 11, 10, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION1ProgressSave', 'EM - CRITERION 1: Progress Save', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
+ (5012, 5, 5007, 12, 9, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION2Compliance', 'Criterion 2 compliance', 1, true, false, false, '', false, true, false, false, 3001, '', '', ''),
+ (5013, 5, 5007, 13, 11, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION2ComplianceFeedback', 'Criterion 2 compliance feedback', 1, true, false, false, '', false, true, false, false, 0, 'EMComplianceFeedbackCRITERION2', '', '0'),
+ (5014, 5, 5007, 14, 10, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION2ProgressSave', 'EM - CRITERION 2: Progress Save', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
+ (5015, 5, 5007, 15, 9, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION3Compliance', 'Criterion 3 compliance', 1, true, false, false, '', false, true, false, false, 3001, '', '', ''),
+ (5016, 5, 5007, 16, 11, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION3EvidenceRequirementsTable', 'Criterion 3 evidence requirements', 1, true, false, false, '', false, true, false, false, 0, 'EMEvidenceRequirementsCRITERION3', '', '0'),
+ (5017, 5, 5007, 17, 11, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION3ComplianceFeedback', 'Criterion 3 compliance feedback', 1, true, false, false, '', false, true, false, false, 0, 'EMComplianceFeedbackCRITERION3', '', '0'),
+ (5018, 5, 5007, 18, 10, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION3ProgressSave', 'EM - CRITERION 3: Progress Save', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
+ (5019, 5, 5007, 19, 9, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION4Compliance', 'Criterion 4 compliance', 1, true, false, false, '', false, true, false, false, 3001, '', '', ''),
+ (5020, 5, 5007, 20, 11, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION4ComplianceFeedback', 'Criterion 4 compliance feedback', 1, true, false, false, '', false, true, false, false, 0, 'EMComplianceFeedbackCRITERION4', '', '0'),
+ (5021, 5, 5007, 21, 10, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION4ProgressSave', 'EM - CRITERION 4: Progress Save', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
+ (5022, 5, 5007, 22, 9, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION5Compliance', 'Criterion 5 compliance', 1, true, false, false, '', false, true, false, false, 3001, '', '', ''),
+ (5023, 5, 5007, 23, 11, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION5EvidenceRequirementsTable', 'Criterion 5 evidence requirements', 1, true, false, false, '', false, true, false, false, 0, 'EMEvidenceRequirementsCRITERION5', '', '0'),
+ (5024, 5, 5007, 24, 11, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION5ComplianceFeedback', 'Criterion 5 compliance feedback', 1, true, false, false, '', false, true, false, false, 0, 'EMComplianceFeedbackCRITERION5', '', '0'),
+ (5025, 5, 5007, 25, 10, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION5ProgressSave', 'EM - CRITERION 5: Progress Save', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
+ (5026, 5, 5007, 26, 9, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION6Compliance', 'Criterion 6 compliance', 1, true, false, false, '', false, true, false, false, 3001, '', '', ''),
+ (5027, 5, 5007, 27, 11, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION6FleschReadabilityTable', 'Criterion 6 Flesch readability', 1, true, false, false, '', false, true, false, false, 0, 'EMFleschReadabilityCRITERION6', '', '0'),
+ (5028, 5, 5007, 28, 11, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION6ComplianceFeedback', 'Criterion 6 compliance feedback', 1, true, false, false, '', false, true, false, false, 0, 'EMComplianceFeedbackCRITERION6', '', '0'),
+ (5029, 5, 5007, 29, 10, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION6ProgressSave', 'EM - CRITERION 6: Progress Save', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
+ (5030, 5, 5007, 30, 9, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION7Compliance', 'Criterion 7 compliance', 1, true, false, false, '', false, true, false, false, 3001, '', '', ''),
+ (5031, 5, 5007, 31, 11, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION7ComplianceFeedback', 'Criterion 7 compliance feedback', 1, true, false, false, '', false, true, false, false, 0, 'EMComplianceFeedbackCRITERION7', '', '0'),
+ (5032, 5, 5007, 32, 10, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION7ProgressSave', 'EM - CRITERION 7: Progress Save', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
+ (5033, 5, 5001, 33, 2, 'ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE', 'Part B: moderation of the marking guideline', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
+ (5034, 5, 5033, 34, 9, 'ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION8Compliance', 'Criterion 8 compliance', 1, true, false, false, '', false, true, false, false, 3001, '', '', ''),
+ (5035, 5, 5033, 35, 11, 'ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION8ComplianceFeedback', 'Criterion 8 compliance feedback', 1, true, false, false, '', false, true, false, false, 0, 'EMComplianceFeedbackCRITERION8', '', '0'),
+ (5036, 5, 5033, 36, 10, 'ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION8ProgressSave', 'EM - CRITERION 8: Progress Save', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
+ (5037, 5, 5033, 37, 9, 'ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION9Compliance', 'Criterion 9 compliance', 1, true, false, false, '', false, true, false, false, 3001, '', '', ''),
+ (5038, 5, 5033, 38, 11, 'ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION9ComplianceFeedback', 'Criterion 9 compliance feedback', 1, true, false, false, '', false, true, false, false, 0, 'EMComplianceFeedbackCRITERION9', '', '0'),
+ (5039, 5, 5033, 39, 10, 'ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION9ProgressSave', 'EM - CRITERION 9: Progress Save', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
+ (5040, 5, 5033, 40, 9, 'ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION10Compliance', 'Criterion 10 compliance', 1, true, false, false, '', false, true, false, false, 3001, '', '', ''),
+ (5041, 5, 5033, 41, 11, 'ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION10ComplianceFeedback', 'Criterion 10 compliance feedback', 1, true, false, false, '', false, true, false, false, 0, 'EMComplianceFeedbackCRITERION10', '', '0'),
+ (5042, 5, 5033, 42, 10, 'ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION10ProgressSave', 'EM - CRITERION 10: Progress Save', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
+ (5043, 5, 5001, 43, 2, 'ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS', 'Part C: overall impression and general remarks', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
+ (5044, 5, 5043, 44, 9, 'ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EMCRITERION11Compliance', 'Criterion 11 compliance', 1, true, false, false, '', false, true, false, false, 3001, '', '', ''),
+ (5045, 5, 5043, 45, 11, 'ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EMCRITERION11ComplianceFeedback', 'Criterion 11 compliance feedback', 1, true, false, false, '', false, true, false, false, 0, 'EMComplianceFeedbackCRITERION11', '', '0'),
+ (5046, 5, 5043, 46, 10, 'ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EMCRITERION11ProgressSave', 'EM - CRITERION 11: Progress Save', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
+ (5047, 5, 5043, 47, 20, 'ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EM12GENERALREMARKS', 'General remarks', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
+ (5048, 5, 5043, 48, 9, 'ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EM12ComplianceSummary', 'Overall compliance', 1, true, false, false, '', true, true, false, false, 3002, '', '', ''),
+ (5049, 5, 5043, 49, 20, 'ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EM12ComplianceSummaryReason', 'Reason for the overall compliance', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
+ (5050, 5, 5043, 50, 10, 'ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EMCRITERION12SaveModeration', 'Save Moderation', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
+ (5051, 5, 5001, 51, 2, 'ExternalModeration_EMMODERATIONSUMMARY', 'Moderation summary', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
+ (5052, 5, 5051, 52, 21, 'ExternalModeration_EMMODERATIONSUMMARY_ModerationNotes', 'Moderation notes', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
+ (5201, 5001, 0, 1, 4, 'ParentSurfaceItemId', 'Pack', 1, true, false, false, '', false, true, true, false, 0, '', '', ''),
+ (5202, 5001, 0, 2, 6, 'EMComplianceFeedbackCRITERION1_Feedback_Number', 'Question', 1, true, false, false, '', true, true, false, false, 5001, '', '5015', ''),
+ (5203, 5001, 0, 3, 20, 'EMComplianceFeedbackCRITERION1_Feedback_Feedback', 'Feedback', 1, true, false, false, '', true, true, false, false, 0, '', '', ''),
+ (5204, 5002, 0, 4, 4, 'ParentSurfaceItemId', 'Pack', 1, true, false, false, '', false, true, true, false, 0, '', '', ''),
+ (5205, 5002, 0, 5, 6, 'EMComplianceFeedbackCRITERION2_Feedback_Number', 'Question', 1, true, false, false, '', true, true, false, false, 5001, '', '0', ''),
+ (5206, 5002, 0, 6, 20, 'EMComplianceFeedbackCRITERION2_Feedback_Feedback', 'Feedback', 1, true, false, false, '', true, true, false, false, 0, '', '', ''),
+ (5207, 5003, 0, 7, 4, 'ParentSurfaceItemId', 'Pack', 1, true, false, false, '', false, true, true, false, 0, '', '', ''),
+ (5208, 5003, 0, 8, 6, 'EMComplianceFeedbackCRITERION3_Feedback_Number', 'Question', 1, true, false, false, '', true, true, false, false, 5001, '', '0', ''),
+ (5209, 5003, 0, 9, 20, 'EMComplianceFeedbackCRITERION3_Feedback_Feedback', 'Feedback', 1, true, false, false, '', true, true, false, false, 0, '', '', ''),
+ (5210, 5004, 0, 10, 4, 'ParentSurfaceItemId', 'Pack', 1, true, false, false, '', false, true, true, false, 0, '', '', ''),
+ (5211, 5004, 0, 11, 6, 'EMComplianceFeedbackCRITERION4_Feedback_Number', 'Question', 1, true, false, false, '', true, true, false, false, 5001, '', '0', ''),
+ (5212, 5004, 0, 12, 20, 'EMComplianceFeedbackCRITERION4_Feedback_Feedback', 'Feedback', 1, true, false, false, '', true, true, false, false, 0, '', '', ''),
+ (5213, 5005, 0, 13, 4, 'ParentSurfaceItemId', 'Pack', 1, true, false, false, '', false, true, true, false, 0, '', '', ''),
+ (5214, 5005, 0, 14, 6, 'EMComplianceFeedbackCRITERION5_Feedback_Number', 'Question', 1, true, false, false, '', true, true, false, false, 5001, '', '0', ''),
+ (5215, 5005, 0, 15, 20, 'EMComplianceFeedbackCRITERION5_Feedback_Feedback', 'Feedback', 1, true, false, false, '', true, true, false, false, 0, '', '', ''),
+ (5216, 5006, 0, 16, 4, 'ParentSurfaceItemId', 'Pack', 1, true, false, false, '', false, true, true, false, 0, '', '', ''),
+ (5217, 5006, 0, 17, 6, 'EMComplianceFeedbackCRITERION6_Feedback_Number', 'Question', 1, true, false, false, '', true, true, false, false, 5001, '', '0', ''),
+ (5218, 5006, 0, 18, 20, 'EMComplianceFeedbackCRITERION6_Feedback_Feedback', 'Feedback', 1, true, false, false, '', true, true, false, false, 0, '', '', ''),
+ (5219, 5007, 0, 19, 4, 'ParentSurfaceItemId', 'Pack', 1, true, false, false, '', false, true, true, false, 0, '', '', ''),
+ (5220, 5007, 0, 20, 6, 'EMComplianceFeedbackCRITERION7_Feedback_Number', 'Question', 1, true, false, false, '', true, true, false, false, 5001, '', '0', ''),
+ (5221, 5007, 0, 21, 20, 'EMComplianceFeedbackCRITERION7_Feedback_Feedback', 'Feedback', 1, true, false, false, '', true, true, false, false, 0, '', '', ''),
+ (5222, 5008, 0, 22, 4, 'ParentSurfaceItemId', 'Pack', 1, true, false, false, '', false, true, true, false, 0, '', '', ''),
+ (5223, 5008, 0, 23, 6, 'EMComplianceFeedbackCRITERION8_Feedback_Number', 'Question', 1, true, false, false, '', true, true, false, false, 5001, '', '0', ''),
+ (5224, 5008, 0, 24, 20, 'EMComplianceFeedbackCRITERION8_Feedback_Feedback', 'Feedback', 1, true, false, false, '', true, true, false, false, 0, '', '', ''),
+ (5225, 5009, 0, 25, 4, 'ParentSurfaceItemId', 'Pack', 1, true, false, false, '', false, true, true, false, 0, '', '', ''),
+ (5226, 5009, 0, 26, 6, 'EMComplianceFeedbackCRITERION9_Feedback_Number', 'Question', 1, true, false, false, '', true, true, false, false, 5001, '', '0', ''),
+ (5227, 5009, 0, 27, 20, 'EMComplianceFeedbackCRITERION9_Feedback_Feedback', 'Feedback', 1, true, false, false, '', true, true, false, false, 0, '', '', ''),
+ (5228, 5010, 0, 28, 4, 'ParentSurfaceItemId', 'Pack', 1, true, false, false, '', false, true, true, false, 0, '', '', ''),
+ (5229, 5010, 0, 29, 6, 'EMComplianceFeedbackCRITERION10_Feedback_Number', 'Question', 1, true, false, false, '', true, true, false, false, 5001, '', '0', ''),
+ (5230, 5010, 0, 30, 20, 'EMComplianceFeedbackCRITERION10_Feedback_Feedback', 'Feedback', 1, true, false, false, '', true, true, false, false, 0, '', '', ''),
+ (5231, 5011, 0, 31, 4, 'ParentSurfaceItemId', 'Pack', 1, true, false, false, '', false, true, true, false, 0, '', '', ''),
+ (5232, 5011, 0, 32, 6, 'EMComplianceFeedbackCRITERION11_Feedback_Number', 'Question', 1, true, false, false, '', true, true, false, false, 5001, '', '0', ''),
+ (5233, 5011, 0, 33, 20, 'EMComplianceFeedbackCRITERION11_Feedback_Feedback', 'Feedback', 1, true, false, false, '', true, true, false, false, 0, '', '', ''),
+ (5234, 5012, 0, 34, 4, 'ParentSurfaceItemId', 'Pack', 1, true, false, false, '', false, true, true, false, 0, '', '', ''),
+ (5235, 5012, 0, 35, 6, 'EMEvidenceRequirementsCRITERION3_Evidence_Number', 'Question', 1, true, false, false, '', true, true, false, false, 5001, '', '0', ''),
+ (5236, 5012, 0, 36, 20, 'EMEvidenceRequirementsCRITERION3_Evidence_Evidence', 'Evidence required', 1, true, false, false, '', true, true, false, false, 0, '', '', ''),
+ (5237, 5013, 0, 37, 4, 'ParentSurfaceItemId', 'Pack', 1, true, false, false, '', false, true, true, false, 0, '', '', ''),
+ (5238, 5013, 0, 38, 6, 'EMEvidenceRequirementsCRITERION5_Evidence_Number', 'Question', 1, true, false, false, '', true, true, false, false, 5001, '', '0', ''),
+ (5239, 5013, 0, 39, 20, 'EMEvidenceRequirementsCRITERION5_Evidence_Evidence', 'Evidence required', 1, true, false, false, '', true, true, false, false, 0, '', '', ''),
+ (5240, 5014, 0, 40, 4, 'ParentSurfaceItemId', 'Pack', 1, true, false, false, '', false, true, true, false, 0, '', '', ''),
+ (5241, 5014, 0, 41, 6, 'EMFleschReadabilityCRITERION6_Readability_Number', 'Question', 1, true, false, false, '', true, true, false, false, 5001, '', '0', ''),
+ (5242, 5014, 0, 42, 5, 'EMFleschReadabilityCRITERION6_Readability_ReadingEase', 'Reading ease score', 1, true, false, false, '', true, true, false, false, 0, '', '', ''),
+ (5243, 5014, 0, 43, 3, 'EMFleschReadabilityCRITERION6_Readability_Comment', 'Comment', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
+ (5244, 5015, 0, 44, 4, 'ParentSurfaceItemId', 'Pack', 1, true, false, false, '', false, true, true, false, 0, '', '', ''),
+ (5245, 5015, 0, 45, 3, 'CRITERION1TECHNICALCRITERIA_CRITERION1TECHNICALCRITERIA_Number', 'Number', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
+ (5246, 5015, 0, 46, 3, 'CRITERION1TECHNICALCRITERIA_CRITERION1TECHNICALCRITERIA_Criterion', 'Criterion', 1, true, false, false, '', false, true, false, false, 0, '', '', '');
+
+-- grid options: the form edits its item in the form; the child rows are edited in the form's
+-- criterion modal (edit type 1)
+INSERT INTO pal_surfaceGridOptions (recId, surfaceId, surfaceGridEditTypeId, pagingCount, defaultSort, allowFilter, allowEdit, allowView, allowClone, allowRemove, addAccessType, editAccessType, viewAccessType, cloneAccessType, removeAccessType) VALUES
+ (5001, 5, 1, 10, '', false, true, true, false, false, 1, 1, 1, 4, 4),
+ (5002, 5001, 1, 10, '', false, true, true, false, false, 1, 1, 1, 4, 4),
+ (5003, 5002, 1, 10, '', false, true, true, false, false, 1, 1, 1, 4, 4),
+ (5004, 5003, 1, 10, '', false, true, true, false, false, 1, 1, 1, 4, 4),
+ (5005, 5004, 1, 10, '', false, true, true, false, false, 1, 1, 1, 4, 4),
+ (5006, 5005, 1, 10, '', false, true, true, false, false, 1, 1, 1, 4, 4),
+ (5007, 5006, 1, 10, '', false, true, true, false, false, 1, 1, 1, 4, 4),
+ (5008, 5007, 1, 10, '', false, true, true, false, false, 1, 1, 1, 4, 4),
+ (5009, 5008, 1, 10, '', false, true, true, false, false, 1, 1, 1, 4, 4),
+ (5010, 5009, 1, 10, '', false, true, true, false, false, 1, 1, 1, 4, 4),
+ (5011, 5010, 1, 10, '', false, true, true, false, false, 1, 1, 1, 4, 4),
+ (5012, 5011, 1, 10, '', false, true, true, false, false, 1, 1, 1, 4, 4),
+ (5013, 5012, 1, 10, '', false, true, true, false, false, 1, 1, 1, 4, 4),
+ (5014, 5013, 1, 10, '', false, true, true, false, false, 1, 1, 1, 4, 4),
+ (5015, 5014, 1, 10, '', false, true, true, false, false, 1, 1, 1, 4, 4),
+ (5016, 5015, 1, 10, '', false, true, true, false, false, 1, 1, 1, 4, 4);
+
+-- items: 5001 a subject (ExaminationAuthoringandModeration, surface 2) whose assessment specialist and
+-- external moderator is Ada Admin (4), its examiner Sam Staff (2) and internal moderator Pat Proxy (3);
+-- 5002 and 5020 its packs 2024-Y-G12-P1-EMOD-Rev1 and -Rev2 with a moderation under way; 5003 a new
+-- pack of it (no code, revision 0, "Awaiting code": the form numbers and names it); 5004 an item of
+-- this surface kept as field data; then
+-- the child rows (criterion feedback of pack 5002) and criterion 1's technical criteria.
+INSERT INTO pal_surfaceItem (recId, surfaceId, createdBy, dateCreated, isActive, isDeleted, isWizardCompleted) VALUES
+ (5001, 2, 4, '2024-07-01', true, false, true),
+ (5002, 3, 4, '2024-07-01', true, false, true),
+ (5003, 3, 4, '2024-07-01', true, false, true),
+ (5004, 5, 4, '2024-07-01', true, false, true),
+ (5020, 3, 4, '2024-07-01', true, false, true),
+ (5005, 5001, 4, '2024-07-01', true, false, true),
+ (5006, 5001, 4, '2024-07-01', true, false, true),
+ (5007, 5004, 4, '2024-07-01', true, false, true),
+ (5008, 5015, 4, '2024-07-01', true, false, true),
+ (5009, 5015, 4, '2024-07-01', true, false, true),
+ (5010, 5015, 4, '2024-07-01', true, false, true),
+ (5011, 5015, 4, '2024-07-01', true, false, true);
+INSERT INTO pal_surfaceFieldData (recId, surfaceId, surfaceItemId, surfaceFieldID, surfaceFieldName, surfaceFieldValueChar, surfaceFieldValueNum, surfaceFieldLookupID, surfaceFieldValueDecimal) VALUES
+ (5001, 5001, 5005, 5201, 'ParentSurfaceItemId', '', 5002, 0, 0),
+ (5002, 5001, 5005, 5202, 'EMComplianceFeedbackCRITERION1_Feedback_Number', '1.2', 0, 0, 0),
+ (5003, 5001, 5005, 5203, 'EMComplianceFeedbackCRITERION1_Feedback_Feedback', 'Question 1.2 gives no mark allocation.', 0, 0, 0),
+ (5004, 5001, 5006, 5201, 'ParentSurfaceItemId', '', 5002, 0, 0),
+ (5005, 5001, 5006, 5202, 'EMComplianceFeedbackCRITERION1_Feedback_Number', '1.10', 0, 0, 0),
+ (5006, 5001, 5006, 5203, 'EMComplianceFeedbackCRITERION1_Feedback_Feedback', 'Question 1.10 repeats question 1.3.', 0, 0, 0),
+ (5007, 5004, 5007, 5210, 'ParentSurfaceItemId', '', 5002, 0, 0),
+ (5008, 5004, 5007, 5211, 'EMComplianceFeedbackCRITERION4_Feedback_Number', '2.1', 0, 5003, 0),
+ (5009, 5004, 5007, 5212, 'EMComplianceFeedbackCRITERION4_Feedback_Feedback', 'The text of question 2.1 is too long.', 0, 0, 0),
+ (5010, 5015, 5008, 5244, 'ParentSurfaceItemId', '', 0, 0, 0),
+ (5011, 5015, 5008, 5245, 'CRITERION1TECHNICALCRITERIA_CRITERION1TECHNICALCRITERIA_Number', '1.1', 0, 0, 0),
+ (5012, 5015, 5008, 5246, 'CRITERION1TECHNICALCRITERIA_CRITERION1TECHNICALCRITERIA_Criterion', 'The paper has a cover page.', 0, 0, 0),
+ (5013, 5015, 5009, 5244, 'ParentSurfaceItemId', '', 0, 0, 0),
+ (5014, 5015, 5009, 5245, 'CRITERION1TECHNICALCRITERIA_CRITERION1TECHNICALCRITERIA_Number', '1.2', 0, 0, 0),
+ (5015, 5015, 5009, 5246, 'CRITERION1TECHNICALCRITERIA_CRITERION1TECHNICALCRITERIA_Criterion', 'Each question shows its mark allocation.', 0, 0, 0),
+ (5016, 5015, 5010, 5244, 'ParentSurfaceItemId', '', 0, 0, 0),
+ (5017, 5015, 5010, 5245, 'CRITERION1TECHNICALCRITERIA_CRITERION1TECHNICALCRITERIA_Number', '1.10', 0, 0, 0),
+ (5018, 5015, 5010, 5246, 'CRITERION1TECHNICALCRITERIA_CRITERION1TECHNICALCRITERIA_Criterion', 'The paper ends with an end-of-paper line.', 0, 0, 0),
+ (5019, 5015, 5011, 5244, 'ParentSurfaceItemId', '', 0, 0, 0),
+ (5020, 5015, 5011, 5245, 'CRITERION1TECHNICALCRITERIA_CRITERION1TECHNICALCRITERIA_Number', '1.3', 0, 0, 0),
+ (5021, 5015, 5011, 5246, 'CRITERION1TECHNICALCRITERIA_CRITERION1TECHNICALCRITERIA_Criterion', 'The instructions are clear.', 0, 0, 0),
+ (5022, 5, 5004, 5003, 'DocumentPackInformation_DocumentPack', '2024-Y-G12-P1-EMOD-Draft', 0, 0, 0),
+ (5023, 5, 5004, 5004, 'DocumentPackInformation_Revision', '', 1, 0, 0),
+ (5024, 5, 5004, 5008, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION1Compliance', '', 0, 3001, 0),
+ (5025, 5, 5004, 5047, 'ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EM12GENERALREMARKS', 'Draft moderation kept as field data.', 0, 0, 0);
+
+-- the packs, published
+INSERT INTO publ_ExaminationDocumentPack (recId, itemID, surfaceId, isActive, ParentSurfaceItemId, DocumentPackInformation_DocumentPack, DocumentPackInformation_Revision,
+    DocumentPackInformation_InternalModerationStatus, DocumentPackInformation_ExternalModerationStatus,
+    ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EM_1b8fcb84, ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EM_ce6f063e,
+    ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALR_5c156d3d) VALUES
+ (5001, 5002, 3, true, 5001, '2024-Y-G12-P1-EMOD-Rev1', 1, 'Completed', 'In progress', 3001, 3003, 'Criteria 1 and 2 moderated.'),
+ (5002, 5003, 3, true, 5001, '', 0, 'Awaiting code', '', 0, 0, ''),
+ (5003, 5020, 3, true, 5001, '2024-Y-G12-P1-EMOD-Rev2', 2, 'Completed', 'In progress', 3001, 3001, '');
+
+-- the subject, published (its table is the ExaminationAuthoringandModeration surface's: written only
+-- where that table is there)
+DO $$
+BEGIN
+    IF to_regclass('publ_examinationauthoringandmoderation') IS NOT NULL THEN
+        INSERT INTO publ_ExaminationAuthoringandModeration (itemID, surfaceId, isActive, SubjectOverview_SubjectInformation_Year,
+            SubjectOverview_SubjectInformation_Type, SubjectOverview_SubjectInformation_Level, SubjectOverview_SubjectInformation_Paper,
+            SubjectOverview_SubjectInformation_SubjectName, SubjectOverview_SubjectInformation_SubjectCode, SubjectOverview_SubjectInformation_Status,
+            SubjectOverview_SubjectResources_Examiner, SubjectOverview_SubjectResources_InternalModerator, SubjectOverview_SubjectResources_ExternalModerator,
+            SubjectOverview_SubjectResources_Reviewer, SubjectOverview_SubjectResources_AssessmentSpecialist)
+        VALUES (5001, 2, true, '2024-01-01', 5011, 5012, 5013, 'External moderation subject', 'EMOD', 1, '2', '3', '4', '', '4');
+    END IF;
+END $$;
+
+SELECT setval('pal_surface_recid_seq', (SELECT max(recId) FROM pal_surface));
+SELECT setval('pal_surfacelookupcategory_recid_seq', (SELECT max(recId) FROM pal_surfaceLookupCategory));
+SELECT setval('pal_surfacelookup_recid_seq', (SELECT max(recId) FROM pal_surfaceLookup));
+SELECT setval('pal_surfacefield_recid_seq', (SELECT max(recId) FROM pal_surfaceField));
+SELECT setval('pal_surfacegridoptions_recid_seq', (SELECT max(recId) FROM pal_surfaceGridOptions));
+SELECT setval('pal_surfaceitem_recid_seq', (SELECT max(recId) FROM pal_surfaceItem));
+SELECT setval('pal_surfacefielddata_recid_seq', (SELECT max(recId) FROM pal_surfaceFieldData));
+SELECT setval('publ_examinationdocumentpack_recid_seq', (SELECT max(recId) FROM publ_ExaminationDocumentPack));
+SELECT surfaceQueryRebuild(recId) FROM pal_surface WHERE recId IN (2, 3, 5) OR recId BETWEEN 5001 AND 5015;
