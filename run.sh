@@ -27,6 +27,8 @@ start_db() {
   for f in "$ROOT"/db/schema*.sql "$ROOT"/db/seed*.sql; do
     psql -h 127.0.0.1 -p "$DB_PORT" -U postgres -d surfaces -q -v ON_ERROR_STOP=1 -f "$f" >/dev/null || return 1
   done
+  # the grids' query tables, once every seed's field data is in
+  psql -h 127.0.0.1 -p "$DB_PORT" -U postgres -d surfaces -q -c "SELECT surfaceQueryRebuild(recId) FROM pal_surface" >/dev/null
 }
 
 build() {
