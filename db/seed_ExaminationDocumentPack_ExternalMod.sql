@@ -168,7 +168,8 @@ INSERT INTO pal_surfaceGridOptions (recId, surfaceId, surfaceGridEditTypeId, pag
  (5015, 5014, 1, 10, '', false, true, true, false, false, 1, 1, 1, 4, 4),
  (5016, 5015, 1, 10, '', false, true, true, false, false, 1, 1, 1, 4, 4);
 
--- items: 5001 a subject (ExaminationAuthoringandModeration, surface 2) whose assessment specialist and
+-- items: 5001 a subject (ExaminationAuthoringandModeration, surface 2; its subject the
+-- SubjectManagement item 1001, as the subjects of db/seed_ExaminationAuthoringandModeration.sql) whose assessment specialist and
 -- external moderator is Ada Admin (4), its examiner Sam Staff (2) and internal moderator Pat Proxy (3);
 -- 5002 and 5020 its packs 2024-Y-G12-P1-EMOD-Rev1 and -Rev2 with a moderation under way; 5003 a new
 -- pack of it (no code, revision 0, "Awaiting code": the form numbers and names it); 5004 an item of
@@ -228,12 +229,13 @@ INSERT INTO publ_ExaminationDocumentPack (recId, itemID, surfaceId, isActive, Pa
 DO $$
 BEGIN
     IF to_regclass('publ_examinationauthoringandmoderation') IS NOT NULL THEN
-        INSERT INTO publ_ExaminationAuthoringandModeration (itemID, surfaceId, isActive, SubjectOverview_SubjectInformation_Year,
+        INSERT INTO publ_ExaminationAuthoringandModeration (recId, itemID, surfaceId, isActive, SubjectOverview_SubjectInformation_Year,
             SubjectOverview_SubjectInformation_Type, SubjectOverview_SubjectInformation_Level, SubjectOverview_SubjectInformation_Paper,
             SubjectOverview_SubjectInformation_SubjectName, SubjectOverview_SubjectInformation_SubjectCode, SubjectOverview_SubjectInformation_Status,
             SubjectOverview_SubjectResources_Examiner, SubjectOverview_SubjectResources_InternalModerator, SubjectOverview_SubjectResources_ExternalModerator,
             SubjectOverview_SubjectResources_Reviewer, SubjectOverview_SubjectResources_AssessmentSpecialist)
-        VALUES (5001, 2, true, '2024-01-01', 5011, 5012, 5013, 'External moderation subject', 'EMOD', 1, '2', '3', '4', '', '4');
+        VALUES (5001, 5001, 2, true, '2024-01-01', 5011, 5012, 5013, '1001', 'EMOD', 1, '2', '3', '4', '', '4');
+        PERFORM setval('publ_examinationauthoringandmoderation_recid_seq', (SELECT max(recId) FROM publ_ExaminationAuthoringandModeration));
     END IF;
 END $$;
 

@@ -252,14 +252,43 @@ public class ExaminationDocumentPack_ExternalModTests
     }
 
     [Fact]
-    public void The_links_move_between_the_packs_documents_and_moderation_forms()
+    public void The_links_move_between_the_packs_documents_and_moderation_forms_and_back_to_the_subject()
     {
-        foreach (var link in new[] { new[] { "lnkExamDocuments", "ExaminationDocumentPack_ExamDocs" }, new[] { "lnkInternalModeration", "ExaminationDocumentPack_InternalMod" }, new[] { "lnkExternalModeration", "ExaminationDocumentPack_ExternalMod" } })
+        foreach (var link in new[] { new[] { "lnkExamDocuments", "ExaminationDocumentPack_ExamDocs" }, new[] { "lnkInternalModeration", "ExaminationDocumentPack_InternalMod" }, new[] { "lnkExternalModeration", "ExaminationDocumentPack_ExternalMod" }, new[] { "lnkBack", "ExaminationAuthoringandModeration" } })
         {
             var site = new Site();
             var form = Open(site, "Ada", Pack);
             var moved = site.PostBack(form.TargetOf(link[0]));
             Assert.Equal(link[1], moved.Node("//input[@name='hostSurface']").GetAttributeValue("value", ""));
         }
+    }
+
+    [Fact]
+    public void A_note_saved_on_the_form_is_listed_with_the_pack()
+    {
+        var site = new Site();
+        var form = Open(site, "Ada", Pack);
+        string note = Db.Unique("Moderator visit booked ");
+
+        var saved = site.Click(form.NameOf("btnSaveNote"), new Dictionary<string, string> { { form.NameOf("radNewNote"), note } });
+
+        Assert.Contains(note, saved.ById("ExternalModeration_EMMODERATIONSUMMARY_ModerationNotesfNotes").InnerText);
+        Assert.Equal(Pack, Convert.ToInt32(Db.Scalar("SELECT entityId FROM pal_note WHERE caption = @p0 AND moduleId = 10 AND typeId = 1", note)));
+    }
+
+    [Fact]
+    public void Design_mode_shows_the_field_tools_and_opens_a_fields_editor()
+    {
+        var site = new Site();
+        var form = Open(site, "Ada", Pack);
+        string field = PartA + "EMCRITERION1Compliance";
+        Assert.False(form.Has("lnkInEd" + field));
+
+        var design = site.PostBack(form.NameOf("chkToggleLayout"), new Dictionary<string, string> { { form.NameOf("chkToggleLayout"), "on" } });
+        Assert.True(design.Has("lnkInEd" + field));
+        Assert.True(design.Has("btnNewField"));
+
+        var editor = site.PostBack(design.TargetOf("lnkInEd" + field));
+        Assert.Equal(field, Value(editor, "txtFieldName"));
     }
 }

@@ -70,12 +70,21 @@ public class ExaminationDocumentPack_InternalModTests
         string link = WebUtility.HtmlDecode(site.Page.Node("//a[@id='lnkChildInternalMod']").GetAttributeValue("href", ""));
         int packItem = int.Parse(link.Substring(link.IndexOf("i=") + 2).Split('&')[0]);
 
-        var form = site.Get(link);
+        try
+        {
+            var form = site.Get(link);
 
-        Assert.Equal("ExaminationDocumentPack_InternalMod", form.Node("//input[@name='hostSurface']").GetAttributeValue("value", ""));
-        Assert.Contains("Part A: moderation of the question paper", form.Text);
-        // the form saved its item under the pack at once
-        Assert.True(Count("SELECT count(*) FROM publ_ExaminationDocumentPack WHERE surfaceId = 6 AND ParentSurfaceItemId = @p0", packItem) > 0);
+            Assert.Equal("ExaminationDocumentPack_InternalMod", form.Node("//input[@name='hostSurface']").GetAttributeValue("value", ""));
+            Assert.Contains("Part A: moderation of the question paper", form.Text);
+            // the form saved its item under the pack at once
+            Assert.True(Count("SELECT count(*) FROM publ_ExaminationDocumentPack WHERE surfaceId = 6 AND ParentSurfaceItemId = @p0", packItem) > 0);
+        }
+        finally
+        {
+            // the row (under a pack, not a paper, so without a pack code) is not left in the packs' grid
+            Db.Scalar("DELETE FROM pal_surfaceItem WHERE recId IN (SELECT itemID FROM publ_ExaminationDocumentPack WHERE surfaceId = 6 AND ParentSurfaceItemId = @p0)", packItem);
+            Db.Scalar("DELETE FROM publ_ExaminationDocumentPack WHERE surfaceId = 6 AND ParentSurfaceItemId = @p0", packItem);
+        }
     }
 
     [Fact]

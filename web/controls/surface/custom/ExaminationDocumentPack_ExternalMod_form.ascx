@@ -26,7 +26,7 @@
             <asp:LinkButton ID="lnkSave" runat="server" Text="Save" OnClick="btnSave_Click" CausesValidation="false" />
             <asp:LinkButton ID="lnkRefresh" runat="server" Text="Refresh" OnClick="lnkRefresh_Click" CausesValidation="false" />
             <asp:LinkButton ID="lnkGridView" runat="server" Text="Grid" OnClick="lnkGridView_Click" CausesValidation="false" />
-            <asp:LinkButton ID="lnkBack" runat="server" Text="Back" OnClick="btnClose_Click" CausesValidation="false" />
+            <asp:LinkButton ID="lnkBack" runat="server" Text="Back" OnClick="btnCancel_Click" CausesValidation="false" />
             <asp:LinkButton ID="btnBulkUpdate" runat="server" Text="Bulk update" OnClick="btnBulkUpdate_Click" CausesValidation="false" Visible="false" />
         </p>
         <p>
@@ -671,7 +671,6 @@
                 <asp:LinkButton ID="btnSaveDraft" runat="server" Text="Save draft" OnClick="btnSave_Click" />
             </div>
             <asp:Button ID="btnCancel" runat="server" Text="Cancel" OnClick="btnCancel_Click" CausesValidation="false" />
-            <asp:Button ID="btnClose" runat="server" Text="Close" OnClick="btnClose_Click" CausesValidation="false" />
         </asp:Panel>
         <asp:Panel ID="pnlFormButtonsSingleItem" runat="server" Visible="false">
             <asp:Button ID="btnSaveSingle" runat="server" Text="Save" OnClick="btnSave_Click" />
