@@ -364,11 +364,11 @@ public class ExaminationDocumentPackTests
         var site = new Site();
         site.SignIn("Ada");
         var form = site.PostBack(EdpGrid.Find(site, "2024-Y-G12-P1-MATH-Rev1").RowTarget("2024-Y-G12-P1-MATH-Rev1", "lnkEdit"));
-        string href = WebUtility.HtmlDecode(form.ById("lnkChildExamDocs").GetAttributeValue("href", ""));
-        Assert.Equal(Canvas + "?i=3001&c=0&v=0&s=4", href);
-        var child = site.Get(href);
+        var child = site.PostBack(form.TargetOf("lnkChildExamDocs"));
         Assert.EndsWith("?mode=form", child.Url.PathAndQuery);
         Assert.Equal("ExaminationDocumentPack_ExamDocs", child.Node("//input[@name='hostSurface']").GetAttributeValue("value", ""));
+        // the same pack, not a new one
+        Assert.Equal("2024-Y-G12-P1-MATH-Rev1", child.ById("DocumentPackInformation_DocumentPack").GetAttributeValue("value", ""));
     }
 }
 

@@ -27,9 +27,8 @@ public class ExaminationDocumentPack_ExamDocsTests
         var row = grid.Doc.DocumentNode.SelectSingleNode("//tr[.//a[contains(@id,'lnkEdit')] and contains(., '2024-')]")
             ?? grid.Node("//tr[.//a[contains(@id,'lnkEdit')]]");
         site.PostBack(grid.EventTargetOf(row.XPath + "//a[contains(@id,'lnkEdit')]"));
-        string link = WebUtility.HtmlDecode(site.Page.Node("//a[@id='lnkChildExamDocs']").GetAttributeValue("href", ""));
-        packItemId = int.Parse(link.Substring(link.IndexOf("i=") + 2).Split('&')[0]);
-        return site.Get(link);
+        packItemId = Convert.ToInt32(Db.Scalar("SELECT itemID FROM publ_ExaminationDocumentPack WHERE DocumentPackInformation_DocumentPack = @p0 AND surfaceId = 3", site.Page.ById("DocumentPackInformation_DocumentPack").GetAttributeValue("value", "")));
+        return site.PostBack(site.Page.TargetOf("lnkChildExamDocs"));
     }
 
     /// <summary>
@@ -55,10 +54,9 @@ public class ExaminationDocumentPack_ExamDocsTests
         Assert.Equal("ExaminationDocumentPack_ExamDocs", form.Node("//input[@name='hostSurface']").GetAttributeValue("value", ""));
         Assert.Contains("Document pack information", form.Text);
         Assert.True(form.Has("pnlSurfaceGrid_4_ExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid"));
-        // the form saved its item under the pack at once (the exam documents record of the pack)
-        int item = Convert.ToInt32(Db.Scalar("SELECT max(itemID) FROM publ_ExaminationDocumentPack WHERE surfaceId = 4 AND ParentSurfaceItemId = @p0", packItemId));
-        Assert.True(item > 0);
-        Assert.Equal(1L, Convert.ToInt64(Db.Scalar("SELECT count(*) FROM pal_surfaceItem WHERE recId = @p0 AND surfaceId = 4", item)));
+        // the pack itself, with its code, and no new record under it
+        Assert.Equal(Db.Scalar("SELECT DocumentPackInformation_DocumentPack FROM publ_ExaminationDocumentPack WHERE itemID = @p0", packItemId), form.ById("DocumentPackInformation_DocumentPack").GetAttributeValue("value", ""));
+        Assert.Equal(0L, Convert.ToInt64(Db.Scalar("SELECT count(*) FROM publ_ExaminationDocumentPack WHERE ParentSurfaceItemId = @p0", packItemId)));
     }
 
     [Fact]

@@ -30,8 +30,7 @@ public class ExaminationDocumentPack_ExternalModTests
         site.SignIn(user);
         var view = site.Get(Canvas + "?i=" + pack);
         var packForm = site.PostBack(view.TargetOf("btnEdit"));
-        string link = WebUtility.HtmlDecode(packForm.Node("//a[@id='lnkChildExternalMod']").GetAttributeValue("href", ""));
-        var form = site.Get(link);
+        var form = site.PostBack(packForm.TargetOf("lnkChildExternalMod"));
         Assert.Equal("ExaminationDocumentPack_ExternalMod", form.Node("//input[@name='hostSurface']").GetAttributeValue("value", ""));
         return form;
     }
@@ -232,8 +231,8 @@ public class ExaminationDocumentPack_ExternalModTests
         {
             var site = new Site();
             var form = Open(site, "Ada", PackToComplete);
-            // opened as a new item, the form saves it at once as an item of surface 5
-            int item = Convert.ToInt32(Db.Scalar("SELECT max(recId) FROM pal_surfaceItem WHERE surfaceId = 5"));
+            // the values are kept as field data of the pack's item
+            int item = PackToComplete;
             string rating = form.NameOf(PartA + "EMCRITERION4Compliance_0");
 
             var saved = site.Click(form.NameOf(PartA + "EMCRITERION4ProgressSave"), new Dictionary<string, string> { { rating, Partially } });

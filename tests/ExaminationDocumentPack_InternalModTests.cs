@@ -66,25 +66,15 @@ public class ExaminationDocumentPack_InternalModTests
         var site = new Site();
         site.SignIn("Ada");
         var grid = site.Get(Canvas);
-        site.PostBack(grid.EventTargetOf("//tr[.//a[contains(@id,'lnkEdit')]]//a[contains(@id,'lnkEdit')]"));
-        string link = WebUtility.HtmlDecode(site.Page.Node("//a[@id='lnkChildInternalMod']").GetAttributeValue("href", ""));
-        int packItem = int.Parse(link.Substring(link.IndexOf("i=") + 2).Split('&')[0]);
+        var packForm = site.PostBack(grid.EventTargetOf("//tr[.//a[contains(@id,'lnkEdit')]]//a[contains(@id,'lnkEdit')]"));
+        string revision = packForm.ById("DocumentPackInformation_Revision").GetAttributeValue("value", "");
 
-        try
-        {
-            var form = site.Get(link);
+        var form = site.PostBack(packForm.TargetOf("lnkChildInternalMod"));
 
-            Assert.Equal("ExaminationDocumentPack_InternalMod", form.Node("//input[@name='hostSurface']").GetAttributeValue("value", ""));
-            Assert.Contains("Part A: moderation of the question paper", form.Text);
-            // the form saved its item under the pack at once
-            Assert.True(Count("SELECT count(*) FROM publ_ExaminationDocumentPack WHERE surfaceId = 6 AND ParentSurfaceItemId = @p0", packItem) > 0);
-        }
-        finally
-        {
-            // the row (under a pack, not a paper, so without a pack code) is not left in the packs' grid
-            Db.Scalar("DELETE FROM pal_surfaceItem WHERE recId IN (SELECT itemID FROM publ_ExaminationDocumentPack WHERE surfaceId = 6 AND ParentSurfaceItemId = @p0)", packItem);
-            Db.Scalar("DELETE FROM publ_ExaminationDocumentPack WHERE surfaceId = 6 AND ParentSurfaceItemId = @p0", packItem);
-        }
+        Assert.Equal("ExaminationDocumentPack_InternalMod", form.Node("//input[@name='hostSurface']").GetAttributeValue("value", ""));
+        Assert.Contains("Part A: moderation of the question paper", form.Text);
+        // the same pack, not a new record under it
+        Assert.Equal(revision, form.ById("DocumentPackInformation_Revision").GetAttributeValue("value", ""));
     }
 
     [Fact]

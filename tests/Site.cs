@@ -35,7 +35,7 @@ public class Site
 
     public SitePage Get(string path)
     {
-        return Read(client.GetAsync(BaseUrl + path).Result);
+        return Read(client.GetAsync(path.StartsWith("http") ? path : BaseUrl + path).Result);
     }
 
     /// <summary>

@@ -477,41 +477,6 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
     #region Pack documents and moderation
 
     /// <summary>
-    /// The form records the external moderation of a pack under the pack's subject: published, on the
-    /// pack's own row (publ_ExaminationDocumentPack, by the pack's item); as field data (unpublished),
-    /// on an item of this surface (field data belongs to an item of its own surface). Opened as a new
-    /// child item of a pack (the pack's child link: ?i=pack&amp;c=0&amp;v=0&amp;s=5 hands a new item of
-    /// this surface whose parent is the pack), the parcel's parent becomes the pack's subject item and,
-    /// published, its item the pack's item.
-    /// </summary>
-    protected override void OnInit(EventArgs e)
-    {
-        base.OnInit(e);
-
-        if (IsPostBack || !utils.verifySession("SurfaceControlParcel"))
-            return;
-
-        oSurfaceControlParcel parcel = Session["SurfaceControlParcel"] as oSurfaceControlParcel;
-        if (parcel == null || parcel.SurfaceAppItem == null || parcel.SurfaceAppItem.recId > 0 || parcel.ParentSurfaceItemId <= 0)
-            return;
-
-        foreach (oExaminationDocumentPack pack in xData.GetTypedByCriteriaSpecific("recId", typeof(oExaminationDocumentPack), "itemID", parcel.ParentSurfaceItemId.ToString(), "", "publ_", false))
-        {
-            foreach (oSurfaceItem packItem in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", pack.itemID.ToString(), "", "pal_", false))
-            {
-                if (parcel.SurfaceApp != null && parcel.SurfaceApp.isPublished)
-                    parcel.SurfaceAppItem = packItem;
-                parcel.ParentSurfaceItemId = pack.ParentSurfaceItemId;
-                parcel.ParentSurfaceId = 0;
-                foreach (oSurfaceItem subjectItem in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", pack.ParentSurfaceItemId.ToString(), "", "pal_", false))
-                    parcel.ParentSurfaceId = subjectItem.surfaceId;
-                break;
-            }
-            break;
-        }
-    }
-
-    /// <summary>
     /// The surface a pack's document or moderation link (path "_ExamDocs", "_ExternalMod",
     /// "_InternalMod") leads to: the one named after the item's own surface (the pack) plus the path;
     /// this form's surface when there is none.

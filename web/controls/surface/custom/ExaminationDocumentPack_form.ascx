@@ -61,9 +61,9 @@
   </ul>
   <div class="tab-pane" id="tabExaminationDocuments">
   <span id="fExaminationDocumentsHidden3002" runat="server" class="noShow"></span>
-  <p class="child-links">Open the pack's <a id="lnkChildExamDocs" href="/pages/examinationdocumentpack?i=<%= SurfaceAppItemId %>&amp;c=0&amp;v=0&amp;s=4">exam documents</a>,
-     <a id="lnkChildInternalMod" href="/pages/examinationdocumentpack?i=<%= SurfaceAppItemId %>&amp;c=0&amp;v=0&amp;s=6">internal moderation</a>,
-     <a id="lnkChildExternalMod" href="/pages/examinationdocumentpack?i=<%= SurfaceAppItemId %>&amp;c=0&amp;v=0&amp;s=5">external moderation</a></p>
+  <p class="child-links">Open the pack's <asp:LinkButton ID="lnkChildExamDocs" runat="server" Text="exam documents" CommandArgument="_ExamDocs" OnClick="lnkChildForm_Click" CausesValidation="false" />,
+     <asp:LinkButton ID="lnkChildInternalMod" runat="server" Text="internal moderation" CommandArgument="_InternalMod" OnClick="lnkChildForm_Click" CausesValidation="false" />,
+     <asp:LinkButton ID="lnkChildExternalMod" runat="server" Text="external moderation" CommandArgument="_ExternalMod" OnClick="lnkChildForm_Click" CausesValidation="false" /></p>
   <div id="divfExaminationWorkbench_ExaminationDocuments" runat="server" class="surface-group">
     <h4>Examination Documents</h4> <asp:LinkButton ID="lnkInEdExaminationWorkbench_ExaminationDocuments" runat="server" Text="edit" OnClick="lnkEditField_Click" CausesValidation="false" /> <asp:LinkButton ID="lnkInDelExaminationWorkbench_ExaminationDocuments" runat="server" Text="remove" OnClick="lnkRemoveField_Click" CausesValidation="false" /> <asp:LinkButton ID="lnkInAdExaminationWorkbench_ExaminationDocuments" runat="server" Text="add field" OnClick="btnNewGroupField_Click" CausesValidation="false" /> <a id="lnkInMoveExaminationWorkbench_ExaminationDocuments" runat="server" href="#">move</a>
     <asp:UpdatePanel ID="upExaminationWorkbench_ExaminationDocuments" runat="server" UpdateMode="Conditional"><ContentTemplate>

@@ -18,6 +18,42 @@ using framework_library;
 public partial class controls_surface_custom_ExaminationDocumentPack_form : ISurfaceBase
 {
     /// <summary>
+    /// Opens the pack in its documents or moderation form (CommandArgument "_ExamDocs",
+    /// "_InternalMod", "_ExternalMod"), as those forms move between each other: the pack's item under
+    /// its paper, shown by the surface named after the pack's plus the suffix.
+    /// </summary>
+    protected void lnkChildForm_Click(object sender, EventArgs e)
+    {
+        try
+        {
+            if (SurfaceAppItem != null && SurfaceAppItem.recId > 0)
+            {
+                foreach (oSurface docApp in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "name", SurfaceApp.name + ((LinkButton)sender).CommandArgument, "", "pal_", false))
+                {
+                    oSurfaceControlParcel parcel = new oSurfaceControlParcel();
+                    parcel.SurfaceApp = docApp;
+                    parcel.SurfaceAppItem = SurfaceAppItem;
+                    // the pack's parent (its paper) is kept on the pack's row
+                    foreach (oExaminationDocumentPack pack in xData.GetTypedByCriteriaSpecific("recId", typeof(oExaminationDocumentPack), "itemID", SurfaceAppItem.recId.ToString(), "", "publ_", false))
+                        foreach (oSurfaceItem paper in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", pack.ParentSurfaceItemId.ToString(), "", "pal_", false))
+                        {
+                            parcel.ParentSurfaceId = paper.surfaceId;
+                            parcel.ParentSurfaceItemId = paper.recId;
+                            parcel.IsChildSurface = true;
+                        }
+                    Session["SurfaceControlParcel"] = parcel;
+                    Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0] + "?mode=form", false);
+                }
+            }
+        }
+        catch (Exception ex)
+        {
+            exception.HandleException("surface:", MethodBase.GetCurrentMethod().Name, ex, Session["user"], true);
+            Response.Redirect("/error", false);
+        }
+    }
+
+    /// <summary>
     /// Opens a child grid's row item the way its own surface's grid options say: a form (1) loads the
     /// child surface's form into the child placeholder (PersistChildEdit), a row (2) switches that row
     /// and a whole grid (3) switches the grid. editMode false fills the row without entering edit mode.
