@@ -747,7 +747,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 ActiveTabPanel = string.Empty;
                 SurfaceApp.isWizzard = false; // stop the process cascade
                 oSurfaceControlParcel p = new oSurfaceControlParcel();
-                p.SurfaceApp = DocAppSurface(osi, path);
+                p.SurfaceApp = this.SurfaceApp;
                 p.SurfaceAppItem = osi;
                 p.ParentSurfaceId = ParentSurfaceId;
                 p.ParentSurfaceItemId = base.ParentSurfaceItemId;

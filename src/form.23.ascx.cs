@@ -711,7 +711,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
                 // Store new objects for Doc form
                 oSurfaceControlParcel parcel = new oSurfaceControlParcel();
-                parcel.SurfaceApp = DocAppSurface(surfaceItem, path);
+                parcel.SurfaceApp = SurfaceApp;
                 parcel.SurfaceAppItem = surfaceItem;
                 parcel.ParentSurfaceId = ParentSurfaceId;
                 parcel.ParentSurfaceItemId = ParentSurfaceItemId;

@@ -178,7 +178,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                 oSurfaceControlParcel scp = new oSurfaceControlParcel();
 
-                scp.SurfaceApp = DocAppSurface(i, path);
+                scp.SurfaceApp = this.SurfaceApp;
                 scp.SurfaceAppItem = i;
                 scp.ParentSurfaceId = this.ParentSurfaceId;
                 scp.ParentSurfaceItemId = base.ParentSurfaceItemId;

@@ -44,14 +44,22 @@ public partial class pages_surface : Page
         string kind = Request.QueryString["mode"] == "form" || Request.QueryString["mode"] == "view" ? Request.QueryString["mode"] : "grid";
 
         // a form or view shows the parcel's surface (a child surface's form is reached on its
-        // parent's canvas); on a postback the surface shown before is kept
+        // parent's canvas), or the form of that surface that Session["childAppName"] names (the
+        // surface's name and a suffix, e.g. a pack's "_ExamDocs" form); on a postback the control
+        // shown before is kept
         string surfaceName = surface.name;
         if (kind != "grid")
         {
             if (IsPostBack && !string.IsNullOrEmpty(Request.Form["hostSurface"]))
                 surfaceName = Request.Form["hostSurface"];
             else if (utils.verifySession("SurfaceControlParcel") && ((oSurfaceControlParcel)Session["SurfaceControlParcel"]).SurfaceApp != null)
+            {
                 surfaceName = ((oSurfaceControlParcel)Session["SurfaceControlParcel"]).SurfaceApp.name;
+                string childAppName = utils.verifySession("childAppName") ? Session["childAppName"].ToString() : string.Empty;
+                if (childAppName.StartsWith(surfaceName + "_") && System.IO.File.Exists(Server.MapPath(customPath + childAppName + "_" + kind + ".ascx")))
+                    surfaceName = childAppName;
+                utils.disposeSession("childAppName");
+            }
         }
         ClientScript.RegisterHiddenField("hostSurface", surfaceName);
 

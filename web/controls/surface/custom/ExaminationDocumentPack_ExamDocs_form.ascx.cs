@@ -16,9 +16,8 @@ using framework_library;
 /// <summary>
 /// The members of the exam documents form that the code calls and no piece of the class in src/
 /// holds: the attachments and notes lists of the form's file and note fields, the inline edit of a
-/// child grid's row, the file-type icon of a listed file, the surface a pack's document or
-/// moderation link leads to and the application instance the page class of a compiled control
-/// offers.
+/// child grid's row, the file-type icon of a listed file and the application instance the page
+/// class of a compiled control offers.
 /// </summary>
 public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_form : ISurfaceBase
 {
@@ -178,18 +177,5 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
             return ResolveUrl("~/images/filetypes/" + extension + ".png");
 
         return ResolveUrl("~/images/filetypes/file.png");
-    }
-
-    /// <summary>
-    /// The surface a pack's document or moderation link (path "_ExamDocs", "_ExternalMod",
-    /// "_InternalMod") leads to: the one named after the item's own surface (the pack) plus the path;
-    /// this form's surface when there is none.
-    /// </summary>
-    private oSurface DocAppSurface(oSurfaceItem item, string path)
-    {
-        foreach (oSurface itemSurface in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "recId", item.surfaceId.ToString(), "", "pal_", false))
-            foreach (oSurface docApp in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "name", itemSurface.name + path, "", "pal_", false))
-                return docApp;
-        return SurfaceApp;
     }
 }

@@ -16,8 +16,8 @@ using framework_library;
 /// <summary>
 /// Members of the external moderation form that the class calls and no piece of it holds: the save
 /// behind the criterion progress saves (saver, navigateChange, formIsValid), the add and edit of the
-/// criteria's child rows (excgrdAddNew..., excgrdEdit...), the child row edit, the attachment and note
-/// lists of the item's fields, and the surface a pack's document or moderation link leads to.
+/// criteria's child rows (excgrdAddNew..., excgrdEdit...), the child row edit and the attachment and
+/// note lists of the item's fields.
 /// </summary>
 public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod_form : ISurfaceBase
 {
@@ -470,23 +470,6 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
             exception.HandleException("Notes:", MethodBase.GetCurrentMethod().Name, ex, Session["user"]);
             Response.Redirect("/error", false);
         }
-    }
-
-    #endregion
-
-    #region Pack documents and moderation
-
-    /// <summary>
-    /// The surface a pack's document or moderation link (path "_ExamDocs", "_ExternalMod",
-    /// "_InternalMod") leads to: the one named after the item's own surface (the pack) plus the path;
-    /// this form's surface when there is none.
-    /// </summary>
-    private oSurface DocAppSurface(oSurfaceItem item, string path)
-    {
-        foreach (oSurface itemSurface in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "recId", item.surfaceId.ToString(), "", "pal_", false))
-            foreach (oSurface docApp in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "name", itemSurface.name + path, "", "pal_", false))
-                return docApp;
-        return SurfaceApp;
     }
 
     #endregion

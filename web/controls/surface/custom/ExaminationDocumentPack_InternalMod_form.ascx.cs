@@ -228,17 +228,4 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
     }
 
     #endregion
-
-    /// <summary>
-    /// The surface a pack's document or moderation link (path "_ExamDocs", "_ExternalMod",
-    /// "_InternalMod") leads to: the one named after the item's own surface (the pack) plus the path;
-    /// this form's surface when there is none.
-    /// </summary>
-    private oSurface DocAppSurface(oSurfaceItem item, string path)
-    {
-        foreach (oSurface itemSurface in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "recId", item.surfaceId.ToString(), "", "pal_", false))
-            foreach (oSurface docApp in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "name", itemSurface.name + path, "", "pal_", false))
-                return docApp;
-        return SurfaceApp;
-    }
 }

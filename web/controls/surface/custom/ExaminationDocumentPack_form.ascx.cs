@@ -19,8 +19,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
 {
     /// <summary>
     /// Opens the pack in its documents or moderation form (CommandArgument "_ExamDocs",
-    /// "_InternalMod", "_ExternalMod"), as those forms move between each other: the pack's item under
-    /// its paper, shown by the surface named after the pack's plus the suffix.
+    /// "_InternalMod", "_ExternalMod"), as those forms move between each other: the pack's own surface
+    /// and item under its paper, shown by the form that Session["childAppName"] names (the surface's
+    /// name plus the suffix).
     /// </summary>
     protected void lnkChildForm_Click(object sender, EventArgs e)
     {
@@ -28,22 +29,20 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
         {
             if (SurfaceAppItem != null && SurfaceAppItem.recId > 0)
             {
-                foreach (oSurface docApp in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "name", SurfaceApp.name + ((LinkButton)sender).CommandArgument, "", "pal_", false))
-                {
-                    oSurfaceControlParcel parcel = new oSurfaceControlParcel();
-                    parcel.SurfaceApp = docApp;
-                    parcel.SurfaceAppItem = SurfaceAppItem;
-                    // the pack's parent (its paper) is kept on the pack's row
-                    foreach (oExaminationDocumentPack pack in xData.GetTypedByCriteriaSpecific("recId", typeof(oExaminationDocumentPack), "itemID", SurfaceAppItem.recId.ToString(), "", "publ_", false))
-                        foreach (oSurfaceItem paper in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", pack.ParentSurfaceItemId.ToString(), "", "pal_", false))
-                        {
-                            parcel.ParentSurfaceId = paper.surfaceId;
-                            parcel.ParentSurfaceItemId = paper.recId;
-                            parcel.IsChildSurface = true;
-                        }
-                    Session["SurfaceControlParcel"] = parcel;
-                    Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0] + "?mode=form", false);
-                }
+                oSurfaceControlParcel parcel = new oSurfaceControlParcel();
+                parcel.SurfaceApp = SurfaceApp;
+                parcel.SurfaceAppItem = SurfaceAppItem;
+                // the pack's parent (its paper) is kept on the pack's row
+                foreach (oExaminationDocumentPack pack in xData.GetTypedByCriteriaSpecific("recId", typeof(oExaminationDocumentPack), "itemID", SurfaceAppItem.recId.ToString(), "", "publ_", false))
+                    foreach (oSurfaceItem paper in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", pack.ParentSurfaceItemId.ToString(), "", "pal_", false))
+                    {
+                        parcel.ParentSurfaceId = paper.surfaceId;
+                        parcel.ParentSurfaceItemId = paper.recId;
+                        parcel.IsChildSurface = true;
+                    }
+                Session["SurfaceControlParcel"] = parcel;
+                Session["childAppName"] = SurfaceApp.name + ((LinkButton)sender).CommandArgument;
+                Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0] + "?mode=form", false);
             }
         }
         catch (Exception ex)
