@@ -1,7 +1,8 @@
 -- The published typed table of the ExaminationDocumentPack surface (pal_surface recId 3): one row per
 -- pack item (itemID = pal_surfaceItem.recId), a column per property of oExaminationDocumentPack
 -- (framework/entities). ParentSurfaceItemId links the pack to its ExaminationAuthoringandModeration
--- item; the ExamDocs, ExternalMod and InternalMod child forms save their moderation fields here too.
+-- item; the pack's documents and moderation forms (its ExamDocs, ExternalMod and InternalMod forms)
+-- read and write the same row.
 -- A property name longer than PostgreSQL's 63 characters has the column xData.ColumnName gives it: its
 -- first 54 characters, "_" and the first 8 hex digits of the name's MD5 (the name follows in a comment).
 CREATE TABLE publ_ExaminationDocumentPack (

@@ -16,11 +16,8 @@ SELECT setval('pal_user_recid_seq', 5);
 INSERT INTO pal_surface (recId, name, surface, columnCount) VALUES
  (1, 'SubjectManagement', 'Subject management', 2),
  (2, 'ExaminationAuthoringandModeration', 'Examination authoring and moderation', 2),
- (3, 'ExaminationDocumentPack', 'Examination document pack', 2),
- (4, 'ExaminationDocumentPack_ExamDocs', 'Exam documents', 2),
- (5, 'ExaminationDocumentPack_ExternalMod', 'External moderation', 2),
- (6, 'ExaminationDocumentPack_InternalMod', 'Internal moderation', 2);
-SELECT setval('pal_surface_recid_seq', 6);
+ (3, 'ExaminationDocumentPack', 'Examination document pack', 2);
+SELECT setval('pal_surface_recid_seq', (SELECT max(recId) FROM pal_surface));
 
 INSERT INTO pal_canvas (recId, name, display) VALUES
  (1, 'subjectmanagement', 'Subjects'),

@@ -1,39 +1,22 @@
--- The ExaminationDocumentPack_ExamDocs surface (pal_surface recId 4): the exam documents form of a
--- pack. It is published: its form reads and writes the pack's row in publ_ExaminationDocumentPack
--- (the pack's table, db/schema_ExaminationDocumentPack.sql) by the pack item it shows.
--- Its fields: the pack's code and revision, the documents grid, the pack's files and notes and the
--- "document upload complete" button.
--- The documents themselves are items of surface 3038 (ExaminationDocuments) with fields 42 (document
--- name) and 45 (ParentSurfaceItemId, the pack item): the form's code creates them with these fixed
--- ids (btnAddExamDoc_Click), so this seed holds that surface and those two fields as well.
+-- The documents of a pack, as the pack's exam documents form (ExaminationDocumentPack_ExamDocs_form,
+-- over the pack surface 3 and its item) keeps them: items of surface 3038 (ExaminationDocuments) with
+-- fields 42 (document name) and 45 (ParentSurfaceItemId, the pack's item). The form's code creates
+-- them with these fixed ids (btnAddExamDoc_Click), so this seed holds that surface and those two
+-- fields. The pack's documents grid is the pack surface's field
+-- ExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid (db/seed_ExaminationDocumentPack.sql).
 -- A pack to work on: an authoring and moderation item (4001, examiner Sam Staff, reviewer Pat
--- Proxy) with its pack (item 4002, revision 1) and two documents (items 4003, 4004).
-
-UPDATE pal_surface SET isPublished = true, isWizzard = false, isModal = false, columnCount = 2 WHERE recId = 4;
+-- Proxy) with its pack (item 4002 of surface 3, revision 1) and two documents (items 4003, 4004).
 
 INSERT INTO pal_surface (recId, name, surface, columnCount) VALUES
  (3038, 'ExaminationDocuments', 'Examination documents', 1);
-
--- fields of the form (tab, groups, fields)
-INSERT INTO pal_surfaceField (recId, surfaceId, parentId, sequence, surfaceFieldTypeId, surfaceFieldName, surfaceFieldDisplay, accessLevel, isActive, isGrid, isFilter, isComparable, relationalSurface, relationalValues) VALUES
- (4001, 4, 0,    1, 1,  'ExaminationDocuments', 'Examination documents', 0, true, false, false, false, '', ''),
- (4002, 4, 4001, 2, 2,  'ExaminationWorkbench_DocumentPackInformation', 'Document pack information', 0, true, false, false, false, '', ''),
- (4003, 4, 4002, 3, 3,  'DocumentPackInformation_DocumentPack', 'Document pack', 0, true, true, true, true, '', ''),
- (4004, 4, 4002, 4, 4,  'DocumentPackInformation_Revision', 'Revision', 0, true, true, false, false, '', ''),
- (4005, 4, 4001, 5, 2,  'ExaminationWorkbench_ExaminationDocuments', 'Examination documents', 0, true, false, false, false, '', ''),
- (4006, 4, 4005, 6, 11, 'ExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid', 'Documents', 0, true, false, false, false, 'ExaminationDocuments', ''),
- (4007, 4, 4005, 7, 12, 'ExaminationDocuments_ExaminationDocuments_Files', 'Files', 0, true, false, false, false, '', ''),
- (4008, 4, 4005, 8, 21, 'ExaminationDocuments_ExaminationDocuments_Notes', 'Notes', 0, true, false, false, false, '', ''),
- (4009, 4, 4005, 9, 10, 'ExaminationDocuments_ExaminationDocuments_DocumentUploadComplete', 'Document upload complete', 0, true, false, false, false, '', '');
 
 -- the documents surface (3038): the fields the form's code writes by id
 INSERT INTO pal_surfaceField (recId, surfaceId, parentId, sequence, surfaceFieldTypeId, surfaceFieldName, surfaceFieldDisplay, accessLevel, isActive, isGrid) VALUES
  (42, 3038, 0, 1, 3, 'ExaminationDocuments_ExaminationDocumentDetails_DocumentName', 'Document name', 0, true, true),
  (45, 3038, 0, 2, 4, 'ParentSurfaceItemId', 'Exam pack item', 0, true, false);
 
--- grid options: the form's own (edit in the form) and the documents grid's (remove from staff up)
+-- the documents grid's options (remove from staff up)
 INSERT INTO pal_surfaceGridOptions (recId, surfaceId, surfaceGridEditTypeId, pagingCount, allowEdit, allowView, allowClone, allowRemove, addAccessType, editAccessType, viewAccessType, cloneAccessType, removeAccessType) VALUES
- (4001, 4,    1, 10, true,  true,  false, false, 2, 2, 1, 4, 4),
  (4002, 3038, 1, 10, false, false, false, true,  2, 2, 1, 4, 2);
 
 -- the picklist entries the pack code is built from (type, grade, paper of the exam)
@@ -61,7 +44,7 @@ BEGIN
             SubjectOverview_SubjectInformation_SubjectName, SubjectOverview_SubjectInformation_SubjectCode,
             SubjectOverview_SubjectInformation_Status, SubjectOverview_SubjectResources_Examiner,
             SubjectOverview_SubjectResources_Reviewer)
-        VALUES (4001, 4001, 2, true, '2024-01-01', 4001, 4002, 4003, 'Mathematics (exam documents)', 'MATH', 0, '2', '3');
+        VALUES (4001, 4001, 2, true, '2024-01-01', 4001, 4002, 4003, '1001', 'MATH', 0, '2', '3');
         PERFORM setval('publ_examinationauthoringandmoderation_recid_seq', (SELECT max(recId) FROM publ_ExaminationAuthoringandModeration));
     END IF;
 END $$;
@@ -70,6 +53,9 @@ INSERT INTO publ_ExaminationDocumentPack (recId, itemID, surfaceId, isActive, Pa
  (4001, 4002, 3, true, 4001, '2024-Y-G12-P2-MATH-Rev1', 1);
 
 INSERT INTO pal_surfaceFieldData (recId, surfaceId, surfaceItemId, surfaceFieldID, surfaceFieldName, surfaceFieldValueChar, surfaceFieldValueNum) VALUES
+ (4005, 3,    4002, 3006, 'ParentSurfaceItemId', '', 4001),
+ (4006, 3,    4002, 3007, 'DocumentPackInformation_DocumentPack', '2024-Y-G12-P2-MATH-Rev1', 0),
+ (4007, 3,    4002, 3008, 'DocumentPackInformation_Revision', '', 1),
  (4001, 3038, 4003, 42, 'ExaminationDocuments_ExaminationDocumentDetails_DocumentName', 'Question paper', 0),
  (4002, 3038, 4003, 45, 'ParentSurfaceItemId', '', 4002),
  (4003, 3038, 4004, 42, 'ExaminationDocuments_ExaminationDocumentDetails_DocumentName', 'Marking guideline', 0),
@@ -88,5 +74,4 @@ SELECT setval('pal_surfaceitem_recid_seq', (SELECT max(recId) FROM pal_surfaceIt
 SELECT setval('publ_examinationdocumentpack_recid_seq', (SELECT max(recId) FROM publ_ExaminationDocumentPack));
 SELECT setval('pal_surfacefielddata_recid_seq', (SELECT max(recId) FROM pal_surfaceFieldData));
 SELECT setval('pal_note_recid_seq', (SELECT max(recId) FROM pal_note));
-SELECT surfaceQueryRebuild(4);
 SELECT surfaceQueryRebuild(3038);

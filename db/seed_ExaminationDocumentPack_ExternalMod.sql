@@ -1,16 +1,11 @@
--- The ExaminationDocumentPack_ExternalMod surface (pal_surface 5): the external moderation form of a
--- pack. Generated with the form's markup (web/controls/surface/custom/ExaminationDocumentPack_ExternalMod_form.ascx)
--- from one field list. It is published: the form reads and writes the pack's row of
--- publ_ExaminationDocumentPack (db/schema_ExaminationDocumentPack.sql) through its item, the pack's
--- pal_surfaceItem (its parcel: SurfaceApp this surface, SurfaceAppItem the pack's item,
--- ParentSurfaceItemId the pack's ExaminationAuthoringandModeration item); the field-data path
--- (isPublished false) keeps the values of an item of this surface in pal_surfaceFieldData.
--- The criteria's ratings use the pack's lookups (categories 3001 compliance, 3002 summary of
--- db/seed_ExaminationDocumentPack.sql). A criterion's child rows (compliance feedback, evidence
--- requirements, Flesch readability) are items of the child surfaces 5001-5014, linked to the pack's
--- item through their ParentSurfaceItemId field; surface 5015 holds criterion 1's technical criteria
--- (rows without a parent, shown for every pack) whose numbers criterion 1's feedback offers.
-UPDATE pal_surface SET isPublished = true, isWizzard = false, columnCount = 2 WHERE recId = 5;
+-- A pack's external moderation, as the pack's external moderation form (ExaminationDocumentPack_ExternalMod_form,
+-- over the pack surface 3 and its item: db/seed_ExaminationDocumentPack.sql holds the fields) keeps it:
+-- the ExternalModeration_* columns of the pack's row in publ_ExaminationDocumentPack (its field data on
+-- the field-data path). The criteria's ratings use the pack's lookups (categories 3001 compliance, 3002
+-- summary). A criterion's child rows (compliance feedback, evidence requirements, Flesch readability)
+-- are items of the child surfaces 5001-5014, linked to the pack's item through their
+-- ParentSurfaceItemId field; surface 5015 holds criterion 1's technical criteria (rows without a
+-- parent, shown for every pack) whose numbers criterion 1's feedback offers.
 
 INSERT INTO pal_surface (recId, name, surface, columnCount) VALUES
  (5001, 'EMComplianceFeedbackCRITERION1', 'Compliance feedback: criterion 1', 1),
@@ -44,63 +39,9 @@ INSERT INTO pal_surfaceLookup (recId, categoryId, display, customCode, wantsReas
  (5012, 5002, 'Grade 12', 'G12', false, true),
  (5013, 5002, 'Paper 1', 'P1', false, true);
 
--- The form's fields (the revision is controlled at -1: a new item shows 0, "not numbered yet", and
--- the form numbers it): 1 tab, 2 group, 3 text, 4 whole number, 9 radio list, 10 button, 11 child grid,
--- 20 text area, 21 notes, 29 label (pNums.FieldType); the child surfaces' fields: 4, 3, 5 decimal,
--- 6 pick list, 20.
+-- The child surfaces' fields: 4 whole number, 3 text, 5 decimal, 6 pick list, 20 text area
+-- (pNums.FieldType).
 INSERT INTO pal_surfaceField (recId, surfaceId, parentId, sequence, surfaceFieldTypeId, surfaceFieldName, surfaceFieldDisplay, accessLevel, isActive, isReadOnly, isControlled, controlledValue, required, isCloneable, isHidden, defaultToCurrent, lookupCategory, relationalSurface, relationalFields, relationalValues) VALUES
- (5001, 5, 0, 1, 1, 'ExternalModeration', 'External moderation', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
- (5002, 5, 5001, 2, 2, 'ExternalModeration_DocumentPackInformation', 'Document pack information', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
- (5003, 5, 5002, 3, 3, 'DocumentPackInformation_DocumentPack', 'Document pack', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
- (5004, 5, 5002, 4, 4, 'DocumentPackInformation_Revision', 'Revision', 1, true, false, true, '-1', false, true, false, false, 0, '', '', ''),
- (5005, 5, 5001, 5, 2, 'ExternalModeration_EMGENERALINSTRUCTIONS', 'General instructions', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
- (5006, 5, 5005, 6, 29, 'ExternalModeration_EMGENERALINSTRUCTIONS_ExternalModerationInstructions', 'External moderation instructions', 1, true, false, false, '', false, true, false, false, 0, 'static', '', 'Rate each criterion, record your feedback per question and save your progress; save the moderation when the overall compliance is decided.'),
- (5007, 5, 5001, 7, 2, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER', 'Part A: moderation of the question paper', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
- (5008, 5, 5007, 8, 9, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION1Compliance', 'Criterion 1 compliance', 1, true, false, false, '', false, true, false, false, 3001, '', '', ''),
- (5009, 5, 5007, 9, 11, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION1TECHNICALCRITERIA', 'Criterion 1 technical criteria', 1, true, true, false, '', false, true, false, true, 0, 'EMCRITERION1TECHNICALCRITERIA', '', '0'),
- (5010, 5, 5007, 10, 11, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION1ComplianceFeedback', 'Criterion 1 compliance feedback', 1, true, false, false, '', false, true, false, false, 0, 'EMComplianceFeedbackCRITERION1', '', '0'),
- (5011, 5, 5007, 11, 10, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION1ProgressSave', 'EM - CRITERION 1: Progress Save', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
- (5012, 5, 5007, 12, 9, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION2Compliance', 'Criterion 2 compliance', 1, true, false, false, '', false, true, false, false, 3001, '', '', ''),
- (5013, 5, 5007, 13, 11, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION2ComplianceFeedback', 'Criterion 2 compliance feedback', 1, true, false, false, '', false, true, false, false, 0, 'EMComplianceFeedbackCRITERION2', '', '0'),
- (5014, 5, 5007, 14, 10, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION2ProgressSave', 'EM - CRITERION 2: Progress Save', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
- (5015, 5, 5007, 15, 9, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION3Compliance', 'Criterion 3 compliance', 1, true, false, false, '', false, true, false, false, 3001, '', '', ''),
- (5016, 5, 5007, 16, 11, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION3EvidenceRequirementsTable', 'Criterion 3 evidence requirements', 1, true, false, false, '', false, true, false, false, 0, 'EMEvidenceRequirementsCRITERION3', '', '0'),
- (5017, 5, 5007, 17, 11, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION3ComplianceFeedback', 'Criterion 3 compliance feedback', 1, true, false, false, '', false, true, false, false, 0, 'EMComplianceFeedbackCRITERION3', '', '0'),
- (5018, 5, 5007, 18, 10, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION3ProgressSave', 'EM - CRITERION 3: Progress Save', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
- (5019, 5, 5007, 19, 9, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION4Compliance', 'Criterion 4 compliance', 1, true, false, false, '', false, true, false, false, 3001, '', '', ''),
- (5020, 5, 5007, 20, 11, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION4ComplianceFeedback', 'Criterion 4 compliance feedback', 1, true, false, false, '', false, true, false, false, 0, 'EMComplianceFeedbackCRITERION4', '', '0'),
- (5021, 5, 5007, 21, 10, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION4ProgressSave', 'EM - CRITERION 4: Progress Save', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
- (5022, 5, 5007, 22, 9, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION5Compliance', 'Criterion 5 compliance', 1, true, false, false, '', false, true, false, false, 3001, '', '', ''),
- (5023, 5, 5007, 23, 11, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION5EvidenceRequirementsTable', 'Criterion 5 evidence requirements', 1, true, false, false, '', false, true, false, false, 0, 'EMEvidenceRequirementsCRITERION5', '', '0'),
- (5024, 5, 5007, 24, 11, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION5ComplianceFeedback', 'Criterion 5 compliance feedback', 1, true, false, false, '', false, true, false, false, 0, 'EMComplianceFeedbackCRITERION5', '', '0'),
- (5025, 5, 5007, 25, 10, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION5ProgressSave', 'EM - CRITERION 5: Progress Save', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
- (5026, 5, 5007, 26, 9, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION6Compliance', 'Criterion 6 compliance', 1, true, false, false, '', false, true, false, false, 3001, '', '', ''),
- (5027, 5, 5007, 27, 11, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION6FleschReadabilityTable', 'Criterion 6 Flesch readability', 1, true, false, false, '', false, true, false, false, 0, 'EMFleschReadabilityCRITERION6', '', '0'),
- (5028, 5, 5007, 28, 11, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION6ComplianceFeedback', 'Criterion 6 compliance feedback', 1, true, false, false, '', false, true, false, false, 0, 'EMComplianceFeedbackCRITERION6', '', '0'),
- (5029, 5, 5007, 29, 10, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION6ProgressSave', 'EM - CRITERION 6: Progress Save', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
- (5030, 5, 5007, 30, 9, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION7Compliance', 'Criterion 7 compliance', 1, true, false, false, '', false, true, false, false, 3001, '', '', ''),
- (5031, 5, 5007, 31, 11, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION7ComplianceFeedback', 'Criterion 7 compliance feedback', 1, true, false, false, '', false, true, false, false, 0, 'EMComplianceFeedbackCRITERION7', '', '0'),
- (5032, 5, 5007, 32, 10, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION7ProgressSave', 'EM - CRITERION 7: Progress Save', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
- (5033, 5, 5001, 33, 2, 'ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE', 'Part B: moderation of the marking guideline', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
- (5034, 5, 5033, 34, 9, 'ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION8Compliance', 'Criterion 8 compliance', 1, true, false, false, '', false, true, false, false, 3001, '', '', ''),
- (5035, 5, 5033, 35, 11, 'ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION8ComplianceFeedback', 'Criterion 8 compliance feedback', 1, true, false, false, '', false, true, false, false, 0, 'EMComplianceFeedbackCRITERION8', '', '0'),
- (5036, 5, 5033, 36, 10, 'ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION8ProgressSave', 'EM - CRITERION 8: Progress Save', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
- (5037, 5, 5033, 37, 9, 'ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION9Compliance', 'Criterion 9 compliance', 1, true, false, false, '', false, true, false, false, 3001, '', '', ''),
- (5038, 5, 5033, 38, 11, 'ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION9ComplianceFeedback', 'Criterion 9 compliance feedback', 1, true, false, false, '', false, true, false, false, 0, 'EMComplianceFeedbackCRITERION9', '', '0'),
- (5039, 5, 5033, 39, 10, 'ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION9ProgressSave', 'EM - CRITERION 9: Progress Save', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
- (5040, 5, 5033, 40, 9, 'ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION10Compliance', 'Criterion 10 compliance', 1, true, false, false, '', false, true, false, false, 3001, '', '', ''),
- (5041, 5, 5033, 41, 11, 'ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION10ComplianceFeedback', 'Criterion 10 compliance feedback', 1, true, false, false, '', false, true, false, false, 0, 'EMComplianceFeedbackCRITERION10', '', '0'),
- (5042, 5, 5033, 42, 10, 'ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION10ProgressSave', 'EM - CRITERION 10: Progress Save', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
- (5043, 5, 5001, 43, 2, 'ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS', 'Part C: overall impression and general remarks', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
- (5044, 5, 5043, 44, 9, 'ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EMCRITERION11Compliance', 'Criterion 11 compliance', 1, true, false, false, '', false, true, false, false, 3001, '', '', ''),
- (5045, 5, 5043, 45, 11, 'ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EMCRITERION11ComplianceFeedback', 'Criterion 11 compliance feedback', 1, true, false, false, '', false, true, false, false, 0, 'EMComplianceFeedbackCRITERION11', '', '0'),
- (5046, 5, 5043, 46, 10, 'ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EMCRITERION11ProgressSave', 'EM - CRITERION 11: Progress Save', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
- (5047, 5, 5043, 47, 20, 'ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EM12GENERALREMARKS', 'General remarks', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
- (5048, 5, 5043, 48, 9, 'ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EM12ComplianceSummary', 'Overall compliance', 1, true, false, false, '', true, true, false, false, 3002, '', '', ''),
- (5049, 5, 5043, 49, 20, 'ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EM12ComplianceSummaryReason', 'Reason for the overall compliance', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
- (5050, 5, 5043, 50, 10, 'ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EMCRITERION12SaveModeration', 'Save Moderation', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
- (5051, 5, 5001, 51, 2, 'ExternalModeration_EMMODERATIONSUMMARY', 'Moderation summary', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
- (5052, 5, 5051, 52, 21, 'ExternalModeration_EMMODERATIONSUMMARY_ModerationNotes', 'Moderation notes', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
  (5201, 5001, 0, 1, 4, 'ParentSurfaceItemId', 'Pack', 1, true, false, false, '', false, true, true, false, 0, '', '', ''),
  (5202, 5001, 0, 2, 6, 'EMComplianceFeedbackCRITERION1_Feedback_Number', 'Question', 1, true, false, false, '', true, true, false, false, 5001, '', '5015', ''),
  (5203, 5001, 0, 3, 20, 'EMComplianceFeedbackCRITERION1_Feedback_Feedback', 'Feedback', 1, true, false, false, '', true, true, false, false, 0, '', '', ''),
@@ -148,10 +89,8 @@ INSERT INTO pal_surfaceField (recId, surfaceId, parentId, sequence, surfaceField
  (5245, 5015, 0, 45, 3, 'CRITERION1TECHNICALCRITERIA_CRITERION1TECHNICALCRITERIA_Number', 'Number', 1, true, false, false, '', false, true, false, false, 0, '', '', ''),
  (5246, 5015, 0, 46, 3, 'CRITERION1TECHNICALCRITERIA_CRITERION1TECHNICALCRITERIA_Criterion', 'Criterion', 1, true, false, false, '', false, true, false, false, 0, '', '', '');
 
--- grid options: the form edits its item in the form; the child rows are edited in the form's
--- criterion modal (edit type 1)
+-- grid options: the child rows are edited in the form's criterion modal (edit type 1)
 INSERT INTO pal_surfaceGridOptions (recId, surfaceId, surfaceGridEditTypeId, pagingCount, defaultSort, allowFilter, allowEdit, allowView, allowClone, allowRemove, addAccessType, editAccessType, viewAccessType, cloneAccessType, removeAccessType) VALUES
- (5001, 5, 1, 10, '', false, true, true, false, false, 1, 1, 1, 4, 4),
  (5002, 5001, 1, 10, '', false, true, true, false, false, 1, 1, 1, 4, 4),
  (5003, 5002, 1, 10, '', false, true, true, false, false, 1, 1, 1, 4, 4),
  (5004, 5003, 1, 10, '', false, true, true, false, false, 1, 1, 1, 4, 4),
@@ -172,14 +111,13 @@ INSERT INTO pal_surfaceGridOptions (recId, surfaceId, surfaceGridEditTypeId, pag
 -- SubjectManagement item 1001, as the subjects of db/seed_ExaminationAuthoringandModeration.sql) whose assessment specialist and
 -- external moderator is Ada Admin (4), its examiner Sam Staff (2) and internal moderator Pat Proxy (3);
 -- 5002 and 5020 its packs 2024-Y-G12-P1-EMOD-Rev1 and -Rev2 with a moderation under way; 5003 a new
--- pack of it (no code, revision 0, "Awaiting code": the form numbers and names it); 5004 an item of
--- this surface kept as field data; then
--- the child rows (criterion feedback of pack 5002) and criterion 1's technical criteria.
+-- pack of it (no code, revision 0, "Awaiting code": the form numbers and names it), each with its
+-- field data as well; then the child rows (criterion feedback of pack 5002) and criterion 1's
+-- technical criteria.
 INSERT INTO pal_surfaceItem (recId, surfaceId, createdBy, dateCreated, isActive, isDeleted, isWizardCompleted) VALUES
  (5001, 2, 4, '2024-07-01', true, false, true),
  (5002, 3, 4, '2024-07-01', true, false, true),
  (5003, 3, 4, '2024-07-01', true, false, true),
- (5004, 5, 4, '2024-07-01', true, false, true),
  (5020, 3, 4, '2024-07-01', true, false, true),
  (5005, 5001, 4, '2024-07-01', true, false, true),
  (5006, 5001, 4, '2024-07-01', true, false, true),
@@ -210,10 +148,16 @@ INSERT INTO pal_surfaceFieldData (recId, surfaceId, surfaceItemId, surfaceFieldI
  (5019, 5015, 5011, 5244, 'ParentSurfaceItemId', '', 0, 0, 0),
  (5020, 5015, 5011, 5245, 'CRITERION1TECHNICALCRITERIA_CRITERION1TECHNICALCRITERIA_Number', '1.3', 0, 0, 0),
  (5021, 5015, 5011, 5246, 'CRITERION1TECHNICALCRITERIA_CRITERION1TECHNICALCRITERIA_Criterion', 'The instructions are clear.', 0, 0, 0),
- (5022, 5, 5004, 5003, 'DocumentPackInformation_DocumentPack', '2024-Y-G12-P1-EMOD-Draft', 0, 0, 0),
- (5023, 5, 5004, 5004, 'DocumentPackInformation_Revision', '', 1, 0, 0),
- (5024, 5, 5004, 5008, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION1Compliance', '', 0, 3001, 0),
- (5025, 5, 5004, 5047, 'ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EM12GENERALREMARKS', 'Draft moderation kept as field data.', 0, 0, 0);
+ (5022, 3, 5002, 3006, 'ParentSurfaceItemId', '', 5001, 0, 0),
+ (5023, 3, 5002, 3007, 'DocumentPackInformation_DocumentPack', '2024-Y-G12-P1-EMOD-Rev1', 0, 0, 0),
+ (5024, 3, 5002, 3008, 'DocumentPackInformation_Revision', '', 1, 0, 0),
+ (5025, 3, 5002, 3062, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION1Compliance', '', 0, 3001, 0),
+ (5026, 3, 5002, 3065, 'ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION2Compliance', '', 0, 3003, 0),
+ (5027, 3, 5003, 3006, 'ParentSurfaceItemId', '', 5001, 0, 0),
+ (5028, 3, 5003, 3106, 'DocumentPackInformation_InternalModerationStatus', 'Awaiting code', 0, 0, 0),
+ (5029, 3, 5020, 3006, 'ParentSurfaceItemId', '', 5001, 0, 0),
+ (5030, 3, 5020, 3007, 'DocumentPackInformation_DocumentPack', '2024-Y-G12-P1-EMOD-Rev2', 0, 0, 0),
+ (5031, 3, 5020, 3008, 'DocumentPackInformation_Revision', '', 2, 0, 0);
 
 -- the packs, published
 INSERT INTO publ_ExaminationDocumentPack (recId, itemID, surfaceId, isActive, ParentSurfaceItemId, DocumentPackInformation_DocumentPack, DocumentPackInformation_Revision,
@@ -247,4 +191,4 @@ SELECT setval('pal_surfacegridoptions_recid_seq', (SELECT max(recId) FROM pal_su
 SELECT setval('pal_surfaceitem_recid_seq', (SELECT max(recId) FROM pal_surfaceItem));
 SELECT setval('pal_surfacefielddata_recid_seq', (SELECT max(recId) FROM pal_surfaceFieldData));
 SELECT setval('publ_examinationdocumentpack_recid_seq', (SELECT max(recId) FROM publ_ExaminationDocumentPack));
-SELECT surfaceQueryRebuild(recId) FROM pal_surface WHERE recId IN (2, 3, 5) OR recId BETWEEN 5001 AND 5015;
+SELECT surfaceQueryRebuild(recId) FROM pal_surface WHERE recId IN (2, 3) OR recId BETWEEN 5001 AND 5015;

@@ -142,8 +142,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
             }
 
 
-            //If its a new record, perform an initial save
-            if (base.SurfaceAppItem.recId == 0)
+            //If its a new record (none yet, as New leaves it), perform an initial save
+            if (base.SurfaceAppItem == null || base.SurfaceAppItem.recId == 0)
             {
                 PerformSave(false, false, false, false, "");
             }

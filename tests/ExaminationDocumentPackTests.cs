@@ -359,16 +359,19 @@ public class ExaminationDocumentPackTests
     }
 
     [Fact]
-    public void The_pack_form_leads_to_its_exam_documents_form()
+    public void The_pack_forms_links_open_its_documents_and_moderation_forms_on_the_same_pack()
     {
-        var site = new Site();
-        site.SignIn("Ada");
-        var form = site.PostBack(EdpGrid.Find(site, "2024-Y-G12-P1-MATH-Rev1").RowTarget("2024-Y-G12-P1-MATH-Rev1", "lnkEdit"));
-        var child = site.PostBack(form.TargetOf("lnkChildExamDocs"));
-        Assert.EndsWith("?mode=form", child.Url.PathAndQuery);
-        Assert.Equal("ExaminationDocumentPack_ExamDocs", child.Node("//input[@name='hostSurface']").GetAttributeValue("value", ""));
-        // the same pack, not a new one
-        Assert.Equal("2024-Y-G12-P1-MATH-Rev1", child.ById("DocumentPackInformation_DocumentPack").GetAttributeValue("value", ""));
+        long packs = Convert.ToInt64(Db.Scalar("SELECT count(*) FROM pal_surfaceItem WHERE surfaceId = 3"));
+        foreach (var link in new[] { "ExamDocs", "InternalMod", "ExternalMod" })
+        {
+            var form = EdpForms.Open(new Site(), "Ada", "2024-Y-G12-P1-MATH-Rev1", "lnkChild" + link);
+            Assert.EndsWith("?mode=form", form.Url.PathAndQuery);
+            Assert.Equal("ExaminationDocumentPack_" + link, EdpForms.Host(form));
+            Assert.Equal("2024-Y-G12-P1-MATH-Rev1", form.ById("DocumentPackInformation_DocumentPack").GetAttributeValue("value", ""));
+            Assert.Equal("1", form.ById("DocumentPackInformation_Revision").GetAttributeValue("value", ""));
+        }
+        // the same pack: no new item under it
+        Assert.Equal(packs, Convert.ToInt64(Db.Scalar("SELECT count(*) FROM pal_surfaceItem WHERE surfaceId = 3")));
     }
 }
 
@@ -485,5 +488,49 @@ public static class EdpPacks
     public static int FieldLookup(int item, string name)
     {
         return Convert.ToInt32(Db.Scalar("SELECT surfaceFieldLookupID FROM pal_surfaceFieldData WHERE surfaceItemId = @p0 AND surfaceFieldID = (SELECT recId FROM pal_surfaceField WHERE surfaceId = 3 AND surfaceFieldName = @p1) ORDER BY recId DESC LIMIT 1", item, name));
+    }
+}
+
+/// <summary>
+/// The pack's documents and moderation forms (ExaminationDocumentPack_ExamDocs_form, _InternalMod_form,
+/// _ExternalMod_form: forms of the pack surface 3 over the pack's own item) as a person reaches them:
+/// the pack grid searched for the pack, its Edit, and the pack form's link to the form.
+/// </summary>
+public static class EdpForms
+{
+    /// <summary>
+    /// signs in as user and opens the form of the pack whose grid row shows the text (its code) through
+    /// the pack form's link (lnkChildExamDocs, lnkChildInternalMod, lnkChildExternalMod)
+    /// </summary>
+    public static SitePage Open(Site site, string user, string pack, string link)
+    {
+        site.SignIn(user);
+        var packForm = site.PostBack(EdpGrid.Find(site, pack).RowTarget(pack, "lnkEdit"));
+        return site.PostBack(packForm.TargetOf(link));
+    }
+
+    /// <summary>
+    /// the surface control the page shows (the host page's hostSurface)
+    /// </summary>
+    public static string Host(SitePage page)
+    {
+        return page.Node("//input[@name='hostSurface']").GetAttributeValue("value", "");
+    }
+
+    /// <summary>
+    /// each of the form's moves (lnkExamDocuments, lnkInternalModeration, lnkExternalModeration) opens
+    /// that form on the same pack, and Back returns to the pack's paper
+    /// </summary>
+    public static void AssertMovesKeepThePack(string user, string pack, string link)
+    {
+        foreach (var move in new[] { new[] { "lnkExamDocuments", "ExaminationDocumentPack_ExamDocs" }, new[] { "lnkInternalModeration", "ExaminationDocumentPack_InternalMod" }, new[] { "lnkExternalModeration", "ExaminationDocumentPack_ExternalMod" } })
+        {
+            var site = new Site();
+            var moved = site.PostBack(Open(site, user, pack, link).TargetOf(move[0]));
+            Assert.Equal(move[1], Host(moved));
+            Assert.Equal(pack, WebUtility.HtmlDecode(moved.ById("DocumentPackInformation_DocumentPack").GetAttributeValue("value", "")));
+        }
+        var back = new Site();
+        Assert.Equal("ExaminationAuthoringandModeration", Host(back.PostBack(Open(back, user, pack, link).TargetOf("lnkBack"))));
     }
 }

@@ -5,58 +5,37 @@ using System.Text;
 using Xunit;
 
 /// <summary>
-/// The exam documents form of a pack (ExaminationDocumentPack_ExamDocs_form, surface 4), reached as
-/// a person reaches it: the pack grid, a pack's form and its "exam documents" link (the pack grid's
-/// own ?i=&amp;c=0&amp;v=0&amp;s=4 entry: the form for a new item of surface 4 under the item i). Under
-/// the pack's authoring and moderation item (4001, db/seed_ExaminationDocumentPack_ExamDocs.sql:
-/// examiner Sam Staff, reviewer Pat Proxy) the same entry opens a new pack revision with its code.
+/// The exam documents form of a pack (ExaminationDocumentPack_ExamDocs_form: a form of the pack surface
+/// 3 over the pack's own item), reached as a person reaches it: the pack grid, the pack's form and its
+/// "exam documents" link. The packs are under the authoring and moderation item 4001
+/// (db/seed_ExaminationDocumentPack_ExamDocs.sql: examiner Sam Staff, reviewer Pat Proxy); a test that
+/// writes works on a pack of its own.
 /// </summary>
 public class ExaminationDocumentPack_ExamDocsTests
 {
-    private const string Canvas = "/pages/examinationdocumentpack";
     private const int AuthoringItem = 4001;
+    private const string SeededPack = "2024-Y-G12-P2-MATH-Rev1";
 
     /// <summary>
-    /// signs in, opens the pack grid, edits a pack (one with a pack code when the page shows one) and
-    /// follows the pack form's exam documents link
-    /// </summary>
-    private static SitePage OpenFromPackForm(Site site, string user, out int packItemId)
-    {
-        site.SignIn(user);
-        var grid = site.Get(Canvas);
-        var row = grid.Doc.DocumentNode.SelectSingleNode("//tr[.//a[contains(@id,'lnkEdit')] and contains(., '2024-')]")
-            ?? grid.Node("//tr[.//a[contains(@id,'lnkEdit')]]");
-        site.PostBack(grid.EventTargetOf(row.XPath + "//a[contains(@id,'lnkEdit')]"));
-        packItemId = Convert.ToInt32(Db.Scalar("SELECT itemID FROM publ_ExaminationDocumentPack WHERE DocumentPackInformation_DocumentPack = @p0 AND surfaceId = 3", site.Page.ById("DocumentPackInformation_DocumentPack").GetAttributeValue("value", "")));
-        return site.PostBack(site.Page.TargetOf("lnkChildExamDocs"));
-    }
-
-    /// <summary>
-    /// signs in and opens the exam documents form through the pack grid's entry for a new pack
-    /// revision of the authoring item; item is the surface item the form saved at once
+    /// signs in and opens the exam documents form of a new pack of the authoring item; item is the pack's item
     /// </summary>
     private static SitePage Open(Site site, string user, out int item)
     {
-        site.SignIn(user);
-        var form = site.Get(Canvas + "?i=" + AuthoringItem + "&c=0&v=0&s=4");
-        Assert.Equal("ExaminationDocumentPack_ExamDocs", form.Node("//input[@name='hostSurface']").GetAttributeValue("value", ""));
-        item = Convert.ToInt32(Db.Scalar("SELECT max(i.recId) FROM pal_surfaceItem i JOIN pal_user u ON u.recId = i.createdBy WHERE i.surfaceId = 4 AND u.name = @p0", user));
-        return form;
+        string code = Db.Unique("2024-Y-G12-P2-MATH-D");
+        item = EdpPacks.Create(code, 1, AuthoringItem);
+        return EdpForms.Open(site, user, code, "lnkChildExamDocs");
     }
 
     [Fact]
-    public void The_pack_form_opens_the_exam_documents_of_the_pack()
+    public void The_form_shows_the_packs_documents_and_notes()
     {
-        var site = new Site();
-        int packItemId;
-        var form = OpenFromPackForm(site, "Ada", out packItemId);
+        var form = EdpForms.Open(new Site(), "Sam", SeededPack, "lnkChildExamDocs");
 
-        Assert.Equal("ExaminationDocumentPack_ExamDocs", form.Node("//input[@name='hostSurface']").GetAttributeValue("value", ""));
-        Assert.Contains("Document pack information", form.Text);
-        Assert.True(form.Has("pnlSurfaceGrid_4_ExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid"));
-        // the pack itself, with its code, and no new record under it
-        Assert.Equal(Db.Scalar("SELECT DocumentPackInformation_DocumentPack FROM publ_ExaminationDocumentPack WHERE itemID = @p0", packItemId), form.ById("DocumentPackInformation_DocumentPack").GetAttributeValue("value", ""));
-        Assert.Equal(0L, Convert.ToInt64(Db.Scalar("SELECT count(*) FROM publ_ExaminationDocumentPack WHERE ParentSurfaceItemId = @p0", packItemId)));
+        Assert.Equal("ExaminationDocumentPack_ExamDocs", EdpForms.Host(form));
+        var grid = form.ById("pnlSurfaceGrid_3_ExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid").InnerText;
+        Assert.Contains("Question paper", grid);
+        Assert.Contains("Marking guideline", grid);
+        Assert.Contains("Question paper and memo ready for review.", form.ById("ExaminationDocuments_ExaminationDocuments_NotesfNotes").InnerText);
     }
 
     [Fact]
@@ -104,7 +83,8 @@ public class ExaminationDocumentPack_ExamDocsTests
 
         Assert.Equal(1L, Convert.ToInt64(Db.Scalar("SELECT count(*) FROM pal_attachment WHERE moduleId = 10 AND entityId = @p0 AND fieldName = 'ExaminationDocuments_ExaminationDocuments_Files' AND display = 'Memo'", item)));
         var link = listed.Node("//*[contains(@id,'ExaminationDocuments_ExaminationDocuments_FilesfAttachments')]//a[contains(., 'Memo')]");
-        Assert.Equal(Encoding.ASCII.GetString(content), site.Get(WebUtility.HtmlDecode(link.GetAttributeValue("href", ""))).Html);
+        // the link is on the site's configured address; its path serves the file on any address
+        Assert.Equal(Encoding.ASCII.GetString(content), site.Get(new Uri(WebUtility.HtmlDecode(link.GetAttributeValue("href", ""))).PathAndQuery).Html);
     }
 
     [Fact]
@@ -150,24 +130,12 @@ public class ExaminationDocumentPack_ExamDocsTests
 
         var refreshed = site.PostBack(saved.TargetOf("lnkRefresh"));
         Assert.Equal(code, refreshed.ById("DocumentPackInformation_DocumentPack").GetAttributeValue("value", ""));
-        // the exam documents link keeps the same pack
-        var again = site.PostBack(refreshed.TargetOf("lnkExamDocuments"));
-        Assert.Equal(code, again.ById("DocumentPackInformation_DocumentPack").GetAttributeValue("value", ""));
     }
 
     [Fact]
-    public void A_new_revision_is_numbered_and_coded_from_its_exam()
+    public void The_links_move_between_the_packs_forms_and_back_to_its_paper()
     {
-        long packs = Convert.ToInt64(Db.Scalar("SELECT count(*) FROM publ_ExaminationDocumentPack WHERE ParentSurfaceItemId = @p0 AND isActive", AuthoringItem));
-
-        int item;
-        var form = Open(new Site(), "Ada", out item);
-
-        // year - year-end - grade 12 - paper 2 - subject code - revision: the active packs of the exam plus one
-        string expected = "2024-Y-G12-P2-MATH-Rev" + (packs + 1);
-        Assert.Equal(expected, form.ById("DocumentPackInformation_DocumentPack").GetAttributeValue("value", ""));
-        Assert.Equal((packs + 1).ToString(), form.ById("DocumentPackInformation_Revision").GetAttributeValue("value", ""));
-        Assert.Equal(expected, Db.Scalar("SELECT DocumentPackInformation_DocumentPack FROM publ_ExaminationDocumentPack WHERE itemID = @p0", item));
+        EdpForms.AssertMovesKeepThePack("Sam", SeededPack, "lnkChildExamDocs");
     }
 
     [Fact]
@@ -188,47 +156,37 @@ public class ExaminationDocumentPack_ExamDocsTests
 
         // Pat Proxy is the reviewer: "revised examination documents uploaded" (2)
         site = new Site();
-        var reviewer = Open(site, "Pat", out item);
+        var reviewer = EdpForms.Open(site, "Pat", SeededPack, "lnkChildExamDocs");
         site.Click(reviewer.NameOf("ExaminationDocuments_ExaminationDocuments_DocumentUploadComplete"));
         Assert.Equal(2, Convert.ToInt32(Db.Scalar("SELECT SubjectOverview_SubjectInformation_Status FROM publ_ExaminationAuthoringandModeration WHERE itemID = @p0", AuthoringItem)));
 
         // Ada Admin is neither: no new document, no upload completion
-        var other = Open(new Site(), "Ada", out item);
+        var other = EdpForms.Open(new Site(), "Ada", SeededPack, "lnkChildExamDocs");
         Assert.False(other.Has("btnNewChild_3038_ExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid"));
         Assert.False(other.Has("ExaminationDocuments_ExaminationDocuments_DocumentUploadComplete"));
     }
 
     [Fact]
-    public void Design_mode_is_offered_to_administrators_and_their_mimics_only()
+    public void Design_mode_is_offered_to_administrators_and_their_mimics_and_adds_a_field_to_the_pack()
     {
-        int item;
         foreach (var user in new[] { "Sam", "Pat" })
-            Assert.False(Open(new Site(), user, out item).Has("chkToggleLayout"));
+            Assert.False(EdpForms.Open(new Site(), user, SeededPack, "lnkChildExamDocs").Has("chkToggleLayout"));
+        Assert.True(EdpForms.Open(new Site(), "Mia", SeededPack, "lnkChildExamDocs").Has("chkToggleLayout"));
 
-        foreach (var user in new[] { "Ada", "Mia" })
-        {
-            var site = new Site();
-            var form = Open(site, user, out item);
-            Assert.True(form.Has("chkToggleLayout"));
-            Assert.False(form.Has("btnNewField"));
-            string box = form.NameOf("chkToggleLayout");
-            var design = site.PostBack(box, new Dictionary<string, string> { { box, "on" } });
-            Assert.True(design.Has("btnNewField"));
-            Assert.True(design.Has("lnkInEdDocumentPackInformation_DocumentPack"));
-        }
-
-        // in design mode a new field of the form is saved to the surface
+        // in design mode a new field of the form is saved to the pack's surface
         string field = Db.Unique("ExaminationDocuments_ExaminationDocuments_Comment");
         try
         {
             var site = new Site();
-            var form = Open(site, "Ada", out item);
-            site.PostBack(form.NameOf("chkToggleLayout"), new Dictionary<string, string> { { form.NameOf("chkToggleLayout"), "on" } });
-            var editor = site.Click(site.Page.NameOf("btnNewField"));
+            var form = EdpForms.Open(site, "Ada", SeededPack, "lnkChildExamDocs");
+            Assert.False(form.Has("btnNewField"));
+            var design = site.PostBack(form.NameOf("chkToggleLayout"), new Dictionary<string, string> { { form.NameOf("chkToggleLayout"), "on" } });
+            Assert.True(design.Has("lnkInEdDocumentPackInformation_DocumentPack"));
+            var editor = site.Click(design.NameOf("btnNewField"));
             site.Click(editor.NameOf("btnSaveField"), new Dictionary<string, string> {
                 { editor.NameOf("txtFieldName"), field }, { editor.NameOf("txtFieldDisplay"), "Comment" },
-                { editor.NameOf("ddlFieldType"), "20" }, { editor.NameOf("ddlFieldParent"), "4005" } });
-            Assert.Equal(1L, Convert.ToInt64(Db.Scalar("SELECT count(*) FROM pal_surfaceField WHERE surfaceId = 4 AND parentId = 4005 AND surfaceFieldTypeId = 20 AND surfaceFieldName = @p0", field)));
+                { editor.NameOf("ddlFieldType"), "20" }, { editor.NameOf("ddlFieldParent"), "3009" } });
+            Assert.Equal(1L, Convert.ToInt64(Db.Scalar("SELECT count(*) FROM pal_surfaceField WHERE surfaceId = 3 AND parentId = 3009 AND surfaceFieldTypeId = 20 AND surfaceFieldName = @p0", field)));
         }
         finally
         {
@@ -237,28 +195,30 @@ public class ExaminationDocumentPack_ExamDocsTests
     }
 
     [Fact]
-    public void The_field_data_path_saves_and_reads_the_pack_when_the_surface_is_not_published()
+    public void The_field_data_path_reads_and_saves_the_pack_when_the_surface_is_not_published()
     {
-        Db.Scalar("UPDATE pal_surface SET isPublished = false WHERE recId = 4");
+        var site = new Site();
+        int item;
+        string code = Db.Unique("2024-Y-G12-P2-MATH-F");
+        item = EdpPacks.Create(code, 5, AuthoringItem);
+        Db.Scalar("UPDATE pal_surface SET isPublished = false WHERE recId = 3");
         try
         {
-            var site = new Site();
-            int item;
-            var form = Open(site, "Ada", out item);
-            string revision = form.ById("DocumentPackInformation_Revision").GetAttributeValue("value", "");
+            var form = EdpForms.Open(site, "Ada", code, "lnkChildExamDocs");
+            // read from the pack's field data
+            Assert.Equal(code, form.ById("DocumentPackInformation_DocumentPack").GetAttributeValue("value", ""));
+            Assert.Equal("5", form.ById("DocumentPackInformation_Revision").GetAttributeValue("value", ""));
 
-            // the new pack was saved at once as field data, not as a published row
-            Assert.Equal(revision, Convert.ToString(Db.Scalar("SELECT surfaceFieldValueNum FROM pal_surfaceFieldData WHERE surfaceItemId = @p0 AND surfaceFieldID = 4004", item)));
-            Assert.Equal(0L, Convert.ToInt64(Db.Scalar("SELECT count(*) FROM publ_ExaminationDocumentPack WHERE itemID = @p0", item)));
-
+            Db.Scalar("UPDATE publ_ExaminationDocumentPack SET DocumentPackInformation_DocumentPack = 'not read' WHERE itemID = @p0", item);
             var saved = site.Click(form.NameOf("btnSave"));
             Assert.Contains("your item was updated successfully.", saved.Text);
+            Assert.Equal(code, EdpPacks.FieldChar(item, "DocumentPackInformation_DocumentPack"));
             var again = site.PostBack(saved.TargetOf("lnkExamDocuments"));
-            Assert.Equal(revision, again.ById("DocumentPackInformation_Revision").GetAttributeValue("value", ""));
+            Assert.Equal(code, again.ById("DocumentPackInformation_DocumentPack").GetAttributeValue("value", ""));
         }
         finally
         {
-            Db.Scalar("UPDATE pal_surface SET isPublished = true WHERE recId = 4");
+            Db.Scalar("UPDATE pal_surface SET isPublished = true WHERE recId = 3");
         }
     }
 }

@@ -5,16 +5,14 @@ using System.Text;
 using Xunit;
 
 /// <summary>
-/// The internal moderation form of a pack (ExaminationDocumentPack_InternalMod_form, surface 6), reached
-/// as a person reaches it: the pack grid, a pack's form and its "internal moderation" link, and the
-/// pack grid's own ?i=&amp;c=0&amp;v=0&amp;s=6 entry under a paper (the form for a new item of surface 6
-/// under the item i, which the form saves at once as a new pack revision). The paper is 6050
+/// The internal moderation form of a pack (ExaminationDocumentPack_InternalMod_form: a form of the pack
+/// surface 3 over the pack's own item), reached as a person reaches it: the pack grid, the pack's form
+/// and its "internal moderation" link. The packs are under the paper 6050
 /// (db/seed_ExaminationDocumentPack_InternalMod.sql: examiner and internal moderator Ada Admin, reviewer
-/// Pat Proxy); each test works on the pack it opens.
+/// Pat Proxy); each test that writes works on a pack of its own.
 /// </summary>
 public class ExaminationDocumentPack_InternalModTests
 {
-    private const string Canvas = "/pages/examinationdocumentpack";
     private const int Paper = 6050;
     private const string A = "InternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER";
     private const string B = "InternalModeration_IMPARTBMODERATIONOFMARKINGGUIDELINE";
@@ -22,14 +20,14 @@ public class ExaminationDocumentPack_InternalModTests
     private const string Feedback = "IMComplianceFeedbackCriterion1";
 
     /// <summary>
-    /// signs in and opens the form for a new pack of the paper; item is the surface item it saved
+    /// signs in and opens the internal moderation form of a new pack of the paper; item is the pack's item
     /// </summary>
     private static SitePage Open(Site site, string user, out int item)
     {
-        site.SignIn(user);
-        var form = site.Get(Canvas + "?i=" + Paper + "&c=0&v=0&s=6");
-        Assert.Equal("ExaminationDocumentPack_InternalMod", form.Node("//input[@name='hostSurface']").GetAttributeValue("value", ""));
-        item = Convert.ToInt32(Db.Scalar("SELECT max(i.recId) FROM pal_surfaceItem i JOIN pal_user u ON u.recId = i.createdBy WHERE i.surfaceId = 6 AND u.name = @p0", user));
+        string code = Db.Unique("2024-Y-G12-P1-PHYS-I");
+        item = EdpPacks.Create(code, 1, Paper);
+        var form = EdpForms.Open(site, user, code, "lnkChildInternalMod");
+        Assert.Equal("ExaminationDocumentPack_InternalMod", EdpForms.Host(form));
         return form;
     }
 
@@ -61,40 +59,19 @@ public class ExaminationDocumentPack_InternalModTests
     }
 
     [Fact]
-    public void The_pack_form_opens_the_internal_moderation_form()
+    public void New_saves_the_papers_next_pack_revision()
     {
-        var site = new Site();
-        site.SignIn("Ada");
-        var grid = site.Get(Canvas);
-        var packForm = site.PostBack(grid.EventTargetOf("//tr[.//a[contains(@id,'lnkEdit')]]//a[contains(@id,'lnkEdit')]"));
-        string revision = packForm.ById("DocumentPackInformation_Revision").GetAttributeValue("value", "");
-
-        var form = site.PostBack(packForm.TargetOf("lnkChildInternalMod"));
-
-        Assert.Equal("ExaminationDocumentPack_InternalMod", form.Node("//input[@name='hostSurface']").GetAttributeValue("value", ""));
-        Assert.Contains("Part A: moderation of the question paper", form.Text);
-        // the same pack, not a new record under it
-        Assert.Equal(revision, form.ById("DocumentPackInformation_Revision").GetAttributeValue("value", ""));
-    }
-
-    [Fact]
-    public void A_new_pack_is_numbered_after_the_papers_packs_and_named_after_the_paper()
-    {
-        int before = Count("SELECT count(*) FROM publ_ExaminationDocumentPack WHERE ParentSurfaceItemId = @p0 AND isActive = 1", Paper);
         var site = new Site();
         int item;
         var form = Open(site, "Ada", out item);
+        int before = Count("SELECT count(*) FROM publ_ExaminationDocumentPack WHERE ParentSurfaceItemId = @p0 AND isActive = 1", Paper);
 
-        Assert.Equal(before + 1, Convert.ToInt32(Pack(item, "DocumentPackInformation_Revision")));
-        Assert.Equal("2024-Y-G12-P1-PHYS-Rev" + (before + 1), Pack(item, "DocumentPackInformation_DocumentPack"));
-        Assert.Equal("2024-Y-G12-P1-PHYS-Rev" + (before + 1), form.ById("DocumentPackInformation_DocumentPack").GetAttributeValue("value", ""));
-        Assert.Equal(Paper, Convert.ToInt32(Pack(item, "ParentSurfaceItemId")));
-
-        // New opens (and saves) the next revision
         var next = site.PostBack(form.TargetOf("btnNew"));
-        int newItem = Convert.ToInt32(Db.Scalar("SELECT max(recId) FROM pal_surfaceItem WHERE surfaceId = 6"));
+        int newItem = Convert.ToInt32(Db.Scalar("SELECT max(recId) FROM pal_surfaceItem WHERE surfaceId = 3"));
         Assert.True(newItem > item);
-        Assert.Equal(before + 2, Convert.ToInt32(Pack(newItem, "DocumentPackInformation_Revision")));
+        Assert.Equal(before + 1, Convert.ToInt32(Pack(newItem, "DocumentPackInformation_Revision")));
+        Assert.Equal(Paper, Convert.ToInt32(Pack(newItem, "ParentSurfaceItemId")));
+        Assert.Equal((before + 1).ToString(), next.ById("DocumentPackInformation_Revision").GetAttributeValue("value", ""));
         Assert.Contains("Part A", next.Text);
     }
 
@@ -155,7 +132,7 @@ public class ExaminationDocumentPack_InternalModTests
     }
 
     [Fact]
-    public void Only_the_papers_examiner_may_save_and_the_summary_is_shown_from_staff_up()
+    public void Only_the_papers_examiner_may_save()
     {
         int item;
         var examiner = Open(new Site(), "Ada", out item);
@@ -163,7 +140,7 @@ public class ExaminationDocumentPack_InternalModTests
         Assert.True(examiner.Has("saveGroup"));
         Assert.True(examiner.Has("btnNewChild_3062_" + A + "_IMCRITERION1ComplianceFeedback"));
 
-        foreach (string user in new[] { "Pat", "Sam", "Una" })
+        foreach (string user in new[] { "Pat", "Sam" })
         {
             var form = Open(new Site(), user, out item);
             Assert.False(form.Has(A + "_IMCRITERION1ProgressSave"), user);
@@ -171,8 +148,6 @@ public class ExaminationDocumentPack_InternalModTests
             Assert.False(form.Has("saveGroup"), user);
             Assert.False(form.Has("btnNewChild_3062_" + A + "_IMCRITERION1ComplianceFeedback"), user);
             Assert.False(form.Has("chkToggleLayout"), user);
-            // the moderation summary group (access level 2)
-            Assert.Equal(user != "Una", form.Has("divfInternalModeration_IMMODERATIONSUMMARY"));
         }
     }
 
@@ -227,7 +202,7 @@ public class ExaminationDocumentPack_InternalModTests
         Assert.Equal(changed, Db.Scalar("SELECT surfaceFieldValueChar FROM pal_surfaceFieldData WHERE surfaceItemId = @p0 AND surfaceFieldID = 6103", row));
         Assert.Equal(6002, Convert.ToInt32(Db.Scalar("SELECT surfaceFieldLookupID FROM pal_surfaceFieldData WHERE surfaceItemId = @p0 AND surfaceFieldID = 6102", row)));
         // the criterion grid is bound again with the saved row
-        Assert.Contains(changed, saved.ById("pnlSurfaceGrid_6_" + A + "_IMCRITERION1ComplianceFeedback").InnerText);
+        Assert.Contains(changed, saved.ById("pnlSurfaceGrid_3_" + A + "_IMCRITERION1ComplianceFeedback").InnerText);
 
         // an empty feedback is refused
         var refused = site.Click(saved.NameOf("btnCiterionSave"), Values(saved.NameOf("rptCriterionFields_ctl01_txtValue"), ""));
@@ -255,7 +230,7 @@ public class ExaminationDocumentPack_InternalModTests
         Assert.Contains("the selected item was deleted successfully.", removed.Text);
         Assert.True((bool)Db.Scalar("SELECT isDeleted FROM pal_surfaceItem WHERE recId = @p0", row));
         var refreshed = site.PostBack(removed.TargetOf("lnkRefresh"));
-        Assert.DoesNotContain(text, refreshed.ById("pnlSurfaceGrid_6_" + A + "_IMCRITERION1ComplianceFeedback").InnerText);
+        Assert.DoesNotContain(text, refreshed.ById("pnlSurfaceGrid_3_" + A + "_IMCRITERION1ComplianceFeedback").InnerText);
     }
 
     [Fact]
@@ -280,23 +255,27 @@ public class ExaminationDocumentPack_InternalModTests
     [Fact]
     public void Unpublished_the_form_keeps_its_values_as_field_data()
     {
-        Db.Scalar("UPDATE pal_surface SET isPublished = false WHERE recId = 6");
+        var site = new Site();
+        int item;
+        string code = Db.Unique("2024-Y-G12-P1-PHYS-F");
+        item = EdpPacks.Create(code, 2, Paper);
+        Db.Scalar("UPDATE pal_surface SET isPublished = false WHERE recId = 3");
         try
         {
-            var site = new Site();
-            int item;
-            var form = Open(site, "Ada", out item);
+            var form = EdpForms.Open(site, "Ada", code, "lnkChildInternalMod");
+            Assert.Equal(code, form.ById("DocumentPackInformation_DocumentPack").GetAttributeValue("value", ""));
             string remarks = Db.Unique("Field data remarks ");
 
             site.Click(form.NameOf(A + "_IMCRITERION2ProgressSave"), Values(
                 form.NameOf(A + "_IMCRITERION2Compliance_0"), "3003",
                 form.NameOf(C + "_IM12GENERALREMARKS"), remarks));
 
-            string value = "SELECT {0} FROM pal_surfaceFieldData WHERE surfaceItemId = @p0 AND surfaceFieldName = @p1";
+            string value = "SELECT {0} FROM pal_surfaceFieldData WHERE surfaceItemId = @p0 AND surfaceFieldName = @p1 ORDER BY recId DESC LIMIT 1";
             Assert.Equal(3003, Convert.ToInt32(Db.Scalar(string.Format(value, "surfaceFieldLookupID"), item, A + "_IMCRITERION2Compliance")));
             Assert.Equal(remarks, Db.Scalar(string.Format(value, "surfaceFieldValueChar"), item, C + "_IM12GENERALREMARKS"));
-            Assert.True(Convert.ToInt32(Db.Scalar(string.Format(value, "surfaceFieldValueNum"), item, "DocumentPackInformation_Revision")) > 0);
-            Assert.Null(Pack(item, "recId"));
+            Assert.Equal(2, Convert.ToInt32(Db.Scalar(string.Format(value, "surfaceFieldValueNum"), item, "DocumentPackInformation_Revision")));
+            // not the published row
+            Assert.Equal(0, Convert.ToInt32(Pack(item, "InternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IM_d71c3402")));
 
             var again = site.PostBack(site.Page.TargetOf("lnkInternalModeration"));
             Assert.Equal("3003", Checked(again, A + "_IMCRITERION2Compliance"));
@@ -304,7 +283,7 @@ public class ExaminationDocumentPack_InternalModTests
         }
         finally
         {
-            Db.Scalar("UPDATE pal_surface SET isPublished = true WHERE recId = 6");
+            Db.Scalar("UPDATE pal_surface SET isPublished = true WHERE recId = 3");
         }
     }
 
@@ -325,30 +304,31 @@ public class ExaminationDocumentPack_InternalModTests
         site.Click(editor.NameOf("btnSaveField"), Values(editor.NameOf("txtFieldName"), name, editor.NameOf("ddlFieldType"), "3", editor.NameOf("chkFieldIsActive"), null));
         try
         {
-            Assert.Equal(1, Count("SELECT count(*) FROM pal_surfaceField WHERE surfaceId = 6 AND surfaceFieldName = @p0", name));
+            Assert.Equal(1, Count("SELECT count(*) FROM pal_surfaceField WHERE surfaceId = 3 AND surfaceFieldName = @p0", name));
         }
         finally
         {
-            Db.Scalar("DELETE FROM pal_surfaceField WHERE surfaceId = 6 AND surfaceFieldName = @p0", name);
+            Db.Scalar("DELETE FROM pal_surfaceField WHERE surfaceId = 3 AND surfaceFieldName = @p0", name);
         }
     }
 
     [Fact]
-    public void Close_returns_to_the_grid_of_the_packs_and_back_to_the_paper()
+    public void Close_returns_to_the_grid_of_the_packs()
     {
         var site = new Site();
         int item;
         var form = Open(site, "Ada", out item);
-        string pack = (string)Pack(item, "DocumentPackInformation_DocumentPack");
 
         var grid = site.Click(form.NameOf("btnClose"));
-        Assert.EndsWith(Canvas, grid.Url.AbsolutePath);
+        Assert.EndsWith("/pages/examinationdocumentpack", grid.Url.AbsolutePath);
+        Assert.Equal("ExaminationDocumentPack", EdpForms.Host(grid));
         Assert.True(grid.Has("pnlSurfaceGrid"));
-        Assert.Contains(pack, grid.Text);
+    }
 
-        Open(site, "Ada", out item);
-        var paper = site.PostBack(site.Page.TargetOf("lnkBack"));
-        Assert.Equal("ExaminationAuthoringandModeration", paper.Node("//input[@name='hostSurface']").GetAttributeValue("value", ""));
+    [Fact]
+    public void The_links_move_between_the_packs_forms_and_back_to_its_paper()
+    {
+        EdpForms.AssertMovesKeepThePack("Ada", "2024-Y-G12-P1-PHYS-Rev2", "lnkChildInternalMod");
     }
 
     [Fact]

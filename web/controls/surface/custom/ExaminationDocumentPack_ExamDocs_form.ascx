@@ -71,10 +71,10 @@
                 <div id="divExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid" runat="server">
                     <p>
                         <asp:LinkButton ID="btnNewChild_3038_ExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid" runat="server" Text="Add a document" OnClick="btnNewChild_Click" CausesValidation="false" />
-                        <asp:LinkButton ID="btnGridViewChild_4_ExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid" runat="server" Text="List" OnClick="btnGridViewChild_Click" CausesValidation="false" />
-                        <asp:LinkButton ID="btnCompareViewChild_4_ExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid" runat="server" Text="Compare" OnClick="btnCompareViewChild_Click" CausesValidation="false" />
+                        <asp:LinkButton ID="btnGridViewChild_3_ExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid" runat="server" Text="List" OnClick="btnGridViewChild_Click" CausesValidation="false" />
+                        <asp:LinkButton ID="btnCompareViewChild_3_ExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid" runat="server" Text="Compare" OnClick="btnCompareViewChild_Click" CausesValidation="false" />
                     </p>
-                    <asp:Panel ID="pnlSurfaceGrid_4_ExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid" runat="server">
+                    <asp:Panel ID="pnlSurfaceGrid_3_ExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid" runat="server">
                         <asp:Repeater ID="rptExaminationDocumentsChild0ExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid" runat="server"
                             OnItemDataBound="rptSurfaceChildGrid_ItemDataBound" OnPreRender="rptSurfaceChildGrid_PreRender">
                             <HeaderTemplate>
@@ -103,7 +103,7 @@
                             </FooterTemplate>
                         </asp:Repeater>
                     </asp:Panel>
-                    <asp:Panel ID="pnlSurfaceCompare_4_ExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid" runat="server" Visible="false">
+                    <asp:Panel ID="pnlSurfaceCompare_3_ExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid" runat="server" Visible="false">
                         <p>Compare the documents side by side.</p>
                     </asp:Panel>
                 </div>
@@ -170,7 +170,7 @@
 </div>
 
 <%-- modAddFile: a file of the pack, for the files field whose button opened it --%>
-<div id="modAddFileExaminationDocumentPack_ExamDocs" class="surface-modal">
+<div id="modAddFileExaminationDocumentPack" class="surface-modal">
     <asp:UpdatePanel ID="upAddFile" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <h4>Add a file</h4>
@@ -182,7 +182,7 @@
 </div>
 
 <%-- modAddNote: a note of the pack, with files of its own --%>
-<div id="modAddNoteExaminationDocumentPack_ExamDocs" class="surface-modal">
+<div id="modAddNoteExaminationDocumentPack" class="surface-modal">
     <asp:UpdatePanel ID="upAddNote" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <h4>Add a note</h4>
@@ -200,7 +200,7 @@
 </div>
 
 <%-- modUserLinks: the user linked to an item --%>
-<div id="modUserLinksExaminationDocumentPack_ExamDocs" class="surface-modal">
+<div id="modUserLinksExaminationDocumentPack" class="surface-modal">
     <uc:userLink ID="userLink" runat="server" />
     <asp:DropDownList ID="ddUserLink" runat="server" />
 </div>
@@ -220,7 +220,7 @@
 
 <%-- design mode: modField, modLoookups, modLookupCategories, modGridOptions --%>
 <asp:Panel ID="pnlSurfaceFieldModal" runat="server">
-    <div id="modFieldExaminationDocumentPack_ExamDocs" class="surface-modal">
+    <div id="modFieldExaminationDocumentPack" class="surface-modal">
         <asp:UpdatePanel ID="upSurfaceField" runat="server" UpdateMode="Conditional">
             <ContentTemplate>
                 <uc:surfaceField ID="surfaceField" runat="server" />

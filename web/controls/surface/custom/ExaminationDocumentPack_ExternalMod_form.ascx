@@ -7,8 +7,8 @@
 <%@ Register TagPrefix="uc" TagName="surfaceLookups" Src="~/controls/admin/surfaceLookups.ascx" %>
 <%@ Register TagPrefix="uc" TagName="surfaceLookupCategories" Src="~/controls/admin/surfaceLookupCategories.ascx" %>
 <%@ Register TagPrefix="uc" TagName="surfaceGrids" Src="~/controls/admin/surfaceGrids.ascx" %>
-<%-- Generated with the seed (db/seed_ExaminationDocumentPack_ExternalMod.sql) from one field list.
-     The external moderation of a pack: the pack's code and revision, the eleven criteria (rating,
+<%-- The external moderation of a pack, over the pack surface 3 and its item (its fields in
+     db/seed_ExaminationDocumentPack.sql): the pack's code and revision, the eleven criteria (rating,
      child rows, progress save), the overall compliance and the moderation summary. The modals the
      code opens are plain sections of the page. --%>
 <style>.noShowSurfaceAdd { display: none; }</style>
@@ -49,7 +49,7 @@
             <asp:ValidationSummary ID="valSummary" runat="server" DisplayMode="List" />
 
 <ul class="nav nav-tabs">
-    <li id="li_fExternalModeration" runat="server"><a id="btnExternalModerationLeft" runat="server" href="#">&lt;</a> External moderation <span id="fExternalModerationHidden5001" runat="server"></span> <a id="btnExternalModerationRight" runat="server" href="#">&gt;</a></li>
+    <li id="li_fExternalModeration" runat="server"><a id="btnExternalModerationLeft" runat="server" href="#">&lt;</a> External moderation <span id="fExternalModerationHidden3004" runat="server"></span> <a id="btnExternalModerationRight" runat="server" href="#">&gt;</a></li>
 </ul>
 <asp:Panel ID="pnlInlineExternalModeration" runat="server" Visible="false">
     <asp:LinkButton ID="lnkInEdExternalModeration" runat="server" Text="Edit field" OnClick="lnkEditField_Click" CausesValidation="false" />
@@ -57,14 +57,14 @@
 </asp:Panel>
 <asp:UpdatePanel ID="grdControl" runat="server" UpdateMode="Conditional">
 <ContentTemplate>
-<div id="divfExternalModeration_DocumentPackInformation" runat="server" class="panel panel-default">
+<div id="divfExaminationWorkbench_DocumentPackInformation" runat="server" class="panel panel-default">
 <h3>Document pack information</h3>
-<asp:Panel ID="pnlInlineExternalModeration_DocumentPackInformation" runat="server" Visible="false">
-    <asp:LinkButton ID="lnkInEdExternalModeration_DocumentPackInformation" runat="server" Text="Edit field" OnClick="lnkEditField_Click" CausesValidation="false" />
-    <asp:LinkButton ID="lnkInAdExternalModeration_DocumentPackInformation" runat="server" Text="Add field" OnClick="btnNewGroupField_Click" CausesValidation="false" />
-    <asp:LinkButton ID="lnkInDelExternalModeration_DocumentPackInformation" runat="server" Text="Remove field" OnClick="lnkRemoveField_Click" CausesValidation="false" />
+<asp:Panel ID="pnlInlineExaminationWorkbench_DocumentPackInformation" runat="server" Visible="false">
+    <asp:LinkButton ID="lnkInEdExaminationWorkbench_DocumentPackInformation" runat="server" Text="Edit field" OnClick="lnkEditField_Click" CausesValidation="false" />
+    <asp:LinkButton ID="lnkInAdExaminationWorkbench_DocumentPackInformation" runat="server" Text="Add field" OnClick="btnNewGroupField_Click" CausesValidation="false" />
+    <asp:LinkButton ID="lnkInDelExaminationWorkbench_DocumentPackInformation" runat="server" Text="Remove field" OnClick="lnkRemoveField_Click" CausesValidation="false" />
 </asp:Panel>
-<asp:UpdatePanel ID="upExternalModeration_DocumentPackInformation" runat="server" UpdateMode="Conditional">
+<asp:UpdatePanel ID="upExaminationWorkbench_DocumentPackInformation" runat="server" UpdateMode="Conditional">
 <ContentTemplate>
 <div id="srtDocumentPackInformation_DocumentPack" runat="server" class="form-group">
 <asp:Panel ID="pnlInlineDocumentPackInformation_DocumentPack" runat="server" Visible="false">
@@ -133,7 +133,7 @@
     <asp:LinkButton ID="lnkInEdExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION1TECHNICALCRITERIA" runat="server" Text="Edit field" OnClick="lnkEditField_Click" CausesValidation="false" />
     <asp:LinkButton ID="lnkInDelExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION1TECHNICALCRITERIA" runat="server" Text="Remove field" OnClick="lnkRemoveField_Click" CausesValidation="false" />
 </asp:Panel>
-    <asp:Panel ID="pnlSurfaceGrid_5_ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION1TECHNICALCRITERIA" runat="server">
+    <asp:Panel ID="pnlSurfaceGrid_3_ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION1TECHNICALCRITERIA" runat="server">
         <asp:Repeater ID="rptEMCRITERION1TECHNICALCRITERIAChild0ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION1TECHNICALCRITERIA" runat="server">
             <HeaderTemplate><table class="table table-condensed"></HeaderTemplate>
             <ItemTemplate><tr><%# CriterionRowCells(Container.DataItem) %></tr></ItemTemplate>
@@ -148,7 +148,7 @@
     <asp:LinkButton ID="lnkInDelExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION1ComplianceFeedback" runat="server" Text="Remove field" OnClick="lnkRemoveField_Click" CausesValidation="false" />
 </asp:Panel>
     <asp:LinkButton ID="btnNewChild_3088_ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION1ComplianceFeedback" runat="server" Text="Add" OnClick="grdAddNeweExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION1ComplianceFeedbackChild_Click" CausesValidation="false" />
-    <asp:Panel ID="pnlSurfaceGrid_5_ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION1ComplianceFeedback" runat="server">
+    <asp:Panel ID="pnlSurfaceGrid_3_ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION1ComplianceFeedback" runat="server">
         <asp:Repeater ID="rptEMComplianceFeedbackCRITERION1Child0ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION1ComplianceFeedback" runat="server" OnItemCreated="rptCriterionRows_ItemCreated">
             <HeaderTemplate><table class="table table-condensed"></HeaderTemplate>
             <ItemTemplate><tr><%# CriterionRowCells(Container.DataItem) %><td><asp:LinkButton ID="lnkEditChild" runat="server" Text="Edit" CommandArgument='<%# Eval("itemId") %>' CausesValidation="false" /></td></tr></ItemTemplate>
@@ -184,7 +184,7 @@
     <asp:LinkButton ID="lnkInDelExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION2ComplianceFeedback" runat="server" Text="Remove field" OnClick="lnkRemoveField_Click" CausesValidation="false" />
 </asp:Panel>
     <asp:LinkButton ID="btnNewChild_3089_ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION2ComplianceFeedback" runat="server" Text="Add" OnClick="grdAddNeweExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION2ComplianceFeedbackChild_Click" CausesValidation="false" />
-    <asp:Panel ID="pnlSurfaceGrid_5_ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION2ComplianceFeedback" runat="server">
+    <asp:Panel ID="pnlSurfaceGrid_3_ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION2ComplianceFeedback" runat="server">
         <asp:Repeater ID="rptEMComplianceFeedbackCRITERION2Child0ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION2ComplianceFeedback" runat="server" OnItemCreated="rptCriterionRows_ItemCreated">
             <HeaderTemplate><table class="table table-condensed"></HeaderTemplate>
             <ItemTemplate><tr><%# CriterionRowCells(Container.DataItem) %><td><asp:LinkButton ID="lnkEditChild" runat="server" Text="Edit" CommandArgument='<%# Eval("itemId") %>' CausesValidation="false" /></td></tr></ItemTemplate>
@@ -220,7 +220,7 @@
     <asp:LinkButton ID="lnkInDelExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION3EvidenceRequirementsTable" runat="server" Text="Remove field" OnClick="lnkRemoveField_Click" CausesValidation="false" />
 </asp:Panel>
     <asp:LinkButton ID="btnNewChild_3090_ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION3EvidenceRequirementsTable" runat="server" Text="Add" OnClick="grdAddNeweExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION3EvidenceRequirementsTableChild_Click" CausesValidation="false" />
-    <asp:Panel ID="pnlSurfaceGrid_5_ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION3EvidenceRequirementsTable" runat="server">
+    <asp:Panel ID="pnlSurfaceGrid_3_ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION3EvidenceRequirementsTable" runat="server">
         <asp:Repeater ID="rptEMEvidenceRequirementsCRITERION3Child0ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION3EvidenceRequirementsTable" runat="server" OnItemCreated="rptCriterionRows_ItemCreated">
             <HeaderTemplate><table class="table table-condensed"></HeaderTemplate>
             <ItemTemplate><tr><%# CriterionRowCells(Container.DataItem) %><td><asp:LinkButton ID="lnkEditChild" runat="server" Text="Edit" CommandArgument='<%# Eval("itemId") %>' CausesValidation="false" /></td></tr></ItemTemplate>
@@ -235,7 +235,7 @@
     <asp:LinkButton ID="lnkInDelExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION3ComplianceFeedback" runat="server" Text="Remove field" OnClick="lnkRemoveField_Click" CausesValidation="false" />
 </asp:Panel>
     <asp:LinkButton ID="btnNewChild_3091_ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION3ComplianceFeedback" runat="server" Text="Add" OnClick="grdAddNeweExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION3ComplianceFeedbackChild_Click" CausesValidation="false" />
-    <asp:Panel ID="pnlSurfaceGrid_5_ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION3ComplianceFeedback" runat="server">
+    <asp:Panel ID="pnlSurfaceGrid_3_ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION3ComplianceFeedback" runat="server">
         <asp:Repeater ID="rptEMComplianceFeedbackCRITERION3Child0ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION3ComplianceFeedback" runat="server" OnItemCreated="rptCriterionRows_ItemCreated">
             <HeaderTemplate><table class="table table-condensed"></HeaderTemplate>
             <ItemTemplate><tr><%# CriterionRowCells(Container.DataItem) %><td><asp:LinkButton ID="lnkEditChild" runat="server" Text="Edit" CommandArgument='<%# Eval("itemId") %>' CausesValidation="false" /></td></tr></ItemTemplate>
@@ -271,7 +271,7 @@
     <asp:LinkButton ID="lnkInDelExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION4ComplianceFeedback" runat="server" Text="Remove field" OnClick="lnkRemoveField_Click" CausesValidation="false" />
 </asp:Panel>
     <asp:LinkButton ID="btnNewChild_3092_ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION4ComplianceFeedback" runat="server" Text="Add" OnClick="grdAddNeweExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION4ComplianceFeedbackChild_Click" CausesValidation="false" />
-    <asp:Panel ID="pnlSurfaceGrid_5_ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION4ComplianceFeedback" runat="server">
+    <asp:Panel ID="pnlSurfaceGrid_3_ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION4ComplianceFeedback" runat="server">
         <asp:Repeater ID="rptEMComplianceFeedbackCRITERION4Child0ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION4ComplianceFeedback" runat="server" OnItemCreated="rptCriterionRows_ItemCreated">
             <HeaderTemplate><table class="table table-condensed"></HeaderTemplate>
             <ItemTemplate><tr><%# CriterionRowCells(Container.DataItem) %><td><asp:LinkButton ID="lnkEditChild" runat="server" Text="Edit" CommandArgument='<%# Eval("itemId") %>' CausesValidation="false" /></td></tr></ItemTemplate>
@@ -307,7 +307,7 @@
     <asp:LinkButton ID="lnkInDelExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION5EvidenceRequirementsTable" runat="server" Text="Remove field" OnClick="lnkRemoveField_Click" CausesValidation="false" />
 </asp:Panel>
     <asp:LinkButton ID="btnNewChild_3100_ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION5EvidenceRequirementsTable" runat="server" Text="Add" OnClick="grdAddNeweExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION5EvidenceRequirementsTableChild_Click" CausesValidation="false" />
-    <asp:Panel ID="pnlSurfaceGrid_5_ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION5EvidenceRequirementsTable" runat="server">
+    <asp:Panel ID="pnlSurfaceGrid_3_ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION5EvidenceRequirementsTable" runat="server">
         <asp:Repeater ID="rptEMEvidenceRequirementsCRITERION5Child0ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION5EvidenceRequirementsTable" runat="server" OnItemCreated="rptCriterionRows_ItemCreated">
             <HeaderTemplate><table class="table table-condensed"></HeaderTemplate>
             <ItemTemplate><tr><%# CriterionRowCells(Container.DataItem) %><td><asp:LinkButton ID="lnkEditChild" runat="server" Text="Edit" CommandArgument='<%# Eval("itemId") %>' CausesValidation="false" /></td></tr></ItemTemplate>
@@ -322,7 +322,7 @@
     <asp:LinkButton ID="lnkInDelExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION5ComplianceFeedback" runat="server" Text="Remove field" OnClick="lnkRemoveField_Click" CausesValidation="false" />
 </asp:Panel>
     <asp:LinkButton ID="btnNewChild_3093_ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION5ComplianceFeedback" runat="server" Text="Add" OnClick="grdAddNeweExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION5ComplianceFeedbackChild_Click" CausesValidation="false" />
-    <asp:Panel ID="pnlSurfaceGrid_5_ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION5ComplianceFeedback" runat="server">
+    <asp:Panel ID="pnlSurfaceGrid_3_ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION5ComplianceFeedback" runat="server">
         <asp:Repeater ID="rptEMComplianceFeedbackCRITERION5Child0ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION5ComplianceFeedback" runat="server" OnItemCreated="rptCriterionRows_ItemCreated">
             <HeaderTemplate><table class="table table-condensed"></HeaderTemplate>
             <ItemTemplate><tr><%# CriterionRowCells(Container.DataItem) %><td><asp:LinkButton ID="lnkEditChild" runat="server" Text="Edit" CommandArgument='<%# Eval("itemId") %>' CausesValidation="false" /></td></tr></ItemTemplate>
@@ -358,7 +358,7 @@
     <asp:LinkButton ID="lnkInDelExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION6FleschReadabilityTable" runat="server" Text="Remove field" OnClick="lnkRemoveField_Click" CausesValidation="false" />
 </asp:Panel>
     <asp:LinkButton ID="btnNewChild_0_ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION6FleschReadabilityTable" runat="server" Text="Add" OnClick="grdAddNeweExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION6FleschReadabilityTableChild_Click" CausesValidation="false" />
-    <asp:Panel ID="pnlSurfaceGrid_5_ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION6FleschReadabilityTable" runat="server">
+    <asp:Panel ID="pnlSurfaceGrid_3_ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION6FleschReadabilityTable" runat="server">
         <asp:Repeater ID="rptEMFleschReadabilityCRITERION6Child0ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION6FleschReadabilityTable" runat="server" OnItemCreated="rptCriterionRows_ItemCreated">
             <HeaderTemplate><table class="table table-condensed"></HeaderTemplate>
             <ItemTemplate><tr><%# CriterionRowCells(Container.DataItem) %><td><asp:LinkButton ID="lnkEditChild" runat="server" Text="Edit" CommandArgument='<%# Eval("itemId") %>' CausesValidation="false" /></td></tr></ItemTemplate>
@@ -373,7 +373,7 @@
     <asp:LinkButton ID="lnkInDelExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION6ComplianceFeedback" runat="server" Text="Remove field" OnClick="lnkRemoveField_Click" CausesValidation="false" />
 </asp:Panel>
     <asp:LinkButton ID="btnNewChild_3094_ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION6ComplianceFeedback" runat="server" Text="Add" OnClick="grdAddNeweExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION6ComplianceFeedbackChild_Click" CausesValidation="false" />
-    <asp:Panel ID="pnlSurfaceGrid_5_ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION6ComplianceFeedback" runat="server">
+    <asp:Panel ID="pnlSurfaceGrid_3_ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION6ComplianceFeedback" runat="server">
         <asp:Repeater ID="rptEMComplianceFeedbackCRITERION6Child0ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION6ComplianceFeedback" runat="server" OnItemCreated="rptCriterionRows_ItemCreated">
             <HeaderTemplate><table class="table table-condensed"></HeaderTemplate>
             <ItemTemplate><tr><%# CriterionRowCells(Container.DataItem) %><td><asp:LinkButton ID="lnkEditChild" runat="server" Text="Edit" CommandArgument='<%# Eval("itemId") %>' CausesValidation="false" /></td></tr></ItemTemplate>
@@ -409,7 +409,7 @@
     <asp:LinkButton ID="lnkInDelExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION7ComplianceFeedback" runat="server" Text="Remove field" OnClick="lnkRemoveField_Click" CausesValidation="false" />
 </asp:Panel>
     <asp:LinkButton ID="btnNewChild_3095_ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION7ComplianceFeedback" runat="server" Text="Add" OnClick="grdAddNeweExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION7ComplianceFeedbackChild_Click" CausesValidation="false" />
-    <asp:Panel ID="pnlSurfaceGrid_5_ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION7ComplianceFeedback" runat="server">
+    <asp:Panel ID="pnlSurfaceGrid_3_ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION7ComplianceFeedback" runat="server">
         <asp:Repeater ID="rptEMComplianceFeedbackCRITERION7Child0ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION7ComplianceFeedback" runat="server" OnItemCreated="rptCriterionRows_ItemCreated">
             <HeaderTemplate><table class="table table-condensed"></HeaderTemplate>
             <ItemTemplate><tr><%# CriterionRowCells(Container.DataItem) %><td><asp:LinkButton ID="lnkEditChild" runat="server" Text="Edit" CommandArgument='<%# Eval("itemId") %>' CausesValidation="false" /></td></tr></ItemTemplate>
@@ -457,7 +457,7 @@
     <asp:LinkButton ID="lnkInDelExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION8ComplianceFeedback" runat="server" Text="Remove field" OnClick="lnkRemoveField_Click" CausesValidation="false" />
 </asp:Panel>
     <asp:LinkButton ID="btnNewChild_3096_ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION8ComplianceFeedback" runat="server" Text="Add" OnClick="grdAddNeweExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION8ComplianceFeedbackChild_Click" CausesValidation="false" />
-    <asp:Panel ID="pnlSurfaceGrid_5_ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION8ComplianceFeedback" runat="server">
+    <asp:Panel ID="pnlSurfaceGrid_3_ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION8ComplianceFeedback" runat="server">
         <asp:Repeater ID="rptEMComplianceFeedbackCRITERION8Child0ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION8ComplianceFeedback" runat="server" OnItemCreated="rptCriterionRows_ItemCreated">
             <HeaderTemplate><table class="table table-condensed"></HeaderTemplate>
             <ItemTemplate><tr><%# CriterionRowCells(Container.DataItem) %><td><asp:LinkButton ID="lnkEditChild" runat="server" Text="Edit" CommandArgument='<%# Eval("itemId") %>' CausesValidation="false" /></td></tr></ItemTemplate>
@@ -493,7 +493,7 @@
     <asp:LinkButton ID="lnkInDelExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION9ComplianceFeedback" runat="server" Text="Remove field" OnClick="lnkRemoveField_Click" CausesValidation="false" />
 </asp:Panel>
     <asp:LinkButton ID="btnNewChild_3097_ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION9ComplianceFeedback" runat="server" Text="Add" OnClick="grdAddNeweExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION9ComplianceFeedbackChild_Click" CausesValidation="false" />
-    <asp:Panel ID="pnlSurfaceGrid_5_ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION9ComplianceFeedback" runat="server">
+    <asp:Panel ID="pnlSurfaceGrid_3_ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION9ComplianceFeedback" runat="server">
         <asp:Repeater ID="rptEMComplianceFeedbackCRITERION9Child0ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION9ComplianceFeedback" runat="server" OnItemCreated="rptCriterionRows_ItemCreated">
             <HeaderTemplate><table class="table table-condensed"></HeaderTemplate>
             <ItemTemplate><tr><%# CriterionRowCells(Container.DataItem) %><td><asp:LinkButton ID="lnkEditChild" runat="server" Text="Edit" CommandArgument='<%# Eval("itemId") %>' CausesValidation="false" /></td></tr></ItemTemplate>
@@ -529,7 +529,7 @@
     <asp:LinkButton ID="lnkInDelExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION10ComplianceFeedback" runat="server" Text="Remove field" OnClick="lnkRemoveField_Click" CausesValidation="false" />
 </asp:Panel>
     <asp:LinkButton ID="btnNewChild_3098_ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION10ComplianceFeedback" runat="server" Text="Add" OnClick="grdAddNeweExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION10ComplianceFeedbackChild_Click" CausesValidation="false" />
-    <asp:Panel ID="pnlSurfaceGrid_5_ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION10ComplianceFeedback" runat="server">
+    <asp:Panel ID="pnlSurfaceGrid_3_ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION10ComplianceFeedback" runat="server">
         <asp:Repeater ID="rptEMComplianceFeedbackCRITERION10Child0ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION10ComplianceFeedback" runat="server" OnItemCreated="rptCriterionRows_ItemCreated">
             <HeaderTemplate><table class="table table-condensed"></HeaderTemplate>
             <ItemTemplate><tr><%# CriterionRowCells(Container.DataItem) %><td><asp:LinkButton ID="lnkEditChild" runat="server" Text="Edit" CommandArgument='<%# Eval("itemId") %>' CausesValidation="false" /></td></tr></ItemTemplate>
@@ -577,7 +577,7 @@
     <asp:LinkButton ID="lnkInDelExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EMCRITERION11ComplianceFeedback" runat="server" Text="Remove field" OnClick="lnkRemoveField_Click" CausesValidation="false" />
 </asp:Panel>
     <asp:LinkButton ID="btnNewChild_3099_ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EMCRITERION11ComplianceFeedback" runat="server" Text="Add" OnClick="grdAddNeweExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EMCRITERION11ComplianceFeedbackChild_Click" CausesValidation="false" />
-    <asp:Panel ID="pnlSurfaceGrid_5_ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EMCRITERION11ComplianceFeedback" runat="server">
+    <asp:Panel ID="pnlSurfaceGrid_3_ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EMCRITERION11ComplianceFeedback" runat="server">
         <asp:Repeater ID="rptEMComplianceFeedbackCRITERION11Child0ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EMCRITERION11ComplianceFeedback" runat="server" OnItemCreated="rptCriterionRows_ItemCreated">
             <HeaderTemplate><table class="table table-condensed"></HeaderTemplate>
             <ItemTemplate><tr><%# CriterionRowCells(Container.DataItem) %><td><asp:LinkButton ID="lnkEditChild" runat="server" Text="Edit" CommandArgument='<%# Eval("itemId") %>' CausesValidation="false" /></td></tr></ItemTemplate>
@@ -708,7 +708,7 @@
 </div>
 
 <%-- design mode: a field (modField<surface>), picklists, categories and grid options --%>
-<div id="modFieldExaminationDocumentPack_ExternalMod" class="modal">
+<div id="modFieldExaminationDocumentPack" class="modal">
     <asp:UpdatePanel ID="upSurfaceField" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <asp:Panel ID="pnlSurfaceFieldModal" runat="server">

@@ -6,7 +6,7 @@
 <%@ Register TagPrefix="uc" TagName="attachments" Src="~/controls/admin/attachments.ascx" %>
 <%@ Register TagPrefix="uc" TagName="criterionFeedback" Src="~/controls/module/criterionFeedback.ascx" %>
 <%@ Register TagPrefix="uc" TagName="userLink" Src="~/controls/module/userLink.ascx" %>
-<%-- A pack's internal moderation (surface 6): the pack's name and revision, the criteria of parts A to C
+<%-- A pack's internal moderation (the pack surface 3): the pack's name and revision, the criteria of parts A to C
      with their progress saves, the overall compliance and the moderation summary, the criterion feedback
      grid and its modal, notes and files, and the moves to the pack's other forms. The modals the code
      opens are plain sections of the page. --%>
@@ -47,15 +47,15 @@
                 <asp:Button ID="btnSavePositions" runat="server" Text="Save positions" OnClick="btnSavePositions_Click" CausesValidation="false" />
             </p>
             <ul class="nav nav-tabs">
-                <li id="li_fDocumentPackInformation" runat="server" class="active">Document pack</li>
+                <li id="li_fExaminationWorkbench" runat="server" class="active">Document pack</li>
                 <li id="li_fInternalModeration" runat="server" class="tab">Internal moderation</li>
             </ul>
-            <div id="tabDocumentPackInformation">
-                <span id="fDocumentPackInformationHidden6001" runat="server" style="display:none"></span>
+            <div id="tabExaminationWorkbench">
+                <span id="fExaminationWorkbenchHidden3001" runat="server" style="display:none"></span>
                 <h3>Document pack</h3>
-                <div id="divfDocumentPackInformation_PackDetails" runat="server">
-                    <h4>Pack details</h4> <asp:LinkButton ID="lnkInAdDocumentPackInformation_PackDetails" runat="server" Text="Add field" OnClick="btnNewGroupField_Click" CausesValidation="false" Visible="false" />
-                    <asp:UpdatePanel ID="upDocumentPackInformation_PackDetails" runat="server" UpdateMode="Conditional">
+                <div id="divfExaminationWorkbench_DocumentPackInformation" runat="server">
+                    <h4>Document Pack Information</h4> <asp:LinkButton ID="lnkInAdExaminationWorkbench_DocumentPackInformation" runat="server" Text="Add field" OnClick="btnNewGroupField_Click" CausesValidation="false" Visible="false" />
+                    <asp:UpdatePanel ID="upExaminationWorkbench_DocumentPackInformation" runat="server" UpdateMode="Conditional">
                         <ContentTemplate>
                             <asp:Panel ID="pnlInlineDocumentPackInformation_DocumentPack" runat="server" Visible="false"><asp:LinkButton ID="lnkInEdDocumentPackInformation_DocumentPack" runat="server" Text="Edit field" OnClick="lnkEditField_Click" CausesValidation="false" /> <asp:LinkButton ID="lnkInDelDocumentPackInformation_DocumentPack" runat="server" Text="Remove field" OnClick="lnkRemoveField_Click" CausesValidation="false" /></asp:Panel>
                             <div id="srtDocumentPackInformation_DocumentPack" runat="server">
@@ -70,10 +70,10 @@
                         </ContentTemplate>
                     </asp:UpdatePanel>
                 </div>
-                <a id="btnDocumentPackInformationLeft" runat="server" href="#">Previous</a> <a id="btnDocumentPackInformationRight" runat="server" href="#">Next</a>
+                <a id="btnExaminationWorkbenchLeft" runat="server" href="#">Previous</a> <a id="btnExaminationWorkbenchRight" runat="server" href="#">Next</a>
             </div>
             <div id="tabInternalModeration">
-                <span id="fInternalModerationHidden6002" runat="server" style="display:none"></span>
+                <span id="fInternalModerationHidden3003" runat="server" style="display:none"></span>
                 <h3>Internal moderation</h3>
                 <div id="divfInternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER" runat="server">
                     <h4>Part A: moderation of the question paper</h4> <asp:LinkButton ID="lnkInAdInternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER" runat="server" Text="Add field" OnClick="btnNewGroupField_Click" CausesValidation="false" Visible="false" />
@@ -93,7 +93,7 @@
                             <asp:LinkButton ID="btnNewChild_3062_InternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION1ComplianceFeedback" runat="server" Text="Add IMCRITERION1ComplianceFeedback" CausesValidation="false" />
                             <div id="divInternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION1ComplianceFeedback" runat="server">
                                 <h5>Criterion 1 compliance feedback</h5> <asp:Panel ID="pnlInlineInternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION1ComplianceFeedback" runat="server" Visible="false"><asp:LinkButton ID="lnkInEdInternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION1ComplianceFeedback" runat="server" Text="Edit field" OnClick="lnkEditField_Click" CausesValidation="false" /> <asp:LinkButton ID="lnkInDelInternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION1ComplianceFeedback" runat="server" Text="Remove field" OnClick="lnkRemoveField_Click" CausesValidation="false" /></asp:Panel>
-                                <asp:Panel ID="pnlSurfaceGrid_6_InternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION1ComplianceFeedback" runat="server">
+                                <asp:Panel ID="pnlSurfaceGrid_3_InternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION1ComplianceFeedback" runat="server">
                                     <asp:Repeater ID="rptIMComplianceFeedbackCriterion1Child0InternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION1ComplianceFeedback" runat="server" OnItemDataBound="rptSurfaceGrid_ItemDataBound" OnItemCreated="rptSurfaceGrid_ItemCreated" OnPreRender="rptSurfaceGrid_PreRender">
                                         <HeaderTemplate><table class="table"><tr><th>Number</th><th>Feedback</th><th id="thUserLink" runat="server">User</th><th id="thRemove" runat="server">Remove</th></tr></HeaderTemplate>
                                         <ItemTemplate><tr><td><asp:HiddenField ID="hfParentSurfaceItemId" runat="server" Value='<%# Eval("ParentSurfaceItemId") %>' /><asp:Label ID="lblIMComplianceFeedbackCriterion1_Number" runat="server" Text='<%# Eval("IMComplianceFeedbackCriterion1_Number") %>' /></td><td><asp:Label ID="lblIMComplianceFeedbackCriterion1_Feedback" runat="server" Text='<%# Eval("IMComplianceFeedbackCriterion1_Feedback") %>' /></td><td id="tdUserLink" runat="server"><asp:LinkButton ID="lnkUserLink" runat="server" Text="Link user" CommandArgument='<%# Eval("itemId") %>' OnClick="lnkUserLink_Click" CausesValidation="false" /></td><td><asp:LinkButton ID="lnkRemove" runat="server" Text="Remove" CommandArgument='<%# Eval("itemId") %>' OnClick="lnkRemove_Click" CausesValidation="false" /></td></tr></ItemTemplate>
@@ -365,7 +365,7 @@
 </div>
 
 <%-- #modAddNote: a note on the item, with files --%>
-<div id="modAddNoteExaminationDocumentPack_InternalMod">
+<div id="modAddNoteExaminationDocumentPack">
     <h3>Add a note</h3>
     <asp:HiddenField ID="hfFieldNameNote" runat="server" />
     <asp:DropDownList ID="ddNoteCustom" runat="server" />
@@ -389,14 +389,14 @@
     <asp:DropDownList ID="ddlCompare_1" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ddlCompare_SelectedIndexChanged" />
 </asp:Panel>
 
-<%-- #modUserLinksExaminationDocumentPack_InternalMod: the user linked to a row --%>
-<div id="modUserLinksExaminationDocumentPack_InternalMod">
+<%-- #modUserLinksExaminationDocumentPack: the user linked to a row --%>
+<div id="modUserLinksExaminationDocumentPack">
     <uc:userLink ID="userLink" runat="server" />
     <asp:DropDownList ID="ddUserLink" runat="server" Visible="false" />
 </div>
 
-<%-- design mode: #modFieldExaminationDocumentPack_InternalMod, #modGridOptions, #modLoookups, #modLookupCategories --%>
-<div id="modFieldExaminationDocumentPack_InternalMod">
+<%-- design mode: #modFieldExaminationDocumentPack, #modGridOptions, #modLoookups, #modLookupCategories --%>
+<div id="modFieldExaminationDocumentPack">
     <asp:UpdatePanel ID="upSurfaceField" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <uc:surfaceField ID="surfaceField" runat="server" />

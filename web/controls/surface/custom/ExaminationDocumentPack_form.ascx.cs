@@ -32,14 +32,21 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                 oSurfaceControlParcel parcel = new oSurfaceControlParcel();
                 parcel.SurfaceApp = SurfaceApp;
                 parcel.SurfaceAppItem = SurfaceAppItem;
-                // the pack's parent (its paper) is kept on the pack's row
-                foreach (oExaminationDocumentPack pack in xData.GetTypedByCriteriaSpecific("recId", typeof(oExaminationDocumentPack), "itemID", SurfaceAppItem.recId.ToString(), "", "publ_", false))
-                    foreach (oSurfaceItem paper in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", pack.ParentSurfaceItemId.ToString(), "", "pal_", false))
-                    {
-                        parcel.ParentSurfaceId = paper.surfaceId;
-                        parcel.ParentSurfaceItemId = paper.recId;
-                        parcel.IsChildSurface = true;
-                    }
+                // the pack's parent (its paper) is kept on the pack's row, or in the pack's field
+                // data when the surface is not published
+                int paperItemId = 0;
+                if (SurfaceApp.isPublished)
+                    foreach (oExaminationDocumentPack pack in xData.GetTypedByCriteriaSpecific("recId", typeof(oExaminationDocumentPack), "itemID", SurfaceAppItem.recId.ToString(), "", "publ_", false))
+                        paperItemId = pack.ParentSurfaceItemId;
+                else
+                    foreach (oSurfaceFieldData parentData in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceItemId,surfaceFieldName", SurfaceAppItem.recId + ",ParentSurfaceItemId", "", "pal_", false))
+                        paperItemId = parentData.surfaceFieldValueNum;
+                foreach (oSurfaceItem paper in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", paperItemId.ToString(), "", "pal_", false))
+                {
+                    parcel.ParentSurfaceId = paper.surfaceId;
+                    parcel.ParentSurfaceItemId = paper.recId;
+                    parcel.IsChildSurface = true;
+                }
                 Session["SurfaceControlParcel"] = parcel;
                 Session["childAppName"] = SurfaceApp.name + ((LinkButton)sender).CommandArgument;
                 Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0] + "?mode=form", false);
