@@ -8,8 +8,8 @@
 <%@ Register TagPrefix="uc" TagName="surfaceLookupCategories" Src="~/controls/admin/surfaceLookupCategories.ascx" %>
 <%@ Register TagPrefix="uc" TagName="surfaceGrids" Src="~/controls/admin/surfaceGrids.ascx" %>
 <%-- The subject form: a subject's name, code and level (tab Subjects, group Subject details). The
-     level list holds the entries of the "Subject levels" picklist (pal_surfaceLookup category 1001),
-     as the surface builder writes them into a form. The modals the code opens are plain sections. --%>
+     level list offers the active entries of the "Subject levels" picklist (pal_surfaceLookup category
+     1001, filled at the list's Init). The modals the code opens are plain sections. --%>
 <style>.noShow, .noShowSurfaceAdd { display: none; } .surface-modal { border: 1px solid #ccc; margin: 8px 0; padding: 6px; }</style>
 
 <asp:UpdatePanel ID="upHeading" runat="server" UpdateMode="Conditional">
@@ -76,11 +76,8 @@
                         </div>
                         <div id="srtSubjects_SubjectDetails_Level" runat="server" class="form-group">
                             <label>Level *</label>
-                            <asp:DropDownList ID="Subjects_SubjectDetails_Level" runat="server" CssClass="form-control" AutoPostBack="true" OnSelectedIndexChanged="surfaceDropDownList_SelectedIndexChanged">
+                            <asp:DropDownList ID="Subjects_SubjectDetails_Level" runat="server" CssClass="form-control" AutoPostBack="true" OnSelectedIndexChanged="surfaceDropDownList_SelectedIndexChanged" OnInit="surfacePicklist_Init">
                                 <asp:ListItem Value="0" Text="Select" />
-                                <asp:ListItem Value="1001" Text="NQF Level 2" />
-                                <asp:ListItem Value="1002" Text="NQF Level 3" />
-                                <asp:ListItem Value="1003" Text="NQF Level 4" />
                             </asp:DropDownList>
                             <asp:RequiredFieldValidator ID="reqSubjects_SubjectDetails_Level" runat="server" ControlToValidate="Subjects_SubjectDetails_Level" InitialValue="0" ValidationGroup="fSubjects" Display="Dynamic" Text="Choose the level." ErrorMessage="Level is required." />
                             <asp:Panel ID="pnlInlineSubjects_SubjectDetails_Level" runat="server">

@@ -990,4 +990,19 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
             Response.Redirect("/error", false);
         }
     }
+
+    /// <summary>
+    /// Fills a pick list of the form (wired to its Init) with the active values of its field's
+    /// picklist (pal_surfaceLookup of the field's lookupCategory), after the markup's "Select"
+    /// entry, so that it offers the values the picklist editor adds; filled at Init, the values are
+    /// there before the form is populated, as entries written into the markup are.
+    /// </summary>
+    protected void surfacePicklist_Init(object sender, EventArgs e)
+    {
+        DropDownList list = (DropDownList)sender;
+        foreach (oSurface surface in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "name", "SubjectManagement", "", "pal_", false))
+            foreach (oSurfaceField field in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldName", surface.recId + "," + list.ID, "", "pal_", false))
+                foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "categoryId,isActive", field.lookupCategory + ",1", "recId", "pal_", false))
+                    list.Items.Add(new ListItem(lookup.display, lookup.recId.ToString()));
+    }
 }
