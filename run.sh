@@ -43,6 +43,7 @@ pid $DATA/nginx/nginx.pid;
 error_log $DATA/nginx/error.log;
 events { worker_connections 256; }
 http {
+  include /etc/nginx/mime.types;
   access_log off;
   client_body_temp_path $DATA/nginx/body; fastcgi_temp_path $DATA/nginx/fcgi;
   proxy_temp_path $DATA/nginx/proxy; uwsgi_temp_path $DATA/nginx/uwsgi; scgi_temp_path $DATA/nginx/scgi;
@@ -51,6 +52,8 @@ http {
   server {
     listen 127.0.0.1:$SITE_PORT;
     root $ROOT/web;
+    # jQuery and Bootstrap from Debian's packages (libjs-jquery, libjs-bootstrap)
+    location /javascript/ { alias /usr/share/javascript/; }
     location / {
       fastcgi_pass 127.0.0.1:$FCGI_PORT;
       include /etc/nginx/fastcgi_params;

@@ -17,5 +17,11 @@ namespace ASP
             RouteTable.Routes.MapPageRoute("error", "error", "~/pages/error.aspx");
             RouteTable.Routes.MapPageRoute("canvas", "pages/{canvas-title}", "~/pages/surface.aspx");
         }
+
+        // Mono names no charset for web.config's responseEncoding alone: every response says UTF-8
+        protected void Application_BeginRequest(object sender, EventArgs e)
+        {
+            Response.Charset = "utf-8";
+        }
     }
 }

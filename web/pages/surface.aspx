@@ -1,7 +1,12 @@
 <%@ Page Language="C#" AutoEventWireup="true" Inherits="pages_surface" %>
 <!DOCTYPE html>
 <html>
-<head runat="server"><title>Surface</title></head>
+<head runat="server">
+    <title>Surface</title>
+    <link rel="stylesheet" href="/javascript/bootstrap/css/bootstrap.min.css" />
+    <script src="/javascript/jquery/jquery.min.js"></script>
+    <script src="/javascript/bootstrap/js/bootstrap.min.js"></script>
+</head>
 <body>
     <form id="form1" runat="server">
         <asp:ScriptManager ID="ScriptManager1" runat="server" />
