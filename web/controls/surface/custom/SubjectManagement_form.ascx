@@ -9,13 +9,14 @@
 <%@ Register TagPrefix="uc" TagName="surfaceGrids" Src="~/controls/admin/surfaceGrids.ascx" %>
 <%-- The subject form: a subject's name, code and level (tab Subjects, group Subject details). The
      level list offers the active entries of the "Subject levels" picklist (pal_surfaceLookup category
-     1001, filled at the list's Init). The modals the code opens are plain sections. --%>
-<style>.noShow, .noShowSurfaceAdd { display: none; } .surface-modal { border: 1px solid #ccc; margin: 8px 0; padding: 6px; }</style>
+     1001, filled at the list's Init). The dialogs are Bootstrap modals, closed until opened. --%>
+<style>.noShow, .noShowSurfaceAdd { display: none; }</style>
 
 <asp:UpdatePanel ID="upHeading" runat="server" UpdateMode="Conditional">
     <ContentTemplate>
         <h2><asp:Label ID="lblPanelHeading" runat="server" Text="Subject" /> <small><asp:Label ID="lblSurfaceName" runat="server" Text="Subject management" /></small></h2>
         <asp:LinkButton ID="btnNew" runat="server" Text="New" CssClass="btn btn-primary" OnClick="btnNew_Click" />
+        <button type="button" class="btn btn-default" data-toggle="modal" data-target="#modBulkUpdate">Bulk update</button>
         <asp:LinkButton ID="lnkSave" runat="server" Text="Save" OnClick="btnSave_Click" ValidationGroup="fSubjects" />
         <asp:LinkButton ID="lnkRefresh" runat="server" Text="Refresh" OnClick="lnkRefresh_Click" CausesValidation="false" />
         <asp:LinkButton ID="lnkGridView" runat="server" Text="Subjects" OnClick="lnkGridView_Click" CausesValidation="false" />
@@ -24,8 +25,9 @@
         <asp:Label ID="lblPipe1" runat="server" Text="|" />
         <asp:Button ID="btnGrid" runat="server" Text="Grid options" OnClick="btnGrid_Click" CausesValidation="false" />
         <asp:Label ID="lblPipe2" runat="server" Text="|" />
-        <asp:Button ID="btnLookCat" runat="server" Text="Picklists" OnClientClick="return false;" CausesValidation="false" />
+        <asp:Button ID="btnLookCat" runat="server" Text="Picklists" OnClientClick="return false;" CausesValidation="false" data-toggle="modal" data-target="#modLookupCategories" />
     </ContentTemplate>
+    <Triggers><asp:AsyncPostBackTrigger ControlID="chkToggleLayout" EventName="CheckedChanged" /></Triggers>
 </asp:UpdatePanel>
 
 <asp:Panel ID="pnlResult" runat="server" Visible="false" CssClass="alert alert-info">
@@ -96,10 +98,12 @@
 
         <div class="surface-notes">
             <h4>Notes</h4>
+            <button type="button" class="btn btn-default" data-toggle="modal" data-target="#modAddNoteSubjectManagement">Add a note</button>
             <uc:surfacenotes ID="notes" runat="server" />
         </div>
         <div class="surface-files">
             <h4>Files</h4>
+            <button type="button" class="btn btn-default" data-toggle="modal" data-target="#modAddFileSubjectManagement">Add a file</button>
             <uc:attachments ID="files" runat="server" />
         </div>
     </ContentTemplate>
@@ -128,12 +132,12 @@
     </ContentTemplate>
 </asp:UpdatePanel>
 
-<div id="modUserLinksSubjectManagement" class="surface-modal">
+<div id="modUserLinksSubjectManagement" class="modal"><div class="modal-dialog"><div class="modal-content">
     <h3>User link</h3>
     <uc:userLink ID="userLink" runat="server" />
-</div>
+</div></div></div>
 
-<div id="modAddFileSubjectManagement" class="surface-modal">
+<div id="modAddFileSubjectManagement" class="modal"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upAddFile" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <asp:Panel ID="pnlFiles" runat="server">
@@ -144,9 +148,9 @@
             </asp:Panel>
         </ContentTemplate>
     </asp:UpdatePanel>
-</div>
+</div></div></div>
 
-<div id="modAddNoteSubjectManagement" class="surface-modal">
+<div id="modAddNoteSubjectManagement" class="modal"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upAddNote" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <asp:Panel ID="pnlNotes" runat="server">
@@ -163,13 +167,13 @@
             </asp:Panel>
         </ContentTemplate>
     </asp:UpdatePanel>
-</div>
+</div></div></div>
 
-<div id="modImageSubjectManagement" class="surface-modal">
+<div id="modImageUpload" class="modal"><div class="modal-dialog"><div class="modal-content">
     <uc:imageUpload ID="imageUpload" runat="server" />
-</div>
+</div></div></div>
 
-<div id="modBulkUpdate" class="surface-modal">
+<div id="modBulkUpdate" class="modal"><div class="modal-dialog"><div class="modal-content">
     <h3>Bulk update</h3>
     <asp:UpdatePanel ID="upBulkUpdate" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
@@ -189,14 +193,14 @@
             <asp:Button ID="btnSaveBulkUpdate" runat="server" Text="Update selected" OnClick="btnSaveBulkUpdate_Click" ValidationGroup="bulkUpdate" />
         </ContentTemplate>
     </asp:UpdatePanel>
-</div>
+</div></div></div>
 
-<div id="modClean" class="surface-modal">
+<div id="modCleanSubjectManagement" class="modal"><div class="modal-dialog"><div class="modal-content">
     <h3><asp:Label ID="lblModCleanTitle" runat="server" /></h3>
     <asp:Literal ID="litModCleanBody" runat="server" />
-</div>
+</div></div></div>
 
-<div id="modFieldSubjectManagement" class="surface-modal">
+<div id="modFieldSubjectManagement" class="modal"><div class="modal-dialog"><div class="modal-content">
     <h3>Field</h3>
     <asp:UpdatePanel ID="upSurfaceField" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
@@ -206,9 +210,9 @@
             <asp:Button ID="btnCloseField" runat="server" Text="Save and close" OnClick="btnCloseField_Click" CausesValidation="false" />
         </ContentTemplate>
     </asp:UpdatePanel>
-</div>
+</div></div></div>
 
-<div id="modLoookups" class="surface-modal">
+<div id="modLoookups" class="modal"><div class="modal-dialog"><div class="modal-content">
     <h3>Picklists</h3>
     <asp:UpdatePanel ID="upLookups" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
@@ -216,9 +220,9 @@
             <asp:Button ID="btnClosePicklist" runat="server" Text="Close" OnClick="btnClosePicklist_Click" CausesValidation="false" />
         </ContentTemplate>
     </asp:UpdatePanel>
-</div>
+</div></div></div>
 
-<div id="modLookupCategories" class="surface-modal">
+<div id="modLookupCategories" class="modal"><div class="modal-dialog"><div class="modal-content">
     <h3>Picklist categories</h3>
     <asp:UpdatePanel ID="upLookupCategories" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
@@ -226,14 +230,15 @@
             <asp:Button ID="btnCloseCategory" runat="server" Text="Close" OnClick="btnCloseCategory_Click" CausesValidation="false" />
         </ContentTemplate>
     </asp:UpdatePanel>
-</div>
+</div></div></div>
 
-<div id="modGridOptions" class="surface-modal">
+<div id="modGridOptions" class="modal"><div class="modal-dialog"><div class="modal-content">
     <h3>Grid options</h3>
     <asp:UpdatePanel ID="upGridOptions" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <uc:surfaceGrids ID="surfaceGrids1" runat="server" />
             <asp:Button ID="btnCloseGridOptions" runat="server" Text="Close" OnClick="btnCloseGridOptions_Click" CausesValidation="false" />
         </ContentTemplate>
+        <Triggers><asp:AsyncPostBackTrigger ControlID="btnGrid" EventName="Click" /></Triggers>
     </asp:UpdatePanel>
-</div>
+</div></div></div>

@@ -8,6 +8,7 @@
         <h2>Subjects</h2>
         <asp:LinkButton ID="btnNew" runat="server" Text="New" CssClass="btn btn-primary" OnClick="btnNew_Click" />
         <asp:LinkButton ID="btnBulkUpdate" runat="server" Text="Bulk update" CssClass="btn btn-default" OnClick="btnBulkUpdate_Click" />
+        <button type="button" class="btn btn-default" data-toggle="modal" data-target="#modNotes">Add a note</button>
         <asp:LinkButton ID="btnEdit" runat="server" Text="Edit" CssClass="btn btn-default" />
         <asp:LinkButton ID="lnkGridView" runat="server" Text="Grid view" Visible="false" />
     </ContentTemplate>
@@ -136,7 +137,7 @@
     </ContentTemplate>
 </asp:UpdatePanel>
 
-<div id="modBulkUpdate" class="surface-modal">
+<div id="modBulkUpdate" class="modal"><div class="modal-dialog"><div class="modal-content">
     <h3>Bulk update</h3>
     <asp:UpdatePanel ID="upBulkUpdate" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
@@ -155,9 +156,9 @@
             <asp:LinkButton ID="btnSaveBulkUpdate" runat="server" Text="Update selected" CssClass="btn btn-primary" OnClick="btnSaveBulkUpdate_Click" />
         </ContentTemplate>
     </asp:UpdatePanel>
-</div>
+</div></div></div>
 
-<div id="modNotes" class="surface-modal">
+<div id="modNotes" class="modal"><div class="modal-dialog"><div class="modal-content">
     <h3>Note</h3>
     <asp:HiddenField ID="hfFieldNameNote" runat="server" />
     <asp:DropDownList ID="ddNoteCustom" runat="server" />
@@ -165,9 +166,9 @@
     <telerik:RadAsyncUpload ID="radUploadNotes" runat="server" OnFileUploaded="radUploadNotes_FileUploaded" />
     <asp:LinkButton ID="btnSaveNote" runat="server" Text="Save note" CssClass="btn btn-primary" OnClick="btnSaveNote_Click" />
     <asp:LinkButton ID="btnCancelNote" runat="server" Text="Cancel" CssClass="btn btn-default" OnClick="btnCancelNote_Click" />
-</div>
+</div></div></div>
 
-<div id="modUserLinksSubjectManagement" class="surface-modal">
+<div id="modUserLinksSubjectManagement" class="modal"><div class="modal-dialog"><div class="modal-content">
     <h3>User link</h3>
     <uc:userLink ID="userLink" runat="server" />
-</div>
+</div></div></div>
