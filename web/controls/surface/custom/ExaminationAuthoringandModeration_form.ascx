@@ -7,7 +7,7 @@
 <%@ Register TagPrefix="uc" TagName="surfaceLookups" Src="~/controls/admin/surfaceLookups.ascx" %>
 <%@ Register TagPrefix="uc" TagName="surfaceLookupCategories" Src="~/controls/admin/surfaceLookupCategories.ascx" %>
 <%@ Register TagPrefix="uc" TagName="surfaceGrids" Src="~/controls/admin/surfaceGrids.ascx" %>
-<style>.noShow, .noShowSurfaceAdd { display: none; } .surface-modal { border: 1px solid #ccc; margin: 1em 0; padding: .5em; }</style>
+<style>.noShow, .noShowSurfaceAdd { display: none; }</style>
 <script type="text/javascript">
     function copyToClipboard(selector) { var box = document.getElementById(selector.replace('#', '')); if (box) { box.select(); document.execCommand('copy'); } }
     function forcePostBack(id) { }
@@ -30,7 +30,7 @@
             <asp:Label ID="lblPipe1" runat="server" Text="|" />
             <asp:Button ID="btnGrid" runat="server" Text="Grid options" OnClick="btnGrid_Click" CausesValidation="false" />
             <asp:Label ID="lblPipe2" runat="server" Text="|" />
-            <asp:Button ID="btnLookCat" runat="server" Text="Picklist categories" OnClientClick="return false;" CausesValidation="false" />
+            <asp:Button ID="btnLookCat" runat="server" Text="Picklist categories" OnClientClick="return false;" CausesValidation="false" data-toggle="modal" data-target="#modLookupCategories" />
             <asp:LinkButton ID="btnManagePicklists" runat="server" Text="Picklists" OnClick="btnManagePicklists_Click" CausesValidation="false" />
             <asp:LinkButton ID="btnSavePositions" runat="server" Text="Save positions" OnClick="btnSavePositions_Click" CausesValidation="false" />
         </div>
@@ -374,6 +374,9 @@
             <asp:LinkButton ID="btnSaveDraft" runat="server" Text="Save draft" OnClick="btnSave_Click" />
             <asp:Button ID="btnCancel" runat="server" Text="Cancel" OnClick="btnCancel_Click" CausesValidation="false" />
             <asp:Button ID="btnClose" runat="server" Text="Close" OnClick="btnClose_Click" CausesValidation="false" />
+            <button type="button" class="btn btn-default" data-toggle="modal" data-target="#modNotesExaminationAuthoringandModeration">Notes</button>
+            <button type="button" class="btn btn-default" data-toggle="modal" data-target="#modAddNoteExaminationAuthoringandModeration">Add a note</button>
+            <button type="button" class="btn btn-default" data-toggle="modal" data-target="#modAddFileExaminationAuthoringandModeration">Add a file</button>
         </asp:Panel>
         <asp:Panel ID="pnlFormButtonsSingleItem" runat="server" Visible="false">
             <asp:Button ID="btnSaveSingle" runat="server" Text="Save" OnClick="btnSave_Click" />
@@ -381,12 +384,12 @@
     </ContentTemplate>
 </asp:UpdatePanel>
 
-<div id="modUserLinksExaminationAuthoringandModeration" class="surface-modal">
+<div id="modUserLinksExaminationAuthoringandModeration" class="modal"><div class="modal-dialog"><div class="modal-content">
     <h4>User link</h4>
     <uc:userLink ID="userLink" runat="server" />
-</div>
+</div></div></div>
 
-<div id="modAddFileExaminationAuthoringandModeration" class="surface-modal">
+<div id="modAddFileExaminationAuthoringandModeration" class="modal"><div class="modal-dialog"><div class="modal-content">
     <h4>Files</h4>
     <asp:UpdatePanel ID="upAddFile" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
@@ -399,14 +402,14 @@
         </ContentTemplate>
     </asp:UpdatePanel>
     <uc:attachments ID="files" runat="server" />
-</div>
+</div></div></div>
 
-<div id="modNotesExaminationAuthoringandModeration" class="surface-modal">
+<div id="modNotesExaminationAuthoringandModeration" class="modal"><div class="modal-dialog"><div class="modal-content">
     <h4>Notes</h4>
     <uc:surfacenotes ID="notes" runat="server" />
-</div>
+</div></div></div>
 
-<div id="modAddNoteExaminationAuthoringandModeration" class="surface-modal">
+<div id="modAddNoteExaminationAuthoringandModeration" class="modal"><div class="modal-dialog"><div class="modal-content">
     <h4>Add a note</h4>
     <asp:UpdatePanel ID="upAddNote" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
@@ -424,11 +427,11 @@
             </asp:Panel>
         </ContentTemplate>
     </asp:UpdatePanel>
-</div>
+</div></div></div>
 
 <uc:imageUpload ID="imageUpload" runat="server" />
 
-<div id="modBulkUpdate" class="surface-modal">
+<div id="modBulkUpdate" class="modal"><div class="modal-dialog"><div class="modal-content">
     <h4>Bulk update</h4>
     <asp:UpdatePanel ID="upBulkUpdate" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
@@ -438,14 +441,14 @@
             <asp:Button ID="btnSaveBulkUpdate" runat="server" Text="Update selected" OnClick="btnSaveBulkUpdate_Click" CausesValidation="false" />
         </ContentTemplate>
     </asp:UpdatePanel>
-</div>
+</div></div></div>
 
-<div id="modClean" class="surface-modal">
+<div id="modCleanExaminationAuthoringandModeration" class="modal"><div class="modal-dialog"><div class="modal-content">
     <h4><asp:Label ID="lblModCleanTitle" runat="server" /></h4>
     <asp:Literal ID="litModCleanBody" runat="server" />
-</div>
+</div></div></div>
 
-<div id="modSurfaceField" class="surface-modal">
+<div id="modFieldExaminationAuthoringandModeration" class="modal"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upSurfaceField" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <uc:surfaceField ID="surfaceField" runat="server" />
@@ -453,31 +456,31 @@
             <asp:Button ID="btnCloseField" runat="server" Text="Save and close" OnClick="btnCloseField_Click" CausesValidation="false" />
         </ContentTemplate>
     </asp:UpdatePanel>
-</div>
+</div></div></div>
 
-<div id="modLoookups" class="surface-modal">
+<div id="modLoookups" class="modal"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upLookups" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <uc:surfaceLookups ID="surfaceLookups1" runat="server" />
             <asp:Button ID="btnClosePicklist" runat="server" Text="Close" OnClick="btnClosePicklist_Click" CausesValidation="false" />
         </ContentTemplate>
     </asp:UpdatePanel>
-</div>
+</div></div></div>
 
-<div id="modLookupCategories" class="surface-modal">
+<div id="modLookupCategories" class="modal"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upLookupCategories" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <uc:surfaceLookupCategories ID="surfaceLookupCategories1" runat="server" />
             <asp:Button ID="btnCloseCategory" runat="server" Text="Close" OnClick="btnCloseCategory_Click" CausesValidation="false" />
         </ContentTemplate>
     </asp:UpdatePanel>
-</div>
+</div></div></div>
 
-<div id="modGridOptions" class="surface-modal">
+<div id="modGridOptions" class="modal"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upGridOptions" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <uc:surfaceGrids ID="surfaceGrids1" runat="server" />
             <asp:Button ID="btnCloseGridOptions" runat="server" Text="Close" OnClick="btnCloseGridOptions_Click" CausesValidation="false" />
         </ContentTemplate>
     </asp:UpdatePanel>
-</div>
+</div></div></div>

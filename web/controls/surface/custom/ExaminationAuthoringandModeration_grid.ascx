@@ -4,13 +4,16 @@
 <%@ Register TagPrefix="uc" TagName="attachments" Src="~/controls/admin/attachments.ascx" %>
 <%@ Register TagPrefix="uc" TagName="imageUpload" Src="~/controls/admin/imageUpload.ascx" %>
 <%@ Register TagPrefix="site" Namespace="site" Assembly="web" %>
-<style>.noShow, .noShowSurfaceAdd { display: none; } .surface-modal { border: 1px solid #ccc; margin: 1em 0; padding: .5em; }</style>
+<style>.noShow, .noShowSurfaceAdd { display: none; }</style>
 
 <asp:UpdatePanel ID="upHeading" runat="server" UpdateMode="Conditional">
     <ContentTemplate>
         <h2><asp:Label ID="lblPanelHeading" runat="server" Text="Examination authoring and moderation" /> <small><asp:Label ID="lblSurfaceName" runat="server" /></small></h2>
         <asp:LinkButton ID="btnNew" runat="server" Text="New" CssClass="btn btn-primary" OnClick="btnNew_Click" />
         <asp:LinkButton ID="btnBulkUpdate" runat="server" Text="Bulk update" CssClass="btn btn-default" OnClick="btnBulkUpdate_Click" />
+        <button type="button" class="btn btn-default" data-toggle="modal" data-target="#modAddFileExaminationAuthoringandModeration">Add a file</button>
+        <button type="button" class="btn btn-default" data-toggle="modal" data-target="#modAddNoteExaminationAuthoringandModeration">Add a note</button>
+        <button type="button" class="btn btn-default" data-toggle="modal" data-target="#modClean">Notice</button>
         <asp:LinkButton ID="btnEdit" runat="server" Text="Edit" CssClass="btn btn-default noShowSurfaceAdd" />
         <asp:LinkButton ID="lnkCompareView" runat="server" Text="Compare" Visible="false" />
         <asp:LinkButton ID="lnkGridView" runat="server" Text="Grid view" Visible="false" />
@@ -132,12 +135,12 @@
     </ContentTemplate>
 </asp:UpdatePanel>
 
-<div id="modUserLinksExaminationAuthoringandModeration" class="surface-modal">
+<div id="modUserLinksExaminationAuthoringandModeration" class="modal"><div class="modal-dialog"><div class="modal-content">
     <h4>User link</h4>
     <uc:userLink ID="userLink" runat="server" />
-</div>
+</div></div></div>
 
-<div id="modAddFileExaminationAuthoringandModeration" class="surface-modal">
+<div id="modAddFileExaminationAuthoringandModeration" class="modal"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upAddFile" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <asp:Panel ID="pnlFiles" runat="server">
@@ -150,9 +153,9 @@
     </asp:UpdatePanel>
     <uc:attachments ID="files" runat="server" Visible="false" />
     <uc:surfacenotes ID="notes" runat="server" Visible="false" />
-</div>
+</div></div></div>
 
-<div id="modAddNoteExaminationAuthoringandModeration" class="surface-modal">
+<div id="modAddNoteExaminationAuthoringandModeration" class="modal"><div class="modal-dialog"><div class="modal-content">
     <h4>Note</h4>
     <asp:UpdatePanel ID="upAddNote" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
@@ -170,11 +173,11 @@
             </asp:Panel>
         </ContentTemplate>
     </asp:UpdatePanel>
-</div>
+</div></div></div>
 
 <uc:imageUpload ID="imageUpload" runat="server" Visible="false" />
 
-<div id="modBulkUpdate" class="surface-modal">
+<div id="modBulkUpdate" class="modal"><div class="modal-dialog"><div class="modal-content">
     <h4>Bulk update</h4>
     <asp:UpdatePanel ID="upBulkUpdate" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
@@ -184,9 +187,9 @@
             <asp:Button ID="btnSaveBulkUpdate" runat="server" Text="Update selected" OnClick="btnSaveBulkUpdate_Click" />
         </ContentTemplate>
     </asp:UpdatePanel>
-</div>
+</div></div></div>
 
-<div id="modClean" class="surface-modal">
+<div id="modClean" class="modal"><div class="modal-dialog"><div class="modal-content">
     <h4><asp:Label ID="lblModCleanTitle" runat="server" /></h4>
     <asp:Literal ID="litModCleanBody" runat="server" />
-</div>
+</div></div></div>

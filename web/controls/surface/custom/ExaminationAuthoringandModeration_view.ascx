@@ -3,7 +3,7 @@
 <%@ Register TagPrefix="uc" TagName="attachments" Src="~/controls/admin/attachments.ascx" %>
 <%@ Register TagPrefix="uc" TagName="imageUpload" Src="~/controls/admin/imageUpload.ascx" %>
 <%@ Register TagPrefix="uc" TagName="userLink" Src="~/controls/module/userLink.ascx" %>
-<style>.noShow, .noShowSurfaceAdd { display: none; } .surface-modal { border: 1px solid #ccc; margin: 1em 0; padding: .5em; }</style>
+<style>.noShow, .noShowSurfaceAdd { display: none; }</style>
 <script type="text/javascript">
     function copyToClipboard(selector) { var box = document.getElementById(selector.replace('#', '')); if (box) { box.select(); document.execCommand('copy'); } }
     function forcePostBack(id) { }
@@ -18,6 +18,7 @@
         <asp:LinkButton ID="lnkGridView" runat="server" Text="Grid view" OnClick="lnkGridView_Click" />
         <asp:LinkButton ID="lnkRefresh" runat="server" Text="Refresh" OnClick="lnkRefresh_Click" />
         <asp:LinkButton ID="lnkBack" runat="server" Text="Back" OnClick="btnClose_Click" />
+        <button type="button" class="btn btn-default" data-toggle="modal" data-target="#modBulkUpdate">Bulk update</button>
     </ContentTemplate>
 </asp:UpdatePanel>
 
@@ -159,17 +160,19 @@
     <asp:Button ID="btnCancel" runat="server" Text="Back" OnClick="btnCancel_Click" Visible="false" />
     <asp:Button ID="btnCancelWizzard" runat="server" Text="Cancel wizard" OnClick="btnCancelWizzard_Click" Visible="false" />
     <asp:LinkButton ID="btnfAddNotes" runat="server" Text="Add a note" OnClick="btnfAddNotes_Click" />
+    <button type="button" class="btn btn-default" data-toggle="modal" data-target="#modNotesExaminationAuthoringandModeration">Notes</button>
+    <button type="button" class="btn btn-default" data-toggle="modal" data-target="#modAddFileExaminationAuthoringandModeration">Add a file</button>
 </div>
 </asp:Panel>
     </ContentTemplate>
 </asp:UpdatePanel>
 
-<div id="modUserLinksExaminationAuthoringandModeration" class="surface-modal">
+<div id="modUserLinksExaminationAuthoringandModeration" class="modal"><div class="modal-dialog"><div class="modal-content">
     <h4>User link</h4>
     <uc:userLink ID="userLink" runat="server" />
-</div>
+</div></div></div>
 
-<div id="modAddFileExaminationAuthoringandModeration" class="surface-modal">
+<div id="modAddFileExaminationAuthoringandModeration" class="modal"><div class="modal-dialog"><div class="modal-content">
     <h4>Files</h4>
     <asp:UpdatePanel ID="upAddFile" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
@@ -182,14 +185,14 @@
         </ContentTemplate>
     </asp:UpdatePanel>
     <uc:attachments ID="files" runat="server" />
-</div>
+</div></div></div>
 
-<div id="modNotesExaminationAuthoringandModeration" class="surface-modal">
+<div id="modNotesExaminationAuthoringandModeration" class="modal"><div class="modal-dialog"><div class="modal-content">
     <h4>Notes</h4>
     <uc:surfacenotes ID="notes" runat="server" />
-</div>
+</div></div></div>
 
-<div id="modAddNoteExaminationAuthoringandModeration" class="surface-modal">
+<div id="modAddNoteExaminationAuthoringandModeration" class="modal"><div class="modal-dialog"><div class="modal-content">
     <h4>Add a note</h4>
     <asp:UpdatePanel ID="upAddNote" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
@@ -207,11 +210,11 @@
             </asp:Panel>
         </ContentTemplate>
     </asp:UpdatePanel>
-</div>
+</div></div></div>
 
 <uc:imageUpload ID="imageUpload" runat="server" Visible="false" />
 
-<div id="modBulkUpdate" class="surface-modal">
+<div id="modBulkUpdate" class="modal"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upBulkUpdate" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <asp:ValidationSummary ID="sumBulkUpdate" runat="server" ValidationGroup="bulkUpdate" />
@@ -220,9 +223,9 @@
             <asp:Button ID="btnSaveBulkUpdate" runat="server" Text="Update selected" Visible="false" />
         </ContentTemplate>
     </asp:UpdatePanel>
-</div>
+</div></div></div>
 
-<div id="modClean" class="surface-modal">
+<div id="modCleanExaminationAuthoringandModeration" class="modal"><div class="modal-dialog"><div class="modal-content">
     <h4><asp:Label ID="lblModCleanTitle" runat="server" /></h4>
     <asp:Literal ID="litModCleanBody" runat="server" />
-</div>
+</div></div></div>
