@@ -10,7 +10,7 @@
 <%-- The examination document pack's form: the controls the class declares (src/ExaminationDocumentPack_form.aspx.cs)
      in the containers its code looks in. Grid panels and tab number holders carry this site's surface and field
      recIds (pnlSurfaceGrid_3_<field>, f<Tab>Hidden<recId>), as the code builds their IDs. --%>
-<style>.noShow { display: none; } .surface-modal { border: 1px solid #ccc; margin: 8px 0; padding: 6px; }</style>
+<style>.noShow { display: none; }</style>
 
 <asp:UpdatePanel ID="upHeading" runat="server" UpdateMode="Conditional">
     <ContentTemplate>
@@ -34,7 +34,7 @@
     <asp:Label ID="lblPipe1" runat="server" Text="|" Visible="false" />
     <asp:Button ID="btnGrid" runat="server" Text="Grid options" OnClick="btnGrid_Click" CausesValidation="false" Visible="false" />
     <asp:Label ID="lblPipe2" runat="server" Text="|" Visible="false" />
-    <asp:Button ID="btnLookCat" runat="server" Text="Pick list categories" CausesValidation="false" Visible="false" />
+    <asp:Button ID="btnLookCat" runat="server" Text="Pick list categories" CausesValidation="false" Visible="false" data-toggle="modal" data-target="#modLookupCategories" />
   </div>
   <asp:Panel ID="pnlSurfaceCompare" runat="server" Visible="false" />
   <asp:ValidationSummary ID="valSumSurface" runat="server" />
@@ -70,7 +70,7 @@
       <div id="divExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid" runat="server" class="surface-field surface-grid">
         <span id="srtExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid" runat="server" class="srt"></span><label>Examination documents</label> <asp:Panel ID="pnlInlineExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid" runat="server" Visible="false" CssClass="inline-tools"><asp:LinkButton ID="lnkInEdExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid" runat="server" Text="edit" OnClick="lnkEditField_Click" CausesValidation="false" /> <asp:LinkButton ID="lnkInDelExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid" runat="server" Text="remove" OnClick="lnkRemoveField_Click" CausesValidation="false" /> </asp:Panel>
         <asp:LinkButton ID="btnNewChild_3038_ExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid" runat="server" Text="+" CausesValidation="false" />
-        <asp:UpdatePanel ID="upSurfaceGrid3_ExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid" runat="server" UpdateMode="Conditional"><ContentTemplate>
+        <asp:UpdatePanel ID="upSurfaceGrid3_ExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid" runat="server" UpdateMode="Conditional" ChildrenAsTriggers="false"><ContentTemplate>
         <asp:Panel ID="pnlSurfaceGrid_3_ExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid" runat="server"><asp:Repeater ID="rptExaminationDocumentsChild0ExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid" runat="server">
           <HeaderTemplate><table class="table child-grid"><tr><th>Item</th><th>Document</th><th id="thRemove" runat="server">Remove</th></tr></HeaderTemplate>
           <ItemTemplate><tr><td><asp:HiddenField ID="hfParentSurfaceItemId" runat="server" Value='<%# Eval("ParentSurfaceItemId") %>' /><%# Eval("itemId") %></td><td><%# Server.HtmlEncode(Convert.ToString(Eval("ExaminationDocuments_ExaminationDocumentDetails_DocumentName"))) %></td>
@@ -1237,12 +1237,13 @@
 </ContentTemplate>
 </asp:UpdatePanel>
 
-<div id="modUserLinksExaminationDocumentPack" class="surface-modal">
+<div id="modUserLinksExaminationDocumentPack" class="modal"><div class="modal-dialog"><div class="modal-content">
   <h4>User link</h4>
   <uc:userLink ID="userLink" runat="server" />
-</div>
+</div></div></div>
 
-<div id="modAddFile" class="surface-modal">
+<button type="button" class="btn btn-default" data-toggle="modal" data-target="#modAddFile">Add a file</button>
+<div id="modAddFile" class="modal"><div class="modal-dialog"><div class="modal-content">
   <h4>Files</h4>
   <asp:UpdatePanel ID="upAddFile" runat="server" UpdateMode="Conditional"><ContentTemplate>
     <asp:Panel ID="pnlFiles" runat="server">
@@ -1251,11 +1252,13 @@
       <telerik:RadProgressManager ID="radProgress" runat="server" />
       <uc:attachments ID="files" runat="server" />
       <asp:Button ID="btnCloseFileModal" runat="server" Text="Close" CausesValidation="false" />
+      <button type="button" class="btn btn-default" data-dismiss="modal">Close</button>
     </asp:Panel>
   </ContentTemplate></asp:UpdatePanel>
-</div>
+</div></div></div>
 
-<div id="modAddNote" class="surface-modal">
+<button type="button" class="btn btn-default" data-toggle="modal" data-target="#modAddNote">Add a note</button>
+<div id="modAddNote" class="modal"><div class="modal-dialog"><div class="modal-content">
   <h4>Notes</h4>
   <uc:surfacenotes ID="notes" runat="server" />
   <asp:UpdatePanel ID="upAddNote" runat="server" UpdateMode="Conditional"><ContentTemplate>
@@ -1267,15 +1270,17 @@
       <telerik:RadProgressManager ID="radProgressNotes" runat="server" />
       <asp:Button ID="btnSaveNote" runat="server" Text="Save note" CausesValidation="false" />
       <asp:Button ID="btnCancelNote" runat="server" Text="Cancel" CausesValidation="false" />
+      <button type="button" class="btn btn-default" data-dismiss="modal">Close</button>
     </asp:Panel>
   </ContentTemplate></asp:UpdatePanel>
-</div>
+</div></div></div>
 
-<div id="modImage" class="surface-modal">
+<button type="button" class="btn btn-default" data-toggle="modal" data-target="#modImageUpload">Add an image</button>
+<div id="modImageUpload" class="modal"><div class="modal-dialog"><div class="modal-content">
   <uc:imageUpload ID="imageUpload" runat="server" />
-</div>
+</div></div></div>
 
-<div id="modBulkUpdate" class="surface-modal">
+<div id="modBulkUpdate" class="modal"><div class="modal-dialog"><div class="modal-content">
   <h4>Bulk update</h4>
   <asp:UpdatePanel ID="upBulkUpdate" runat="server" UpdateMode="Conditional"><ContentTemplate>
     <asp:ValidationSummary ID="sumBulkUpdate" runat="server" ValidationGroup="bulkUpdate" />
@@ -1283,39 +1288,43 @@
     <asp:Panel ID="pnlBulkUpdateResult" runat="server" Visible="false"><asp:Label ID="lblBulkUpdateResult" runat="server" /></asp:Panel>
   </ContentTemplate></asp:UpdatePanel>
   <asp:Button ID="btnSaveBulkUpdate" runat="server" Text="Update" OnClick="btnSaveBulkUpdate_Click" ValidationGroup="bulkUpdate" />
-</div>
+</div></div></div>
 
-<div id="modClean" class="surface-modal">
+<div id="modCleanExaminationDocumentPack" class="modal"><div class="modal-dialog"><div class="modal-content">
+  <asp:UpdatePanel ID="upModClean" runat="server"><ContentTemplate>
   <h4><asp:Label ID="lblModCleanTitle" runat="server" /></h4>
   <asp:Literal ID="litModCleanBody" runat="server" />
-</div>
+  </ContentTemplate></asp:UpdatePanel>
+</div></div></div>
 
-<div id="modFieldExaminationDocumentPack" class="surface-modal">
+<div id="modFieldExaminationDocumentPack" class="modal"><div class="modal-dialog"><div class="modal-content">
   <asp:UpdatePanel ID="upSurfaceField" runat="server" UpdateMode="Conditional"><ContentTemplate>
     <uc:surfaceField ID="surfaceField" runat="server" />
     <asp:Button ID="btnNewGroupField" runat="server" Text="New group" OnClick="btnNewField_Click" CausesValidation="false" Visible="false" />
+    <button type="button" class="btn btn-default" data-toggle="modal" data-target="#modLoookups">Picklists</button>
     <asp:Button ID="btnSaveField" runat="server" Text="Save field" OnClick="btnSaveField_Click" CausesValidation="false" />
     <asp:Button ID="btnCloseField" runat="server" Text="Save and close" OnClick="btnCloseField_Click" CausesValidation="false" />
   </ContentTemplate></asp:UpdatePanel>
-</div>
+</div></div></div>
 
-<div id="modLoookups" class="surface-modal">
+<div id="modLoookups" class="modal"><div class="modal-dialog"><div class="modal-content">
   <asp:UpdatePanel ID="upLookups" runat="server" UpdateMode="Conditional"><ContentTemplate>
     <uc:surfaceLookups ID="surfaceLookups1" runat="server" />
     <asp:Button ID="btnClosePicklist" runat="server" Text="Close" OnClick="btnClosePicklist_Click" CausesValidation="false" />
   </ContentTemplate></asp:UpdatePanel>
-</div>
+</div></div></div>
 
-<div id="modLookupCategories" class="surface-modal">
+<div id="modLookupCategories" class="modal"><div class="modal-dialog"><div class="modal-content">
   <asp:UpdatePanel ID="upLookupCategories" runat="server" UpdateMode="Conditional"><ContentTemplate>
     <uc:surfaceLookupCategories ID="surfaceLookupCategories1" runat="server" />
     <asp:Button ID="btnCloseCategory" runat="server" Text="Close" OnClick="btnCloseCategory_Click" CausesValidation="false" />
   </ContentTemplate></asp:UpdatePanel>
-</div>
+</div></div></div>
 
-<div id="modGridOptions" class="surface-modal">
-  <asp:UpdatePanel ID="upGridOptions" runat="server" UpdateMode="Conditional"><ContentTemplate>
+<div id="modGridOptions" class="modal"><div class="modal-dialog"><div class="modal-content">
+  <asp:UpdatePanel ID="upGridOptions" runat="server" UpdateMode="Conditional"><Triggers><asp:AsyncPostBackTrigger ControlID="btnGrid" EventName="Click" /></Triggers><ContentTemplate>
     <uc:surfaceGrids ID="surfaceGrids1" runat="server" />
     <asp:Button ID="btnCloseGridOptions" runat="server" Text="Close" OnClick="btnCloseGridOptions_Click" CausesValidation="false" />
+    <button type="button" class="btn btn-default" data-dismiss="modal">Close</button>
   </ContentTemplate></asp:UpdatePanel>
-</div>
+</div></div></div>

@@ -2,7 +2,7 @@
 <%@ Register TagPrefix="uc" TagName="userLink" Src="~/controls/module/userLink.ascx" %>
 <%@ Register TagPrefix="site" Namespace="site" Assembly="web" %>
 <%-- The examination document packs' grid (publ_ExaminationDocumentPack, or the query table when the surface is not published). --%>
-<style>.noShow { display: none; } .surface-modal { border: 1px solid #ccc; margin: 8px 0; padding: 6px; }</style>
+<style>.noShow { display: none; }</style>
 
 <asp:UpdatePanel ID="upHeading" runat="server" UpdateMode="Conditional">
     <ContentTemplate>
@@ -137,7 +137,7 @@
     </ContentTemplate>
 </asp:UpdatePanel>
 
-<div id="modBulkUpdate" class="surface-modal">
+<div id="modBulkUpdate" class="modal"><div class="modal-dialog"><div class="modal-content">
     <h3>Bulk update</h3>
     <asp:UpdatePanel ID="upBulkUpdate" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
@@ -151,9 +151,10 @@
             <asp:LinkButton ID="btnSaveBulkUpdate" runat="server" Text="Update selected" CssClass="btn btn-primary" OnClick="btnSaveBulkUpdate_Click" />
         </ContentTemplate>
     </asp:UpdatePanel>
-</div>
+</div></div></div>
 
-<div id="modNotes" class="surface-modal">
+<button type="button" class="btn btn-default" data-toggle="modal" data-target="#modNotes">Add a note</button>
+<div id="modNotes" class="modal"><div class="modal-dialog"><div class="modal-content">
     <h3>Note</h3>
     <asp:HiddenField ID="hfFieldNameNote" runat="server" />
     <asp:DropDownList ID="ddNoteCustom" runat="server" />
@@ -161,9 +162,9 @@
     <telerik:RadAsyncUpload ID="radUploadNotes" runat="server" OnFileUploaded="radUploadNotes_FileUploaded" />
     <asp:LinkButton ID="btnSaveNote" runat="server" Text="Save note" CssClass="btn btn-primary" OnClick="btnSaveNote_Click" />
     <asp:LinkButton ID="btnCancelNote" runat="server" Text="Cancel" CssClass="btn btn-default" OnClick="btnCancelNote_Click" />
-</div>
+</div></div></div>
 
-<div id="modUserLinksExaminationDocumentPack" class="surface-modal">
+<div id="modUserLinksExaminationDocumentPack" class="modal"><div class="modal-dialog"><div class="modal-content">
     <h3>User link</h3>
     <uc:userLink ID="userLink" runat="server" />
-</div>
+</div></div></div>

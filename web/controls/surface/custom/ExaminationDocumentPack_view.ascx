@@ -2,7 +2,7 @@
 <%@ Register TagPrefix="uc" TagName="userLink" Src="~/controls/module/userLink.ascx" %>
 <%-- The examination document pack's view: the pack's values (the lblv labels the class fills), its groups
      (divv<group>) and the exam documents child grid (pnlSurfaceGrid_v0_<field>). --%>
-<style>.noShow, .noShowSurfaceAdd { display: none; } .surface-modal { border: 1px solid #ccc; margin: 8px 0; padding: 6px; }</style>
+<style>.noShow, .noShowSurfaceAdd { display: none; }</style>
 
 <asp:UpdatePanel ID="upHeading" runat="server" UpdateMode="Conditional">
     <ContentTemplate>
@@ -120,11 +120,13 @@
 </ContentTemplate>
 </asp:UpdatePanel>
 
-<div id="modUserLinksExaminationDocumentPack" class="surface-modal">
+<div id="modUserLinksExaminationDocumentPack" class="modal"><div class="modal-dialog"><div class="modal-content">
   <h4>User link</h4>
   <uc:userLink ID="userLink" runat="server" />
-</div>
-<div id="modClean" class="surface-modal">
+</div></div></div>
+<div id="modCleanExaminationDocumentPack" class="modal"><div class="modal-dialog"><div class="modal-content">
+  <asp:UpdatePanel ID="upModClean" runat="server"><ContentTemplate>
   <h4><asp:Label ID="lblModCleanTitle" runat="server" /></h4>
   <asp:Literal ID="litModCleanBody" runat="server" />
-</div>
+  </ContentTemplate></asp:UpdatePanel>
+</div></div></div>
