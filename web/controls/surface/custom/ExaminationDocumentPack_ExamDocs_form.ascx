@@ -6,7 +6,7 @@
 <%@ Register TagPrefix="uc" TagName="userLink" Src="~/controls/module/userLink.ascx" %>
 <%-- The pack's exam documents: the pack's code and revision, the documents grid (surface 3038),
      the pack's files and notes, and the moves to the pack's moderation forms. The modals the code
-     opens are plain sections of the page. --%>
+     opens are Bootstrap modals, closed until the code (or their opener) opens them. --%>
 
 <asp:UpdatePanel ID="upHeading" runat="server" UpdateMode="Conditional">
     <ContentTemplate>
@@ -31,6 +31,7 @@
             <asp:Button ID="btnLookCat" runat="server" Text="Picklists" OnClick="btnManagePicklists_Click" CausesValidation="false" Visible="false" />
         </p>
     </ContentTemplate>
+    <Triggers><asp:AsyncPostBackTrigger ControlID="chkToggleLayout" EventName="CheckedChanged" /></Triggers>
 </asp:UpdatePanel>
 
 <asp:Panel ID="pnlResult" runat="server" Visible="false">
@@ -158,7 +159,7 @@
 </asp:UpdatePanel>
 
 <%-- modAddExamDoc: a new document of the pack --%>
-<div id="modAddExamDoc" class="surface-modal">
+<div id="modAddExamDoc" class="modal"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upExamDoc" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <h4>Add a document</h4>
@@ -167,10 +168,10 @@
             <asp:Button ID="btnAddExamDoc" runat="server" Text="Add document" OnClick="btnAddExamDoc_Click" CausesValidation="false" />
         </ContentTemplate>
     </asp:UpdatePanel>
-</div>
+</div></div></div>
 
 <%-- modAddFile: a file of the pack, for the files field whose button opened it --%>
-<div id="modAddFileExaminationDocumentPack" class="surface-modal">
+<div id="modAddFileExaminationDocumentPack" class="modal"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upAddFile" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <h4>Add a file</h4>
@@ -179,10 +180,10 @@
             <asp:Button ID="btnCloseFileModal" runat="server" Text="Done" OnClick="btnCloseFileModal_Click" CausesValidation="false" />
         </ContentTemplate>
     </asp:UpdatePanel>
-</div>
+</div></div></div>
 
 <%-- modAddNote: a note of the pack, with files of its own --%>
-<div id="modAddNoteExaminationDocumentPack" class="surface-modal">
+<div id="modAddNoteExaminationDocumentPack" class="modal"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upAddNote" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <h4>Add a note</h4>
@@ -197,16 +198,16 @@
             <asp:Button ID="btnCancelNote" runat="server" Text="Cancel" OnClick="btnCancelNote_Click" CausesValidation="false" />
         </ContentTemplate>
     </asp:UpdatePanel>
-</div>
+</div></div></div>
 
 <%-- modUserLinks: the user linked to an item --%>
-<div id="modUserLinksExaminationDocumentPack" class="surface-modal">
+<div id="modUserLinksExaminationDocumentPack" class="modal"><div class="modal-dialog"><div class="modal-content">
     <uc:userLink ID="userLink" runat="server" />
     <asp:DropDownList ID="ddUserLink" runat="server" />
-</div>
+</div></div></div>
 
 <%-- modBulkUpdate --%>
-<div id="modBulkUpdate" class="surface-modal">
+<div id="modBulkUpdate" class="modal"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upBulkUpdate" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <asp:Panel ID="pnlBulkUpdate" runat="server"></asp:Panel>
@@ -216,11 +217,11 @@
             <asp:Button ID="btnSaveBulkUpdate" runat="server" Text="Update" OnClick="btnSaveBulkUpdate_Click" CausesValidation="false" Visible="false" />
         </ContentTemplate>
     </asp:UpdatePanel>
-</div>
+</div></div></div>
 
 <%-- design mode: modField, modLoookups, modLookupCategories, modGridOptions --%>
 <asp:Panel ID="pnlSurfaceFieldModal" runat="server">
-    <div id="modFieldExaminationDocumentPack" class="surface-modal">
+    <div id="modFieldExaminationDocumentPack" class="modal"><div class="modal-dialog"><div class="modal-content">
         <asp:UpdatePanel ID="upSurfaceField" runat="server" UpdateMode="Conditional">
             <ContentTemplate>
                 <uc:surfaceField ID="surfaceField" runat="server" />
@@ -229,17 +230,31 @@
                 <asp:Button ID="btnSavePositions" runat="server" Text="Save positions" OnClick="btnSavePositions_Click" CausesValidation="false" />
             </ContentTemplate>
         </asp:UpdatePanel>
-    </div>
-    <div id="modLoookups" class="surface-modal">
-        <uc:surfaceLookups ID="surfaceLookups1" runat="server" />
-        <asp:Button ID="btnClosePicklist" runat="server" Text="Close picklists" OnClick="btnClosePicklist_Click" CausesValidation="false" />
-    </div>
-    <div id="modLookupCategories" class="surface-modal">
-        <uc:surfaceLookupCategories ID="surfaceLookupCategories1" runat="server" />
-        <asp:Button ID="btnCloseCategory" runat="server" Text="Close picklist categories" OnClick="btnCloseCategory_Click" CausesValidation="false" />
-    </div>
-    <div id="modGridOptions" class="surface-modal">
-        <uc:surfaceGrids ID="surfaceGrids1" runat="server" />
-        <asp:Button ID="btnCloseGridOptions" runat="server" Text="Close grid options" OnClick="btnCloseGridOptions_Click" CausesValidation="false" />
-    </div>
+    </div></div></div>
+    <div id="modLoookups" class="modal"><div class="modal-dialog"><div class="modal-content">
+        <asp:UpdatePanel ID="upLookups" runat="server">
+            <ContentTemplate>
+                <uc:surfaceLookups ID="surfaceLookups1" runat="server" />
+                <button type="button" class="btn btn-default" data-toggle="modal" data-target="#modLookupCategories">Picklist categories</button>
+                <asp:Button ID="btnClosePicklist" runat="server" Text="Close picklists" OnClick="btnClosePicklist_Click" CausesValidation="false" />
+            </ContentTemplate>
+        </asp:UpdatePanel>
+    </div></div></div>
+    <div id="modLookupCategories" class="modal"><div class="modal-dialog"><div class="modal-content">
+        <asp:UpdatePanel ID="upLookupCategories" runat="server">
+            <ContentTemplate>
+                <uc:surfaceLookupCategories ID="surfaceLookupCategories1" runat="server" />
+                <asp:Button ID="btnCloseCategory" runat="server" Text="Close picklist categories" OnClick="btnCloseCategory_Click" CausesValidation="false" />
+            </ContentTemplate>
+        </asp:UpdatePanel>
+    </div></div></div>
+    <div id="modGridOptions" class="modal"><div class="modal-dialog"><div class="modal-content">
+        <asp:UpdatePanel ID="upGridOptions" runat="server">
+            <ContentTemplate>
+                <uc:surfaceGrids ID="surfaceGrids1" runat="server" />
+                <asp:Button ID="btnCloseGridOptions" runat="server" Text="Close grid options" OnClick="btnCloseGridOptions_Click" CausesValidation="false" />
+            </ContentTemplate>
+            <Triggers><asp:PostBackTrigger ControlID="btnCloseGridOptions" /></Triggers>
+        </asp:UpdatePanel>
+    </div></div></div>
 </asp:Panel>

@@ -10,7 +10,7 @@
 <%-- The external moderation of a pack, over the pack surface 3 and its item (its fields in
      db/seed_ExaminationDocumentPack.sql): the pack's code and revision, the eleven criteria (rating,
      child rows, progress save), the overall compliance and the moderation summary. The modals the
-     code opens are plain sections of the page. --%>
+     code opens are Bootstrap modals, closed until the code (or their opener) opens them. --%>
 <style>.noShowSurfaceAdd { display: none; }</style>
 
 <asp:UpdatePanel ID="upHeading" runat="server" UpdateMode="Conditional">
@@ -27,7 +27,7 @@
             <asp:LinkButton ID="lnkRefresh" runat="server" Text="Refresh" OnClick="lnkRefresh_Click" CausesValidation="false" />
             <asp:LinkButton ID="lnkGridView" runat="server" Text="Grid" OnClick="lnkGridView_Click" CausesValidation="false" />
             <asp:LinkButton ID="lnkBack" runat="server" Text="Back" OnClick="btnCancel_Click" CausesValidation="false" />
-            <asp:LinkButton ID="btnBulkUpdate" runat="server" Text="Bulk update" OnClick="btnBulkUpdate_Click" CausesValidation="false" Visible="false" />
+            <asp:LinkButton ID="btnBulkUpdate" runat="server" Text="Bulk update" OnClick="btnBulkUpdate_Click" CausesValidation="false" />
         </p>
         <p>
             <asp:Button ID="btnNewField" runat="server" Text="New field" OnClick="btnNewField_Click" CausesValidation="false" Visible="false" />
@@ -37,6 +37,7 @@
             <asp:Button ID="btnLookCat" runat="server" Text="Picklists" OnClick="btnManagePicklists_Click" CausesValidation="false" Visible="false" />
         </p>
     </ContentTemplate>
+    <Triggers><asp:AsyncPostBackTrigger ControlID="chkToggleLayout" EventName="CheckedChanged" /></Triggers>
 </asp:UpdatePanel>
 
 <asp:UpdatePanel ID="upSurface" runat="server" UpdateMode="Conditional">
@@ -55,8 +56,6 @@
     <asp:LinkButton ID="lnkInEdExternalModeration" runat="server" Text="Edit field" OnClick="lnkEditField_Click" CausesValidation="false" />
     <asp:LinkButton ID="lnkInDelExternalModeration" runat="server" Text="Remove field" OnClick="lnkRemoveField_Click" CausesValidation="false" />
 </asp:Panel>
-<asp:UpdatePanel ID="grdControl" runat="server" UpdateMode="Conditional">
-<ContentTemplate>
 <div id="divfExaminationWorkbench_DocumentPackInformation" runat="server" class="panel panel-default">
 <h3>Document pack information</h3>
 <asp:Panel ID="pnlInlineExaminationWorkbench_DocumentPackInformation" runat="server" Visible="false">
@@ -648,13 +647,15 @@
     <asp:LinkButton ID="lnkInDelExternalModeration_EMMODERATIONSUMMARY_ModerationNotes" runat="server" Text="Remove field" OnClick="lnkRemoveField_Click" CausesValidation="false" />
 </asp:Panel>
     <h5>Moderation notes</h5>
+    <button type="button" class="btn btn-default" data-toggle="modal" data-target="#modNote">Add a note</button>
     <div id="ExternalModeration_EMMODERATIONSUMMARY_ModerationNotesfNotes" runat="server"></div>
 </div>
 </ContentTemplate>
 </asp:UpdatePanel>
 </div>
-</ContentTemplate>
-</asp:UpdatePanel>
+<%-- grdControl (the code updates it after the criterion saves) stays an UpdatePanel of its own: wrapped around the
+     sections' UpdatePanels inside upSurface, it made Mono's partial rendering fail ("Invalid writer object"). --%>
+<asp:UpdatePanel ID="grdControl" runat="server" UpdateMode="Conditional"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
 
             <h3>Notes</h3>
             <uc:surfacenotes ID="notes" runat="server" />
@@ -688,27 +689,27 @@
 </asp:UpdatePanel>
 
 <%-- modComplianceFeedback: a criterion's child row (the shared criterion feedback control) --%>
-<div id="modComplianceFeedback" class="modal">
+<div id="modComplianceFeedback" class="modal"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upCrierionFeedback" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <uc:criterionFeedback ID="CriterionFeedback" runat="server" />
             <asp:Button ID="btnCiterionSave" runat="server" Text="Save feedback" OnClick="btnCiterionSave_Click" CausesValidation="false" />
         </ContentTemplate>
     </asp:UpdatePanel>
-</div>
+</div></div></div>
 
 <%-- the note modal (btnSaveNote / btnCancelNote) --%>
-<div id="modNote" class="modal">
+<div id="modNote" class="modal"><div class="modal-dialog"><div class="modal-content">
     <asp:HiddenField ID="hfFieldNameNote" runat="server" />
     <asp:DropDownList ID="ddNoteCustom" runat="server" />
     <telerik:RadEditor ID="radNewNote" runat="server" />
     <telerik:RadAsyncUpload ID="radUploadNotes" runat="server" OnFileUploaded="radUploadNotes_FileUploaded" />
     <asp:Button ID="btnSaveNote" runat="server" Text="Save note" OnClick="btnSaveNote_Click" CausesValidation="false" />
     <asp:Button ID="btnCancelNote" runat="server" Text="Cancel" OnClick="btnCancelNote_Click" CausesValidation="false" />
-</div>
+</div></div></div>
 
 <%-- design mode: a field (modField<surface>), picklists, categories and grid options --%>
-<div id="modFieldExaminationDocumentPack" class="modal">
+<div id="modFieldExaminationDocumentPack" class="modal"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upSurfaceField" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <asp:Panel ID="pnlSurfaceFieldModal" runat="server">
@@ -720,22 +721,36 @@
             </asp:Panel>
         </ContentTemplate>
     </asp:UpdatePanel>
-</div>
-<div id="modLoookups" class="modal">
-    <uc:surfaceLookups ID="surfaceLookups1" runat="server" />
-    <asp:Button ID="btnClosePicklist" runat="server" Text="Close" OnClick="btnClosePicklist_Click" CausesValidation="false" />
-</div>
-<div id="modLookupCategories" class="modal">
-    <uc:surfaceLookupCategories ID="surfaceLookupCategories1" runat="server" />
-    <asp:Button ID="btnCloseCategory" runat="server" Text="Close" OnClick="btnCloseCategory_Click" CausesValidation="false" />
-</div>
-<div id="modGridOptions" class="modal">
-    <uc:surfaceGrids ID="surfaceGrids1" runat="server" />
-    <asp:Button ID="btnCloseGridOptions" runat="server" Text="Close" OnClick="btnCloseGridOptions_Click" CausesValidation="false" />
-</div>
+</div></div></div>
+<div id="modLoookups" class="modal"><div class="modal-dialog"><div class="modal-content">
+    <asp:UpdatePanel ID="upLookups" runat="server">
+        <ContentTemplate>
+            <uc:surfaceLookups ID="surfaceLookups1" runat="server" />
+            <button type="button" class="btn btn-default" data-toggle="modal" data-target="#modLookupCategories">Picklist categories</button>
+            <asp:Button ID="btnClosePicklist" runat="server" Text="Close" OnClick="btnClosePicklist_Click" CausesValidation="false" />
+        </ContentTemplate>
+    </asp:UpdatePanel>
+</div></div></div>
+<div id="modLookupCategories" class="modal"><div class="modal-dialog"><div class="modal-content">
+    <asp:UpdatePanel ID="upLookupCategories" runat="server">
+        <ContentTemplate>
+            <uc:surfaceLookupCategories ID="surfaceLookupCategories1" runat="server" />
+            <asp:Button ID="btnCloseCategory" runat="server" Text="Close" OnClick="btnCloseCategory_Click" CausesValidation="false" />
+        </ContentTemplate>
+    </asp:UpdatePanel>
+</div></div></div>
+<div id="modGridOptions" class="modal"><div class="modal-dialog"><div class="modal-content">
+    <asp:UpdatePanel ID="upGridOptions" runat="server">
+        <ContentTemplate>
+            <uc:surfaceGrids ID="surfaceGrids1" runat="server" />
+            <asp:Button ID="btnCloseGridOptions" runat="server" Text="Close" OnClick="btnCloseGridOptions_Click" CausesValidation="false" />
+        </ContentTemplate>
+        <Triggers><asp:PostBackTrigger ControlID="btnCloseGridOptions" /></Triggers>
+    </asp:UpdatePanel>
+</div></div></div>
 
 <%-- bulk update and user link --%>
-<div id="modBulkUpdate" class="modal">
+<div id="modBulkUpdate" class="modal"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upBulkUpdate" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <asp:Panel ID="pnlBulkUpdate" runat="server" />
@@ -743,9 +758,9 @@
             <asp:Button ID="btnSaveBulkUpdate" runat="server" Text="Update" OnClick="btnSaveBulkUpdate_Click" CausesValidation="false" />
         </ContentTemplate>
     </asp:UpdatePanel>
-</div>
-<div id="modUserLink" class="modal">
+</div></div></div>
+<div id="modUserLinksExaminationDocumentPack" class="modal"><div class="modal-dialog"><div class="modal-content">
     <asp:DropDownList ID="ddUserLink" runat="server" />
     <uc:userLink ID="userLink" runat="server" />
-</div>
+</div></div></div>
 <asp:UpdatePanel ID="upButtons" runat="server" UpdateMode="Conditional"><ContentTemplate></ContentTemplate></asp:UpdatePanel>

@@ -9,7 +9,7 @@
 <%-- A pack's internal moderation (the pack surface 3): the pack's name and revision, the criteria of parts A to C
      with their progress saves, the overall compliance and the moderation summary, the criterion feedback
      grid and its modal, notes and files, and the moves to the pack's other forms. The modals the code
-     opens are plain sections of the page. --%>
+     opens are Bootstrap modals, closed until the code (or their opener) opens them. --%>
 
 <asp:UpdatePanel ID="upHeading" runat="server" UpdateMode="Conditional">
     <ContentTemplate>
@@ -326,6 +326,7 @@
             </div>
 
             <h3>Notes</h3>
+            <button type="button" class="btn btn-default" data-toggle="modal" data-target="#modAddNoteExaminationDocumentPack">Add a note</button>
             <div id="fNotes" runat="server"></div>
             <h3>Files</h3>
             <div id="fAttachments" runat="server"></div>
@@ -355,17 +356,17 @@
 </asp:UpdatePanel>
 
 <%-- #modComplianceFeedback: a criterion's feedback row --%>
-<div id="modComplianceFeedback">
+<div id="modComplianceFeedback" class="modal"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upCrierionFeedback" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <uc:criterionFeedback ID="CriterionFeedback" runat="server" />
             <asp:Button ID="btnCiterionSave" runat="server" Text="Save feedback" OnClick="btnCiterionSave_Click" CausesValidation="false" />
         </ContentTemplate>
     </asp:UpdatePanel>
-</div>
+</div></div></div>
 
 <%-- #modAddNote: a note on the item, with files --%>
-<div id="modAddNoteExaminationDocumentPack">
+<div id="modAddNoteExaminationDocumentPack" class="modal"><div class="modal-dialog"><div class="modal-content">
     <h3>Add a note</h3>
     <asp:HiddenField ID="hfFieldNameNote" runat="server" />
     <asp:DropDownList ID="ddNoteCustom" runat="server" />
@@ -373,9 +374,10 @@
     <telerik:RadAsyncUpload ID="radUploadNotes" runat="server" OnFileUploaded="radUploadNotes_FileUploaded" />
     <asp:Button ID="btnSaveNote" runat="server" Text="Save note" OnClick="btnSaveNote_Click" CausesValidation="false" />
     <asp:Button ID="btnCancelNote" runat="server" Text="Cancel" OnClick="btnCancelNote_Click" CausesValidation="false" />
-</div>
+</div></div></div>
 
 <%-- #modBulkUpdate --%>
+<div id="modBulkUpdate" class="modal"><div class="modal-dialog"><div class="modal-content">
 <asp:UpdatePanel ID="upBulkUpdate" runat="server" UpdateMode="Conditional">
     <ContentTemplate>
         <asp:Panel ID="pnlBulkUpdate" runat="server"></asp:Panel>
@@ -383,6 +385,7 @@
         <asp:Button ID="btnSaveBulkUpdate" runat="server" Text="Update selected" OnClick="btnSaveBulkUpdate_Click" CausesValidation="false" />
     </ContentTemplate>
 </asp:UpdatePanel>
+</div></div></div>
 
 <%-- compare --%>
 <asp:Panel ID="pnlSurfaceCompare" runat="server" Visible="false">
@@ -390,13 +393,13 @@
 </asp:Panel>
 
 <%-- #modUserLinksExaminationDocumentPack: the user linked to a row --%>
-<div id="modUserLinksExaminationDocumentPack">
+<div id="modUserLinksExaminationDocumentPack" class="modal"><div class="modal-dialog"><div class="modal-content">
     <uc:userLink ID="userLink" runat="server" />
     <asp:DropDownList ID="ddUserLink" runat="server" Visible="false" />
-</div>
+</div></div></div>
 
 <%-- design mode: #modFieldExaminationDocumentPack, #modGridOptions, #modLoookups, #modLookupCategories --%>
-<div id="modFieldExaminationDocumentPack">
+<div id="modFieldExaminationDocumentPack" class="modal"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upSurfaceField" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <uc:surfaceField ID="surfaceField" runat="server" />
@@ -405,16 +408,30 @@
             <asp:Button ID="btnManagePicklists" runat="server" Text="Manage picklists" OnClick="btnManagePicklists_Click" CausesValidation="false" />
         </ContentTemplate>
     </asp:UpdatePanel>
-</div>
-<div id="modGridOptions">
-    <uc:surfaceGrids ID="surfaceGrids1" runat="server" />
-    <asp:Button ID="btnCloseGridOptions" runat="server" Text="Close" OnClick="btnCloseGridOptions_Click" CausesValidation="false" />
-</div>
-<div id="modLoookups">
-    <uc:surfaceLookups ID="surfaceLookups1" runat="server" />
-    <asp:Button ID="btnClosePicklist" runat="server" Text="Close" OnClick="btnClosePicklist_Click" CausesValidation="false" />
-</div>
-<div id="modLookupCategories">
-    <uc:surfaceLookupCategories ID="surfaceLookupCategories1" runat="server" />
-    <asp:Button ID="btnCloseCategory" runat="server" Text="Close" OnClick="btnCloseCategory_Click" CausesValidation="false" />
-</div>
+</div></div></div>
+<div id="modGridOptions" class="modal"><div class="modal-dialog"><div class="modal-content">
+    <asp:UpdatePanel ID="upGridOptions" runat="server">
+        <ContentTemplate>
+            <uc:surfaceGrids ID="surfaceGrids1" runat="server" />
+            <asp:Button ID="btnCloseGridOptions" runat="server" Text="Close" OnClick="btnCloseGridOptions_Click" CausesValidation="false" />
+        </ContentTemplate>
+        <Triggers><asp:PostBackTrigger ControlID="btnCloseGridOptions" /></Triggers>
+    </asp:UpdatePanel>
+</div></div></div>
+<div id="modLoookups" class="modal"><div class="modal-dialog"><div class="modal-content">
+    <asp:UpdatePanel ID="upLookups" runat="server">
+        <ContentTemplate>
+            <uc:surfaceLookups ID="surfaceLookups1" runat="server" />
+            <button type="button" class="btn btn-default" data-toggle="modal" data-target="#modLookupCategories">Picklist categories</button>
+            <asp:Button ID="btnClosePicklist" runat="server" Text="Close" OnClick="btnClosePicklist_Click" CausesValidation="false" />
+        </ContentTemplate>
+    </asp:UpdatePanel>
+</div></div></div>
+<div id="modLookupCategories" class="modal"><div class="modal-dialog"><div class="modal-content">
+    <asp:UpdatePanel ID="upLookupCategories" runat="server">
+        <ContentTemplate>
+            <uc:surfaceLookupCategories ID="surfaceLookupCategories1" runat="server" />
+            <asp:Button ID="btnCloseCategory" runat="server" Text="Close" OnClick="btnCloseCategory_Click" CausesValidation="false" />
+        </ContentTemplate>
+    </asp:UpdatePanel>
+</div></div></div>
