@@ -6,6 +6,12 @@
     <link rel="stylesheet" href="/javascript/bootstrap/css/bootstrap.min.css" />
     <script src="/javascript/jquery/jquery.min.js"></script>
     <script src="/javascript/bootstrap/js/bootstrap.min.js"></script>
+    <script>
+        // called by the surfaces' startup scripts: close the open dialogs; post the whole page back (not through
+        // its update panels) to show a saved note or file
+        function CloseAllModals() { $('.modal').modal('hide'); }
+        function forcePostBack(id) { var f = document.forms[0]; f.__EVENTTARGET.value = id; f.__EVENTARGUMENT.value = ''; f.submit(); }
+    </script>
 </head>
 <body>
     <form id="form1" runat="server">

@@ -10,7 +10,6 @@
 <style>.noShow, .noShowSurfaceAdd { display: none; }</style>
 <script type="text/javascript">
     function copyToClipboard(selector) { var box = document.getElementById(selector.replace('#', '')); if (box) { box.select(); document.execCommand('copy'); } }
-    function forcePostBack(id) { }
     function setCurrentTab(index, tabs) { }
 </script>
 
@@ -384,12 +383,12 @@
     </ContentTemplate>
 </asp:UpdatePanel>
 
-<div id="modUserLinksExaminationAuthoringandModeration" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modUserLinksExaminationAuthoringandModeration" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <h4>User link</h4>
     <uc:userLink ID="userLink" runat="server" />
 </div></div></div>
 
-<div id="modAddFileExaminationAuthoringandModeration" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modAddFileExaminationAuthoringandModeration" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <h4>Files</h4>
     <asp:UpdatePanel ID="upAddFile" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
@@ -404,12 +403,12 @@
     <uc:attachments ID="files" runat="server" />
 </div></div></div>
 
-<div id="modNotesExaminationAuthoringandModeration" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modNotesExaminationAuthoringandModeration" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <h4>Notes</h4>
     <uc:surfacenotes ID="notes" runat="server" />
 </div></div></div>
 
-<div id="modAddNoteExaminationAuthoringandModeration" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modAddNoteExaminationAuthoringandModeration" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <h4>Add a note</h4>
     <asp:UpdatePanel ID="upAddNote" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
@@ -431,7 +430,7 @@
 
 <uc:imageUpload ID="imageUpload" runat="server" />
 
-<div id="modBulkUpdate" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modBulkUpdate" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <h4>Bulk update</h4>
     <asp:UpdatePanel ID="upBulkUpdate" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
@@ -443,12 +442,12 @@
     </asp:UpdatePanel>
 </div></div></div>
 
-<div id="modCleanExaminationAuthoringandModeration" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modCleanExaminationAuthoringandModeration" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <h4><asp:Label ID="lblModCleanTitle" runat="server" /></h4>
     <asp:Literal ID="litModCleanBody" runat="server" />
 </div></div></div>
 
-<div id="modFieldExaminationAuthoringandModeration" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modFieldExaminationAuthoringandModeration" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upSurfaceField" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <uc:surfaceField ID="surfaceField" runat="server" />
@@ -458,7 +457,7 @@
     </asp:UpdatePanel>
 </div></div></div>
 
-<div id="modLoookups" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modLoookups" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upLookups" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <uc:surfaceLookups ID="surfaceLookups1" runat="server" />
@@ -467,7 +466,7 @@
     </asp:UpdatePanel>
 </div></div></div>
 
-<div id="modLookupCategories" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modLookupCategories" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upLookupCategories" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <uc:surfaceLookupCategories ID="surfaceLookupCategories1" runat="server" />
@@ -476,7 +475,7 @@
     </asp:UpdatePanel>
 </div></div></div>
 
-<div id="modGridOptions" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modGridOptions" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upGridOptions" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <uc:surfaceGrids ID="surfaceGrids1" runat="server" />

@@ -135,12 +135,12 @@
     </ContentTemplate>
 </asp:UpdatePanel>
 
-<div id="modUserLinksExaminationAuthoringandModeration" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modUserLinksExaminationAuthoringandModeration" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <h4>User link</h4>
     <uc:userLink ID="userLink" runat="server" />
 </div></div></div>
 
-<div id="modAddFileExaminationAuthoringandModeration" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modAddFileExaminationAuthoringandModeration" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upAddFile" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <asp:Panel ID="pnlFiles" runat="server">
@@ -155,7 +155,7 @@
     <uc:surfacenotes ID="notes" runat="server" Visible="false" />
 </div></div></div>
 
-<div id="modAddNoteExaminationAuthoringandModeration" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modAddNoteExaminationAuthoringandModeration" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <h4>Note</h4>
     <asp:UpdatePanel ID="upAddNote" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
@@ -177,7 +177,7 @@
 
 <uc:imageUpload ID="imageUpload" runat="server" Visible="false" />
 
-<div id="modBulkUpdate" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modBulkUpdate" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <h4>Bulk update</h4>
     <asp:UpdatePanel ID="upBulkUpdate" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
@@ -189,7 +189,7 @@
     </asp:UpdatePanel>
 </div></div></div>
 
-<div id="modClean" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modClean" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <h4><asp:Label ID="lblModCleanTitle" runat="server" /></h4>
     <asp:Literal ID="litModCleanBody" runat="server" />
 </div></div></div>

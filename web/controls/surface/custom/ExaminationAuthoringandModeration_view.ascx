@@ -6,7 +6,6 @@
 <style>.noShow, .noShowSurfaceAdd { display: none; }</style>
 <script type="text/javascript">
     function copyToClipboard(selector) { var box = document.getElementById(selector.replace('#', '')); if (box) { box.select(); document.execCommand('copy'); } }
-    function forcePostBack(id) { }
 </script>
 
 <asp:UpdatePanel ID="upHeading" runat="server" UpdateMode="Conditional">
@@ -167,12 +166,12 @@
     </ContentTemplate>
 </asp:UpdatePanel>
 
-<div id="modUserLinksExaminationAuthoringandModeration" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modUserLinksExaminationAuthoringandModeration" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <h4>User link</h4>
     <uc:userLink ID="userLink" runat="server" />
 </div></div></div>
 
-<div id="modAddFileExaminationAuthoringandModeration" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modAddFileExaminationAuthoringandModeration" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <h4>Files</h4>
     <asp:UpdatePanel ID="upAddFile" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
@@ -187,12 +186,12 @@
     <uc:attachments ID="files" runat="server" />
 </div></div></div>
 
-<div id="modNotesExaminationAuthoringandModeration" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modNotesExaminationAuthoringandModeration" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <h4>Notes</h4>
     <uc:surfacenotes ID="notes" runat="server" />
 </div></div></div>
 
-<div id="modAddNoteExaminationAuthoringandModeration" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modAddNoteExaminationAuthoringandModeration" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <h4>Add a note</h4>
     <asp:UpdatePanel ID="upAddNote" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
@@ -214,7 +213,7 @@
 
 <uc:imageUpload ID="imageUpload" runat="server" Visible="false" />
 
-<div id="modBulkUpdate" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modBulkUpdate" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upBulkUpdate" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <asp:ValidationSummary ID="sumBulkUpdate" runat="server" ValidationGroup="bulkUpdate" />
@@ -225,7 +224,7 @@
     </asp:UpdatePanel>
 </div></div></div>
 
-<div id="modCleanExaminationAuthoringandModeration" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modCleanExaminationAuthoringandModeration" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <h4><asp:Label ID="lblModCleanTitle" runat="server" /></h4>
     <asp:Literal ID="litModCleanBody" runat="server" />
 </div></div></div>

@@ -22,6 +22,7 @@
             <asp:LinkButton ID="lnkRefresh" runat="server" Text="Refresh" OnClick="lnkRefresh_Click" CausesValidation="false" />
             <asp:LinkButton ID="lnkGridView" runat="server" Text="Grid" OnClick="lnkGridView_Click" CausesValidation="false" />
             <asp:LinkButton ID="lnkBack" runat="server" Text="Back" OnClick="btnCancel_Click" CausesValidation="false" />
+            <asp:LinkButton ID="btnBulkUpdate" runat="server" Text="Bulk update" OnClick="btnBulkUpdate_Click" CausesValidation="false" />
         </p>
         <p>
             <asp:Button ID="btnNewField" runat="server" Text="New field" OnClick="btnNewField_Click" CausesValidation="false" Visible="false" />
@@ -159,7 +160,7 @@
 </asp:UpdatePanel>
 
 <%-- modAddExamDoc: a new document of the pack --%>
-<div id="modAddExamDoc" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modAddExamDoc" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upExamDoc" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <h4>Add a document</h4>
@@ -171,7 +172,7 @@
 </div></div></div>
 
 <%-- modAddFile: a file of the pack, for the files field whose button opened it --%>
-<div id="modAddFileExaminationDocumentPack" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modAddFileExaminationDocumentPack" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upAddFile" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <h4>Add a file</h4>
@@ -183,7 +184,7 @@
 </div></div></div>
 
 <%-- modAddNote: a note of the pack, with files of its own --%>
-<div id="modAddNoteExaminationDocumentPack" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modAddNoteExaminationDocumentPack" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upAddNote" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <h4>Add a note</h4>
@@ -201,27 +202,27 @@
 </div></div></div>
 
 <%-- modUserLinks: the user linked to an item --%>
-<div id="modUserLinksExaminationDocumentPack" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modUserLinksExaminationDocumentPack" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <uc:userLink ID="userLink" runat="server" />
     <asp:DropDownList ID="ddUserLink" runat="server" />
 </div></div></div>
 
 <%-- modBulkUpdate --%>
-<div id="modBulkUpdate" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modBulkUpdate" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upBulkUpdate" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <asp:Panel ID="pnlBulkUpdate" runat="server"></asp:Panel>
             <asp:Panel ID="pnlBulkUpdateResult" runat="server" Visible="false">
                 <asp:Label ID="lblBulkUpdateResult" runat="server" />
             </asp:Panel>
-            <asp:Button ID="btnSaveBulkUpdate" runat="server" Text="Update" OnClick="btnSaveBulkUpdate_Click" CausesValidation="false" Visible="false" />
+            <asp:Button ID="btnSaveBulkUpdate" runat="server" Text="Update" OnClick="btnSaveBulkUpdate_Click" CausesValidation="false" />
         </ContentTemplate>
     </asp:UpdatePanel>
 </div></div></div>
 
 <%-- design mode: modField, modLoookups, modLookupCategories, modGridOptions --%>
 <asp:Panel ID="pnlSurfaceFieldModal" runat="server">
-    <div id="modFieldExaminationDocumentPack" class="modal"><div class="modal-dialog"><div class="modal-content">
+    <div id="modFieldExaminationDocumentPack" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
         <asp:UpdatePanel ID="upSurfaceField" runat="server" UpdateMode="Conditional">
             <ContentTemplate>
                 <uc:surfaceField ID="surfaceField" runat="server" />
@@ -231,7 +232,7 @@
             </ContentTemplate>
         </asp:UpdatePanel>
     </div></div></div>
-    <div id="modLoookups" class="modal"><div class="modal-dialog"><div class="modal-content">
+    <div id="modLoookups" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
         <asp:UpdatePanel ID="upLookups" runat="server">
             <ContentTemplate>
                 <uc:surfaceLookups ID="surfaceLookups1" runat="server" />
@@ -240,7 +241,7 @@
             </ContentTemplate>
         </asp:UpdatePanel>
     </div></div></div>
-    <div id="modLookupCategories" class="modal"><div class="modal-dialog"><div class="modal-content">
+    <div id="modLookupCategories" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
         <asp:UpdatePanel ID="upLookupCategories" runat="server">
             <ContentTemplate>
                 <uc:surfaceLookupCategories ID="surfaceLookupCategories1" runat="server" />
@@ -248,7 +249,7 @@
             </ContentTemplate>
         </asp:UpdatePanel>
     </div></div></div>
-    <div id="modGridOptions" class="modal"><div class="modal-dialog"><div class="modal-content">
+    <div id="modGridOptions" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
         <asp:UpdatePanel ID="upGridOptions" runat="server">
             <ContentTemplate>
                 <uc:surfaceGrids ID="surfaceGrids1" runat="server" />

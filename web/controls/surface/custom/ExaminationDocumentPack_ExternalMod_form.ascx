@@ -56,6 +56,8 @@
     <asp:LinkButton ID="lnkInEdExternalModeration" runat="server" Text="Edit field" OnClick="lnkEditField_Click" CausesValidation="false" />
     <asp:LinkButton ID="lnkInDelExternalModeration" runat="server" Text="Remove field" OnClick="lnkRemoveField_Click" CausesValidation="false" />
 </asp:Panel>
+<asp:UpdatePanel ID="grdControl" runat="server" UpdateMode="Conditional">
+<ContentTemplate>
 <div id="divfExaminationWorkbench_DocumentPackInformation" runat="server" class="panel panel-default">
 <h3>Document pack information</h3>
 <asp:Panel ID="pnlInlineExaminationWorkbench_DocumentPackInformation" runat="server" Visible="false">
@@ -653,9 +655,8 @@
 </ContentTemplate>
 </asp:UpdatePanel>
 </div>
-<%-- grdControl (the code updates it after the criterion saves) stays an UpdatePanel of its own: wrapped around the
-     sections' UpdatePanels inside upSurface, it made Mono's partial rendering fail ("Invalid writer object"). --%>
-<asp:UpdatePanel ID="grdControl" runat="server" UpdateMode="Conditional"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
+</ContentTemplate>
+</asp:UpdatePanel>
 
             <h3>Notes</h3>
             <uc:surfacenotes ID="notes" runat="server" />
@@ -689,7 +690,7 @@
 </asp:UpdatePanel>
 
 <%-- modComplianceFeedback: a criterion's child row (the shared criterion feedback control) --%>
-<div id="modComplianceFeedback" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modComplianceFeedback" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upCrierionFeedback" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <uc:criterionFeedback ID="CriterionFeedback" runat="server" />
@@ -699,7 +700,7 @@
 </div></div></div>
 
 <%-- the note modal (btnSaveNote / btnCancelNote) --%>
-<div id="modNote" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modNote" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <asp:HiddenField ID="hfFieldNameNote" runat="server" />
     <asp:DropDownList ID="ddNoteCustom" runat="server" />
     <telerik:RadEditor ID="radNewNote" runat="server" />
@@ -709,7 +710,7 @@
 </div></div></div>
 
 <%-- design mode: a field (modField<surface>), picklists, categories and grid options --%>
-<div id="modFieldExaminationDocumentPack" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modFieldExaminationDocumentPack" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upSurfaceField" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <asp:Panel ID="pnlSurfaceFieldModal" runat="server">
@@ -722,7 +723,7 @@
         </ContentTemplate>
     </asp:UpdatePanel>
 </div></div></div>
-<div id="modLoookups" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modLoookups" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upLookups" runat="server">
         <ContentTemplate>
             <uc:surfaceLookups ID="surfaceLookups1" runat="server" />
@@ -731,7 +732,7 @@
         </ContentTemplate>
     </asp:UpdatePanel>
 </div></div></div>
-<div id="modLookupCategories" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modLookupCategories" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upLookupCategories" runat="server">
         <ContentTemplate>
             <uc:surfaceLookupCategories ID="surfaceLookupCategories1" runat="server" />
@@ -739,7 +740,7 @@
         </ContentTemplate>
     </asp:UpdatePanel>
 </div></div></div>
-<div id="modGridOptions" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modGridOptions" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upGridOptions" runat="server">
         <ContentTemplate>
             <uc:surfaceGrids ID="surfaceGrids1" runat="server" />
@@ -750,7 +751,7 @@
 </div></div></div>
 
 <%-- bulk update and user link --%>
-<div id="modBulkUpdate" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modBulkUpdate" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upBulkUpdate" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <asp:Panel ID="pnlBulkUpdate" runat="server" />
@@ -759,7 +760,7 @@
         </ContentTemplate>
     </asp:UpdatePanel>
 </div></div></div>
-<div id="modUserLinksExaminationDocumentPack" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modUserLinksExaminationDocumentPack" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <asp:DropDownList ID="ddUserLink" runat="server" />
     <uc:userLink ID="userLink" runat="server" />
 </div></div></div>

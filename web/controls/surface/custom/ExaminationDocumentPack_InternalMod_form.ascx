@@ -356,7 +356,7 @@
 </asp:UpdatePanel>
 
 <%-- #modComplianceFeedback: a criterion's feedback row --%>
-<div id="modComplianceFeedback" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modComplianceFeedback" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upCrierionFeedback" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <uc:criterionFeedback ID="CriterionFeedback" runat="server" />
@@ -366,7 +366,7 @@
 </div></div></div>
 
 <%-- #modAddNote: a note on the item, with files --%>
-<div id="modAddNoteExaminationDocumentPack" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modAddNoteExaminationDocumentPack" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <h3>Add a note</h3>
     <asp:HiddenField ID="hfFieldNameNote" runat="server" />
     <asp:DropDownList ID="ddNoteCustom" runat="server" />
@@ -377,7 +377,7 @@
 </div></div></div>
 
 <%-- #modBulkUpdate --%>
-<div id="modBulkUpdate" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modBulkUpdate" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
 <asp:UpdatePanel ID="upBulkUpdate" runat="server" UpdateMode="Conditional">
     <ContentTemplate>
         <asp:Panel ID="pnlBulkUpdate" runat="server"></asp:Panel>
@@ -393,13 +393,13 @@
 </asp:Panel>
 
 <%-- #modUserLinksExaminationDocumentPack: the user linked to a row --%>
-<div id="modUserLinksExaminationDocumentPack" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modUserLinksExaminationDocumentPack" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <uc:userLink ID="userLink" runat="server" />
     <asp:DropDownList ID="ddUserLink" runat="server" Visible="false" />
 </div></div></div>
 
 <%-- design mode: #modFieldExaminationDocumentPack, #modGridOptions, #modLoookups, #modLookupCategories --%>
-<div id="modFieldExaminationDocumentPack" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modFieldExaminationDocumentPack" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upSurfaceField" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <uc:surfaceField ID="surfaceField" runat="server" />
@@ -409,7 +409,7 @@
         </ContentTemplate>
     </asp:UpdatePanel>
 </div></div></div>
-<div id="modGridOptions" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modGridOptions" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upGridOptions" runat="server">
         <ContentTemplate>
             <uc:surfaceGrids ID="surfaceGrids1" runat="server" />
@@ -418,7 +418,7 @@
         <Triggers><asp:PostBackTrigger ControlID="btnCloseGridOptions" /></Triggers>
     </asp:UpdatePanel>
 </div></div></div>
-<div id="modLoookups" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modLoookups" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upLookups" runat="server">
         <ContentTemplate>
             <uc:surfaceLookups ID="surfaceLookups1" runat="server" />
@@ -427,7 +427,7 @@
         </ContentTemplate>
     </asp:UpdatePanel>
 </div></div></div>
-<div id="modLookupCategories" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modLookupCategories" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upLookupCategories" runat="server">
         <ContentTemplate>
             <uc:surfaceLookupCategories ID="surfaceLookupCategories1" runat="server" />

@@ -70,7 +70,7 @@
       <div id="divExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid" runat="server" class="surface-field surface-grid">
         <span id="srtExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid" runat="server" class="srt"></span><label>Examination documents</label> <asp:Panel ID="pnlInlineExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid" runat="server" Visible="false" CssClass="inline-tools"><asp:LinkButton ID="lnkInEdExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid" runat="server" Text="edit" OnClick="lnkEditField_Click" CausesValidation="false" /> <asp:LinkButton ID="lnkInDelExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid" runat="server" Text="remove" OnClick="lnkRemoveField_Click" CausesValidation="false" /> </asp:Panel>
         <asp:LinkButton ID="btnNewChild_3038_ExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid" runat="server" Text="+" CausesValidation="false" />
-        <asp:UpdatePanel ID="upSurfaceGrid3_ExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid" runat="server" UpdateMode="Conditional" ChildrenAsTriggers="false"><ContentTemplate>
+        <asp:UpdatePanel ID="upSurfaceGrid3_ExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid" runat="server" UpdateMode="Conditional"><ContentTemplate>
         <asp:Panel ID="pnlSurfaceGrid_3_ExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid" runat="server"><asp:Repeater ID="rptExaminationDocumentsChild0ExaminationWorkbench_ExaminationDocuments_ExaminationDocumentsGrid" runat="server">
           <HeaderTemplate><table class="table child-grid"><tr><th>Item</th><th>Document</th><th id="thRemove" runat="server">Remove</th></tr></HeaderTemplate>
           <ItemTemplate><tr><td><asp:HiddenField ID="hfParentSurfaceItemId" runat="server" Value='<%# Eval("ParentSurfaceItemId") %>' /><%# Eval("itemId") %></td><td><%# Server.HtmlEncode(Convert.ToString(Eval("ExaminationDocuments_ExaminationDocumentDetails_DocumentName"))) %></td>
@@ -1237,13 +1237,13 @@
 </ContentTemplate>
 </asp:UpdatePanel>
 
-<div id="modUserLinksExaminationDocumentPack" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modUserLinksExaminationDocumentPack" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
   <h4>User link</h4>
   <uc:userLink ID="userLink" runat="server" />
 </div></div></div>
 
 <button type="button" class="btn btn-default" data-toggle="modal" data-target="#modAddFile">Add a file</button>
-<div id="modAddFile" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modAddFile" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
   <h4>Files</h4>
   <asp:UpdatePanel ID="upAddFile" runat="server" UpdateMode="Conditional"><ContentTemplate>
     <asp:Panel ID="pnlFiles" runat="server">
@@ -1258,7 +1258,7 @@
 </div></div></div>
 
 <button type="button" class="btn btn-default" data-toggle="modal" data-target="#modAddNote">Add a note</button>
-<div id="modAddNote" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modAddNote" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
   <h4>Notes</h4>
   <uc:surfacenotes ID="notes" runat="server" />
   <asp:UpdatePanel ID="upAddNote" runat="server" UpdateMode="Conditional"><ContentTemplate>
@@ -1276,11 +1276,11 @@
 </div></div></div>
 
 <button type="button" class="btn btn-default" data-toggle="modal" data-target="#modImageUpload">Add an image</button>
-<div id="modImageUpload" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modImageUpload" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
   <uc:imageUpload ID="imageUpload" runat="server" />
 </div></div></div>
 
-<div id="modBulkUpdate" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modBulkUpdate" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
   <h4>Bulk update</h4>
   <asp:UpdatePanel ID="upBulkUpdate" runat="server" UpdateMode="Conditional"><ContentTemplate>
     <asp:ValidationSummary ID="sumBulkUpdate" runat="server" ValidationGroup="bulkUpdate" />
@@ -1290,38 +1290,38 @@
   <asp:Button ID="btnSaveBulkUpdate" runat="server" Text="Update" OnClick="btnSaveBulkUpdate_Click" ValidationGroup="bulkUpdate" />
 </div></div></div>
 
-<div id="modCleanExaminationDocumentPack" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modCleanExaminationDocumentPack" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
   <asp:UpdatePanel ID="upModClean" runat="server"><ContentTemplate>
   <h4><asp:Label ID="lblModCleanTitle" runat="server" /></h4>
   <asp:Literal ID="litModCleanBody" runat="server" />
   </ContentTemplate></asp:UpdatePanel>
 </div></div></div>
 
-<div id="modFieldExaminationDocumentPack" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modFieldExaminationDocumentPack" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
   <asp:UpdatePanel ID="upSurfaceField" runat="server" UpdateMode="Conditional"><ContentTemplate>
     <uc:surfaceField ID="surfaceField" runat="server" />
     <asp:Button ID="btnNewGroupField" runat="server" Text="New group" OnClick="btnNewField_Click" CausesValidation="false" Visible="false" />
-    <button type="button" class="btn btn-default" data-toggle="modal" data-target="#modLoookups">Picklists</button>
+    <asp:Button ID="btnManagePicklists" runat="server" Text="Picklists" OnClick="btnManagePicklists_Click" CausesValidation="false" />
     <asp:Button ID="btnSaveField" runat="server" Text="Save field" OnClick="btnSaveField_Click" CausesValidation="false" />
     <asp:Button ID="btnCloseField" runat="server" Text="Save and close" OnClick="btnCloseField_Click" CausesValidation="false" />
   </ContentTemplate></asp:UpdatePanel>
 </div></div></div>
 
-<div id="modLoookups" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modLoookups" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
   <asp:UpdatePanel ID="upLookups" runat="server" UpdateMode="Conditional"><ContentTemplate>
     <uc:surfaceLookups ID="surfaceLookups1" runat="server" />
     <asp:Button ID="btnClosePicklist" runat="server" Text="Close" OnClick="btnClosePicklist_Click" CausesValidation="false" />
   </ContentTemplate></asp:UpdatePanel>
 </div></div></div>
 
-<div id="modLookupCategories" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modLookupCategories" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
   <asp:UpdatePanel ID="upLookupCategories" runat="server" UpdateMode="Conditional"><ContentTemplate>
     <uc:surfaceLookupCategories ID="surfaceLookupCategories1" runat="server" />
     <asp:Button ID="btnCloseCategory" runat="server" Text="Close" OnClick="btnCloseCategory_Click" CausesValidation="false" />
   </ContentTemplate></asp:UpdatePanel>
 </div></div></div>
 
-<div id="modGridOptions" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modGridOptions" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
   <asp:UpdatePanel ID="upGridOptions" runat="server" UpdateMode="Conditional"><Triggers><asp:AsyncPostBackTrigger ControlID="btnGrid" EventName="Click" /></Triggers><ContentTemplate>
     <uc:surfaceGrids ID="surfaceGrids1" runat="server" />
     <asp:Button ID="btnCloseGridOptions" runat="server" Text="Close" OnClick="btnCloseGridOptions_Click" CausesValidation="false" />

@@ -137,7 +137,7 @@
     </ContentTemplate>
 </asp:UpdatePanel>
 
-<div id="modBulkUpdate" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modBulkUpdate" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <h3>Bulk update</h3>
     <asp:UpdatePanel ID="upBulkUpdate" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
@@ -154,7 +154,7 @@
 </div></div></div>
 
 <button type="button" class="btn btn-default" data-toggle="modal" data-target="#modNotes">Add a note</button>
-<div id="modNotes" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modNotes" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <h3>Note</h3>
     <asp:HiddenField ID="hfFieldNameNote" runat="server" />
     <asp:DropDownList ID="ddNoteCustom" runat="server" />
@@ -164,7 +164,7 @@
     <asp:LinkButton ID="btnCancelNote" runat="server" Text="Cancel" CssClass="btn btn-default" OnClick="btnCancelNote_Click" />
 </div></div></div>
 
-<div id="modUserLinksExaminationDocumentPack" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modUserLinksExaminationDocumentPack" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <h3>User link</h3>
     <uc:userLink ID="userLink" runat="server" />
 </div></div></div>

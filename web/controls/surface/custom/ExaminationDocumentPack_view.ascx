@@ -120,11 +120,11 @@
 </ContentTemplate>
 </asp:UpdatePanel>
 
-<div id="modUserLinksExaminationDocumentPack" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modUserLinksExaminationDocumentPack" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
   <h4>User link</h4>
   <uc:userLink ID="userLink" runat="server" />
 </div></div></div>
-<div id="modCleanExaminationDocumentPack" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modCleanExaminationDocumentPack" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
   <asp:UpdatePanel ID="upModClean" runat="server"><ContentTemplate>
   <h4><asp:Label ID="lblModCleanTitle" runat="server" /></h4>
   <asp:Literal ID="litModCleanBody" runat="server" />

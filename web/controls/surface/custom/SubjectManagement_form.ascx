@@ -16,7 +16,7 @@
     <ContentTemplate>
         <h2><asp:Label ID="lblPanelHeading" runat="server" Text="Subject" /> <small><asp:Label ID="lblSurfaceName" runat="server" Text="Subject management" /></small></h2>
         <asp:LinkButton ID="btnNew" runat="server" Text="New" CssClass="btn btn-primary" OnClick="btnNew_Click" />
-        <button type="button" class="btn btn-default" data-toggle="modal" data-target="#modBulkUpdate">Bulk update</button>
+        <asp:LinkButton ID="btnBulkUpdate" runat="server" Text="Bulk update" CssClass="btn btn-default" OnClick="btnBulkUpdate_Click" CausesValidation="false" />
         <asp:LinkButton ID="lnkSave" runat="server" Text="Save" OnClick="btnSave_Click" ValidationGroup="fSubjects" />
         <asp:LinkButton ID="lnkRefresh" runat="server" Text="Refresh" OnClick="lnkRefresh_Click" CausesValidation="false" />
         <asp:LinkButton ID="lnkGridView" runat="server" Text="Subjects" OnClick="lnkGridView_Click" CausesValidation="false" />
@@ -132,12 +132,12 @@
     </ContentTemplate>
 </asp:UpdatePanel>
 
-<div id="modUserLinksSubjectManagement" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modUserLinksSubjectManagement" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <h3>User link</h3>
     <uc:userLink ID="userLink" runat="server" />
 </div></div></div>
 
-<div id="modAddFileSubjectManagement" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modAddFileSubjectManagement" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upAddFile" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <asp:Panel ID="pnlFiles" runat="server">
@@ -150,7 +150,7 @@
     </asp:UpdatePanel>
 </div></div></div>
 
-<div id="modAddNoteSubjectManagement" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modAddNoteSubjectManagement" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <asp:UpdatePanel ID="upAddNote" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
             <asp:Panel ID="pnlNotes" runat="server">
@@ -169,11 +169,11 @@
     </asp:UpdatePanel>
 </div></div></div>
 
-<div id="modImageUpload" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modImageUpload" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <uc:imageUpload ID="imageUpload" runat="server" />
 </div></div></div>
 
-<div id="modBulkUpdate" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modBulkUpdate" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <h3>Bulk update</h3>
     <asp:UpdatePanel ID="upBulkUpdate" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
@@ -195,12 +195,12 @@
     </asp:UpdatePanel>
 </div></div></div>
 
-<div id="modCleanSubjectManagement" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modCleanSubjectManagement" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <h3><asp:Label ID="lblModCleanTitle" runat="server" /></h3>
     <asp:Literal ID="litModCleanBody" runat="server" />
 </div></div></div>
 
-<div id="modFieldSubjectManagement" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modFieldSubjectManagement" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <h3>Field</h3>
     <asp:UpdatePanel ID="upSurfaceField" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
@@ -212,7 +212,7 @@
     </asp:UpdatePanel>
 </div></div></div>
 
-<div id="modLoookups" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modLoookups" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <h3>Picklists</h3>
     <asp:UpdatePanel ID="upLookups" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
@@ -222,7 +222,7 @@
     </asp:UpdatePanel>
 </div></div></div>
 
-<div id="modLookupCategories" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modLookupCategories" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <h3>Picklist categories</h3>
     <asp:UpdatePanel ID="upLookupCategories" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
@@ -232,7 +232,7 @@
     </asp:UpdatePanel>
 </div></div></div>
 
-<div id="modGridOptions" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modGridOptions" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <h3>Grid options</h3>
     <asp:UpdatePanel ID="upGridOptions" runat="server" UpdateMode="Conditional">
         <ContentTemplate>

@@ -137,7 +137,7 @@
     </ContentTemplate>
 </asp:UpdatePanel>
 
-<div id="modBulkUpdate" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modBulkUpdate" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <h3>Bulk update</h3>
     <asp:UpdatePanel ID="upBulkUpdate" runat="server" UpdateMode="Conditional">
         <ContentTemplate>
@@ -158,7 +158,7 @@
     </asp:UpdatePanel>
 </div></div></div>
 
-<div id="modNotes" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modNotes" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <h3>Note</h3>
     <asp:HiddenField ID="hfFieldNameNote" runat="server" />
     <asp:DropDownList ID="ddNoteCustom" runat="server" />
@@ -168,7 +168,7 @@
     <asp:LinkButton ID="btnCancelNote" runat="server" Text="Cancel" CssClass="btn btn-default" OnClick="btnCancelNote_Click" />
 </div></div></div>
 
-<div id="modUserLinksSubjectManagement" class="modal"><div class="modal-dialog"><div class="modal-content">
+<div id="modUserLinksSubjectManagement" class="modal" tabindex="-1"><div class="modal-dialog"><div class="modal-content">
     <h3>User link</h3>
     <uc:userLink ID="userLink" runat="server" />
 </div></div></div>
