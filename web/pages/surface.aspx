@@ -8,9 +8,12 @@
     <script src="/javascript/bootstrap/js/bootstrap.min.js"></script>
     <script>
         // called by the surfaces' startup scripts: close the open dialogs; post the whole page back (not through
-        // its update panels) to show a saved note or file
+        // its update panels) to show a saved note or file; open a form's groups (a comma list of ids); show tab
+        // index of the tab list with id tabs
         function CloseAllModals() { $('.modal').modal('hide'); }
         function forcePostBack(id) { var f = document.forms[0]; f.__EVENTTARGET.value = id; f.__EVENTARGUMENT.value = ''; f.submit(); }
+        function ExpandSurfaceGroupAccordian(ids) { $.each(ids.split(','), function (i, id) { if (id) $(document.getElementById(id)).collapse('show'); }); }
+        function setCurrentTab(index, tabs) { $('#' + tabs + ' > li > a').eq(index).tab('show'); }
     </script>
 </head>
 <body>

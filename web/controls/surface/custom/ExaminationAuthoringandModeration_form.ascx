@@ -10,7 +10,6 @@
 <style>.noShow, .noShowSurfaceAdd { display: none; }</style>
 <script type="text/javascript">
     function copyToClipboard(selector) { var box = document.getElementById(selector.replace('#', '')); if (box) { box.select(); document.execCommand('copy'); } }
-    function setCurrentTab(index, tabs) { }
 </script>
 
 <asp:UpdatePanel ID="upHeading" runat="server" UpdateMode="Conditional">
