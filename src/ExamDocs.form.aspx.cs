@@ -42,6 +42,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 pnlResult.Visible = true;
                 if (ctrl.ID == "btnSaveBack" || ctrl.ID == "btnSaveDraft")
                 {
+                    int savedItemId = SurfaceAppItemId;
                     //Clear form controls
                     SurfaceAppItem = null;
                     // These are cleared before the parcel is built, so the page that loads after
@@ -102,7 +103,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                     {
                         if (utils.verifySession("SaveSurfaceActionRedirect"))
                         {
-                            Session["SaveSurfaceActionItemId"] = SurfaceAppItemId;
+                            Session["SaveSurfaceActionItemId"] = savedItemId;
                             Response.Redirect(Session["SaveSurfaceActionRedirect"].ToString(), false);
                         }
                         else
@@ -484,18 +485,23 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                             oSetup setup = handler.ReturnSetup(false);
                             if (setup.vatRegistered)
                             {
-                                // The text must parse as a decimal. The result is formatted as N2,
-                                // so a result of 1234.5 shows as "1,234.50" under an English
-                                // culture.
-                                decimal amount = Convert.ToDecimal(txtBox.Text);
-                                actionResult = utils.CalculateVAT(setup.vatRate, amount, false).ToString("N2");
+                                // Text that does not parse as a decimal leaves the result empty.
+                                // The result is formatted as N2, so a result of 1234.5 shows as
+                                // "1,234.50" under an English culture.
+                                decimal amount;
+                                if (decimal.TryParse(txtBox.Text, out amount))
+                                    actionResult = utils.CalculateVAT(setup.vatRate, amount, false).ToString("N2");
                             }
                             break;
                         case "Age":
                             // For a date-picker source the age comes from the parsed date.
                             // Otherwise the text is treated as an ID number.
                             if (field.surfaceFieldTypeId == (int)surfaceFieldType.DatePicker)
-                                actionResult = utils.CalculateAge(DateTime.Parse(txtBox.Text)).ToString();
+                            {
+                                DateTime dob;
+                                if (DateTime.TryParse(txtBox.Text, out dob))
+                                    actionResult = utils.CalculateAge(dob).ToString();
+                            }
                             else
                                 actionResult = utils.CalculateAge(idNumber: txtBox.Text).ToString();
                             break;
