@@ -150,9 +150,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
             {
                 return lookup;
             }
-            // The sort applies to DefaultView only. The loop below reads tableData.Rows, so bands
-            // are checked in the table's stored order.
+            // The rows are copied in Bottom order into a new table, so the loop below checks bands
+            // in ascending order.
             tableData.DefaultView.Sort = "Bottom";
+            tableData = tableData.DefaultView.ToTable();
             // i counts checked rows. Index 0 is the open-ended lowest band and Count - 1 is the
             // open-ended highest band.
             int i = 0;
@@ -263,8 +264,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
             {
                 return lookup;
             }
-            // This sorts the view, not Rows. Bands are still walked in stored table order.
+            // The sorted view is copied into a new table, so bands are walked in Bottom order.
             tableData.DefaultView.Sort = "Bottom";
+            tableData = tableData.DefaultView.ToTable();
             int i = 0;
             foreach (DataRow row in tableData.Rows)
             {
