@@ -83,15 +83,15 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 }
 
                 // Body map fields are saved client side. The startup script passes the item id and
-                // field id to formSaveClick. Because the script key is fixed, ASP.NET registers it
-                // only once per request, even when more than one body map field exists.
+                // field id to formSaveClick. The script key includes the field id, so each body map
+                // field is registered once per request.
                 if (moduleValue == "BodyMap")
                 {
                     string bodyMapId = criteria.surfaceItemId.ToString();
                     string bodyMapSurfaceFieldId = criteria.surfaceFieldID.ToString();
 
                     ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(),
-                        "formSaveClick", "formSaveClick(" + bodyMapId + "," + bodyMapSurfaceFieldId + ");", true);
+                        "formSaveClick" + bodyMapSurfaceFieldId, "formSaveClick(" + bodyMapId + "," + bodyMapSurfaceFieldId + ");", true);
                 }
                 else
                 {
