@@ -437,7 +437,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                             else
                                                 oldLookUp = String.Empty;
 
-                                            int.TryParse(oldLookUp, out lkpID);
+                                            int selLkpID;
+                                            if (int.TryParse(oldLookUp, out selLkpID))
+                                                lkpID = selLkpID;
                                         }
 
                                         // A positive lookup id is stored. Any reason text takes
