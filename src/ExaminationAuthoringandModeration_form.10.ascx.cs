@@ -286,6 +286,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 					// rules as Cancel.
 					if (_sender.ID == "btnSaveBack" || _sender.ID == "btnSaveDraft")
 					{
+						int savedItemId = SurfaceAppItemId;
 						SurfaceAppItem = null;
 						SurfaceAppItemId = 0;
 						SurfaceAppGridEditTypeId = 0;
@@ -336,7 +337,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 							// and the saved item id goes along with it.
 							if (utils.verifySession("SaveSurfaceActionRedirect"))
 							{
-								Session["SaveSurfaceActionItemId"] = SurfaceAppItemId;
+								Session["SaveSurfaceActionItemId"] = savedItemId;
 								Response.Redirect(Session["SaveSurfaceActionRedirect"].ToString(), false);
 							}
 							else
