@@ -109,12 +109,15 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                         visitLog.signInDate = DateTime.Now;
                         visitLog.surfaceItemId = SurfaceAppItemId;
 
-                        // Every existing log for this item gets a sign-out time of now, including
-                        // logs that already had one, which overwrites earlier sign-out times. This
+                        // Every existing log for this item that is still open gets a sign-out time
+                        // of now. Logs that already have one keep it. This
                         // runs before the save on line 82, so the new log is not closed by the
                         // same loop.
                         foreach (oMedicalPatientVisitLog visit in (List<oMedicalPatientVisitLog>)xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientVisitLog), "surfaceItemId", SurfaceAppItemId.ToString(), "signInDate DESC", "pal_"))
 		                {
+			                if (visit.signOutDate.Year > 1900)
+				                continue;
+
 			                // Each DateTime.Now call is taken separately, so logs closed in one
 			                // pass can differ by a few milliseconds.
 			                visit.signOutDate = DateTime.Now;
@@ -135,10 +138,13 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
 		            } else {
 
-                        // Going back to Pending only closes logs and creates no new one. Pressing
+                        // Going back to Pending only closes open logs and creates no new one. Pressing
                         // it when no log exists changes nothing in storage.
                         foreach (oMedicalPatientVisitLog visit in (List<oMedicalPatientVisitLog>)xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientVisitLog), "surfaceItemId", SurfaceAppItemId.ToString(), "signInDate DESC", "pal_"))
 		                {
+			                if (visit.signOutDate.Year > 1900)
+				                continue;
+
 			                visit.signOutDate = DateTime.Now;
 			                xData.UpdateTyped("recId", visit.recId.ToString(), typeof(oMedicalPatientVisitLog), visit, "pal_");
 		                }
