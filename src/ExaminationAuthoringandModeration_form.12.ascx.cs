@@ -175,7 +175,12 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                 oNoteL.recId = xData.SaveTyped("recId", typeof(oNote), oNoteL, "pal_");
             }
             else
+            {
+                oNote oNoteSaved = (oNote)ViewState["newNote"];
+                oNoteSaved.caption = radNewNote.Content;
+                xData.UpdateTyped("recId", oNoteSaved.recId.ToString(), typeof(oNote), oNoteSaved, "pal_");
                 ViewState["newNote"] = null;
+            }
 
             // for saving notes
             #endregion
