@@ -596,7 +596,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                 }
 
                 //ajust items linked previously
-                if (utils.verifySession("ImageMapItemsNotLinked"))
+                if (surfaceItem.recId > 0 && utils.verifySession("ImageMapItemsNotLinked"))
                 {
                     //update
                     foreach (oImageMap oIMap in (ArrayList)Session["ImageMapItemsNotLinked"])
@@ -612,7 +612,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                 utils.disposeSession("ImageMapItemsNotLinked");
 
                 //patient complaint
-                if (utils.verifySession("PatientComplaintItemsNotLinked"))
+                if (surfaceItem.recId > 0 && utils.verifySession("PatientComplaintItemsNotLinked"))
                 {
                     //update
                     foreach (oMedicalPatientComplaints oPatComp in (ArrayList)Session["PatientComplaintItemsNotLinked"])
