@@ -202,8 +202,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                         // for an empty string, so this count test always passes.
                                         if (inputCharacterFiltered.Count > 0) inputFilteredCharacter = inputCharacterFiltered[0].Replace(",,,,", "").Replace(",,,,,", "");
                                         txtField.Text = inputFilteredCharacter;
-                                        lb.Text = inputFilteredCharacter;
-                                        lbToSort.Text = inputFilteredCharacter;
+                                        lb.Text = HttpUtility.HtmlEncode(inputFilteredCharacter);
+                                        lbToSort.Text = HttpUtility.HtmlEncode(inputFilteredCharacter);
                                     }
                                     else
                                     {
@@ -216,8 +216,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                         List<String> inputCharacterFiltered = txtField.Text.Split(',').Reverse().Distinct().ToList();
                                         if (inputCharacterFiltered.Count > 0) fieldData.surfaceFieldValueChar = inputCharacterFiltered[0].Replace(",,,,", "").Replace(",,,,,", "");
                                         else fieldData.surfaceFieldValueChar = string.Empty;
-                                        lb.Text = fieldData.surfaceFieldValueChar;
-                                        lbToSort.Text = fieldData.surfaceFieldValueChar;
+                                        lb.Text = HttpUtility.HtmlEncode(fieldData.surfaceFieldValueChar);
+                                        lbToSort.Text = HttpUtility.HtmlEncode(fieldData.surfaceFieldValueChar);
                                     }
                                 }
 
