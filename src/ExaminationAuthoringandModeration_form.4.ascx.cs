@@ -72,8 +72,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
             // Each action starts as an empty object with recId 0. If it is never found, a field
             // whose action is 0 would compare equal to it.
             oSurfaceAction saALookup = new oSurfaceAction();
-            // saALookupField is not part of the early-exit test below. If it comes after the other
-            // three in the collection, it stays empty.
+            // saALookupField is part of the early-exit test below, so it is loaded wherever it
+            // comes in the collection.
             oSurfaceAction saALookupField = new oSurfaceAction();
             // Despite its name, this holds the "Sum" action of actionType 6.
             oSurfaceAction saAAdd = new oSurfaceAction();
@@ -93,8 +93,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                 {
                     if (surfaceAction.action == "Sum") saAAdd = surfaceAction;
                 }
-                //exit case once all 3 are established
-                if (saADivide.recId > 0 && saALookup.recId > 0 && saAAdd.recId > 0) break; 
+                //exit case once all 4 are established
+                if (saADivide.recId > 0 && saALookup.recId > 0 && saALookupField.recId > 0 && saAAdd.recId > 0) break; 
             }
 
             // Rows are processed in repeater order. typeOfIncome and incomeAmount are reset per
@@ -325,8 +325,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                             && displayName == "Type of Income") typeOfIncome = sfd.surfaceFieldValueChar;
                                     }
                                     //because extra fields have been added to grid, to get it to work around, you must take fieldname and place over value and in the grid lab
-                                    lblInGrid.Text = sfd.surfaceFieldValueChar; 
-                                    lblToSort.Text = sfd.surfaceFieldValueChar;
+                                    lblInGrid.Text = Server.HtmlEncode(sfd.surfaceFieldValueChar); 
+                                    lblToSort.Text = Server.HtmlEncode(sfd.surfaceFieldValueChar);
                                 }
                                 else
                                 {
