@@ -175,7 +175,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                     // blank. Middle rows are inclusive at both ends. For example, with bands
                     // (-,10,A), (10,20,B), (20,-,C): 5 gives A, 15 gives B, 25 gives C, and 10
                     // gives A, because the first match wins.
-                    foreach (DataRow dataRow in lookupData.Rows)
+                    foreach (DataRow dataRow in lookupData.DefaultView.ToTable().Rows)
                     {
 
                         decimal bottom;
@@ -272,7 +272,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
                     // Loop through values
                     int counter = 0;
-                    foreach (DataRow dataRow in lookupData.Rows)
+                    foreach (DataRow dataRow in lookupData.DefaultView.ToTable().Rows)
                     {
 
                         decimal bottom;
