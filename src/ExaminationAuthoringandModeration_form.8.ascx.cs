@@ -494,11 +494,15 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                     {
                                         if (secondVal.Value != 0)
                                         {
-                                            // The currency quotient is written only to the box,
-                                            // not to surfaceFieldValueDecimal, so the stored value
-                                            // is whatever the save code further down parses from
-                                            // that box.
+                                            // The currency quotient is written to the box, and the
+                                            // stored value is whatever parses from that box, in the
+                                            // same way as the save code further down.
                                             currencyBox.Text = utils.returnFormattedDecimal((firstVal/secondVal).ToString(),false);
+                                            decimal quotientVal = 0;
+                                            if (decimal.TryParse(currencyBox.Text, out quotientVal))
+                                                fieldValue.surfaceFieldValueDecimal = quotientVal;
+                                            else
+                                                fieldValue.surfaceFieldValueChar = currencyBox.Text;
                                             break;
                                         }
                                     }
