@@ -75,11 +75,12 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
             case "BodyMap":
 
                 string bodyMapData = newField.surfaceFieldValueChar;
+                foreach (oSurfaceFieldData storedField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceFieldID,surfaceItemId", _surfaceItem.surfaceId + "," + fieldId + "," + _surfaceItem.recId, "", "pal_", false))
+                    bodyMapData = storedField.surfaceFieldValueChar;
                 
-               // bodyMapData comes from a newly constructed oSurfaceFieldData whose value was
-               // never loaded from storage, so the script receives whatever surfaceFieldValueChar
-               // holds by default.
-               ScriptManager.RegisterStartupScript(Page, Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + bodyMapData + "','1');", true);
+               // bodyMapData holds the stored value of this field for the item when one exists;
+               // otherwise the script receives whatever surfaceFieldValueChar holds by default.
+               ScriptManager.RegisterStartupScript(Page, Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + HttpUtility.JavaScriptStringEncode(bodyMapData) + "','1');", true);
                 break;
 
             case "Surface Notes":
