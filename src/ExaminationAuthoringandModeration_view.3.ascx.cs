@@ -430,7 +430,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                     // Convert.ToDecimal throws on a non-numeric cell, and the catch below then
                     // redirects to the error page.
                     foreach (string key in columnNames)
-                        if (dt.Columns.Contains(key))
+                        if (dt.Columns.Contains(key) && dt.Rows[i][key] != DBNull.Value)
                             SurfaceGridTotals[key] += Convert.ToDecimal(dt.Rows[i][key]);
                 }
 
