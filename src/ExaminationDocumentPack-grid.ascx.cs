@@ -90,6 +90,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
                                                 Session["childAppName"] = childSurface.name;
 
                                                 Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0] + "?mode=view", false);
+                                                return;
                                             }
                                         }
                                     } else {
@@ -133,6 +134,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
                                                     Session["childAppName"] = childSurface.name;
 
                                                     Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0] + "?mode=form", false);
+                                                    return;
                                                 }
                                             }
                                         }
@@ -163,6 +165,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
                                         Session["SurfaceControlParcel"] = controlParcel;
 
                                         Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0] + "?mode=view", false);
+                                        return;
                                     }
                                 } else {
                                     oSurfaceItem csurfaceItem = new oSurfaceItem();
@@ -183,6 +186,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
                                     Session["SurfaceControlParcel"] = controlParcel;
 
                                     Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0] + "?mode=form", false);
+                                    return;
                                 }
                             }
                         }
