@@ -267,6 +267,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
         msg.bccAddress = ConfigurationManager.AppSettings["bcc"];
         msg.toAddress = ConfigurationManager.AppSettings["admin"];
 
+        msg.Subject = subject;
         msg.Body = content;
 
         return communication.SendAnEmail(msg);
