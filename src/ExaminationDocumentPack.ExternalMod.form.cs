@@ -83,8 +83,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
     /// <summary>
     /// Same restore, but from DataRow data. isControlled and alternateView fall back to false when
-    /// the text does not parse, whereas recId and every saved value column use Parse and throw on
-    /// empty or malformed text.
+    /// the text does not parse, whereas recId and the id columns use Parse and throw on empty or
+    /// malformed text; empty saved value columns are skipped and keep their defaults.
     /// </summary>
     private void SetSurfaceControlState(oSurfaceItem _surfaceItem, EnumerableRowCollection<DataRow> fieldDataTableEnum, DataRow fieldRow, oSurfaceField relatedField = null)
     {
@@ -116,13 +116,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 fieldData.surfaceFieldID = Int32.Parse(fRow["surfaceFieldID"].ToString());
                 fieldData.surfaceItemId = Int32.Parse(fRow["surfaceItemId"].ToString());
                 fieldData.surfaceId = Int32.Parse(fRow["surfaceId"].ToString());
-                fieldData.surfaceFieldValueDate = DateTime.Parse(fRow["surfaceFieldValueDate"].ToString());
-                fieldData.surfaceFieldValueDecimal = decimal.Parse(fRow["surfaceFieldValueDecimal"].ToString());
+                if (!string.IsNullOrEmpty(fRow["surfaceFieldValueDate"].ToString())) fieldData.surfaceFieldValueDate = DateTime.Parse(fRow["surfaceFieldValueDate"].ToString());
+                if (!string.IsNullOrEmpty(fRow["surfaceFieldValueDecimal"].ToString())) fieldData.surfaceFieldValueDecimal = decimal.Parse(fRow["surfaceFieldValueDecimal"].ToString());
                 fieldData.surfaceFieldValueChar = fRow["surfaceFieldValueChar"].ToString();
-                fieldData.surfaceFieldValueNum = Int32.Parse(fRow["surfaceFieldValueNum"].ToString());
-                fieldData.surfaceFieldValueBool = Boolean.Parse(fRow["surfaceFieldValueBool"].ToString());
-                fieldData.surfaceFieldValueTime = DateTime.Parse(fRow["surfaceFieldValueTime"].ToString());
-                fieldData.surfaceFieldLookupID = Int32.Parse(fRow["surfaceFieldLookupID"].ToString());
+                if (!string.IsNullOrEmpty(fRow["surfaceFieldValueNum"].ToString())) fieldData.surfaceFieldValueNum = Int32.Parse(fRow["surfaceFieldValueNum"].ToString());
+                if (!string.IsNullOrEmpty(fRow["surfaceFieldValueBool"].ToString())) fieldData.surfaceFieldValueBool = Boolean.Parse(fRow["surfaceFieldValueBool"].ToString());
+                if (!string.IsNullOrEmpty(fRow["surfaceFieldValueTime"].ToString())) fieldData.surfaceFieldValueTime = DateTime.Parse(fRow["surfaceFieldValueTime"].ToString());
+                if (!string.IsNullOrEmpty(fRow["surfaceFieldLookupID"].ToString())) fieldData.surfaceFieldLookupID = Int32.Parse(fRow["surfaceFieldLookupID"].ToString());
             }
         }
         if (fieldData.surfaceFieldID == 0 || IsClone)
