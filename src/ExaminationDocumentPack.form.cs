@@ -423,11 +423,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                                                                select _frms).ToList())
                                                     {
                                                         var _stringValue = _srow["surfaceFieldValueChar"].ToString();
-                                                        // A source row with an empty or non-numeric number
-                                                        // or decimal column throws here, and the whole form
-                                                        // goes to the error page.
-                                                        var _numberValue = int.Parse(_srow["surfaceFieldValueNum"].ToString());
-                                                        var _decimalValue = decimal.Parse(_srow["surfaceFieldValueDecimal"].ToString());
+                                                        // An empty or non-numeric number or decimal
+                                                        // column is read as 0.
+                                                        int _numberValue = 0;
+                                                        int.TryParse(_srow["surfaceFieldValueNum"].ToString(), out _numberValue);
+                                                        decimal _decimalValue = 0;
+                                                        decimal.TryParse(_srow["surfaceFieldValueDecimal"].ToString(), out _decimalValue);
 
                                                         if (_surfaceFieldTypeId == (int)pNums.FieldType.NumberTextBox)
                                                             _calculate = decimal.TryParse(_numberValue.ToString(), out _calculatedValue);
