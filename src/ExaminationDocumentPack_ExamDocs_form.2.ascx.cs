@@ -279,7 +279,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                             }
 
                                             if (_field.surfaceFieldName == "PatientInformation_PatientDetails_PatientNumber")
-                                                regNr = numericValue.ToString();
+                                                regNr = fieldData.surfaceFieldValueNum.ToString();
                                         }
                                     }
                                     else
@@ -999,7 +999,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                     // The BodyMap module is saved from the browser by a startup
                                     // script. fieldData is added to the list without any value
                                     // from this control.
-                                    ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "formSaveClick", "formSaveClick(" + strsurfaceItemId + "," + strsurfaceFieldId + ");", true);
+                                    ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "formSaveClick" + strsurfaceFieldId, "formSaveClick(" + strsurfaceItemId + "," + strsurfaceFieldId + ");", true);
                                 }
                                 else
                                 {
