@@ -55,6 +55,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
         {
             case "BodyMap":
                 var bodyParts = fieldData.surfaceFieldValueChar;
+                foreach (oSurfaceFieldData storedData in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceFieldID,surfaceItemId", fieldData.surfaceId + "," + fieldData.surfaceFieldID + "," + fieldData.surfaceItemId, "", "pal_", false))
+                {
+                    bodyParts = storedData.surfaceFieldValueChar;
+                }
                 //call js to reset parts
                 ScriptManager.RegisterStartupScript(this.Page, Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + bodyParts + "','1');", true);
                 break;
