@@ -90,9 +90,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 else if (dc.ColumnName.EndsWith("_Top")) dc.ColumnName = "Top";
                 else if (dc.ColumnName.EndsWith("_Lookup")) dc.ColumnName = "Lookup";
             if (dt.Columns["Bottom"] == null || dt.Columns["Top"] == null || dt.Columns["Lookup"] == null) return fieldValue;
-            // This sets the sort on the default view only; the loop below walks dt.Rows in their
-            // stored order.
+            // The rows are sorted by Bottom through the default view, and the loop below walks
+            // that sorted copy.
             dt.DefaultView.Sort = "Bottom";
+            dt = dt.DefaultView.ToTable();
             int i = 0;
             foreach (DataRow dr in dt.Rows)
             {
@@ -170,6 +171,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 else if (dc.ColumnName.EndsWith("_Lookup")) dc.ColumnName = "Lookup";
             if (dt.Columns["Bottom"] == null || dt.Columns["Top"] == null || dt.Columns["Lookup"] == null) return fieldValue;
             dt.DefaultView.Sort = "Bottom";
+            dt = dt.DefaultView.ToTable();
             int i = 0;
             foreach (DataRow dr in dt.Rows)
             {
