@@ -277,7 +277,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                             _labelValue = _surfaceFieldDisplay;
                             _relatedValue = _relationalValues;
                         }
-                        else if (_surfaceItemId == "0")
+                        else if (_surfaceItemId != "0")
                         {
                             //Skip this Label if we're looking at a linked surface:
                             if (SurfaceApp.isLinkedSurface && _relationalSurface != SurfaceApp.recId.ToString())
@@ -409,6 +409,15 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                                         String _dataValueStr = "";
                                                         int _dataValueInt = 0;
                                                         decimal _dataValueDecimal = 0;
+                                                        foreach (oSurfaceFieldData _srcData in xData.GetTypedByCriteriaSpecific
+                                                         ("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId,surfaceFieldID",
+                                                         sourceField.surfaceId + "," + _fieldData.surfaceItemId + "," + _fId1, "", "pal_"))
+                                                        {
+                                                            _dataValueInt = Convert.ToInt32(_srcData.surfaceFieldValueNum);
+                                                            _dataValueDecimal = Convert.ToDecimal(_srcData.surfaceFieldValueDecimal);
+                                                            _dataValueStr = _srcData.surfaceFieldValueChar;
+                                                            break;
+                                                        }
                                                         if (_fFieldTypeId == (int)pNums.FieldType.Integer)
                                                         {
                                                             valid = decimal.TryParse(_dataValueInt.ToString(), out _fResult);
@@ -640,6 +649,15 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 int _dataValueInt = 0;
                                 String _dataValueStr = "";
                                 decimal _dataValueDecimal = 0;
+                                foreach (oSurfaceFieldData _srcData in xData.GetTypedByCriteriaSpecific
+                                 ("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId,surfaceFieldID",
+                                 _fSurfaceId + "," + _surfaceItem.recId + "," + _fId1, "", "pal_"))
+                                {
+                                    _dataValueInt = Convert.ToInt32(_srcData.surfaceFieldValueNum);
+                                    _dataValueDecimal = Convert.ToDecimal(_srcData.surfaceFieldValueDecimal);
+                                    _dataValueStr = _srcData.surfaceFieldValueChar;
+                                    break;
+                                }
                                 if (_fFieldTypeId == (int)pNums.FieldType.Integer)
                                 {
                                     valid = decimal.TryParse(_dataValueInt.ToString(), out _fResult);
