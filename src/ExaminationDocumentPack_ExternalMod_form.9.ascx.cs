@@ -71,6 +71,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
         if (btnSave.ID == "btnSaveBack" || btnSave.ID == "btnSaveDraft")
         {
           // drop surface data saved in page session
+          var savedSurfaceAppItemId = SurfaceAppItemId;
           SurfaceAppItem = null;
           SurfaceAppItemId = 0;
           SurfaceAppGridEditTypeId = 0;
@@ -131,7 +132,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
             {
               // Passes the saved item ID to the page stored in session so it can run its action on
               // that item.
-              Session["SaveSurfaceActionItemId"] = SurfaceAppItemId;
+              Session["SaveSurfaceActionItemId"] = savedSurfaceAppItemId;
               Response.Redirect(Session["SaveSurfaceActionRedirect"].ToString(), false);
             }
             else
