@@ -47,9 +47,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
         surfaceFieldData.surfaceId = _surfaceItem.surfaceId;
         switch (pcControlType)
         {
-            case ("BodyMap"): //no data refresh
+            case ("BodyMap"): //pass area of body points
                 string sBodyPartValue = surfaceFieldData.surfaceFieldValueChar;
-                ScriptManager.RegisterStartupScript(Page, Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + sBodyPartValue + "','1');", true);
+                foreach (oSurfaceFieldData sfd in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData),
+                    "surfaceId,surfaceFieldID,surfaceItemId", _surfaceItem.surfaceId + "," + pnUpdateFieldId + "," + _surfaceItem.recId,
+                    "", "pal_", false))
+                    sBodyPartValue = sfd.surfaceFieldValueChar;
+                ScriptManager.RegisterStartupScript(Page, Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + System.Web.HttpUtility.JavaScriptStringEncode(sBodyPartValue) + "','1');", true);
                 break;
             case ("Surface Notes"):
                 dynamic dsn = FindControl(pcObject);
