@@ -48,12 +48,17 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
             ctrlName = module.objectName + field;
         }
 
-        // This field data object is built fresh with only its ids set. Its value fields are not
-        // loaded from storage before being passed to the controls below.
+        // This field data object is built fresh with only its ids set. When a stored row exists
+        // for these ids, that row is used instead before being passed to the controls below.
         oSurfaceFieldData fieldData = new oSurfaceFieldData();
         fieldData.surfaceFieldID = fieldRowID;
         fieldData.surfaceItemId = _surfaceItem.recId;
         fieldData.surfaceId = _surfaceItem.surfaceId;
+        foreach (oSurfaceFieldData storedData in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceFieldID,surfaceItemId", fieldData.surfaceId + "," + fieldData.surfaceFieldID + "," + fieldData.surfaceItemId, "", "pal_", false))
+        {
+            fieldData = storedData;
+            break;
+        }
         //check module and apply relevant control state
 
         string attr = "";
