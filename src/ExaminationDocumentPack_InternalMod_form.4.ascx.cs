@@ -49,6 +49,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
             sMobile = string.Empty,
             sDate = string.Empty;
 
+        CheckBox oEmailSentBox = null;
+        oSurfaceFieldData oEmailSentData = null;
+
         foreach (oSurfaceField oFieldItem in oSF)
         {
             oSurfaceFieldData oSFD = new oSurfaceFieldData();
@@ -379,13 +382,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                         if (oBool != null)
                         {
                             #region EmailOncePerSubmission
-                            // Stores whether the email flag was already set before this save, then
-                            // forces it on, so the saved row says the email went out and a later
-                            // save by an administrator does not send it again.
+                            // Stores whether the email flag was already set before this save; the
+                            // saved flag is updated after the send attempt below.
                             if (oFieldItem.surfaceFieldName == "PatientInformation_PatientDetails_EmailSent")
                             {
                                 mailSent = oBool.Checked;
-                                oBool.Checked = true;
+                                oEmailSentBox = oBool;
+                                oEmailSentData = oSFD;
                             }
                             #endregion
 
@@ -485,6 +488,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                         // Unlike the Double case, a failed or zero division clears
                                         // the text box here and stores nothing in the record.
                                         oLookup.Text = utils.returnFormattedDecimal(((dNumerator / dDenominer)).ToString(), false);
+                                        oSFD.surfaceFieldValueDecimal = dNumerator.Value / dDenominer.Value;
                                     }
                                     else
                                         oLookup.Text = "";
@@ -688,6 +692,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
             if (CollectionProcessor.userType == (int)pNums.UserGroupType.Administrator && mailSent == false)
                 mailSent = SendRegistrationEmail(sNames, sSurname, sEmail, sNumber, sMobile, sDate);
         }
+
+        if (oEmailSentData != null)
+            oEmailSentData.surfaceFieldValueBool = mailSent;
+        if (oEmailSentBox != null)
+            oEmailSentBox.Checked = mailSent;
 
         // Each record is stamped again with the item id before the batch save.
         foreach (oSurfaceFieldData oFlag in oSFDGroup)
