@@ -31,8 +31,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 if (originField.surfaceId != field.surfaceId && IsChildSurface)
                 {
                     // Takes the first stored value for the parent item and source field; if no
-                    // value has been saved yet, indexing the empty list throws.
-                    oSurfaceFieldData fd = (oSurfaceFieldData)xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceItemId,surfaceFieldId", base.ParentSurfaceItemId + "," + originField.recId, "", "pal_", false)[0];
+                    // value has been saved yet, the field is skipped.
+                    ArrayList fdList = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceItemId,surfaceFieldId", base.ParentSurfaceItemId + "," + originField.recId, "", "pal_", false);
+                    if (fdList == null || fdList.Count == 0)
+                        continue;
+                    oSurfaceFieldData fd = (oSurfaceFieldData)fdList[0];
                     switch (controlFieldType)
                     {
                         case pNums.FieldType.ButtonField:
@@ -112,7 +115,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                         case pNums.FieldType.DecimalField:
                         case pNums.FieldType.DateField:
                         case pNums.FieldType.DateOfBirthField:
-                            if (pnlSurfaceForm.FindControl(control) != null && pnlSurfaceForm.FindControl(control) != null)
+                            if (pnlSurfaceForm.FindControl(control) != null && pnlSurfaceForm.FindControl(controlSource) != null)
                             {
                                 ((TextBox)(pnlSurfaceForm.FindControl(control))).Text = ((TextBox)(pnlSurfaceForm.FindControl(controlSource))).Text;
                             }
