@@ -129,18 +129,24 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
         {
             foreach (DataRow _dataRow in surfaceDataRows.ToList())
             {
-                // Every column is parsed strictly, so a null or empty date, number or bool in a
-                // matched row throws; with several matches, the last row wins.
+                // Null value columns are skipped and keep their defaults; the id columns are parsed
+                // strictly. With several matches, the last row wins.
                 fieldData.surfaceFieldID = int.Parse(_dataRow["surfaceFieldID"].ToString());
                 fieldData.surfaceItemId = int.Parse(_dataRow["surfaceItemId"].ToString());
                 fieldData.surfaceId = int.Parse(_dataRow["surfaceId"].ToString());
-                fieldData.surfaceFieldValueDate = DateTime.Parse(_dataRow["surfaceFieldValueDate"].ToString());
-                fieldData.surfaceFieldValueDecimal = decimal.Parse(_dataRow["surfaceFieldValueDecimal"].ToString());
+                if (!_dataRow.IsNull("surfaceFieldValueDate"))
+                    fieldData.surfaceFieldValueDate = DateTime.Parse(_dataRow["surfaceFieldValueDate"].ToString());
+                if (!_dataRow.IsNull("surfaceFieldValueDecimal"))
+                    fieldData.surfaceFieldValueDecimal = decimal.Parse(_dataRow["surfaceFieldValueDecimal"].ToString());
                 fieldData.surfaceFieldValueChar = _dataRow["surfaceFieldValueChar"].ToString();
-                fieldData.surfaceFieldValueNum = int.Parse(_dataRow["surfaceFieldValueNum"].ToString());
-                fieldData.surfaceFieldValueBool = bool.Parse(_dataRow["surfaceFieldValueBool"].ToString());
-                fieldData.surfaceFieldValueTime = DateTime.Parse(_dataRow["surfaceFieldValueTime"].ToString());
-                fieldData.surfaceFieldLookupID = int.Parse(_dataRow["surfaceFieldLookupID"].ToString());
+                if (!_dataRow.IsNull("surfaceFieldValueNum"))
+                    fieldData.surfaceFieldValueNum = int.Parse(_dataRow["surfaceFieldValueNum"].ToString());
+                if (!_dataRow.IsNull("surfaceFieldValueBool"))
+                    fieldData.surfaceFieldValueBool = bool.Parse(_dataRow["surfaceFieldValueBool"].ToString());
+                if (!_dataRow.IsNull("surfaceFieldValueTime"))
+                    fieldData.surfaceFieldValueTime = DateTime.Parse(_dataRow["surfaceFieldValueTime"].ToString());
+                if (!_dataRow.IsNull("surfaceFieldLookupID"))
+                    fieldData.surfaceFieldLookupID = int.Parse(_dataRow["surfaceFieldLookupID"].ToString());
             }
         }
 
