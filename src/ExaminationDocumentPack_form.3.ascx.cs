@@ -70,6 +70,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form :ISurf
             string patientNumber = "";
             string mobile = "";
     		string regDate = "";
+    		oSurfaceFieldData emailSentData = null;
+    		CheckBox emailSentChk = null;
     		foreach(oSurfaceField field in surfaceFields)
     		{
                 // CopyToDataTable into an existing table adds rows, so oneRow has to be cleared
@@ -491,11 +493,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form :ISurf
                             if (chk != null)
                             {
                                 // The check box state before save decides whether the e-mail has
-                                // already gone. The box is then forced on and saved as sent.
+                                // already gone. The box and stored flag are updated after sending.
                                 if (field.surfaceFieldName == "PatientInformation_PatientDetails_EmailSent")
                                 {
                                     mailSent = chk.Checked;
-                                    chk.Checked = true;
+                                    emailSentData = surfaceFieldData;
+                                    emailSentChk = chk;
                                 }
                                 surfaceFieldData.surfaceFieldValueBool = chk.Checked;
                             }
@@ -817,7 +820,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form :ISurf
                                 // BodyMap data is saved by client script, which is given the item
                                 // and field ids.
                                 ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(),
-                                            "formSaveClick", "formSaveClick(" + itemId + "," + fieldId + ");", true);
+                                            "formSaveClick" + fieldId, "formSaveClick(" + itemId + "," + fieldId + ");", true);
                             }
                             else
                             {
@@ -842,6 +845,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form :ISurf
             // not already been sent and an e-mail address was entered.
             if (loggedInUser.userType == (int)pNums.UserType.IxrotorAdmin && handler.ReturnSetup(false).code == "SHOU-1" && !mailSent && email != string.Empty)
                 mailSent = SendRegistrationEmail(firstName, surName, email, patientNumber, mobile, regDate);
+            if (emailSentData != null)
+            {
+                emailSentData.surfaceFieldValueBool = mailSent;
+                emailSentChk.Checked = mailSent;
+            }
 
             // The item is linked to the capturing user only when the app asks for it and that user
             // is an admin.
