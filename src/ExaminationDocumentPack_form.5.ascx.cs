@@ -80,10 +80,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                 {
                     if(action.action == "Sum") sumAction = action;
                 }
-                // The loop stops as soon as the Divide, Lookup and Sum actions all have ids. The
-                // Lookup Field action is therefore only picked up if it appears before that point;
-                // otherwise it keeps recId 0.
-                if (divAction.recId > 0 && lookupAction.recId > 0 && sumAction.recId > 0) break;
+                // The loop stops as soon as the Divide, Lookup, Lookup Field and Sum actions all
+                // have ids.
+                if (divAction.recId > 0 && lookupAction.recId > 0 && lookupFieldAction.recId > 0 && sumAction.recId > 0) break;
             }
 
             #endregion
