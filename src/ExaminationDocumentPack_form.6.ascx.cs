@@ -127,7 +127,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                     // value <= Top, with both ends inclusive. With rows 0-10, 11-20 and 21-30, a
                     // value of 35 matches the last row and -5 matches the first. The first match
                     // wins and stops the loop.
-                    foreach (DataRow drLookup in lookupDT.Rows)
+                    foreach (DataRow drLookup in lookupDT.DefaultView.ToTable().Rows)
                     {
                         decimal bottom = 0;
                         // An unparsable Bottom is let through only on the first row, so that row
@@ -212,7 +212,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                 {
                     lookupDT.DefaultView.Sort = "Bottom";
                     int rgCounter = 0;
-                    foreach (DataRow drLookup in lookupDT.Rows)
+                    foreach (DataRow drLookup in lookupDT.DefaultView.ToTable().Rows)
                     {
                         decimal bottom = 0;
                         // Open lower end is allowed only on the first row, as in the overload
