@@ -337,7 +337,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
             // inside this loop, so it runs once per match.
             foreach (oSurfaceLookup lkp in (List<oSurfaceLookup>)xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", selValue, "", "pal_", false))
             {
-                if (lkp.wantsReason) {
+                if (reason != null && lkp.wantsReason) {
                     reason.Enabled = true;
                     if (req != null) {
                         req.ControlToValidate = reason.ID;
@@ -347,7 +347,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                     }
                     reason.Focus();
                 }
-                else {
+                else if (reason != null) {
                     reason.Text = ""; 
                     reason.Enabled = false;
                     if (req != null) req.Enabled = false;
