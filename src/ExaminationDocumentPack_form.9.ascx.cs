@@ -94,8 +94,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                         // The value after the three-character tag is selected only
                                         // when the list holds it, so an unknown value leaves the
                                         // current selection as is. A part shorter than three
-                                        // characters throws on Substring.
-                                        if (ddl.Items.FindByValue(rating.Substring(3)) != null)
+                                        // characters is skipped.
+                                        if (rating.Length >= 3 && ddl.Items.FindByValue(rating.Substring(3)) != null)
                                             ddl.SelectedValue = rating.Substring(3);
                                     }
                                 }
@@ -103,7 +103,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                 {
                                     TextBox txt = (TextBox)pnlSurfaceForm.FindControl(destControlName + iCtrl);
                                     if (txt != null)
-                                        if (rating.Substring(1, 1) == iCtrl.ToString())
+                                        if (rating.Length >= 3 && rating.Substring(1, 1) == iCtrl.ToString())
                                             txt.Text = rating.Substring(3);
                                 }
                             }
@@ -123,7 +123,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                         case pNums.FieldType.Decimal:
                         case pNums.FieldType.Year:
                         case pNums.FieldType.Boolean:
-                            if (pnlSurfaceForm.FindControl(destControlName) != null && pnlSurfaceForm.FindControl(destControlName) != null)
+                            if (pnlSurfaceForm.FindControl(destControlName) != null && pnlSurfaceForm.FindControl(copyField) != null)
                                 ((TextBox)pnlSurfaceForm.FindControl(destControlName)).Text = ((TextBox)pnlSurfaceForm.FindControl(copyField)).Text;
                             break;
 
