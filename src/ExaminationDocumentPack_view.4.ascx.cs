@@ -599,8 +599,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : fram
             if (dtable.Columns["Bottom"] == null || dtable.Columns["Top"] == null || dtable.Columns["Lookup"] == null)
                 return returnVal;
 
-            // This sorts only DefaultView. The loop below walks dtable.Rows directly.
+            // The table is rebuilt from the sorted view, so the loop below walks rows in Bottom order.
             dtable.DefaultView.Sort = "Bottom";
+            dtable = dtable.DefaultView.ToTable();
 
             // The first row is open at the bottom and the last row is open at the top. Example
             // with rows (0–10 → A), (10–20 → B), (20–∞ → C): 5 gives A, 15 gives B and 25 gives C.
@@ -691,6 +692,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : fram
                 return returnVal;
 
             dtable.DefaultView.Sort = "Bottom";
+            dtable = dtable.DefaultView.ToTable();
 
             // See the notes in the overload above: the first row is open at the bottom, the last
             // row is open at the top, and the earliest matching row wins.
