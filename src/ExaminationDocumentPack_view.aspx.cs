@@ -209,11 +209,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                                 {
                                     if (editMode)
                                     {
-                                        // Edit mode overwrites the text of the currently selected
-                                        // option with the label text rather than selecting a
-                                        // matching option. This requires a selected item and a
-                                        // non-null label; either being null throws.
-                                        txt.SelectedItem.Text = lbl.Text;
+                                        // Edit mode selects the option whose text matches the
+                                        // label text; with no label or no match the current
+                                        // selection is kept.
+                                        ListItem selItem = lbl != null ? txt.Items.FindByText(lbl.Text) : null;
+                                        if (selItem != null) { txt.ClearSelection(); selItem.Selected = true; }
                                         txt.RemoveCssClass("noShow");
                                     }
                                     else
@@ -227,8 +227,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                                 CheckBox lblChk = null;
                                 // The same field name may be bound to a server CheckBox or an
                                 // HtmlInputCheckBox, so the concrete type is checked by name
-                                // before casting. FindControl returning null here throws before
-                                // either branch runs.
+                                // before casting. A field with no matching control is skipped.
+                                if (item.FindControl(field.surfaceFieldName) == null)
+                                    continue;
                                 if (item.FindControl(field.surfaceFieldName).GetType().Name == "CheckBox")
                                 {
                                     chk = (CheckBox)item.FindControl(field.surfaceFieldName);
@@ -285,9 +286,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                                     // example "Red; Blue" selects the items whose trimmed text is
                                     // "Red" or "Blue". Matching is by text, not value, and
                                     // duplicate texts are all selected.
-                                    string opt = lbl.Text;
-                                    chk.ClearSelection();
-                                    foreach (string o in opt.Split(';'))
+                                    string opt = lbl != null ? lbl.Text : null;
+                                    if (opt != null) chk.ClearSelection();
+                                    foreach (string o in (opt == null ? new string[0] : opt.Split(';')))
                                     {
                                         foreach (ListItem li in chk.Items)
                                             if (li.Text.Trim() == o.Trim())
