@@ -679,7 +679,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                                     // sign-in date decides the button text.
                                     foreach (oMedicalPatientVisitLog vlogs in xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientVisitLog), "surfaceItemId", SurfaceAppItemId.ToString(), "signInDate DESC"))
                                     {
-                                        if (vlogs.signOutDate.Year > 1900)
+                                        if (vlogs.signOutDate.Year <= 1900)
                                         {
                                             tcButton.Text = "Status: In Progress";
                                             webControlsExtensions.AddCssClass(tcButton, "btn-success");
