@@ -133,6 +133,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 // and the log note was saved. Saving again with the same result
                                 // keeps the earlier date.
                                 _oItem.InternalModeration_IMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_IMDateModerationComplete = DateTime.Now;
+                                _oItem.InternalModeration_IMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_IM12ComplianceSummary = Int32.Parse(InternalModeration_IMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_IM12ComplianceSummary.SelectedValue);
                                 // The panel holding the moderation summary is refreshed on its own
                                 // here, because the save happens inside a partial postback.
                                 this.lblModerationSummary.Text = examHandler.ReturnComplianceSummary(_oItem, _user, false);
