@@ -6,6 +6,7 @@ using System.Web.UI.WebControls;
 using System.Data;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Globalization;
 using System.Web;
 using System.Web.UI.HtmlControls;
 using Telerik.Web.UI;
@@ -305,7 +306,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                                 decimal decVal = 0;
                                                 // The parse uses the current culture. Unparsable or
                                                 // empty text is saved as 0 and shown formatted.
-                                                decimal.TryParse(txt, out decVal);
+                                                decimal.TryParse(decimalboxToShow.Text, NumberStyles.Number, CultureInfo.CurrentCulture, out decVal);
                                                 fieldValue.surfaceFieldValueDecimal = decVal;
                                                 lblToSortData.Text = utils.returnFormattedDecimal(Convert.ToString(fieldValue.surfaceFieldValueDecimal), false);
                                                 lblToSort.Text = utils.returnFormattedDecimal(Convert.ToString(fieldValue.surfaceFieldValueDecimal), false);
