@@ -517,10 +517,11 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                         if (calcTwo != 0)
                                         {
                                             // Same ratio as the decimal case, but written back to
-                                            // the textbox as formatted text. It is not placed on
-                                            // the saved record in this branch, and the break skips
+                                            // the textbox as formatted text. It is also placed on
+                                            // the saved record, and the break skips
                                             // the blanking below.
                                             tbca.Text = utils.returnFormattedDecimal(((decimal)calcOne / (decimal)calcTwo).ToString(), false);
+                                            bubbleFieldData.surfaceFieldValueDecimal = (decimal)calcOne / (decimal)calcTwo;
                                             break;
                                         }
                                     }
@@ -739,7 +740,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
         {
 
 
-            if (ChildAppItem != null && IsChildSurface)
+            if (ChildAppItem != null)
             {
                 ICollection surfaceColl = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "recId", ChildAppItem.surfaceId.ToString(), "", "pal_");
                 foreach (oSurface childApp in surfaceColl)
