@@ -224,7 +224,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
                         // The names "user", "date" and "static" are special relationalSurface
                         // values. Any other value is treated as a surface id, and is only resolved
-                        // while itemId is "0".
+                        // while itemId is not "0" or a parent item is set.
                         if (relativeSurface == "user")
                         {
                             // Shows the last editor's display name. When updatedBy is 0 or less,
@@ -252,7 +252,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                             valMain = displayName;
                             valSecond = relativeSurfaceItemValue;
                         }
-                        else if (itemId == "0")
+                        else if (itemId != "0" || base.ParentSurfaceItemId > 0)
                         {
                             if (base.SurfaceApp.isLinkedSurface)
                             {
@@ -270,7 +270,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                             // parentSurfaceItemId field holds this record's id. The label then
                             // reads its value from that child item. With several children, the
                             // last one found is used.
-                            if (relativeSurface != _surfaceItem.surfaceId.ToString())
+                            if (relativeSurface != _surfaceItem.surfaceId.ToString() && itemId != "0")
                             {
                                 foreach (oSurfaceField surfaceField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "recId", relativeFieldId, "", "pal_"))
                                 {
@@ -370,6 +370,13 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                                     string defVal = "";
                                                     int defInt = 0;
                                                     decimal defDec = 0;
+                                                    foreach (oSurfaceFieldData srcData in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId,surfaceFieldID", surfaceField.surfaceId + "," + surfaceFieldDataTxt.surfaceItemId + "," + recid, "", "pal_"))
+                                                    {
+                                                        defVal = srcData.surfaceFieldValueChar;
+                                                        defInt = srcData.surfaceFieldValueNum;
+                                                        defDec = Convert.ToDecimal(srcData.surfaceFieldValueDecimal);
+                                                        break;
+                                                    }
 
                                                     if (surfaceFieldTyp == (int)pNums.FieldType.Count)
                                                         isNumber = decimal.TryParse(defInt.ToString(), out decValue);
@@ -506,7 +513,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                             Label ctrlValue = (Label)(pnlSurfaceForm.FindControl(_enum.subjectmanageenum.lbl + controlName + _enum.subjectmanageenum.Value));
                             if (ctrlValue != null)
                             {
-                                ctrlValue.Text = valSecond;
+                                ctrlValue.Text = Server.HtmlEncode(valSecond);
                             }
                         }
                     }
@@ -563,6 +570,13 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                 string defVal = "";
                                 int defInt = 0;
                                 decimal defDec = 0;
+                                foreach (oSurfaceFieldData srcData in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId,surfaceFieldID", surfaceId + "," + _surfaceItem.recId + "," + recid, "", "pal_"))
+                                {
+                                    defVal = srcData.surfaceFieldValueChar;
+                                    defInt = srcData.surfaceFieldValueNum;
+                                    defDec = Convert.ToDecimal(srcData.surfaceFieldValueDecimal);
+                                    break;
+                                }
 
                                 if (surfaceFieldTyp == (int)pNums.FieldType.Count)
                                     isNumber = decimal.TryParse(defInt.ToString(), out decValue);
