@@ -133,6 +133,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                                             Session["SurfaceControlParcel"] = _childSurfaceParcel;
                                             Session["childAppName"] = _secondChildSurface.name;
                                             Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0] + "?mode=view", false);
+                                            return;
                                         }
                                     }
                                 }
