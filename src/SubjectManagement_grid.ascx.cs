@@ -597,6 +597,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
             bool bHideDiv = false;
             foreach (oSurfaceField field in arrSurfaceField)
             {
+                bHideDiv = false;
                 HtmlGenericControl filterDiv = (HtmlGenericControl)divFilterColumns.FindControl("divFilter_" + field.surfaceFieldName);
                 ListBox filterList = (ListBox)divFilterColumns.FindControl("colFilter_" + field.surfaceFieldName);
 
