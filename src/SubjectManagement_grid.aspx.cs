@@ -170,7 +170,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
 
                     int rowIndex = 0;
 
-                    foreach (DataRow row in dtLookup.Rows)
+                    foreach (DataRow row in dtLookup.DefaultView.ToTable().Rows)
                     {
                         decimal bottomValue = new decimal();
 
@@ -271,7 +271,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
 
                     int rowIndex = 0;
 
-                    foreach (DataRow row in dtLookup.Rows)
+                    foreach (DataRow row in dtLookup.DefaultView.ToTable().Rows)
                     {
                         decimal bottomValue = new decimal();
 
