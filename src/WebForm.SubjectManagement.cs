@@ -153,6 +153,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
         if (lookupTable.Columns["Bottom"] != null && lookupTable.Columns["Top"] != null && lookupTable.Columns["Lookup"] != null)
         {
           lookupTable.DefaultView.Sort = "Bottom";
+          lookupTable = lookupTable.DefaultView.ToTable();
           int i = 0;
           foreach (DataRow row in lookupTable.Rows)
           {
@@ -243,6 +244,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
         if (lookupTable.Columns["Bottom"] != null && lookupTable.Columns["Top"] != null && lookupTable.Columns["Lookup"] != null)
         {
           lookupTable.DefaultView.Sort = "Bottom";
+          lookupTable = lookupTable.DefaultView.ToTable();
           int i = 0;
           foreach (DataRow row in lookupTable.Rows)
           {
