@@ -241,7 +241,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 							//check for linked surface
 							_labelLabel = _fieldLabelText;
 						}
-						else if (_defaultValue == "0")
+						else
 						{
 							bool _surfaceItemFound = false;
 							//check linked surface
@@ -331,11 +331,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
 										case pNums.FieldType.Action:
 											_labelValue = "";
-											// For the Lookup calculation the source value is never
-											// read from the row. _numfld, _decimalfld and
-											// _fieldValue keep their initial values, so _fv3 is 0
-											// for numeric types, and parsing fails for other
-											// types.
+											// For the Lookup calculation the source value is read
+											// from the stored data of the related item.
 											if (_jumpSurface.actionType == (int)pNums.SurfaceField.fieldActionType.Calculation && _jumpSurface.action == _lookupAction.recId)
 											{
 												decimal _fv3 = 0;
@@ -347,6 +344,13 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 													string _fieldValue = "";
 													int _numfld = 0;
 													decimal _decimalfld = 0;
+													foreach (oSurfaceFieldData _srcData in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId,surfaceFieldID", _jumpSurface.surfaceId + "," + _jumpValue.surfaceItemId + "," + fflds_recId))
+													{
+														_fieldValue = _srcData.surfaceFieldValueChar;
+														int.TryParse(_srcData.surfaceFieldValueNum.ToString(), out _numfld);
+														decimal.TryParse(_srcData.surfaceFieldValueDecimal.ToString(), out _decimalfld);
+														break;
+													}
 													if (_fieldType == (int)pNums.SurfaceField.fieldType.DigitsOnly)
 													{
 														_combineSuccess = decimal.TryParse(_numfld.ToString(), out _fv3);
@@ -550,6 +554,13 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 								string _fieldValue = "";
 								int _numfld = 0;
 								decimal _decimalfld = 0;
+								foreach (oSurfaceFieldData _srcData in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId,surfaceFieldID", _calcFld1["surfaceId"].ToString() + "," + _surfaceItem.recId + "," + fflds_recId))
+								{
+									_fieldValue = _srcData.surfaceFieldValueChar;
+									int.TryParse(_srcData.surfaceFieldValueNum.ToString(), out _numfld);
+									decimal.TryParse(_srcData.surfaceFieldValueDecimal.ToString(), out _decimalfld);
+									break;
+								}
 								if (_fieldType == (int)pNums.SurfaceField.fieldType.DigitsOnly)
 								{
 									_combineSuccess = decimal.TryParse(_numfld.ToString(), out _fv1);
