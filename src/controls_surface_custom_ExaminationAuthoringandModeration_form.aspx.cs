@@ -206,6 +206,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
         email2.fromAddress = ConfigurationManager.AppSettings["from"];
         email2.bccAddress = ConfigurationManager.AppSettings["bcc"];
         email2.toAddress = ConfigurationManager.AppSettings["admin"];
+        email2.Subject = subject;
         email2.Body = body;
         return communication.SendAnEmail(email2, "");
     }

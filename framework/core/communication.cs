@@ -26,7 +26,7 @@ namespace framework_business
         }
 
         /// <summary>
-        /// Sends the e-mail (HTML body) from fromAddress to toAddress, with bccAddress when set;
+        /// Sends the e-mail (subject and HTML body) from fromAddress to toAddress, with bccAddress when set;
         /// several addresses may be separated by ',' or ';'. attachmentPath, when given, is the
         /// physical path of a file to attach. Returns whether the mail was handed over; a failure
         /// is recorded with exception.HandleException.
@@ -42,6 +42,7 @@ namespace framework_business
                     message.From = new MailAddress(email.fromAddress);
                     message.To.Add(Addresses(email.toAddress));
                     if (!string.IsNullOrWhiteSpace(email.bccAddress)) message.Bcc.Add(Addresses(email.bccAddress));
+                    message.Subject = email.Subject ?? string.Empty;
                     message.Body = email.Body ?? string.Empty;
                     message.IsBodyHtml = true;
                     if (!string.IsNullOrEmpty(attachmentPath)) message.Attachments.Add(new Attachment(attachmentPath));

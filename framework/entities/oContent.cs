@@ -55,6 +55,7 @@ namespace framework_business
         public string fromAddress { get; set; } = string.Empty;
         public string toAddress { get; set; } = string.Empty;
         public string bccAddress { get; set; } = string.Empty;
+        public string Subject { get; set; } = string.Empty;
         public string Body { get; set; } = string.Empty;
     }
 }
