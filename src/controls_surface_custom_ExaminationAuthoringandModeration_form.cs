@@ -378,11 +378,12 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                                         foreach (DataRow dr2 in surfaceItemDataList.Where(lookupRow.MatchesSourceRecord).ToList())
                                                         {
                                                             string dataValue = dr2["surfaceFieldValueChar"].ToString();
-                                                            // Plain Parse, unlike the TryParse used in the
-                                                            // custom-field loop, so a null or empty number
-                                                            // column throws here and lands in the outer catch.
-                                                            int dataValueInt = int.Parse(dr2["surfaceFieldValueNum"].ToString());
-                                                            decimal dataValueDec = decimal.Parse(dr2["surfaceFieldValueDecimal"].ToString());
+                                                            // TryParse, as in the custom-field loop, so a null
+                                                            // or empty number column reads as 0.
+                                                            int dataValueInt = 0;
+                                                            int.TryParse(dr2["surfaceFieldValueNum"].ToString(), out dataValueInt);
+                                                            decimal dataValueDec = 0;
+                                                            decimal.TryParse(dr2["surfaceFieldValueDecimal"].ToString(), out dataValueDec);
 
                                                             if (dataType.Equals((int)pNums.FieldType.Number_Box))
                                                                 successParse = decimal.TryParse(dataValueInt.ToString(), out parsedData);
@@ -1572,7 +1573,10 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                     int.TryParse(dr["surfaceFieldLookupID"].ToString(), out surfaceFieldLookupID);
 
                                     if (isCustomSource)
-                                        list.SelectedValue = recordValue;
+                                    {
+                                        if (list.Items.FindByValue(recordValue) != null)
+                                            list.SelectedValue = recordValue;
+                                    }
                                     else
                                         if (list.Items.FindByValue(surfaceFieldLookupID.ToString()) != null)
                                         list.SelectedValue = surfaceFieldLookupID.ToString();
@@ -1580,16 +1584,16 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
                                     // This radio shows the injury-on-duty employer section on
                                     // "Yes" and the medical aid section otherwise, then refreshes
-                                    // both update panels. SelectedItem is read unguarded, so the
-                                    // stored value must have matched an item.
+                                    // both update panels. With no matching item, the employer
+                                    // section is hidden and the medical aid section is shown.
                                     if (list.ID == "PatientInformation_PersonResponsibleforAccountPaymentMainMemberofMedicalAid_InjuryOnDuty")
                                     {
                                         Control divfPatientInformation_EmployerDetailsInjuryonDuty = pnlSurfaceForm.FindControl("divfPatientInformation_EmployerDetailsInjuryonDuty");
                                         if (divfPatientInformation_EmployerDetailsInjuryonDuty != null)
-                                            divfPatientInformation_EmployerDetailsInjuryonDuty.Visible = list.SelectedItem.Text == "Yes";
+                                            divfPatientInformation_EmployerDetailsInjuryonDuty.Visible = list.SelectedItem != null && list.SelectedItem.Text == "Yes";
                                         Control divfPatientInformation_MedicalAidIfapplicable = pnlSurfaceForm.FindControl("divfPatientInformation_MedicalAidIfapplicable");
                                         if (divfPatientInformation_MedicalAidIfapplicable != null)
-                                            divfPatientInformation_MedicalAidIfapplicable.Visible = list.SelectedItem.Text != "Yes";
+                                            divfPatientInformation_MedicalAidIfapplicable.Visible = list.SelectedItem == null || list.SelectedItem.Text != "Yes";
 
                                         UpdatePanel upfPatientInformation_EmployerDetailsInjuryonDuty = (UpdatePanel)pnlSurfaceForm.FindControl("upPatientInformation_EmployerDetailsInjuryonDuty");
                                         if (upfPatientInformation_EmployerDetailsInjuryonDuty != null)
@@ -2183,9 +2187,10 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
                             foreach (Control checkControl in checkPanel.Controls)
                             {
-                                if (checkControl.GetType() == typeof(CheckBox))
+                                Control checkTarget = (checkControl is CheckBox || checkControl.Controls.Count == 0) ? checkControl : checkControl.Controls[0];
+                                if (checkTarget.GetType() == typeof(CheckBox))
                                 {
-                                    CheckBox checkBox = (CheckBox)checkControl;
+                                    CheckBox checkBox = (CheckBox)checkTarget;
                                     if (checkBox.AutoPostBack)
                                         SetToggleViewActionVisibilityCheckboxList(checkBox);
                                 }
