@@ -612,7 +612,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                 {                                    
                                     foreach (oMedicalPatientVisitLog visitLog in xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientVisitLog), "surfaceItemId", SurfaceAppItemId.ToString(), "signInDate DESC"))
                                     {
-                                        if (visitLog.signOutDate.Year > 1900)
+                                        if (visitLog.signOutDate.Year <= 1900)
                                         {
                                             actionButton.Text = "Status: In Progress";
                                             actionButton.AddCssClass("btn-success");
