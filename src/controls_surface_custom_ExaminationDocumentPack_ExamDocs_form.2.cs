@@ -226,7 +226,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                         val = type;
                                         ctrlHeader = relationalValues;
                                     }
-                                    else if (surfaceItemIdStr == "0")
+                                    else
                                     {
                                             // On a linked surface, a relation to any surface other
                                             // than the app's own surface only supplies the
