@@ -348,9 +348,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                     if (ddlText == "Yes")
                     {
                         System.Web.UI.WebControls.DropDownList ddl = (System.Web.UI.WebControls.DropDownList)pnlSurfaceForm.FindControl("PatientInformation_MedicalAidIfapplicable_MedicalAidSchemeName");
-                        // "Yes" preselects the workers' compensation scheme; this needs the list
-                        // to have an item with exactly that text.
-                        if (ddl != null) ddl.SelectedValue = ddl.Items.FindByText("Workmans Compensation Accident").Value;
+                        // "Yes" preselects the workers' compensation scheme; this is skipped when
+                        // the list has no item with exactly that text.
+                        if (ddl != null && ddl.Items.FindByText("Workmans Compensation Accident") != null) ddl.SelectedValue = ddl.Items.FindByText("Workmans Compensation Accident").Value;
                     }
                     System.Web.UI.Control divM = pnlSurfaceForm.FindControl("divfPatientInformation_MedicalAidIfapplicable");
                     // The medical-aid section is shown only for "No"; any other answer hides it.
