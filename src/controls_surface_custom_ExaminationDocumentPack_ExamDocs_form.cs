@@ -115,26 +115,27 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
         oSurfaceFieldData fieldData = new oSurfaceFieldData();
         EnumerableRowCollection<DataRow> surfaceFieldDataRows =
             fieldDataTableEnum.Where(p => p.Field<string>("surfaceFieldName") == surfaceFieldName);
-        // Every matching row overwrites fieldData, so the last row wins and there is no match on
-        // surfaceFieldID. Each column is parsed strictly, so a DBNull or empty value in any date,
-        // number or bool column throws here.
+        // Rows are matched by surfaceFieldID; when several rows match, the last one is kept.
+        // A DBNull or empty value in a date, number or bool column leaves that value unset.
         if (surfaceFieldDataRows.Count() > 0) {
             foreach (DataRow _fieldDataRow in surfaceFieldDataRows.ToList()) {
+                if (int.Parse(_fieldDataRow["surfaceFieldID"].ToString()) != fieldRecId) continue;
                 fieldData.surfaceFieldID = int.Parse(_fieldDataRow["surfaceFieldID"].ToString());
                 fieldData.surfaceItemId = int.Parse(_fieldDataRow["surfaceItemId"].ToString());
                 fieldData.surfaceId = int.Parse(_fieldDataRow["surfaceId"].ToString());
-                fieldData.surfaceFieldValueDate =
-                    DateTime.Parse(_fieldDataRow["surfaceFieldValueDate"].ToString());
-                fieldData.surfaceFieldValueDecimal =
-                    decimal.Parse(_fieldDataRow["surfaceFieldValueDecimal"].ToString());
+                if (DateTime.TryParse(_fieldDataRow["surfaceFieldValueDate"].ToString(), out DateTime parsedDate))
+                    fieldData.surfaceFieldValueDate = parsedDate;
+                if (decimal.TryParse(_fieldDataRow["surfaceFieldValueDecimal"].ToString(), out decimal parsedDecimal))
+                    fieldData.surfaceFieldValueDecimal = parsedDecimal;
                 fieldData.surfaceFieldValueChar = _fieldDataRow["surfaceFieldValueChar"].ToString();
-                fieldData.surfaceFieldValueNum = int.Parse(_fieldDataRow["surfaceFieldValueNum"].ToString());
-                fieldData.surfaceFieldValueBool =
-                    bool.Parse(_fieldDataRow["surfaceFieldValueBool"].ToString());
-                fieldData.surfaceFieldValueTime =
-                    DateTime.Parse(_fieldDataRow["surfaceFieldValueTime"].ToString());
-                fieldData.surfaceFieldLookupID =
-                    int.Parse(_fieldDataRow["surfaceFieldLookupID"].ToString());
+                if (int.TryParse(_fieldDataRow["surfaceFieldValueNum"].ToString(), out int parsedNum))
+                    fieldData.surfaceFieldValueNum = parsedNum;
+                if (bool.TryParse(_fieldDataRow["surfaceFieldValueBool"].ToString(), out bool parsedBool))
+                    fieldData.surfaceFieldValueBool = parsedBool;
+                if (DateTime.TryParse(_fieldDataRow["surfaceFieldValueTime"].ToString(), out DateTime parsedTime))
+                    fieldData.surfaceFieldValueTime = parsedTime;
+                if (int.TryParse(_fieldDataRow["surfaceFieldLookupID"].ToString(), out int parsedLookupId))
+                    fieldData.surfaceFieldLookupID = parsedLookupId;
             }
         }
         if (fieldData.surfaceFieldID == 0 || IsClone) {
