@@ -351,6 +351,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                                 }
                                             }
                                         }
+                                        selectedVal.Text = value2;
                                         divLookupSurface.Attributes.Remove("class");
                                     }
                                     else
