@@ -50,6 +50,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
         string tempPatientNo = "";
         string tempMobile = "";
         string tempRegistrationDate = "";
+        CheckBox emailSentBox = null;
+        oSurfaceFieldData emailSentData = null;
         
 		foreach (oSurfaceField field in SurfaceFields)
 		{
@@ -361,9 +363,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                         if (chkLookup != null)
                         {
                             // The earlier state is kept in mailSent so the email step can tell
-                            // whether to send. The box is then ticked, so this save always stores
-                            // true.
-                            if (field.surfaceFieldName == "PatientInformation_PatientDetails_EmailSent") { mailSent = chkLookup.Checked; chkLookup.Checked = true; }
+                            // whether to send. The box and its stored value are set from the send
+                            // result after the loop.
+                            if (field.surfaceFieldName == "PatientInformation_PatientDetails_EmailSent") { mailSent = chkLookup.Checked; emailSentBox = chkLookup; emailSentData = fieldData; }
 
 
                             fieldData.surfaceFieldValueBool = chkLookup.Checked;
@@ -621,6 +623,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 if (user.userType == (int)pNums.UserType.User && !mailSent) mailSent = SendRegistrationEmail(tempFirstname, tempSurname, tempEmail, tempPatientNo, tempMobile, tempRegistrationDate);
             }
         }
+        if (emailSentData != null) { emailSentBox.Checked = mailSent; emailSentData.surfaceFieldValueBool = mailSent; }
         #endregion
 
 		// Every row is tied to this item again before the batch save, including rows that were
@@ -640,7 +643,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
     {
         try
         {
-            if (ChildAppItem != null && base.IsChildSurface)
+            if (ChildAppItem != null)
             {
                 foreach (oSurface o in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "recId", ChildAppItem.surfaceId.ToString(), "", "pal_", false))
                 {
