@@ -84,6 +84,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
     string patientNumber = "";          // PatientInformation_PatientDetails_PatientNumber
     string patientCellphoneNumber = ""; // PatientInformation_PatientDetails_MobileNumber
     string patientRegistrationDate = "";// PatientInformation_PatientDetails_RegistrationDate
+    CheckBox emailSentCheckBox = null;
+    oSurfaceFieldData emailSentFieldData = null;
 
     // Loop through the surface form fields and populate surface field data
     foreach (oSurfaceField field in surfaceFields)
@@ -260,10 +262,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 else
                   fieldData.surfaceFieldValueNum = value;
 
-                // When the controlled counter was used, this records the typed value, not the
-                // issued one.
+                // When the controlled counter was used, this records the issued value, not the
+                // typed one.
                 if (field.surfaceFieldName == "PatientInformation_PatientDetails_PatientNumber")
-                  patientNumber = value.ToString();
+                  patientNumber = fieldData.surfaceFieldValueNum.ToString();
               }
             }
             else
@@ -588,9 +590,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
             if (field.surfaceFieldName == "PatientInformation_PatientDetails_EmailSent")
             {
               // mailSent records whether the notice had already gone out before this save. The box
-              // is then forced to checked, so it is stored as sent.
+              // and its stored value are set from the send result after the loop.
               mailSent = checkBox.Checked;
-              checkBox.Checked = true;
+              emailSentCheckBox = checkBox;
+              emailSentFieldData = fieldData;
             }
 
             fieldData.surfaceFieldValueBool = checkBox.Checked;
@@ -967,6 +970,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
     // sent before and an address was entered. The result overwrites mailSent.
     if (user.userType == 1 && (handler.ReturnSetup(false).code == "SHOU-1") && !mailSent && patientEmailAddress != string.Empty)
       mailSent = SendRegistrationEmail(patientFirstNames, patientSurname, patientEmailAddress, patientNumber, patientCellphoneNumber, patientRegistrationDate);
+    if (emailSentFieldData != null)
+    {
+      emailSentCheckBox.Checked = mailSent;
+      emailSentFieldData.surfaceFieldValueBool = mailSent;
+    }
 
     // Link to user only if the applet form saves a user record - it is a parent form
 		if (SurfaceApp.linkUser && user.userType == 1)
