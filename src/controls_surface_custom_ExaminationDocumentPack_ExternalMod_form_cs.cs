@@ -142,6 +142,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 									// when the record is persisted. If the update or insert below
 									// fails, the log exists but the date is lost.
 									_Entity.ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EMDateModerationComplete = DateTime.Now;
+									_Entity.ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EM12ComplianceSummary = int.Parse (ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EM12ComplianceSummary.SelectedValue);
 									lblModerationSummary.Text = examHandler.ReturnComplianceSummary(_Entity, _user, true);
 									upExternalModeration_EMMODERATIONSUMMARY.Update();
 
