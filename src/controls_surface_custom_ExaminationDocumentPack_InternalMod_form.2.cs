@@ -156,18 +156,18 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
         {
             foreach (DataRow thisRw in surfaceFields.ToList())
             {
-                // Every column is parsed strictly, so a DBNull or empty value in any row throws a
-                // FormatException. The last matching row overwrites the earlier ones.
+                // Key columns are parsed strictly; typed value columns that are DBNull or empty are
+                // skipped. The last matching row overwrites the earlier ones.
                 _data.surfaceFieldID = int.Parse(thisRw["surfaceFieldID"].ToString());
                 _data.surfaceItemId = int.Parse(thisRw["surfaceItemId"].ToString());
                 _data.surfaceId = int.Parse(thisRw["surfaceId"].ToString());
-                _data.surfaceFieldValueDate = DateTime.Parse(thisRw["surfaceFieldValueDate"].ToString());
-                _data.surfaceFieldValueDecimal = decimal.Parse(thisRw["surfaceFieldValueDecimal"].ToString());
+                DateTime valueDate; if (DateTime.TryParse(thisRw["surfaceFieldValueDate"].ToString(), out valueDate)) _data.surfaceFieldValueDate = valueDate;
+                decimal valueDecimal; if (decimal.TryParse(thisRw["surfaceFieldValueDecimal"].ToString(), out valueDecimal)) _data.surfaceFieldValueDecimal = valueDecimal;
                 _data.surfaceFieldValueChar = thisRw["surfaceFieldValueChar"].ToString();
-                _data.surfaceFieldValueNum = int.Parse(thisRw["surfaceFieldValueNum"].ToString());
-                _data.surfaceFieldValueBool = bool.Parse(thisRw["surfaceFieldValueBool"].ToString());
-                _data.surfaceFieldValueTime = DateTime.Parse(thisRw["surfaceFieldValueTime"].ToString());
-                _data.surfaceFieldLookupID = int.Parse(thisRw["surfaceFieldLookupID"].ToString());
+                int valueNum; if (int.TryParse(thisRw["surfaceFieldValueNum"].ToString(), out valueNum)) _data.surfaceFieldValueNum = valueNum;
+                bool valueBool; if (bool.TryParse(thisRw["surfaceFieldValueBool"].ToString(), out valueBool)) _data.surfaceFieldValueBool = valueBool;
+                DateTime valueTime; if (DateTime.TryParse(thisRw["surfaceFieldValueTime"].ToString(), out valueTime)) _data.surfaceFieldValueTime = valueTime;
+                int lookupId; if (int.TryParse(thisRw["surfaceFieldLookupID"].ToString(), out lookupId)) _data.surfaceFieldLookupID = lookupId;
             }
         }
 
