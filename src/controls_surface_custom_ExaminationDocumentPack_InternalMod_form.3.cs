@@ -123,7 +123,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 {
                     dtData.DefaultView.Sort = "Bottom";
                     int counter = 0;
-                    foreach (DataRow dr in dtData.Rows)
+                    foreach (DataRow dr in dtData.DefaultView.ToTable().Rows)
                     {
                         decimal bottom = 0;
                         // The first row may have a blank Bottom, because the first-row check never
@@ -202,7 +202,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 {
                     dtData.DefaultView.Sort = "Bottom";
                     int counter = 0;
-                    foreach (DataRow dr in dtData.Rows)
+                    foreach (DataRow dr in dtData.DefaultView.ToTable().Rows)
                     {
                         decimal bottom = 0;
                         if (decimal.TryParse(dr["Bottom"].ToString(), out bottom) || counter == 0)
@@ -719,6 +719,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                     if (lastTabCompleted > 0)
                     {
                         HtmlGenericControl li = (HtmlGenericControl)pnlSurfaceForm.FindControl("li_f" + field.surfaceFieldName);
+                        if (li == null)
+                            continue;
                         // With a saved tab, the first tab is hidden unless it is the saved one.
                         if (currentTabCount == 1 && field.recId != lastTabCompleted)
                         {
