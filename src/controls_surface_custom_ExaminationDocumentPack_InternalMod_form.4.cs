@@ -366,6 +366,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 													string cFieldValue = "";
 													int cFieldNumber = 0;
 													decimal cFieldDecimal = 0;
+													foreach (oSurfaceFieldData cfld in xData.GetTypedByCriteriaSpecific("recId",typeof(oSurfaceFieldData),"surfaceId,surfaceItemId,surfaceFieldID",sourceField.surfaceId + "," + sourceFieldData.surfaceItemId + "," + cFieldId,"","pal_",false)) {
+														cFieldNumber = Convert.ToInt32(cfld.surfaceFieldValueNum);
+														cFieldDecimal = Convert.ToDecimal(cfld.surfaceFieldValueDecimal);
+														cFieldValue = cfld.surfaceFieldValueChar;
+														break;
+													}
 													if (cFieldType == (int)pNums.WizardFieldType.Number) {
 														isNumber = decimal.TryParse(cFieldNumber.ToString(), out fieldVal);
 													}else if (cFieldType == (int)pNums.WizardFieldType.Decimal) {
@@ -561,6 +567,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 								int cFieldNumber = 0;
 								decimal cFieldDecimal = 0;
 								string cFieldValue = "";
+								foreach (oSurfaceFieldData cfld in xData.GetTypedByCriteriaSpecific("recId",typeof(oSurfaceFieldData),"surfaceId,surfaceItemId,surfaceFieldID",sourceFld["surfaceId"].ToString() + "," + _surfaceItem.recId + "," + cFieldId,"","pal_",false)) {
+									cFieldNumber = Convert.ToInt32(cfld.surfaceFieldValueNum);
+									cFieldDecimal = Convert.ToDecimal(cfld.surfaceFieldValueDecimal);
+									cFieldValue = cfld.surfaceFieldValueChar;
+									break;
+								}
 								if (cFieldType == (int)pNums.WizardFieldType.Number) {
 									isNumber = decimal.TryParse(cFieldNumber.ToString(), out fieldVal);
 								}else if (cFieldType == (int)pNums.WizardFieldType.Decimal) {
