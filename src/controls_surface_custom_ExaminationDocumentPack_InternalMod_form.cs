@@ -1795,17 +1795,16 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
                                     // The InjuryOnDuty answer toggles the employer and medical aid
                                     // sections. "Yes" shows the employer section and hides medical
-                                    // aid. SelectedItem is null here when the stored id matches no
-                                    // item.
+                                    // aid. A stored id that matches no item counts as not "Yes".
                                     if (myList.ID == "PatientInformation_PersonResponsibleforAccountPaymentMainMemberofMedicalAid_InjuryOnDuty")
                                     {
                                         Control injuryTogDiv = pnlSurfaceForm.FindControl("divfPatientInformation_EmployerDetailsInjuryonDuty");
                                         if (injuryTogDiv != null)
-                                            injuryTogDiv.Visible = (myList.SelectedItem.Text == "Yes") ? true : false;
+                                            injuryTogDiv.Visible = (myList.SelectedItem != null && myList.SelectedItem.Text == "Yes") ? true : false;
 
                                         Control medicalAidDiv = pnlSurfaceForm.FindControl("divfPatientInformation_MedicalAidIfapplicable");
                                         if (medicalAidDiv != null)
-                                            medicalAidDiv.Visible = (myList.SelectedItem.Text == "Yes") ? false : true;
+                                            medicalAidDiv.Visible = (myList.SelectedItem != null && myList.SelectedItem.Text == "Yes") ? false : true;
 
                                         UpdatePanel injuryTog = (UpdatePanel)pnlSurfaceForm.FindControl("upPatientInformation_EmployerDetailsInjuryonDuty");
                                         if (injuryTog != null)
