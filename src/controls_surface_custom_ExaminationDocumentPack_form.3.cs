@@ -60,7 +60,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : fram
         {
             case "BodyMap":
                 var myScript = myFieldData.surfaceFieldValueChar;
-                ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + myScript + "','1');", true);
+                foreach (oSurfaceFieldData loadedFieldData in framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceFieldID,surfaceItemId", _surfaceItem.surfaceId + "," + fieldId + "," + _surfaceItem.recId, String.Empty, "pal_", false))
+                {
+                    myScript = loadedFieldData.surfaceFieldValueChar;
+                    break;
+                }
+                ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + HttpUtility.JavaScriptStringEncode(myScript) + "','1');", true);
                 break;
             case "Surface Notes":
                 dynamic surfaceNoteCtrl = this.FindControl(controlName);
