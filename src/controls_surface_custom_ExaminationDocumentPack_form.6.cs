@@ -225,8 +225,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                     string actionValue = dr["actionValue"].ToString();
                     int recId = int.Parse(dr["recId"].ToString());
 
-                    // Stays "0" for a new item. Only in that case does the surface-relation branch
-                    // below look anything up; a saved item leaves its label value empty.
+                    // Stays "0" for a new item. The surface-relation branch below looks values up
+                    // for a saved item, or for a new item that has a parent item.
                     string surfaceItemId = _surfaceItem.recId.ToString();
 
                     // A read-only label hides its "srt" view label and is not filled.
@@ -285,7 +285,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                         }
                         else
                         {
-                            if (surfaceItemId == "0")
+                            if (surfaceItemId != "0" || base.ParentSurfaceItemId > 0)
                             {
 
                                 // If it is linked, It will need a different surface and a different surfaceItem id in the query. 
@@ -415,13 +415,19 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                                             int recId2 = int.Parse(drs["recId"].ToString());
                                                             int surfaceFieldTypeId = int.Parse(drs["surfaceFieldTypeId"].ToString());
                                                             string labelValueTemp = "";
-                                                            // The temporaries below start at 0 or empty and are
-                                                            // not assigned before they are read. For example, a
-                                                            // number source gives firstValue 0 with a successful
-                                                            // parse, and a text source fails to parse, so no
-                                                            // lookup runs.
+                                                            // The temporaries below are loaded from the source
+                                                            // field's stored data on the related item.
                                                             int fldValueTemp = 0;
                                                             decimal fldValueNumTemp = 0;
+                                                            foreach (oSurfaceFieldData sfdTemp in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData),
+                                                                                           "surfaceId,surfaceFieldID,surfaceItemId", drs["surfaceId"].ToString() + "," + recId2 + "," + sfd.surfaceItemId,
+                                                                                           "", "pal_", false))
+                                                            {
+                                                                labelValueTemp = sfdTemp.surfaceFieldValueChar;
+                                                                fldValueTemp = sfdTemp.surfaceFieldValueNum;
+                                                                fldValueNumTemp = sfdTemp.surfaceFieldValueDecimal;
+                                                                break;
+                                                            }
 
                                                             if (surfaceFieldTypeId.Equals((int)pNums.FieldType.number))
                                                             {
@@ -689,10 +695,19 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                 int recId2 = int.Parse(drs["recId"].ToString());
                                 int surfaceFieldTypeId = int.Parse(drs["surfaceFieldTypeId"].ToString());
                                 string labelValue = "";
-                                // As in the label pass, these values are never loaded. A number
-                                // source always yields 0 and a text source never parses.
+                                // These values are loaded from the source field's stored data on
+                                // this item.
                                 int fldValue = 0;
                                 decimal fldValueNum = 0;
+                                foreach (oSurfaceFieldData sfd in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData),
+                                                               "surfaceId,surfaceFieldID,surfaceItemId", drs["surfaceId"].ToString() + "," + recId2 + "," + _surfaceItem.recId,
+                                                               "", "pal_", false))
+                                {
+                                    labelValue = sfd.surfaceFieldValueChar;
+                                    int.TryParse(sfd.surfaceFieldValueNum.ToString(), out fldValue);
+                                    decimal.TryParse(sfd.surfaceFieldValueDecimal.ToString(), out fldValueNum);
+                                    break;
+                                }
 
                                 if (surfaceFieldTypeId.Equals((int)pNums.FieldType.number))
                                 {
