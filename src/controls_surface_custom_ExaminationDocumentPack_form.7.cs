@@ -198,13 +198,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                     controlName = _module.objectName + _item.surfaceFieldName;
                 }
                 // A BodyMap saves through client script: a startup script calls formSaveClick with
-                // the item and field ids. Every BodyMap field registers under the same key
-                // "formSaveClick", so only the first one registered in a request is emitted.
+                // the item and field ids. Each BodyMap field registers under its own key built
+                // from "formSaveClick" and the field id, so every one is emitted.
                 if (module == "BodyMap")
                 {
                     string ParentSurfaceItemId = _controlData.surfaceItemId.ToString();
                     string SurfaceFieldID = _controlData.surfaceFieldID.ToString();
-                    ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "formSaveClick", "formSaveClick(" + ParentSurfaceItemId + "," + SurfaceFieldID + ");", true);
+                    ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "formSaveClick" + SurfaceFieldID, "formSaveClick(" + ParentSurfaceItemId + "," + SurfaceFieldID + ");", true);
                 }
                 else
                 {
