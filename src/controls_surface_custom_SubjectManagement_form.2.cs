@@ -47,8 +47,10 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                 if (oParentField.surfaceId != oField.surfaceId && (bool)IsChildSurface)
                 {
                     // This reads the parent item's stored value for the source field. If the
-                    // parent item has no saved value for that field, indexing [0] throws.
-                    oSurfaceFieldData oPData = (oSurfaceFieldData)xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceItemId,surfaceFieldId", ParentSurfaceItemId.ToString() + "," + oParentField.recId.ToString(), "", "pal_", false)[0];
+                    // parent item has no saved value for that field, the copy is skipped.
+                    ArrayList oPDataList = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceItemId,surfaceFieldId", ParentSurfaceItemId.ToString() + "," + oParentField.recId.ToString(), "", "pal_", false);
+                    if (oPDataList.Count == 0) continue;
+                    oSurfaceFieldData oPData = (oSurfaceFieldData)oPDataList[0];
 
                     switch (ftType)
                     {
@@ -126,7 +128,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                         case pNums.FieldType.Decimal:
                         case pNums.FieldType.Date:
                         case pNums.FieldType.DataBound:
-                            if (pnlSurfaceForm.FindControl(strFieldName) as TextBox != null && pnlSurfaceForm.FindControl(strFieldName) != null)
+                            if (pnlSurfaceForm.FindControl(strFieldName) as TextBox != null && pnlSurfaceForm.FindControl(strFieldName) != null && pnlSurfaceForm.FindControl(strParentField) as TextBox != null)
                                 ((TextBox)pnlSurfaceForm.FindControl(strFieldName)).Text = ((TextBox)pnlSurfaceForm.FindControl(strParentField)).Text;
                             break;
                         case pNums.FieldType.ContactDetail:
