@@ -93,7 +93,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                 {
                     string surfaceId = _fieldData.surfaceItemId.ToString();
                     string surfaceField = _fieldData.surfaceFieldID.ToString();
-                    ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "formSaveClick", "formSaveClick(" + surfaceId + "," + surfaceField + ");", true);
+                    ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "formSaveClick" + surfaceField, "formSaveClick(" + surfaceId + "," + surfaceField + ");", true);
                 }
                 else
                 {
