@@ -318,10 +318,10 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                             }
 
 
-                                            // The number the user typed is sent, even when a
-                                            // controlled number was assigned above.
+                                            // The number that is stored is sent, including a
+                                            // controlled number assigned above.
                                             if (surfaceField.surfaceFieldName == "PatientInformation_PatientDetails_PatientNumber")
-                                                patientNumber = intValue.ToString();
+                                                patientNumber = surfaceResult.surfaceFieldValueNum.ToString();
                                         }
                                     }
                                     else
@@ -1061,7 +1061,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                     // BodyMap saves on the client: a startup script passes the
                                     // item and field ids to formSaveClick. For a new item, this
                                     // passes 0.
-                                    ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "formSaveClick", "formSaveClick(" + surfaceItemIdVar + "," + surfaceFieldIdVar + ");", true);
+                                    ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "formSaveClick" + surfaceFieldIdVar, "formSaveClick(" + surfaceItemIdVar + "," + surfaceFieldIdVar + ");", true);
                                 }
                                 else
                                 {
