@@ -223,7 +223,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
             if (ViewState["mainFieldTable"] == null)
             {
                 return xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceField), "surfaceId,isActive"
-                    , SurfaceApp.recId.ToString() + ",0", "surfaceId", "pal_", false);
+                    , SurfaceApp.recId.ToString() + ",1", "surfaceId", "pal_", false);
             }
             else
                 return (System.Data.DataTable)ViewState["mainFieldTable"];
