@@ -104,7 +104,10 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
             {
                 surfaceFieldDataItem.Clear();
                 surfaceFieldData.AsEnumerable().Where(x => x.Field<int>("surfaceFieldID") == field.recId).CopyToDataTable(surfaceFieldDataItem, LoadOption.OverwriteChanges);
-                foreach (oSurfaceFieldData itemField in utils.ConvertDataTableToList(surfaceFieldDataItem, typeof(oSurfaceFieldData)))
+                List<oSurfaceFieldData> fieldItems = utils.ConvertDataTableToList(surfaceFieldDataItem, typeof(oSurfaceFieldData)).Cast<oSurfaceFieldData>().ToList();
+                if (fieldItems.Count == 0 && field.isGrid && field.isActive)
+                    fieldItems.Add(new oSurfaceFieldData());
+                foreach (oSurfaceFieldData itemField in fieldItems)
                 {
                     itemField.surfaceFieldID = field.recId;
                     itemField.surfaceId = surfaceItem.surfaceId;
@@ -236,7 +239,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                                 {
                                     dateBox.RemoveCssClass("noShow");
                                     dateValue = string.Empty;
-                                    if (surfaceFieldDataItem.Rows.Count > 0)
+                                    if (surfaceFieldDataItem.Rows.Count > 0 && !surfaceFieldDataItem.Rows[0].IsNull("surfaceFieldValueDate"))
                                         dateValue = Convert.ToDateTime(surfaceFieldDataItem.Rows[0]["surfaceFieldValueDate"].ToString()).ToString("dd/MM/yyyy");
                                     dateBox.Text = dateValue;
                                     labelSort.Text = dateValue;
@@ -267,7 +270,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                                         chkLabelBox.AddCssClass("noShow");
                                         chkBox.RemoveCssClass("noShow");
                                         bool chkValue = false;
-                                        if (surfaceFieldDataItem.Rows.Count > 0)
+                                        if (surfaceFieldDataItem.Rows.Count > 0 && !surfaceFieldDataItem.Rows[0].IsNull("surfaceFieldValueBool"))
                                             chkValue = Convert.ToBoolean(surfaceFieldDataItem.Rows[0]["surfaceFieldValueBool"].ToString());
                                         chkBox.Checked = chkValue;
                                         chkLabelBox.Checked = chkValue;
@@ -300,7 +303,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                                         chkLabelBox.Attributes.Add("class", "noShow");
                                         chkBox.Attributes.Remove("class");
                                         bool chkValue = false;
-                                        if (surfaceFieldDataItem.Rows.Count > 0)
+                                        if (surfaceFieldDataItem.Rows.Count > 0 && !surfaceFieldDataItem.Rows[0].IsNull("surfaceFieldValueBool"))
                                             chkValue = Convert.ToBoolean(surfaceFieldDataItem.Rows[0]["surfaceFieldValueBool"].ToString());
                                         chkBox.Checked = chkValue;
                                         chkLabelBox.Checked = chkValue;
