@@ -66,9 +66,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
             oSurfaceAction LookupFieldActionSurfaceAction = new oSurfaceAction();
             oSurfaceAction SumSuraceAction = new oSurfaceAction();
 
-            // Only the first matching action of each kind is kept. The early exit checks Divide,
-            // Lookup and Sum but not Lookup Field, so the loop can stop before Lookup Field is
-            // found and that action's id stays 0.
+            // Only the first matching action of each kind is kept. The early exit waits until
+            // Divide, Lookup, Lookup Field and Sum have all been found.
             foreach (oSurfaceAction oSA in xData.GetTypedCollection("recId", typeof(oSurfaceAction), "", "pal_", false))
             {
                 if (oSA.actionType == 1)
@@ -84,7 +83,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                 // If an action is never found, its recId stays 0, and a field whose action id is 0
                 // would then match it in the switch below.
-                if ((divideSurfaceAction.recId > 0) && (LookupActionSurfaceAction.recId > 0) && (SumSuraceAction.recId > 0))
+                if ((divideSurfaceAction.recId > 0) && (LookupActionSurfaceAction.recId > 0) && (LookupFieldActionSurfaceAction.recId > 0) && (SumSuraceAction.recId > 0))
                 {
                     break;
                 }
