@@ -172,13 +172,18 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                             if (field.wantsReason)
                             {
                                 txt.Enabled = true;
-                                if (reqField != null) reqField.ControlToValidate = txt.ID;
+                                if (reqField != null)
+                                {
+                                    reqField.ControlToValidate = txt.ID;
+                                    reqField.Enabled = true;
+                                }
                                 txt.Focus();
                             }
                             else
                             {
                                 txt.Enabled = false;
                                 txt.Text = "";
+                                if (reqField != null) reqField.Enabled = false;
                             }
 
                     }
@@ -308,7 +313,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
             foreach (oSurfaceLookup field in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", aid, "", "pal_"))
             {
-                if (field.wantsReason)
+                if (txt != null && field.wantsReason)
                 {
                     txt.Enabled = true;
                     if (reqField != null)
@@ -318,7 +323,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     }
                     txt.Focus();
                 }
-                else
+                else if (txt != null)
                 {
                     txt.Text = "";
                     txt.Enabled = false;
