@@ -666,12 +666,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                         case "VAT":
                             oSetup Setup = framework_business.handler.ReturnSetup();
                             // If the setup is not VAT registered, the result stays empty and the
-                            // target field is cleared. Text that is not a number throws here; this
-                            // handler has no catch.
+                            // target field is cleared. Text that is not a number also leaves the
+                            // result empty.
                             if (Setup.vatRegistered)
                             {
-                                decimal vatableSum = Convert.ToDecimal(txtSender.Text);
-                                result = framework_library.utils.CalculateVAT(Setup.vatRate, vatableSum).ToString("N2");
+                                decimal vatableSum;
+                                if (decimal.TryParse(txtSender.Text, out vatableSum))
+                                    result = framework_library.utils.CalculateVAT(Setup.vatRate, vatableSum).ToString("N2");
                             }
                             break;
 
@@ -680,7 +681,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                             // raw text to CalculateAge as the second argument.
                             if (instance.surfaceFieldTypeId == (int)SurfaceFieldType.Date)
                             {
-                                result = utils.CalculateAge(DateTime.Parse(txtSender.Text)).ToString();
+                                DateTime birthDate;
+                                if (DateTime.TryParse(txtSender.Text, out birthDate))
+                                    result = utils.CalculateAge(birthDate).ToString();
                             }
                             else
                             {
