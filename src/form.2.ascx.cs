@@ -115,20 +115,26 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 		}
 
 		global::framework_business.oSurfaceFieldData oSurfaceFieldData = new global::framework_business.oSurfaceFieldData();
-		// Each matching row overwrites all values, so the last match wins. Any DBNull or bad value
-		// makes the Parse calls throw, for example an empty surfaceFieldValueDate.
+		// Each matching row overwrites all values, so the last match wins. A DBNull typed value
+		// column is skipped and keeps its default; any other bad value makes the Parse calls throw.
 		foreach (global::System.Data.DataRow dataRow in global::System.Linq.Enumerable.ToList<global::System.Data.DataRow>(global::System.Data.EnumerableRowCollectionExtensions.Where<global::System.Data.DataRow>(fieldDataTableEnum, (global::System.Data.DataRow row) => int.Parse(row["surfaceFieldID"].ToString()) == fieldRecId)))
 		{
 			oSurfaceFieldData.surfaceFieldID = int.Parse(dataRow["surfaceFieldID"].ToString());
 			oSurfaceFieldData.surfaceItemId = int.Parse(dataRow["surfaceItemId"].ToString());
 			oSurfaceFieldData.surfaceId = int.Parse(dataRow["surfaceId"].ToString());
-			oSurfaceFieldData.surfaceFieldValueDate = global::System.DateTime.Parse(dataRow["surfaceFieldValueDate"].ToString());
-			oSurfaceFieldData.surfaceFieldValueDecimal = decimal.Parse(dataRow["surfaceFieldValueDecimal"].ToString());
+			if (!global::System.Convert.IsDBNull(dataRow["surfaceFieldValueDate"]))
+				oSurfaceFieldData.surfaceFieldValueDate = global::System.DateTime.Parse(dataRow["surfaceFieldValueDate"].ToString());
+			if (!global::System.Convert.IsDBNull(dataRow["surfaceFieldValueDecimal"]))
+				oSurfaceFieldData.surfaceFieldValueDecimal = decimal.Parse(dataRow["surfaceFieldValueDecimal"].ToString());
 			oSurfaceFieldData.surfaceFieldValueChar = dataRow["surfaceFieldValueChar"].ToString();
-			oSurfaceFieldData.surfaceFieldValueNum = int.Parse(dataRow["surfaceFieldValueNum"].ToString());
-			oSurfaceFieldData.surfaceFieldValueBool = bool.Parse(dataRow["surfaceFieldValueBool"].ToString());
-			oSurfaceFieldData.surfaceFieldValueTime = global::System.DateTime.Parse(dataRow["surfaceFieldValueTime"].ToString());
-			oSurfaceFieldData.surfaceFieldLookupID = int.Parse(dataRow["surfaceFieldLookupID"].ToString());
+			if (!global::System.Convert.IsDBNull(dataRow["surfaceFieldValueNum"]))
+				oSurfaceFieldData.surfaceFieldValueNum = int.Parse(dataRow["surfaceFieldValueNum"].ToString());
+			if (!global::System.Convert.IsDBNull(dataRow["surfaceFieldValueBool"]))
+				oSurfaceFieldData.surfaceFieldValueBool = bool.Parse(dataRow["surfaceFieldValueBool"].ToString());
+			if (!global::System.Convert.IsDBNull(dataRow["surfaceFieldValueTime"]))
+				oSurfaceFieldData.surfaceFieldValueTime = global::System.DateTime.Parse(dataRow["surfaceFieldValueTime"].ToString());
+			if (!global::System.Convert.IsDBNull(dataRow["surfaceFieldLookupID"]))
+				oSurfaceFieldData.surfaceFieldLookupID = int.Parse(dataRow["surfaceFieldLookupID"].ToString());
 		}
 
 		// Same rule as the list overload: no matching row, or a clone, gets new keys from this
