@@ -578,15 +578,16 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                             }
 
                             EnableInlineButtons(true);
-                            // This assumes chkToggleLayout was found above, with no null check
-                            // here.
-                            chkToggleLayout.Checked = true;
+                            // chkToggleLayout is set only when it was found above.
+                            if (chkToggleLayout != null)
+                                chkToggleLayout.Checked = true;
                             utils.disposeSession("Inline");
                         }
                         else
                         {
                             EnableInlineButtons(false);
-                            chkToggleLayout.Checked = false;
+                            if (chkToggleLayout != null)
+                                chkToggleLayout.Checked = false;
                         }
 
                     }
