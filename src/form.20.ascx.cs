@@ -414,6 +414,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                         List<string> vals = cldlistexistingselvalue.Split(',').Reverse().Distinct().ToList<string>();// in case of orphans
                                         if (vals.Count > 0)
                                             localVal = vals[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                        cldloadlisttextboxexistingselected.Text = localVal;
                                         //set seleceted item and textbox disable/enable as need be based on "other" 
                                         if (cldlistexisting.Items.FindByValue(localVal) != null)
                                         {
@@ -618,6 +619,21 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                     else
                                     {
                                         l.Visible = false;
+                                        // Selected values are stored joined with "," and their
+                                        // texts shown joined with "; ", which edit mode reads back.
+                                        List<string> selectedValues = new List<string>();
+                                        List<string> selectedTexts = new List<string>();
+                                        foreach (ListItem li in l.Items)
+                                        {
+                                            if (li.Selected)
+                                            {
+                                                selectedValues.Add(li.Value);
+                                                selectedTexts.Add(li.Text.Trim());
+                                            }
+                                        }
+                                        data.surfaceFieldValueChar = string.Join(",", selectedValues);
+                                        lblValue2.Text = string.Join("; ", selectedTexts);
+                                        lblToSort.Text = lblValue2.Text;
                                     }
                                 }
                                 break;
