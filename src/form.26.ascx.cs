@@ -55,6 +55,11 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
         surfaceFieldData.surfaceItemId = _surfaceItem.recId;
         surfaceFieldData.surfaceId = _surfaceItem.surfaceId;
 
+        foreach (oSurfaceFieldData storedFieldData in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceFieldID,surfaceItemId", _surfaceItem.surfaceId + "," + surfaceFieldId + "," + _surfaceItem.recId, "", "pal_", false))
+        {
+            surfaceFieldData = storedFieldData;
+        }
+
         switch (controlModule)
         {
             case "BodyMap":
