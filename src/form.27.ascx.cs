@@ -81,8 +81,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
             oSurfaceAction oAction_LookupField = new oSurfaceAction();
             oSurfaceAction oAction_Sum = new oSurfaceAction();
             // Finds the Divide, Lookup, Lookup Field and Sum action definitions. The early exit
-            // does not wait for Lookup Field, so that action is only found if it comes before the
-            // other three. An action that is never found keeps recId 0, which then matches fields
+            // waits for all four. An action that is never found keeps recId 0, which then matches fields
             // whose action value parsed to 0.
             foreach (oSurfaceAction item in xData.GetTypedCollection("recId", typeof(oSurfaceAction)))
             {
@@ -102,9 +101,9 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                         oAction_Sum = item;
                 }
 
-                // Stop scanning once the three required actions are found. When several actions
+                // Stop scanning once the four required actions are found. When several actions
                 // share a name, the last one seen before the exit wins.
-                if (oAction_Divide.recId > 0 && oAction_Lookup.recId > 0 && oAction_Sum.recId > 0)
+                if (oAction_Divide.recId > 0 && oAction_Lookup.recId > 0 && oAction_LookupField.recId > 0 && oAction_Sum.recId > 0)
                 {
                     break;
                 }
@@ -537,7 +536,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                         // actionValue.
                                         int.TryParse(isActionDefaultable, out src2FieldId);
 
-                                        foreach (DataRow div in dataRows.Where(whereclause => whereclause.Field<Int32>("recId") == surfaceFieldId
+                                        foreach (DataRow div in dataRows.Where(whereclause => whereclause.Field<Int32>("recId") == actionSource
                                                                                     || whereclause.Field<Int32>("recId") == src2FieldId).ToList())
                                         {
                                             int itemId = int.Parse(div["recId"].ToString());
