@@ -47,11 +47,10 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                 oSetup config = handler.ReturnSetup();
                                 if (config.vatRegistered)
                                 {
-                                    // Convert.ToDecimal throws on empty or non-numeric text. This
-                                    // handler has no try/catch, so the exception propagates to the
-                                    // page.
-                                    decimal ratio = Convert.ToDecimal(tb.Text);
-                                    calcResult = utils.CalculateVAT(config.vatRate, ratio, false).ToString("N2");
+                                    // Empty or non-numeric text leaves the result empty.
+                                    decimal ratio;
+                                    if (decimal.TryParse(tb.Text, out ratio))
+                                        calcResult = utils.CalculateVAT(config.vatRate, ratio, false).ToString("N2");
                                 }
                                 break;
                             }
@@ -63,8 +62,12 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                 {
                                     // The loop variable action is overwritten here. This is
                                     // harmless only because it is not read again for this target.
-                                    action = utils.CalculateAge(DateTime.Parse(tb.Text));
-                                    calcResult = action.ToString();
+                                    DateTime dob;
+                                    if (DateTime.TryParse(tb.Text, out dob))
+                                    {
+                                        action = utils.CalculateAge(dob);
+                                        calcResult = action.ToString();
+                                    }
                                 }
                                 else
                                 {
@@ -285,8 +288,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
     }
 
     /// <summary>
-    /// Unlike the dropdown handler, there is no "0" shortcut and no null check on the reason box. A
-    /// lookup with no matching reason box throws, and the catch then redirects to /error.
+    /// Unlike the dropdown handler, there is no "0" shortcut. A lookup with no matching reason box
+    /// leaves the reason handling out.
     /// </summary>
     protected void surfaceRadioButtonList_SelectedIndexChanged(object sender, EventArgs e)
     {
@@ -302,7 +305,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
             string selectedValue = rbl.SelectedItem.Value;
             foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", selectedValue))
             {
-                if (lookup.wantsReason)
+                if (reasonTextBox != null && lookup.wantsReason)
                 {
                     reasonTextBox.Enabled = true;
                     if (req != null)
@@ -314,7 +317,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                     }
                     reasonTextBox.Focus();
                 }
-                else
+                else if (reasonTextBox != null)
                 {
                     reasonTextBox.Text = "";
                     reasonTextBox.Enabled = false;
