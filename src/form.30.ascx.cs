@@ -339,6 +339,14 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                 }
                 else
                 {
+                    UpdatePanel applicantUpdatePanel = (UpdatePanel)this.FindControl("upApplicantInfo_ApplicantInformation");
+                    Button allApplicantInformationButton = applicantUpdatePanel != null ? applicantUpdatePanel.FindControl("ApplicantInfo_ApplicantInformation_SBFCanididateReport") as Button : null;
+                    if (allApplicantInformationButton != null)
+                    {
+                        allApplicantInformationButton.Click += new EventHandler(this.surfaceButton_Click);
+                        scriptManager.RegisterPostBackControl(allApplicantInformationButton);
+                    }
+
                     // On postback, an unfinished wizard goes back to the tab the user was on,
                     // provided ActiveTabPanel holds a value.
                     if (!hasWizzardCompleted && SurfaceApp.isWizzard && ActiveTabPanel != null && ActiveTabPanel != string.Empty)
