@@ -53,6 +53,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                         // 1. Redirect to default surface
 
                         // Clear item variables first
+                        var savedItemId = SurfaceAppItemId;
                         SurfaceAppItem = null;
                         // The item caches are cleared before the redirect so the next load does
                         // not reopen the item that was just saved.
@@ -133,10 +134,9 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                             if (utils.verifySession("SaveSurfaceActionRedirect"))
                             {
 
-                                // SurfaceAppItemId was already set to 0 in the lines above, so on
-                                // this path the session always receives 0, not the saved item's
-                                // id.
-                                Session["SaveSurfaceActionItemId"] = SurfaceAppItemId;
+                                // The id is taken from before the caches were cleared above, so
+                                // the session receives the saved item's id.
+                                Session["SaveSurfaceActionItemId"] = savedItemId;
                                 Response.Redirect(Session["SaveSurfaceActionRedirect"].ToString(), false);
 
                             }
@@ -575,13 +575,14 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                             var oSetup = handler.ReturnSetup();
                             if (oSetup.vatRegistered)
                             {
-                                // The text must parse as a decimal, otherwise this throws. The
+                                // Text that does not parse as a decimal leaves the value empty. The
                                 // result is formatted with two decimals, so for example 100 gives
                                 // a value like "15.00" depending on the rate.
-                                var value = Convert.ToDecimal(oControl.Text);
-                                actionValue =
-                                    utils.CalculateVAT(oSetup.vatRate, value, false)
-                                        .ToString("N2");
+                                decimal value;
+                                if (decimal.TryParse(oControl.Text, out value))
+                                    actionValue =
+                                        utils.CalculateVAT(oSetup.vatRate, value, false)
+                                            .ToString("N2");
                             }
                             break;
                         case "Age":
@@ -590,9 +591,11 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                             if (oField.surfaceFieldTypeId == (int)FieldType.DateTime)
                             {
                                 // Obtain by DOB
-                                actionValue =
-                                    utils.CalculateAge(DateTime.Parse(oControl.Text))
-                                        .ToString();
+                                DateTime dob;
+                                if (DateTime.TryParse(oControl.Text, out dob))
+                                    actionValue =
+                                        utils.CalculateAge(dob)
+                                            .ToString();
                             }
                             else
                             {
