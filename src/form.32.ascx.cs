@@ -362,7 +362,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
             foreach (oSurfaceLookup welmedexLookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", selectedValue, "", "pal_", false))
             {
-                if (welmedexLookup.wantsReason)
+                if (reasonTextbox != null && welmedexLookup.wantsReason)
                 {
                     reasonTextbox.Enabled = true;
                     if (reasonTextbox_RequiredFieldValidator != null)
@@ -374,7 +374,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                     reasonTextbox.Focus();
 
                 }
-                else
+                else if (reasonTextbox != null)
                 {
                     reasonTextbox.Text = "";
                     reasonTextbox.Enabled = false;
