@@ -56,7 +56,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                 // When more than one options row exists for the surface, the last one returned is
                 // used. When none exists, a new default instance is returned. The result is not
                 // written to ViewState here, so each read without a setter call queries again.
-                foreach (oSurfaceGridOptions o in xData.GetTypedByCriteriaSpecific("redId", typeof(oSurfaceGridOptions), "surfaceId", SurfaceApp.recId.ToString(), "", "pal_", false))
+                foreach (oSurfaceGridOptions o in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridOptions), "surfaceId", SurfaceApp.recId.ToString(), "", "pal_", false))
                     options = (oSurfaceGridOptions)o;
                 return options;
             }
