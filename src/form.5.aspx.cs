@@ -632,13 +632,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                 DataTable childButtons = new DataTable();
                 // The options table is cached in session under a single key, not per child
-                // surface. Once cached, the same table is reused for every child grid in that
-                // session.
-                if (framework_library.utils.verifySession("childButtons"))
+                // surface. The cached table is reused only while it was read for this same child
+                // surface id.
+                if (framework_library.utils.verifySession("childButtons") && hfChildSurfaceId.Value.Equals(((DataTable)Session["childButtons"]).ExtendedProperties["surfaceId"]))
                     childButtons = (DataTable)Session["childButtons"];
                 else
                 {
                     childButtons = framework_business.xData.GetTypedByCriteriaSpecificTable("redId", typeof(oSurfaceGridOptions), "surfaceId", hfChildSurfaceId.Value.ToString(), "", "pal_", false);
+                    childButtons.ExtendedProperties["surfaceId"] = hfChildSurfaceId.Value;
                     Session["childButtons"] = childButtons;
                 }
 
