@@ -291,7 +291,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                                 // Convert.ToInt32 requires relationalSurface to be numeric on this
                                 // path.
-                                foreach (var fdFilteredRow in fieldValues.Where(fieldValue => fieldValue.Field<int?>("surfaceId") == Convert.ToInt32(relationalSurface) && fieldValue.Field<int?>("surfaceFieldId") == int.Parse(relationalFields) && fieldValue.Field<int?>("surfaceItemId") == base.SurfaceAppItemId).ToList<DataRow>())
+                                foreach (var fdFilteredRow in xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId", relationalSurface + "," + base.SurfaceAppItemId).AsEnumerable().Where(fieldValue => fieldValue.Field<int?>("surfaceId") == Convert.ToInt32(relationalSurface) && fieldValue.Field<int?>("surfaceFieldId") == int.Parse(relationalFields) && fieldValue.Field<int?>("surfaceItemId") == base.SurfaceAppItemId).ToList<DataRow>())
                                 {
                                     outputValue = fdFilteredRow["surfaceFieldValueChar"].ToString();
                                     break;
@@ -407,11 +407,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                                         foreach (DataRow lookupFieldValue in fieldValues.Where(lku => lku.Field<int?>("surfaceFieldId") == lookupRecId && lku.Field<int?>("surfaceItemId").ToString() == itemId).ToList<DataRow>())
                                                         {
                                                             string lookupFieldValueChar = lookupFieldValue["surfaceFieldValueChar"].ToString();
-                                                            // int.Parse and decimal.Parse throw when the numeric
-                                                            // columns are empty. The outer catch then redirects
-                                                            // to the error page.
-                                                            int lookupFieldValueNum = int.Parse(lookupFieldValue["surfaceFieldValueNum"].ToString());
-                                                            decimal lookupFieldValueDecimal = decimal.Parse(lookupFieldValue["surfaceFieldValueDecimal"].ToString());
+                                                            // Empty or unparsable numeric columns are read as 0.
+                                                            int lookupFieldValueNum = 0;
+                                                            int.TryParse(lookupFieldValue["surfaceFieldValueNum"].ToString(), out lookupFieldValueNum);
+                                                            decimal lookupFieldValueDecimal = 0;
+                                                            decimal.TryParse(lookupFieldValue["surfaceFieldValueDecimal"].ToString(), out lookupFieldValueDecimal);
 
                                                             // The numeric column, the decimal column or the
                                                             // parsed text is used, depending on the source
@@ -1860,11 +1860,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                     {
                                         Control ctlEMPL = pnlSurfaceForm.FindControl("divfPatientInformation_EmployerDetailsInjuryonDuty");
                                         if (ctlEMPL != null)
-                                            ctlEMPL.Visible = rbl.SelectedItem.Text == "Yes";
+                                            ctlEMPL.Visible = rbl.SelectedItem != null && rbl.SelectedItem.Text == "Yes";
 
                                         Control ctlMED = pnlSurfaceForm.FindControl("divfPatientInformation_MedicalAidIfapplicable");
                                         if (ctlMED != null)
-                                            ctlMED.Visible = rbl.SelectedItem.Text != "Yes";
+                                            ctlMED.Visible = rbl.SelectedItem == null || rbl.SelectedItem.Text != "Yes";
 
                                         UpdatePanel upEMPL = (UpdatePanel)pnlSurfaceForm.FindControl("upPatientInformation_EmployerDetailsInjuryonDuty");
                                         if (upEMPL != null) upEMPL.Update();
@@ -2367,10 +2367,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                             ddlAddress.Items.Insert(0, new System.Web.UI.WebControls.ListItem("Select", "0"));
                                             ddlAddress.SelectedIndex = 0;
 
-                                            if (addressItem != string.Empty)
+                                            // An item shorter than 3 characters holds no value
+                                            // and is skipped.
+                                            if (addressItem.Length >= 3)
                                             {
-                                                // Substring(3) throws for a non-empty item shorter
-                                                // than 3 characters.
                                                 if (ddlAddress.Items.FindByValue(addressItem.Substring(3)) != null)
                                                     ddlAddress.SelectedValue = addressItem.Substring(3);
                                             }
@@ -2379,7 +2379,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                     else
                                     {
                                         TextBox tbAddress = (TextBox)(pnlSurfaceForm.FindControl(txtId + t1));
-                                        if (tbAddress != null && addressItem != string.Empty && (addressItem.Substring(1, 1) == t1.ToString()))
+                                        if (tbAddress != null && addressItem.Length >= 3 && (addressItem.Substring(1, 1) == t1.ToString()))
                                         {
                                             // Address boxes take the edit state only when a stored
                                             // part fills them. Boxes left empty keep the state
