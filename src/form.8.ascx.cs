@@ -73,16 +73,17 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                     mynote.dateSaved = DateTime.Now; mynote.typeId = framework_business.pNums.NoteType.Collaboration.GetHashCode(); mynote.moduleId = framework_business.pNums.Module.Content.GetHashCode();
                     mynote.title = "Internal Moderation Log";
 
-                    // One parcel and one note are shared by every record in the loop below, so
-                    // each record's log entry carries what earlier iterations left in them.
+                    // One note is shared by every record in the loop below, and the parcel is
+                    // renewed for each record so its log entry holds only that record's content.
                     oCollabDetailParcel myCollab = new oCollabDetailParcel();
 
                     // Every authoring and moderation record linked to the parent item is
                     // processed, and each one gets its own update, e-mail and log entry.
                     foreach (oExaminationAuthoringandModeration myExamAut in xData.GetTypedByCriteriaSpecific("recId", typeof(oExaminationAuthoringandModeration), "itemID", base.ParentSurfaceItemId.ToString(), "", "publ_")){
+                        myCollab = new oCollabDetailParcel();
                         // The status-change timestamp is refreshed and saved even when the user is
                         // neither the examiner nor the reviewer. In that case the status is not
-                        // changed and the message keeps whatever value it already had.
+                        // changed and the message is left unset.
                         myExamAut.SubjectOverview_SubjectInformation_TimeSinceStatusChange = DateTime.Now;
                         // Examiner and reviewer are stored as user record ids in string form, so
                         // the comparison is against the current user's id as text. The examiner
@@ -260,11 +261,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                             int myControlCounter = 0;
                             // A stored qualification value holds several parts joined by "~|~". In
                             // each part the second character is the part's position and the value
-                            // starts at the fourth character. Any part shorter than that makes
-                            // Substring throw.
+                            // starts at the fourth character. Any part shorter than that is
+                            // skipped.
                             foreach (string qualSelection in mySourceFileData.surfaceFieldValueChar.Split(new string[] { "~|~" }, StringSplitOptions.None))
                             {
                                 myControlCounter++;
+                                if (qualSelection.Length < 3)
+                                    continue;
                                 // Under setup code STUD-1 the second part is shown in a dropdown
                                 // whose id ends in "2dd". It is selected only if the dropdown
                                 // already has an item with that value.
