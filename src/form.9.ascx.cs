@@ -1652,7 +1652,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                     // Custom-source radios store the value text. Lookup radios
                                     // store the lookup recId, which is selected only if present.
                                     if (isCustomSource)
-                                        ddPIC.SelectedValue = recIdValueChar;
+                                    {
+                                        if (ddPIC.Items.FindByValue(recIdValueChar) != null)
+                                            ddPIC.SelectedValue = recIdValueChar;
+                                    }
                                     else
                                         if (ddPIC.Items.FindByValue(parentContactId.ToString()) != null)
                                         ddPIC.SelectedValue = parentContactId.ToString();
@@ -1665,10 +1668,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                     {
                                         Control divLabelfInjuryOnDuty = (Control)pnlSurfaceForm.FindControl("divfPatientInformation_EmployerDetailsInjuryonDuty");
                                         if (divLabelfInjuryOnDuty != null)
-                                            divLabelfInjuryOnDuty.Visible = ddPIC.SelectedItem.Text == "Yes";
+                                            divLabelfInjuryOnDuty.Visible = ddPIC.SelectedItem != null && ddPIC.SelectedItem.Text == "Yes";
                                         Control divLabelfNotInjuryOnDuty = (Control)pnlSurfaceForm.FindControl("divfPatientInformation_MedicalAidIfapplicable");
                                         if (divLabelfNotInjuryOnDuty != null)
-                                            divLabelfNotInjuryOnDuty.Visible = ddPIC.SelectedItem.Text != "Yes";
+                                            divLabelfNotInjuryOnDuty.Visible = ddPIC.SelectedItem == null || ddPIC.SelectedItem.Text != "Yes";
                                         UpdatePanel upPnlInjury = (UpdatePanel)pnlSurfaceForm.FindControl("upPatientInformation_EmployerDetailsInjuryonDuty");
                                         if (upPnlInjury != null)
                                             upPnlInjury.Update();
