@@ -601,7 +601,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                         if (!overrideVisibility)
                         {
                             Label _fieldValue = (Label)pnlSurfaceForm.FindControl("lbl" + fieldName + "Value");
-                            if (_fieldValue != null) _fieldValue.Text = fieldText1;
+                            if (_fieldValue != null) _fieldValue.Text = Server.HtmlEncode(fieldText1);
                         }
                     }
                     // ControlGroups is never null at this point; this line does not change its
@@ -1731,7 +1731,8 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                     // among the items.
                                     if (isCustomSource)
                                     {
-                                        _ctrl.SelectedValue = _value;
+                                        if (_ctrl.Items.FindByValue(_value) != null)
+                                            _ctrl.SelectedValue = _value;
                                     }
                                     else if (_ctrl.Items.FindByValue(_lookupId.ToString()) != null)
                                     {
@@ -1745,13 +1746,12 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                     if (_ctrl.ID == "PatientInformation_PersonResponsibleforAccountPaymentMainMemberofMedicalAid_InjuryOnDuty")
                                     {
                                         Control _employerBlock = pnlSurfaceForm.FindControl("divfPatientInformation_EmployerDetailsInjuryonDuty");
-                                        // SelectedItem is read directly here, so this relies on a
-                                        // value having been selected just above.
+                                        // With no selected item the answer counts as not "Yes".
                                         if (_employerBlock != null)
-                                            _employerBlock.Visible = _ctrl.SelectedItem.Text == "Yes";
+                                            _employerBlock.Visible = _ctrl.SelectedItem != null && _ctrl.SelectedItem.Text == "Yes";
                                         Control _medicalAidBlock = pnlSurfaceForm.FindControl("divfPatientInformation_MedicalAidIfapplicable");
                                         if (_medicalAidBlock != null)
-                                            _medicalAidBlock.Visible = _ctrl.SelectedItem.Text != "Yes";
+                                            _medicalAidBlock.Visible = _ctrl.SelectedItem == null || _ctrl.SelectedItem.Text != "Yes";
                                         UpdatePanel _employerPanel = (UpdatePanel)pnlSurfaceForm.FindControl("upPatientInformation_EmployerDetailsInjuryonDuty");
                                         if (_employerPanel != null)
                                             _employerPanel.Update();
