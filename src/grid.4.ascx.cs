@@ -313,7 +313,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
                 oNote.recId = xData.SaveTyped("recId", typeof(oNote), oNote, "pal_", false);
             }
             else
+            {
+                oNote oNote = (oNote)ViewState["newNote"];
+                oNote.caption = radNewNote.Content;
+                xData.UpdateTyped("recId", oNote.recId.ToString(), typeof(oNote), oNote, "pal_", false);
                 ViewState["newNote"] = null;
+            }
 
         }
         catch (Exception ex)
