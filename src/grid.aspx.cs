@@ -176,6 +176,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                 if (ranges.Columns["Bottom"] != null && ranges.Columns["Top"] != null && ranges.Columns["Lookup"] != null)
                 {
                     ranges.DefaultView.Sort = "Bottom";
+                    ranges = ranges.DefaultView.ToTable();
                     int count = 0;
                     foreach (DataRow row in ranges.Rows)
                     {
@@ -262,6 +263,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                 if (ranges.Columns["Bottom"] != null && ranges.Columns["Top"] != null && ranges.Columns["Lookup"] != null)
                 {
                     ranges.DefaultView.Sort = "Bottom";
+                    ranges = ranges.DefaultView.ToTable();
 
                     int count = 0;
 
