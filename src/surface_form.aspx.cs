@@ -28,7 +28,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 			// in the same row.
 			DataTable dtSurfaceFields = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceField), "surfaceId", surfaceId.ToString(), "sequence", "pal_");
 			// This holds all field data for the surface and is not filtered by item. Matching
-			// below is by surfaceFieldID only.
+			// below is by surfaceFieldID and surfaceItemId.
 			DataTable dtFieldData = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceFieldData), "surfaceId", surfaceId.ToString(), "", "pal_");
 			EnumerableRowCollection<DataRow> ersurfaceFields = dtSurfaceFields.AsEnumerable();
 			EnumerableRowCollection<DataRow> ersurfaceFieldData = dtFieldData.AsEnumerable();
@@ -77,9 +77,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 				else if (action.actionType == (int)pNums.SurfaceActionType.SqlAgg && action.action == "Sum")
 					appSqlAggAction = action;
 
-				// The scan stops as soon as Divide, Lookup and Sum are all found. Lookup Field is
-				// only set if it appears before that point.
-				if (appActionDivide.recId > 0 && appActionLookup.recId > 0 && appSqlAggAction.recId > 0)
+				// The scan stops as soon as Divide, Lookup, Lookup Field and Sum are all found.
+				if (appActionDivide.recId > 0 && appActionLookup.recId > 0 && appActionLookupField.recId > 0 && appSqlAggAction.recId > 0)
 				{
 					break;
 				}
@@ -182,7 +181,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 						}
 						else
 						{
-							EnumerableRowCollection<DataRow> fieldDataExists = ersurfaceFieldData.Where(fieldD => fieldD.Field<int>("surfaceFieldID").Equals(surfaceFieldID));
+							EnumerableRowCollection<DataRow> fieldDataExists = ersurfaceFieldData.Where(fieldD => fieldD.Field<int>("surfaceFieldID").Equals(surfaceFieldID) && fieldD["surfaceItemId"].ToString().Equals(itemId.ToString()));
 							// A field with no stored data is skipped when there is also no
 							// positive item id to attach it to.
 							if (fieldDataExists.Count() == 0 && itemId <= 0)
@@ -200,7 +199,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 							//field exists in db
 							else
 							{
-								// When several stored rows match the field id, each one overwrites
+								// When several stored rows match the field and item, each one overwrites
 								// the same object, so the last row wins. Stored values are copied
 								// first so that types not written below keep them.
 								foreach (DataRow gridFieldData in fieldDataExists.ToList())
