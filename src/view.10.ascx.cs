@@ -17,8 +17,8 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
     /// <summary>
     /// Writes the edited values of every row in a grid repeater back to field data and switches
     /// each row back to read mode. When this grid is a child grid with no parent id yet, each row
-    /// gets a new item and new field data. Otherwise only field data that already exists is
-    /// updated.
+    /// gets a new item and new field data. Otherwise the field data is updated, and a field with
+    /// none yet gets a new record.
     /// </summary>
     private void SaveSurfaceGrid(Repeater rptEdit, int surfaceId, int parentSurfaceItemId = 0)
     {
@@ -157,14 +157,17 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                             {
                                 ArrayList surfaceDataArray = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId,surfaceFieldID", surfaceId + "," + surfaceItemId + "," + surfaceField.recId, "", "pal_", false);
 
-                                // A field with no stored data for an existing item is skipped, so
-                                // no new record is created for it here.
+                                // A field with no stored data for an existing item gets a fresh
+                                // record with recId 0, so its entered value is saved.
                                 if (surfaceDataArray == null || surfaceDataArray.Count == 0)
                                 {
-                                    continue;
+                                    surfaceData = new oSurfaceFieldData();
+                                    surfaceData.surfaceId = surfaceId;
+                                    surfaceData.surfaceFieldID = surfaceField.recId;
+                                    surfaceData.surfaceItemId = surfaceItemId;
                                 }
-
-                                surfaceData = (oSurfaceFieldData)surfaceDataArray[0];
+                                else
+                                    surfaceData = (oSurfaceFieldData)surfaceDataArray[0];
                             }
 
                             // Once an input control is found, lbl and lblToSort are used without a
@@ -582,7 +585,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                     surfaceData.DefaultView.Sort = "Bottom"; //going to order here, so we could have upper and lower appfees as one unit
                     int cnt = 0;
 
-                    foreach (DataRow row in surfaceData.Rows)
+                    foreach (DataRow row in surfaceData.DefaultView.ToTable().Rows)
                     {
                         decimal bottom = 0;
 
@@ -683,7 +686,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                     surfaceData.DefaultView.Sort = "Bottom"; //going to order here, so we could have upper and lower appfees as one unit
                     int cnt = 0;
 
-                    foreach (DataRow row in surfaceData.Rows)
+                    foreach (DataRow row in surfaceData.DefaultView.ToTable().Rows)
                     {
                         decimal bottom = 0;
 
