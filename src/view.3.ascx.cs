@@ -497,6 +497,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
             if (_lookupTable.Columns["Bottom"] == null || _lookupTable.Columns["Top"] == null || _lookupTable.Columns["Lookup"] == null) return retValue;
 
             _lookupTable.DefaultView.Sort = "Bottom";
+            _lookupTable = _lookupTable.DefaultView.ToTable();
 
             int _c = 0;
             foreach (DataRow dr in _lookupTable.Rows)
@@ -578,6 +579,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
             if (_lookupTable.Columns["Bottom"] == null || _lookupTable.Columns["Top"] == null || _lookupTable.Columns["Lookup"] == null) return retValue;
 
             _lookupTable.DefaultView.Sort = "Bottom";
+            _lookupTable = _lookupTable.DefaultView.ToTable();
 
             int _c = 0;
             foreach (DataRow dr in _lookupTable.Rows)
