@@ -345,7 +345,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                 // here.
                 if (this.SurfaceAppGridEditTypeId != 3)
                 {
-                    RepeaterItem rptRow = (RepeaterItem)((LinkButton)sender).Parent;
+                    RepeaterItem rptRow = (RepeaterItem)((LinkButton)sender).Parent.Parent;
 
                     oSurfaceItem surfaceItem = new oSurfaceItem();
                     ArrayList valueArray = new ArrayList();
