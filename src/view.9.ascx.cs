@@ -192,12 +192,12 @@ public partial class controls_surface_custom_SubjectManagement_view : framework_
                                 if (cmb == null) continue;
                                 if (editMode)
                                 {
-                                    // In edit mode the shown option's text is overwritten with the
-                                    // label's text rather than changing which option is selected;
-                                    // SelectedItem is null when the list has no items, and lb is
-                                    // null when no matching label exists, and either throws into
+                                    // In edit mode the option whose text matches the label's text
+                                    // is selected, and the selection is kept when none matches;
+                                    // lb is null when no matching label exists, which throws into
                                     // the catch below.
-                                    cmb.SelectedItem.Text = lb.Text;
+                                    ListItem cmbMatch = cmb.Items.FindByText(lb.Text);
+                                    if (cmbMatch != null) { cmb.ClearSelection(); cmbMatch.Selected = true; }
                                     cmb.RemoveCssClass("noShow");
                                 }
                                 else cmb.AddCssClass("noShow");
