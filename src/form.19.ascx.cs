@@ -33,6 +33,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
             PerformCustomSaveAddOn(_surfaceItem);
             oUser _user = handler.ReturnUser();
             string patientName = "", patientSurname = "", patientEmailAddress = "", patientNumber = "", patientCellPhoneNumber = "", registrationDate = "";
+            CheckBox emailSentBox = null;
+            oSurfaceFieldData emailSentData = null;
 
             ArrayList surfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId", _surfaceItem.surfaceId.ToString(), "sequence", "pal_", false);
 
@@ -527,12 +529,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             if (txtBoolField != null)
                             {
                                 // The previous checkbox state decides whether the registration
-                                // e-mail has already gone out. The box is then forced on, so the
-                                // value saved is always true.
+                                // e-mail has already gone out. The box and its saved value are set
+                                // from the send result after the loop.
                                 if (field.surfaceFieldName == "PatientInformation_PatientDetails_EmailSent")
                                 {
                                     this.mailSent = txtBoolField.Checked;
-                                    txtBoolField.Checked = true;
+                                    emailSentBox = txtBoolField;
+                                    emailSentData = sfd;
                                 }
                                 sfd.surfaceFieldValueBool = txtBoolField.Checked;
                             }
@@ -894,6 +897,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
             // becomes the new mailSent flag.
             if (_user.userType == (int)pNums.UserType.Student && handler.ReturnSetup(false).code == "SHOU-1" && !mailSent && patientEmailAddress != string.Empty)
                 mailSent = SendRegistrationEmail(patientName, patientSurname, patientEmailAddress, patientNumber, patientCellPhoneNumber, registrationDate);
+            if (emailSentData != null)
+            {
+                emailSentData.surfaceFieldValueBool = mailSent;
+                emailSentBox.Checked = mailSent;
+            }
             // On forms linked to users, a student's save ties the item to that student.
             if (SurfaceApp.linkUser && _user.userType == (int)pNums.UserType.Student) _surfaceItem.userLink = _user.recId;
             return true;
