@@ -60,6 +60,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
         string patientNumber = "";
         string patientMobileNumber = "";
         string patientRegistrationDate = "";
+        oSurfaceFieldData emailSentData = null;
+        CheckBox emailSentCheckBox = null;
 
         foreach (oSurfaceField field in surfaceFields)
         {
@@ -427,13 +429,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
 
                         if (checkBoxControl == null) break;
 
-                        // The previous state of EmailSent is captured before the box is forced on.
-                        // The e-mail check after the loop relies on that earlier value, and the
-                        // stored value for this field is always true.
+                        // The previous state of EmailSent is captured here. The e-mail check after
+                        // the loop relies on that value, and the box and stored flag are updated
+                        // after sending.
                         if (field.surfaceFieldName == "PatientInformation_PatientDetails_EmailSent")
                         {
                             mailSent = checkBoxControl.Checked;
-                            checkBoxControl.Checked = true;
+                            emailSentData = surfaceFieldData;
+                            emailSentCheckBox = checkBoxControl;
                         }
 
                         surfaceFieldData.surfaceFieldValueBool = checkBoxControl.Checked;
@@ -755,6 +758,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
 
             if (user.userType == (int)pNums.UserType.Patient && !this.mailSent)
                 this.mailSent = SendRegistrationEmail(patientName, patientSurname, patientEmail, patientNumber, patientMobileNumber, patientRegistrationDate);
+        }
+        if (emailSentData != null)
+        {
+            emailSentData.surfaceFieldValueBool = this.mailSent;
+            emailSentCheckBox.Checked = this.mailSent;
         }
 
 
