@@ -243,6 +243,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
         // The mail goes to the configured admin address. The patient's e-mail appears only inside
         // the body.
         mailItem.toAddress = ConfigurationManager.AppSettings.Get("admin");
+        mailItem.Subject = subject;
         mailItem.Body = msg;
 
         return communication.SendAnEmail(mailItem, "");
