@@ -360,6 +360,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                 // HtmlInputCheckBox, and each kind is handled with its own API.
                                 // The read-only display is a second checkbox named "lblchk" plus
                                 // the field name.
+                                if (repeaterItem.FindControl(field.surfaceFieldName) == null)
+                                    break;
                                 if (repeaterItem.FindControl(field.surfaceFieldName).GetType().Name == "CheckBox")
                                 {
                                     CheckBox cb = (CheckBox)repeaterItem.FindControl(field.surfaceFieldName);
