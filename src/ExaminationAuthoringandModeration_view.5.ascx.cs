@@ -475,7 +475,12 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                 }
             }
             else
+            {
+                oNote note = (oNote)ViewState["newNote"];
+                note.caption = radNewNote.Content;
+                xData.UpdateTyped("recId", note.recId.ToString(), typeof(oNote), note, "pal_", false);
                 ViewState["newNote"] = null;
+            }
 
 
             BindSurfaceNotes(SurfaceAppItemId, true);
