@@ -152,6 +152,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
             }
             else
             {
+                oNote newNote = (oNote)this.ViewState["newNote"];
+                newNote.caption = radNewNote.Content;
+                xData.UpdateTyped("recId", newNote.recId.ToString(), typeof(oNote), newNote, "pal_");
                 this.ViewState["newNote"] = null;
             }
         }
