@@ -107,6 +107,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                                                         Session["SurfaceControlParcel"] = surfaceControlParcelObject;
                                                                         Session["childAppName"] = surface.name;
                                                                         Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0] + "?mode=view", false);
+                                                                        return;
 
 
                                                                 }
@@ -167,6 +168,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                                                 Session["SurfaceControlParcel"] = surfaceControlParcelObject;
                                                                 Session["childAppName"] = surface.name;
                                                                 Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0] + "?mode=form", false);
+                                                                return;
 
                                                             }
                                                         }
@@ -204,6 +206,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                                         surfaceControlParcelObject.IsClone = IsClone;
                                                         Session["SurfaceControlParcel"] = surfaceControlParcelObject;
                                                         Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0] + "?mode=view", false);
+                                                        return;
                                                 }
                                             }
                                             else
@@ -225,6 +228,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                                 surfaceControlParcelObject.IsClone = IsClone;
                                                 Session["SurfaceControlParcel"] = surfaceControlParcelObject;
                                                 Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0] + "?mode=form", false);
+                                                return;
                                             }
                                             /*end c2 */
 
