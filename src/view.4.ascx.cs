@@ -173,8 +173,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
             // In grid-only mode there is no single row being edited, so cancel does nothing.
             if (sender.GetType() == typeof(LinkButton) && SurfaceAppGridEditTypeId != (int)global::xEnums.oGridEditType.GridOnly)
             {
-                // Here the link is a direct child of the repeater item, unlike the save link.
-                RepeaterItem oRow = (RepeaterItem)((LinkButton)sender).Parent;
+                // Like the save link, the cancel link sits one container below the repeater item.
+                RepeaterItem oRow = (RepeaterItem)((LinkButton)sender).Parent.Parent;
                 oSurfaceItem surfaceItem = new oSurfaceItem();
                 ArrayList surfaceFieldData = new ArrayList();
 
