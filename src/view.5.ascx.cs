@@ -478,7 +478,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
                     foreach (string field in sumFields)
-                        if (dt.Columns.Contains(field))
+                        if (dt.Columns.Contains(field) && dt.Rows[i][field] != DBNull.Value)
                             SurfaceGridTotals[field] += Convert.ToDecimal(dt.Rows[i][field]);
 
                 }
