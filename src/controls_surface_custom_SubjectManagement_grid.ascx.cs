@@ -141,7 +141,12 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                 newNote.recId = xData.SaveTyped(nameof(newNote.recId), typeof(oNote), newNote, "pal_", false);
             }
             else
+            {
+                oNote savedNote = (oNote)ViewState["newNote"];
+                savedNote.caption = radNewNote.Content;
+                xData.UpdateTyped(nameof(savedNote.recId), savedNote.recId.ToString(), typeof(oNote), savedNote, "pal_", false);
                 ViewState["newNote"] = null;
+            }
         }
         catch (Exception ex)
         {

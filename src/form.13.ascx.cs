@@ -161,7 +161,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 oNote.recId = xData.SaveTyped("recId", typeof(oNote), oNote, "pal_", false);
             }
             else
+            {
+                oNote oNote = (oNote)ViewState["newNote"];
+                oNote.caption = radNewNote.Content;
+                xData.UpdateTyped("recId", oNote.recId.ToString(), typeof(oNote), oNote, "pal_", false);
                 ViewState["newNote"] = null;
+            }
 
             // remove form controls and bind the main gridview again
             BindSurfaceNotes(SurfaceAppItemId, false);

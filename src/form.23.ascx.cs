@@ -172,7 +172,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
             }
             else
+            {
+                oNote currentNote = (oNote)ViewState["newNote"];
+                currentNote.caption = radNewNote.Content;
+                xData.UpdateTyped("recId", currentNote.recId.ToString(), typeof(oNote), currentNote);
                 ViewState["newNote"] = null;
+            }
 
             BindSurfaceNotes(SurfaceAppItemId);
             ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "forceFileRefresh", "forcePostBack('" + pnlSurfaceForm.ClientID + "');", true);

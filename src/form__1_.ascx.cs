@@ -449,7 +449,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 note.recId = xData.SaveTyped("recId", typeof(oNote), note, "pal_");
             }
             else
+            {
+                oNote note = (oNote)this.ViewState["newNote"];
+                note.caption = radNewNote.Content;
+                xData.UpdateTyped("recId", note.recId.ToString(), typeof(oNote), note, "pal_");
                 this.ViewState["newNote"] = null;
+            }
 
             BindSurfaceNotes(SurfaceAppItemId);
 
