@@ -121,6 +121,8 @@ public class ExaminationDocumentPack_ExternalModTests
         // the external moderator's save is logged on the subject
         Assert.Equal(logs + 1, Convert.ToInt32(Db.Scalar("SELECT count(*) FROM pal_note WHERE entityId = @p0 AND title = 'External Moderation Log'", Subject)));
         Assert.DoesNotContain("Moderation completed: Not completed", saved.Text);
+        // the summary shown with the reply already has the result just saved
+        Assert.Contains("Overall compliance: Not approved", saved.ById("lblModerationSummary").InnerText);
     }
 
     [Fact]

@@ -119,6 +119,7 @@ public class ExaminationDocumentPack_InternalModTests
         Assert.Equal(logsBefore + 1, Count(logs, Paper));
         Assert.Contains("Moderation completed:", saved.ById("lblModerationSummary").InnerText);
         Assert.DoesNotContain("Not completed", saved.ById("lblModerationSummary").InnerText);
+        Assert.Contains("Overall compliance: Not approved", saved.ById("lblModerationSummary").InnerText);
 
         // the same result again: no new log, the date stays
         site.Click(saved.NameOf(C + "_IMCRITERION12SaveModeration"));
@@ -126,8 +127,9 @@ public class ExaminationDocumentPack_InternalModTests
         Assert.Equal(completed, Convert.ToDateTime(Pack(item, "InternalModeration_IMPARTCOVERALLIMPRESSIONANDGENERALR_93ec6768")));
 
         // another result: the status follows it and it is logged again
-        site.Click(site.Page.NameOf(C + "_IMCRITERION12SaveModeration"), Values(site.Page.NameOf(C + "_IM12ComplianceSummary_0"), "3004"));
+        var approved = site.Click(site.Page.NameOf(C + "_IMCRITERION12SaveModeration"), Values(site.Page.NameOf(C + "_IM12ComplianceSummary_0"), "3004"));
         Assert.Equal("Approved", Pack(item, "DocumentPackInformation_InternalModerationStatus"));
+        Assert.Contains("Overall compliance: Approved", approved.ById("lblModerationSummary").InnerText);
         Assert.Equal(logsBefore + 2, Count(logs, Paper));
     }
 

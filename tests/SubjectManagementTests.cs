@@ -379,6 +379,10 @@ public class SubjectManagementTests
             site.Upload(upload, upload, "Scan.txt", Encoding.ASCII.GetBytes("scan"), "text/plain", SmGrid.NoFilters(site.Page, site.Page.NameOf("radNewNote"), withFile));
             int note = Convert.ToInt32(Db.Scalar("SELECT recId FROM pal_note WHERE entityId = @p0 AND caption = @p1", item, withFile));
             Assert.Equal(1L, Convert.ToInt64(Db.Scalar("SELECT count(*) FROM pal_attachment WHERE moduleId = 17 AND entityId = @p0 AND display = 'Scan'", note)));
+            // the text saved after the file goes on the note that the file made
+            string typed = Db.Unique("Scanned and checked ");
+            site.PostBack(site.Page.TargetOf("btnSaveNote"), SmGrid.NoFilters(site.Page, site.Page.NameOf("radNewNote"), typed));
+            Assert.Equal(typed, Db.Scalar("SELECT caption FROM pal_note WHERE recId = @p0", note));
         }, rowEdit: true);
     }
 
