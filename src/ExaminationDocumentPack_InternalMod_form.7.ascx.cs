@@ -37,6 +37,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 {
                     // for some reason when saving back, not all the session variables are kept. Reason it sets 'SurfaceAppItem' back to the main form item.
                     // so we will reset it here to keep the app working
+                    int savedItemId = SurfaceAppItemId;
                     SurfaceAppItem = null;
                     SurfaceAppItemId = 0;
                     SurfaceAppGridEditTypeId = 0;
@@ -100,7 +101,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                         // to one save only.
                         if (utils.verifySession("SaveSurfaceActionRedirect"))
                         {
-                            Session["SaveSurfaceActionItemId"] = SurfaceAppItemId;
+                            Session["SaveSurfaceActionItemId"] = savedItemId;
                             Response.Redirect(Session["SaveSurfaceActionRedirect"].ToString(), false);
                         }
                         else

@@ -270,6 +270,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                 if (ctrl.ID == "btnSaveBack" || ctrl.ID == "btnSaveDraft")
                 {
                     // reset surface
+                    int savedItemId = SurfaceAppItemId;
                     SurfaceAppItem = null;
                     SurfaceAppItemId = 0;
                     SurfaceAppGridEditTypeId = 0;
@@ -320,7 +321,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                         {
                             // Puts the saved item's id in session so the page at the redirect
                             // target can find the record just saved.
-                            Session["SaveSurfaceActionItemId"] = SurfaceAppItemId;
+                            Session["SaveSurfaceActionItemId"] = savedItemId;
                             Response.Redirect(Session["SaveSurfaceActionRedirect"].ToString(), false);
                         }
                         else
