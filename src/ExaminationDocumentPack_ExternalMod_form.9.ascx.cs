@@ -463,18 +463,19 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
               // When not VAT registered the result stays empty, so the target box is cleared.
               if (!setup.vatRegistered) break; 
 
-              // Non-numeric text throws here; this handler has no catch, so the error is not sent
-              // to the error page.
-              Decimal calcVatDecimal = Convert.ToDecimal(txtSender.Text);
-
-              calcResult = utils.CalculateVAT(setup.vatRate, calcVatDecimal, false).ToString("N2");
+              // Non-numeric text leaves the result empty.
+              Decimal calcVatDecimal;
+              if (Decimal.TryParse(txtSender.Text, out calcVatDecimal))
+                calcResult = utils.CalculateVAT(setup.vatRate, calcVatDecimal, false).ToString("N2");
               break;
             case "Age":
               // Field type 7 passes a parsed date; other types pass the raw text for the helper to
               // read.
               if (surfaceField.surfaceFieldTypeId == 7)
               {
-                calcResult = utils.CalculateAge(DateTime.Parse(txtSender.Text), null).ToString();
+                DateTime calcDob;
+                if (DateTime.TryParse(txtSender.Text, out calcDob))
+                  calcResult = utils.CalculateAge(calcDob, null).ToString();
               }
               else
               {

@@ -472,11 +472,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             if (!oSetups.vatRegistered)
                                 continue;
 
-                            // Convert.ToDecimal throws on empty or non-numeric text, and nothing
-                            // in this handler catches it, unlike the other handlers in this
-                            // control.
-                            var textValue = Convert.ToDecimal(txt.Text);
-                            actionValue = utils.CalculateVAT(oSetups.vatRate, textValue).ToString("N2");
+                            // Empty or non-numeric text leaves actionValue as it was.
+                            decimal textValue;
+                            if (decimal.TryParse(txt.Text, out textValue))
+                                actionValue = utils.CalculateVAT(oSetups.vatRate, textValue).ToString("N2");
                             break;
                         case "Age":
                             // A date field is parsed as a DateTime and passed as the first
@@ -484,8 +483,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             // argument for CalculateAge to interpret.
                             if (((oSurfaceField)oField).surfaceFieldTypeId == (int)(oSurfaceField.FieldType.date))
                             {
-                                var age = utils.CalculateAge(Convert.ToDateTime(txt.Text), null);
-                                actionValue = age.ToString();
+                                DateTime dob;
+                                if (DateTime.TryParse(txt.Text, out dob))
+                                    actionValue = utils.CalculateAge(dob, null).ToString();
                             }
                             else
                             {
