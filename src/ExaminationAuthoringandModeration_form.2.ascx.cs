@@ -942,7 +942,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                 // The BodyMap saves itself on the client. The script receives the
                                 // item id and field id and saves its own data, so data is added
                                 // with no value set here.
-                                ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "formSaveClick", "formSaveClick(" + strSurfaceFieldValue + "," + strSurfaceFieldID + ");", true);
+                                ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "formSaveClick" + strSurfaceFieldID, "formSaveClick(" + strSurfaceFieldValue + "," + strSurfaceFieldID + ");", true);
                             }
                             else
                             {

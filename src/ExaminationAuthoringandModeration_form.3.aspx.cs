@@ -165,7 +165,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                 if (_controllerName == "BodyMap") {
                     string itemId = _surfaceFieldData.surfaceItemId.ToString();
                     string fieldId = _surfaceFieldData.surfaceFieldID.ToString();
-                    ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "formSaveClick", "formSaveClick(" + itemId + "," + fieldId + ");", true);
+                    ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "formSaveClick" + fieldId, "formSaveClick(" + itemId + "," + fieldId + ");", true);
                 }
                 else {
                     // The control is resolved at runtime and called dynamically, so it must expose

@@ -193,14 +193,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 }
 
                 // A BodyMap field is saved by the browser: a startup script calls formSaveClick
-                // with the item and field ids. Every BodyMap field registers its script under the
-                // same key "formSaveClick", so only the first one registered for the page is
-                // emitted.
+                // with the item and field ids. Each BodyMap field registers its script under its
+                // own key, built from "formSaveClick" and the field id.
                 if (module == "BodyMap")
                 {
                     string surfaceItemId = _surfaceFieldData.surfaceItemId.ToString();
                     string surfaceFieldId = _surfaceFieldData.surfaceFieldID.ToString();
-                    ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "formSaveClick", "formSaveClick(" + surfaceItemId + "," + surfaceFieldId + ");", true);
+                    ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "formSaveClick" + surfaceFieldId, "formSaveClick(" + surfaceItemId + "," + surfaceFieldId + ");", true);
                 }
                 else
                 {

@@ -943,7 +943,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
             string surfaceFieldId = fieldData.surfaceFieldID.ToString();
             // BodyMap data is saved on the client after the page loads, using the item and field
             // ids.
-            ScriptManager.RegisterStartupScript(Page, Page.GetType(), "formSaveClick", "formSaveClick(" + surfaceItemId + "," + surfaceFieldId + ");", true);
+            ScriptManager.RegisterStartupScript(Page, Page.GetType(), "formSaveClick" + surfaceFieldId, "formSaveClick(" + surfaceItemId + "," + surfaceFieldId + ");", true);
           }
           else
           {

@@ -194,10 +194,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 						{
 							string _strItemId = _sfd.surfaceItemId.ToString();
 							string _strSurfaceFieldId = _sfd.surfaceFieldID.ToString();
-							// BodyMap fields are saved client side. Every field of this kind
-							// registers under the same "formSaveClick" key, so only the first
-							// registration in a request takes effect.
-							ScriptManager.RegisterStartupScript(Page, Page.GetType(), "formSaveClick", "formSaveClick(" + _strItemId + "," + _strSurfaceFieldId + ");", true);
+							// BodyMap fields are saved client side. Each field of this kind
+							// registers under its own key, built from "formSaveClick" and the
+							// field id.
+							ScriptManager.RegisterStartupScript(Page, Page.GetType(), "formSaveClick" + _strSurfaceFieldId, "formSaveClick(" + _strItemId + "," + _strSurfaceFieldId + ");", true);
 						}
 						else
 						{

@@ -874,7 +874,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 // BodyMap saves client-side, so a startup script calls
                                 // formSaveClick with the item and field ids instead of saving data
                                 // here.
-                                ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "formSaveClick", "formSaveClick(" + surfItemId + "," + surfFieldId + ");", true);
+                                ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "formSaveClick" + surfFieldId, "formSaveClick(" + surfItemId + "," + surfFieldId + ");", true);
                             }
                             else
                             {
