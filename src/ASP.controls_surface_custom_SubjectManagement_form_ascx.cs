@@ -139,10 +139,13 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
                             //Set the signOutDate of the last log (open log)
                             foreach (oMedicalPatientVisitLog item in xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientVisitLog), "surfaceItemId", SurfaceAppItemId.ToString(), "signInDate DESC"))
                             {
-                                // Every log for this item gets the same sign-out time, not only
-                                // the newest, and a sign-out time already set is overwritten. This
+                                // Every log for this item that is still open gets the same
+                                // sign-out time; a sign-out time already set is kept. This
                                 // loop runs before the new log is saved, so the log opened above
                                 // is not touched.
+                                if (item.signOutDate.Year > 1900)
+                                    continue;
+
                                 item.signOutDate = DateTime.Now;
                                 // Writes each log back individually by recId. A failure partway
                                 // leaves the earlier logs updated and the new log unsaved.
@@ -171,8 +174,11 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
                             //Set the signOutDate of the last log (open log)
                             foreach (oMedicalPatientVisitLog item in xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientVisitLog), "surfaceItemId", SurfaceAppItemId.ToString(), "signInDate DESC"))
                             {
-                                // Same as on sign-in: every log for the item is stamped, and no
-                                // new log is opened, so the newest log is closed.
+                                // Same as on sign-in: every open log for the item is stamped, and
+                                // no new log is opened, so the newest log is closed.
+                                if (item.signOutDate.Year > 1900)
+                                    continue;
+
                                 item.signOutDate = DateTime.Now;
                                 // Each log is saved separately. Nothing rolls back if a later
                                 // update fails.

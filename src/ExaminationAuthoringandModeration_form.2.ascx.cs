@@ -63,6 +63,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
             string patientNumber = "";
             string patientMobile = "";
             string patientDate = "";
+            oSurfaceFieldData emailSentData = null;
+            CheckBox emailSentCheckBox = null;
 
             foreach (oSurfaceField field in fields)
             {
@@ -254,7 +256,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
                                         //*INFO: custom implementation
                                         if (field.surfaceFieldName == "PatientInformation_PatientDetails_PatientNumber")
-                                            patientNumber = intFieldValueNum.ToString();
+                                            patientNumber = data.surfaceFieldValueNum.ToString();
                                     }
                                 }
                                 else
@@ -564,10 +566,11 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                 {
                                     // mailSent records whether the e-mail had already been sent,
                                     // and this controls the registration mail below. The checkbox
-                                    // is then ticked, so the stored flag is true from now on.
+                                    // and stored flag are set from the send result after the loop.
                                     mailSent = cbBoolean.Checked;
 
-                                    cbBoolean.Checked = true;
+                                    emailSentData = data;
+                                    emailSentCheckBox = cbBoolean;
                                 }
 
                                 data.surfaceFieldValueBool = cbBoolean.Checked;
@@ -969,6 +972,11 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
             // new mailSent.
             if (user.userType == 1 && handler.ReturnSetup(false).code == "SHOU-1" && !mailSent && patientEmail != string.Empty)
                 mailSent = SendRegistrationEmail(patientNames, patientSurname, patientEmail, patientNumber, patientMobile, patientDate);
+            if (emailSentData != null)
+            {
+                emailSentData.surfaceFieldValueBool = mailSent;
+                emailSentCheckBox.Checked = mailSent;
+            }
 
             // When the app links records to users, the item is tied to the current type-1 user.
             if (SurfaceApp.linkUser && user.userType == 1)

@@ -74,6 +74,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
         string patientNumber = "";
         string cell = "";
         string stringRegDate = "";
+        CheckBox emailSentBox = null;
+        oSurfaceFieldData emailSentData = null;
         foreach (oSurfaceField field in surfaceFields)
         {
             ArrayList fieldData = new ArrayList();
@@ -402,11 +404,12 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                         if (functionPanel != null)
                         {
                             // The checkbox state before the save decides whether an email was
-                            // already sent; the box is then always saved as checked.
+                            // already sent; the box and saved value are set after the send.
                             if (field.surfaceFieldName == "PatientInformation_PatientDetails_EmailSent")
                             {
                                 mailSent = functionPanel.Checked;
-                                functionPanel.Checked = true;
+                                emailSentBox = functionPanel;
+                                emailSentData = fieldValue;
                             }
                             fieldValue.surfaceFieldValueBool = functionPanel.Checked;
                         }
@@ -690,6 +693,11 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                     mailSent = this.SendRegistrationEmail(name, surname, email, patientNumber, cell, stringRegDate);
                 }
             }
+        }
+        if (emailSentData != null)
+        {
+            emailSentData.surfaceFieldValueBool = mailSent;
+            emailSentBox.Checked = mailSent;
         }
         // Resets the item id on every value, including unchanged ones, before the bulk save.
         foreach (oSurfaceFieldData fieldData in surfaceFieldDataList)

@@ -2442,7 +2442,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                         foreach (oMedicalPatientVisitLog _visit in xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientVisitLog),
                             "surfaceItemId", SurfaceAppItemId.ToString(), "signInDate DESC", "pal_", false))
                         {
-                            if (_visit.signOutDate.Year > 1900)
+                            if (_visit.signOutDate.Year <= 1900)
                             {
                                 _button.Text = "Status: In Progress";
                                 _button.AddCssClass("btn-success");

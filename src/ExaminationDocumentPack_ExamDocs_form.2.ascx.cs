@@ -79,6 +79,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
             string regNr = "";
             string mobileNr = "";
             string regDate = "";
+            oSurfaceFieldData emailSentData = null;
+            CheckBox emailSentChk = null;
             foreach (oSurfaceField _field in fields)
             {
                 // DataGrid and Relation fields, and inactive fields, are skipped completely and
@@ -580,13 +582,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 CheckBox chk = (CheckBox)pnlSurfaceForm.FindControl(_field.surfaceFieldName);
                                 if (chk != null)
                                 {
-                                    // The box's state before saving goes into mailSent, and then
-                                    // the box is ticked. This means the stored flag is always true
-                                    // once a form with this field has been saved.
+                                    // The box's state before saving goes into mailSent. The box and
+                                    // the stored flag are set from the send result after the loop.
                                     if (_field.surfaceFieldName == "PatientInformation_PatientDetails_EmailSent")
                                     {
                                         mailSent = chk.Checked;
-                                        chk.Checked = true;
+                                        emailSentData = fieldData;
+                                        emailSentChk = chk;
                                     }
                                     fieldData.surfaceFieldValueBool = chk.Checked;
                                 }
@@ -1030,6 +1032,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 {
                     mailSent = SendRegistrationEmail(firstName, lastName, emailAddress, regNr, mobileNr, regDate);
                 }
+            }
+            if (emailSentData != null)
+            {
+                emailSentData.surfaceFieldValueBool = mailSent;
+                emailSentChk.Checked = mailSent;
             }
 
             // Linking a user to a surface item 

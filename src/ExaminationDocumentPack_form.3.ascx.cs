@@ -238,9 +238,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form :ISurf
 
 
 
-                                        // outVal is used here even when a controlled value
-                                        // replaced it, so the e-mail gets the typed number.
-                                        if (field.surfaceFieldName == "PatientInformation_PatientDetails_PatientNumber") patientNumber = outVal.ToString();
+                                        // The stored value is used here, so the e-mail gets a
+                                        // controlled number that replaced the typed one.
+                                        if (field.surfaceFieldName == "PatientInformation_PatientDetails_PatientNumber") patientNumber = surfaceFieldData.surfaceFieldValueNum.ToString();
                                     }
                                 else if (field.surfaceFieldName == "ParentSurfaceItemId" && _surfaceItem.recId <= 0)
                                 {

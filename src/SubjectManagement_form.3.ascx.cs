@@ -68,6 +68,8 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
             string patientNumber = "";
             string mobile = "";
             string dateString = "";
+            oSurfaceFieldData emailSentData = null;
+            CheckBox emailSentBox = null;
 
             foreach (oSurfaceField field in bubbleFields)
             {
@@ -409,14 +411,13 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                             {
                                 if (fieldBinder.field.surfaceFieldName == "PatientInformation_PatientDetails_EmailSent")
                                 {
-                                    // The earlier state of the email-sent box is kept in mailSent
-                                    // and the box is then forced on. Every saved record therefore
-                                    // marks the e-mail as sent.
+                                    // The earlier state of the email-sent box is kept in mailSent.
+                                    // The box and its stored value are set from the send result
+                                    // after the loop.
                                     mailSent = cb.Checked;
-                                    cb.Checked = true;
+                                    emailSentData = bubbleFieldData;
+                                    emailSentBox = cb;
                                 }
-                                // For the email-sent field this stores true, because the box was
-                                // forced on just above.
                                 bubbleFieldData.surfaceFieldValueBool = cb.Checked;
                             }
                             break;
@@ -715,6 +716,11 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                     if (!mailSent)
                         mailSent = SendRegistrationEmail(firstName, surName, email, patientNumber, mobile, dateString);
                 }
+            }
+            if (emailSentData != null)
+            {
+                emailSentData.surfaceFieldValueBool = mailSent;
+                emailSentBox.Checked = mailSent;
             }
 
             // The item id is set again on every record before the save.

@@ -2221,13 +2221,13 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                     Button statusButton = (Button)pnlSurfaceForm.FindControl(fieldName);
 
                     // The status is taken from the newest visit log only. A sign-out year after
-                    // 1900 means a real sign-out and gives "In Progress"; otherwise the status is
-                    // "Pending".
+                    // 1900 means a real sign-out and gives "Pending"; otherwise the status is
+                    // "In Progress".
                     if (statusButton != null && fieldName == "PatientProfile_PatientStatus")
                     {
                         foreach (oMedicalPatientVisitLog visitLog in xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientVisitLog), "surfaceItemId", SurfaceAppItemId.ToString(), "signInDate DESC", "pal_", false))
                         {
-                            if (visitLog.signOutDate.Year > 1900)
+                            if (visitLog.signOutDate.Year <= 1900)
                             {
                                 statusButton.Text = "Status: In Progress";
                                 webControlsExtensions.AddCssClass(statusButton, "btn-success");

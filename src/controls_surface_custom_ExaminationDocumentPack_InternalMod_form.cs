@@ -2490,14 +2490,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                     string name = buttons["surfaceFieldName"].ToString();
 
                     Button myButton = (Button)pnlSurfaceForm.FindControl(name);
-                    // Patient status follows the latest visit. A sign-out year after 1900 shows In
+                    // Patient status follows the latest visit. A visit not yet signed out shows In
                     // Progress; otherwise the status is Pending.
                     if (myButton != null && name == "PatientProfile_PatientStatus")
                     {
                         foreach (oMedicalPatientVisitLog visitLog in framework_business.xData.GetTypedByCriteriaSpecific("recId",
                             typeof(oMedicalPatientVisitLog), "surfaceItemId", base.SurfaceAppItemId.ToString(), "signInDate DESC", "pal_"))
                         {
-                            if (visitLog.signOutDate.Year > 1900)
+                            if (visitLog.signOutDate.Year <= 1900)
                             {
                                 myButton.Text = "Status: In Progress";
                                 myButton.AddCssClass("btn-success");

@@ -86,6 +86,8 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
             string patientMobile = "";
             string patientRegistrationDate = "";
             string patientNumber = "";
+            oSurfaceFieldData emailSentData = null;
+            CheckBox emailSentChk = null;
             
             foreach (oSurfaceField surfaceField in theFields)
             {
@@ -640,13 +642,13 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
                                 if (chk != null)
                                 {
-                                    // The e-mail-sent box is recorded before it is forced on; the
-                                    // saved value is therefore always true, and mailSent reflects
-                                    // whether it had already been ticked.
+                                    // mailSent reflects whether the e-mail-sent box had already been
+                                    // ticked; the box and saved value are set after the send.
                                     if (surfaceField.surfaceFieldName == "PatientInformation_PatientDetails_EmailSent")
                                     {
                                         mailSent = chk.Checked;
-                                        chk.Checked = true;
+                                        emailSentData = surfaceResult;
+                                        emailSentChk = chk;
                                     }
                                     surfaceResult.surfaceFieldValueBool = chk.Checked;
                                 }
@@ -1092,6 +1094,11 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
             // was entered and the sent box was not already ticked.
             if (user.userType == 1 && handler.ReturnSetup(false).code == "SHOU-1" && !mailSent && patientEmail != string.Empty)
                 mailSent = SendRegistrationEmail(patientFirstNames, patientSurname, patientEmail, patientNumber, patientMobile, patientRegistrationDate);
+            if (emailSentData != null)
+            {
+                emailSentData.surfaceFieldValueBool = mailSent;
+                emailSentChk.Checked = mailSent;
+            }
 
             // Items of apps that link users are tied to the saving type-1 user.
             if (this.SurfaceApp.linkUser && user.userType == 1)

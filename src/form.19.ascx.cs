@@ -243,7 +243,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                             txtControlNumberField.Text = controlledValue.ToString();
                                         }
                                         else sfd.surfaceFieldValueNum = txtInt;
-                                        if (field.surfaceFieldName == "PatientInformation_PatientDetails_PatientNumber") patientNumber = txtInt.ToString();
+                                        if (field.surfaceFieldName == "PatientInformation_PatientDetails_PatientNumber") patientNumber = sfd.surfaceFieldValueNum.ToString();
                                     }
                                 }
                                 else

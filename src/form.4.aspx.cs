@@ -57,6 +57,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
         String patientNumber = "";
         String patientMobileNumber = "";
         String patientRegistrationDate = "";
+        oSurfaceFieldData emailSentData = null;
+        CheckBox emailSentCheckBox = null;
 
         foreach (oSurfaceField field in surfaceFields)
         {
@@ -385,12 +387,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                             {
                                 if (field.surfaceFieldName == "PatientInformation_PatientDetails_EmailSent")
                                 {
-                                    // mailSent takes the checkbox state as the user left it, and
-                                    // the box is then forced on so the stored value is true. A
-                                    // later save therefore sees the flag set and skips the
-                                    // registration email.
+                                    // mailSent takes the checkbox state as the user left it; the
+                                    // box and stored value are set from the send result below.
                                     mailSent = surfaceFieldControl.Checked;
-                                    surfaceFieldControl.Checked = true;
+                                    emailSentData = surfaceFieldData;
+                                    emailSentCheckBox = surfaceFieldControl;
                                 }
 
                                 surfaceFieldData.surfaceFieldValueBool = surfaceFieldControl.Checked;
@@ -680,6 +681,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
             if (user.userType == (int)pNums.UserType.Owner)
                 if (!mailSent)
                     mailSent = SendRegistrationEmail(patientName, patientSurname, patientEmailAddress, patientNumber, patientMobileNumber, patientRegistrationDate);
+        }
+        if (emailSentData != null)
+        {
+            emailSentData.surfaceFieldValueBool = mailSent;
+            emailSentCheckBox.Checked = mailSent;
         }
 
         // surfaceItemId is set again on every row just before saving, including rows built for

@@ -2630,7 +2630,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                             // read. A sign-out year after 1900 means a sign-out is recorded.
                             foreach (oMedicalPatientVisitLog log in xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientVisitLog), "surfaceItemId", base.SurfaceAppItemId.ToString(), "signInDate DESC"))
                             {
-                                if (log.signOutDate.Year > 1900)
+                                if (log.signOutDate.Year <= 1900)
                                 {
                                     btn.Text = "Status: In Progress";
                                     btn.AddCssClass("btn-success");

@@ -2367,11 +2367,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                         {
                             // Only the most recent visit log counts, since rows are ordered by
                             // signInDate descending and the loop breaks after the first. A
-                            // sign-out year after 1900 shows "In Progress". Otherwise the status
+                            // visit not yet signed out shows "In Progress". Otherwise the status
                             // is "Pending".
                             foreach (oMedicalPatientVisitLog mVisitLog in xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientVisitLog), "surfaceItemId", SurfaceAppItemId.ToString(), "signInDate DESC", "pal_", false))
                             {
-                                if (mVisitLog.signOutDate.Year > 1900)
+                                if (mVisitLog.signOutDate.Year <= 1900)
                                 {
                                     btnFieldValue.Text = "Status: In Progress";
                                     btnFieldValue.AddCssClass("btn-success");

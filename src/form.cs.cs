@@ -2408,13 +2408,13 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
                     Button _btn = (Button)pnlSurfaceForm.FindControl(fieldName);
                     // Only the first visit, the one with the latest signInDate, decides the
-                    // status. A visit with a signOutDate after 1900 shows "In Progress", and any
+                    // status. A visit not yet signed out shows "In Progress", and any
                     // other shows "Pending". With no visits the button is left as it is.
                     if (_btn != null && fieldName == "PatientProfile_PatientStatus")
                     {
                         foreach (oMedicalPatientVisitLog _visit in xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientVisitLog), "surfaceItemId", SurfaceAppItemId.ToString(), "signInDate DESC"))
                         {
-                            if (_visit.signOutDate.Year > 1900)
+                            if (_visit.signOutDate.Year <= 1900)
                             {
                                 _btn.Text = "Status: In Progress";
                                 _btn.AddCssClass("btn-success");

@@ -519,7 +519,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                                 {
                                     foreach (oMedicalPatientVisitLog _visitLog in xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientVisitLog), "surfaceItemId", SurfaceAppItemId.ToString(), "signInDate DESC"))
                                     {
-                                        if (_visitLog.signOutDate.Year > 1900)
+                                        if (_visitLog.signOutDate.Year <= 1900)
                                         {
                                             btnLabel.Text = "Status: In Progress";
                                             btnLabel.AddCssClass("btn-success");
