@@ -722,7 +722,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                             cb.RemoveCssClass("noShow");
 
                                             bool old = false;
-                                            if (oldRow != null)
+                                            if (oldRow != null && oldRow["surfaceFieldValueBool"].ToString() != string.Empty)
                                                 old = Convert.ToBoolean(oldRow["surfaceFieldValueBool"].ToString());
 
                                             cb.Checked = old;
@@ -768,7 +768,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                             cb.Attributes.Remove("class");
 
                                             bool old = false;
-                                            if (oldRow != null)
+                                            if (oldRow != null && oldRow["surfaceFieldValueBool"].ToString() != string.Empty)
                                                 old = Convert.ToBoolean(oldRow["surfaceFieldValueBool"].ToString());
 
                                             cb.Checked = old;

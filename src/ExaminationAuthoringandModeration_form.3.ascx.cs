@@ -648,7 +648,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                             // Convert.ToBoolean on the stored text accepts only
                                             // "True"/"False", ignoring case. Any other text throws
                                             // and leads to the error redirect.
-                                            if (dtSt1.Rows.Count > 0) inputValue = Convert.ToBoolean(dtSt1.Rows[0]["surfaceFieldValueBool"].ToString());
+                                            if (dtSt1.Rows.Count > 0 && dtSt1.Rows[0]["surfaceFieldValueBool"].ToString() != string.Empty) inputValue = Convert.ToBoolean(dtSt1.Rows[0]["surfaceFieldValueBool"].ToString());
                                             checkBox.Checked = inputValue;
                                             lblCheckBox.Checked = inputValue;
 
@@ -686,7 +686,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                             checkBox.Attributes.Remove("class");
 
                                             bool inputValue = false;
-                                            if (dtSt1.Rows.Count > 0) inputValue = Convert.ToBoolean(dtSt1.Rows[0]["surfaceFieldValueBool"].ToString());
+                                            if (dtSt1.Rows.Count > 0 && dtSt1.Rows[0]["surfaceFieldValueBool"].ToString() != string.Empty) inputValue = Convert.ToBoolean(dtSt1.Rows[0]["surfaceFieldValueBool"].ToString());
                                             checkBox.Checked = inputValue;
                                             lblCheckBox.Checked = inputValue;
 

@@ -330,7 +330,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                         dtp.RemoveCssClass("noShow");
 
                                         string val = string.Empty;
-                                        if (fieldData.Rows.Count > 0)
+                                        if (fieldData.Rows.Count > 0 && !fieldData.Rows[0].IsNull("surfaceFieldValueDate"))
                                             val = Convert.ToDateTime(fieldData.Rows[0]["surfaceFieldValueDate"].ToString()).ToString("dd/MM/yyyy");
 
                                         dtp.Text = val;
@@ -377,7 +377,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                             cb.RemoveCssClass("noShow");
 
                                             bool val = false;
-                                            if (fieldData.Rows.Count > 0)
+                                            if (fieldData.Rows.Count > 0 && !fieldData.Rows[0].IsNull("surfaceFieldValueBool"))
                                                 val = Convert.ToBoolean(fieldData.Rows[0]["surfaceFieldValueBool"].ToString());
 
                                             cb.Checked = val;
@@ -429,7 +429,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                             cb.Attributes.Remove("class");
 
                                             bool val = false;
-                                            if (fieldData.Rows.Count > 0)
+                                            if (fieldData.Rows.Count > 0 && !fieldData.Rows[0].IsNull("surfaceFieldValueBool"))
                                                 val = Convert.ToBoolean(fieldData.Rows[0]["surfaceFieldValueBool"].ToString());
 
                                             cb.Checked = val;

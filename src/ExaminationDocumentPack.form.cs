@@ -1502,7 +1502,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                 if (_textbox.Text != "")
                                     if (_textbox.Text != DateTime.Now.ToString(_df))
                                         if (_textbox.Text != _surfaceItem.dateCreated.ToString(_df))
-                                            if (DateTime.Parse(_dataRow["surfaceFieldValueDate"].ToString()) != DateTime.Parse("1900/01/01"))
+                                            if (_dataRow["surfaceFieldValueDate"].ToString() != "" && DateTime.Parse(_dataRow["surfaceFieldValueDate"].ToString()) != DateTime.Parse("1900/01/01"))
                                                 if (expandAccordian.Contains("|" + _parentId + "|") == false)
                                                     expandAccordian = expandAccordian + "|" + _parentId + "|";
                             }
@@ -1550,8 +1550,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                                               _frms.Field<int>("surfaceFieldID") == _fieldRecId
                                                           select _frms).ToList())
                             {
-                                // A stored value that is not "True" or "False" throws here.
-                                _checkbox.Checked = bool.Parse(_dataRow["surfaceFieldValueBool"].ToString());
+                                // An empty stored value leaves the box unchecked; any other value
+                                // that is not "True" or "False" throws here.
+                                if (_dataRow["surfaceFieldValueBool"].ToString() != "")
+                                    _checkbox.Checked = bool.Parse(_dataRow["surfaceFieldValueBool"].ToString());
                                 break;
                             }
                         }

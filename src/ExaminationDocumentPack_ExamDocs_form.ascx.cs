@@ -60,7 +60,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                     bodyParts = storedData.surfaceFieldValueChar;
                 }
                 //call js to reset parts
-                ScriptManager.RegisterStartupScript(this.Page, Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + bodyParts + "','1');", true);
+                ScriptManager.RegisterStartupScript(this.Page, Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + HttpUtility.JavaScriptStringEncode(bodyParts) + "','1');", true);
                 break;
 
             case "Surface Notes":

@@ -67,7 +67,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
             case "BodyMap":
                 attr = fieldData.surfaceFieldValueChar;
-                ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + attr + "','1');", true);
+                ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + HttpUtility.JavaScriptStringEncode(attr) + "','1');", true);
                 break;
             case "Surface Notes":
                 // Surface Notes controls get their Confidential flag set before ReloadControl, so

@@ -561,7 +561,7 @@ private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, Boo
                                     chk.RemoveCssClass("noShow");
 
                                     Boolean boolValue = false;
-                                    if (FilteredFieldData.Rows.Count > 0)
+                                    if (FilteredFieldData.Rows.Count > 0 && FilteredFieldData.Rows[0]["surfaceFieldValueBool"].ToString() != string.Empty)
                                         boolValue = Convert.ToBoolean(FilteredFieldData.Rows[0]["surfaceFieldValueBool"].ToString());
                                     chk.Checked = boolValue;
                                     chkLabel.Checked = boolValue;
@@ -601,7 +601,7 @@ private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, Boo
                                     chk.Attributes.Remove("class");
 
                                     Boolean boolValue = false;
-                                    if (FilteredFieldData.Rows.Count > 0)
+                                    if (FilteredFieldData.Rows.Count > 0 && FilteredFieldData.Rows[0]["surfaceFieldValueBool"].ToString() != string.Empty)
                                         boolValue = Convert.ToBoolean(FilteredFieldData.Rows[0]["surfaceFieldValueBool"].ToString());
                                     chk.Checked = boolValue;
                                     chkLabel.Checked = boolValue;

@@ -185,11 +185,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
     fieldData.surfaceItemId = _surfaceItem.recId;
     fieldData.surfaceId = _surfaceItem.surfaceId;
 
-    // The new data object sets no value text, so the body map gets whatever surfaceFieldValueChar
-    // defaults to.
+    // The new data object sets no value text, so the body map reads the stored value of this
+    // field for the item when one exists.
     if (module == "BodyMap")
     {
       string points = fieldData.surfaceFieldValueChar;
+      foreach (oSurfaceFieldData storedData in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceFieldID,surfaceItemId", fieldData.surfaceId + "," + fieldData.surfaceFieldID + "," + fieldData.surfaceItemId, "", "pal_", false))
+        points = storedData.surfaceFieldValueChar;
       ScriptManager.RegisterStartupScript(Page, Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + HttpUtility.JavaScriptStringEncode(points) + "','1');", true);
       return;
     }

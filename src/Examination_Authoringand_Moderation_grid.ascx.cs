@@ -254,7 +254,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                         chk.RemoveCssClass("noShow");
                                         bool tchk = false;
                                         // With no stored record the box starts unchecked.
-                                        if (dt_tmpFieldData.Rows.Count > 0) tchk = Convert.ToBoolean(dt_tmpFieldData.Rows[0]["surfaceFieldValueBool"].ToString());
+                                        if (dt_tmpFieldData.Rows.Count > 0 && dt_tmpFieldData.Rows[0]["surfaceFieldValueBool"].ToString() != string.Empty) tchk = Convert.ToBoolean(dt_tmpFieldData.Rows[0]["surfaceFieldValueBool"].ToString());
                                         chk.Checked = tchk;
                                         chkLabel.Checked = tchk;
 
@@ -284,7 +284,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                         chkLabel.Attributes.Add("class", "noShow");
                                         chk.Attributes.Remove("class");
                                         bool tchk = false;
-                                        if (dt_tmpFieldData.Rows.Count > 0) tchk = Convert.ToBoolean(dt_tmpFieldData.Rows[0]["surfaceFieldValueBool"].ToString());
+                                        if (dt_tmpFieldData.Rows.Count > 0 && dt_tmpFieldData.Rows[0]["surfaceFieldValueBool"].ToString() != string.Empty) tchk = Convert.ToBoolean(dt_tmpFieldData.Rows[0]["surfaceFieldValueBool"].ToString());
                                         chk.Checked = tchk;
                                         chkLabel.Checked = tchk;
 

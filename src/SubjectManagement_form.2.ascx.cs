@@ -658,10 +658,10 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                             lblchkrepeater.AddCssClass("noShow");
                                             chkSelectType.RemoveCssClass("noShow");
                                             bool val = false;
-                                            // A stored row must hold text that Convert.ToBoolean
-                                            // accepts. Any other text throws, and the exception is
-                                            // handled by the catch below.
-                                            if (source.Rows.Count > 0) val = Convert.ToBoolean(source.Rows[0]["surfaceFieldValueBool"].ToString());
+                                            // A non-empty stored value must be text that
+                                            // Convert.ToBoolean accepts. Any other text throws, and
+                                            // the exception is handled by the catch below.
+                                            if (source.Rows.Count > 0 && source.Rows[0]["surfaceFieldValueBool"].ToString() != string.Empty) val = Convert.ToBoolean(source.Rows[0]["surfaceFieldValueBool"].ToString());
                                             chkSelectType.Checked = val;
                                             lblchkrepeater.Checked = val;
                                             // Only the sort label is set for checkboxes, to "Yes"
@@ -696,7 +696,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                             lblchkrepeater.Attributes.Add("class", "noShow");
                                             chkSelectType.Attributes.Remove("class");
                                             bool val = false;
-                                            if (source.Rows.Count > 0) val = Convert.ToBoolean(source.Rows[0]["surfaceFieldValueBool"].ToString());
+                                            if (source.Rows.Count > 0 && source.Rows[0]["surfaceFieldValueBool"].ToString() != string.Empty) val = Convert.ToBoolean(source.Rows[0]["surfaceFieldValueBool"].ToString());
                                             chkSelectType.Checked = val;
                                             lblchkrepeater.Checked = val;
                                             if (val) lblToSort.Text = "Yes";

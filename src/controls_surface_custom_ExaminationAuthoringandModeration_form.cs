@@ -1419,7 +1419,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                 if (textBox.Text != "")
                                     if (textBox.Text != DateTime.Now.ToString(format))
                                         if (textBox.Text != _surfaceItem.dateCreated.ToString(format))
-                                            if (DateTime.Parse(match["surfaceFieldValueDate"].ToString()) != DateTime.Parse("1900/01/01"))
+                                            if (match["surfaceFieldValueDate"].ToString() != "" && DateTime.Parse(match["surfaceFieldValueDate"].ToString()) != DateTime.Parse("1900/01/01"))
                                                 if (!expandGroups.Contains("|" + parentId.ToString() + "|"))
                                                     expandGroups = expandGroups + "|" + parentId.ToString() + "|";
                             }
@@ -1461,7 +1461,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                         {
                             foreach (DataRow match in surfaceItemDataList.Where(matchMatch.MatchesCheckboxRecord).ToList())
                             {
-                                checkbox.Checked = bool.Parse(match["surfaceFieldValueBool"].ToString());
+                                if (match["surfaceFieldValueBool"].ToString() != "")
+                                    checkbox.Checked = bool.Parse(match["surfaceFieldValueBool"].ToString());
                                 break;
                             }
                         }

@@ -602,9 +602,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                                             bool isChecked = false;
                                             // Convert.ToBoolean on the stored text expects "True"
-                                            // or "False". Any other text, including an empty
-                                            // string, throws.
-                                            if (dTable.Rows.Count > 0) isChecked = Convert.ToBoolean(dTable.Rows[0]["surfaceFieldValueBool"].ToString());
+                                            // or "False". An empty value leaves the box unchecked;
+                                            // any other text throws.
+                                            if (dTable.Rows.Count > 0 && dTable.Rows[0]["surfaceFieldValueBool"].ToString() != string.Empty) isChecked = Convert.ToBoolean(dTable.Rows[0]["surfaceFieldValueBool"].ToString());
                                             cb.Checked = isChecked;
                                             lblcb.Checked = isChecked;
                                             if (isChecked) lblToSort.Text = "Yes";
@@ -633,7 +633,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                             lblcb.Attributes.Add("class", "noShow");
                                             cb.Attributes.Remove("class");
                                             bool isChecked = false;
-                                            if (dTable.Rows.Count > 0) isChecked = Convert.ToBoolean(dTable.Rows[0]["surfaceFieldValueBool"].ToString());
+                                            if (dTable.Rows.Count > 0 && dTable.Rows[0]["surfaceFieldValueBool"].ToString() != string.Empty) isChecked = Convert.ToBoolean(dTable.Rows[0]["surfaceFieldValueBool"].ToString());
                                             cb.Checked = isChecked;
                                             lblcb.Checked = isChecked;
                                             if (isChecked) lblToSort.Text = "Yes";

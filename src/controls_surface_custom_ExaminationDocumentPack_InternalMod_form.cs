@@ -1613,7 +1613,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 if (myDrop.Text != "")
                                     if (myDrop.Text != DateTime.Now.ToString(defaultDateFormat))
                                         if (myDrop.Text != _surfaceItem.dateCreated.ToString(defaultDateFormat))
-                                            if (DateTime.Parse(childRecord["surfaceFieldValueDate"].ToString()) != DateTime.Parse("1900/01/01"))
+                                            if (childRecord["surfaceFieldValueDate"].ToString() != "" && DateTime.Parse(childRecord["surfaceFieldValueDate"].ToString()) != DateTime.Parse("1900/01/01"))
                                                     if (!listGroupReadOnlyIds.Contains("|" + parent + "|"))
                                                         listGroupReadOnlyIds = listGroupReadOnlyIds + "|" + parent + "|";
                             }
@@ -1660,8 +1660,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                         {
                             foreach (DataRow childRecord in rows2.Where(expr => expr.Field<int>("surfaceFieldID").Equals(fields) && expr.Field<string>("surfaceFieldName").Equals(name)).ToList())
                             {
-                                // bool.Parse throws on an empty stored bool.
-                                myBox.Checked = bool.Parse(childRecord["surfaceFieldValueBool"].ToString());
+                                // An empty stored bool leaves the box unchecked.
+                                if (childRecord["surfaceFieldValueBool"].ToString() != "")
+                                    myBox.Checked = bool.Parse(childRecord["surfaceFieldValueBool"].ToString());
                                 break;
                             }
                         }

@@ -200,9 +200,11 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
         switch (moduleName)
         {
             case "BodyMap":
-                // fieldData is freshly created, so this passes whatever the default
-                // surfaceFieldValueChar is, not a stored value.
+                // fieldData is freshly created, so the stored value of this field for the item is
+                // read when one exists.
                 string findedParts = fieldData.surfaceFieldValueChar;
+                foreach (oSurfaceFieldData storedData in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceFieldID,surfaceItemId", fieldData.surfaceId + "," + fieldData.surfaceFieldID + "," + fieldData.surfaceItemId, "", "pal_", false))
+                    findedParts = storedData.surfaceFieldValueChar;
                 ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + HttpUtility.JavaScriptStringEncode(findedParts) + "','1');", true);
                 break;
             case "Surface Notes":

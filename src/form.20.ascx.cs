@@ -727,7 +727,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                             cb.RemoveCssClass("noShow");
 
                                             Boolean bvalue = false;
-                                            if (MyTable.Rows.Count > 0)
+                                            if (MyTable.Rows.Count > 0 && MyTable.Rows[0]["surfaceFieldValueBool"].ToString() != string.Empty)
                                                 bvalue = Convert.ToBoolean(MyTable.Rows[0]["surfaceFieldValueBool"].ToString());
                                             cb.Checked = bvalue; //bind values
                                             lbl.Checked = bvalue;// current value
@@ -767,7 +767,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                             lbl.Attributes.Add("class", "noShow");
                                             cb.Attributes.Remove("class");
                                             Boolean bvalue = false;
-                                            if (MyTable.Rows.Count > 0)
+                                            if (MyTable.Rows.Count > 0 && MyTable.Rows[0]["surfaceFieldValueBool"].ToString() != string.Empty)
                                                 bvalue = Convert.ToBoolean(MyTable.Rows[0]["surfaceFieldValueBool"].ToString());
                                             cb.Checked = bvalue; //bind values
                                             lbl.Checked = bvalue;// current value

@@ -1644,7 +1644,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                     {
                                         if (tbox.Text != _surfaceItem.dateCreated.ToString(dateFormat))
                                         {
-                                            if (DateTime.Parse(row["surfaceFieldValueDate"].ToString()) != DateTime.Parse("1900/01/01") && !expandedGroupIds.Contains("|" + sri_parentId + "|"))
+                                            if (row["surfaceFieldValueDate"].ToString() != "" && DateTime.Parse(row["surfaceFieldValueDate"].ToString()) != DateTime.Parse("1900/01/01") && !expandedGroupIds.Contains("|" + sri_parentId + "|"))
                                             {
                                                 expandedGroupIds += "|" + sri_parentId + "|";
                                             }
@@ -1703,9 +1703,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                                                                                                     ? base.SurfaceAppItemId
                                                                                                                     : (_surfaceItem.recId)))).ToList<DataRow>())
                             {
-                                // bool.Parse throws when surfaceFieldValueBool is empty for a
-                                // stored row.
-                                cb.Checked = bool.Parse(row["surfaceFieldValueBool"].ToString());
+                                // An empty surfaceFieldValueBool in a stored row leaves the box
+                                // unchecked.
+                                if (row["surfaceFieldValueBool"].ToString() != "")
+                                    cb.Checked = bool.Parse(row["surfaceFieldValueBool"].ToString());
                                 break;
                             }
                         }

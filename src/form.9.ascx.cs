@@ -413,11 +413,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                                         foreach (DataRow drInnerVal in dataVals.ToList())
                                                         {
                                                             string value = drInnerVal["surfaceFieldValueChar"].ToString();
-                                                            // int.Parse and decimal.Parse here throw on an empty
-                                                            // column, which aborts the form through the catch
-                                                            // block.
-                                                            int numValue = int.Parse(drInnerVal["surfaceFieldValueNum"].ToString());
-                                                            decimal decimalValue = decimal.Parse(drInnerVal["surfaceFieldValueDecimal"].ToString());
+                                                            // An empty or non-numeric number or decimal column
+                                                            // is read as 0.
+                                                            int numValue = 0;
+                                                            int.TryParse(drInnerVal["surfaceFieldValueNum"].ToString(), out numValue);
+                                                            decimal decimalValue = 0;
+                                                            decimal.TryParse(drInnerVal["surfaceFieldValueDecimal"].ToString(), out decimalValue);
 
                                                             if (lookupFieldTypeId == 4)
                                                             {
@@ -1496,7 +1497,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 if (tbPatientProfile_PatientProfile_StartDate.Text != "")
                                     if (tbPatientProfile_PatientProfile_StartDate.Text != DateTime.Now.ToString(dateFormat))
                                         if(tbPatientProfile_PatientProfile_StartDate.Text != _surfaceItem.dateCreated.ToString(dateFormat))
-                                            if (DateTime.Parse(drData["surfaceFieldValueDate"].ToString()) != DateTime.Parse("1900/01/01"))
+                                            if (drData["surfaceFieldValueDate"].ToString() != "" && DateTime.Parse(drData["surfaceFieldValueDate"].ToString()) != DateTime.Parse("1900/01/01"))
                                                 if (!vrelationalFields.Contains("|" + groupRecId + "|"))
                                                     vrelationalFields = vrelationalFields + "|" + groupRecId + "|";
                             }
@@ -1539,8 +1540,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                         {
                             foreach (DataRow drData in dtData.Where((Func<DataRow, bool>)(data => data["surfaceFieldId"].ToString() == fieldRecId.ToString())).ToList())
                             {
-                                // bool.Parse throws on an empty stored value.
-                                cbPatientProfile_IsActive.Checked = bool.Parse(drData["surfaceFieldValueBool"].ToString());
+                                // An empty stored value leaves the box unchecked.
+                                if (drData["surfaceFieldValueBool"].ToString() != "")
+                                    cbPatientProfile_IsActive.Checked = bool.Parse(drData["surfaceFieldValueBool"].ToString());
                                 break;
                             }
                         }

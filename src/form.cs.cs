@@ -425,12 +425,12 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                                         foreach (DataRow _row2 in fieldData.Where(field1 => field1.Field<int>("surfaceFieldID").Equals(_linkedRecId)).ToList())
                                                         {
                                                             string _char = _row2["surfaceFieldValueChar"].ToString();
-                                                            // int.Parse and decimal.Parse throw when these
-                                                            // columns are empty. The source value is parsed
-                                                            // before its type is checked, so all three columns
-                                                            // must parse.
-                                                            int _number = int.Parse(_row2["surfaceFieldValueNum"].ToString());
-                                                            decimal _decimal = decimal.Parse(_row2["surfaceFieldValueDecimal"].ToString());
+                                                            // An empty or non-numeric number or decimal column
+                                                            // is read as 0.
+                                                            int _number = 0;
+                                                            int.TryParse(_row2["surfaceFieldValueNum"].ToString(), out _number);
+                                                            decimal _decimal = 0;
+                                                            decimal.TryParse(_row2["surfaceFieldValueDecimal"].ToString(), out _decimal);
                                                             if (_calculationFieldType == 4)
                                                             {
                                                                 _result = decimal.TryParse(_number.ToString(), out _returnValue);
@@ -1561,7 +1561,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                     {
                                         if (_txtDte.Text != _surfaceItem.dateCreated.ToString(dateFormat))
                                         {
-                                            if (DateTime.Parse(_row1["surfaceFieldValueDate"].ToString()) != DateTime.Parse("1900/01/01"))
+                                            if (_row1["surfaceFieldValueDate"].ToString() != "" && DateTime.Parse(_row1["surfaceFieldValueDate"].ToString()) != DateTime.Parse("1900/01/01"))
                                             {
                                                 if (!ControlGroups.Contains("|" + parentRecId + "|"))
                                                 { ControlGroups = ControlGroups + "|" + parentRecId + "|"; };
@@ -1613,8 +1613,9 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                         {
                             foreach (DataRow _row1 in fieldData.Where(field => field.Field<int>("surfaceFieldID").Equals(_recId)).ToList())
                             {
-                                // bool.Parse throws if the stored bool column is empty.
-                                _chkBx.Checked = bool.Parse(_row1["surfaceFieldValueBool"].ToString());
+                                // An empty stored bool column leaves the box unchecked.
+                                if (_row1["surfaceFieldValueBool"].ToString() != "")
+                                    _chkBx.Checked = bool.Parse(_row1["surfaceFieldValueBool"].ToString());
                                 break;
                             }
                         }

@@ -638,7 +638,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : fram
                                             checkboxText.AddCssClass("noShow");
                                             checkbox.RemoveCssClass("noShow");
                                             bool value = false;
-                                            if (innerDT.Rows.Count > 0)
+                                            if (innerDT.Rows.Count > 0 && innerDT.Rows[0]["surfaceFieldValueBool"].ToString() != string.Empty)
                                                 value = Convert.ToBoolean(innerDT.Rows[0]["surfaceFieldValueBool"].ToString());
 
                                             checkbox.Checked = value;
@@ -678,7 +678,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : fram
                                             checkboxText.Attributes.Add("class", "noShow");
                                             checkbox.Attributes.Remove("class");
                                             bool value = false;
-                                            if (innerDT.Rows.Count > 0)
+                                            if (innerDT.Rows.Count > 0 && innerDT.Rows[0]["surfaceFieldValueBool"].ToString() != string.Empty)
                                                 value = Convert.ToBoolean(innerDT.Rows[0]["surfaceFieldValueBool"].ToString());
 
                                             checkbox.Checked = value;

@@ -536,7 +536,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                                         bool sVal = false;
                                         // Convert.ToBoolean needs the text "True" or "False".
                                         // Other text throws and is handled by the catch below.
-                                        if (surfaceFieldsDataRow.Rows.Count > 0) sVal = Convert.ToBoolean(surfaceFieldsDataRow.Rows[0]["surfaceFieldValueBool"].ToString());
+                                        if (surfaceFieldsDataRow.Rows.Count > 0 && surfaceFieldsDataRow.Rows[0]["surfaceFieldValueBool"].ToString() != string.Empty) sVal = Convert.ToBoolean(surfaceFieldsDataRow.Rows[0]["surfaceFieldValueBool"].ToString());
 
                                         chkCheckbox.Checked = sVal;
                                         lblCheckbox.Checked = sVal;
@@ -569,7 +569,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                                         chkCheckbox.Attributes.Remove("class");
 
                                         bool sVal = false;
-                                        if (surfaceFieldsDataRow.Rows.Count > 0) sVal = Convert.ToBoolean(surfaceFieldsDataRow.Rows[0]["surfaceFieldValueBool"].ToString());
+                                        if (surfaceFieldsDataRow.Rows.Count > 0 && surfaceFieldsDataRow.Rows[0]["surfaceFieldValueBool"].ToString() != string.Empty) sVal = Convert.ToBoolean(surfaceFieldsDataRow.Rows[0]["surfaceFieldValueBool"].ToString());
 
                                         chkCheckbox.Checked = sVal;
                                         lblCheckbox.Checked = sVal;

@@ -180,8 +180,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
             viewControlId = module.objectName + fieldName + "View";
         }
 
-        // This overload has no stored data, so only the keys are filled. The value fields keep
-        // their defaults, so the body map gets whatever surfaceFieldValueChar defaults to.
+        // This overload has no stored data, so only the keys are filled. The body map reads its
+        // stored value for the item below.
         oSurfaceFieldData fieldData = new oSurfaceFieldData();
         fieldData.surfaceFieldID = fieldRecId;
         fieldData.surfaceItemId = _surfaceItem.recId;
@@ -191,6 +191,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
         {
             case "BodyMap":
                 string bodyParts = fieldData.surfaceFieldValueChar;
+                foreach (oSurfaceFieldData storedData in framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceFieldID,surfaceItemId", fieldData.surfaceId + "," + fieldData.surfaceFieldID + "," + fieldData.surfaceItemId, "", "pal_", false))
+                    bodyParts = storedData.surfaceFieldValueChar;
                 ScriptManager.RegisterStartupScript(Page, Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + HttpUtility.JavaScriptStringEncode(bodyParts) + "','1');", true);
                 return;
 

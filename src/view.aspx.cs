@@ -315,7 +315,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : fram
                                         txtDate.RemoveCssClass("noShow");
 
                                         string _Date = string.Empty;
-                                        if (currentSurfaceFieldDataTable.Rows.Count > 0)
+                                        if (currentSurfaceFieldDataTable.Rows.Count > 0 && !currentSurfaceFieldDataTable.Rows[0].IsNull("surfaceFieldValueDate"))
                                             _Date = Convert.ToDateTime(currentSurfaceFieldDataTable.Rows[0]["surfaceFieldValueDate"].ToString()).ToString("dd/MM/yyyy");
                                         txtDate.Text = _Date;
                                         lblField.Text = _Date;
@@ -358,7 +358,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : fram
                                              chckBoxFieldToSort.AddCssClass("noShow");
                                              chckBoxField.RemoveCssClass("noShow");
                                              bool bValue = false;
-                                             if (currentSurfaceFieldDataTable.Rows.Count > 0)
+                                             if (currentSurfaceFieldDataTable.Rows.Count > 0 && !currentSurfaceFieldDataTable.Rows[0].IsNull("surfaceFieldValueBool"))
                                                  bValue = Convert.ToBoolean(currentSurfaceFieldDataTable.Rows[0]["surfaceFieldValueBool"].ToString());
                                              chckBoxField.Checked = bValue;
                                              chckBoxFieldToSort.Checked = bValue;
@@ -403,7 +403,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : fram
                                              // the input, not just "noShow".
                                              chckBoxField.Attributes.Remove("class");
                                              bool bValue = false;
-                                             if (currentSurfaceFieldDataTable.Rows.Count > 0)
+                                             if (currentSurfaceFieldDataTable.Rows.Count > 0 && !currentSurfaceFieldDataTable.Rows[0].IsNull("surfaceFieldValueBool"))
                                                  bValue = Convert.ToBoolean(currentSurfaceFieldDataTable.Rows[0]["surfaceFieldValueBool"].ToString());
                                              chckBoxField.Checked = bValue;
                                              chckBoxFieldToSort.Checked = bValue;
