@@ -338,15 +338,23 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                                                         Int32 cfRecId = Int32.Parse(cFd["recId"].ToString());
                                                                         int cfType = Int32.Parse(cFd["surfaceFieldTypeId"].ToString());
                                                                         String surfaceFieldValueChar = "";
+                                                                        int surfaceFieldValueNum = 0;
+                                                                        decimal surfaceFieldValueDecimal = 0;
+                                                                        foreach (oSurfaceFieldData cfData in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId,surfaceFieldID", cFd["surfaceId"].ToString() + "," + fd.surfaceItemId + "," + cfRecId))
+                                                                        {
+                                                                            surfaceFieldValueChar = cfData.surfaceFieldValueChar;
+                                                                            surfaceFieldValueNum = cfData.surfaceFieldValueNum;
+                                                                            surfaceFieldValueDecimal = cfData.surfaceFieldValueDecimal;
+                                                                            break;
+                                                                        }
                                                                         if (cfType == Convert.ToInt32((int)pNums.FieldType.Numeric))
                                                                         {
-                                                                            int surfaceFieldValueNum = 0;
                                                                             isValueDecimalFormatted = Decimal.TryParse(surfaceFieldValueNum.ToString(), out valueDecimal);
                                                                         }
                                                                         else if (cfType == Convert.ToInt32((int)pNums.FieldType.Decimal))
                                                                         {
                                                                             isValueDecimalFormatted = true;
-                                                                            valueDecimal = 0;
+                                                                            valueDecimal = surfaceFieldValueDecimal;
                                                                         }
                                                                         else
                                                                             isValueDecimalFormatted = Decimal.TryParse(surfaceFieldValueChar, out valueDecimal);
@@ -551,15 +559,23 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                             Int32 cfRecId = Int32.Parse(cFd["recId"].ToString());
                                             int cfType = Int32.Parse(cFd["surfaceFieldTypeId"].ToString());
                                             String surfaceFieldValueChar = "";
+                                            int surfaceFieldValueNum = 0;
+                                            decimal surfaceFieldValueDecimal = 0;
+                                            foreach (oSurfaceFieldData cfData in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId,surfaceFieldID", cFd["surfaceId"].ToString() + "," + _surfaceItem.recId + "," + cfRecId))
+                                            {
+                                                surfaceFieldValueChar = cfData.surfaceFieldValueChar;
+                                                surfaceFieldValueNum = cfData.surfaceFieldValueNum;
+                                                surfaceFieldValueDecimal = cfData.surfaceFieldValueDecimal;
+                                                break;
+                                            }
                                             if (cfType == Convert.ToInt32((int)pNums.FieldType.Numeric))
                                             {
-                                                int surfaceFieldValueNum = 0;
                                                 isValueDecimalFormatted = Decimal.TryParse(surfaceFieldValueNum.ToString(), out valueDecimal);
                                             }
                                             else if (cfType == Convert.ToInt32((int)pNums.FieldType.Decimal))
                                             {
                                                 isValueDecimalFormatted = true;
-                                                valueDecimal = 0;
+                                                valueDecimal = surfaceFieldValueDecimal;
                                             }
                                             else
                                                 isValueDecimalFormatted = Decimal.TryParse(surfaceFieldValueChar, out valueDecimal);

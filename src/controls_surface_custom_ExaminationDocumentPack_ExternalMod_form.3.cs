@@ -395,8 +395,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                         TextBox T8 = (TextBox)pnlSurfaceForm.FindControl(field.surfaceFieldName);
                         if (T8 != null)
 						{
-                            // A Currency divide only writes the formatted result, or an empty
-                            // string, into the text box and then leaves the switch.
+                            // A Currency divide writes the formatted result into the text box and
+                            // stores it, or empties the box, and then leaves the switch.
                             if (field.actionType == (int)pNums.SurfaceFieldActionType.MathsFunction && field.action == divideAction.recId)
                             {
                                 decimal? firstDecimal = null;
@@ -464,7 +464,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 if (firstDecimal.HasValue && secondDecimal.HasValue)
                                 {
                                     if (secondDecimal != 0)
+                                    {
                                         T8.Text = utils.returnFormattedDecimal((firstDecimal / secondDecimal).ToString(), false);
+                                        decimal quotientDecimal = 0;
+                                        if (decimal.TryParse(T8.Text, out quotientDecimal))
+                                            fieldData.surfaceFieldValueDecimal = quotientDecimal;
+                                        else
+                                            fieldData.surfaceFieldValueChar = T8.Text;
+                                    }
                                     else
                                         T8.Text = "";
                                 }

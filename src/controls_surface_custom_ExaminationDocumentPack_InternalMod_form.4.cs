@@ -229,8 +229,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
 					//not controlled so we are working with the current item values
 					recId					= _surfaceItem.recId;
-					// This is the current item's id. "0" means the item is not yet saved, and the
-					// related-value lookup below runs only in that case.
+					// This is the current item's id. "0" means the item is not yet saved. The
+					// related-value lookup below runs for a saved item, or for a new item that
+					// has a parent item.
 					string controlSurfaceItemId		= recId.ToString();
 
 
@@ -280,7 +281,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 							sLabelText = sSurfaceFieldDisplay;
 						}else
 						//--- copy the values from a field ---
-						if (controlSurfaceItemId == "0") {
+						if (controlSurfaceItemId != "0" || this.ParentSurfaceItemId > 0) {
 							bool fRelationalFieldsHasValue = false;
 
 							//it has to be a controlled field - the field belongs to a different surface from which the form belongs to. 

@@ -472,8 +472,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                         TextBox ltTextBox = (TextBox)pnlSurfaceForm.FindControl(field.surfaceFieldName);
                         if (ltTextBox == null) break;
 
-                        // In a lookup text box the divide result is only formatted into the box.
-                        // The stored values for this field are not set in this branch.
+                        // In a lookup text box the divide result is formatted into the box and
+                        // stored as the field's decimal value.
                         if (field.actionType == (int)pNums.SurfaceActionType.Overkill && field.action == divideAction.recId)
                         {
                             decimal? a = null;
@@ -560,6 +560,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                             if (a != null && b != null && b != 0)
                             {
                                 ltTextBox.Text = utils.returnFormattedDecimal((a / b).ToString(), false);
+                                surfaceFieldData.surfaceFieldValueDecimal = (decimal)a / (decimal)b;
                             }
                             else
                             {

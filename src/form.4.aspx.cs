@@ -480,12 +480,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                         }
                                     }
 
-                                    // Here the ratio is only written back to the text box and is
-                                    // not put on the stored data. A missing or zero side clears
-                                    // the box.
+                                    // Here the ratio is written back to the text box and put on
+                                    // the stored data. A missing or zero side clears the box.
                                     if (divider != null && dividend != null && dividend != 0.0m)
                                     {
                                         surfaceFieldControl.Text = utils.returnFormattedDecimal(((decimal)divider / (decimal)dividend).ToString());
+                                        surfaceFieldData.surfaceFieldValueDecimal = (decimal)divider / (decimal)dividend;
                                     }
                                     else
                                     {
