@@ -701,9 +701,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 break;
 
                             case pNums.FieldType.CheckBox:
-                                // The control named after the field must exist, or GetType throws
-                                // into the catch. Its runtime type, ASP.NET CheckBox or
-                                // HtmlInputCheckBox, decides which branch handles it.
+                                // A field with no control named after it is skipped. The control's
+                                // runtime type, ASP.NET CheckBox or HtmlInputCheckBox, decides
+                                // which branch handles it.
+                                if (repeaterItem.FindControl(field.surfaceFieldName) == null)
+                                    break;
                                 if (repeaterItem.FindControl(field.surfaceFieldName).GetType().Name == "CheckBox")
                                 {
                                     CheckBox cb = (CheckBox)repeaterItem.FindControl(field.surfaceFieldName);

@@ -624,10 +624,11 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                 break;
                             case pNums.FieldType.CheckBox:
 
-                                // FindControl's result is dereferenced before any null check, so a
-                                // missing control throws here. The type name decides between the
+                                // A missing control is skipped. The type name decides between the
                                 // server and HTML checkbox variants. Any other control type does
                                 // nothing.
+                                if (repeaterItem.FindControl(field.surfaceFieldName) == null)
+                                    break;
                                 if (repeaterItem.FindControl(field.surfaceFieldName).GetType().Name == "CheckBox")
                                 {
                                     CheckBox checkBox = (CheckBox)repeaterItem.FindControl(field.surfaceFieldName);

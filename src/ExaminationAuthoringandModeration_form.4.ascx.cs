@@ -475,7 +475,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                             case pNums.FieldType.checkbox: //aspx checkbox
                                 // The same field type is rendered either as a server CheckBox or
                                 // as an HtmlInputCheckBox, so the control's runtime type picks the
-                                // branch. FindControl returning null would throw here.
+                                // branch. A field with no control is skipped.
+                                if (ri.FindControl(fieldName) == null)
+                                    break;
                                 if (ri.FindControl(fieldName).GetType().Name == "CheckBox")
                                 {
                                     CheckBox chkCheck = (CheckBox)ri.FindControl(fieldName);

@@ -42,8 +42,11 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                 {
                     // The criteria values are paired by position with
                     // "surfaceItemId,surfaceFieldId", so the parent item id must come first. If no
-                    // saved value exists, the [0] index throws.
-                    oSurfaceFieldData fieldData = (oSurfaceFieldData)xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceItemId,surfaceFieldId", ParentSurfaceItemId.ToString() + "," + sFieldCopy.recId.ToString())[0];
+                    // saved value exists, the field is skipped.
+                    ArrayList fieldDataList = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceItemId,surfaceFieldId", ParentSurfaceItemId.ToString() + "," + sFieldCopy.recId.ToString());
+                    if (fieldDataList == null || fieldDataList.Count == 0)
+                        continue;
+                    oSurfaceFieldData fieldData = (oSurfaceFieldData)fieldDataList[0];
                     switch (fieldType)
                     {
                         case pNums.FieldType.Checkbox: break;
@@ -83,7 +86,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                             // The composite telephone value is stored as segments joined by "~|~".
                             // Each segment is read as a marker whose second character is the
                             // segment's 1-based position, followed by the value from index 3 on. A
-                            // segment shorter than three characters makes Substring throw.
+                            // segment shorter than three characters is skipped.
                             string[] strS = fieldData.surfaceFieldValueChar.Split(new string[] { "~|~" }, StringSplitOptions.None);
                             foreach (var stringVal in strS)
                             {
@@ -98,7 +101,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                         DropDownList cb = ((DropDownList)pnlSurfaceForm.FindControl(targetFieldName + i + "dd"));
                                         // The value is selected only when it exists in the list,
                                         // because assigning an unknown SelectedValue throws.
-                                        if (cb != null && cb.Items.FindByValue(stringVal.Substring(3)) != null)
+                                        if (cb != null && stringVal.Length >= 3 && cb.Items.FindByValue(stringVal.Substring(3)) != null)
                                             cb.SelectedValue = stringVal.Substring(3);
                                     }
                                     else
@@ -109,7 +112,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                             // The segment is written only when its embedded
                                             // position matches the loop counter, so out-of-order
                                             // or missing segments leave their textbox unchanged.
-                                            if (stringVal.Substring(1, 1) == i.ToString())
+                                            if (stringVal.Length >= 3 && stringVal.Substring(1, 1) == i.ToString())
                                                 tb.Text = stringVal.Substring(3);
                                         }
                                     }
@@ -119,7 +122,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                     TextBox tb = ((TextBox)pnlSurfaceForm.FindControl(targetFieldName + i));
                                     if (tb != null)
                                     {
-                                        if (stringVal.Substring(1, 1) == i.ToString())
+                                        if (stringVal.Length >= 3 && stringVal.Substring(1, 1) == i.ToString())
                                             tb.Text = stringVal.Substring(3);
                                     }
                                 }
@@ -142,10 +145,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
                             if (pnlSurfaceForm.FindControl(targetFieldName) != null)
                             {
-                                // This assumes the source control exists and is a TextBox. A
-                                // missing copy control throws a NullReferenceException, because
-                                // only the target is checked.
-                                if (pnlSurfaceForm.FindControl(targetFieldName) != null) { ((TextBox)pnlSurfaceForm.FindControl(targetFieldName)).Text = ((TextBox)pnlSurfaceForm.FindControl(copyFieldName)).Text; }
+                                // This assumes the source control is a TextBox. A missing copy
+                                // control is skipped.
+                                if (pnlSurfaceForm.FindControl(copyFieldName) != null) { ((TextBox)pnlSurfaceForm.FindControl(targetFieldName)).Text = ((TextBox)pnlSurfaceForm.FindControl(copyFieldName)).Text; }
                             }
                             break;
                         case pNums.FieldType.CompositeTelephoneMultiple:

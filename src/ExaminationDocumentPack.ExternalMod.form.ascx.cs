@@ -587,11 +587,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 {
                                     if (!field.isReadOnly)
                                     {
-                                        // This relies on lblGridview being found above; if it is
-                                        // missing for a dropdown field, the exception handler is
-                                        // reached. The label text picks the list item matched by
-                                        // its display text.
-                                        if (ddl.Items.FindByText(lblGridview.Text) != null)
+                                        // When lblGridview was found above, its text picks the
+                                        // list item matched by its display text.
+                                        if (lblGridview != null && ddl.Items.FindByText(lblGridview.Text) != null)
                                         {
                                             ddl.ClearSelection();
                                             ddl.Items.FindByText(lblGridview.Text).Selected = true;
@@ -619,14 +617,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 {
                                     if (!field.isReadOnly)
                                     {
-                                        var entries = lblGridview.Text;
+                                        var entries = lblGridview != null ? lblGridview.Text : null;
 
-                                        ld.ClearSelection();
+                                        if (entries != null) ld.ClearSelection();
 
                                         // The label holds the selected entries separated by ";",
                                         // and each one is matched against the item text with
                                         // spaces trimmed.
-                                        foreach (string entry in entries.Split(';'))
+                                        foreach (string entry in (entries == null ? new string[0] : entries.Split(';')))
                                         {
                                             foreach (ListItem li in ld.Items)
                                                 if (li.Text.Trim() == entry.Trim()) li.Selected = true;
@@ -675,8 +673,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 }
                                 break;
                             case pNums.FieldType.CHECKBOX:
-                                // This check assumes the control exists; a missing control throws
-                                // before the null checks below.
+                                // A field with no control is skipped.
+                                if (item.FindControl(field.surfaceFieldName) == null)
+                                    continue;
                                 if (item.FindControl(field.surfaceFieldName).GetType().Name == "CheckBox")
                                 {
                                     CheckBox chkBox = (CheckBox)item.FindControl(field.surfaceFieldName);
@@ -775,7 +774,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 {
                                     if (!field.isReadOnly)
                                     {
-                                        if (roddl.Items.FindByText(lblGridview.Text) != null)
+                                        if (lblGridview != null && roddl.Items.FindByText(lblGridview.Text) != null)
                                         {
                                             roddl.ClearSelection();
                                             roddl.Items.FindByText(lblGridview.Text).Selected = true;

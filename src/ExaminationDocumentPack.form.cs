@@ -1679,10 +1679,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                     int.TryParse(_dataRow["surfaceFieldLookupID"].ToString(), out _lookupId);
 
                                     // Custom-source radio lists are matched on the stored char
-                                    // value, and lookup-based ones on the stored lookup id when
-                                    // that item exists.
+                                    // value, and lookup-based ones on the stored lookup id, each
+                                    // only when that item exists.
                                     if (_isCustomSource)
-                                        _radiolist.SelectedValue = _value;
+                                    {
+                                        if (_radiolist.Items.FindByValue(_value) != null)
+                                            _radiolist.SelectedValue = _value;
+                                    }
                                     else
                                     {
                                         if (_radiolist.Items.FindByValue(_lookupId.ToString()) != null)
@@ -1697,9 +1700,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                         // The employer-details group is shown only for "Yes", and
                                         // the medical-aid group only otherwise. Both update panels
                                         // are refreshed so that a partial postback redraws them.
-                                        if (_ctrl != null) _ctrl.Visible = _radiolist.SelectedItem.Text == "Yes"; 
+                                        if (_ctrl != null) _ctrl.Visible = _radiolist.SelectedItem != null && _radiolist.SelectedItem.Text == "Yes"; 
                                         var _ctrl2 = this.pnlSurfaceForm.FindControl("divfPatientInformation_MedicalAidIfapplicable");
-                                        if (_ctrl2 != null) _ctrl2.Visible = _radiolist.SelectedItem.Text != "Yes"; 
+                                        if (_ctrl2 != null) _ctrl2.Visible = _radiolist.SelectedItem == null || _radiolist.SelectedItem.Text != "Yes"; 
                                         var _ctrlUp = (UpdatePanel)this.pnlSurfaceForm.FindControl("upPatientInformation_EmployerDetailsInjuryonDuty");
                                         if (_ctrlUp != null) _ctrlUp.Update();
                                         var _ctrlUp2 = (UpdatePanel)this.pnlSurfaceForm.FindControl("upPatientInformation_MedicalAidIfapplicable");

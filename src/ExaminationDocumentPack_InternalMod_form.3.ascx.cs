@@ -555,8 +555,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 }
                                 break;
                             case pNums.FieldType.CheckBoxList:
-                                // FindControl is called without a null check, so a missing
-                                // checkbox control throws here.
+                                // A missing checkbox control is skipped.
+                                if (item.FindControl(controlId) == null)
+                                    break;
                                 if (item.FindControl(controlId).GetType().Name == "CheckBox")
                                 {
                                     var ctrChBoList = (CheckBox)item.FindControl(controlId);

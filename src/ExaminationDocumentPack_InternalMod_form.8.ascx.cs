@@ -86,7 +86,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 if (j == 2 && handler.ReturnSetup(false).code == "STUD-1")
                                 {
                                     DropDownList ddlIDCountry = (DropDownList)(pnlSurfaceForm.FindControl(control + j + "dd"));
-                                    if (ddlIDCountry != null && ddlIDCountry.Items.FindByValue((txtIDNumber.Substring(3))) != null)
+                                    if (ddlIDCountry != null && txtIDNumber.Length >= 3 && ddlIDCountry.Items.FindByValue((txtIDNumber.Substring(3))) != null)
                                         ddlIDCountry.SelectedValue = txtIDNumber.Substring(3);
                                 }
                                 else
@@ -95,8 +95,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                     // A part is written only into the box whose number matches the
                                     // position encoded in the part, so parts stored out of order
                                     // or missing are skipped rather than shifted into the wrong
-                                    // box. A part shorter than two characters throws here.
-                                    if (ctl != null && txtIDNumber.Substring(1, 1) == j.ToString())
+                                    // box. A part shorter than three characters is skipped.
+                                    if (ctl != null && txtIDNumber.Length >= 3 && txtIDNumber.Substring(1, 1) == j.ToString())
                                         ctl.Text = txtIDNumber.Substring(3);
                                 }
                             }

@@ -547,6 +547,7 @@ private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, Boo
                         case pNums.FieldType.CustomCheckBox: {
                             // The branch is chosen by the runtime control type, since the markup
                             // may use a server CheckBox or an HtmlInputCheckBox under the same id.
+                            if (repeaterItem.FindControl(surfaceField.surfaceFieldName) == null) break;
                             if (repeaterItem.FindControl(surfaceField.surfaceFieldName).GetType().Name == "CheckBox") {
                                 CheckBox chk = (CheckBox)repeaterItem.FindControl(surfaceField.surfaceFieldName);
                                 CheckBox chkLabel = (CheckBox)repeaterItem.FindControl("lblchk" + surfaceField.surfaceFieldName);

@@ -504,6 +504,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                 // The grid may render either a server CheckBox or an
                                 // HtmlInputCheckBox under the same name. Each kind is hidden and
                                 // mirrored into its display checkbox in its own way.
+                                if (eItem.FindControl(surfaceFieldName) == null)
+                                    break;
                                 if (eItem.FindControl(surfaceFieldName).GetType().Name == "CheckBox")
                                 {
                                     CheckBox chkSurface = (CheckBox)eItem.FindControl(surfaceFieldName);

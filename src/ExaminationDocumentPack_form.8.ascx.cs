@@ -201,15 +201,20 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                             if (lkp.wantsReason)
                             {
                                 reason.Enabled = true;
-                                // The validator is pointed at the reason box only when a reason is
-                                // wanted.
-                                if (req != null) req.ControlToValidate = reason.ID;
+                                // The validator is pointed at the reason box and enabled only when
+                                // a reason is wanted.
+                                if (req != null)
+                                {
+                                    req.ControlToValidate = reason.ID;
+                                    req.Enabled = true;
+                                }
                                 reason.Focus();
                             }
                             else
                             {
                                 reason.Enabled = false;
                                 reason.Text = "";
+                                if (req != null) req.Enabled = false;
                             }
                         }
                     }
@@ -370,7 +375,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                         DropDownList ddl = (DropDownList)pnlSurfaceForm.FindControl("PatientInformation_MedicalAidIfapplicable_MedicalAidSchemeName");
                         // With an injury on duty, the medical aid scheme is preset by its display
                         // text.
-                        if (ddl != null) ddl.SelectedValue = ddl.Items.FindByText("Workmans Compensation Accident").Value;
+                        if (ddl != null && ddl.Items.FindByText("Workmans Compensation Accident") != null) ddl.SelectedValue = ddl.Items.FindByText("Workmans Compensation Accident").Value;
                     }
 
                     ctrl = pnlSurfaceForm.FindControl("divfPatientInformation_MedicalAidIfapplicable");

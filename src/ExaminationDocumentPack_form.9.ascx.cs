@@ -42,7 +42,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                     // The criteria pair "surfaceItemId,surfaceFieldId" is matched with a
                     // comma-joined value string, e.g. parent item 42 and field 7 give "42,7". The
                     // order of the two names and the two values must agree.
-                    oSurfaceFieldData src_data = (oSurfaceFieldData)xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceItemId,surfaceFieldId", base.ParentSurfaceItemId.ToString() + "," + srcField.recId.ToString() + "", "", "pal_", false)[0];
+                    ArrayList src_dataList = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceItemId,surfaceFieldId", base.ParentSurfaceItemId.ToString() + "," + srcField.recId.ToString() + "", "", "pal_", false);
+                    if (src_dataList == null || src_dataList.Count == 0)
+                        continue;
+                    oSurfaceFieldData src_data = (oSurfaceFieldData)src_dataList[0];
 
                     switch (destType)
                     {

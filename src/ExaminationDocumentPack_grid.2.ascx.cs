@@ -242,10 +242,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
                         if (editMode)
                         {
                           // The display text selects the dropdown item by its text, not its value.
-                          // If no item text matches, the current selection is left unchanged. This
-                          // dereferences lbl without a null check, so a Dropdown field needs a
-                          // matching "lbl" label.
-                          if (ddown.Items.FindByText(lbl.Text) != null)
+                          // If no item text matches, or there is no "lbl" label, the current
+                          // selection is left unchanged.
+                          if (lbl != null && ddown.Items.FindByText(lbl.Text) != null)
                           {
                             ddown.ClearSelection();
                             ddown.Items.FindByText(lbl.Text).Selected = true;
@@ -269,8 +268,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
                             // trimmed and matched against item text, so "A; B" selects items "A"
                             // and "B". This uses Visible rather than CSS, so a hidden listbox is
                             // not rendered at all.
-                            string[] strings = lbl.Text.Split(';');
-                            listBoxa.ClearSelection();
+                            string[] strings = lbl != null ? lbl.Text.Split(';') : new string[0];
+                            if (lbl != null) listBoxa.ClearSelection();
                             foreach (string varString in strings)
                                 foreach (ListItem list in listBoxa.Items)
                                     if (list.Text.Trim() == varString.Trim()) list.Selected = true;
@@ -307,10 +306,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
                       case pNums.FieldType.Checkbox:
 
                         // A checkbox field can be either a server CheckBox or an
-                        // HtmlInputCheckBox, and each is toggled in its own way. FindControl is
-                        // called before any null check, so a missing control throws a
-                        // NullReferenceException that ends up in the catch. The display copy is a
-                        // second, read-only checkbox named "lblchk" + name.
+                        // HtmlInputCheckBox, and each is toggled in its own way. A missing control
+                        // is skipped. The display copy is a second, read-only checkbox named
+                        // "lblchk" + name.
+                        if (rptedt.FindControl(srfield.surfaceFieldName) == null) { continue; }
                         if (rptedt.FindControl(srfield.surfaceFieldName).GetType().Name == "CheckBox")
                         {
                           CheckBox chkEdit = (CheckBox)rptedt.FindControl(srfield.surfaceFieldName);

@@ -336,6 +336,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : fram
                                     // The checkbox may be either a server CheckBox or an
                                     // HtmlInputCheckBox, and each needs its own casts and class
                                     // handling.
+                                    if (item.FindControl(surfacefield.surfaceFieldName) == null)
+                                        break;
                                     if (item.FindControl(surfacefield.surfaceFieldName).GetType().Name == "CheckBox")
                                     {
                                         CheckBox _chk = (CheckBox)item.FindControl(surfacefield.surfaceFieldName);

@@ -238,6 +238,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                             case pNums.FieldType.Boolean:
                                 // The field may be rendered as either a server CheckBox or an
                                 // HtmlInputCheckBox. Each kind toggles visibility its own way.
+                                if (repeaterItem.FindControl(f.surfaceFieldName) == null) break;
                                 if (repeaterItem.FindControl(f.surfaceFieldName).GetType().Name == "CheckBox")
                                 {
                                     CheckBox chk = (CheckBox)repeaterItem.FindControl(f.surfaceFieldName);

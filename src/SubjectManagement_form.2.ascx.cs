@@ -642,6 +642,8 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                 // The control may be a server CheckBox or an HtmlInputCheckBox.
                                 // The two branches keep the same rules but toggle visibility
                                 // through CssClass and the raw class attribute respectively.
+                                if (repeaterItem.FindControl(field.surfaceFieldName) == null)
+                                    break;
                                 if (repeaterItem.FindControl(field.surfaceFieldName).GetType().Name == "CheckBox")
                                 {
                                     CheckBox chkSelectType = (CheckBox)repeaterItem.FindControl(field.surfaceFieldName);

@@ -283,11 +283,11 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                         {
                                             if (editMode)
                                             {
-                                                // This overwrites the display text of the currently
-                                                // selected item with the label text. It does not
-                                                // change which item is selected, and the item's
-                                                // value stays the same.
-                                                ddlEdit.SelectedItem.Text = lblEdit.Text;
+                                                // This selects the item whose text matches the label
+                                                // text; with no label or no match the current
+                                                // selection is kept.
+                                                ListItem ddlMatch = lblEdit != null ? ddlEdit.Items.FindByText(lblEdit.Text) : null;
+                                                if (ddlMatch != null) { ddlEdit.ClearSelection(); ddlMatch.Selected = true; }
                                                 ddlEdit.RemoveCssClass("noShow");
                                             }
                                             else
@@ -307,8 +307,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                                 // by semicolons, and they are matched on trimmed
                                                 // text. For example, "Red; Blue" selects the items
                                                 // whose text is "Red" and "Blue".
-                                                string[] ddlSelectedValues = lblEdit.Text.Split(';');
-                                                ddlEdit.ClearSelection();
+                                                string[] ddlSelectedValues = lblEdit != null ? lblEdit.Text.Split(';') : new string[0];
+                                                if (lblEdit != null) ddlEdit.ClearSelection();
 
                                                 foreach (string ddlSelectedValue in ddlSelectedValues)
                                                 {
@@ -363,6 +363,10 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                         // an HtmlInputCheckBox. The "lblchk" control is the
                                         // read-only display copy, and it is swapped with the
                                         // editor.
+                                        if (rptItem.FindControl(surfaceField.surfaceFieldName) == null)
+                                        {
+                                            break;
+                                        }
                                         if (rptItem.FindControl(surfaceField.surfaceFieldName).GetType().Name == "CheckBox")
                                         {
                                             CheckBox chkEdit = (CheckBox)rptItem.FindControl(surfaceField.surfaceFieldName);

@@ -37,9 +37,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 if (actionSF.surfaceId != sf.surfaceId && IsChildSurface)
                 {
                     // The lookup key is a comma-joined pair matching the two criteria names in
-                    // order, for example item 42 and field 7 give "42,7". This throws if the
-                    // parent item has no stored value for the source field.
-                    oSurfaceFieldData actionData = (oSurfaceFieldData)xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceItemId,surfaceFieldId", ParentSurfaceItemId.ToString() + "," + actionSF.recId.ToString(), "", "pal_", false)[0];
+                    // order, for example item 42 and field 7 give "42,7". The field is skipped
+                    // if the parent item has no stored value for the source field.
+                    ArrayList actionDataList = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceItemId,surfaceFieldId", ParentSurfaceItemId.ToString() + "," + actionSF.recId.ToString(), "", "pal_", false);
+                    if (actionDataList == null || actionDataList.Count == 0)
+                        continue;
+                    oSurfaceFieldData actionData = (oSurfaceFieldData)actionDataList[0];
                     switch (fieldType)
                     {
                         case pNums.FieldType.YesNo:
@@ -84,8 +87,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                     {
                                         // The value is selected only when the list already holds
                                         // it. Setting SelectedValue to a missing value would
-                                        // throw.
-                                        if (ddlTime.Items.FindByValue(param.Substring(3)) != null)
+                                        // throw. A part shorter than three characters is skipped.
+                                        if (param.Length >= 3 && ddlTime.Items.FindByValue(param.Substring(3)) != null)
                                             ddlTime.SelectedValue = param.Substring(3);
                                     }
                                 }
@@ -96,9 +99,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                     {
                                         // A part fills a text box only when its embedded position
                                         // matches the loop counter. Parts that are out of order or
-                                        // badly numbered are left out. Substring throws on parts
-                                        // shorter than three characters.
-                                        if (param.Substring(1, 1) == idx.ToString())
+                                        // badly numbered are left out, as are parts shorter than
+                                        // three characters.
+                                        if (param.Length >= 3 && param.Substring(1, 1) == idx.ToString())
                                         {
                                             dateTimeChildTB.Text = param.Substring(3);
                                         }

@@ -400,6 +400,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                             case FieldType.CheckBox:
                                 // The checkbox may be a server CheckBox or an HtmlInputCheckBox.
                                 // Each is toggled with its own class mechanism.
+                                if (item.FindControl(field.surfaceFieldName) == null)
+                                    break;
                                 if (item.FindControl(field.surfaceFieldName).GetType().Name == "CheckBox")
                                 {
                                     CheckBox checkBox = (CheckBox)item.FindControl(field.surfaceFieldName);
@@ -509,7 +511,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                             // preselected, so editing starts from the current
                                             // value. If no text matches, the existing selection is
                                             // kept.
-                                            if (ddl.Items.FindByText(lbl.Text) != null)
+                                            if (lbl != null && ddl.Items.FindByText(lbl.Text) != null)
                                             {
                                                 ddl.ClearSelection();
                                                 ddl.Items.FindByText(lbl.Text).Selected = true;
@@ -540,9 +542,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                             // semicolons. Each trimmed part selects the list item
                                             // with the same trimmed text. For example, "A; B"
                                             // selects "A" and "B".
-                                            string txt = lbl.Text;
-                                            box.ClearSelection();
-                                            foreach (string item2 in txt.Split(';'))
+                                            string txt = lbl != null ? lbl.Text : null;
+                                            if (txt != null) box.ClearSelection();
+                                            foreach (string item2 in (txt == null ? new string[0] : txt.Split(';')))
                                             {
                                                 foreach (ListItem litem in box.Items)
                                                     if (litem.Text.Trim() == item2.Trim())

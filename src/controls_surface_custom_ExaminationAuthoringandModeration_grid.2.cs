@@ -316,7 +316,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                     break;
                                 case pNums.FieldType.Boolean:
                                     // The Boolean control can be a server CheckBox or an
-                                    // HtmlInputCheckBox. A missing control makes GetType throw.
+                                    // HtmlInputCheckBox. A missing control is skipped.
+                                    if (ri.FindControl(_surfaceField.surfaceFieldName) == null)
+                                        break;
                                     if (ri.FindControl(_surfaceField.surfaceFieldName).GetType().Name == "CheckBox")
                                     {                                        
                                         CheckBox chkCtrl = (CheckBox)ri.FindControl(_surfaceField.surfaceFieldName);

@@ -211,9 +211,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                 if (itemEditDD != null && ddlEdit != null) {
                                     if (editMode) {
                                         // The stored value is matched by the label's display text,
-                                        // not by item value. If no item has that text, the current
-                                        // selection is kept.
-                                        if (ddlEdit.Items.FindByText(lbl2Edit.Text) != null) {
+                                        // not by item value. If no item has that text, or there is
+                                        // no label, the current selection is kept.
+                                        if (lbl2Edit != null && ddlEdit.Items.FindByText(lbl2Edit.Text) != null) {
                                             ddlEdit.ClearSelection();
                                             // ClearSelection is required first: a DropDownList
                                             // with more than one selected item throws when it
@@ -235,17 +235,16 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
 
                                 if (lstEdit != null) {
                                     if (editMode) {
-                                        // lbl2Edit is dereferenced without a null check here and
-                                        // in the DD case, so a field with an editor but no
-                                        // matching label throws and goes to the error page.
-                                        string selText = lbl2Edit.Text;
-                                        lstEdit.ClearSelection();
+                                        // A field with an editor but no matching label keeps its
+                                        // current selection.
+                                        string selText = lbl2Edit != null ? lbl2Edit.Text : null;
+                                        if (selText != null) lstEdit.ClearSelection();
 
                                         // The label holds the selected texts separated by ';'.
                                         // Each part is trimmed and compared, so "A; B" selects
                                         // items "A" and "B". Texts with no matching item are
                                         // ignored.
-                                        foreach (string ss in selText.Split(';')) {
+                                        foreach (string ss in (selText == null ? new string[0] : selText.Split(';'))) {
                                             foreach (ListItem li in lstEdit.Items) {
                                                 if (li.Text.Trim() == ss.Trim())
                                                     li.Selected = true;
@@ -282,9 +281,11 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
 
                             // Binary fields can be rendered as either a server CheckBox or an
                             // HtmlInputCheckBox, so the control type is checked by name. If no
-                            // control is found, FindControl returns null and GetType throws.
+                            // control is found, the field is skipped.
                             case pNums.FieldType.Binary:
                                 //gets the control type and assigns to current
+                                if (r.FindControl(f.surfaceFieldName) == null)
+                                    continue;
                                 if (r.FindControl(f.surfaceFieldName).GetType().Name == "CheckBox") {
                                     CheckBox chk = (CheckBox)r.FindControl(f.surfaceFieldName);
                                     // "lblchk" is a read-only checkbox shown in view mode, and the

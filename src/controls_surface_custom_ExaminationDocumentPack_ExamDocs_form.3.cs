@@ -185,9 +185,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                             if (srf.wantsReason)
                             {
                                 txtReason.Enabled = true;
-                                // The validator is pointed at the reason box only when a reason is
-                                // wanted; it is not switched off on the other path.
-                                if (reqReason != null) reqReason.ControlToValidate = txtReason.ID;
+                                // The validator is pointed at the reason box and enabled only when
+                                // a reason is wanted; it is switched off on the other path.
+                                if (reqReason != null)
+                                {
+                                    reqReason.ControlToValidate = txtReason.ID;
+                                    reqReason.Enabled = true;
+                                }
 
                                 txtReason.Focus();
                             }
@@ -195,6 +199,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                             {
                                 txtReason.Enabled = false;
                                 txtReason.Text = "";
+                                if (reqReason != null) reqReason.Enabled = false;
                             }
                         }
                     }
@@ -301,7 +306,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
             string ddlText = string.Format("{0}", rdoList.SelectedItem.Text.ToString());
 
-            // A reason box is expected here; the lookup branches use it without a null check.
+            // Without a reason box the lookup branches leave the reason handling out.
             System.Web.UI.WebControls.TextBox txtReason = (System.Web.UI.WebControls.TextBox)rdoList.Parent.FindControl("reason" + dropDownId);
             System.Web.UI.WebControls.RequiredFieldValidator reqReason = (System.Web.UI.WebControls.RequiredFieldValidator)pnlSurfaceForm.FindControl("req" + dropDownId);
 
@@ -311,7 +316,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
             // matches a lookup record.
             foreach (oSurfaceLookup srf in framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", idString))
             {
-                if (srf.wantsReason) 
+                if (txtReason != null && srf.wantsReason) 
                 {
                     txtReason.Enabled = true;
                     if (reqReason != null)
@@ -324,7 +329,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                     txtReason.Focus(); 
                 }
-                else 
+                else if (txtReason != null) 
                 {
                     txtReason.Text = ""; 
                     txtReason.Enabled = false;

@@ -583,8 +583,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 break;
                             case pNums.FieldType._fldCheckBox:
                                 // The control is looked up by name and its exact type name decides
-                                // the branch. If no control with that name exists, the GetType
-                                // call throws and the catch block handles it.
+                                // the branch. If no control with that name exists, the field is
+                                // skipped.
+                                if (repeaterItem.FindControl(field.surfaceFieldName) == null)
+                                    break;
                                 if (repeaterItem.FindControl(field.surfaceFieldName).GetType().Name == "CheckBox")
                                 {
                                     CheckBox cb = (CheckBox)repeaterItem.FindControl(field.surfaceFieldName);                                   

@@ -1787,7 +1787,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                     // Custom sources store the raw value in the text column;
                                     // lookups store an id.
                                     if (isCustomDataSource)
-                                        myList.SelectedValue = labelText;
+                                    {
+                                        if (myList.Items.FindByValue(labelText) != null)
+                                            myList.SelectedValue = labelText;
+                                    }
                                     else
                                     {
                                         if (myList.Items.FindByValue(actionId.ToString()) != null)

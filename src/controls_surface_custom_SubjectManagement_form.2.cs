@@ -98,7 +98,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                     // The value is selected only if the dropdown actually lists
                                     // it, so a telephone type the dropdown does not contain leaves
                                     // the current selection unchanged.
-                                    if ((ddlDropdown != null) && (ddlDropdown.Items.FindByValue(value.Substring(3)) != null)) ddlDropdown.SelectedValue = value.Substring(3);
+                                    if ((ddlDropdown != null) && (value.Length >= 3) && (ddlDropdown.Items.FindByValue(value.Substring(3)) != null)) ddlDropdown.SelectedValue = value.Substring(3);
                                 }
                                 else
                                 {
@@ -106,8 +106,8 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                     // A part is written only when its own digit matches its
                                     // position. This keeps values out of the wrong box if parts
                                     // are missing or out of order. A part shorter than three
-                                    // characters throws on Substring.
-                                    if (txtDetail != null && value.Substring(1, 1) == sequence.ToString()) txtDetail.Text = value.Substring(3);
+                                    // characters is skipped.
+                                    if (txtDetail != null && value.Length >= 3 && value.Substring(1, 1) == sequence.ToString()) txtDetail.Text = value.Substring(3);
                                 }
                             }
                             break;

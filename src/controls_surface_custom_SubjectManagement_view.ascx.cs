@@ -258,6 +258,8 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                                 }
                                 break;
                             case pNums.FieldType.CheckBox:
+                                if (repeaterItem.FindControl(field.surfaceFieldName) == null)
+                                    break;
                                 if (repeaterItem.FindControl(field.surfaceFieldName).GetType().Name == "CheckBox")
                                 {
                                     CheckBox chkBox = ((CheckBox)(repeaterItem.FindControl(field.surfaceFieldName)));

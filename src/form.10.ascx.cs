@@ -489,8 +489,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                             case pNums.FieldType.CheckBox:
 
                                 // The control may be a server CheckBox or an HtmlInputCheckBox, so
-                                // the concrete type name decides how to hide it. FindControl
-                                // returning null would throw here.
+                                // the concrete type name decides how to hide it. A missing
+                                // control is skipped.
+                                if (item.FindControl(ctrlName) == null)
+                                    break;
                                 if (item.FindControl(ctrlName).GetType().Name == "CheckBox")
                                 {
 

@@ -349,7 +349,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     if (lastValueOfDropDownList == "Yes")
                     {
                         DropDownList ddldft = (DropDownList)pnlSurfaceForm.FindControl("PatientInformation_MedicalAidIfapplicable_MedicalAidSchemeName");
-                        if (ddldft != null) ddldft.SelectedValue = ddldft.Items.FindByText("Workmans Compensation Accident").Value;
+                        if (ddldft != null && ddldft.Items.FindByText("Workmans Compensation Accident") != null) ddldft.SelectedValue = ddldft.Items.FindByText("Workmans Compensation Accident").Value;
                     }
                     Control pnl2 = (Control)pnlSurfaceForm.FindControl("divfPatientInformation_MedicalAidIfapplicable");
                     // The medical aid section is shown only for "No", so any other answer hides

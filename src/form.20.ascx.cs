@@ -710,6 +710,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             case pNums.FieldType.check:
                                 // Two checkbox kinds are supported, told apart by the runtime type
                                 // name of the control.
+                                if (repeaterItem.FindControl(field.surfaceFieldName) == null)
+                                    break;
                                 if (repeaterItem.FindControl(field.surfaceFieldName).GetType().Name == "CheckBox")
                                 {
                                     CheckBox cb = ((CheckBox)repeaterItem.FindControl(field.surfaceFieldName));

@@ -470,8 +470,10 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                 break;
                             case pNums.FieldType.CheckBox:
                                 // The control may be a server CheckBox or an HtmlInputCheckBox, so
-                                // the branch is picked by runtime type name. FindControl returning
-                                // null here throws.
+                                // the branch is picked by runtime type name. A missing control is
+                                // skipped.
+                                if (reptItem.FindControl(surfaceFieldName) == null)
+                                    break;
                                 if (reptItem.FindControl(surfaceFieldName).GetType().Name == "CheckBox")
                                 {
                                     CheckBox chk = (CheckBox)reptItem.FindControl(surfaceFieldName);

@@ -137,13 +137,18 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                             {
                                 reasonTextBox.Enabled = true;
                                 if (req != null)
+                                {
                                     req.ControlToValidate = reasonTextBox.ID;
+                                    req.Enabled = true;
+                                }
                                 reasonTextBox.Focus();
                             }
                             else
                             {
                                 reasonTextBox.Enabled = false;
                                 reasonTextBox.Text = "";
+                                if (req != null)
+                                    req.Enabled = false;
                             }
                         }
                     }
@@ -338,10 +343,10 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                     DropDownList ddlMedicalAid;
                     if (surfaceFieldCaption == "Yes")
                     {
-                        // FindByText returns null if the "Workmans Compensation Accident" item is
-                        // absent. Reading .Value then throws.
+                        // The preselection is skipped when the "Workmans Compensation Accident"
+                        // item is absent.
                         ddlMedicalAid = (DropDownList)pnlSurfaceForm.FindControl("PatientInformation_MedicalAidIfapplicable_MedicalAidSchemeName");
-                        if (ddlMedicalAid != null)
+                        if (ddlMedicalAid != null && ddlMedicalAid.Items.FindByText("Workmans Compensation Accident") != null)
                             ddlMedicalAid.SelectedValue = (ddlMedicalAid.Items.FindByText("Workmans Compensation Accident").Value);
                     }
 

@@ -199,9 +199,13 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                             if (welmedexLookup.wantsReason)
                             {
                                 reasonTextbox.Enabled = true;
-                                // The validator is pointed at the reason box but is not enabled
-                                // here, unlike the radio button handler.
-                                if (reasonTextbox_RequiredFieldValidator != null) reasonTextbox_RequiredFieldValidator.ControlToValidate = reasonTextbox.ID;
+                                // The validator is pointed at the reason box and enabled, and
+                                // disabled again on the other path.
+                                if (reasonTextbox_RequiredFieldValidator != null)
+                                {
+                                    reasonTextbox_RequiredFieldValidator.ControlToValidate = reasonTextbox.ID;
+                                    reasonTextbox_RequiredFieldValidator.Enabled = true;
+                                }
                                 reasonTextbox.Focus();
 
                             }
@@ -209,6 +213,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                             {
                                 reasonTextbox.Enabled = false;
                                 reasonTextbox.Text = "";
+                                if (reasonTextbox_RequiredFieldValidator != null) reasonTextbox_RequiredFieldValidator.Enabled = false;
                             }
                         }
 
@@ -392,12 +397,12 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                     if (pnlSurfaceForm.FindControl("upPatientInformation_EmployerDetailsInjuryonDuty") != null)
                         ((UpdatePanel)pnlSurfaceForm.FindControl("upPatientInformation_EmployerDetailsInjuryonDuty")).Update();
 
-                    // "Yes" picks the scheme by its display text. The Items.FindByText result is
-                    // used without a null check, so if that item is missing the handler fails.
+                    // "Yes" picks the scheme by its display text; this is skipped when that item
+                    // is missing.
                     if (selectedText == "Yes")
                     {
                         DropDownList ddlMedicalAidScheme = (DropDownList)pnlSurfaceForm.FindControl("PatientInformation_MedicalAidIfapplicable_MedicalAidSchemeName");
-                        if (ddlMedicalAidScheme != null)
+                        if (ddlMedicalAidScheme != null && ddlMedicalAidScheme.Items.FindByText("Workmans Compensation Accident") != null)
                             ddlMedicalAidScheme.SelectedValue = ddlMedicalAidScheme.Items.FindByText("Workmans Compensation Accident").Value;
                     }
 

@@ -1846,10 +1846,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                     int.TryParse(fdRadioRow["surfaceFieldLookupID"].ToString(), out lookupId);
 
                                     // Custom radios are selected by the stored text. Lookup radios
-                                    // are selected by the stored lookup id, and only when that
-                                    // item exists.
+                                    // are selected by the stored lookup id. Either is selected
+                                    // only when that item exists.
                                     if (customSource)
-                                        rbl.SelectedValue = radioValue;
+                                    {
+                                        if (rbl.Items.FindByValue(radioValue) != null)
+                                            rbl.SelectedValue = radioValue;
+                                    }
                                     else if (rbl.Items.FindByValue(lookupId.ToString()) != null)
                                         rbl.SelectedValue = lookupId.ToString();
 

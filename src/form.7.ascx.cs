@@ -553,11 +553,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                         if (!_field.isReadOnly)
                                         {
                                             // The current label text is used to preselect the
-                                            // matching dropdown item. If there is no match, the
-                                            // existing selection is kept. _label is dereferenced
-                                            // here without a null check, so a Select field needs
-                                            // its "lbl" label in the row.
-                                            if (_dropdown.Items.FindByText(_label.Text) != null)
+                                            // matching dropdown item. If there is no match, or no
+                                            // "lbl" label in the row, the existing selection is
+                                            // kept.
+                                            if (_label != null && _dropdown.Items.FindByText(_label.Text) != null)
                                             {
                                                 _dropdown.ClearSelection();
                                                 _dropdown.Items.FindByText(_label.Text).Selected = true;
@@ -586,14 +585,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                     {
                                         if (!_field.isReadOnly)
                                         {
-                                            string selectedText = _label.Text;
+                                            string selectedText = _label != null ? _label.Text : null;
 
-                                            _multiSelect.ClearSelection();
+                                            if (selectedText != null) _multiSelect.ClearSelection();
 
                                             // The label holds the selected texts separated by ';'.
                                             // Each one is trimmed and matched against the list
                                             // item texts, so "A; B" selects A and B.
-                                            foreach (string _iItems in selectedText.Split(';'))
+                                            foreach (string _iItems in (selectedText == null ? new string[0] : selectedText.Split(';')))
                                             {
                                                 foreach (ListItem _listItem in _multiSelect.Items)
                                                 { if (_listItem.Text.Trim() == _iItems.Trim()) _listItem.Selected = true; }
@@ -651,9 +650,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                             case FieldType.Boolean:
 
-                                // FindControl is dereferenced before the type check, so a Boolean
-                                // field whose control is missing from the row throws and goes to
-                                // the error handler.
+                                // A Boolean field whose control is missing from the row is
+                                // skipped.
+                                if (_row.FindControl(_field.surfaceFieldName) == null)
+                                    break;
                                 if (_row.FindControl(_field.surfaceFieldName).GetType().Name == ("CheckBox"))
                                 {
                                     CheckBox _checkboxB = ((CheckBox)_row.FindControl(_field.surfaceFieldName));
@@ -727,7 +727,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                     {
                                         if (!_field.isReadOnly)
                                         {
-                                            if (_dropdown2.Items.FindByText(_label.Text) != null)
+                                            if (_label != null && _dropdown2.Items.FindByText(_label.Text) != null)
                                             {
                                                 _dropdown2.ClearSelection();
                                                 _dropdown2.Items.FindByText(_label.Text).Selected = true;

@@ -229,8 +229,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 // copied from the source control on this same form.
                 if (mySourceField.surfaceId != myField.surfaceId && this.IsChildSurface)
                 {
-                    oSurfaceFieldData mySourceFileData = (oSurfaceFieldData)xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceItemId,surfaceFieldId",
-                        base.ParentSurfaceItemId + "," + mySourceField.recId.ToString(), "", "pal_")[0];
+                    System.Collections.ArrayList mySourceFileDataList = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceItemId,surfaceFieldId",
+                        base.ParentSurfaceItemId + "," + mySourceField.recId.ToString(), "", "pal_");
+                    if (mySourceFileDataList == null || mySourceFileDataList.Count == 0)
+                        continue;
+                    oSurfaceFieldData mySourceFileData = (oSurfaceFieldData)mySourceFileDataList[0];
                     switch (myCurrentFieldType)
                     {
                         // File uploads are never copied.

@@ -404,9 +404,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                         if (!field.isReadOnly) {
                                             // The drop-down is preselected by matching the label's
                                             // displayed text, so the item text must equal what the
-                                            // label shows. lblField is not null-checked on this
-                                            // path.
-                                            if (ddlD.Items.FindByText(lblField.Text) != null) {
+                                            // label shows. Without a label the selection is kept.
+                                            if (lblField != null && ddlD.Items.FindByText(lblField.Text) != null) {
                                                 ddlD.ClearSelection();
                                                 ddlD.Items.FindByText(lblField.Text).Selected = true;
                                             }
@@ -423,7 +422,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 if (lookupList != null && lookupDiv != null) {
                                     if (editMode) {
                                         if (!field.isReadOnly) {
-                                            ListItem lookupItem = lookupList.Items.FindByText(lblField.Text);
+                                            ListItem lookupItem = lblField != null ? lookupList.Items.FindByText(lblField.Text) : null;
                                             if (lookupItem != null) {
                                                 lookupList.ClearSelection();
                                                 lookupItem.Selected = true;
@@ -464,12 +463,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 if (selectmultiple != null) {
                                     if (editMode) {
                                         if (!field.isReadOnly) {
-                                            string sValues = lblField.Text;
-                                            selectmultiple.ClearSelection();
+                                            string sValues = lblField != null ? lblField.Text : null;
+                                            if (sValues != null) selectmultiple.ClearSelection();
                                             // Stored multi-select values are separated by ';'.
                                             // Each part is trimmed and matched against item text.
                                             // For example, "A; B" selects items "A" and "B".
-                                            foreach (string sValue in sValues.Split(';'))
+                                            foreach (string sValue in (sValues == null ? new string[0] : sValues.Split(';')))
                                                 foreach (ListItem item in selectmultiple.Items)
                                                     if (item.Text.Trim() == sValue.Trim())
                                                         item.Selected = true;
@@ -503,9 +502,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 }
                                 break;
                             case pNums.FieldType.Boolean:
-                                // FindControl is not null-checked here, so a missing Boolean
-                                // control throws and is handled by the catch. Both server CheckBox
-                                // and HtmlInputCheckBox markup are supported.
+                                // A missing Boolean control is skipped. Both server CheckBox and
+                                // HtmlInputCheckBox markup are supported.
+                                if (rptItem.FindControl(field.surfaceFieldName) == null)
+                                    break;
                                 if (rptItem.FindControl(field.surfaceFieldName).GetType().Name == "CheckBox") {
                                     CheckBox cBox = (CheckBox)rptItem.FindControl(field.surfaceFieldName);
                                     CheckBox lblText = (CheckBox)rptItem.FindControl("lblchk" + field.surfaceFieldName);

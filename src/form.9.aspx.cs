@@ -194,7 +194,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 reason.Enabled = true;
 
                                 if (req != null)
+                                {
                                     req.ControlToValidate = reason.ID;
+                                    req.Enabled = true;
+                                }
 
                                 reason.Focus();
                             }
@@ -202,6 +205,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             {
                                 reason.Enabled = false;
                                 reason.Text = "";
+                                if (req != null)
+                                    req.Enabled = false;
                             }
                         }
                     }
@@ -306,8 +311,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
             String sId = rbl.ID;
             String rblText = rbl.SelectedItem.Text.ToString();
 
-            // Unlike the picklist handler there is no null check, so a radio list without a
-            // matching "reason" textbox throws once a lookup row is found.
+            // A radio list without a matching "reason" textbox leaves the reason handling out.
             TextBox reason = (TextBox)rbl.Parent.FindControl("reason" + sId);
             RequiredFieldValidator req = (RequiredFieldValidator)pnlSurfaceForm.FindControl("req" + sId);
             string val = rbl.SelectedItem.Value;
@@ -316,7 +320,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
             // when the selected value matches a lookup record, and once per match.
             foreach (oSurfaceLookup l in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", val, "", "pal_"))
             {
-                if (l.wantsReason)
+                if (reason != null && l.wantsReason)
                 {
                     reason.Enabled = true;
 
@@ -328,7 +332,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
                     reason.Focus();
                 }
-                else
+                else if (reason != null)
                 {
                     reason.Text = "";
                     reason.Enabled = false;
@@ -358,7 +362,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                     {
                         DropDownList ddl = (DropDownList)pnlSurfaceForm.FindControl("PatientInformation_MedicalAidIfapplicable_MedicalAidSchemeName");
 
-                        if (ddl != null) // select ddl val not text colum
+                        if (ddl != null && ddl.Items.FindByText("Workmans Compensation Accident") != null) // select ddl val not text colum
                             ddl.SelectedValue = ddl.Items.FindByText("Workmans Compensation Accident").Value;
                     }
 

@@ -621,8 +621,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : fram
 
                                 // The control type is checked by class name because the same field
                                 // can be rendered as a server CheckBox or as an HtmlInputCheckBox.
-                                // If the control is missing, GetType throws, and the catch block
-                                // handles it.
+                                // If the control is missing, the field is skipped.
+                                if (repeaterItem.FindControl(field.surfaceFieldName) == null)
+                                    break;
                                 if (repeaterItem.FindControl(field.surfaceFieldName).GetType().Name == "CheckBox")
                                 {
                                     CheckBox checkbox = (CheckBox)repeaterItem.FindControl(field.surfaceFieldName);

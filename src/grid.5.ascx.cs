@@ -228,13 +228,13 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                                     {
                                         if (editMode)
                                         {
-                                            // This case needs the row's label, because its text
-                                            // picks the dropdown item by display text. When no
-                                            // item matches, the current selection stays as it is.
+                                            // The row's label text picks the dropdown item by
+                                            // display text. When there is no label or no item
+                                            // matches, the current selection stays as it is.
                                             // The selection is cleared first because a
                                             // DropDownList with two selected items throws when it
                                             // renders.
-                                            if (ddl.Items.FindByText(lblField.Text) != null)
+                                            if (lblField != null && ddl.Items.FindByText(lblField.Text) != null)
                                             {
                                                 ddl.ClearSelection();
                                                 ddl.Items.FindByText(lblField.Text).Selected = true;
@@ -263,11 +263,11 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                                             // selects only items whose text is blank. Every item
                                             // with a matching text is selected, duplicates
                                             // included.
-                                            string tags = lblField.Text;
+                                            string tags = lblField != null ? lblField.Text : null;
 
-                                            list.ClearSelection();
+                                            if (tags != null) list.ClearSelection();
 
-                                            foreach (string tag in tags.Split(';'))
+                                            foreach (string tag in (tags == null ? new string[0] : tags.Split(';')))
                                             {
                                                 foreach (ListItem listItem in list.Items)
                                                 {
@@ -319,8 +319,10 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                             case pNums.FieldType.Option:
                                 // The control's runtime type name decides which checkbox kind
                                 // applies. A subclass of either type matches neither branch, so
-                                // nothing is toggled. If no control has this id, the call throws
-                                // and the catch below handles it.
+                                // nothing is toggled. If no control has this id, the field is
+                                // skipped.
+                                if (item.FindControl(field.surfaceFieldName) == null)
+                                    break;
                                 if (item.FindControl(field.surfaceFieldName).GetType().Name == "CheckBox")
                                 {
                                     var cbox = (CheckBox)item.FindControl(field.surfaceFieldName);

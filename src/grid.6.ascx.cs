@@ -516,6 +516,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                                 // The control's runtime type decides which checkbox API is used: a
                                 // server CheckBox uses CSS class helpers, while an
                                 // HtmlInputCheckBox uses raw attributes.
+                                if (repeaterItem.FindControl(field.surfaceFieldName) == null) break;
                                 if (repeaterItem.FindControl(field.surfaceFieldName).GetType().Name == "CheckBox")
                                 {
                                     CheckBox chkCheckbox = (CheckBox)repeaterItem.FindControl(field.surfaceFieldName);

@@ -341,8 +341,9 @@ public partial class controls_surface_custom_SubjectManagement_grid : framework_
                     //CHECKBOX
                   case pNums.FieldType.CHECKBOX:
                     // The control type is checked by name because the checkbox may be a server
-                    // CheckBox or an HtmlInputCheckBox. FindControl returning null here would
-                    // throw.
+                    // CheckBox or an HtmlInputCheckBox. A missing control is skipped.
+                    if (rptItem.FindControl(field.surfaceFieldName) == null)
+                      break;
                     if (rptItem.FindControl(field.surfaceFieldName).GetType().Name == "CheckBox")
                     {
                       CheckBox chkBox = (CheckBox)rptItem.FindControl(field.surfaceFieldName);

@@ -436,6 +436,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 								// The radio value may be rendered as a server CheckBox or an
 								// HtmlInputCheckBox. The matching "lblchk" twin is shown,
 								// read-only, with the same checked state.
+								if (rptItem.FindControl(surfaceFieldName) == null)
+									break;
 								if (rptItem.FindControl(surfaceFieldName).GetType().Name == "CheckBox")
 								{
 									CheckBox chkRBL = (CheckBox)rptItem.FindControl(surfaceFieldName);

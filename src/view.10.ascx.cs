@@ -334,6 +334,8 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                                     // The exact runtime type name picks between a server CheckBox
                                     // and an HtmlInputCheckBox. Any other control type leaves the
                                     // value untouched.
+                                    if (rptItem.FindControl(surfaceField.surfaceFieldName) == null)
+                                        break;
                                     if (rptItem.FindControl(surfaceField.surfaceFieldName).GetType().Name == "CheckBox")
                                     {
 

@@ -281,6 +281,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                     // The checkbox may be a server CheckBox or an
                                     // HtmlInputCheckBox, and each needs its own cast and class
                                     // handling.
+                                    if (item.FindControl(_surfaceField.surfaceFieldName) == null)
+                                        break;
                                     if (item.FindControl(_surfaceField.surfaceFieldName).GetType().Name == "CheckBox")
                                     {
                                         CheckBox _chkItem = (CheckBox)item.FindControl(_surfaceField.surfaceFieldName);

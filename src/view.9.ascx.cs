@@ -193,10 +193,9 @@ public partial class controls_surface_custom_SubjectManagement_view : framework_
                                 if (editMode)
                                 {
                                     // In edit mode the option whose text matches the label's text
-                                    // is selected, and the selection is kept when none matches;
-                                    // lb is null when no matching label exists, which throws into
-                                    // the catch below.
-                                    ListItem cmbMatch = cmb.Items.FindByText(lb.Text);
+                                    // is selected, and the selection is kept when none matches or
+                                    // no matching label exists.
+                                    ListItem cmbMatch = lb != null ? cmb.Items.FindByText(lb.Text) : null;
                                     if (cmbMatch != null) { cmb.ClearSelection(); cmbMatch.Selected = true; }
                                     cmb.RemoveCssClass("noShow");
                                 }
@@ -211,8 +210,8 @@ public partial class controls_surface_custom_SubjectManagement_view : framework_
                                     // is trimmed and matched to item text, so "Red; Blue" selects
                                     // "Red" and "Blue", and an empty label selects nothing after
                                     // ClearSelection.
-                                    string[] chosenOptions = lb.Text.Split(';');
-                                    lbOpt.ClearSelection();
+                                    string[] chosenOptions = lb != null ? lb.Text.Split(';') : new string[0];
+                                    if (lb != null) lbOpt.ClearSelection();
                                     foreach (string option in chosenOptions)
                                     {
                                         foreach(ListItem li in lbOpt.Items)
@@ -253,9 +252,8 @@ public partial class controls_surface_custom_SubjectManagement_view : framework_
                                 }
                                 continue;
                             case pNums.FieldType.Checkbox: //checkbox
-                                // FindControl is called here without a null check, so a missing
-                                // checkbox control throws before the null test inside each branch
-                                // is reached.
+                                // A missing checkbox control is skipped.
+                                if (rptItem.FindControl(surfaceField.surfaceFieldName) == null) continue;
                                 if (rptItem.FindControl(surfaceField.surfaceFieldName).GetType().Name == "CheckBox") //ASP control
                                 {
                                     CheckBox chk = (CheckBox)rptItem.FindControl(surfaceField.surfaceFieldName);

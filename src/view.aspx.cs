@@ -339,6 +339,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : fram
                              // The field may be a server CheckBox or an HtmlInputCheckBox. The
                              // control's runtime type name decides which branch runs, and each
                              // branch uses its own way of setting classes.
+                             if (repeaterItem.FindControl(field.surfaceFieldName) == null)
+                                 break;
                              if (repeaterItem.FindControl(field.surfaceFieldName).GetType().Name == "CheckBox")
                                  {
                                      CheckBox chckBoxField = (CheckBox)repeaterItem.FindControl(field.surfaceFieldName);

@@ -551,7 +551,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                             // The editor is preselected from the displayed label
                                             // text so it opens on the current value. If no item
                                             // matches, the existing selection is kept.
-                                            if (dll.Items.FindByText(lbl.Text) != null)
+                                            if (lbl != null && dll.Items.FindByText(lbl.Text) != null)
                                             {
                                                 dll.ClearSelection();
                                                 dll.Items.FindByText(lbl.Text).Selected = true;
@@ -577,8 +577,8 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                             // The label holds semicolon-separated item texts. For
                                             // example, "Red; Blue" selects the items "Red" and
                                             // "Blue" after trimming.
-                                            String[] values = lbl.Text.Split(';');
-                                            lb.ClearSelection();
+                                            String[] values = lbl != null ? lbl.Text.Split(';') : new String[0];
+                                            if (lbl != null) lb.ClearSelection();
                                             foreach (String s in values)
                                                 foreach (ListItem li in lb.Items)
                                                     if (li.Text.Trim() == s.Trim())
@@ -629,6 +629,8 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                 // The checkbox can be a server CheckBox or an HtmlInputCheckBox.
                                 // The two kinds set their classes differently, so each needs its
                                 // own branch.
+                                if (item.FindControl(field.surfaceFieldName) == null)
+                                    break;
                                 if (item.FindControl(field.surfaceFieldName).GetType().Name == "CheckBox")
                                 {
                                     System.Web.UI.WebControls.CheckBox chk = (System.Web.UI.WebControls.CheckBox)item.FindControl(field.surfaceFieldName);
@@ -709,7 +711,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                         {
                                             // Project fields are preselected from the label text
                                             // the same way as drop-downs.
-                                            if (ddl.Items.FindByText(lbl.Text.ToString()) != null)
+                                            if (lbl != null && ddl.Items.FindByText(lbl.Text.ToString()) != null)
                                             {
                                                 ddl.ClearSelection();
                                                 ddl.Items.FindByText(lbl.Text.ToString()).Selected = true;
