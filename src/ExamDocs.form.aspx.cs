@@ -430,7 +430,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
         {
             if (sender.GetType() == typeof(LinkButton))
             {
-                RepeaterItem item = (RepeaterItem)((LinkButton)sender).Parent;
+                RepeaterItem item = (RepeaterItem)((LinkButton)sender).Parent.Parent;
 
                 oSurfaceItem surfaceApp = new oSurfaceItem();
                 ArrayList alNewValues = new ArrayList();

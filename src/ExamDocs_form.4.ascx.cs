@@ -283,6 +283,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 }
                 else
                 {
+                    UpdatePanel upConnectMain = (UpdatePanel)this.FindControl("upApplicantInfo_ApplicantInformation");
+                    Button btnConnect = upConnectMain != null ? upConnectMain.FindControl("ApplicantInfo_ApplicantInformation_SBFCanididateReport") as Button : null;
+                    if (btnConnect != null)
+                    {
+                        btnConnect.Click += new EventHandler(surfaceButton_Click);
+                        scriptManager.RegisterPostBackControl(btnConnect);
+                    }
+
                     // On a wizard postback the tab the user was on is restored. Otherwise the
                     // wizard would jump back to the first tab.
                     if (!isWizzardCompleted)

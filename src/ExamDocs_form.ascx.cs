@@ -14,6 +14,7 @@ using Telerik.Web.UI;
 using framework_library;
 using framework_business;
 using System.Data.SqlClient;
+using System.Globalization;
 
 
 public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_form : ISurfaceBase
@@ -145,10 +146,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 DataRow oldRow = fieldsData.AsEnumerable().Where(x => x.Field<int>("surfaceFieldId").Equals(field.recId)).FirstOrDefault();
                 singleRowTable.Clear();
                 // CopyToDataTable refills the shared clone with this field's rows. When the field
-                // has no stored rows, nothing is copied, the loop below does not run, and the
-                // field contributes no record.
+                // has no stored rows, nothing is copied, and an active grid field gets a new record
+                // below.
                 fieldsData.AsEnumerable().Where(x => x.Field<int>("surfaceFieldId").Equals(field.recId)).CopyToDataTable(singleRowTable, LoadOption.OverwriteChanges);
-                foreach (oSurfaceFieldData fd in framework_library.utils.ConvertDataTableToList(singleRowTable, typeof(oSurfaceFieldData)))
+                List<oSurfaceFieldData> fieldItems = framework_library.utils.ConvertDataTableToList(singleRowTable, typeof(oSurfaceFieldData)).Cast<oSurfaceFieldData>().ToList();
+                if (fieldItems.Count == 0 && field.isGrid && field.isActive)
+                    fieldItems.Add(new oSurfaceFieldData());
+                foreach (oSurfaceFieldData fd in fieldItems)
                 { 
                     fd.surfaceFieldID = field.recId;
                     fd.surfaceId = surfaceItem.surfaceId;
@@ -320,7 +324,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                                                 // A failed parse leaves dobj at 0, so unparseable
                                                 // text is saved as 0.
-                                                decimal.TryParse(check, out dobj);
+                                                decimal.TryParse(menumdec.Text, NumberStyles.Number, CultureInfo.CurrentCulture, out dobj);
                                                 fd.surfaceFieldValueDecimal = dobj;
 
                                                 // The label shows the formatted decimal instead of
@@ -617,6 +621,21 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                     else
                                     {
                                         lstValue.Visible = false;
+                                        // Selected values are stored joined with "," and their
+                                        // texts shown joined with "; ", which edit mode reads back.
+                                        List<string> selectedValues = new List<string>();
+                                        List<string> selectedTexts = new List<string>();
+                                        foreach (ListItem li in lstValue.Items)
+                                        {
+                                            if (li.Selected)
+                                            {
+                                                selectedValues.Add(li.Value);
+                                                selectedTexts.Add(li.Text.Trim());
+                                            }
+                                        }
+                                        fd.surfaceFieldValueChar = string.Join(",", selectedValues);
+                                        lblToView.Text = string.Join("; ", selectedTexts);
+                                        lblToSort.Text = lblToView.Text;
                                     }
                                 }
                                 break;

@@ -420,9 +420,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                     utils.disposeSession("PatientBookingItemsNotLinked");
                 }
 
-                // This block runs for both edits and creates. On a failed create item.recId is
-                // still 0, so the image maps would be linked to item 0.
-                if (utils.verifySession("ImageMapItemsNotLinked")) {
+                // This block runs for both edits and creates, once the item has a record id, so a
+                // failed create links nothing to item 0.
+                if (item.recId > 0 && utils.verifySession("ImageMapItemsNotLinked")) {
                     foreach (oImageMap imLink in (System.Collections.ArrayList)base.Session["ImageMapItemsNotLinked"]) {
                         imLink.surfaceItemId = item.recId;
                         imLink.isActive = true;
@@ -430,7 +430,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                     }
                 } utils.disposeSession("ImageMapItemsNotLinked");
 
-                if (utils.verifySession("PatientComplaintItemsNotLinked")) {
+                if (item.recId > 0 && utils.verifySession("PatientComplaintItemsNotLinked")) {
                     foreach (oMedicalPatientComplaints diResult in (System.Collections.ArrayList)base.Session["PatientComplaintItemsNotLinked"]) {
                         diResult.surfaceItemId = item.recId;
                         xData.UpdateTyped("recId", diResult.recId.ToString(), typeof(oMedicalPatientComplaints), diResult, "pal_");

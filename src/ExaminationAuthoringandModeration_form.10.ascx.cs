@@ -592,7 +592,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 			if (sender.GetType() == typeof(LinkButton))
 			{
 				
-				RepeaterItem ri = (RepeaterItem)((LinkButton)sender).Parent;
+				RepeaterItem ri = (RepeaterItem)((LinkButton)sender).Parent.Parent;
 				oSurfaceItem si = new oSurfaceItem();
 				ArrayList fieldData = new ArrayList();
 				

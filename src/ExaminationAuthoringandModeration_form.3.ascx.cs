@@ -134,13 +134,16 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                 // fields would remain. OverwriteChanges then loads only the rows for the current
                 // field.
                 dtSt1.Clear();
-                // CopyToDataTable with a target table adds nothing when no row matches. The field
-                // then gets no record, and nothing is added to surfaceData for it.
+                // CopyToDataTable with a target table adds nothing when no row matches. An active
+                // grid field then gets a new record below, so its entered value is still collected.
                 currentRow.AsEnumerable().Where(row => row.Field<int>("surfaceFieldId").Equals(field.recId)).CopyToDataTable<DataRow>(dtSt1, LoadOption.OverwriteChanges);
 
                 // Only the first stored row of a field is handled, because of the break at the end
                 // of this loop. Duplicate rows for the same field are ignored.
-                foreach (oSurfaceFieldData fieldData in framework_library.utils.ConvertDataTableToList(dtSt1, typeof(oSurfaceFieldData)))
+                List<oSurfaceFieldData> fieldItems = framework_library.utils.ConvertDataTableToList(dtSt1, typeof(oSurfaceFieldData)).Cast<oSurfaceFieldData>().ToList();
+                if (fieldItems.Count == 0 && field.isGrid && field.isActive)
+                    fieldItems.Add(new oSurfaceFieldData());
+                foreach (oSurfaceFieldData fieldData in fieldItems)
                 {
                     // The keys are restamped from the field definition and the item, so the record
                     // points at this item even if the stored row disagrees.
@@ -532,8 +535,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                                 // This differs from Lookup: the label shows the
                                                 // filtered reason, which is the same text that is
                                                 // stored.
-                                                lb.Text = fieldData.surfaceFieldValueChar;
-                                                lbToSort.Text = fieldData.surfaceFieldValueChar;
+                                                lb.Text = HttpUtility.HtmlEncode(fieldData.surfaceFieldValueChar);
+                                                lbToSort.Text = HttpUtility.HtmlEncode(fieldData.surfaceFieldValueChar);
                                             }
                                             else
                                             {
@@ -770,10 +773,22 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                     }
                                     else
                                     {
-                                        // View mode only hides the list. Nothing is read back into
-                                        // the record, so the record keeps the values that were
-                                        // loaded.
                                         ddlLookup.Visible = false;
+                                        // Selected values are stored joined with "," and their
+                                        // texts shown joined with "; ", which edit mode reads back.
+                                        List<string> selectedValues = new List<string>();
+                                        List<string> selectedTexts = new List<string>();
+                                        foreach (ListItem li in ddlLookup.Items)
+                                        {
+                                            if (li.Selected)
+                                            {
+                                                selectedValues.Add(li.Value);
+                                                selectedTexts.Add(li.Text.Trim());
+                                            }
+                                        }
+                                        fieldData.surfaceFieldValueChar = string.Join(",", selectedValues);
+                                        lb.Text = string.Join("; ", selectedTexts);
+                                        lbToSort.Text = lb.Text;
                                     }
 
                                 }

@@ -521,8 +521,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                 {
                                     txtEmail.AddCssClass("noShow");
                                     sfd.surfaceFieldValueChar = txtEmail.Text;
-                                    lblToSort.Text = sfd.surfaceFieldValueChar;
-                                    lblInGrid.Text = sfd.surfaceFieldValueChar;
+                                    lblToSort.Text = Server.HtmlEncode(sfd.surfaceFieldValueChar);
+                                    lblInGrid.Text = Server.HtmlEncode(sfd.surfaceFieldValueChar);
                                 }
                                 else
                                 {
@@ -687,8 +687,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                     // and the selected item is shown.
                                     if (txtReason != null && txtReason.Enabled) //this needs to be done anyway
                                     {
-                                        lblInGrid.Text = txtReason.Text;
-                                        lblToSort.Text = txtReason.Text;
+                                        lblInGrid.Text = Server.HtmlEncode(txtReason.Text);
+                                        lblToSort.Text = Server.HtmlEncode(txtReason.Text);
                                         sfd.surfaceFieldValueChar = txtReason.Text;
                                     }
                                     else

@@ -713,8 +713,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
     {
         try
         {
-            // Runs only for a child surface that has a child item to show.
-            if (base.ChildAppItem != null && base.IsChildSurface)
+            // Runs whenever there is a child item to show.
+            if (base.ChildAppItem != null)
             {
                 var subSurfaces = (xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "recId", base.ChildAppItem.surfaceId.ToString(), "", "pal_", false));
                 foreach (oSurface subSurface in subSurfaces)
@@ -737,8 +737,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                     if (movementPanel != null)
                         movementPanel.Visible = false;
                     string tIndex = string.Empty;
-                    // This always holds inside the outer check, so the "Sub" placeholders are
-                    // always used and the child is always marked a sub-child.
+                    // A child surface that itself loads a child uses the "Sub" placeholders and
+                    // marks the child a sub-child.
                     if (base.IsChildSurface)
                     {
                         tIndex = "Sub";

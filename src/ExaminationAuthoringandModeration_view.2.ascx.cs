@@ -125,15 +125,18 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                 fieldData.Clear();
 
                 // This overload appends matching rows to fieldData and returns nothing. When no
-                // stored row matches this field, fieldData stays empty, the loop below never runs,
-                // and no record is added for the field.
+                // stored row matches this field, fieldData stays empty, and an active grid field
+                // gets a new record below.
                 data.AsEnumerable()
                     .Where(row => row.Field<Int32>("surfaceFieldId") == field.recId)
                     .CopyToDataTable(fieldData, LoadOption.OverwriteChanges);
 
                 // The break at the end of this loop means only the first stored row per field is
                 // handled and added to surfaceData.
-                foreach (oSurfaceFieldData surfaceData1 in utils.ConvertDataTableToList(fieldData, typeof(oSurfaceFieldData)))
+                List<oSurfaceFieldData> fieldItems = utils.ConvertDataTableToList(fieldData, typeof(oSurfaceFieldData)).Cast<oSurfaceFieldData>().ToList();
+                if (fieldItems.Count == 0 && field.isGrid && field.isActive)
+                    fieldItems.Add(new oSurfaceFieldData());
+                foreach (oSurfaceFieldData surfaceData1 in fieldItems)
                 {
                     // The keys are taken from the field and item being edited rather than trusted
                     // from the stored row. This keeps each record tied to this row and field when
@@ -492,6 +495,21 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                     else
                                     {
                                         lb.Visible = false;
+                                        // Selected values are stored joined with "," and their
+                                        // texts shown joined with "; ", which edit mode reads back.
+                                        List<string> selectedValues = new List<string>();
+                                        List<string> selectedTexts = new List<string>();
+                                        foreach (ListItem li in lb.Items)
+                                        {
+                                            if (li.Selected)
+                                            {
+                                                selectedValues.Add(li.Value);
+                                                selectedTexts.Add(li.Text.Trim());
+                                            }
+                                        }
+                                        surfaceData1.surfaceFieldValueChar = string.Join(",", selectedValues);
+                                        lbltxt.Text = string.Join("; ", selectedTexts);
+                                        lblToSort.Text = lbltxt.Text;
                                     }
                                 }
                                 #endregion

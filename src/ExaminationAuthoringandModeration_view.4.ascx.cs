@@ -63,7 +63,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
             {
                 foreach (DataRow dr in xData.GetCustomTypedTable("Select Subjects_SubjectDetails_SubjectName AS Display FROM publ_SubjectManagement WHERE itemID = " + entity.SubjectOverview_SubjectInformation_SubjectName.ToString(), false).Rows)
                 {
-                    lblvNone_SubjectSummary_SubjectNameValue.Text = dr[0].ToString();
+                    lblvNone_SubjectSummary_SubjectNameValue.Text = Server.HtmlEncode(dr[0].ToString());
                     break;
                     
                 }             
@@ -109,7 +109,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                 }
             }
             if (entity.SubjectOverview_SubjectInformation_DocumentPassword.ToString() != string.Empty)
-                lblvNone_SubjectSummary_DocumentPasswordValue.Text = entity.SubjectOverview_SubjectInformation_DocumentPassword.ToString();
+                lblvNone_SubjectSummary_DocumentPasswordValue.Text = Server.HtmlEncode(entity.SubjectOverview_SubjectInformation_DocumentPassword.ToString());
             if (entity.SubjectOverview_SubjectInformation_Status.ToString() != string.Empty)
             {
                 foreach (oSurfaceLookup surfaceField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", entity.SubjectOverview_SubjectInformation_Status.ToString(), "", "pal_", false))
@@ -138,7 +138,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
             {
                 foreach (DataRow dr in xData.GetCustomTypedTable("Select Subjects_SubjectDetails_SubjectName AS Display FROM publ_SubjectManagement WHERE itemID = " + entity.SubjectOverview_SubjectInformation_SubjectName.ToString(), false).Rows)
                 {
-                    lblvSubjectOverview_SubjectInformation_SubjectName.Text = dr[0].ToString();
+                    lblvSubjectOverview_SubjectInformation_SubjectName.Text = Server.HtmlEncode(dr[0].ToString());
                     break;
 
                 }
@@ -152,9 +152,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                 }
             }
             if (entity.SubjectOverview_SubjectInformation_SubjectCode != string.Empty)
-                lblvSubjectOverview_SubjectInformation_SubjectCode.Text = entity.SubjectOverview_SubjectInformation_SubjectCode;
+                lblvSubjectOverview_SubjectInformation_SubjectCode.Text = Server.HtmlEncode(entity.SubjectOverview_SubjectInformation_SubjectCode);
             if (entity.SubjectOverview_SubjectInformation_DocumentPassword != string.Empty)
-                lblvSubjectOverview_SubjectInformation_DocumentPassword.Text = entity.SubjectOverview_SubjectInformation_DocumentPassword;
+                lblvSubjectOverview_SubjectInformation_DocumentPassword.Text = Server.HtmlEncode(entity.SubjectOverview_SubjectInformation_DocumentPassword);
             if (entity.SubjectOverview_SubjectInformation_Status.ToString() != string.Empty)
             {
                 foreach (oSurfaceLookup surfaceField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", entity.SubjectOverview_SubjectInformation_Status.ToString(), "", "pal_", false))

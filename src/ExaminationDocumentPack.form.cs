@@ -576,7 +576,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                         {
                             Label _lblVal = (Label)this.pnlSurfaceForm.FindControl("lbl" + _surfaceFieldName + "Value");
                             if (_lblVal != null)
-                                _lblVal.Text = _labelValue;
+                                _lblVal.Text = Server.HtmlEncode(_labelValue);
                         }
                     }
                     expandAccordian = expandAccordian ?? "";

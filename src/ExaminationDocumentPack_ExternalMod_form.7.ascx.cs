@@ -575,7 +575,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                         {
                             Label _fValueControl = (Label)this.pnlSurfaceForm.FindControl("lbl" + _surfaceFieldName + "Value");
                             if (_fValueControl != null)
-                                _fValueControl.Text = _relatedValue;
+                                _fValueControl.Text = Server.HtmlEncode(_relatedValue);
                         }
                         #endregion
 

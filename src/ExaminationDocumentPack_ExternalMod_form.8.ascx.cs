@@ -353,6 +353,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 }
                 else
                 {
+                    UpdatePanel up = (UpdatePanel)FindControl("upApplicantInfo_ApplicantInformation");
+                    Button btnPrintApplicantInfo = up != null ? up.FindControl("ApplicantInfo_ApplicantInformation_SBFCanididateReport") as Button : null;
+                    if (btnPrintApplicantInfo != null)
+                    {
+                        btnPrintApplicantInfo.Click += new EventHandler(surfaceButton_Click);
+                        sManager.RegisterPostBackControl(btnPrintApplicantInfo);
+                    }
+
                     if (!isWizComplete)
                         if (SurfaceApp.isWizzard)
                         {

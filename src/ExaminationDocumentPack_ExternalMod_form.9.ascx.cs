@@ -404,8 +404,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
     {
       if (sender.GetType() == typeof(System.Web.UI.WebControls.LinkButton))
       {
-        // Unlike save, the cancel link is a direct child of the repeater item.
-        RepeaterItem ri = (RepeaterItem)((System.Web.UI.WebControls.LinkButton)sender).Parent;
+        // Like save, the cancel link sits one container below the repeater item.
+        RepeaterItem ri = (RepeaterItem)((System.Web.UI.WebControls.LinkButton)sender).Parent.Parent;
         oSurfaceItem surfaceAppItem = new oSurfaceItem();
         ArrayList updColl = new ArrayList();
 

@@ -778,8 +778,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                     // selected option's text is shown.
                                     if (txtReason != null && txtReason.Enabled)
                                     {
-                                        lblNormal.Text = txtReason.Text;
-                                        lbl.Text = txtReason.Text;
+                                        lblNormal.Text = Server.HtmlEncode(txtReason.Text);
+                                        lbl.Text = Server.HtmlEncode(txtReason.Text);
 
                                         data.surfaceFieldValueChar = txtReason.Text;
                                     }

@@ -716,9 +716,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
     {
         try
         {
-            // Runs only when this control is itself a child surface, so the sub placeholder names
-            // are always used below.
-            if (ChildAppItem != null && IsChildSurface)
+            // Runs whenever there is a child item to show. The sub placeholder names are used
+            // below only when this control is itself a child surface.
+            if (ChildAppItem != null)
             {
                 foreach (oSurface oApp in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "recId", ChildAppItem.surfaceId.ToString(), "", "pal_", false))
                 {

@@ -277,6 +277,17 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                     MaintainActiveTab(surfaceFieldFormStepCount, false);
                 }
 
+                if (Page.IsPostBack)
+                {
+                    var panelapp = (UpdatePanel)this.FindControl("upApplicantInfo_ApplicantInformation");
+                    var button = panelapp != null ? panelapp.FindControl("ApplicantInfo_ApplicantInformation_SBFCanididateReport") as Button : null;
+                    if (button != null)
+                    {
+                        button.Click += surfaceButton_Click;
+                        scriptManager.RegisterPostBackControl(button);
+                    }
+                }
+
                 if (SurfaceAppGridEditTypeId <= 0)
                 {
                     int editType = 1;

@@ -411,9 +411,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
         {
             if (sender.GetType() == typeof(LinkButton))
             {
-                // The cancel button is one level below the RepeaterItem, unlike the save button.
+                // Like the save button, the cancel button sits one container below the RepeaterItem.
                 // item.Parent is not null-checked here.
-                var item = (RepeaterItem)((LinkButton)(sender)).Parent;
+                var item = (RepeaterItem)((LinkButton)(sender)).Parent.Parent;
                 var oItem = new oSurfaceItem();
 
                 if (SurfaceApp != null)

@@ -10,6 +10,7 @@
 	using System.Web.UI.HtmlControls;
 	using System.Web.UI.WebControls;
 	using System.Data.SqlClient;
+	using System.Globalization;
 	using framework_library;
 	using framework_business;
 	using Telerik.Web.UI;
@@ -127,7 +128,10 @@ private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, Boo
 
             // Each record is stamped with the field, surface and item ids, so what is added to
             // surfaceData is keyed to this row even if the stored columns differ.
-            foreach (oSurfaceFieldData row in utils.ConvertDataTableToList(FilteredFieldData, typeof(oSurfaceFieldData))) {
+            List<oSurfaceFieldData> fieldItems = utils.ConvertDataTableToList(FilteredFieldData, typeof(oSurfaceFieldData)).Cast<oSurfaceFieldData>().ToList();
+            if (fieldItems.Count == 0 && surfaceField.isGrid && surfaceField.isActive)
+                fieldItems.Add(new oSurfaceFieldData());
+            foreach (oSurfaceFieldData row in fieldItems) {
                 row.surfaceFieldID = surfaceField.recId;
                 row.surfaceId = surfaceItem.surfaceId;
                 row.surfaceItemId = surfaceItem.recId;
@@ -261,7 +265,7 @@ private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, Boo
                                         // Text that fails to parse saves 0 rather than keeping the
                                         // old value. The label shows the formatted decimal, not
                                         // the raw text.
-                                        Decimal.TryParse(valueNum, out decVal);
+                                        Decimal.TryParse(txt.Text, NumberStyles.Number, CultureInfo.CurrentCulture, out decVal);
                                         row.surfaceFieldValueDecimal = decVal;
                                         label1.Text = utils.returnFormattedDecimal(Convert.ToString(row.surfaceFieldValueDecimal), false);
                                         lblToSort.Text = utils.returnFormattedDecimal(Convert.ToString(row.surfaceFieldValueDecimal), false);
@@ -477,6 +481,19 @@ private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, Boo
                             }
                             else {
                                 lst.Visible = false;
+                                // Selected values are stored joined with "," and their
+                                // texts shown joined with "; ", which edit mode reads back.
+                                List<string> selectedValues = new List<string>();
+                                List<string> selectedTexts = new List<string>();
+                                foreach (ListItem li in lst.Items) {
+                                    if (li.Selected) {
+                                        selectedValues.Add(li.Value);
+                                        selectedTexts.Add(li.Text.Trim());
+                                    }
+                                }
+                                row.surfaceFieldValueChar = string.Join(",", selectedValues);
+                                label1.Text = string.Join("; ", selectedTexts);
+                                lblToSort.Text = label1.Text;
                             }
 
                             break;

@@ -357,8 +357,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                             && surfaceFieldDisplay == "Type of Income")
                                             typeOfIncome = surfaceValue.surfaceFieldValueChar;
                                     }
-                                    lbl.Text = surfaceValue.surfaceFieldValueChar;
-                                    lblToSort.Text = surfaceValue.surfaceFieldValueChar;
+                                    lbl.Text = Server.HtmlEncode(surfaceValue.surfaceFieldValueChar);
+                                    lblToSort.Text = Server.HtmlEncode(surfaceValue.surfaceFieldValueChar);
                                 }
                                 break;
                             case pNums.FieldType.integer:
@@ -550,8 +550,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                 {
                                     ajx20.AddCssClass("noShow");
                                     surfaceValue.surfaceFieldValueChar = ajx20.Text;
-                                    lbl.Text = surfaceValue.surfaceFieldValueChar;
-                                    lblToSort.Text = surfaceValue.surfaceFieldValueChar;
+                                    lbl.Text = Server.HtmlEncode(surfaceValue.surfaceFieldValueChar);
+                                    lblToSort.Text = Server.HtmlEncode(surfaceValue.surfaceFieldValueChar);
                                 }
                                 break;
                             case pNums.FieldType.textArea:
@@ -743,8 +743,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                     // and the stored text is emptied.
                                     if(txtOtherDesc != null && txtOtherDesc.Enabled)
                                     {
-                                        lbl.Text = txtOtherDesc.Text;
-                                        lblToSort.Text = txtOtherDesc.Text;
+                                        lbl.Text = Server.HtmlEncode(txtOtherDesc.Text);
+                                        lblToSort.Text = Server.HtmlEncode(txtOtherDesc.Text);
                                         surfaceValue.surfaceFieldValueChar = txtOtherDesc.Text;
                                     }
                                     else

@@ -123,11 +123,17 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
 							else
 							{
 								// Criteria names and values are comma-joined in the same order. A
-								// row with no stored value for this field is skipped, not created.
+								// row with no stored value for this field gets a fresh record.
 								ArrayList _field = xData.GetTypedByCriteriaSpecific( "recId" , typeof ( oSurfaceFieldData ) , "surfaceId,surfaceItemId,surfaceFieldID" , surfaceId + "," + recId + "," + f.recId , "" , "pal_" , false );
 								if ( _field == null || _field.Count <= 0 )
-									continue;
-								_data = ( oSurfaceFieldData )_field [ 0 ];
+								{
+									_data = new oSurfaceFieldData ( );
+									_data.surfaceId = surfaceId;
+									_data.surfaceFieldID = f.recId;
+									_data.surfaceItemId = recId;
+								}
+								else
+									_data = ( oSurfaceFieldData )_field [ 0 ];
 							}
 							Label lblToSort = ( Label )_item.FindControl ( "lblToSort" + f.surfaceFieldName );
 							Label lbl = ( Label )_item.FindControl ( "lbl" + f.surfaceFieldName );
@@ -142,8 +148,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
 									{
 										txtDecimal.AddCssClass( "noShow" );
 										_data.surfaceFieldValueChar = txtDecimal.Text;
-										lbl.Text = _data.surfaceFieldValueChar;
-										lblToSort.Text = _data.surfaceFieldValueChar;
+										lbl.Text = Server.HtmlEncode(_data.surfaceFieldValueChar);
+										lblToSort.Text = Server.HtmlEncode(_data.surfaceFieldValueChar);
 									}
 									break;
 								case pNums.FieldType.Integer:
@@ -282,8 +288,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
 									{
 										txtPlain.AddCssClass( "noShow" );
 										_data.surfaceFieldValueChar = txtPlain.Text;
-										lbl.Text = _data.surfaceFieldValueChar;
-										lblToSort.Text = _data.surfaceFieldValueChar;
+										lbl.Text = Server.HtmlEncode(_data.surfaceFieldValueChar);
+										lblToSort.Text = Server.HtmlEncode(_data.surfaceFieldValueChar);
 									}
 									break;
 

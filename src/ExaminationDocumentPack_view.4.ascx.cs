@@ -151,15 +151,17 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : fram
                                     surfaceId + "," + surfaceItemId + "," + surfacefield.recId,
                                     "");
 
-                                // A field with no stored value is skipped in edit mode and is not
-                                // inserted.
-                                if (_fieldData != null)
-                                    if (_fieldData.Count > 0)
-                                        fieldData = (oSurfaceFieldData)_fieldData[0];
-                                    else
-                                        continue;
+                                // A field with no stored value gets a fresh record, so its entered
+                                // value is saved.
+                                if (_fieldData != null && _fieldData.Count > 0)
+                                    fieldData = (oSurfaceFieldData)_fieldData[0];
                                 else
-                                    continue;
+                                {
+                                    fieldData = new oSurfaceFieldData();
+                                    fieldData.surfaceId = surfaceId;
+                                    fieldData.surfaceFieldID = surfacefield.recId;
+                                    fieldData.surfaceItemId = surfaceItemId;
+                                }
 
 
                             }
@@ -184,8 +186,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : fram
                                         // _label and lblToSort are dereferenced without a null
                                         // check, so the row template must contain both labels for
                                         // every saved field.
-                                        _label.Text = fieldData.surfaceFieldValueChar;
-                                        lblToSort.Text = fieldData.surfaceFieldValueChar;
+                                        _label.Text = Server.HtmlEncode(fieldData.surfaceFieldValueChar);
+                                        lblToSort.Text = Server.HtmlEncode(fieldData.surfaceFieldValueChar);
                                     }
                                     else
                                     {
@@ -394,8 +396,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : fram
                                     {
                                         _textArea.Attributes.Add("class", "noShow");
                                         fieldData.surfaceFieldValueChar = _textArea.Value;
-                                        _label.Text = fieldData.surfaceFieldValueChar;
-                                        lblToSort.Text = fieldData.surfaceFieldValueChar;
+                                        _label.Text = Server.HtmlEncode(fieldData.surfaceFieldValueChar);
+                                        lblToSort.Text = Server.HtmlEncode(fieldData.surfaceFieldValueChar);
                                     }
                                     break;
                                 default:

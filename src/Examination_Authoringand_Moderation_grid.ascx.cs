@@ -10,6 +10,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
+using System.Globalization;
 
 
 using framework_library;
@@ -114,8 +115,11 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                 // replaces any pending state.
                 dt_fieldData.AsEnumerable().Where(row => row.Field<int>("surfaceFieldId") == f.recId).CopyToDataTable(dt_tmpFieldData, LoadOption.OverwriteChanges);
                 // The break at the end of this body means only the first stored record of each
-                // field is processed. A field with no stored record adds nothing to surfaceData.
-                foreach (oSurfaceFieldData fd in utils.ConvertDataTableToList(dt_tmpFieldData, typeof(oSurfaceFieldData)))
+                // field is processed. An active grid field with no stored record gets a new one.
+                List<oSurfaceFieldData> fieldItems = utils.ConvertDataTableToList(dt_tmpFieldData, typeof(oSurfaceFieldData)).Cast<oSurfaceFieldData>().ToList();
+                if (fieldItems.Count == 0 && f.isGrid && f.isActive)
+                    fieldItems.Add(new oSurfaceFieldData());
+                foreach (oSurfaceFieldData fd in fieldItems)
                 {
                     // The keys are set from the field and item being processed, so the record
                     // written back always belongs to this row and field.
@@ -344,6 +348,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                                 reasonddlDataBound.Text = string.Empty;
                                             }
                                     }
+                                    seldlDataBound.Text = d;
                                     divddlDataBound.Attributes.Remove("class");
                                 }
                                 else
@@ -519,7 +524,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                         // Text that does not parse as a decimal is stored as 0.
                                         // The labels show the value formatted by
                                         // returnFormattedDecimal.
-                                        decimal.TryParse(t, out tt);
+                                        decimal.TryParse(txtBoxC.Text, NumberStyles.Number, CultureInfo.CurrentCulture, out tt);
                                         fd.surfaceFieldValueDecimal = tt;
                                         lblItem.Text = utils.returnFormattedDecimal(Convert.ToString(fd.surfaceFieldValueDecimal));
                                         lblToSort.Text = utils.returnFormattedDecimal(Convert.ToString(fd.surfaceFieldValueDecimal));
@@ -578,9 +583,22 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                 }
                                 else
                                 {
-                                    // View mode only hides the list. No value from it is written
-                                    // to the record.
                                     ddlListBox.Visible = false;
+                                    // Selected values are stored joined with "," and their
+                                    // texts shown joined with "; ", which edit mode reads back.
+                                    List<string> selectedValues = new List<string>();
+                                    List<string> selectedTexts = new List<string>();
+                                    foreach (ListItem li in ddlListBox.Items)
+                                    {
+                                        if (li.Selected)
+                                        {
+                                            selectedValues.Add(li.Value);
+                                            selectedTexts.Add(li.Text.Trim());
+                                        }
+                                    }
+                                    fd.surfaceFieldValueChar = string.Join(",", selectedValues);
+                                    lblItem.Text = string.Join("; ", selectedTexts);
+                                    lblToSort.Text = lblItem.Text;
                                 }
                                 break;
                             //DataBoundLargeDropdown

@@ -131,7 +131,10 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                 // Only the rows for this field are copied into the reused table. Every
                 // "source.Rows[0]" below is therefore this field's first stored value.
                 fieldData.Select("surfaceFieldID=" + field.recId).CopyToDataTable(source, LoadOption.OverwriteChanges);
-                foreach (oSurfaceFieldData fieldValue in source.ConvertDataTableToList(typeof(oSurfaceFieldData)))
+                List<oSurfaceFieldData> fieldItems = source.ConvertDataTableToList(typeof(oSurfaceFieldData)).Cast<oSurfaceFieldData>().ToList();
+                if (fieldItems.Count == 0 && field.isGrid && field.isActive)
+                    fieldItems.Add(new oSurfaceFieldData());
+                foreach (oSurfaceFieldData fieldValue in fieldItems)
                 {
                     // The keys are set again from the current field and item. The entry added to
                     // surfaceData is then tied to this field and row whatever the copied row held.
@@ -567,10 +570,22 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                     }
                                     else
                                     {
-                                        // In display mode this type only hides the list. It writes
-                                        // nothing to fieldValue and leaves the labels as they are,
-                                        // so the entry is added with its stored values.
                                         lookupListToShow.Visible = false;
+                                        // Selected values are stored joined with "," and their
+                                        // texts shown joined with "; ", which edit mode reads back.
+                                        List<string> selectedValues = new List<string>();
+                                        List<string> selectedTexts = new List<string>();
+                                        foreach (ListItem li in lookupListToShow.Items)
+                                        {
+                                            if (li.Selected)
+                                            {
+                                                selectedValues.Add(li.Value);
+                                                selectedTexts.Add(li.Text.Trim());
+                                            }
+                                        }
+                                        fieldValue.surfaceFieldValueChar = string.Join(",", selectedValues);
+                                        lblToSortData.Text = string.Join("; ", selectedTexts);
+                                        lblToSort.Text = lblToSortData.Text;
                                     }
                                 }
                                 break;

@@ -195,6 +195,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                                             Session["SurfaceControlParcel"] = _childSurfaceParcel;
                                             Session["childAppName"] = _childSurface.name;
                                             Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0] + "?mode=form", false);
+                                            return;
                                         }
                                     }
                                 }
@@ -231,6 +232,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
 
                                     Session["SurfaceControlParcel"] = _parcel;
                                     Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0] + "?mode=view", false);
+                                    return;
                                 }
                             }
                             else
@@ -252,6 +254,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
 
                                 Session["SurfaceControlParcel"] = _parcel;
                                 Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0] + "?mode=form", false);
+                                return;
                             }
                         }
                         #endregion

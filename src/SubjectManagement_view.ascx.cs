@@ -542,8 +542,8 @@ private void PersistChildEdit(int itemId)
                     break;
                 }
             }
-            if (item.Subjects_SubjectDetails_SubjectName != string.Empty) lblvSubjects_SubjectDetails_SubjectName.Text = item.Subjects_SubjectDetails_SubjectName;
-            if (item.Subjects_SubjectDetails_SubjectCode != string.Empty) lblvSubjects_SubjectDetails_SubjectCode.Text = item.Subjects_SubjectDetails_SubjectCode;
+            if (item.Subjects_SubjectDetails_SubjectName != string.Empty) lblvSubjects_SubjectDetails_SubjectName.Text = Server.HtmlEncode(item.Subjects_SubjectDetails_SubjectName);
+            if (item.Subjects_SubjectDetails_SubjectCode != string.Empty) lblvSubjects_SubjectDetails_SubjectCode.Text = Server.HtmlEncode(item.Subjects_SubjectDetails_SubjectCode);
             #endregion
 
             #region relationalDropdownsHandling

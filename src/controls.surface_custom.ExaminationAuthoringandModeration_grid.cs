@@ -437,6 +437,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
             bool show = true;
             ArrayList filterFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isFilter", SurfaceApp.recId + ",1", "sequence", "pal_", false);
             foreach (oSurfaceField f in filterFields) {
+                show = true;
                 HtmlGenericControl divFilter = (HtmlGenericControl)divFilterColumns.FindControl("divFilter_" + f.surfaceFieldName);
                 ListBox lbFilter = (ListBox)divFilterColumns.FindControl("colFilter_" + f.surfaceFieldName);
 

@@ -496,7 +496,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 						if (_found == false)
 						{
 							Label _lblCValue = (Label)pnlSurfaceForm.FindControl("lbl" + _fieldName + "Value");
-							if (_lblCValue != null) _lblCValue.Text = _labelValue;
+							if (_lblCValue != null) _lblCValue.Text = Server.HtmlEncode(_labelValue);
 						}
 					}
 					_controlledGroups = _controlledGroups ?? "";
@@ -674,7 +674,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 					// numeric. An empty value is skipped.
 					foreach (DataRow _Details in xData.GetCustomTypedTable("Select Subjects_SubjectDetails_SubjectName AS Display FROM publ_SubjectManagement WHERE itemID = " + Entity.SubjectOverview_SubjectInformation_SubjectName.ToString(), false).Rows)
 					{
-						lblNone_SubjectSummary_SubjectNameValue.Text = _Details[0].ToString();
+						lblNone_SubjectSummary_SubjectNameValue.Text = Server.HtmlEncode(_Details[0].ToString());
 						break;
 					}
 				}
@@ -711,7 +711,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 				SubjectOverview_SubjectResources_Reviewer.Items.Insert(0, new ListItem("Select", "0"));
 				if (SubjectOverview_SubjectResources_Reviewer.Items.FindByValue(Entity.SubjectOverview_SubjectResources_Reviewer.ToString()) != null)
 					SubjectOverview_SubjectResources_Reviewer.SelectedValue = Entity.SubjectOverview_SubjectResources_Reviewer.ToString();
-				if (Entity.SubjectOverview_SubjectInformation_DocumentPassword.ToString() != string.Empty) lblNone_SubjectSummary_DocumentPasswordValue.Text = Entity.SubjectOverview_SubjectInformation_DocumentPassword.ToString();
+				if (Entity.SubjectOverview_SubjectInformation_DocumentPassword.ToString() != string.Empty) lblNone_SubjectSummary_DocumentPasswordValue.Text = Server.HtmlEncode(Entity.SubjectOverview_SubjectInformation_DocumentPassword.ToString());
 				if (Entity.SubjectOverview_SubjectInformation_Status.ToString() != string.Empty)
 				{
 					foreach (oSurfaceLookup _Details in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", Entity.SubjectOverview_SubjectInformation_Status.ToString()))

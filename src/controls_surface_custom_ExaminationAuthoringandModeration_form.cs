@@ -528,7 +528,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                         {
                             Label v = (Label)pnlSurfaceForm.FindControl("lbl" + fieldName + "Value");
                             if (v != null)
-                                v.Text = recordValue;
+                                v.Text = Server.HtmlEncode(recordValue);
                         }
                     }
 

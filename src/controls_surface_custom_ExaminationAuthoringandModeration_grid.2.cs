@@ -162,12 +162,16 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                 //find existing field data item saved
                                 ArrayList arrFieldData = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId,surfaceFieldID", surfaceId + "," + surfaceItemId + "," + _surfaceField.recId,"");
                                 // When no stored value exists for a field on an existing item,
-                                // that field is skipped rather than created, so fields added later
-                                // stay empty until saved some other way.
+                                // a fresh record with recId 0 is created, so its entered value is saved.
                                 if (arrFieldData != null && arrFieldData.Count > 0)
                                     data = (oSurfaceFieldData)arrFieldData[0];
                                 else
-                                    continue;
+                                {
+                                    data = new oSurfaceFieldData();
+                                    data.surfaceId = surfaceId;
+                                    data.surfaceFieldID = _surfaceField.recId;
+                                    data.surfaceItemId = surfaceItemId;
+                                }
                             }
 
                             // The "lblToSort" label holds a sortable copy of the display text,
@@ -187,8 +191,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                     {
                                         txtCtrlChar.AddCssClass("noShow");
                                         data.surfaceFieldValueChar = txtCtrlChar.Text;
-                                        lblCtrl.Text = data.surfaceFieldValueChar;
-                                        lblCtrlText.Text = data.surfaceFieldValueChar;
+                                        lblCtrl.Text = Server.HtmlEncode(data.surfaceFieldValueChar);
+                                        lblCtrlText.Text = Server.HtmlEncode(data.surfaceFieldValueChar);
                                     }
                                     else
                                     {

@@ -495,7 +495,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                         {
                                             Label selectedControl = (Label)pnlSurfaceForm.FindControl("lbl" + defaultName + "Value");
                                             if (selectedControl != null)
-                                                selectedControl.Text = ctrlHeader;
+                                                selectedControl.Text = Server.HtmlEncode(ctrlHeader);
                                         }
                                 }
                                 postPopulateJs = postPopulateJs ?? "";

@@ -14,6 +14,7 @@ using Telerik.Web.UI;
 using System.Web.Configuration;
 using framework_business;
 using System.Reflection;
+using System.Globalization;
  
 public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod_form : ISurfaceBase
 {
@@ -132,7 +133,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 // dTable.Rows[0] as the stored value of the current field, so dTable must be
                 // cleared and refilled on each pass.
                 surfaceFieldData.AsEnumerable().Where(row => row.Field<Int32>("surfaceFieldId") == field.recId).CopyToDataTable(dTable, LoadOption.OverwriteChanges);
-                foreach (oSurfaceFieldData fld in utils.ConvertDataTableToList(dTable, typeof(oSurfaceFieldData)))
+                List<oSurfaceFieldData> fieldItems = utils.ConvertDataTableToList(dTable, typeof(oSurfaceFieldData)).Cast<oSurfaceFieldData>().ToList();
+                if (fieldItems.Count == 0 && field.isGrid && field.isActive)
+                    fieldItems.Add(new oSurfaceFieldData());
+                foreach (oSurfaceFieldData fld in fieldItems)
                 {
                     // The data record is linked to the current field, surface and item before it
                     // is added to surfaceData.
@@ -275,7 +279,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                                 else dValue = string.Empty;
                                                 decimal value = 0;
                                                 // Unparseable input is stored as 0.
-                                                decimal.TryParse(dValue, out value);
+                                                decimal.TryParse(decimalBox.Text, NumberStyles.Number, CultureInfo.CurrentCulture, out value);
                                                 fld.surfaceFieldValueDecimal = value;
                                                 fieldLabel.Text = utils.returnFormattedDecimal(Convert.ToString(fld.surfaceFieldValueDecimal),false);
                                                 lblToSort.Text = utils.returnFormattedDecimal(Convert.ToString(fld.surfaceFieldValueDecimal), false);
@@ -517,6 +521,21 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                     else
                                     {
                                         multi.Visible = false;
+                                        // Selected values are stored joined with "," and their
+                                        // texts shown joined with "; ", which edit mode reads back.
+                                        List<string> selectedValues = new List<string>();
+                                        List<string> selectedTexts = new List<string>();
+                                        foreach (ListItem li in multi.Items)
+                                        {
+                                            if (li.Selected)
+                                            {
+                                                selectedValues.Add(li.Value);
+                                                selectedTexts.Add(li.Text.Trim());
+                                            }
+                                        }
+                                        fld.surfaceFieldValueChar = string.Join(",", selectedValues);
+                                        fieldLabel.Text = string.Join("; ", selectedTexts);
+                                        lblToSort.Text = fieldLabel.Text;
                                     }
                                 }
                                 break;

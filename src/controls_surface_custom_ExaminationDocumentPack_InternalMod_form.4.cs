@@ -505,7 +505,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 							// Image fields are skipped here so that the label does not show the
 							// file name.
 							Label lblValue = (Label)this.pnlSurfaceForm.FindControl("lbl" + sSurfaceFieldName + "Value");
-							if (lblValue	 != null) lblValue.Text = sControlText;
+							if (lblValue	 != null) lblValue.Text = Server.HtmlEncode(sControlText);
 						}
 					}
 

@@ -639,7 +639,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                         {
                             Label myLabel = (Label) pnlSurfaceForm.FindControl("lbl" + name + "Value");
                             if (myLabel != null)
-                                myLabel.Text = sourceValue;
+                                myLabel.Text = Server.HtmlEncode(sourceValue);
                         }
                     }
                     // This line leaves the list unchanged, so labels never mark a group as filled.

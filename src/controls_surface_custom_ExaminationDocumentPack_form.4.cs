@@ -600,7 +600,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                 }
 
                 //link image items to newly created surfaceItem
-                if (xUtils.verifySession("ImageMapItemsNotLinked"))
+                if (_item.recId > 0 && xUtils.verifySession("ImageMapItemsNotLinked"))
                 {
                     foreach (oImageMap _image in (ArrayList)Session["ImageMapItemsNotLinked"])
                     {
@@ -613,7 +613,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                 // never carry over to another save.
                 xUtils.disposeSession("ImageMapItemsNotLinked");
 
-                if (xUtils.verifySession("PatientComplaintItemsNotLinked"))
+                if (_item.recId > 0 && xUtils.verifySession("PatientComplaintItemsNotLinked"))
                 {
                     // Complaints follow the same rule as image maps: they link on either path and
                     // the session list is always cleared afterwards.

@@ -621,7 +621,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                         {
                             var lbl1 = (System.Web.UI.WebControls.Label)pnlSurfaceForm.FindControl("lbl" + surfaceFieldName + "Value");
                             if (lbl1 != null)
-                                lbl1.Text = labelValue;
+                                lbl1.Text = Server.HtmlEncode(labelValue);
                         }
 
                     }

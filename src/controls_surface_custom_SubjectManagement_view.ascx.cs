@@ -347,7 +347,24 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                                     }
                                     ltxtBox.Visible = true;
                                 }else
+                                {
                                     ltxtBox.Visible = false;
+                                    // Selected values are stored joined with "," and their
+                                    // texts shown joined with "; ", which edit mode reads back.
+                                    List<string> selectedValues = new List<string>();
+                                    List<string> selectedTexts = new List<string>();
+                                    foreach (ListItem li in ltxtBox.Items)
+                                    {
+                                        if (li.Selected)
+                                        {
+                                            selectedValues.Add(li.Value);
+                                            selectedTexts.Add(li.Text.Trim());
+                                        }
+                                    }
+                                    itemField.surfaceFieldValueChar = string.Join(",", selectedValues);
+                                    labelSort.Text = string.Join("; ", selectedTexts);
+                                    labelToSort.Text = labelSort.Text;
+                                }
                                 break;
                             case pNums.FieldType.HTML_important:
                                 HtmlTextArea txtImportantHTMLBox = ((HtmlTextArea)(repeaterItem.FindControl(field.surfaceFieldName)));
@@ -360,15 +377,15 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                                         if (surfaceFieldDataItem.Rows.Count > 0)
                                             htmlValue = surfaceFieldDataItem.Rows[0]["surfaceFieldValueChar"].ToString();
                                         txtImportantHTMLBox.Value = htmlValue;
-                                        labelSort.Text = htmlValue;
-                                        labelToSort.Text = htmlValue;
+                                        labelSort.Text = HttpUtility.HtmlEncode(htmlValue);
+                                        labelToSort.Text = HttpUtility.HtmlEncode(htmlValue);
                                     }
                                     else
                                     {
                                         txtImportantHTMLBox.Attributes.Add("class", "noShow");
                                         itemField.surfaceFieldValueChar = txtImportantHTMLBox.Value;
-                                        labelSort.Text = itemField.surfaceFieldValueChar;
-                                        labelToSort.Text = itemField.surfaceFieldValueChar;
+                                        labelSort.Text = HttpUtility.HtmlEncode(itemField.surfaceFieldValueChar);
+                                        labelToSort.Text = HttpUtility.HtmlEncode(itemField.surfaceFieldValueChar);
                                     }
                                 }
                                 break;

@@ -322,8 +322,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                             incomeType = _surfaceFieldData.surfaceFieldValueChar; //For Post Interview Pass.  Must go outside of data table
                                     }
 
-                                    lblc.Text = _surfaceFieldData.surfaceFieldValueChar;
-                                    lblToSort.Text = _surfaceFieldData.surfaceFieldValueChar;
+                                    lblc.Text = Server.HtmlEncode(_surfaceFieldData.surfaceFieldValueChar);
+                                    lblToSort.Text = Server.HtmlEncode(_surfaceFieldData.surfaceFieldValueChar);
                                 }
 
                                 break;
@@ -544,8 +544,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 {
                                     tbc.AddCssClass("noShow");
                                     _surfaceFieldData.surfaceFieldValueChar = tbc.Text;
-                                    lblc.Text = _surfaceFieldData.surfaceFieldValueChar;
-                                    lblToSort.Text = _surfaceFieldData.surfaceFieldValueChar;
+                                    lblc.Text = Server.HtmlEncode(_surfaceFieldData.surfaceFieldValueChar);
+                                    lblToSort.Text = Server.HtmlEncode(_surfaceFieldData.surfaceFieldValueChar);
                                 }
 
                                 break;
@@ -750,8 +750,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                     //If is enabled, means they've chosen "Other". Store the text input in BD
                                     if (tbxReason != null && tbxReason.Enabled)
                                     {
-                                        lblc.Text = tbxReason.Text;
-                                        lblToSort.Text = tbxReason.Text;
+                                        lblc.Text = Server.HtmlEncode(tbxReason.Text);
+                                        lblToSort.Text = Server.HtmlEncode(tbxReason.Text);
 
                                         _surfaceFieldData.surfaceFieldValueChar = tbxReason.Text;
                                     }

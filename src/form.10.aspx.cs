@@ -541,9 +541,9 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                     utils.disposeSession("PatientBookingItemsNotLinked");
                 }
 
-                // Image-map and complaint links run for both create and update, even when the save
-                // failed. In that case item.recId may still be unset.
-                if (utils.verifySession("ImageMapItemsNotLinked"))
+                // Image-map and complaint links run for both create and update, once the item has a
+                // record id.
+                if (item.recId > 0 && utils.verifySession("ImageMapItemsNotLinked"))
                 {
                     foreach (oImageMap im in (ArrayList)Session["ImageMapItemsNotLinked"])
                     {
@@ -555,7 +555,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                 utils.disposeSession("ImageMapItemsNotLinked");
 
 
-                if (utils.verifySession("PatientComplaintItemsNotLinked"))
+                if (item.recId > 0 && utils.verifySession("PatientComplaintItemsNotLinked"))
                 {
                     foreach (oMedicalPatientComplaints pc in (ArrayList)Session["PatientComplaintItemsNotLinked"])
                     {

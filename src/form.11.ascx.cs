@@ -494,9 +494,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     utils.disposeSession("PatientDiagnosisItemsNotLinked");
                     utils.disposeSession("PatientBookingItemsNotLinked");
                 }
-                // Image maps and complaints are linked for both new and edited items. If the save
-                // failed, thisItem.recId may still be 0, and they are linked to that.
-                if (utils.verifySession("ImageMapItemsNotLinked"))
+                // Image maps and complaints are linked for both new and edited items, once the item
+                // has a record id.
+                if (thisItem.recId > 0 && utils.verifySession("ImageMapItemsNotLinked"))
                 {
                     foreach (oImageMap item in (ArrayList)Session["ImageMapItemsNotLinked"])
                     {
@@ -508,7 +508,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                 utils.disposeSession("ImageMapItemsNotLinked");
 
-                if (utils.verifySession("PatientComplaintItemsNotLinked"))
+                if (thisItem.recId > 0 && utils.verifySession("PatientComplaintItemsNotLinked"))
                 {
                     foreach (oMedicalPatientComplaints item in (ArrayList)Session["PatientComplaintItemsNotLinked"])
                     {

@@ -788,7 +788,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
     {
         try
         {
-            if (ChildAppItem != null && IsChildSurface)
+            if (ChildAppItem != null)
             {
                 //Determine if there are any child applications
                 foreach (oSurface childSurface in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "recId", ChildAppItem.surfaceId.ToString(), "", "pal_", false))
@@ -818,8 +818,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
 
                     string subString = string.Empty;
 
-                    // This is always true inside this method, because entry already requires
-                    // IsChildSurface. The "Sub" placeholders are therefore always used.
+                    // A child surface that itself loads a child uses the "Sub" placeholders.
                     if (IsChildSurface)
                     {
                         subString = "Sub";

@@ -489,7 +489,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                     // binding the controls below doesn't allow the events to fire therefore controls do not work - this works!
                     ScriptManager scriptManagerInfo = ScriptManager.GetCurrent(Page);
                     // This is a different button from the one registered above, looked up inside
-                    // its update panel, and it is only wired on the first request.
+                    // its update panel; on postbacks it is wired again in the else branch below.
                     UpdatePanel upApplicantInfo = (UpdatePanel)this.FindControl("upApplicantInfo_ApplicantInformation");
                     if (upApplicantInfo != null)
                     {
@@ -546,6 +546,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                 }
                 else
                 {
+                    UpdatePanel upApplicantInfo = (UpdatePanel)this.FindControl("upApplicantInfo_ApplicantInformation");
+                    Button btnCandidateRpt = upApplicantInfo != null ? upApplicantInfo.FindControl("ApplicantInfo_ApplicantInformation_SBFCanididateReport") as Button : null;
+                    if (btnCandidateRpt != null)
+                    {
+                        btnCandidateRpt.Click += new EventHandler(surfaceButton_Click);
+                        scriptManager.RegisterPostBackControl(btnCandidateRpt);
+                    }
+
                     // maintain the tab between post backs if the tabs are no longer available - it will mess up the tab display otherwise
                     if (!fillLastPage && SurfaceApp.isWizzard && ActiveTabPanel != null && ActiveTabPanel != string.Empty)
                     {

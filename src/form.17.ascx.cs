@@ -618,7 +618,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
             if (sender.GetType().Equals(typeof(LinkButton)))
             {
                 LinkButton lnkCancel = (LinkButton)sender;
-                RepeaterItem rItem = (RepeaterItem)lnkCancel.Parent;
+                RepeaterItem rItem = (RepeaterItem)lnkCancel.Parent.Parent;
 
                 oSurfaceItem gridItem = new oSurfaceItem();
 

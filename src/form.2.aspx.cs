@@ -602,6 +602,14 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                 }
                 else
                 {
+                    UpdatePanel updatePanelApplicantInfo = (UpdatePanel)this.FindControl("upApplicantInfo_ApplicantInformation");
+                    Button btnSBFCandidateReport = updatePanelApplicantInfo != null ? updatePanelApplicantInfo.FindControl("ApplicantInfo_ApplicantInformation_SBFCanididateReport") as Button : null;
+                    if (btnSBFCandidateReport != null)
+                    {
+                        btnSBFCandidateReport.Click += new EventHandler(surfaceButton_Click);
+                        manager.RegisterPostBackControl(btnSBFCandidateReport);
+                    }
+
                     // On postback the active wizard tab is restored, except for completed wizards,
                     // which show all tabs.
                     if (!wzLoading)

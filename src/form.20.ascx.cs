@@ -8,6 +8,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI;
 using System.Web;
 using System.Reflection;
+using System.Globalization;
 
 using framework_business;
 using framework_library;
@@ -200,7 +201,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 // any values still held from the previous field.
                 surfaceDataTable.AsEnumerable().Where(row => row.Field<int>("surfaceFieldID") == field.recId).CopyToDataTable(MyTable, LoadOption.OverwriteChanges);
                 //for each row
-                foreach (oSurfaceFieldData data in framework_library.utils.ConvertDataTableToList(MyTable, typeof(oSurfaceFieldData)))
+                List<oSurfaceFieldData> fieldItems = framework_library.utils.ConvertDataTableToList(MyTable, typeof(oSurfaceFieldData)).Cast<oSurfaceFieldData>().ToList();
+                if (fieldItems.Count == 0 && field.isGrid && field.isActive)
+                    fieldItems.Add(new oSurfaceFieldData());
+                foreach (oSurfaceFieldData data in fieldItems)
                 {
                     // Stamps the keys onto the record so it is saved against this field, surface
                     // and item even if the stored row lacked them.
@@ -357,7 +361,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                                 // An unparseable amount is stored as 0 and then
                                                 // shown through returnFormattedDecimal.
                                                 decimal cparsedValue = default(decimal);
-                                                decimal.TryParse(val, out cparsedValue);
+                                                decimal.TryParse(c.Text, NumberStyles.Number, CultureInfo.CurrentCulture, out cparsedValue);
                                                 data.surfaceFieldValueDecimal = cparsedValue;
                                                 lblValue2.Text = framework_library.utils.returnFormattedDecimal(Convert.ToString(data.surfaceFieldValueDecimal),false);
                                                 lblToSort.Text = framework_library.utils.returnFormattedDecimal(Convert.ToString(data.surfaceFieldValueDecimal), false);

@@ -627,7 +627,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 #region update imagemap to true if was captured before save
                 // Image map entries and complaints are handled for both edit and create, using the
                 // recId of whichever item was just processed.
-                if (utils.verifySession("ImageMapItemsNotLinked"))
+                if (_surfaceItem.recId > 0 && utils.verifySession("ImageMapItemsNotLinked"))
                 {
                     foreach (oImageMap diag in (ArrayList)Session["ImageMapItemsNotLinked"])
                     {
@@ -640,7 +640,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 #endregion
                 utils.disposeSession("ImageMapItemsNotLinked");
                 #region update complaint if it was captured before save
-                if (utils.verifySession("PatientComplaintItemsNotLinked"))
+                if (_surfaceItem.recId > 0 && utils.verifySession("PatientComplaintItemsNotLinked"))
                 {
                     foreach (oMedicalPatientComplaints _comp in (ArrayList)Session["PatientComplaintItemsNotLinked"])
                     {

@@ -515,8 +515,8 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                 {
                                     telphone.AddCssClass("noShow");
                                     oSurfaceFieldData.surfaceFieldValueChar = telphone.Text;
-                                    _lbl.Text = oSurfaceFieldData.surfaceFieldValueChar;
-                                    _lblToSort.Text = oSurfaceFieldData.surfaceFieldValueChar;
+                                    _lbl.Text = Server.HtmlEncode(oSurfaceFieldData.surfaceFieldValueChar);
+                                    _lblToSort.Text = Server.HtmlEncode(oSurfaceFieldData.surfaceFieldValueChar);
                                 }
                                 break;
                             case pNums.FieldType.Computed:

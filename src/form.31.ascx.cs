@@ -517,7 +517,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
             {
 
                 // Row
-                var oRepeaterItem = (RepeaterItem)((LinkButton)sender).Parent;
+                var oRepeaterItem = (RepeaterItem)((LinkButton)sender).Parent.Parent;
 
                 // Save item cache for saving against
                 var oSurfaceItem = new oSurfaceItem();

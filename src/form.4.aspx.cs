@@ -712,7 +712,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
     {
         try
         {
-            if (ChildAppItem != null && IsChildSurface)
+            if (ChildAppItem != null)
             {
                 foreach (oSurface childSurface in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "recId", ChildAppItem.surfaceId.ToString(), "", "pal_"))
                 {
@@ -739,8 +739,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                     // we need to put the control in its place in the page
                     // so we need to find the placeholder, the label and the update panel
                     String childSuffix = string.Empty;
-                    // This is always true inside this branch, so the "Sub" placeholder, label and
-                    // update panel are the ones used, and the child is marked as a sub-child.
+                    // A child surface that itself loads a child uses the "Sub" placeholder, label
+                    // and update panel, and the child is marked as a sub-child.
                     if (IsChildSurface)
                     {
                         childSuffix = "Sub";

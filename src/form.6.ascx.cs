@@ -594,7 +594,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                             Label lbv = ((Label)pnlSurfaceForm.FindControl("lbl" + surfaceFieldName + "Value"));
                             if (lbv != null)
                             {
-                                lbv.Text = outputValue;
+                                lbv.Text = Server.HtmlEncode(outputValue);
                             }
                         }
                     }

@@ -573,7 +573,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                         {
                             Label surfaceFieldValueLabelie = (Label)pnlSurfaceForm.FindControl("lbl" + surfaceFieldNameLabel + "Value");
                             if (surfaceFieldValueLabelie != null)
-                                surfaceFieldValueLabelie.Text = labelValue;
+                                surfaceFieldValueLabelie.Text = Server.HtmlEncode(labelValue);
                         }
                         #endregion
                     }

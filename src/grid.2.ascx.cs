@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Data;
 using System.Linq;
+using System.Globalization;
 using framework_business;
 using framework_library;
 using Telerik.Web.UI;
@@ -171,13 +172,15 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : fram
                 // and Rows[0] could belong to the wrong field.
                 innerDT.Clear();
                 // Keeps only the stored rows for this field. If the field has no stored rows,
-                // innerDT stays empty, the inner loop does not run, and nothing is added to
-                // surfaceData for this field.
+                // innerDT stays empty, and an active grid field gets a new record below.
                 surfaceFieldDataTable.AsEnumerable().Where(r => r.Field<int>("surfaceFieldId") == field.recId).CopyToDataTable(innerDT, LoadOption.OverwriteChanges);
                 // Only the first record for the field is handled, because of the unconditional
                 // break at the end of this loop body. That means at most one record per field is
                 // added to surfaceData.
-                foreach (oSurfaceFieldData fieldData in utils.ConvertDataTableToList(innerDT, typeof(oSurfaceFieldData)))
+                List<oSurfaceFieldData> fieldItems = utils.ConvertDataTableToList(innerDT, typeof(oSurfaceFieldData)).Cast<oSurfaceFieldData>().ToList();
+                if (fieldItems.Count == 0 && field.isGrid && field.isActive)
+                    fieldItems.Add(new oSurfaceFieldData());
+                foreach (oSurfaceFieldData fieldData in fieldItems)
                 {
                     // Keys are set from the field and item rather than trusted from the row, so
                     // the record added to surfaceData always points at this surface, this item and
@@ -370,7 +373,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : fram
                                             decimal decimalValue = 0;
                                             // Input that does not parse saves as 0. The labels
                                             // show the formatted decimal, not what was typed.
-                                            decimal.TryParse(stringValue, out decimalValue);
+                                            decimal.TryParse(textbox.Text, NumberStyles.Number, CultureInfo.CurrentCulture, out decimalValue);
                                             fieldData.surfaceFieldValueDecimal = decimalValue;
                                             lblOtherValue.Text = utils.returnFormattedDecimal(Convert.ToString(fieldData.surfaceFieldValueDecimal), false);
                                             lblSort.Text = utils.returnFormattedDecimal(Convert.ToString(fieldData.surfaceFieldValueDecimal), false);
@@ -454,6 +457,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : fram
                                         }
 
 
+                                        selected.Text = value;
                                         htmlBlock.Attributes.Remove("class");
 
                                     }
@@ -541,7 +545,24 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : fram
                                         listBox.Visible = true;
                                     }
                                     else
+                                    {
                                         listBox.Visible = false;
+                                        // Selected values are stored joined with "," and their
+                                        // texts shown joined with "; ", which edit mode reads back.
+                                        List<string> selectedValues = new List<string>();
+                                        List<string> selectedTexts = new List<string>();
+                                        foreach (ListItem li in listBox.Items)
+                                        {
+                                            if (li.Selected)
+                                            {
+                                                selectedValues.Add(li.Value);
+                                                selectedTexts.Add(li.Text.Trim());
+                                            }
+                                        }
+                                        fieldData.surfaceFieldValueChar = string.Join(",", selectedValues);
+                                        lblOtherValue.Text = string.Join("; ", selectedTexts);
+                                        lblSort.Text = lblOtherValue.Text;
+                                    }
                                 }
                                 break;
 

@@ -92,7 +92,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
         get
         {
             if (ViewState["mainFieldTable"] == null)
-                return xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceField), "surfaceId,isActive", SurfaceApp.recId.ToString() + ",0", "surfaceId", "pal_", false);
+                return xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceField), "surfaceId,isActive", SurfaceApp.recId.ToString() + ",1", "surfaceId", "pal_", false);
             else
                 return (DataTable)ViewState["mainFieldTable"];
         }

@@ -120,9 +120,11 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                     .Where(row => row.Field<int>("surfaceFieldId") == field.recId)
                     .CopyToDataTable(surfaceFieldsDataRow, LoadOption.OverwriteChanges);
 
-                // Fields with no stored rows give an empty list, so the inner loop never runs for
-                // them and nothing is added to surfaceData for that field.
-                IEnumerable surfaceItemFieldData = utils.ConvertDataTableToList(surfaceFieldsDataRow, typeof(oSurfaceFieldData));
+                // Fields with no stored rows give an empty list; an active grid field then gets a
+                // new record, so its entered value is still collected.
+                List<oSurfaceFieldData> surfaceItemFieldData = utils.ConvertDataTableToList(surfaceFieldsDataRow, typeof(oSurfaceFieldData)).Cast<oSurfaceFieldData>().ToList();
+                if (surfaceItemFieldData.Count == 0 && field.isGrid && field.isActive)
+                    surfaceItemFieldData.Add(new oSurfaceFieldData());
 
                 foreach (oSurfaceFieldData thisData in surfaceItemFieldData)
                 {
@@ -366,6 +368,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                                             }
                                         }
                                     }
+                                    txtSelectedId.Text = text;
                                     
                                     // Removing the class shows the dropdown wrapper, because in
                                     // display mode that class is only ever set to noShow.
@@ -448,9 +451,22 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                                 }
                                 else
                                 {
-                                    // Display mode only hides the list. No listbox value is
-                                    // written into thisData here.
                                     ListBox2.Visible = false;
+                                    // Selected values are stored joined with "," and their
+                                    // texts shown joined with "; ", which edit mode reads back.
+                                    List<string> selectedValues = new List<string>();
+                                    List<string> selectedTexts = new List<string>();
+                                    foreach (ListItem li in ListBox2.Items)
+                                    {
+                                        if (li.Selected)
+                                        {
+                                            selectedValues.Add(li.Value);
+                                            selectedTexts.Add(li.Text.Trim());
+                                        }
+                                    }
+                                    thisData.surfaceFieldValueChar = string.Join(",", selectedValues);
+                                    lbl2.Text = string.Join("; ", selectedTexts);
+                                    lblToSorter.Text = lbl2.Text;
                                 }
 
                                 break;

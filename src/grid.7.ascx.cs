@@ -167,8 +167,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : framework_
                 oSurfaceFieldData data;
 
                 // New items get fresh data records. Existing items reuse their stored record, and
-                // a field with no stored record is skipped, so no data is ever created for a
-                // missing field on an existing item.
+                // a field with no stored record gets a fresh one, so its entered value is saved.
                 if (recId == 0 && base.IsChildSurface)
                 {
                   data = new oSurfaceFieldData();
@@ -187,7 +186,12 @@ public partial class controls_surface_custom_SubjectManagement_grid : framework_
                     data = (oSurfaceFieldData)arr[0];
                   }
                   else
-                  { continue; }
+                  {
+                    data = new oSurfaceFieldData();
+                    data.surfaceId = surfaceId;
+                    data.surfaceFieldID = field.recId;
+                    data.surfaceItemId = itemId;
+                  }
                 }
 
 

@@ -293,8 +293,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 											incomeType = fieldDataField.surfaceFieldValueChar;
 									}
 
-									lblField.Text = fieldDataField.surfaceFieldValueChar;
-									lblSort.Text = fieldDataField.surfaceFieldValueChar;
+									lblField.Text = Server.HtmlEncode(fieldDataField.surfaceFieldValueChar);
+									lblSort.Text = Server.HtmlEncode(fieldDataField.surfaceFieldValueChar);
 
 								}
 								break;
@@ -475,8 +475,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 													{
 														if (txtCoordinates != null) txtCoordinates.AddCssClass("noShow");
 														fieldDataField.surfaceFieldValueChar = txtCoordinates.Text;
-										lblField.Text = fieldDataField.surfaceFieldValueChar;
-										lblSort.Text = fieldDataField.surfaceFieldValueChar;
+										lblField.Text = Server.HtmlEncode(fieldDataField.surfaceFieldValueChar);
+										lblSort.Text = Server.HtmlEncode(fieldDataField.surfaceFieldValueChar);
 									}
 									break;
 							case pNums.FieldType.None:
@@ -649,8 +649,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
 													if (txtBox != null && txtBox.Enabled)
 													{
-														lblField.Text = txtBox.Text;
-														lblSort.Text = txtBox.Text;
+														lblField.Text = Server.HtmlEncode(txtBox.Text);
+														lblSort.Text = Server.HtmlEncode(txtBox.Text);
 														fieldDataField.surfaceFieldValueChar = txtBox.Text;
 													}
 													else

@@ -189,8 +189,8 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                                     {
                                         txtChar.AddCssClass("noShow");
                                         surfaceData.surfaceFieldValueChar = txtChar.Text;
-                                        lbl.Text = surfaceData.surfaceFieldValueChar;
-                                        lblToSort.Text = surfaceData.surfaceFieldValueChar;
+                                        lbl.Text = Server.HtmlEncode(surfaceData.surfaceFieldValueChar);
+                                        lblToSort.Text = Server.HtmlEncode(surfaceData.surfaceFieldValueChar);
                                     }
                                     else
                                     {

@@ -483,8 +483,8 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                 // Type 3 grids have no per-row edit state to cancel.
                 if (SurfaceAppGridEditTypeId != 3)
                 {
-                    // This link sits directly inside the RepeaterItem, unlike the save link.
-                    var rowItm = (RepeaterItem)((LinkButton)sender).Parent;
+                    // Like the save link, the cancel link sits one container below the repeater item.
+                    var rowItm = (RepeaterItem)((LinkButton)sender).Parent.Parent;
                     var surfaceItem = new oSurfaceItem();
 
                     if (SurfaceApp != null)

@@ -92,7 +92,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
 
             if (exDocPack.DocumentPackInformation_DocumentPack != string.Empty)
             {
-                lblvDocumentPackInformation_DocumentPack.Text = exDocPack.DocumentPackInformation_DocumentPack;
+                lblvDocumentPackInformation_DocumentPack.Text = Server.HtmlEncode(exDocPack.DocumentPackInformation_DocumentPack);
             }
             
 

@@ -124,8 +124,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                         {
                             oSurfaceFieldData _surfaceFieldData;
                             // Rows just created above have no stored field data yet, so new
-                            // records are built. Existing rows must already have a record, or the
-                            // field is skipped.
+                            // records are built. An existing row with no record for a field gets a
+                            // new one too.
                             if (_parentSurfaceItemId == 0 && IsChildSurface)
                             {
                                 _surfaceFieldData = new oSurfaceFieldData();
@@ -136,10 +136,17 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                             else
                             {
                                 ArrayList _surfaceFieldDatas = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId,surfaceFieldID", surfaceId + "," + surfaceItemId + "," + _surfaceField.recId, "","pal_");
-                                // A field with no stored record is left unsaved rather than
-                                // inserted.
-                                if (_surfaceFieldDatas == null || _surfaceFieldDatas.Count <= 0) continue;
-                                _surfaceFieldData = (oSurfaceFieldData)_surfaceFieldDatas[0];
+                                // A field with no stored record gets a fresh one, so its entered
+                                // value is saved.
+                                if (_surfaceFieldDatas == null || _surfaceFieldDatas.Count <= 0)
+                                {
+                                    _surfaceFieldData = new oSurfaceFieldData();
+                                    _surfaceFieldData.surfaceId = surfaceId;
+                                    _surfaceFieldData.surfaceFieldID = _surfaceField.recId;
+                                    _surfaceFieldData.surfaceItemId = surfaceItemId;
+                                }
+                                else
+                                    _surfaceFieldData = (oSurfaceFieldData)_surfaceFieldDatas[0];
                             }
 
                             Label lblItemView = (Label)item.FindControl("lblToSort" + _surfaceField.surfaceFieldName);

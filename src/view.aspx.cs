@@ -124,11 +124,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : fram
                            where myRow.Field<Int32>("surfaceFieldId") == field.recId
                            select myRow;
                 // The rows for this field are copied into the reused schema table. If the field
-                // has no stored rows, the table stays empty. The loop below then runs zero times
-                // and the field is skipped entirely.
+                // has no stored rows, the table stays empty, and an active grid field gets a new
+                // record below.
                 rows.CopyToDataTable(currentSurfaceFieldDataTable, LoadOption.OverwriteChanges);
 
-                foreach (oSurfaceFieldData surfaceFieldData in utils.ConvertDataTableToList(currentSurfaceFieldDataTable, typeof(oSurfaceFieldData)))
+                List<oSurfaceFieldData> fieldItems = utils.ConvertDataTableToList(currentSurfaceFieldDataTable, typeof(oSurfaceFieldData)).Cast<oSurfaceFieldData>().ToList();
+                if (fieldItems.Count == 0 && field.isGrid && field.isActive)
+                    fieldItems.Add(new oSurfaceFieldData());
+                foreach (oSurfaceFieldData surfaceFieldData in fieldItems)
                 {
 
                     // The record is stamped with the current field and item keys, so it is tied to
@@ -466,9 +469,22 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : fram
                                     }
                                     else
                                     {
-                                        // In view mode the list box is not rendered. Its selection
-                                        // is not written back into surfaceFieldData here.
                                         lbMultival.Visible = false;
+                                        // Selected values are stored joined with "," and their
+                                        // texts shown joined with "; ", which edit mode reads back.
+                                        List<string> selectedValues = new List<string>();
+                                        List<string> selectedTexts = new List<string>();
+                                        foreach (ListItem li in lbMultival.Items)
+                                        {
+                                            if (li.Selected)
+                                            {
+                                                selectedValues.Add(li.Value);
+                                                selectedTexts.Add(li.Text.Trim());
+                                            }
+                                        }
+                                        surfaceFieldData.surfaceFieldValueChar = string.Join(",", selectedValues);
+                                        lblField.Text = string.Join("; ", selectedTexts);
+                                        lblToSort.Text = lblField.Text;
                                     }
                                 }
                                 break;
