@@ -74,6 +74,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
         string patientNumber = "";
         string cell = "";
         string stringRegDate = "";
+        CheckBox emailSentBox = null;
+        oSurfaceFieldData emailSentData = null;
         foreach (oSurfaceField field in surfaceFields)
         {
             ArrayList fieldData = new ArrayList();
@@ -402,11 +404,12 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                         if (functionPanel != null)
                         {
                             // The checkbox state before the save decides whether an email was
-                            // already sent; the box is then always saved as checked.
+                            // already sent; the box and saved value are set after the send.
                             if (field.surfaceFieldName == "PatientInformation_PatientDetails_EmailSent")
                             {
                                 mailSent = functionPanel.Checked;
-                                functionPanel.Checked = true;
+                                emailSentBox = functionPanel;
+                                emailSentData = fieldValue;
                             }
                             fieldValue.surfaceFieldValueBool = functionPanel.Checked;
                         }
@@ -494,11 +497,15 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                     {
                                         if (secondVal.Value != 0)
                                         {
-                                            // The currency quotient is written only to the box,
-                                            // not to surfaceFieldValueDecimal, so the stored value
-                                            // is whatever the save code further down parses from
-                                            // that box.
+                                            // The currency quotient is written to the box, and the
+                                            // stored value is whatever parses from that box, in the
+                                            // same way as the save code further down.
                                             currencyBox.Text = utils.returnFormattedDecimal((firstVal/secondVal).ToString(),false);
+                                            decimal quotientVal = 0;
+                                            if (decimal.TryParse(currencyBox.Text, out quotientVal))
+                                                fieldValue.surfaceFieldValueDecimal = quotientVal;
+                                            else
+                                                fieldValue.surfaceFieldValueChar = currencyBox.Text;
                                             break;
                                         }
                                     }
@@ -687,6 +694,11 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                 }
             }
         }
+        if (emailSentData != null)
+        {
+            emailSentData.surfaceFieldValueBool = mailSent;
+            emailSentBox.Checked = mailSent;
+        }
         // Resets the item id on every value, including unchanged ones, before the bulk save.
         foreach (oSurfaceFieldData fieldData in surfaceFieldDataList)
         {
@@ -701,8 +713,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
     {
         try
         {
-            // Runs only for a child surface that has a child item to show.
-            if (base.ChildAppItem != null && base.IsChildSurface)
+            // Runs whenever there is a child item to show.
+            if (base.ChildAppItem != null)
             {
                 var subSurfaces = (xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "recId", base.ChildAppItem.surfaceId.ToString(), "", "pal_", false));
                 foreach (oSurface subSurface in subSurfaces)
@@ -725,8 +737,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                     if (movementPanel != null)
                         movementPanel.Visible = false;
                     string tIndex = string.Empty;
-                    // This always holds inside the outer check, so the "Sub" placeholders are
-                    // always used and the child is always marked a sub-child.
+                    // A child surface that itself loads a child uses the "Sub" placeholders and
+                    // marks the child a sub-child.
                     if (base.IsChildSurface)
                     {
                         tIndex = "Sub";

@@ -125,15 +125,18 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                 fieldData.Clear();
 
                 // This overload appends matching rows to fieldData and returns nothing. When no
-                // stored row matches this field, fieldData stays empty, the loop below never runs,
-                // and no record is added for the field.
+                // stored row matches this field, fieldData stays empty, and an active grid field
+                // gets a new record below.
                 data.AsEnumerable()
                     .Where(row => row.Field<Int32>("surfaceFieldId") == field.recId)
                     .CopyToDataTable(fieldData, LoadOption.OverwriteChanges);
 
                 // The break at the end of this loop means only the first stored row per field is
                 // handled and added to surfaceData.
-                foreach (oSurfaceFieldData surfaceData1 in utils.ConvertDataTableToList(fieldData, typeof(oSurfaceFieldData)))
+                List<oSurfaceFieldData> fieldItems = utils.ConvertDataTableToList(fieldData, typeof(oSurfaceFieldData)).Cast<oSurfaceFieldData>().ToList();
+                if (fieldItems.Count == 0 && field.isGrid && field.isActive)
+                    fieldItems.Add(new oSurfaceFieldData());
+                foreach (oSurfaceFieldData surfaceData1 in fieldItems)
                 {
                     // The keys are taken from the field and item being edited rather than trusted
                     // from the stored row. This keeps each record tied to this row and field when
@@ -330,7 +333,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                         dtp.RemoveCssClass("noShow");
 
                                         string val = string.Empty;
-                                        if (fieldData.Rows.Count > 0)
+                                        if (fieldData.Rows.Count > 0 && !fieldData.Rows[0].IsNull("surfaceFieldValueDate"))
                                             val = Convert.ToDateTime(fieldData.Rows[0]["surfaceFieldValueDate"].ToString()).ToString("dd/MM/yyyy");
 
                                         dtp.Text = val;
@@ -360,6 +363,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                 // HtmlInputCheckBox, and each kind is handled with its own API.
                                 // The read-only display is a second checkbox named "lblchk" plus
                                 // the field name.
+                                if (repeaterItem.FindControl(field.surfaceFieldName) == null)
+                                    break;
                                 if (repeaterItem.FindControl(field.surfaceFieldName).GetType().Name == "CheckBox")
                                 {
                                     CheckBox cb = (CheckBox)repeaterItem.FindControl(field.surfaceFieldName);
@@ -375,7 +380,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                             cb.RemoveCssClass("noShow");
 
                                             bool val = false;
-                                            if (fieldData.Rows.Count > 0)
+                                            if (fieldData.Rows.Count > 0 && !fieldData.Rows[0].IsNull("surfaceFieldValueBool"))
                                                 val = Convert.ToBoolean(fieldData.Rows[0]["surfaceFieldValueBool"].ToString());
 
                                             cb.Checked = val;
@@ -427,7 +432,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                             cb.Attributes.Remove("class");
 
                                             bool val = false;
-                                            if (fieldData.Rows.Count > 0)
+                                            if (fieldData.Rows.Count > 0 && !fieldData.Rows[0].IsNull("surfaceFieldValueBool"))
                                                 val = Convert.ToBoolean(fieldData.Rows[0]["surfaceFieldValueBool"].ToString());
 
                                             cb.Checked = val;
@@ -490,6 +495,21 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                     else
                                     {
                                         lb.Visible = false;
+                                        // Selected values are stored joined with "," and their
+                                        // texts shown joined with "; ", which edit mode reads back.
+                                        List<string> selectedValues = new List<string>();
+                                        List<string> selectedTexts = new List<string>();
+                                        foreach (ListItem li in lb.Items)
+                                        {
+                                            if (li.Selected)
+                                            {
+                                                selectedValues.Add(li.Value);
+                                                selectedTexts.Add(li.Text.Trim());
+                                            }
+                                        }
+                                        surfaceData1.surfaceFieldValueChar = string.Join(",", selectedValues);
+                                        lbltxt.Text = string.Join("; ", selectedTexts);
+                                        lblToSort.Text = lbltxt.Text;
                                     }
                                 }
                                 #endregion

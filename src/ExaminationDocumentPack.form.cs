@@ -423,11 +423,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                                                                select _frms).ToList())
                                                     {
                                                         var _stringValue = _srow["surfaceFieldValueChar"].ToString();
-                                                        // A source row with an empty or non-numeric number
-                                                        // or decimal column throws here, and the whole form
-                                                        // goes to the error page.
-                                                        var _numberValue = int.Parse(_srow["surfaceFieldValueNum"].ToString());
-                                                        var _decimalValue = decimal.Parse(_srow["surfaceFieldValueDecimal"].ToString());
+                                                        // An empty or non-numeric number or decimal
+                                                        // column is read as 0.
+                                                        int _numberValue = 0;
+                                                        int.TryParse(_srow["surfaceFieldValueNum"].ToString(), out _numberValue);
+                                                        decimal _decimalValue = 0;
+                                                        decimal.TryParse(_srow["surfaceFieldValueDecimal"].ToString(), out _decimalValue);
 
                                                         if (_surfaceFieldTypeId == (int)pNums.FieldType.NumberTextBox)
                                                             _calculate = decimal.TryParse(_numberValue.ToString(), out _calculatedValue);
@@ -575,7 +576,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                         {
                             Label _lblVal = (Label)this.pnlSurfaceForm.FindControl("lbl" + _surfaceFieldName + "Value");
                             if (_lblVal != null)
-                                _lblVal.Text = _labelValue;
+                                _lblVal.Text = Server.HtmlEncode(_labelValue);
                         }
                     }
                     expandAccordian = expandAccordian ?? "";
@@ -1501,7 +1502,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                 if (_textbox.Text != "")
                                     if (_textbox.Text != DateTime.Now.ToString(_df))
                                         if (_textbox.Text != _surfaceItem.dateCreated.ToString(_df))
-                                            if (DateTime.Parse(_dataRow["surfaceFieldValueDate"].ToString()) != DateTime.Parse("1900/01/01"))
+                                            if (_dataRow["surfaceFieldValueDate"].ToString() != "" && DateTime.Parse(_dataRow["surfaceFieldValueDate"].ToString()) != DateTime.Parse("1900/01/01"))
                                                 if (expandAccordian.Contains("|" + _parentId + "|") == false)
                                                     expandAccordian = expandAccordian + "|" + _parentId + "|";
                             }
@@ -1549,8 +1550,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                                               _frms.Field<int>("surfaceFieldID") == _fieldRecId
                                                           select _frms).ToList())
                             {
-                                // A stored value that is not "True" or "False" throws here.
-                                _checkbox.Checked = bool.Parse(_dataRow["surfaceFieldValueBool"].ToString());
+                                // An empty stored value leaves the box unchecked; any other value
+                                // that is not "True" or "False" throws here.
+                                if (_dataRow["surfaceFieldValueBool"].ToString() != "")
+                                    _checkbox.Checked = bool.Parse(_dataRow["surfaceFieldValueBool"].ToString());
                                 break;
                             }
                         }
@@ -1676,10 +1679,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                     int.TryParse(_dataRow["surfaceFieldLookupID"].ToString(), out _lookupId);
 
                                     // Custom-source radio lists are matched on the stored char
-                                    // value, and lookup-based ones on the stored lookup id when
-                                    // that item exists.
+                                    // value, and lookup-based ones on the stored lookup id, each
+                                    // only when that item exists.
                                     if (_isCustomSource)
-                                        _radiolist.SelectedValue = _value;
+                                    {
+                                        if (_radiolist.Items.FindByValue(_value) != null)
+                                            _radiolist.SelectedValue = _value;
+                                    }
                                     else
                                     {
                                         if (_radiolist.Items.FindByValue(_lookupId.ToString()) != null)
@@ -1694,9 +1700,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                         // The employer-details group is shown only for "Yes", and
                                         // the medical-aid group only otherwise. Both update panels
                                         // are refreshed so that a partial postback redraws them.
-                                        if (_ctrl != null) _ctrl.Visible = _radiolist.SelectedItem.Text == "Yes"; 
+                                        if (_ctrl != null) _ctrl.Visible = _radiolist.SelectedItem != null && _radiolist.SelectedItem.Text == "Yes"; 
                                         var _ctrl2 = this.pnlSurfaceForm.FindControl("divfPatientInformation_MedicalAidIfapplicable");
-                                        if (_ctrl2 != null) _ctrl2.Visible = _radiolist.SelectedItem.Text != "Yes"; 
+                                        if (_ctrl2 != null) _ctrl2.Visible = _radiolist.SelectedItem == null || _radiolist.SelectedItem.Text != "Yes"; 
                                         var _ctrlUp = (UpdatePanel)this.pnlSurfaceForm.FindControl("upPatientInformation_EmployerDetailsInjuryonDuty");
                                         if (_ctrlUp != null) _ctrlUp.Update();
                                         var _ctrlUp2 = (UpdatePanel)this.pnlSurfaceForm.FindControl("upPatientInformation_MedicalAidIfapplicable");
@@ -2441,7 +2447,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                         foreach (oMedicalPatientVisitLog _visit in xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientVisitLog),
                             "surfaceItemId", SurfaceAppItemId.ToString(), "signInDate DESC", "pal_", false))
                         {
-                            if (_visit.signOutDate.Year > 1900)
+                            if (_visit.signOutDate.Year <= 1900)
                             {
                                 _button.Text = "Status: In Progress";
                                 _button.AddCssClass("btn-success");

@@ -71,6 +71,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
         if (btnSave.ID == "btnSaveBack" || btnSave.ID == "btnSaveDraft")
         {
           // drop surface data saved in page session
+          var savedSurfaceAppItemId = SurfaceAppItemId;
           SurfaceAppItem = null;
           SurfaceAppItemId = 0;
           SurfaceAppGridEditTypeId = 0;
@@ -131,7 +132,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
             {
               // Passes the saved item ID to the page stored in session so it can run its action on
               // that item.
-              Session["SaveSurfaceActionItemId"] = SurfaceAppItemId;
+              Session["SaveSurfaceActionItemId"] = savedSurfaceAppItemId;
               Response.Redirect(Session["SaveSurfaceActionRedirect"].ToString(), false);
             }
             else
@@ -403,8 +404,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
     {
       if (sender.GetType() == typeof(System.Web.UI.WebControls.LinkButton))
       {
-        // Unlike save, the cancel link is a direct child of the repeater item.
-        RepeaterItem ri = (RepeaterItem)((System.Web.UI.WebControls.LinkButton)sender).Parent;
+        // Like save, the cancel link sits one container below the repeater item.
+        RepeaterItem ri = (RepeaterItem)((System.Web.UI.WebControls.LinkButton)sender).Parent.Parent;
         oSurfaceItem surfaceAppItem = new oSurfaceItem();
         ArrayList updColl = new ArrayList();
 
@@ -462,18 +463,19 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
               // When not VAT registered the result stays empty, so the target box is cleared.
               if (!setup.vatRegistered) break; 
 
-              // Non-numeric text throws here; this handler has no catch, so the error is not sent
-              // to the error page.
-              Decimal calcVatDecimal = Convert.ToDecimal(txtSender.Text);
-
-              calcResult = utils.CalculateVAT(setup.vatRate, calcVatDecimal, false).ToString("N2");
+              // Non-numeric text leaves the result empty.
+              Decimal calcVatDecimal;
+              if (Decimal.TryParse(txtSender.Text, out calcVatDecimal))
+                calcResult = utils.CalculateVAT(setup.vatRate, calcVatDecimal, false).ToString("N2");
               break;
             case "Age":
               // Field type 7 passes a parsed date; other types pass the raw text for the helper to
               // read.
               if (surfaceField.surfaceFieldTypeId == 7)
               {
-                calcResult = utils.CalculateAge(DateTime.Parse(txtSender.Text), null).ToString();
+                DateTime calcDob;
+                if (DateTime.TryParse(txtSender.Text, out calcDob))
+                  calcResult = utils.CalculateAge(calcDob, null).ToString();
               }
               else
               {

@@ -37,6 +37,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 {
                     // for some reason when saving back, not all the session variables are kept. Reason it sets 'SurfaceAppItem' back to the main form item.
                     // so we will reset it here to keep the app working
+                    int savedItemId = SurfaceAppItemId;
                     SurfaceAppItem = null;
                     SurfaceAppItemId = 0;
                     SurfaceAppGridEditTypeId = 0;
@@ -100,7 +101,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                         // to one save only.
                         if (utils.verifySession("SaveSurfaceActionRedirect"))
                         {
-                            Session["SaveSurfaceActionItemId"] = SurfaceAppItemId;
+                            Session["SaveSurfaceActionItemId"] = savedItemId;
                             Response.Redirect(Session["SaveSurfaceActionRedirect"].ToString(), false);
                         }
                         else
@@ -410,9 +411,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
         {
             if (sender.GetType() == typeof(LinkButton))
             {
-                // The cancel button is one level below the RepeaterItem, unlike the save button.
+                // Like the save button, the cancel button sits one container below the RepeaterItem.
                 // item.Parent is not null-checked here.
-                var item = (RepeaterItem)((LinkButton)(sender)).Parent;
+                var item = (RepeaterItem)((LinkButton)(sender)).Parent.Parent;
                 var oItem = new oSurfaceItem();
 
                 if (SurfaceApp != null)
@@ -471,11 +472,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             if (!oSetups.vatRegistered)
                                 continue;
 
-                            // Convert.ToDecimal throws on empty or non-numeric text, and nothing
-                            // in this handler catches it, unlike the other handlers in this
-                            // control.
-                            var textValue = Convert.ToDecimal(txt.Text);
-                            actionValue = utils.CalculateVAT(oSetups.vatRate, textValue).ToString("N2");
+                            // Empty or non-numeric text leaves actionValue as it was.
+                            decimal textValue;
+                            if (decimal.TryParse(txt.Text, out textValue))
+                                actionValue = utils.CalculateVAT(oSetups.vatRate, textValue).ToString("N2");
                             break;
                         case "Age":
                             // A date field is parsed as a DateTime and passed as the first
@@ -483,8 +483,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             // argument for CalculateAge to interpret.
                             if (((oSurfaceField)oField).surfaceFieldTypeId == (int)(oSurfaceField.FieldType.date))
                             {
-                                var age = utils.CalculateAge(Convert.ToDateTime(txt.Text), null);
-                                actionValue = age.ToString();
+                                DateTime dob;
+                                if (DateTime.TryParse(txt.Text, out dob))
+                                    actionValue = utils.CalculateAge(dob, null).ToString();
                             }
                             else
                             {

@@ -31,8 +31,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 if (originField.surfaceId != field.surfaceId && IsChildSurface)
                 {
                     // Takes the first stored value for the parent item and source field; if no
-                    // value has been saved yet, indexing the empty list throws.
-                    oSurfaceFieldData fd = (oSurfaceFieldData)xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceItemId,surfaceFieldId", base.ParentSurfaceItemId + "," + originField.recId, "", "pal_", false)[0];
+                    // value has been saved yet, the field is skipped.
+                    ArrayList fdList = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceItemId,surfaceFieldId", base.ParentSurfaceItemId + "," + originField.recId, "", "pal_", false);
+                    if (fdList == null || fdList.Count == 0)
+                        continue;
+                    oSurfaceFieldData fd = (oSurfaceFieldData)fdList[0];
                     switch (controlFieldType)
                     {
                         case pNums.FieldType.ButtonField:
@@ -83,7 +86,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 if (j == 2 && handler.ReturnSetup(false).code == "STUD-1")
                                 {
                                     DropDownList ddlIDCountry = (DropDownList)(pnlSurfaceForm.FindControl(control + j + "dd"));
-                                    if (ddlIDCountry != null && ddlIDCountry.Items.FindByValue((txtIDNumber.Substring(3))) != null)
+                                    if (ddlIDCountry != null && txtIDNumber.Length >= 3 && ddlIDCountry.Items.FindByValue((txtIDNumber.Substring(3))) != null)
                                         ddlIDCountry.SelectedValue = txtIDNumber.Substring(3);
                                 }
                                 else
@@ -92,8 +95,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                     // A part is written only into the box whose number matches the
                                     // position encoded in the part, so parts stored out of order
                                     // or missing are skipped rather than shifted into the wrong
-                                    // box. A part shorter than two characters throws here.
-                                    if (ctl != null && txtIDNumber.Substring(1, 1) == j.ToString())
+                                    // box. A part shorter than three characters is skipped.
+                                    if (ctl != null && txtIDNumber.Length >= 3 && txtIDNumber.Substring(1, 1) == j.ToString())
                                         ctl.Text = txtIDNumber.Substring(3);
                                 }
                             }
@@ -112,7 +115,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                         case pNums.FieldType.DecimalField:
                         case pNums.FieldType.DateField:
                         case pNums.FieldType.DateOfBirthField:
-                            if (pnlSurfaceForm.FindControl(control) != null && pnlSurfaceForm.FindControl(control) != null)
+                            if (pnlSurfaceForm.FindControl(control) != null && pnlSurfaceForm.FindControl(controlSource) != null)
                             {
                                 ((TextBox)(pnlSurfaceForm.FindControl(control))).Text = ((TextBox)(pnlSurfaceForm.FindControl(controlSource))).Text;
                             }

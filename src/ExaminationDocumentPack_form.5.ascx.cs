@@ -80,10 +80,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                 {
                     if(action.action == "Sum") sumAction = action;
                 }
-                // The loop stops as soon as the Divide, Lookup and Sum actions all have ids. The
-                // Lookup Field action is therefore only picked up if it appears before that point;
-                // otherwise it keeps recId 0.
-                if (divAction.recId > 0 && lookupAction.recId > 0 && sumAction.recId > 0) break;
+                // The loop stops as soon as the Divide, Lookup, Lookup Field and Sum actions all
+                // have ids.
+                if (divAction.recId > 0 && lookupAction.recId > 0 && lookupFieldAction.recId > 0 && sumAction.recId > 0) break;
             }
 
             #endregion
@@ -358,8 +357,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                             && surfaceFieldDisplay == "Type of Income")
                                             typeOfIncome = surfaceValue.surfaceFieldValueChar;
                                     }
-                                    lbl.Text = surfaceValue.surfaceFieldValueChar;
-                                    lblToSort.Text = surfaceValue.surfaceFieldValueChar;
+                                    lbl.Text = Server.HtmlEncode(surfaceValue.surfaceFieldValueChar);
+                                    lblToSort.Text = Server.HtmlEncode(surfaceValue.surfaceFieldValueChar);
                                 }
                                 break;
                             case pNums.FieldType.integer:
@@ -505,6 +504,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                 // The grid may render either a server CheckBox or an
                                 // HtmlInputCheckBox under the same name. Each kind is hidden and
                                 // mirrored into its display checkbox in its own way.
+                                if (eItem.FindControl(surfaceFieldName) == null)
+                                    break;
                                 if (eItem.FindControl(surfaceFieldName).GetType().Name == "CheckBox")
                                 {
                                     CheckBox chkSurface = (CheckBox)eItem.FindControl(surfaceFieldName);
@@ -549,8 +550,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                 {
                                     ajx20.AddCssClass("noShow");
                                     surfaceValue.surfaceFieldValueChar = ajx20.Text;
-                                    lbl.Text = surfaceValue.surfaceFieldValueChar;
-                                    lblToSort.Text = surfaceValue.surfaceFieldValueChar;
+                                    lbl.Text = Server.HtmlEncode(surfaceValue.surfaceFieldValueChar);
+                                    lblToSort.Text = Server.HtmlEncode(surfaceValue.surfaceFieldValueChar);
                                 }
                                 break;
                             case pNums.FieldType.textArea:
@@ -742,8 +743,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                     // and the stored text is emptied.
                                     if(txtOtherDesc != null && txtOtherDesc.Enabled)
                                     {
-                                        lbl.Text = txtOtherDesc.Text;
-                                        lblToSort.Text = txtOtherDesc.Text;
+                                        lbl.Text = Server.HtmlEncode(txtOtherDesc.Text);
+                                        lblToSort.Text = Server.HtmlEncode(txtOtherDesc.Text);
                                         surfaceValue.surfaceFieldValueChar = txtOtherDesc.Text;
                                     }
                                     else

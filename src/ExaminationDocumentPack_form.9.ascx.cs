@@ -42,7 +42,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                     // The criteria pair "surfaceItemId,surfaceFieldId" is matched with a
                     // comma-joined value string, e.g. parent item 42 and field 7 give "42,7". The
                     // order of the two names and the two values must agree.
-                    oSurfaceFieldData src_data = (oSurfaceFieldData)xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceItemId,surfaceFieldId", base.ParentSurfaceItemId.ToString() + "," + srcField.recId.ToString() + "", "", "pal_", false)[0];
+                    ArrayList src_dataList = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceItemId,surfaceFieldId", base.ParentSurfaceItemId.ToString() + "," + srcField.recId.ToString() + "", "", "pal_", false);
+                    if (src_dataList == null || src_dataList.Count == 0)
+                        continue;
+                    oSurfaceFieldData src_data = (oSurfaceFieldData)src_dataList[0];
 
                     switch (destType)
                     {
@@ -94,8 +97,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                         // The value after the three-character tag is selected only
                                         // when the list holds it, so an unknown value leaves the
                                         // current selection as is. A part shorter than three
-                                        // characters throws on Substring.
-                                        if (ddl.Items.FindByValue(rating.Substring(3)) != null)
+                                        // characters is skipped.
+                                        if (rating.Length >= 3 && ddl.Items.FindByValue(rating.Substring(3)) != null)
                                             ddl.SelectedValue = rating.Substring(3);
                                     }
                                 }
@@ -103,7 +106,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                 {
                                     TextBox txt = (TextBox)pnlSurfaceForm.FindControl(destControlName + iCtrl);
                                     if (txt != null)
-                                        if (rating.Substring(1, 1) == iCtrl.ToString())
+                                        if (rating.Length >= 3 && rating.Substring(1, 1) == iCtrl.ToString())
                                             txt.Text = rating.Substring(3);
                                 }
                             }
@@ -123,7 +126,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                         case pNums.FieldType.Decimal:
                         case pNums.FieldType.Year:
                         case pNums.FieldType.Boolean:
-                            if (pnlSurfaceForm.FindControl(destControlName) != null && pnlSurfaceForm.FindControl(destControlName) != null)
+                            if (pnlSurfaceForm.FindControl(destControlName) != null && pnlSurfaceForm.FindControl(copyField) != null)
                                 ((TextBox)pnlSurfaceForm.FindControl(destControlName)).Text = ((TextBox)pnlSurfaceForm.FindControl(copyField)).Text;
                             break;
 

@@ -151,15 +151,17 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : fram
                                     surfaceId + "," + surfaceItemId + "," + surfacefield.recId,
                                     "");
 
-                                // A field with no stored value is skipped in edit mode and is not
-                                // inserted.
-                                if (_fieldData != null)
-                                    if (_fieldData.Count > 0)
-                                        fieldData = (oSurfaceFieldData)_fieldData[0];
-                                    else
-                                        continue;
+                                // A field with no stored value gets a fresh record, so its entered
+                                // value is saved.
+                                if (_fieldData != null && _fieldData.Count > 0)
+                                    fieldData = (oSurfaceFieldData)_fieldData[0];
                                 else
-                                    continue;
+                                {
+                                    fieldData = new oSurfaceFieldData();
+                                    fieldData.surfaceId = surfaceId;
+                                    fieldData.surfaceFieldID = surfacefield.recId;
+                                    fieldData.surfaceItemId = surfaceItemId;
+                                }
 
 
                             }
@@ -184,8 +186,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : fram
                                         // _label and lblToSort are dereferenced without a null
                                         // check, so the row template must contain both labels for
                                         // every saved field.
-                                        _label.Text = fieldData.surfaceFieldValueChar;
-                                        lblToSort.Text = fieldData.surfaceFieldValueChar;
+                                        _label.Text = Server.HtmlEncode(fieldData.surfaceFieldValueChar);
+                                        lblToSort.Text = Server.HtmlEncode(fieldData.surfaceFieldValueChar);
                                     }
                                     else
                                     {
@@ -336,6 +338,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : fram
                                     // The checkbox may be either a server CheckBox or an
                                     // HtmlInputCheckBox, and each needs its own casts and class
                                     // handling.
+                                    if (item.FindControl(surfacefield.surfaceFieldName) == null)
+                                        break;
                                     if (item.FindControl(surfacefield.surfaceFieldName).GetType().Name == "CheckBox")
                                     {
                                         CheckBox _chk = (CheckBox)item.FindControl(surfacefield.surfaceFieldName);
@@ -392,8 +396,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : fram
                                     {
                                         _textArea.Attributes.Add("class", "noShow");
                                         fieldData.surfaceFieldValueChar = _textArea.Value;
-                                        _label.Text = fieldData.surfaceFieldValueChar;
-                                        lblToSort.Text = fieldData.surfaceFieldValueChar;
+                                        _label.Text = Server.HtmlEncode(fieldData.surfaceFieldValueChar);
+                                        lblToSort.Text = Server.HtmlEncode(fieldData.surfaceFieldValueChar);
                                     }
                                     break;
                                 default:
@@ -599,8 +603,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : fram
             if (dtable.Columns["Bottom"] == null || dtable.Columns["Top"] == null || dtable.Columns["Lookup"] == null)
                 return returnVal;
 
-            // This sorts only DefaultView. The loop below walks dtable.Rows directly.
+            // The table is rebuilt from the sorted view, so the loop below walks rows in Bottom order.
             dtable.DefaultView.Sort = "Bottom";
+            dtable = dtable.DefaultView.ToTable();
 
             // The first row is open at the bottom and the last row is open at the top. Example
             // with rows (0–10 → A), (10–20 → B), (20–∞ → C): 5 gives A, 15 gives B and 25 gives C.
@@ -691,6 +696,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : fram
                 return returnVal;
 
             dtable.DefaultView.Sort = "Bottom";
+            dtable = dtable.DefaultView.ToTable();
 
             // See the notes in the overload above: the first row is open at the bottom, the last
             // row is open at the top, and the earliest matching row wins.

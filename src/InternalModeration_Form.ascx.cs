@@ -133,6 +133,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 // and the log note was saved. Saving again with the same result
                                 // keeps the earlier date.
                                 _oItem.InternalModeration_IMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_IMDateModerationComplete = DateTime.Now;
+                                _oItem.InternalModeration_IMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_IM12ComplianceSummary = Int32.Parse(InternalModeration_IMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_IM12ComplianceSummary.SelectedValue);
                                 // The panel holding the moderation summary is refreshed on its own
                                 // here, because the save happens inside a partial postback.
                                 this.lblModerationSummary.Text = examHandler.ReturnComplianceSummary(_oItem, _user, false);
@@ -192,14 +193,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 }
 
                 // A BodyMap field is saved by the browser: a startup script calls formSaveClick
-                // with the item and field ids. Every BodyMap field registers its script under the
-                // same key "formSaveClick", so only the first one registered for the page is
-                // emitted.
+                // with the item and field ids. Each BodyMap field registers its script under its
+                // own key, built from "formSaveClick" and the field id.
                 if (module == "BodyMap")
                 {
                     string surfaceItemId = _surfaceFieldData.surfaceItemId.ToString();
                     string surfaceFieldId = _surfaceFieldData.surfaceFieldID.ToString();
-                    ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "formSaveClick", "formSaveClick(" + surfaceItemId + "," + surfaceFieldId + ");", true);
+                    ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "formSaveClick" + surfaceFieldId, "formSaveClick(" + surfaceItemId + "," + surfaceFieldId + ");", true);
                 }
                 else
                 {

@@ -6,6 +6,7 @@ using System.Web.UI.WebControls;
 using System.Data;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Globalization;
 using System.Web;
 using System.Web.UI.HtmlControls;
 using Telerik.Web.UI;
@@ -130,7 +131,10 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                 // Only the rows for this field are copied into the reused table. Every
                 // "source.Rows[0]" below is therefore this field's first stored value.
                 fieldData.Select("surfaceFieldID=" + field.recId).CopyToDataTable(source, LoadOption.OverwriteChanges);
-                foreach (oSurfaceFieldData fieldValue in source.ConvertDataTableToList(typeof(oSurfaceFieldData)))
+                List<oSurfaceFieldData> fieldItems = source.ConvertDataTableToList(typeof(oSurfaceFieldData)).Cast<oSurfaceFieldData>().ToList();
+                if (fieldItems.Count == 0 && field.isGrid && field.isActive)
+                    fieldItems.Add(new oSurfaceFieldData());
+                foreach (oSurfaceFieldData fieldValue in fieldItems)
                 {
                     // The keys are set again from the current field and item. The entry added to
                     // surfaceData is then tied to this field and row whatever the copied row held.
@@ -305,7 +309,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                                 decimal decVal = 0;
                                                 // The parse uses the current culture. Unparsable or
                                                 // empty text is saved as 0 and shown formatted.
-                                                decimal.TryParse(txt, out decVal);
+                                                decimal.TryParse(decimalboxToShow.Text, NumberStyles.Number, CultureInfo.CurrentCulture, out decVal);
                                                 fieldValue.surfaceFieldValueDecimal = decVal;
                                                 lblToSortData.Text = utils.returnFormattedDecimal(Convert.ToString(fieldValue.surfaceFieldValueDecimal), false);
                                                 lblToSort.Text = utils.returnFormattedDecimal(Convert.ToString(fieldValue.surfaceFieldValueDecimal), false);
@@ -566,10 +570,22 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                     }
                                     else
                                     {
-                                        // In display mode this type only hides the list. It writes
-                                        // nothing to fieldValue and leaves the labels as they are,
-                                        // so the entry is added with its stored values.
                                         lookupListToShow.Visible = false;
+                                        // Selected values are stored joined with "," and their
+                                        // texts shown joined with "; ", which edit mode reads back.
+                                        List<string> selectedValues = new List<string>();
+                                        List<string> selectedTexts = new List<string>();
+                                        foreach (ListItem li in lookupListToShow.Items)
+                                        {
+                                            if (li.Selected)
+                                            {
+                                                selectedValues.Add(li.Value);
+                                                selectedTexts.Add(li.Text.Trim());
+                                            }
+                                        }
+                                        fieldValue.surfaceFieldValueChar = string.Join(",", selectedValues);
+                                        lblToSortData.Text = string.Join("; ", selectedTexts);
+                                        lblToSort.Text = lblToSortData.Text;
                                     }
                                 }
                                 break;
@@ -641,6 +657,8 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                 // The control may be a server CheckBox or an HtmlInputCheckBox.
                                 // The two branches keep the same rules but toggle visibility
                                 // through CssClass and the raw class attribute respectively.
+                                if (repeaterItem.FindControl(field.surfaceFieldName) == null)
+                                    break;
                                 if (repeaterItem.FindControl(field.surfaceFieldName).GetType().Name == "CheckBox")
                                 {
                                     CheckBox chkSelectType = (CheckBox)repeaterItem.FindControl(field.surfaceFieldName);
@@ -657,10 +675,10 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                             lblchkrepeater.AddCssClass("noShow");
                                             chkSelectType.RemoveCssClass("noShow");
                                             bool val = false;
-                                            // A stored row must hold text that Convert.ToBoolean
-                                            // accepts. Any other text throws, and the exception is
-                                            // handled by the catch below.
-                                            if (source.Rows.Count > 0) val = Convert.ToBoolean(source.Rows[0]["surfaceFieldValueBool"].ToString());
+                                            // A non-empty stored value must be text that
+                                            // Convert.ToBoolean accepts. Any other text throws, and
+                                            // the exception is handled by the catch below.
+                                            if (source.Rows.Count > 0 && source.Rows[0]["surfaceFieldValueBool"].ToString() != string.Empty) val = Convert.ToBoolean(source.Rows[0]["surfaceFieldValueBool"].ToString());
                                             chkSelectType.Checked = val;
                                             lblchkrepeater.Checked = val;
                                             // Only the sort label is set for checkboxes, to "Yes"
@@ -695,7 +713,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                             lblchkrepeater.Attributes.Add("class", "noShow");
                                             chkSelectType.Attributes.Remove("class");
                                             bool val = false;
-                                            if (source.Rows.Count > 0) val = Convert.ToBoolean(source.Rows[0]["surfaceFieldValueBool"].ToString());
+                                            if (source.Rows.Count > 0 && source.Rows[0]["surfaceFieldValueBool"].ToString() != string.Empty) val = Convert.ToBoolean(source.Rows[0]["surfaceFieldValueBool"].ToString());
                                             chkSelectType.Checked = val;
                                             lblchkrepeater.Checked = val;
                                             if (val) lblToSort.Text = "Yes";

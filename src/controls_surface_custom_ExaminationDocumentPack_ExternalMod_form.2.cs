@@ -14,6 +14,7 @@ using Telerik.Web.UI;
 using System.Web.Configuration;
 using framework_business;
 using System.Reflection;
+using System.Globalization;
  
 public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod_form : ISurfaceBase
 {
@@ -132,7 +133,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 // dTable.Rows[0] as the stored value of the current field, so dTable must be
                 // cleared and refilled on each pass.
                 surfaceFieldData.AsEnumerable().Where(row => row.Field<Int32>("surfaceFieldId") == field.recId).CopyToDataTable(dTable, LoadOption.OverwriteChanges);
-                foreach (oSurfaceFieldData fld in utils.ConvertDataTableToList(dTable, typeof(oSurfaceFieldData)))
+                List<oSurfaceFieldData> fieldItems = utils.ConvertDataTableToList(dTable, typeof(oSurfaceFieldData)).Cast<oSurfaceFieldData>().ToList();
+                if (fieldItems.Count == 0 && field.isGrid && field.isActive)
+                    fieldItems.Add(new oSurfaceFieldData());
+                foreach (oSurfaceFieldData fld in fieldItems)
                 {
                     // The data record is linked to the current field, surface and item before it
                     // is added to surfaceData.
@@ -275,7 +279,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                                 else dValue = string.Empty;
                                                 decimal value = 0;
                                                 // Unparseable input is stored as 0.
-                                                decimal.TryParse(dValue, out value);
+                                                decimal.TryParse(decimalBox.Text, NumberStyles.Number, CultureInfo.CurrentCulture, out value);
                                                 fld.surfaceFieldValueDecimal = value;
                                                 fieldLabel.Text = utils.returnFormattedDecimal(Convert.ToString(fld.surfaceFieldValueDecimal),false);
                                                 lblToSort.Text = utils.returnFormattedDecimal(Convert.ToString(fld.surfaceFieldValueDecimal), false);
@@ -351,6 +355,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                                 }
                                             }
                                         }
+                                        selectedVal.Text = value2;
                                         divLookupSurface.Attributes.Remove("class");
                                     }
                                     else
@@ -516,6 +521,21 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                     else
                                     {
                                         multi.Visible = false;
+                                        // Selected values are stored joined with "," and their
+                                        // texts shown joined with "; ", which edit mode reads back.
+                                        List<string> selectedValues = new List<string>();
+                                        List<string> selectedTexts = new List<string>();
+                                        foreach (ListItem li in multi.Items)
+                                        {
+                                            if (li.Selected)
+                                            {
+                                                selectedValues.Add(li.Value);
+                                                selectedTexts.Add(li.Text.Trim());
+                                            }
+                                        }
+                                        fld.surfaceFieldValueChar = string.Join(",", selectedValues);
+                                        fieldLabel.Text = string.Join("; ", selectedTexts);
+                                        lblToSort.Text = fieldLabel.Text;
                                     }
                                 }
                                 break;
@@ -582,8 +602,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 break;
                             case pNums.FieldType._fldCheckBox:
                                 // The control is looked up by name and its exact type name decides
-                                // the branch. If no control with that name exists, the GetType
-                                // call throws and the catch block handles it.
+                                // the branch. If no control with that name exists, the field is
+                                // skipped.
+                                if (repeaterItem.FindControl(field.surfaceFieldName) == null)
+                                    break;
                                 if (repeaterItem.FindControl(field.surfaceFieldName).GetType().Name == "CheckBox")
                                 {
                                     CheckBox cb = (CheckBox)repeaterItem.FindControl(field.surfaceFieldName);                                   
@@ -601,9 +623,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                                             bool isChecked = false;
                                             // Convert.ToBoolean on the stored text expects "True"
-                                            // or "False". Any other text, including an empty
-                                            // string, throws.
-                                            if (dTable.Rows.Count > 0) isChecked = Convert.ToBoolean(dTable.Rows[0]["surfaceFieldValueBool"].ToString());
+                                            // or "False". An empty value leaves the box unchecked;
+                                            // any other text throws.
+                                            if (dTable.Rows.Count > 0 && dTable.Rows[0]["surfaceFieldValueBool"].ToString() != string.Empty) isChecked = Convert.ToBoolean(dTable.Rows[0]["surfaceFieldValueBool"].ToString());
                                             cb.Checked = isChecked;
                                             lblcb.Checked = isChecked;
                                             if (isChecked) lblToSort.Text = "Yes";
@@ -632,7 +654,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                             lblcb.Attributes.Add("class", "noShow");
                                             cb.Attributes.Remove("class");
                                             bool isChecked = false;
-                                            if (dTable.Rows.Count > 0) isChecked = Convert.ToBoolean(dTable.Rows[0]["surfaceFieldValueBool"].ToString());
+                                            if (dTable.Rows.Count > 0 && dTable.Rows[0]["surfaceFieldValueBool"].ToString() != string.Empty) isChecked = Convert.ToBoolean(dTable.Rows[0]["surfaceFieldValueBool"].ToString());
                                             cb.Checked = isChecked;
                                             lblcb.Checked = isChecked;
                                             if (isChecked) lblToSort.Text = "Yes";

@@ -50,6 +50,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
         string tempPatientNo = "";
         string tempMobile = "";
         string tempRegistrationDate = "";
+        CheckBox emailSentBox = null;
+        oSurfaceFieldData emailSentData = null;
         
 		foreach (oSurfaceField field in SurfaceFields)
 		{
@@ -361,9 +363,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                         if (chkLookup != null)
                         {
                             // The earlier state is kept in mailSent so the email step can tell
-                            // whether to send. The box is then ticked, so this save always stores
-                            // true.
-                            if (field.surfaceFieldName == "PatientInformation_PatientDetails_EmailSent") { mailSent = chkLookup.Checked; chkLookup.Checked = true; }
+                            // whether to send. The box and its stored value are set from the send
+                            // result after the loop.
+                            if (field.surfaceFieldName == "PatientInformation_PatientDetails_EmailSent") { mailSent = chkLookup.Checked; emailSentBox = chkLookup; emailSentData = fieldData; }
 
 
                             fieldData.surfaceFieldValueBool = chkLookup.Checked;
@@ -393,8 +395,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                         TextBox T8 = (TextBox)pnlSurfaceForm.FindControl(field.surfaceFieldName);
                         if (T8 != null)
 						{
-                            // A Currency divide only writes the formatted result, or an empty
-                            // string, into the text box and then leaves the switch.
+                            // A Currency divide writes the formatted result into the text box and
+                            // stores it, or empties the box, and then leaves the switch.
                             if (field.actionType == (int)pNums.SurfaceFieldActionType.MathsFunction && field.action == divideAction.recId)
                             {
                                 decimal? firstDecimal = null;
@@ -462,7 +464,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 if (firstDecimal.HasValue && secondDecimal.HasValue)
                                 {
                                     if (secondDecimal != 0)
+                                    {
                                         T8.Text = utils.returnFormattedDecimal((firstDecimal / secondDecimal).ToString(), false);
+                                        decimal quotientDecimal = 0;
+                                        if (decimal.TryParse(T8.Text, out quotientDecimal))
+                                            fieldData.surfaceFieldValueDecimal = quotientDecimal;
+                                        else
+                                            fieldData.surfaceFieldValueChar = T8.Text;
+                                    }
                                     else
                                         T8.Text = "";
                                 }
@@ -621,6 +630,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 if (user.userType == (int)pNums.UserType.User && !mailSent) mailSent = SendRegistrationEmail(tempFirstname, tempSurname, tempEmail, tempPatientNo, tempMobile, tempRegistrationDate);
             }
         }
+        if (emailSentData != null) { emailSentBox.Checked = mailSent; emailSentData.surfaceFieldValueBool = mailSent; }
         #endregion
 
 		// Every row is tied to this item again before the batch save, including rows that were
@@ -640,7 +650,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
     {
         try
         {
-            if (ChildAppItem != null && base.IsChildSurface)
+            if (ChildAppItem != null)
             {
                 foreach (oSurface o in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "recId", ChildAppItem.surfaceId.ToString(), "", "pal_", false))
                 {

@@ -142,6 +142,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 									// when the record is persisted. If the update or insert below
 									// fails, the log exists but the date is lost.
 									_Entity.ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EMDateModerationComplete = DateTime.Now;
+									_Entity.ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EM12ComplianceSummary = int.Parse (ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EM12ComplianceSummary.SelectedValue);
 									lblModerationSummary.Text = examHandler.ReturnComplianceSummary(_Entity, _user, true);
 									upExternalModeration_EMMODERATIONSUMMARY.Update();
 
@@ -193,10 +194,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 						{
 							string _strItemId = _sfd.surfaceItemId.ToString();
 							string _strSurfaceFieldId = _sfd.surfaceFieldID.ToString();
-							// BodyMap fields are saved client side. Every field of this kind
-							// registers under the same "formSaveClick" key, so only the first
-							// registration in a request takes effect.
-							ScriptManager.RegisterStartupScript(Page, Page.GetType(), "formSaveClick", "formSaveClick(" + _strItemId + "," + _strSurfaceFieldId + ");", true);
+							// BodyMap fields are saved client side. Each field of this kind
+							// registers under its own key, built from "formSaveClick" and the
+							// field id.
+							ScriptManager.RegisterStartupScript(Page, Page.GetType(), "formSaveClick" + _strSurfaceFieldId, "formSaveClick(" + _strItemId + "," + _strSurfaceFieldId + ");", true);
 						}
 						else
 						{

@@ -229,8 +229,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
 					//not controlled so we are working with the current item values
 					recId					= _surfaceItem.recId;
-					// This is the current item's id. "0" means the item is not yet saved, and the
-					// related-value lookup below runs only in that case.
+					// This is the current item's id. "0" means the item is not yet saved. The
+					// related-value lookup below runs for a saved item, or for a new item that
+					// has a parent item.
 					string controlSurfaceItemId		= recId.ToString();
 
 
@@ -280,7 +281,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 							sLabelText = sSurfaceFieldDisplay;
 						}else
 						//--- copy the values from a field ---
-						if (controlSurfaceItemId == "0") {
+						if (controlSurfaceItemId != "0" || this.ParentSurfaceItemId > 0) {
 							bool fRelationalFieldsHasValue = false;
 
 							//it has to be a controlled field - the field belongs to a different surface from which the form belongs to. 
@@ -366,6 +367,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 													string cFieldValue = "";
 													int cFieldNumber = 0;
 													decimal cFieldDecimal = 0;
+													foreach (oSurfaceFieldData cfld in xData.GetTypedByCriteriaSpecific("recId",typeof(oSurfaceFieldData),"surfaceId,surfaceItemId,surfaceFieldID",sourceField.surfaceId + "," + sourceFieldData.surfaceItemId + "," + cFieldId,"","pal_",false)) {
+														cFieldNumber = Convert.ToInt32(cfld.surfaceFieldValueNum);
+														cFieldDecimal = Convert.ToDecimal(cfld.surfaceFieldValueDecimal);
+														cFieldValue = cfld.surfaceFieldValueChar;
+														break;
+													}
 													if (cFieldType == (int)pNums.WizardFieldType.Number) {
 														isNumber = decimal.TryParse(cFieldNumber.ToString(), out fieldVal);
 													}else if (cFieldType == (int)pNums.WizardFieldType.Decimal) {
@@ -498,7 +505,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 							// Image fields are skipped here so that the label does not show the
 							// file name.
 							Label lblValue = (Label)this.pnlSurfaceForm.FindControl("lbl" + sSurfaceFieldName + "Value");
-							if (lblValue	 != null) lblValue.Text = sControlText;
+							if (lblValue	 != null) lblValue.Text = Server.HtmlEncode(sControlText);
 						}
 					}
 
@@ -561,6 +568,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 								int cFieldNumber = 0;
 								decimal cFieldDecimal = 0;
 								string cFieldValue = "";
+								foreach (oSurfaceFieldData cfld in xData.GetTypedByCriteriaSpecific("recId",typeof(oSurfaceFieldData),"surfaceId,surfaceItemId,surfaceFieldID",sourceFld["surfaceId"].ToString() + "," + _surfaceItem.recId + "," + cFieldId,"","pal_",false)) {
+									cFieldNumber = Convert.ToInt32(cfld.surfaceFieldValueNum);
+									cFieldDecimal = Convert.ToDecimal(cfld.surfaceFieldValueDecimal);
+									cFieldValue = cfld.surfaceFieldValueChar;
+									break;
+								}
 								if (cFieldType == (int)pNums.WizardFieldType.Number) {
 									isNumber = decimal.TryParse(cFieldNumber.ToString(), out fieldVal);
 								}else if (cFieldType == (int)pNums.WizardFieldType.Decimal) {

@@ -639,7 +639,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                         {
                             Label myLabel = (Label) pnlSurfaceForm.FindControl("lbl" + name + "Value");
                             if (myLabel != null)
-                                myLabel.Text = sourceValue;
+                                myLabel.Text = Server.HtmlEncode(sourceValue);
                         }
                     }
                     // This line leaves the list unchanged, so labels never mark a group as filled.
@@ -1613,7 +1613,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 if (myDrop.Text != "")
                                     if (myDrop.Text != DateTime.Now.ToString(defaultDateFormat))
                                         if (myDrop.Text != _surfaceItem.dateCreated.ToString(defaultDateFormat))
-                                            if (DateTime.Parse(childRecord["surfaceFieldValueDate"].ToString()) != DateTime.Parse("1900/01/01"))
+                                            if (childRecord["surfaceFieldValueDate"].ToString() != "" && DateTime.Parse(childRecord["surfaceFieldValueDate"].ToString()) != DateTime.Parse("1900/01/01"))
                                                     if (!listGroupReadOnlyIds.Contains("|" + parent + "|"))
                                                         listGroupReadOnlyIds = listGroupReadOnlyIds + "|" + parent + "|";
                             }
@@ -1660,8 +1660,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                         {
                             foreach (DataRow childRecord in rows2.Where(expr => expr.Field<int>("surfaceFieldID").Equals(fields) && expr.Field<string>("surfaceFieldName").Equals(name)).ToList())
                             {
-                                // bool.Parse throws on an empty stored bool.
-                                myBox.Checked = bool.Parse(childRecord["surfaceFieldValueBool"].ToString());
+                                // An empty stored bool leaves the box unchecked.
+                                if (childRecord["surfaceFieldValueBool"].ToString() != "")
+                                    myBox.Checked = bool.Parse(childRecord["surfaceFieldValueBool"].ToString());
                                 break;
                             }
                         }
@@ -1786,7 +1787,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                     // Custom sources store the raw value in the text column;
                                     // lookups store an id.
                                     if (isCustomDataSource)
-                                        myList.SelectedValue = labelText;
+                                    {
+                                        if (myList.Items.FindByValue(labelText) != null)
+                                            myList.SelectedValue = labelText;
+                                    }
                                     else
                                     {
                                         if (myList.Items.FindByValue(actionId.ToString()) != null)
@@ -1795,17 +1799,16 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
                                     // The InjuryOnDuty answer toggles the employer and medical aid
                                     // sections. "Yes" shows the employer section and hides medical
-                                    // aid. SelectedItem is null here when the stored id matches no
-                                    // item.
+                                    // aid. A stored id that matches no item counts as not "Yes".
                                     if (myList.ID == "PatientInformation_PersonResponsibleforAccountPaymentMainMemberofMedicalAid_InjuryOnDuty")
                                     {
                                         Control injuryTogDiv = pnlSurfaceForm.FindControl("divfPatientInformation_EmployerDetailsInjuryonDuty");
                                         if (injuryTogDiv != null)
-                                            injuryTogDiv.Visible = (myList.SelectedItem.Text == "Yes") ? true : false;
+                                            injuryTogDiv.Visible = (myList.SelectedItem != null && myList.SelectedItem.Text == "Yes") ? true : false;
 
                                         Control medicalAidDiv = pnlSurfaceForm.FindControl("divfPatientInformation_MedicalAidIfapplicable");
                                         if (medicalAidDiv != null)
-                                            medicalAidDiv.Visible = (myList.SelectedItem.Text == "Yes") ? false : true;
+                                            medicalAidDiv.Visible = (myList.SelectedItem != null && myList.SelectedItem.Text == "Yes") ? false : true;
 
                                         UpdatePanel injuryTog = (UpdatePanel)pnlSurfaceForm.FindControl("upPatientInformation_EmployerDetailsInjuryonDuty");
                                         if (injuryTog != null)
@@ -2491,14 +2494,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                     string name = buttons["surfaceFieldName"].ToString();
 
                     Button myButton = (Button)pnlSurfaceForm.FindControl(name);
-                    // Patient status follows the latest visit. A sign-out year after 1900 shows In
+                    // Patient status follows the latest visit. A visit not yet signed out shows In
                     // Progress; otherwise the status is Pending.
                     if (myButton != null && name == "PatientProfile_PatientStatus")
                     {
                         foreach (oMedicalPatientVisitLog visitLog in framework_business.xData.GetTypedByCriteriaSpecific("recId",
                             typeof(oMedicalPatientVisitLog), "surfaceItemId", base.SurfaceAppItemId.ToString(), "signInDate DESC", "pal_"))
                         {
-                            if (visitLog.signOutDate.Year > 1900)
+                            if (visitLog.signOutDate.Year <= 1900)
                             {
                                 myButton.Text = "Status: In Progress";
                                 myButton.AddCssClass("btn-success");

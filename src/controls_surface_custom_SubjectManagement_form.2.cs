@@ -47,8 +47,10 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                 if (oParentField.surfaceId != oField.surfaceId && (bool)IsChildSurface)
                 {
                     // This reads the parent item's stored value for the source field. If the
-                    // parent item has no saved value for that field, indexing [0] throws.
-                    oSurfaceFieldData oPData = (oSurfaceFieldData)xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceItemId,surfaceFieldId", ParentSurfaceItemId.ToString() + "," + oParentField.recId.ToString(), "", "pal_", false)[0];
+                    // parent item has no saved value for that field, the copy is skipped.
+                    ArrayList oPDataList = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceItemId,surfaceFieldId", ParentSurfaceItemId.ToString() + "," + oParentField.recId.ToString(), "", "pal_", false);
+                    if (oPDataList.Count == 0) continue;
+                    oSurfaceFieldData oPData = (oSurfaceFieldData)oPDataList[0];
 
                     switch (ftType)
                     {
@@ -96,7 +98,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                     // The value is selected only if the dropdown actually lists
                                     // it, so a telephone type the dropdown does not contain leaves
                                     // the current selection unchanged.
-                                    if ((ddlDropdown != null) && (ddlDropdown.Items.FindByValue(value.Substring(3)) != null)) ddlDropdown.SelectedValue = value.Substring(3);
+                                    if ((ddlDropdown != null) && (value.Length >= 3) && (ddlDropdown.Items.FindByValue(value.Substring(3)) != null)) ddlDropdown.SelectedValue = value.Substring(3);
                                 }
                                 else
                                 {
@@ -104,8 +106,8 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                     // A part is written only when its own digit matches its
                                     // position. This keeps values out of the wrong box if parts
                                     // are missing or out of order. A part shorter than three
-                                    // characters throws on Substring.
-                                    if (txtDetail != null && value.Substring(1, 1) == sequence.ToString()) txtDetail.Text = value.Substring(3);
+                                    // characters is skipped.
+                                    if (txtDetail != null && value.Length >= 3 && value.Substring(1, 1) == sequence.ToString()) txtDetail.Text = value.Substring(3);
                                 }
                             }
                             break;
@@ -126,7 +128,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                         case pNums.FieldType.Decimal:
                         case pNums.FieldType.Date:
                         case pNums.FieldType.DataBound:
-                            if (pnlSurfaceForm.FindControl(strFieldName) as TextBox != null && pnlSurfaceForm.FindControl(strFieldName) != null)
+                            if (pnlSurfaceForm.FindControl(strFieldName) as TextBox != null && pnlSurfaceForm.FindControl(strFieldName) != null && pnlSurfaceForm.FindControl(strParentField) as TextBox != null)
                                 ((TextBox)pnlSurfaceForm.FindControl(strFieldName)).Text = ((TextBox)pnlSurfaceForm.FindControl(strParentField)).Text;
                             break;
                         case pNums.FieldType.ContactDetail:

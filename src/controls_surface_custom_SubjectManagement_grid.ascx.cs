@@ -141,7 +141,12 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                 newNote.recId = xData.SaveTyped(nameof(newNote.recId), typeof(oNote), newNote, "pal_", false);
             }
             else
+            {
+                oNote savedNote = (oNote)ViewState["newNote"];
+                savedNote.caption = radNewNote.Content;
+                xData.UpdateTyped(nameof(savedNote.recId), savedNote.recId.ToString(), typeof(oNote), savedNote, "pal_", false);
                 ViewState["newNote"] = null;
+            }
         }
         catch (Exception ex)
         {
@@ -223,7 +228,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
             if (ViewState["mainFieldTable"] == null)
             {
                 return xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceField), "surfaceId,isActive"
-                    , SurfaceApp.recId.ToString() + ",0", "surfaceId", "pal_", false);
+                    , SurfaceApp.recId.ToString() + ",1", "surfaceId", "pal_", false);
             }
             else
                 return (System.Data.DataTable)ViewState["mainFieldTable"];

@@ -104,7 +104,10 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
             {
                 surfaceFieldDataItem.Clear();
                 surfaceFieldData.AsEnumerable().Where(x => x.Field<int>("surfaceFieldID") == field.recId).CopyToDataTable(surfaceFieldDataItem, LoadOption.OverwriteChanges);
-                foreach (oSurfaceFieldData itemField in utils.ConvertDataTableToList(surfaceFieldDataItem, typeof(oSurfaceFieldData)))
+                List<oSurfaceFieldData> fieldItems = utils.ConvertDataTableToList(surfaceFieldDataItem, typeof(oSurfaceFieldData)).Cast<oSurfaceFieldData>().ToList();
+                if (fieldItems.Count == 0 && field.isGrid && field.isActive)
+                    fieldItems.Add(new oSurfaceFieldData());
+                foreach (oSurfaceFieldData itemField in fieldItems)
                 {
                     itemField.surfaceFieldID = field.recId;
                     itemField.surfaceId = surfaceItem.surfaceId;
@@ -236,7 +239,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                                 {
                                     dateBox.RemoveCssClass("noShow");
                                     dateValue = string.Empty;
-                                    if (surfaceFieldDataItem.Rows.Count > 0)
+                                    if (surfaceFieldDataItem.Rows.Count > 0 && !surfaceFieldDataItem.Rows[0].IsNull("surfaceFieldValueDate"))
                                         dateValue = Convert.ToDateTime(surfaceFieldDataItem.Rows[0]["surfaceFieldValueDate"].ToString()).ToString("dd/MM/yyyy");
                                     dateBox.Text = dateValue;
                                     labelSort.Text = dateValue;
@@ -255,6 +258,8 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                                 }
                                 break;
                             case pNums.FieldType.CheckBox:
+                                if (repeaterItem.FindControl(field.surfaceFieldName) == null)
+                                    break;
                                 if (repeaterItem.FindControl(field.surfaceFieldName).GetType().Name == "CheckBox")
                                 {
                                     CheckBox chkBox = ((CheckBox)(repeaterItem.FindControl(field.surfaceFieldName)));
@@ -267,7 +272,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                                         chkLabelBox.AddCssClass("noShow");
                                         chkBox.RemoveCssClass("noShow");
                                         bool chkValue = false;
-                                        if (surfaceFieldDataItem.Rows.Count > 0)
+                                        if (surfaceFieldDataItem.Rows.Count > 0 && !surfaceFieldDataItem.Rows[0].IsNull("surfaceFieldValueBool"))
                                             chkValue = Convert.ToBoolean(surfaceFieldDataItem.Rows[0]["surfaceFieldValueBool"].ToString());
                                         chkBox.Checked = chkValue;
                                         chkLabelBox.Checked = chkValue;
@@ -300,7 +305,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                                         chkLabelBox.Attributes.Add("class", "noShow");
                                         chkBox.Attributes.Remove("class");
                                         bool chkValue = false;
-                                        if (surfaceFieldDataItem.Rows.Count > 0)
+                                        if (surfaceFieldDataItem.Rows.Count > 0 && !surfaceFieldDataItem.Rows[0].IsNull("surfaceFieldValueBool"))
                                             chkValue = Convert.ToBoolean(surfaceFieldDataItem.Rows[0]["surfaceFieldValueBool"].ToString());
                                         chkBox.Checked = chkValue;
                                         chkLabelBox.Checked = chkValue;
@@ -342,7 +347,24 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                                     }
                                     ltxtBox.Visible = true;
                                 }else
+                                {
                                     ltxtBox.Visible = false;
+                                    // Selected values are stored joined with "," and their
+                                    // texts shown joined with "; ", which edit mode reads back.
+                                    List<string> selectedValues = new List<string>();
+                                    List<string> selectedTexts = new List<string>();
+                                    foreach (ListItem li in ltxtBox.Items)
+                                    {
+                                        if (li.Selected)
+                                        {
+                                            selectedValues.Add(li.Value);
+                                            selectedTexts.Add(li.Text.Trim());
+                                        }
+                                    }
+                                    itemField.surfaceFieldValueChar = string.Join(",", selectedValues);
+                                    labelSort.Text = string.Join("; ", selectedTexts);
+                                    labelToSort.Text = labelSort.Text;
+                                }
                                 break;
                             case pNums.FieldType.HTML_important:
                                 HtmlTextArea txtImportantHTMLBox = ((HtmlTextArea)(repeaterItem.FindControl(field.surfaceFieldName)));
@@ -355,15 +377,15 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                                         if (surfaceFieldDataItem.Rows.Count > 0)
                                             htmlValue = surfaceFieldDataItem.Rows[0]["surfaceFieldValueChar"].ToString();
                                         txtImportantHTMLBox.Value = htmlValue;
-                                        labelSort.Text = htmlValue;
-                                        labelToSort.Text = htmlValue;
+                                        labelSort.Text = HttpUtility.HtmlEncode(htmlValue);
+                                        labelToSort.Text = HttpUtility.HtmlEncode(htmlValue);
                                     }
                                     else
                                     {
                                         txtImportantHTMLBox.Attributes.Add("class", "noShow");
                                         itemField.surfaceFieldValueChar = txtImportantHTMLBox.Value;
-                                        labelSort.Text = itemField.surfaceFieldValueChar;
-                                        labelToSort.Text = itemField.surfaceFieldValueChar;
+                                        labelSort.Text = HttpUtility.HtmlEncode(itemField.surfaceFieldValueChar);
+                                        labelToSort.Text = HttpUtility.HtmlEncode(itemField.surfaceFieldValueChar);
                                     }
                                 }
                                 break;

@@ -66,9 +66,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
             oSurfaceAction LookupFieldActionSurfaceAction = new oSurfaceAction();
             oSurfaceAction SumSuraceAction = new oSurfaceAction();
 
-            // Only the first matching action of each kind is kept. The early exit checks Divide,
-            // Lookup and Sum but not Lookup Field, so the loop can stop before Lookup Field is
-            // found and that action's id stays 0.
+            // Only the first matching action of each kind is kept. The early exit waits until
+            // Divide, Lookup, Lookup Field and Sum have all been found.
             foreach (oSurfaceAction oSA in xData.GetTypedCollection("recId", typeof(oSurfaceAction), "", "pal_", false))
             {
                 if (oSA.actionType == 1)
@@ -84,7 +83,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                 // If an action is never found, its recId stays 0, and a field whose action id is 0
                 // would then match it in the switch below.
-                if ((divideSurfaceAction.recId > 0) && (LookupActionSurfaceAction.recId > 0) && (SumSuraceAction.recId > 0))
+                if ((divideSurfaceAction.recId > 0) && (LookupActionSurfaceAction.recId > 0) && (LookupFieldActionSurfaceAction.recId > 0) && (SumSuraceAction.recId > 0))
                 {
                     break;
                 }
@@ -323,8 +322,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                             incomeType = _surfaceFieldData.surfaceFieldValueChar; //For Post Interview Pass.  Must go outside of data table
                                     }
 
-                                    lblc.Text = _surfaceFieldData.surfaceFieldValueChar;
-                                    lblToSort.Text = _surfaceFieldData.surfaceFieldValueChar;
+                                    lblc.Text = Server.HtmlEncode(_surfaceFieldData.surfaceFieldValueChar);
+                                    lblToSort.Text = Server.HtmlEncode(_surfaceFieldData.surfaceFieldValueChar);
                                 }
 
                                 break;
@@ -490,8 +489,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                             case pNums.FieldType.CheckBox:
 
                                 // The control may be a server CheckBox or an HtmlInputCheckBox, so
-                                // the concrete type name decides how to hide it. FindControl
-                                // returning null would throw here.
+                                // the concrete type name decides how to hide it. A missing
+                                // control is skipped.
+                                if (item.FindControl(ctrlName) == null)
+                                    break;
                                 if (item.FindControl(ctrlName).GetType().Name == "CheckBox")
                                 {
 
@@ -543,8 +544,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 {
                                     tbc.AddCssClass("noShow");
                                     _surfaceFieldData.surfaceFieldValueChar = tbc.Text;
-                                    lblc.Text = _surfaceFieldData.surfaceFieldValueChar;
-                                    lblToSort.Text = _surfaceFieldData.surfaceFieldValueChar;
+                                    lblc.Text = Server.HtmlEncode(_surfaceFieldData.surfaceFieldValueChar);
+                                    lblToSort.Text = Server.HtmlEncode(_surfaceFieldData.surfaceFieldValueChar);
                                 }
 
                                 break;
@@ -749,8 +750,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                     //If is enabled, means they've chosen "Other". Store the text input in BD
                                     if (tbxReason != null && tbxReason.Enabled)
                                     {
-                                        lblc.Text = tbxReason.Text;
-                                        lblToSort.Text = tbxReason.Text;
+                                        lblc.Text = Server.HtmlEncode(tbxReason.Text);
+                                        lblToSort.Text = Server.HtmlEncode(tbxReason.Text);
 
                                         _surfaceFieldData.surfaceFieldValueChar = tbxReason.Text;
                                     }

@@ -172,13 +172,18 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                             if (field.wantsReason)
                             {
                                 txt.Enabled = true;
-                                if (reqField != null) reqField.ControlToValidate = txt.ID;
+                                if (reqField != null)
+                                {
+                                    reqField.ControlToValidate = txt.ID;
+                                    reqField.Enabled = true;
+                                }
                                 txt.Focus();
                             }
                             else
                             {
                                 txt.Enabled = false;
                                 txt.Text = "";
+                                if (reqField != null) reqField.Enabled = false;
                             }
 
                     }
@@ -308,7 +313,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
             foreach (oSurfaceLookup field in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", aid, "", "pal_"))
             {
-                if (field.wantsReason)
+                if (txt != null && field.wantsReason)
                 {
                     txt.Enabled = true;
                     if (reqField != null)
@@ -318,7 +323,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     }
                     txt.Focus();
                 }
-                else
+                else if (txt != null)
                 {
                     txt.Text = "";
                     txt.Enabled = false;
@@ -344,7 +349,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     if (lastValueOfDropDownList == "Yes")
                     {
                         DropDownList ddldft = (DropDownList)pnlSurfaceForm.FindControl("PatientInformation_MedicalAidIfapplicable_MedicalAidSchemeName");
-                        if (ddldft != null) ddldft.SelectedValue = ddldft.Items.FindByText("Workmans Compensation Accident").Value;
+                        if (ddldft != null && ddldft.Items.FindByText("Workmans Compensation Accident") != null) ddldft.SelectedValue = ddldft.Items.FindByText("Workmans Compensation Accident").Value;
                     }
                     Control pnl2 = (Control)pnlSurfaceForm.FindControl("divfPatientInformation_MedicalAidIfapplicable");
                     // The medical aid section is shown only for "No", so any other answer hides

@@ -60,6 +60,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
         string patientNumber = "";
         string patientMobileNumber = "";
         string patientRegistrationDate = "";
+        oSurfaceFieldData emailSentData = null;
+        CheckBox emailSentCheckBox = null;
 
         foreach (oSurfaceField field in surfaceFields)
         {
@@ -427,13 +429,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
 
                         if (checkBoxControl == null) break;
 
-                        // The previous state of EmailSent is captured before the box is forced on.
-                        // The e-mail check after the loop relies on that earlier value, and the
-                        // stored value for this field is always true.
+                        // The previous state of EmailSent is captured here. The e-mail check after
+                        // the loop relies on that value, and the box and stored flag are updated
+                        // after sending.
                         if (field.surfaceFieldName == "PatientInformation_PatientDetails_EmailSent")
                         {
                             mailSent = checkBoxControl.Checked;
-                            checkBoxControl.Checked = true;
+                            emailSentData = surfaceFieldData;
+                            emailSentCheckBox = checkBoxControl;
                         }
 
                         surfaceFieldData.surfaceFieldValueBool = checkBoxControl.Checked;
@@ -469,8 +472,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                         TextBox ltTextBox = (TextBox)pnlSurfaceForm.FindControl(field.surfaceFieldName);
                         if (ltTextBox == null) break;
 
-                        // In a lookup text box the divide result is only formatted into the box.
-                        // The stored values for this field are not set in this branch.
+                        // In a lookup text box the divide result is formatted into the box and
+                        // stored as the field's decimal value.
                         if (field.actionType == (int)pNums.SurfaceActionType.Overkill && field.action == divideAction.recId)
                         {
                             decimal? a = null;
@@ -557,6 +560,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                             if (a != null && b != null && b != 0)
                             {
                                 ltTextBox.Text = utils.returnFormattedDecimal((a / b).ToString(), false);
+                                surfaceFieldData.surfaceFieldValueDecimal = (decimal)a / (decimal)b;
                             }
                             else
                             {
@@ -756,6 +760,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
             if (user.userType == (int)pNums.UserType.Patient && !this.mailSent)
                 this.mailSent = SendRegistrationEmail(patientName, patientSurname, patientEmail, patientNumber, patientMobileNumber, patientRegistrationDate);
         }
+        if (emailSentData != null)
+        {
+            emailSentData.surfaceFieldValueBool = this.mailSent;
+            emailSentCheckBox.Checked = this.mailSent;
+        }
 
 
         // Every record is set to this item's id before the save, including the ones reused from
@@ -779,7 +788,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
     {
         try
         {
-            if (ChildAppItem != null && IsChildSurface)
+            if (ChildAppItem != null)
             {
                 //Determine if there are any child applications
                 foreach (oSurface childSurface in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "recId", ChildAppItem.surfaceId.ToString(), "", "pal_", false))
@@ -809,8 +818,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
 
                     string subString = string.Empty;
 
-                    // This is always true inside this method, because entry already requires
-                    // IsChildSurface. The "Sub" placeholders are therefore always used.
+                    // A child surface that itself loads a child uses the "Sub" placeholders.
                     if (IsChildSurface)
                     {
                         subString = "Sub";

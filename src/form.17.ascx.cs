@@ -270,6 +270,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                 if (ctrl.ID == "btnSaveBack" || ctrl.ID == "btnSaveDraft")
                 {
                     // reset surface
+                    int savedItemId = SurfaceAppItemId;
                     SurfaceAppItem = null;
                     SurfaceAppItemId = 0;
                     SurfaceAppGridEditTypeId = 0;
@@ -320,7 +321,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                         {
                             // Puts the saved item's id in session so the page at the redirect
                             // target can find the record just saved.
-                            Session["SaveSurfaceActionItemId"] = SurfaceAppItemId;
+                            Session["SaveSurfaceActionItemId"] = savedItemId;
                             Response.Redirect(Session["SaveSurfaceActionRedirect"].ToString(), false);
                         }
                         else
@@ -617,7 +618,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
             if (sender.GetType().Equals(typeof(LinkButton)))
             {
                 LinkButton lnkCancel = (LinkButton)sender;
-                RepeaterItem rItem = (RepeaterItem)lnkCancel.Parent;
+                RepeaterItem rItem = (RepeaterItem)lnkCancel.Parent.Parent;
 
                 oSurfaceItem gridItem = new oSurfaceItem();
 
@@ -666,12 +667,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                         case "VAT":
                             oSetup Setup = framework_business.handler.ReturnSetup();
                             // If the setup is not VAT registered, the result stays empty and the
-                            // target field is cleared. Text that is not a number throws here; this
-                            // handler has no catch.
+                            // target field is cleared. Text that is not a number also leaves the
+                            // result empty.
                             if (Setup.vatRegistered)
                             {
-                                decimal vatableSum = Convert.ToDecimal(txtSender.Text);
-                                result = framework_library.utils.CalculateVAT(Setup.vatRate, vatableSum).ToString("N2");
+                                decimal vatableSum;
+                                if (decimal.TryParse(txtSender.Text, out vatableSum))
+                                    result = framework_library.utils.CalculateVAT(Setup.vatRate, vatableSum).ToString("N2");
                             }
                             break;
 
@@ -680,7 +682,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                             // raw text to CalculateAge as the second argument.
                             if (instance.surfaceFieldTypeId == (int)SurfaceFieldType.Date)
                             {
-                                result = utils.CalculateAge(DateTime.Parse(txtSender.Text)).ToString();
+                                DateTime birthDate;
+                                if (DateTime.TryParse(txtSender.Text, out birthDate))
+                                    result = utils.CalculateAge(birthDate).ToString();
                             }
                             else
                             {

@@ -578,15 +578,16 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                             }
 
                             EnableInlineButtons(true);
-                            // This assumes chkToggleLayout was found above, with no null check
-                            // here.
-                            chkToggleLayout.Checked = true;
+                            // chkToggleLayout is set only when it was found above.
+                            if (chkToggleLayout != null)
+                                chkToggleLayout.Checked = true;
                             utils.disposeSession("Inline");
                         }
                         else
                         {
                             EnableInlineButtons(false);
-                            chkToggleLayout.Checked = false;
+                            if (chkToggleLayout != null)
+                                chkToggleLayout.Checked = false;
                         }
 
                     }
@@ -601,6 +602,14 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                 }
                 else
                 {
+                    UpdatePanel updatePanelApplicantInfo = (UpdatePanel)this.FindControl("upApplicantInfo_ApplicantInformation");
+                    Button btnSBFCandidateReport = updatePanelApplicantInfo != null ? updatePanelApplicantInfo.FindControl("ApplicantInfo_ApplicantInformation_SBFCanididateReport") as Button : null;
+                    if (btnSBFCandidateReport != null)
+                    {
+                        btnSBFCandidateReport.Click += new EventHandler(surfaceButton_Click);
+                        manager.RegisterPostBackControl(btnSBFCandidateReport);
+                    }
+
                     // On postback the active wizard tab is restored, except for completed wizards,
                     // which show all tabs.
                     if (!wzLoading)

@@ -8,6 +8,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI;
 using System.Web;
 using System.Reflection;
+using System.Globalization;
 
 using framework_business;
 using framework_library;
@@ -200,7 +201,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 // any values still held from the previous field.
                 surfaceDataTable.AsEnumerable().Where(row => row.Field<int>("surfaceFieldID") == field.recId).CopyToDataTable(MyTable, LoadOption.OverwriteChanges);
                 //for each row
-                foreach (oSurfaceFieldData data in framework_library.utils.ConvertDataTableToList(MyTable, typeof(oSurfaceFieldData)))
+                List<oSurfaceFieldData> fieldItems = framework_library.utils.ConvertDataTableToList(MyTable, typeof(oSurfaceFieldData)).Cast<oSurfaceFieldData>().ToList();
+                if (fieldItems.Count == 0 && field.isGrid && field.isActive)
+                    fieldItems.Add(new oSurfaceFieldData());
+                foreach (oSurfaceFieldData data in fieldItems)
                 {
                     // Stamps the keys onto the record so it is saved against this field, surface
                     // and item even if the stored row lacked them.
@@ -357,7 +361,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                                 // An unparseable amount is stored as 0 and then
                                                 // shown through returnFormattedDecimal.
                                                 decimal cparsedValue = default(decimal);
-                                                decimal.TryParse(val, out cparsedValue);
+                                                decimal.TryParse(c.Text, NumberStyles.Number, CultureInfo.CurrentCulture, out cparsedValue);
                                                 data.surfaceFieldValueDecimal = cparsedValue;
                                                 lblValue2.Text = framework_library.utils.returnFormattedDecimal(Convert.ToString(data.surfaceFieldValueDecimal),false);
                                                 lblToSort.Text = framework_library.utils.returnFormattedDecimal(Convert.ToString(data.surfaceFieldValueDecimal), false);
@@ -414,6 +418,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                         List<string> vals = cldlistexistingselvalue.Split(',').Reverse().Distinct().ToList<string>();// in case of orphans
                                         if (vals.Count > 0)
                                             localVal = vals[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                        cldloadlisttextboxexistingselected.Text = localVal;
                                         //set seleceted item and textbox disable/enable as need be based on "other" 
                                         if (cldlistexisting.Items.FindByValue(localVal) != null)
                                         {
@@ -618,6 +623,21 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                     else
                                     {
                                         l.Visible = false;
+                                        // Selected values are stored joined with "," and their
+                                        // texts shown joined with "; ", which edit mode reads back.
+                                        List<string> selectedValues = new List<string>();
+                                        List<string> selectedTexts = new List<string>();
+                                        foreach (ListItem li in l.Items)
+                                        {
+                                            if (li.Selected)
+                                            {
+                                                selectedValues.Add(li.Value);
+                                                selectedTexts.Add(li.Text.Trim());
+                                            }
+                                        }
+                                        data.surfaceFieldValueChar = string.Join(",", selectedValues);
+                                        lblValue2.Text = string.Join("; ", selectedTexts);
+                                        lblToSort.Text = lblValue2.Text;
                                     }
                                 }
                                 break;
@@ -694,6 +714,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             case pNums.FieldType.check:
                                 // Two checkbox kinds are supported, told apart by the runtime type
                                 // name of the control.
+                                if (repeaterItem.FindControl(field.surfaceFieldName) == null)
+                                    break;
                                 if (repeaterItem.FindControl(field.surfaceFieldName).GetType().Name == "CheckBox")
                                 {
                                     CheckBox cb = ((CheckBox)repeaterItem.FindControl(field.surfaceFieldName));
@@ -711,7 +733,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                             cb.RemoveCssClass("noShow");
 
                                             Boolean bvalue = false;
-                                            if (MyTable.Rows.Count > 0)
+                                            if (MyTable.Rows.Count > 0 && MyTable.Rows[0]["surfaceFieldValueBool"].ToString() != string.Empty)
                                                 bvalue = Convert.ToBoolean(MyTable.Rows[0]["surfaceFieldValueBool"].ToString());
                                             cb.Checked = bvalue; //bind values
                                             lbl.Checked = bvalue;// current value
@@ -751,7 +773,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                             lbl.Attributes.Add("class", "noShow");
                                             cb.Attributes.Remove("class");
                                             Boolean bvalue = false;
-                                            if (MyTable.Rows.Count > 0)
+                                            if (MyTable.Rows.Count > 0 && MyTable.Rows[0]["surfaceFieldValueBool"].ToString() != string.Empty)
                                                 bvalue = Convert.ToBoolean(MyTable.Rows[0]["surfaceFieldValueBool"].ToString());
                                             cb.Checked = bvalue; //bind values
                                             lbl.Checked = bvalue;// current value

@@ -57,6 +57,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
         String patientNumber = "";
         String patientMobileNumber = "";
         String patientRegistrationDate = "";
+        oSurfaceFieldData emailSentData = null;
+        CheckBox emailSentCheckBox = null;
 
         foreach (oSurfaceField field in surfaceFields)
         {
@@ -385,12 +387,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                             {
                                 if (field.surfaceFieldName == "PatientInformation_PatientDetails_EmailSent")
                                 {
-                                    // mailSent takes the checkbox state as the user left it, and
-                                    // the box is then forced on so the stored value is true. A
-                                    // later save therefore sees the flag set and skips the
-                                    // registration email.
+                                    // mailSent takes the checkbox state as the user left it; the
+                                    // box and stored value are set from the send result below.
                                     mailSent = surfaceFieldControl.Checked;
-                                    surfaceFieldControl.Checked = true;
+                                    emailSentData = surfaceFieldData;
+                                    emailSentCheckBox = surfaceFieldControl;
                                 }
 
                                 surfaceFieldData.surfaceFieldValueBool = surfaceFieldControl.Checked;
@@ -479,12 +480,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                         }
                                     }
 
-                                    // Here the ratio is only written back to the text box and is
-                                    // not put on the stored data. A missing or zero side clears
-                                    // the box.
+                                    // Here the ratio is written back to the text box and put on
+                                    // the stored data. A missing or zero side clears the box.
                                     if (divider != null && dividend != null && dividend != 0.0m)
                                     {
                                         surfaceFieldControl.Text = utils.returnFormattedDecimal(((decimal)divider / (decimal)dividend).ToString());
+                                        surfaceFieldData.surfaceFieldValueDecimal = (decimal)divider / (decimal)dividend;
                                     }
                                     else
                                     {
@@ -681,6 +682,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 if (!mailSent)
                     mailSent = SendRegistrationEmail(patientName, patientSurname, patientEmailAddress, patientNumber, patientMobileNumber, patientRegistrationDate);
         }
+        if (emailSentData != null)
+        {
+            emailSentData.surfaceFieldValueBool = mailSent;
+            emailSentCheckBox.Checked = mailSent;
+        }
 
         // surfaceItemId is set again on every row just before saving, including rows built for
         // inactive, section and tab fields, so the whole collection saves against this item.
@@ -706,7 +712,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
     {
         try
         {
-            if (ChildAppItem != null && IsChildSurface)
+            if (ChildAppItem != null)
             {
                 foreach (oSurface childSurface in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "recId", ChildAppItem.surfaceId.ToString(), "", "pal_"))
                 {
@@ -733,8 +739,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                     // we need to put the control in its place in the page
                     // so we need to find the placeholder, the label and the update panel
                     String childSuffix = string.Empty;
-                    // This is always true inside this branch, so the "Sub" placeholder, label and
-                    // update panel are the ones used, and the child is marked as a sub-child.
+                    // A child surface that itself loads a child uses the "Sub" placeholder, label
+                    // and update panel, and the child is marked as a sub-child.
                     if (IsChildSurface)
                     {
                         childSuffix = "Sub";

@@ -413,11 +413,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                                         foreach (DataRow drInnerVal in dataVals.ToList())
                                                         {
                                                             string value = drInnerVal["surfaceFieldValueChar"].ToString();
-                                                            // int.Parse and decimal.Parse here throw on an empty
-                                                            // column, which aborts the form through the catch
-                                                            // block.
-                                                            int numValue = int.Parse(drInnerVal["surfaceFieldValueNum"].ToString());
-                                                            decimal decimalValue = decimal.Parse(drInnerVal["surfaceFieldValueDecimal"].ToString());
+                                                            // An empty or non-numeric number or decimal column
+                                                            // is read as 0.
+                                                            int numValue = 0;
+                                                            int.TryParse(drInnerVal["surfaceFieldValueNum"].ToString(), out numValue);
+                                                            decimal decimalValue = 0;
+                                                            decimal.TryParse(drInnerVal["surfaceFieldValueDecimal"].ToString(), out decimalValue);
 
                                                             if (lookupFieldTypeId == 4)
                                                             {
@@ -572,7 +573,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                         {
                             Label surfaceFieldValueLabelie = (Label)pnlSurfaceForm.FindControl("lbl" + surfaceFieldNameLabel + "Value");
                             if (surfaceFieldValueLabelie != null)
-                                surfaceFieldValueLabelie.Text = labelValue;
+                                surfaceFieldValueLabelie.Text = Server.HtmlEncode(labelValue);
                         }
                         #endregion
                     }
@@ -1496,7 +1497,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 if (tbPatientProfile_PatientProfile_StartDate.Text != "")
                                     if (tbPatientProfile_PatientProfile_StartDate.Text != DateTime.Now.ToString(dateFormat))
                                         if(tbPatientProfile_PatientProfile_StartDate.Text != _surfaceItem.dateCreated.ToString(dateFormat))
-                                            if (DateTime.Parse(drData["surfaceFieldValueDate"].ToString()) != DateTime.Parse("1900/01/01"))
+                                            if (drData["surfaceFieldValueDate"].ToString() != "" && DateTime.Parse(drData["surfaceFieldValueDate"].ToString()) != DateTime.Parse("1900/01/01"))
                                                 if (!vrelationalFields.Contains("|" + groupRecId + "|"))
                                                     vrelationalFields = vrelationalFields + "|" + groupRecId + "|";
                             }
@@ -1539,8 +1540,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                         {
                             foreach (DataRow drData in dtData.Where((Func<DataRow, bool>)(data => data["surfaceFieldId"].ToString() == fieldRecId.ToString())).ToList())
                             {
-                                // bool.Parse throws on an empty stored value.
-                                cbPatientProfile_IsActive.Checked = bool.Parse(drData["surfaceFieldValueBool"].ToString());
+                                // An empty stored value leaves the box unchecked.
+                                if (drData["surfaceFieldValueBool"].ToString() != "")
+                                    cbPatientProfile_IsActive.Checked = bool.Parse(drData["surfaceFieldValueBool"].ToString());
                                 break;
                             }
                         }
@@ -1652,7 +1654,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                     // Custom-source radios store the value text. Lookup radios
                                     // store the lookup recId, which is selected only if present.
                                     if (isCustomSource)
-                                        ddPIC.SelectedValue = recIdValueChar;
+                                    {
+                                        if (ddPIC.Items.FindByValue(recIdValueChar) != null)
+                                            ddPIC.SelectedValue = recIdValueChar;
+                                    }
                                     else
                                         if (ddPIC.Items.FindByValue(parentContactId.ToString()) != null)
                                         ddPIC.SelectedValue = parentContactId.ToString();
@@ -1665,10 +1670,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                     {
                                         Control divLabelfInjuryOnDuty = (Control)pnlSurfaceForm.FindControl("divfPatientInformation_EmployerDetailsInjuryonDuty");
                                         if (divLabelfInjuryOnDuty != null)
-                                            divLabelfInjuryOnDuty.Visible = ddPIC.SelectedItem.Text == "Yes";
+                                            divLabelfInjuryOnDuty.Visible = ddPIC.SelectedItem != null && ddPIC.SelectedItem.Text == "Yes";
                                         Control divLabelfNotInjuryOnDuty = (Control)pnlSurfaceForm.FindControl("divfPatientInformation_MedicalAidIfapplicable");
                                         if (divLabelfNotInjuryOnDuty != null)
-                                            divLabelfNotInjuryOnDuty.Visible = ddPIC.SelectedItem.Text != "Yes";
+                                            divLabelfNotInjuryOnDuty.Visible = ddPIC.SelectedItem == null || ddPIC.SelectedItem.Text != "Yes";
                                         UpdatePanel upPnlInjury = (UpdatePanel)pnlSurfaceForm.FindControl("upPatientInformation_EmployerDetailsInjuryonDuty");
                                         if (upPnlInjury != null)
                                             upPnlInjury.Update();
@@ -2364,11 +2369,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                         {
                             // Only the most recent visit log counts, since rows are ordered by
                             // signInDate descending and the loop breaks after the first. A
-                            // sign-out year after 1900 shows "In Progress". Otherwise the status
+                            // visit not yet signed out shows "In Progress". Otherwise the status
                             // is "Pending".
                             foreach (oMedicalPatientVisitLog mVisitLog in xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientVisitLog), "surfaceItemId", SurfaceAppItemId.ToString(), "signInDate DESC", "pal_", false))
                             {
-                                if (mVisitLog.signOutDate.Year > 1900)
+                                if (mVisitLog.signOutDate.Year <= 1900)
                                 {
                                     btnFieldValue.Text = "Status: In Progress";
                                     btnFieldValue.AddCssClass("btn-success");

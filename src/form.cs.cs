@@ -425,12 +425,12 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                                         foreach (DataRow _row2 in fieldData.Where(field1 => field1.Field<int>("surfaceFieldID").Equals(_linkedRecId)).ToList())
                                                         {
                                                             string _char = _row2["surfaceFieldValueChar"].ToString();
-                                                            // int.Parse and decimal.Parse throw when these
-                                                            // columns are empty. The source value is parsed
-                                                            // before its type is checked, so all three columns
-                                                            // must parse.
-                                                            int _number = int.Parse(_row2["surfaceFieldValueNum"].ToString());
-                                                            decimal _decimal = decimal.Parse(_row2["surfaceFieldValueDecimal"].ToString());
+                                                            // An empty or non-numeric number or decimal column
+                                                            // is read as 0.
+                                                            int _number = 0;
+                                                            int.TryParse(_row2["surfaceFieldValueNum"].ToString(), out _number);
+                                                            decimal _decimal = 0;
+                                                            decimal.TryParse(_row2["surfaceFieldValueDecimal"].ToString(), out _decimal);
                                                             if (_calculationFieldType == 4)
                                                             {
                                                                 _result = decimal.TryParse(_number.ToString(), out _returnValue);
@@ -601,7 +601,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                         if (!overrideVisibility)
                         {
                             Label _fieldValue = (Label)pnlSurfaceForm.FindControl("lbl" + fieldName + "Value");
-                            if (_fieldValue != null) _fieldValue.Text = fieldText1;
+                            if (_fieldValue != null) _fieldValue.Text = Server.HtmlEncode(fieldText1);
                         }
                     }
                     // ControlGroups is never null at this point; this line does not change its
@@ -1561,7 +1561,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                     {
                                         if (_txtDte.Text != _surfaceItem.dateCreated.ToString(dateFormat))
                                         {
-                                            if (DateTime.Parse(_row1["surfaceFieldValueDate"].ToString()) != DateTime.Parse("1900/01/01"))
+                                            if (_row1["surfaceFieldValueDate"].ToString() != "" && DateTime.Parse(_row1["surfaceFieldValueDate"].ToString()) != DateTime.Parse("1900/01/01"))
                                             {
                                                 if (!ControlGroups.Contains("|" + parentRecId + "|"))
                                                 { ControlGroups = ControlGroups + "|" + parentRecId + "|"; };
@@ -1613,8 +1613,9 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                         {
                             foreach (DataRow _row1 in fieldData.Where(field => field.Field<int>("surfaceFieldID").Equals(_recId)).ToList())
                             {
-                                // bool.Parse throws if the stored bool column is empty.
-                                _chkBx.Checked = bool.Parse(_row1["surfaceFieldValueBool"].ToString());
+                                // An empty stored bool column leaves the box unchecked.
+                                if (_row1["surfaceFieldValueBool"].ToString() != "")
+                                    _chkBx.Checked = bool.Parse(_row1["surfaceFieldValueBool"].ToString());
                                 break;
                             }
                         }
@@ -1731,7 +1732,8 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                     // among the items.
                                     if (isCustomSource)
                                     {
-                                        _ctrl.SelectedValue = _value;
+                                        if (_ctrl.Items.FindByValue(_value) != null)
+                                            _ctrl.SelectedValue = _value;
                                     }
                                     else if (_ctrl.Items.FindByValue(_lookupId.ToString()) != null)
                                     {
@@ -1745,13 +1747,12 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                     if (_ctrl.ID == "PatientInformation_PersonResponsibleforAccountPaymentMainMemberofMedicalAid_InjuryOnDuty")
                                     {
                                         Control _employerBlock = pnlSurfaceForm.FindControl("divfPatientInformation_EmployerDetailsInjuryonDuty");
-                                        // SelectedItem is read directly here, so this relies on a
-                                        // value having been selected just above.
+                                        // With no selected item the answer counts as not "Yes".
                                         if (_employerBlock != null)
-                                            _employerBlock.Visible = _ctrl.SelectedItem.Text == "Yes";
+                                            _employerBlock.Visible = _ctrl.SelectedItem != null && _ctrl.SelectedItem.Text == "Yes";
                                         Control _medicalAidBlock = pnlSurfaceForm.FindControl("divfPatientInformation_MedicalAidIfapplicable");
                                         if (_medicalAidBlock != null)
-                                            _medicalAidBlock.Visible = _ctrl.SelectedItem.Text != "Yes";
+                                            _medicalAidBlock.Visible = _ctrl.SelectedItem == null || _ctrl.SelectedItem.Text != "Yes";
                                         UpdatePanel _employerPanel = (UpdatePanel)pnlSurfaceForm.FindControl("upPatientInformation_EmployerDetailsInjuryonDuty");
                                         if (_employerPanel != null)
                                             _employerPanel.Update();
@@ -2408,13 +2409,13 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
                     Button _btn = (Button)pnlSurfaceForm.FindControl(fieldName);
                     // Only the first visit, the one with the latest signInDate, decides the
-                    // status. A visit with a signOutDate after 1900 shows "In Progress", and any
+                    // status. A visit not yet signed out shows "In Progress", and any
                     // other shows "Pending". With no visits the button is left as it is.
                     if (_btn != null && fieldName == "PatientProfile_PatientStatus")
                     {
                         foreach (oMedicalPatientVisitLog _visit in xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientVisitLog), "surfaceItemId", SurfaceAppItemId.ToString(), "signInDate DESC"))
                         {
-                            if (_visit.signOutDate.Year > 1900)
+                            if (_visit.signOutDate.Year <= 1900)
                             {
                                 _btn.Text = "Status: In Progress";
                                 _btn.AddCssClass("btn-success");

@@ -124,11 +124,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : fram
                            where myRow.Field<Int32>("surfaceFieldId") == field.recId
                            select myRow;
                 // The rows for this field are copied into the reused schema table. If the field
-                // has no stored rows, the table stays empty. The loop below then runs zero times
-                // and the field is skipped entirely.
+                // has no stored rows, the table stays empty, and an active grid field gets a new
+                // record below.
                 rows.CopyToDataTable(currentSurfaceFieldDataTable, LoadOption.OverwriteChanges);
 
-                foreach (oSurfaceFieldData surfaceFieldData in utils.ConvertDataTableToList(currentSurfaceFieldDataTable, typeof(oSurfaceFieldData)))
+                List<oSurfaceFieldData> fieldItems = utils.ConvertDataTableToList(currentSurfaceFieldDataTable, typeof(oSurfaceFieldData)).Cast<oSurfaceFieldData>().ToList();
+                if (fieldItems.Count == 0 && field.isGrid && field.isActive)
+                    fieldItems.Add(new oSurfaceFieldData());
+                foreach (oSurfaceFieldData surfaceFieldData in fieldItems)
                 {
 
                     // The record is stamped with the current field and item keys, so it is tied to
@@ -315,7 +318,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : fram
                                         txtDate.RemoveCssClass("noShow");
 
                                         string _Date = string.Empty;
-                                        if (currentSurfaceFieldDataTable.Rows.Count > 0)
+                                        if (currentSurfaceFieldDataTable.Rows.Count > 0 && !currentSurfaceFieldDataTable.Rows[0].IsNull("surfaceFieldValueDate"))
                                             _Date = Convert.ToDateTime(currentSurfaceFieldDataTable.Rows[0]["surfaceFieldValueDate"].ToString()).ToString("dd/MM/yyyy");
                                         txtDate.Text = _Date;
                                         lblField.Text = _Date;
@@ -339,6 +342,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : fram
                              // The field may be a server CheckBox or an HtmlInputCheckBox. The
                              // control's runtime type name decides which branch runs, and each
                              // branch uses its own way of setting classes.
+                             if (repeaterItem.FindControl(field.surfaceFieldName) == null)
+                                 break;
                              if (repeaterItem.FindControl(field.surfaceFieldName).GetType().Name == "CheckBox")
                                  {
                                      CheckBox chckBoxField = (CheckBox)repeaterItem.FindControl(field.surfaceFieldName);
@@ -358,7 +363,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : fram
                                              chckBoxFieldToSort.AddCssClass("noShow");
                                              chckBoxField.RemoveCssClass("noShow");
                                              bool bValue = false;
-                                             if (currentSurfaceFieldDataTable.Rows.Count > 0)
+                                             if (currentSurfaceFieldDataTable.Rows.Count > 0 && !currentSurfaceFieldDataTable.Rows[0].IsNull("surfaceFieldValueBool"))
                                                  bValue = Convert.ToBoolean(currentSurfaceFieldDataTable.Rows[0]["surfaceFieldValueBool"].ToString());
                                              chckBoxField.Checked = bValue;
                                              chckBoxFieldToSort.Checked = bValue;
@@ -403,7 +408,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : fram
                                              // the input, not just "noShow".
                                              chckBoxField.Attributes.Remove("class");
                                              bool bValue = false;
-                                             if (currentSurfaceFieldDataTable.Rows.Count > 0)
+                                             if (currentSurfaceFieldDataTable.Rows.Count > 0 && !currentSurfaceFieldDataTable.Rows[0].IsNull("surfaceFieldValueBool"))
                                                  bValue = Convert.ToBoolean(currentSurfaceFieldDataTable.Rows[0]["surfaceFieldValueBool"].ToString());
                                              chckBoxField.Checked = bValue;
                                              chckBoxFieldToSort.Checked = bValue;
@@ -464,9 +469,22 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : fram
                                     }
                                     else
                                     {
-                                        // In view mode the list box is not rendered. Its selection
-                                        // is not written back into surfaceFieldData here.
                                         lbMultival.Visible = false;
+                                        // Selected values are stored joined with "," and their
+                                        // texts shown joined with "; ", which edit mode reads back.
+                                        List<string> selectedValues = new List<string>();
+                                        List<string> selectedTexts = new List<string>();
+                                        foreach (ListItem li in lbMultival.Items)
+                                        {
+                                            if (li.Selected)
+                                            {
+                                                selectedValues.Add(li.Value);
+                                                selectedTexts.Add(li.Text.Trim());
+                                            }
+                                        }
+                                        surfaceFieldData.surfaceFieldValueChar = string.Join(",", selectedValues);
+                                        lblField.Text = string.Join("; ", selectedTexts);
+                                        lblToSort.Text = lblField.Text;
                                     }
                                 }
                                 break;
