@@ -7,7 +7,7 @@
 <%@ Register TagPrefix="uc" TagName="surfaceLookups" Src="~/controls/admin/surfaceLookups.ascx" %>
 <%@ Register TagPrefix="uc" TagName="surfaceLookupCategories" Src="~/controls/admin/surfaceLookupCategories.ascx" %>
 <%@ Register TagPrefix="uc" TagName="surfaceGrids" Src="~/controls/admin/surfaceGrids.ascx" %>
-<%-- The examination document pack's form: the controls the class declares (src/ExaminationDocumentPack_form.aspx.cs)
+<%-- The examination document pack's form: the controls the class declares (src/ExaminationDocumentPack_form.ControlDeclarations.cs)
      in the containers its code looks in. Grid panels and tab number holders carry this site's surface and field
      recIds (pnlSurfaceGrid_3_<field>, f<Tab>Hidden<recId>), as the code builds their IDs. --%>
 <style>.noShow { display: none; }</style>

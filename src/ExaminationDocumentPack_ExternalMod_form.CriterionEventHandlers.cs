@@ -15,7 +15,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
     #region Event Handlers
 
-#if DUPLICATE_PIECE // built once: the fuller Page_Load stands in ExaminationDocumentPack_ExternalMod_form.8.ascx.cs
+#if DUPLICATE_PIECE // built once: the fuller Page_Load stands in ExaminationDocumentPack_ExternalMod_form.PageAndSurfaceEvents.cs
     protected void Page_Load(object sender, System.EventArgs e)
     {
     }

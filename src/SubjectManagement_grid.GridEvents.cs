@@ -35,7 +35,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
 
   #region " Properties and Fields "
 
-#if DUPLICATE_PIECE // built once: the fuller MainGridOptions and MainFieldTable stand in controls_surface_custom_SubjectManagement_grid.ascx.cs
+#if DUPLICATE_PIECE // built once: the fuller MainGridOptions and MainFieldTable stand in SubjectManagement_grid.NotesAndProperties.cs
   public oSurfaceGridOptions MainGridOptions
     {
     set;

@@ -573,7 +573,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
             return ((global::ASP.global_asax)(this.Context.ApplicationInstance));
         }
     }
-#if DUPLICATE_PIECE // built once: the fuller SurfaceGridTotals and SurfaceGridAverages stand in ExaminationAuthoringandModeration_form.12.ascx.cs
+#if DUPLICATE_PIECE // built once: the fuller SurfaceGridTotals and SurfaceGridAverages stand in ExaminationAuthoringandModeration_form.NotesAndFieldAdmin.cs
     /// <summary>
     /// These are keyed by surface field name. SetAggregates fills them with zeros before summing,
     /// and they are read for the grid totals display.
