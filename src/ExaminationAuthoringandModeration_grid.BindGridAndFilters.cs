@@ -23,80 +23,80 @@ using framework_library;
 using Telerik.Web.UI;
 
 public partial class controls_surface_custom_ExaminationAuthoringandModeration_grid : ISurfaceBase {
-    protected global::System.Web.UI.WebControls.Label lblPanelHeading;
-    protected global::System.Web.UI.WebControls.Label lblSurfaceName;
-    protected global::System.Web.UI.WebControls.LinkButton btnNew;
-    protected global::System.Web.UI.WebControls.LinkButton btnBulkUpdate;
-    protected global::System.Web.UI.WebControls.LinkButton btnEdit;
-    protected global::System.Web.UI.WebControls.LinkButton lnkCompareView;
-    protected global::System.Web.UI.WebControls.LinkButton lnkGridView;
-    protected global::System.Web.UI.UpdatePanel upHeading;
-    protected global::System.Web.UI.WebControls.ListBox colFilter_SubjectOverview_SubjectInformation_Year;
-    protected global::System.Web.UI.HtmlControls.HtmlGenericControl divFilter_SubjectOverview_SubjectInformation_Year;
-    protected global::System.Web.UI.WebControls.ListBox colFilter_SubjectOverview_SubjectInformation_Type;
-    protected global::System.Web.UI.HtmlControls.HtmlGenericControl divFilter_SubjectOverview_SubjectInformation_Type;
-    protected global::System.Web.UI.WebControls.ListBox colFilter_SubjectOverview_SubjectInformation_Level;
-    protected global::System.Web.UI.HtmlControls.HtmlGenericControl divFilter_SubjectOverview_SubjectInformation_Level;
-    protected global::System.Web.UI.WebControls.ListBox colFilter_SubjectOverview_SubjectInformation_Paper;
-    protected global::System.Web.UI.HtmlControls.HtmlGenericControl divFilter_SubjectOverview_SubjectInformation_Paper;
-    protected global::System.Web.UI.WebControls.ListBox colFilter_SubjectOverview_SubjectInformation_SubjectName;
-    protected global::System.Web.UI.HtmlControls.HtmlGenericControl divFilter_SubjectOverview_SubjectInformation_SubjectName;
-    protected global::System.Web.UI.WebControls.ListBox colFilter_SubjectOverview_SubjectInformation_Status;
-    protected global::System.Web.UI.HtmlControls.HtmlGenericControl divFilter_SubjectOverview_SubjectInformation_Status;
-    protected global::System.Web.UI.WebControls.LinkButton lnkRefreshFilterSurfaceGrid;
-    protected global::System.Web.UI.WebControls.LinkButton lnkRemoveFilterSurfaceGrid;
-    protected global::System.Web.UI.WebControls.LinkButton lnkFilterSurfaceGrid;
-    protected global::System.Web.UI.HtmlControls.HtmlGenericControl divFilterColumns;
-    protected global::System.Web.UI.WebControls.DropDownList ddSurfaceEntries;
-    protected global::System.Web.UI.WebControls.LinkButton btnPageBack;
-    protected global::System.Web.UI.HtmlControls.HtmlInputText txbPageNumber;
-    protected global::System.Web.UI.WebControls.Label lblPageCount;
-    protected global::System.Web.UI.WebControls.Label lblCount;
-    protected global::System.Web.UI.WebControls.LinkButton btnPageNext;
-    protected global::System.Web.UI.HtmlControls.HtmlInputText txbSearchSurface;
-    protected global::System.Web.UI.WebControls.Button btnSearch;
-    protected global::System.Web.UI.WebControls.Panel pnlSurfaceGridFilter;
-    protected global::System.Web.UI.WebControls.Repeater rptExaminationAuthoringandModeration0;
-    protected global::System.Web.UI.WebControls.Panel pnlSurfaceGrid;
-    protected global::System.Web.UI.WebControls.Panel pnlSurfaceCompare;
-    protected global::System.Web.UI.UpdatePanel upSurface;
-    protected global::controls_module_userLink userLink;
-    protected global::Telerik.Web.UI.RadAsyncUpload radUpload;
-    protected global::Telerik.Web.UI.RadProgressManager radProgress;
-    protected global::System.Web.UI.WebControls.Panel pnlFiles;
-    protected global::System.Web.UI.WebControls.HiddenField hfFieldNameFile;
-    protected global::System.Web.UI.WebControls.Button btnCloseFileModal;
-    protected global::System.Web.UI.UpdatePanel upAddFile;
-    protected global::controls_admin_attachments files;
-    protected global::controls_module_surfacenotes notes;
-    protected global::Telerik.Web.UI.RadEditor radNewNote;
-    protected global::Telerik.Web.UI.RadAsyncUpload radUploadNotes;
-    protected global::Telerik.Web.UI.RadProgressManager radProgressNotes;
-    protected global::System.Web.UI.WebControls.Label lblNoteTypeCustom;
-    protected global::System.Web.UI.WebControls.DropDownList ddNoteCustom;
-    protected global::System.Web.UI.HtmlControls.HtmlGenericControl divNoteCustom;
-    protected global::System.Web.UI.WebControls.Panel pnlNotes;
-    protected global::System.Web.UI.WebControls.HiddenField hfFieldNameNote;
-    protected global::System.Web.UI.WebControls.Button btnCancelNote;
-    protected global::System.Web.UI.WebControls.Button btnSaveNote;
-    protected global::System.Web.UI.UpdatePanel upAddNote;
-    protected global::controls_admin_imageUpload imageUpload;
-    protected global::System.Web.UI.WebControls.ValidationSummary sumBulkUpdate;
-    protected global::System.Web.UI.WebControls.Label lblBulkUpdateResult;
-    protected global::System.Web.UI.WebControls.Panel pnlBulkUpdateResult;
-    protected global::System.Web.UI.WebControls.Panel pnlBulkUpdate;
-    protected global::System.Web.UI.UpdatePanel upBulkUpdate;
-    protected global::System.Web.UI.WebControls.Button btnSaveBulkUpdate;
-    protected global::System.Web.UI.WebControls.Label lblModCleanTitle;
-    protected global::System.Web.UI.WebControls.Literal litModCleanBody;
+    protected Label lblPanelHeading;
+    protected Label lblSurfaceName;
+    protected LinkButton btnNew;
+    protected LinkButton btnBulkUpdate;
+    protected LinkButton btnEdit;
+    protected LinkButton lnkCompareView;
+    protected LinkButton lnkGridView;
+    protected UpdatePanel upHeading;
+    protected ListBox colFilter_SubjectOverview_SubjectInformation_Year;
+    protected HtmlGenericControl divFilter_SubjectOverview_SubjectInformation_Year;
+    protected ListBox colFilter_SubjectOverview_SubjectInformation_Type;
+    protected HtmlGenericControl divFilter_SubjectOverview_SubjectInformation_Type;
+    protected ListBox colFilter_SubjectOverview_SubjectInformation_Level;
+    protected HtmlGenericControl divFilter_SubjectOverview_SubjectInformation_Level;
+    protected ListBox colFilter_SubjectOverview_SubjectInformation_Paper;
+    protected HtmlGenericControl divFilter_SubjectOverview_SubjectInformation_Paper;
+    protected ListBox colFilter_SubjectOverview_SubjectInformation_SubjectName;
+    protected HtmlGenericControl divFilter_SubjectOverview_SubjectInformation_SubjectName;
+    protected ListBox colFilter_SubjectOverview_SubjectInformation_Status;
+    protected HtmlGenericControl divFilter_SubjectOverview_SubjectInformation_Status;
+    protected LinkButton lnkRefreshFilterSurfaceGrid;
+    protected LinkButton lnkRemoveFilterSurfaceGrid;
+    protected LinkButton lnkFilterSurfaceGrid;
+    protected HtmlGenericControl divFilterColumns;
+    protected DropDownList ddSurfaceEntries;
+    protected LinkButton btnPageBack;
+    protected HtmlInputText txbPageNumber;
+    protected Label lblPageCount;
+    protected Label lblCount;
+    protected LinkButton btnPageNext;
+    protected HtmlInputText txbSearchSurface;
+    protected Button btnSearch;
+    protected Panel pnlSurfaceGridFilter;
+    protected Repeater rptExaminationAuthoringandModeration0;
+    protected Panel pnlSurfaceGrid;
+    protected Panel pnlSurfaceCompare;
+    protected UpdatePanel upSurface;
+    protected controls_module_userLink userLink;
+    protected RadAsyncUpload radUpload;
+    protected RadProgressManager radProgress;
+    protected Panel pnlFiles;
+    protected HiddenField hfFieldNameFile;
+    protected Button btnCloseFileModal;
+    protected UpdatePanel upAddFile;
+    protected controls_admin_attachments files;
+    protected controls_module_surfacenotes notes;
+    protected RadEditor radNewNote;
+    protected RadAsyncUpload radUploadNotes;
+    protected RadProgressManager radProgressNotes;
+    protected Label lblNoteTypeCustom;
+    protected DropDownList ddNoteCustom;
+    protected HtmlGenericControl divNoteCustom;
+    protected Panel pnlNotes;
+    protected HiddenField hfFieldNameNote;
+    protected Button btnCancelNote;
+    protected Button btnSaveNote;
+    protected UpdatePanel upAddNote;
+    protected controls_admin_imageUpload imageUpload;
+    protected ValidationSummary sumBulkUpdate;
+    protected Label lblBulkUpdateResult;
+    protected Panel pnlBulkUpdateResult;
+    protected Panel pnlBulkUpdate;
+    protected UpdatePanel upBulkUpdate;
+    protected Button btnSaveBulkUpdate;
+    protected Label lblModCleanTitle;
+    protected Literal litModCleanBody;
     
     //controls
     private const string surfacePath = "~/controls/surface/";
     private const string controlPath = "~/controls/";
     private const string tempPath = "~/upload/temp/";
     private bool mailSent;
-    protected new global::System.Web.Profile.DefaultProfile Profile { get { return ((global::System.Web.Profile.DefaultProfile)(this.Context.Profile)); } }
-    protected global::ASP.global_asax ApplicationInstance { get { return ((global::ASP.global_asax)(this.Context.ApplicationInstance)); } }
+    protected new System.Web.Profile.DefaultProfile Profile { get { return (System.Web.Profile.DefaultProfile)this.Context.Profile; } }
+    protected ASP.global_asax ApplicationInstance { get { return (ASP.global_asax)this.Context.ApplicationInstance; } }
 
     public override void ReloadControl(oSurfaceItem item, bool isView, bool isNew, bool isPersisting = false) {
         oUser user = handler.ReturnUser();
@@ -111,7 +111,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
         }
 
         //check access
-        btnNew.Visible = (user.userType >= MainGridOptions.addAccessType && user.userType != 5) || (user.mimicUserType >= MainGridOptions.addAccessType && user.userType == 5);
+        btnNew.Visible = (user.userType >= MainGridOptions.addAccessType && user.userType != (int)pNums.UserType.Mimic) || (user.mimicUserType >= MainGridOptions.addAccessType && user.userType == (int)pNums.UserType.Mimic);
         
         // load filters before grid to preselect any profile filters
         BindSurfaceGridColumnFilters(false);

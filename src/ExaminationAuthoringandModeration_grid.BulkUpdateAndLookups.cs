@@ -42,7 +42,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
             foreach (oSurfaceField bulkField in bulkFields)
             {
                 // Ignore Text and Pre-Render fields
-                if (bulkField.surfaceFieldTypeId != pNums.FieldType.Label.GetHashCode() && bulkField.surfaceFieldTypeId != pNums.FieldType.PreRender.GetHashCode())
+                if (bulkField.surfaceFieldTypeId != (int)pNums.FieldType.Label && bulkField.surfaceFieldTypeId != (int)pNums.FieldType.PreRender)
                 {
                     oSurfaceFieldData objSurfaceFieldData = new oSurfaceFieldData();
 
@@ -54,9 +54,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                     dt.AsEnumerable().Where(r => r["surfaceFieldID"].ToString() == bulkField.recId.ToString()).CopyToDataTable(selectDt, LoadOption.OverwriteChanges);
                     // Only the first matching row is kept. If there is none, a new record is sent
                     // with only the fields set below.
-                    foreach(oSurfaceFieldData SD in utils.ConvertDataTableToList(selectDt, typeof(oSurfaceFieldData)))
+                    foreach(oSurfaceFieldData storedData in utils.ConvertDataTableToList(selectDt, typeof(oSurfaceFieldData)))
                     {
-                        objSurfaceFieldData = SD;
+                        objSurfaceFieldData = storedData;
                         break;
                         // We found it, break the foreach loop
                     }
@@ -87,12 +87,12 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                 TextBox tbxSum = (TextBox)pnlBulkUpdate.FindControl("bulk_" + bulkField.surfaceFieldName);
                                 if (tbxSum != null)
                                 {
-                                    decimal _d;
-                                    _d = 0;
+                                    decimal newVal;
+                                    newVal = 0;
                                     // Text that will not parse is stored as 0 rather than being
                                     // rejected.
-                                    decimal.TryParse(tbxSum.Text, out _d);
-                                    objSurfaceFieldData.surfaceFieldValueDecimal = _d;
+                                    decimal.TryParse(tbxSum.Text, out newVal);
+                                    objSurfaceFieldData.surfaceFieldValueDecimal = newVal;
                                 }
                                 break;
                             }
@@ -324,7 +324,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
         {
             // Repeater ids take the form "rpt" followed by the field id. Any other id makes
             // int.Parse throw.
-            int ID = int.Parse(repeater.ID.Replace("rpt", ""));
+            int fieldId = int.Parse(repeater.ID.Replace("rpt", ""));
             ArrayList tabs = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId",
                 base.SurfaceApp.recId + ",1,0," + (int)pNums.FieldType.PreRender, "sequence");
             // The tab index counts only active top-level pre-render fields in sequence order, so
@@ -333,11 +333,11 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
             foreach (oSurfaceField sf in tabs)
             {
                 tabIndex++;
-                if (sf.recId == ID)
+                if (sf.recId == fieldId)
                 {
                     // The jQuery :eq selector is zero-based, while tabIndex starts at 1.
-                    string sc = @"$('#gSurfaceTabs li:eq(" + (tabIndex - 1) + @") a').tab('show');";
-                    ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "ClickGridTab", sc, true);
+                    string script = @"$('#gSurfaceTabs li:eq(" + (tabIndex - 1) + @") a').tab('show');";
+                    ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "ClickGridTab", script, true);
                     break;
                 }
             }

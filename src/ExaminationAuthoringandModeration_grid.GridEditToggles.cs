@@ -244,9 +244,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                         // Each part is trimmed and compared, so "A; B" selects
                                         // items "A" and "B". Texts with no matching item are
                                         // ignored.
-                                        foreach (string ss in (selText == null ? new string[0] : selText.Split(';'))) {
+                                        foreach (string part in (selText == null ? new string[0] : selText.Split(';'))) {
                                             foreach (ListItem li in lstEdit.Items) {
-                                                if (li.Text.Trim() == ss.Trim())
+                                                if (li.Text.Trim() == part.Trim())
                                                     li.Selected = true;
                                             }
                                         }

@@ -323,7 +323,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                         Session["loadType"] = "Embedded";
 
 
-                        ((dynamic)(enquiryUC)).ReloadControl();
+                        enquiryUC.ReloadControl();
 
                     }
                 }
@@ -478,14 +478,14 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
     {
         ScriptManager scriptManager = ScriptManager.GetCurrent(this.Page);
 
-        LinkButton lbtnPRINORACandidateReport = (LinkButton)(e.Item.FindControl("ApplicantInformation_ApplicantInformation_PRINORACandidateReport") as LinkButton);
+        LinkButton lbtnPRINORACandidateReport = e.Item.FindControl("ApplicantInformation_ApplicantInformation_PRINORACandidateReport") as LinkButton;
         if (lbtnPRINORACandidateReport != null)
         {
             lbtnPRINORACandidateReport.Click += new EventHandler(surfaceButton_Click);
             scriptManager.RegisterPostBackControl(lbtnPRINORACandidateReport);
         }
 
-        lbtnPRINORACandidateReport = (LinkButton)(e.Item.FindControl("ProfileHeader_PRINORACandidateReport") as LinkButton);
+        lbtnPRINORACandidateReport = e.Item.FindControl("ProfileHeader_PRINORACandidateReport") as LinkButton;
         if (lbtnPRINORACandidateReport != null)
         {
             lbtnPRINORACandidateReport.Click += new EventHandler(surfaceButton_Click);
@@ -599,7 +599,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
 
             if (e.Item.FindControl("PatientInformation_PatientDetails_Dictated") is LinkButton)
             {
-                LinkButton linkBtn = (LinkButton)(e.Item.FindControl("PatientInformation_PatientDetails_Dictated") as LinkButton);
+                LinkButton linkBtn = e.Item.FindControl("PatientInformation_PatientDetails_Dictated") as LinkButton;
                 DataRow dr = xData.GetSurfaceQueryItemData(this.SurfaceApp.recId, Convert.ToInt32(linkBtn.CommandArgument.ToString()), false).Rows[0];
                 linkBtn.Text = " ";
                 linkBtn.AddCssClass("padding12");
@@ -612,7 +612,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
 
             if (e.Item.FindControl("PatientInformation_PatientDetails_Sent") is LinkButton)
             {
-                LinkButton linkBtn = (LinkButton)(e.Item.FindControl("PatientInformation_PatientDetails_Sent") as LinkButton);
+                LinkButton linkBtn = e.Item.FindControl("PatientInformation_PatientDetails_Sent") as LinkButton;
                 DataRow dr = xData.GetSurfaceQueryItemData(this.SurfaceApp.recId, Convert.ToInt32(linkBtn.CommandArgument.ToString()), false).Rows[0];
                 linkBtn.Text = " ";
                 linkBtn.AddCssClass("padding12");

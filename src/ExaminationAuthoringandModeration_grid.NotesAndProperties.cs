@@ -44,7 +44,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                 {
                     newNote.customValue = ddNoteCustom.SelectedItem.Text;
                 }
-                newNote.recId = (int)xData.SaveTyped("recId", typeof(oNote), newNote, "pal_");
+                newNote.recId = xData.SaveTyped("recId", typeof(oNote), newNote, "pal_");
                 this.ViewState["newNote"] = newNote;
             }
             else
@@ -63,15 +63,15 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
 
             newAttachment.folderName = folderName;
 
-            int tskUserId = user.recId;
+            int userId = user.recId;
             if (newAttachment.recId > 0)
             {
-                newAttachment.userIdUpdated = tskUserId;
+                newAttachment.userIdUpdated = userId;
                 newAttachment.dateUpdated = DateTime.Now;
             }
             else
             {
-                newAttachment.userIdSaved = (tskUserId);
+                newAttachment.userIdSaved = (userId);
                 newAttachment.dateSaved = DateTime.Now;
             }
 
@@ -112,7 +112,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
             }
             else
             {
-                newAttachment.recId = (int)xData.SaveTyped("recId", typeof(oAttachment), newAttachment, "pal_");
+                newAttachment.recId = xData.SaveTyped("recId", typeof(oAttachment), newAttachment, "pal_");
             }
 
             #endregion
@@ -148,7 +148,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                 newNote.fieldName = hfFieldNameNote.Value;
                 newNote.typeId = 1;
                 newNote.userIdSaved = user.recId;
-                newNote.recId = (int)xData.SaveTyped("recId", typeof(oNote), newNote, "pal_");
+                newNote.recId = xData.SaveTyped("recId", typeof(oNote), newNote, "pal_");
             }
             else
             {

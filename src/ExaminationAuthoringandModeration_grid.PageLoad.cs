@@ -251,7 +251,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                         ddSurfaceEntries.SelectedValue = MainGridOptions.pagingCount.ToString();
                         }
                         btnNew.Visible = false;
-                        if (objUser.userType >= MainGridOptions.addAccessType && objUser.userType != 5 || (objUser.mimicUserType >= MainGridOptions.addAccessType && objUser.userType == 5))
+                        if (objUser.userType >= MainGridOptions.addAccessType && objUser.userType != (int)pNums.UserType.Mimic || (objUser.mimicUserType >= MainGridOptions.addAccessType && objUser.userType == (int)pNums.UserType.Mimic))
                                 btnNew.Visible = true;
                         BindSurfaceGridColumnFilters(false);
                         
@@ -281,7 +281,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                 oSurfaceItem surfaceItemObject = new oSurfaceItem();
                                 surfaceItemObject.surfaceId = surfaceObject.recId;
                                 bool surfaceFormRecord = false;
-                                if (objUser.userType == 1)
+                                if (objUser.userType == (int)pNums.UserType.User)
                                 {
                                         if (xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "surfaceId,isActive,isDeleted,userLink", surfaceObject.recId + ",1,0," + objUser.recId, "dateCreated Desc", "pal_", false).Count > 0)
                                         {
@@ -377,9 +377,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                 }
                 if (SurfaceAppGridEditTypeId <= 0)
                 {
-                        int surfaceIdGridEditTypeId = 1;
-                        surfaceIdGridEditTypeId = MainGridOptions.surfaceGridEditTypeId;
-                        SurfaceAppGridEditTypeId = surfaceIdGridEditTypeId;
+                        SurfaceAppGridEditTypeId = MainGridOptions.surfaceGridEditTypeId;
                 }
                         }
                 }
@@ -401,16 +399,16 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
 
         protected void btnPageNext_Click(object sender, EventArgs e)
         {
-                int pageNumberLimit = 0;
-                int.TryParse(lblCount.Text, out pageNumberLimit);
+                int totalRecords = 0;
+                int.TryParse(lblCount.Text, out totalRecords);
                 int pageNumber = 0;
                 int.TryParse(txbPageNumber.Value, out pageNumber);
                 int recCount = int.Parse(ddSurfaceEntries.SelectedValue);
-                if (pageNumberLimit > 0)
+                if (totalRecords > 0)
                 {
                         if (pageNumber > 1)
                         {
-                                if (Convert.ToDecimal(pageNumber - 1) >= (Convert.ToDecimal(pageNumberLimit) / Convert.ToDecimal(recCount)))
+                                if (Convert.ToDecimal(pageNumber - 1) >= (Convert.ToDecimal(totalRecords) / Convert.ToDecimal(recCount)))
                                 {
                                         return;
                                 }
@@ -420,7 +418,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                         BindSurfaceGrid(pageNumber, recCount);
                                 }
                         }
-                        else if (pageNumber < (Convert.ToDecimal(pageNumberLimit) / Convert.ToDecimal(recCount)))
+                        else if (pageNumber < (Convert.ToDecimal(totalRecords) / Convert.ToDecimal(recCount)))
                         {
                                 txbPageNumber.Value = (pageNumber + 1).ToString();
                                 BindSurfaceGrid(pageNumber, recCount);
@@ -565,7 +563,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                     case "PatientInformation_PatientDetails_Dictated":
                        
                         ((LinkButton)sender).Text = " ";
-                        foreach (oSurfaceField surfaceField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceFieldTypeId,surfaceId,surfaceFieldName", 8 + "," + SurfaceApp.recId + ",PatientProfileHeader_Dictated", "", "pal_", false)){
+                        foreach (oSurfaceField surfaceField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceFieldTypeId,surfaceId,surfaceFieldName", (int)pNums.FieldType.Checkbox + "," + SurfaceApp.recId + ",PatientProfileHeader_Dictated", "", "pal_", false)){
                             foreach(oSurfaceFieldData fieldData in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId,surfaceFieldId", SurfaceApp.recId + "," + buttonValue+ ","+surfaceField.recId, "", "pal_", false)){
                                 fieldData.surfaceFieldValueBool= !fieldData.surfaceFieldValueBool;
                                 xData.UpdateTyped("recId", fieldData.recId.ToString(), typeof(oSurfaceFieldData), fieldData, "pal_", false);
@@ -588,7 +586,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                     case "PatientInformation_PatientDetails_Sent":
                       
                         ((LinkButton)sender).Text = " ";
-                        foreach (oSurfaceField surfaceField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceFieldTypeId,surfaceId,surfaceFieldName", 8 + "," + SurfaceApp.recId + ",PatientProfileHeader_Sent", "", "pal_", false)){
+                        foreach (oSurfaceField surfaceField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceFieldTypeId,surfaceId,surfaceFieldName", (int)pNums.FieldType.Checkbox + "," + SurfaceApp.recId + ",PatientProfileHeader_Sent", "", "pal_", false)){
                             foreach(oSurfaceFieldData fieldData in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId,surfaceFieldId", SurfaceApp.recId + "," + buttonValue+ ","+surfaceField.recId, "", "pal_", false)){
                                 fieldData.surfaceFieldValueBool= !fieldData.surfaceFieldValueBool;
                                 xData.UpdateTyped("recId", fieldData.recId.ToString(), typeof(oSurfaceFieldData), fieldData, "pal_", false);

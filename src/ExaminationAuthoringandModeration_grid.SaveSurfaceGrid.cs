@@ -102,21 +102,21 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                     // The full action list is read once per row. If an action name appears more
                     // than once, the last match wins. An action that is not found keeps recId 0
                     // from the default object, so it can still match a field whose action is 0.
-                    foreach (oSurfaceAction _item in  xData.GetTypedCollection("recId", typeof(oSurfaceAction),""))
+                    foreach (oSurfaceAction surfaceAction in  xData.GetTypedCollection("recId", typeof(oSurfaceAction),""))
                     {
                         // Action type 1 holds the row-level Divide and Lookup, and type 6 holds
                         // the aggregate Sum. Fields compare against these recIds further down.
-                        if (_item.actionType == 1)
+                        if (surfaceAction.actionType == (int)pNums.ActionType.Calculation)
                         {
-                            if (_item.action == "Divide")
-                                actionDivide = _item;
-                            else if (_item.action == "Lookup")
-                                actionLookup = _item;
+                            if (surfaceAction.action == "Divide")
+                                actionDivide = surfaceAction;
+                            else if (surfaceAction.action == "Lookup")
+                                actionLookup = surfaceAction;
                         }
-                        else if (_item.actionType == 6)
+                        else if (surfaceAction.actionType == (int)pNums.ActionType.Aggregation)
                         {
-                            if (_item.action == "Sum")
-                                actionAggregate = _item;
+                            if (surfaceAction.action == "Sum")
+                                actionAggregate = surfaceAction;
                         }
                     }
 
@@ -128,22 +128,22 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                     {
                         //only grid fields that hold data, plus the field where the parent id is saved
                         if ((_surfaceField.isGrid && _surfaceField.isActive &&
-                            _surfaceField.surfaceFieldTypeId != pNums.FieldType.SurfaceItemHeaderControl.GetHashCode() &&
-                            _surfaceField.surfaceFieldTypeId != pNums.FieldType.HyperLink.GetHashCode() &&
-                            _surfaceField.surfaceFieldTypeId != pNums.FieldType.Button.GetHashCode() &&
-                            _surfaceField.surfaceFieldTypeId != pNums.FieldType.FileDownload.GetHashCode() &&
-                            _surfaceField.surfaceFieldTypeId != pNums.FieldType.FileUpload.GetHashCode() &&
-                            _surfaceField.surfaceFieldTypeId != pNums.FieldType.DynamicTable.GetHashCode() &&
-                            _surfaceField.surfaceFieldTypeId != pNums.FieldType.FieldGroupExpandKey.GetHashCode() &&
-                            _surfaceField.surfaceFieldTypeId != pNums.FieldType.GoogleMap.GetHashCode() &&
-                            _surfaceField.surfaceFieldTypeId != pNums.FieldType.iFrame.GetHashCode() &&
-                            _surfaceField.surfaceFieldTypeId != pNums.FieldType.LookupForeignTable.GetHashCode() &&
-                            _surfaceField.surfaceFieldTypeId != pNums.FieldType.Map.GetHashCode() &&
-                            _surfaceField.surfaceFieldTypeId != pNums.FieldType.SelfReferencing.GetHashCode() &&
-                            _surfaceField.surfaceFieldTypeId != pNums.FieldType.ModuleName.GetHashCode() &&
-                            _surfaceField.surfaceFieldTypeId != pNums.FieldType.Label.GetHashCode() &&
-                            _surfaceField.surfaceFieldTypeId != pNums.FieldType.Item.GetHashCode() &&
-                            _surfaceField.surfaceFieldTypeId != pNums.FieldType.TabControl.GetHashCode()) ||
+                            _surfaceField.surfaceFieldTypeId != (int)pNums.FieldType.SurfaceItemHeaderControl &&
+                            _surfaceField.surfaceFieldTypeId != (int)pNums.FieldType.HyperLink &&
+                            _surfaceField.surfaceFieldTypeId != (int)pNums.FieldType.Button &&
+                            _surfaceField.surfaceFieldTypeId != (int)pNums.FieldType.FileDownload &&
+                            _surfaceField.surfaceFieldTypeId != (int)pNums.FieldType.FileUpload &&
+                            _surfaceField.surfaceFieldTypeId != (int)pNums.FieldType.DynamicTable &&
+                            _surfaceField.surfaceFieldTypeId != (int)pNums.FieldType.FieldGroupExpandKey &&
+                            _surfaceField.surfaceFieldTypeId != (int)pNums.FieldType.GoogleMap &&
+                            _surfaceField.surfaceFieldTypeId != (int)pNums.FieldType.iFrame &&
+                            _surfaceField.surfaceFieldTypeId != (int)pNums.FieldType.LookupForeignTable &&
+                            _surfaceField.surfaceFieldTypeId != (int)pNums.FieldType.Map &&
+                            _surfaceField.surfaceFieldTypeId != (int)pNums.FieldType.SelfReferencing &&
+                            _surfaceField.surfaceFieldTypeId != (int)pNums.FieldType.ModuleName &&
+                            _surfaceField.surfaceFieldTypeId != (int)pNums.FieldType.Label &&
+                            _surfaceField.surfaceFieldTypeId != (int)pNums.FieldType.Item &&
+                            _surfaceField.surfaceFieldTypeId != (int)pNums.FieldType.TabControl) ||
                             _surfaceField.surfaceFieldName == "ParentSurfaceItemId")
                         {
 
@@ -306,7 +306,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                             // Date type 3 is entered as a year alone. Appending
                                             // "/01/01" turns "2020" into "2020/01/01" so it parses
                                             // as a full date.
-                                            if (_surfaceField.surfaceDateTypeId == 3)
+                                            if (_surfaceField.surfaceDateTypeId == pNums.SurfaceDateType.Year)
                                                 data.surfaceFieldValueDate = utils.formatStringToDate(txtCtrlDate.Text + "/01/01");
                                             else
                                                 data.surfaceFieldValueDate = utils.formatStringToDate(txtCtrlDate.Text);                                            
@@ -386,7 +386,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                         // Divide: x is read from the actionSource field and y from
                                         // the field whose id is in actionValue. Both come from the
                                         // current row's inputs, not from stored data.
-                                        if (_surfaceField.actionType == 1 && _surfaceField.action == actionDivide.recId)
+                                        if (_surfaceField.actionType == (int)pNums.ActionType.Calculation && _surfaceField.action == actionDivide.recId)
                                         {
                                             decimal? x = null;
                                             decimal? y = null;
@@ -420,7 +420,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                                     // to a whole number; for example, 7 / 2 = 3.5
                                                     // becomes "4" under the default banker's rounding,
                                                     // which rounds to the even number.
-                                                    if (findDivideField.surfaceFieldTypeId == pNums.FieldType.Currency.GetHashCode())
+                                                    if (findDivideField.surfaceFieldTypeId == (int)pNums.FieldType.Currency)
                                                         converted = true;
                                                 }
                                                 else if (intLookedUpValue > 0 && findDivideField.recId == intLookedUpValue)
@@ -455,7 +455,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                                 }
                                             }
                                         }   
-                                        else if (_surfaceField.actionType == 1 && _surfaceField.action == actionLookup.recId)
+                                        else if (_surfaceField.actionType == (int)pNums.ActionType.Calculation && _surfaceField.action == actionLookup.recId)
                                         {
                                             // Lookup reads the first source field it finds and
                                             // passes the parsed value to CalculateLookup. Text
@@ -474,16 +474,16 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                             }
                                             if(parsed) data.surfaceFieldValueChar = CalculateLookup(_surfaceField,x);
                                         }
-                                        else if (_surfaceField.actionType == 6 && _surfaceField.action == actionAggregate.recId)
+                                        else if (_surfaceField.actionType == (int)pNums.ActionType.Aggregation && _surfaceField.action == actionAggregate.recId)
                                         {
                                             // Sum treats actionValue as the id passed to
                                             // GetSurfaceAggregationSum together with actionSource
                                             // and the current item. The result is stored as a
                                             // decimal, not as text.
-                                            int intFailThrough = 0;
-                                            if (Int32.TryParse(_surfaceField.actionValue,out intFailThrough))
+                                            int sumSurfaceId = 0;
+                                            if (Int32.TryParse(_surfaceField.actionValue,out sumSurfaceId))
                                             {
-                                                data.surfaceFieldValueDecimal = xData.GetSurfaceAggregationSum(intFailThrough, _surfaceField.actionSource, surfaceItemId, false);                                                    
+                                                data.surfaceFieldValueDecimal = xData.GetSurfaceAggregationSum(sumSurfaceId, _surfaceField.actionSource, surfaceItemId, false);                                                    
                                             }
                                         }
                                         else
@@ -497,7 +497,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
 
                                             // Action type 5 keeps the entered code in session for
                                             // later use.
-                                            if(_surfaceField.actionType==5) Session["surfaceCodeUsed"] = txtCtrl.Text;
+                                            if(_surfaceField.actionType==(int)pNums.ActionType.Item_Code) Session["surfaceCodeUsed"] = txtCtrl.Text;
                                         }
                                     }
                                     break;
@@ -555,14 +555,14 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                 ActiveTabPanel = string.Empty;
                 pNums.SurfaceGridEditType foundEditType = (pNums.SurfaceGridEditType)Enum.ToObject(typeof(pNums.SurfaceGridEditType), SurfaceAppGridEditTypeId);
                 //process edit differently
-                oSurfaceControlParcel serializedObj = new oSurfaceControlParcel();
+                oSurfaceControlParcel surfaceControlParcel = new oSurfaceControlParcel();
                 // A published surface always opens in the full form page, whatever grid edit type
                 // is configured.
                 if (SurfaceApp.isPublished)
                 {
-                    serializedObj.SurfaceApp = SurfaceApp;
-                    serializedObj.SurfaceAppItem = _surfaceItem;
-                    Session["SurfaceControlParcel"] = serializedObj;
+                    surfaceControlParcel.SurfaceApp = SurfaceApp;
+                    surfaceControlParcel.SurfaceAppItem = _surfaceItem;
+                    Session["SurfaceControlParcel"] = surfaceControlParcel;
                     // The parcel passed in session carries the app and item to the form page. The
                     // query string is dropped and only mode=form is kept.
                     Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0] + "?mode=form", false);
@@ -573,9 +573,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                 switch (foundEditType)
                 {
                     case pNums.SurfaceGridEditType.ScreenForm:
-                        serializedObj.SurfaceApp = SurfaceApp;
-                        serializedObj.SurfaceAppItem = _surfaceItem;
-                        Session["SurfaceControlParcel"] = serializedObj;
+                        surfaceControlParcel.SurfaceApp = SurfaceApp;
+                        surfaceControlParcel.SurfaceAppItem = _surfaceItem;
+                        Session["SurfaceControlParcel"] = surfaceControlParcel;
                         Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0] + "?mode=form", false);
                         break;
                     case pNums.SurfaceGridEditType.OnRowControlForm:
@@ -597,9 +597,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                         break;
                     // Any edit type that is not recognised falls back to the full form page.
                     default: 
-                        serializedObj.SurfaceApp = SurfaceApp;
-                        serializedObj.SurfaceAppItem = _surfaceItem;
-                        Session["SurfaceControlParcel"] = serializedObj;
+                        surfaceControlParcel.SurfaceApp = SurfaceApp;
+                        surfaceControlParcel.SurfaceAppItem = _surfaceItem;
+                        Session["SurfaceControlParcel"] = surfaceControlParcel;
                         Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0] + "?mode=form", false);
                         break;                    
                 }
@@ -647,9 +647,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
         {
             // The user is read through the handler rather than from the session, and becomes
             // updatedBy and the author of the note.
-            oUser u = handler.ReturnUser();
+            oUser user = handler.ReturnUser();
             item.dateUpdated = DateTime.Now;
-            item.updatedBy = u.recId;
+            item.updatedBy = user.recId;
             item.isActive = true;
             item.isDeleted = false;
             ArrayList bulkDataItems = new ArrayList();
@@ -668,21 +668,21 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                     string strModuleName = "";
                     // Takes the name of the first active ModuleName field as the module label for
                     // the log note. If there is none, the label stays empty.
-                    foreach (System.Object _type in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,isActive", SurfaceApp.recId + "," + pNums.FieldType.ModuleName.GetHashCode() + ",1", "", "pal_", false))
+                    foreach (oSurfaceField moduleNameField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,isActive", SurfaceApp.recId + "," + (int)pNums.FieldType.ModuleName + ",1", "", "pal_", false))
                     {
-                        strModuleName = ((oSurfaceField)_type).surfaceFieldName;
+                        strModuleName = moduleNameField.surfaceFieldName;
                         break;
                     }
 
                     // Every successful bulk update writes one audit note against the item.
                     oNote _note = new oNote();
-                    _note.moduleId = pNums.Module.SurfaceModule.GetHashCode();
-                    _note.typeId = pNums.NoteType.SurfaceLog.GetHashCode();
+                    _note.moduleId = (int)pNums.Module.SurfaceModule;
+                    _note.typeId = (int)pNums.NoteType.SurfaceLog;
                     _note.entityId = item.recId;
                     _note.title = "Surface Item Details Edited";
                     _note.caption = "The surface item details were edited.";
                     _note.dateSaved = DateTime.Now;
-                    _note.userIdSaved = u.recId;
+                    _note.userIdSaved = user.recId;
                     _note.isActive = true;
                     _note.fieldName = strModuleName;
                     _note.recId = xData.SaveTyped("recId", typeof(oNote), _note);
@@ -707,8 +707,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
             foreach (oSurfaceField _field in bulkFields)
             {
                 // The two nested ifs together skip header and hyperlink fields.
-                if (_field.surfaceFieldTypeId != pNums.FieldType.SurfaceItemHeaderControl.GetHashCode())
-                if (_field.surfaceFieldTypeId != pNums.FieldType.HyperLink.GetHashCode())
+                if (_field.surfaceFieldTypeId != (int)pNums.FieldType.SurfaceItemHeaderControl)
+                if (_field.surfaceFieldTypeId != (int)pNums.FieldType.HyperLink)
                 {
                     switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), _field.surfaceFieldTypeId))
                     {

@@ -189,10 +189,10 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                 if (txtBoxD == null)
                                     break;
                                 HtmlGenericControl divtxtBoxDDatePicker = (HtmlGenericControl)repeaterItem.FindControl("dvdt" + f.surfaceFieldName);
-                                string k = "";
+                                string dateFormat = "";
                                 // Display format by date type. Year shows "2021", MonthAndYear
                                 // shows "March 2021", and anything else shows "21/03/2021".
-                                if (f.surfaceDateTypeId == (int)pNums.SurfaceDateType.Year) k = "yyyy"; else if (f.surfaceDateTypeId == (int)pNums.SurfaceDateType.MonthAndYear) k = "MMMM yyyy"; else k = "dd/MM/yyyy";
+                                if (f.surfaceDateTypeId == pNums.SurfaceDateType.Year) dateFormat = "yyyy"; else if (f.surfaceDateTypeId == pNums.SurfaceDateType.MonthAndYear) dateFormat = "MMMM yyyy"; else dateFormat = "dd/MM/yyyy";
                                 if (editMode)
                                 {
                                     divtxtBoxDDatePicker.Attributes.Remove("class");
@@ -201,19 +201,19 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                     // The script key is fixed, so several date fields in one row
                                     // register SetDatePicker only once per response.
                                     ScriptManager.RegisterStartupScript(Page, Page.GetType(), "myGridDatePicker", "SetDatePicker();", true);
-                                    string tDate = string.Empty;
+                                    string dateText = string.Empty;
                                     // A stored date takes precedence over the defaults. The
                                     // current date is used only when defaultToCurrent is set, and
                                     // otherwise defaultValue is used.
-                                    if (f.defaultToCurrent) tDate = System.DateTime.Now.ToString(k);
-                                    else if (f.defaultValue != "") tDate = f.defaultValue;
-                                    else tDate = "";
+                                    if (f.defaultToCurrent) dateText = System.DateTime.Now.ToString(dateFormat);
+                                    else if (f.defaultValue != "") dateText = f.defaultValue;
+                                    else dateText = "";
                                     if (dt_tmpFieldData.Rows.Count > 0)
                                         if (dt_tmpFieldData.Rows[0]["surfaceFieldValueDate"].ToString() != string.Empty)
-                                            tDate = Convert.ToDateTime(dt_tmpFieldData.Rows[0]["surfaceFieldValueDate"].ToString()).ToString(k);
-                                    txtBoxD.Text = tDate;
-                                    lblItem.Text = tDate;
-                                    lblToSort.Text = tDate;
+                                            dateText = Convert.ToDateTime(dt_tmpFieldData.Rows[0]["surfaceFieldValueDate"].ToString()).ToString(dateFormat);
+                                    txtBoxD.Text = dateText;
+                                    lblItem.Text = dateText;
+                                    lblToSort.Text = dateText;
                                 }
                                 else
                                 {
@@ -229,13 +229,13 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                         // text. For example "01/02/2020,05/06/2021" becomes
                                         // "05/06/2021". The same pattern is used for every text
                                         // input below.
-                                        string tt = txtBoxD.Text.Split(',').Reverse().Distinct().First().Replace(",,,,", "").Replace(",,,,,", "");
+                                        string text = txtBoxD.Text.Split(',').Reverse().Distinct().First().Replace(",,,,", "").Replace(",,,,,", "");
                                         // A year-only value is completed to the first of January
                                         // before parsing. For example "2021" becomes "2021/01/01".
-                                        if (f.surfaceDateTypeId == (int)pNums.SurfaceDateType.Year) fd.surfaceFieldValueDate = utils.formatStringToDate(tt + "/01/01");
-                                        else fd.surfaceFieldValueDate = utils.formatStringToDate(tt);
-                                        lblItem.Text = fd.surfaceFieldValueDate.ToString(k);
-                                        lblToSort.Text = fd.surfaceFieldValueDate.ToString(k);
+                                        if (f.surfaceDateTypeId == pNums.SurfaceDateType.Year) fd.surfaceFieldValueDate = utils.formatStringToDate(text + "/01/01");
+                                        else fd.surfaceFieldValueDate = utils.formatStringToDate(text);
+                                        lblItem.Text = fd.surfaceFieldValueDate.ToString(dateFormat);
+                                        lblToSort.Text = fd.surfaceFieldValueDate.ToString(dateFormat);
                                     }
                                 }
                                 break;
@@ -257,15 +257,15 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                     {
                                         chkLabel.AddCssClass("noShow");
                                         chk.RemoveCssClass("noShow");
-                                        bool tchk = false;
+                                        bool isChecked = false;
                                         // With no stored record the box starts unchecked.
-                                        if (dt_tmpFieldData.Rows.Count > 0 && dt_tmpFieldData.Rows[0]["surfaceFieldValueBool"].ToString() != string.Empty) tchk = Convert.ToBoolean(dt_tmpFieldData.Rows[0]["surfaceFieldValueBool"].ToString());
-                                        chk.Checked = tchk;
-                                        chkLabel.Checked = tchk;
+                                        if (dt_tmpFieldData.Rows.Count > 0 && dt_tmpFieldData.Rows[0]["surfaceFieldValueBool"].ToString() != string.Empty) isChecked = Convert.ToBoolean(dt_tmpFieldData.Rows[0]["surfaceFieldValueBool"].ToString());
+                                        chk.Checked = isChecked;
+                                        chkLabel.Checked = isChecked;
 
                                         // The sort label holds "Yes" or "No" so that boolean
                                         // columns sort as text.
-                                        if (tchk) { lblToSort.Text = "Yes"; } else { lblToSort.Text = "No"; }
+                                        if (isChecked) { lblToSort.Text = "Yes"; } else { lblToSort.Text = "No"; }
                                     }
                                     else
                                     {
@@ -288,12 +288,12 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                     {
                                         chkLabel.Attributes.Add("class", "noShow");
                                         chk.Attributes.Remove("class");
-                                        bool tchk = false;
-                                        if (dt_tmpFieldData.Rows.Count > 0 && dt_tmpFieldData.Rows[0]["surfaceFieldValueBool"].ToString() != string.Empty) tchk = Convert.ToBoolean(dt_tmpFieldData.Rows[0]["surfaceFieldValueBool"].ToString());
-                                        chk.Checked = tchk;
-                                        chkLabel.Checked = tchk;
+                                        bool isChecked = false;
+                                        if (dt_tmpFieldData.Rows.Count > 0 && dt_tmpFieldData.Rows[0]["surfaceFieldValueBool"].ToString() != string.Empty) isChecked = Convert.ToBoolean(dt_tmpFieldData.Rows[0]["surfaceFieldValueBool"].ToString());
+                                        chk.Checked = isChecked;
+                                        chkLabel.Checked = isChecked;
 
-                                        if (tchk) { lblToSort.Text = "Yes"; } else { lblToSort.Text = "No"; }
+                                        if (isChecked) { lblToSort.Text = "Yes"; } else { lblToSort.Text = "No"; }
                                     }
                                     else
                                     {
@@ -317,30 +317,30 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                 if (ddlDataBound == null || divddlDataBound == null || seldlDataBound == null) break;
                                 if (editMode)
                                 {
-                                    string t = string.Empty;
-                                    string d = string.Empty;
+                                    string storedIds = string.Empty;
+                                    string selectedId = string.Empty;
                                     // The stored lookup id may hold several comma-separated ids.
                                     // Only the last one is selected. For example "4,9" selects
                                     // "9".
-                                    if (dt_tmpFieldData.Rows.Count > 0) t = dt_tmpFieldData.Rows[0]["surfaceFieldLookupID"].ToString();
-                                    d = t.Split(',').Reverse().Distinct().First().Replace(",,,,", "").Replace(",,,,,", "");
+                                    if (dt_tmpFieldData.Rows.Count > 0) storedIds = dt_tmpFieldData.Rows[0]["surfaceFieldLookupID"].ToString();
+                                    selectedId = storedIds.Split(',').Reverse().Distinct().First().Replace(",,,,", "").Replace(",,,,,", "");
 
                                     // If the stored id is not among the dropdown items, the
                                     // current selection and the reason box are left as they are.
-                                    if (ddlDataBound.Items.FindByValue(d) != null)
+                                    if (ddlDataBound.Items.FindByValue(selectedId) != null)
                                     {
                                         ddlDataBound.ClearSelection();
-                                        ddlDataBound.Items.FindByValue(d).Selected = true;
+                                        ddlDataBound.Items.FindByValue(selectedId).Selected = true;
                                         // The reason box is enabled only when a reason text is
                                         // stored with the selection.
                                         if (reasonddlDataBound != null)
                                             if (fd.surfaceFieldValueChar != string.Empty)
                                             {
-                                                string tValue = fd.surfaceFieldValueChar;
-                                                string tt = string.Empty;
-                                                tt = tValue.Split(',').Reverse().Distinct().First().Replace(",,,,", "").Replace(",,,,,", "");
+                                                string storedReason = fd.surfaceFieldValueChar;
+                                                string reasonText = string.Empty;
+                                                reasonText = storedReason.Split(',').Reverse().Distinct().First().Replace(",,,,", "").Replace(",,,,,", "");
                                                 reasonddlDataBound.Enabled = true;
-                                                reasonddlDataBound.Text = tt;
+                                                reasonddlDataBound.Text = reasonText;
                                             }
                                             else
                                             {
@@ -348,7 +348,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                                 reasonddlDataBound.Text = string.Empty;
                                             }
                                     }
-                                    seldlDataBound.Text = d;
+                                    seldlDataBound.Text = selectedId;
                                     divddlDataBound.Attributes.Remove("class");
                                 }
                                 else
@@ -360,17 +360,17 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                     // "sel" box is used instead. A value that is neither positive
                                     // nor parsable ends as 0, which clears the lookup, the reason
                                     // and both labels.
-                                    int tsID = 0;
-                                    int.TryParse(ddlDataBound.SelectedValue, out tsID);
-                                    if (tsID <= 0 || tsID == fd.surfaceFieldLookupID)
+                                    int lookupId = 0;
+                                    int.TryParse(ddlDataBound.SelectedValue, out lookupId);
+                                    if (lookupId <= 0 || lookupId == fd.surfaceFieldLookupID)
                                     {
-                                        string tt = string.Empty;
-                                        tt = seldlDataBound.Text.Split(',').Reverse().Distinct().First().Replace(",,,,", "").Replace(",,,,,", "");
-                                        int.TryParse(tt, out tsID);
+                                        string selText = string.Empty;
+                                        selText = seldlDataBound.Text.Split(',').Reverse().Distinct().First().Replace(",,,,", "").Replace(",,,,,", "");
+                                        int.TryParse(selText, out lookupId);
                                     }
-                                    if (tsID > 0)
+                                    if (lookupId > 0)
                                     {
-                                        fd.surfaceFieldLookupID = tsID;
+                                        fd.surfaceFieldLookupID = lookupId;
                                         // When a reason text is given, it is displayed in place of
                                         // the dropdown item's text.
                                         if (reasonddlDataBound != null && reasonddlDataBound.Text != string.Empty)
@@ -383,8 +383,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                         {
                                             // An id that is missing from the dropdown items
                                             // displays as empty text, but it is still stored.
-                                            lblItem.Text = ddlDataBound.Items.FindByValue(tsID.ToString()) != null ? HttpUtility.HtmlEncode(ddlDataBound.Items.FindByValue(tsID.ToString()).Text) : string.Empty;
-                                            lblToSort.Text = ddlDataBound.Items.FindByValue(tsID.ToString()) != null ? HttpUtility.HtmlEncode(ddlDataBound.Items.FindByValue(tsID.ToString()).Text) : string.Empty;
+                                            lblItem.Text = ddlDataBound.Items.FindByValue(lookupId.ToString()) != null ? HttpUtility.HtmlEncode(ddlDataBound.Items.FindByValue(lookupId.ToString()).Text) : string.Empty;
+                                            lblToSort.Text = ddlDataBound.Items.FindByValue(lookupId.ToString()) != null ? HttpUtility.HtmlEncode(ddlDataBound.Items.FindByValue(lookupId.ToString()).Text) : string.Empty;
                                             fd.surfaceFieldValueChar = string.Empty;
                                         }
                                     }
@@ -405,14 +405,14 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                 if (editMode)
                                 {
                                     txtBoxT.RemoveCssClass("noShow");
-                                    string tt = string.Empty;
-                                    string d = string.Empty;
-                                    if (dt_tmpFieldData.Rows.Count > 0) tt = dt_tmpFieldData.Rows[0]["surfaceFieldValueChar"].ToString();
-                                    d = tt.Split(',').Reverse().Distinct().First().Replace(",,,,", "").Replace(",,,,,", "");
+                                    string storedValue = string.Empty;
+                                    string text = string.Empty;
+                                    if (dt_tmpFieldData.Rows.Count > 0) storedValue = dt_tmpFieldData.Rows[0]["surfaceFieldValueChar"].ToString();
+                                    text = storedValue.Split(',').Reverse().Distinct().First().Replace(",,,,", "").Replace(",,,,,", "");
 
-                                    txtBoxT.Text = d;
-                                    lblItem.Text = HttpUtility.HtmlEncode(d);
-                                    lblToSort.Text = HttpUtility.HtmlEncode(d);
+                                    txtBoxT.Text = text;
+                                    lblItem.Text = HttpUtility.HtmlEncode(text);
+                                    lblToSort.Text = HttpUtility.HtmlEncode(text);
                                 }
                                 else
                                 {
@@ -436,14 +436,14 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                     // Read-only fields show their value in edit mode but cannot be
                                     // changed.
                                     txtBoxA.Enabled = (f.isReadOnly) ? false : true;
-                                    string tt = string.Empty;
-                                    string d = string.Empty;
-                                    if (dt_tmpFieldData.Rows.Count > 0) tt = dt_tmpFieldData.Rows[0]["surfaceFieldValueChar"].ToString();
-                                    d = tt.Split(',').Reverse().Distinct().First().Replace(",,,,", "").Replace(",,,,,", "");
+                                    string storedValue = string.Empty;
+                                    string text = string.Empty;
+                                    if (dt_tmpFieldData.Rows.Count > 0) storedValue = dt_tmpFieldData.Rows[0]["surfaceFieldValueChar"].ToString();
+                                    text = storedValue.Split(',').Reverse().Distinct().First().Replace(",,,,", "").Replace(",,,,,", "");
 
-                                    txtBoxA.Text = d;
-                                    lblItem.Text = HttpUtility.HtmlEncode(d);
-                                    lblToSort.Text = HttpUtility.HtmlEncode(d);
+                                    txtBoxA.Text = text;
+                                    lblItem.Text = HttpUtility.HtmlEncode(text);
+                                    lblToSort.Text = HttpUtility.HtmlEncode(text);
                                 }
                                 else
                                 {
@@ -463,21 +463,21 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                 {
                                     txtBoxN.RemoveCssClass("noShow");
 
-                                    string tt = string.Empty;
-                                    if (dt_tmpFieldData.Rows.Count > 0) tt = dt_tmpFieldData.Rows[0]["surfaceFieldValueNum"].ToString();
-                                    txtBoxN.Text = tt;
-                                    lblItem.Text = tt;
-                                    lblToSort.Text = tt;
+                                    string storedValue = string.Empty;
+                                    if (dt_tmpFieldData.Rows.Count > 0) storedValue = dt_tmpFieldData.Rows[0]["surfaceFieldValueNum"].ToString();
+                                    txtBoxN.Text = storedValue;
+                                    lblItem.Text = storedValue;
+                                    lblToSort.Text = storedValue;
                                 }
                                 else
                                 {
                                     txtBoxN.AddCssClass("noShow");
 
-                                    int t = 0;
+                                    int number = 0;
                                     // Text that does not parse as a whole number is stored as 0.
                                     // For example "12.5" becomes 0.
-                                    int.TryParse(txtBoxN.Text.Split(',').Reverse().Distinct().First().Replace(",,,,", "").Replace(",,,,,", ""), out t);
-                                    fd.surfaceFieldValueNum = t;
+                                    int.TryParse(txtBoxN.Text.Split(',').Reverse().Distinct().First().Replace(",,,,", "").Replace(",,,,,", ""), out number);
+                                    fd.surfaceFieldValueNum = number;
                                     lblItem.Text = fd.surfaceFieldValueNum.ToString();
                                     lblToSort.Text = fd.surfaceFieldValueNum.ToString();
                                 }
@@ -503,14 +503,13 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                         div_CurrencyTxt.Attributes.Add("class", "input-group");
                                         div_Currency.Attributes.Remove("class");
                                         div_Currency.Attributes.Add("class", "input-group noShow");
-                                        string t = string.Empty;
-                                        string d = string.Empty;
-                                        if (dt_tmpFieldData.Rows.Count > 0) t = dt_tmpFieldData.Rows[0]["surfaceFieldValueDecimal"].ToString();
-                                        d = t.Split(',').Reverse().Distinct().First().Replace(",,,,", "").Replace(",,,,,", "");
-                                        string tt = d;
-                                        txtBoxC.Text = tt;
-                                        lblItem.Text = tt;
-                                        lblToSort.Text = tt;
+                                        string storedValue = string.Empty;
+                                        string text = string.Empty;
+                                        if (dt_tmpFieldData.Rows.Count > 0) storedValue = dt_tmpFieldData.Rows[0]["surfaceFieldValueDecimal"].ToString();
+                                        text = storedValue.Split(',').Reverse().Distinct().First().Replace(",,,,", "").Replace(",,,,,", "");
+                                        txtBoxC.Text = text;
+                                        lblItem.Text = text;
+                                        lblToSort.Text = text;
                                     }
                                     else
                                     {
@@ -518,14 +517,14 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                         div_CurrencyTxt.Attributes.Add("class", "input-group noShow");
                                         div_Currency.Attributes.Remove("class");
                                         div_Currency.Attributes.Add("class", "input-group");
-                                        string t = string.Empty;
-                                        t = txtBoxC.Text.Split(',').Reverse().Distinct().First().Replace(",,,,", "").Replace(",,,,,", "");
-                                        decimal tt = 0;
+                                        string lastSegment = string.Empty;
+                                        lastSegment = txtBoxC.Text.Split(',').Reverse().Distinct().First().Replace(",,,,", "").Replace(",,,,,", "");
+                                        decimal amount = 0;
                                         // Text that does not parse as a decimal is stored as 0.
                                         // The labels show the value formatted by
                                         // returnFormattedDecimal.
-                                        decimal.TryParse(txtBoxC.Text, NumberStyles.Number, CultureInfo.CurrentCulture, out tt);
-                                        fd.surfaceFieldValueDecimal = tt;
+                                        decimal.TryParse(txtBoxC.Text, NumberStyles.Number, CultureInfo.CurrentCulture, out amount);
+                                        fd.surfaceFieldValueDecimal = amount;
                                         lblItem.Text = utils.returnFormattedDecimal(Convert.ToString(fd.surfaceFieldValueDecimal));
                                         lblToSort.Text = utils.returnFormattedDecimal(Convert.ToString(fd.surfaceFieldValueDecimal));
                                     }
@@ -537,22 +536,22 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                     {
                                         txtBoxC.RemoveCssClass("noShow");
 
-                                        string t = string.Empty;
-                                        if (dt_tmpFieldData.Rows.Count > 0) t = dt_tmpFieldData.Rows[0]["surfaceFieldValueDecimal"].ToString();
-                                        txtBoxC.Text = t;
-                                        lblItem.Text = t;
-                                        lblToSort.Text = t;
+                                        string storedValue = string.Empty;
+                                        if (dt_tmpFieldData.Rows.Count > 0) storedValue = dt_tmpFieldData.Rows[0]["surfaceFieldValueDecimal"].ToString();
+                                        txtBoxC.Text = storedValue;
+                                        lblItem.Text = storedValue;
+                                        lblToSort.Text = storedValue;
                                     }
                                     else
                                     {
                                         txtBoxC.AddCssClass("noShow");
 
-                                        decimal tt = 0;
+                                        decimal amount = 0;
                                         // Non-currency decimals are parsed from the whole text,
                                         // with no comma-segment trimming. Parsing follows the
                                         // culture's rules for group separators.
-                                        decimal.TryParse(txtBoxC.Text, out tt);
-                                        fd.surfaceFieldValueDecimal = tt;
+                                        decimal.TryParse(txtBoxC.Text, out amount);
+                                        fd.surfaceFieldValueDecimal = amount;
                                         lblItem.Text = utils.returnFormattedDecimal(Convert.ToString(fd.surfaceFieldValueDecimal));
                                         lblToSort.Text = utils.returnFormattedDecimal(Convert.ToString(fd.surfaceFieldValueDecimal));
                                     }
@@ -576,9 +575,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                     // The selection is rebuilt from the displayed label, which
                                     // holds the chosen item texts separated by ";". Matching
                                     // compares trimmed item text, not item values.
-                                    foreach (var a in lblItem.Text.Split(';'))
+                                    foreach (var part in lblItem.Text.Split(';'))
                                         foreach (ListItem li in ddlListBox.Items)
-                                            if (li.Text.Trim() == a.Trim())
+                                            if (li.Text.Trim() == part.Trim())
                                                 li.Selected = true;
                                 }
                                 else
@@ -610,23 +609,23 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                 if (ddlDataBoundLarge != null && divddlDataBoundLarge != null && seldlDataBoundLarge != null)
                                     if (editMode)
                                     {
-                                        string t = string.Empty;
-                                        string d = string.Empty;
+                                        string storedIds = string.Empty;
+                                        string selectedId = string.Empty;
                                         if (dt_tmpFieldData.Rows.Count > 0)
-                                            t = dt_tmpFieldData.Rows[0]["surfaceFieldLookupID"].ToString();
-                                        d = t.Split(',').Reverse().Distinct().First().Replace(",,,,", "").Replace(",,,,,", "");
-                                        if (ddlDataBoundLarge.Items.FindByValue(d) != null)
+                                            storedIds = dt_tmpFieldData.Rows[0]["surfaceFieldLookupID"].ToString();
+                                        selectedId = storedIds.Split(',').Reverse().Distinct().First().Replace(",,,,", "").Replace(",,,,,", "");
+                                        if (ddlDataBoundLarge.Items.FindByValue(selectedId) != null)
                                         {
                                             ddlDataBoundLarge.ClearSelection();
-                                            ddlDataBoundLarge.Items.FindByValue(d).Selected = true;
+                                            ddlDataBoundLarge.Items.FindByValue(selectedId).Selected = true;
                                             if (reasonddlDataBoundLarge != null)
                                                 if (fd.surfaceFieldValueChar != string.Empty)
                                                 {
-                                                    string tValue = fd.surfaceFieldValueChar;
-                                                    string tt = string.Empty;
-                                                    tt = tValue.Split(',').Reverse().Distinct().First().Replace(",,,,", "").Replace(",,,,,", "");
+                                                    string storedReason = fd.surfaceFieldValueChar;
+                                                    string reasonText = string.Empty;
+                                                    reasonText = storedReason.Split(',').Reverse().Distinct().First().Replace(",,,,", "").Replace(",,,,,", "");
                                                     reasonddlDataBoundLarge.Enabled = true;
-                                                    reasonddlDataBoundLarge.Text = tt;
+                                                    reasonddlDataBoundLarge.Text = reasonText;
                                                 }
                                                 else
                                                 {
@@ -637,26 +636,26 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                         // The chosen id is copied into the "sel" box, so that view
                                         // mode can fall back to it when the dropdown reports no
                                         // usable value.
-                                        seldlDataBoundLarge.Text = d;
+                                        seldlDataBoundLarge.Text = selectedId;
                                         divddlDataBoundLarge.Attributes.Remove("class");
                                     }
                                     else
                                     {
                                         divddlDataBoundLarge.Attributes.Add("class", "noShow");
-                                        int tsID = 0;
-                                        int.TryParse(ddlDataBoundLarge.SelectedValue, out tsID);
+                                        int lookupId = 0;
+                                        int.TryParse(ddlDataBoundLarge.SelectedValue, out lookupId);
                                         // The fallback rule is the same as for DataBoundDropdown.
                                         // A non-positive id, or one unchanged from the stored id,
                                         // is taken from the "sel" box.
-                                        if (tsID <= 0 || tsID == fd.surfaceFieldLookupID)
+                                        if (lookupId <= 0 || lookupId == fd.surfaceFieldLookupID)
                                         {
-                                            string tt = string.Empty;
-                                            tt = seldlDataBoundLarge.Text.Split(',').Reverse().Distinct().First().Replace(",,,,", "").Replace(",,,,,", "");
-                                            int.TryParse(tt, out tsID);
+                                            string selText = string.Empty;
+                                            selText = seldlDataBoundLarge.Text.Split(',').Reverse().Distinct().First().Replace(",,,,", "").Replace(",,,,,", "");
+                                            int.TryParse(selText, out lookupId);
                                         }
-                                        if (tsID > 0)
+                                        if (lookupId > 0)
                                         {
-                                            fd.surfaceFieldLookupID = tsID;
+                                            fd.surfaceFieldLookupID = lookupId;
                                             if (reasonddlDataBoundLarge != null && reasonddlDataBoundLarge.Text != string.Empty)
                                             {
                                                 fd.surfaceFieldValueChar = reasonddlDataBoundLarge.Text.Split(',').Reverse().Distinct().First().Replace(",,,,", "").Replace(",,,,,", "");
@@ -665,8 +664,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                             }
                                             else
                                             {
-                                                lblItem.Text = ddlDataBoundLarge.Items.FindByValue(tsID.ToString()) != null ? HttpUtility.HtmlEncode(ddlDataBoundLarge.Items.FindByValue(tsID.ToString()).Text) : string.Empty;
-                                                lblToSort.Text = ddlDataBoundLarge.Items.FindByValue(tsID.ToString()) != null ? HttpUtility.HtmlEncode(ddlDataBoundLarge.Items.FindByValue(tsID.ToString()).Text) : string.Empty;
+                                                lblItem.Text = ddlDataBoundLarge.Items.FindByValue(lookupId.ToString()) != null ? HttpUtility.HtmlEncode(ddlDataBoundLarge.Items.FindByValue(lookupId.ToString()).Text) : string.Empty;
+                                                lblToSort.Text = ddlDataBoundLarge.Items.FindByValue(lookupId.ToString()) != null ? HttpUtility.HtmlEncode(ddlDataBoundLarge.Items.FindByValue(lookupId.ToString()).Text) : string.Empty;
                                                 fd.surfaceFieldValueChar = string.Empty;
                                             }
                                         }

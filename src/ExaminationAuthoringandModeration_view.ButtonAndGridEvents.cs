@@ -130,7 +130,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
 
                 if (SurfaceApp != null)
                 {
-                    if (SurfaceAppGridEditTypeId == (int)global::xEnums.oGridEditType.GridOnly)
+                    if (SurfaceAppGridEditTypeId == (int)xEnums.oGridEditType.GridOnly)
                     {
                         SaveSurfaceGrid((Repeater)oRow.Parent, SurfaceApp.recId, 0);
                     }
@@ -171,7 +171,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
         try
         {
             // In grid-only mode there is no single row being edited, so cancel does nothing.
-            if (sender.GetType() == typeof(LinkButton) && SurfaceAppGridEditTypeId != (int)global::xEnums.oGridEditType.GridOnly)
+            if (sender.GetType() == typeof(LinkButton) && SurfaceAppGridEditTypeId != (int)xEnums.oGridEditType.GridOnly)
             {
                 // Like the save link, the cancel link sits one container below the repeater item.
                 RepeaterItem oRow = (RepeaterItem)((LinkButton)sender).Parent.Parent;
@@ -337,9 +337,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
             string fieldName = "";
             // This finds the first active debtors note grid field on this surface. If there is
             // none, the note field name is stored as empty.
-            foreach (oSurfaceField surfaceField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,isActive", SurfaceApp.recId + "," + (int)global::xEnums.oSurfaceFieldType.DebtorsNoteGrid + "," + "1", "", "pal_", false))
+            foreach (oSurfaceField surfaceField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,isActive", SurfaceApp.recId + "," + (int)xEnums.oSurfaceFieldType.DebtorsNoteGrid + "," + "1", "", "pal_", false))
             {
-                fieldName = ((oSurfaceField)surfaceField).surfaceFieldName;
+                fieldName = surfaceField.surfaceFieldName;
                 break;
             }
 
@@ -569,16 +569,16 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                 // by its own type. For example, with editAccessType 2, a User mimicking type 3
                 // passes.
                 if (e.Item.FindControl("thEdit") != null)
-                    ((HtmlTableCell)e.Item.FindControl("thEdit")).Visible = gridOptions.allowEdit && ((user.userType >= gridOptions.editAccessType && user.userType != (int)global::xEnums.oUserType.User) || (user.mimicUserType >= gridOptions.editAccessType && user.userType == (int)global::xEnums.oUserType.User));
+                    ((HtmlTableCell)e.Item.FindControl("thEdit")).Visible = gridOptions.allowEdit && ((user.userType >= gridOptions.editAccessType && user.userType != (int)xEnums.oUserType.User) || (user.mimicUserType >= gridOptions.editAccessType && user.userType == (int)xEnums.oUserType.User));
 
                 if (e.Item.FindControl("thView") != null)
-                    ((HtmlTableCell)e.Item.FindControl("thView")).Visible = gridOptions.allowView && ((user.userType >= gridOptions.viewAccessType && user.userType != (int)global::xEnums.oUserType.User) || (user.mimicUserType >= gridOptions.viewAccessType && user.userType == (int)global::xEnums.oUserType.User));
+                    ((HtmlTableCell)e.Item.FindControl("thView")).Visible = gridOptions.allowView && ((user.userType >= gridOptions.viewAccessType && user.userType != (int)xEnums.oUserType.User) || (user.mimicUserType >= gridOptions.viewAccessType && user.userType == (int)xEnums.oUserType.User));
 
                 if (e.Item.FindControl("thRemove") != null)
-                    ((HtmlTableCell)e.Item.FindControl("thRemove")).Visible = gridOptions.allowRemove && ((user.userType >= gridOptions.removeAccessType && user.userType != (int)global::xEnums.oUserType.User) || (user.mimicUserType >= gridOptions.removeAccessType && user.userType == (int)global::xEnums.oUserType.User));
+                    ((HtmlTableCell)e.Item.FindControl("thRemove")).Visible = gridOptions.allowRemove && ((user.userType >= gridOptions.removeAccessType && user.userType != (int)xEnums.oUserType.User) || (user.mimicUserType >= gridOptions.removeAccessType && user.userType == (int)xEnums.oUserType.User));
 
                 if (e.Item.FindControl("thClone") != null)
-                    ((HtmlTableCell)e.Item.FindControl("thClone")).Visible = gridOptions.allowClone && ((user.userType >= gridOptions.cloneAccessType && user.userType != (int)global::xEnums.oUserType.User) || (user.mimicUserType >= gridOptions.cloneAccessType && user.userType == (int)global::xEnums.oUserType.User));
+                    ((HtmlTableCell)e.Item.FindControl("thClone")).Visible = gridOptions.allowClone && ((user.userType >= gridOptions.cloneAccessType && user.userType != (int)xEnums.oUserType.User) || (user.mimicUserType >= gridOptions.cloneAccessType && user.userType == (int)xEnums.oUserType.User));
             }
 
             // The footer cells repeat the header rules so the columns stay aligned.
@@ -590,16 +590,16 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                     ((HtmlTableCell)e.Item.FindControl("tfStatus")).Visible = gridOptions.showWizardStatus;
 
                 if (e.Item.FindControl("tfEdit") != null)
-                    ((HtmlTableCell)e.Item.FindControl("tfEdit")).Visible = gridOptions.allowEdit && ((user.userType >= gridOptions.editAccessType && user.userType != (int)global::xEnums.oUserType.User) || (user.mimicUserType >= gridOptions.editAccessType && user.userType == (int)global::xEnums.oUserType.User));
+                    ((HtmlTableCell)e.Item.FindControl("tfEdit")).Visible = gridOptions.allowEdit && ((user.userType >= gridOptions.editAccessType && user.userType != (int)xEnums.oUserType.User) || (user.mimicUserType >= gridOptions.editAccessType && user.userType == (int)xEnums.oUserType.User));
 
                 if (e.Item.FindControl("tfView") != null)
-                    ((HtmlTableCell)e.Item.FindControl("tfView")).Visible = gridOptions.allowView && ((user.userType >= gridOptions.viewAccessType && user.userType != (int)global::xEnums.oUserType.User) || (user.mimicUserType >= gridOptions.viewAccessType && user.userType == (int)global::xEnums.oUserType.User));
+                    ((HtmlTableCell)e.Item.FindControl("tfView")).Visible = gridOptions.allowView && ((user.userType >= gridOptions.viewAccessType && user.userType != (int)xEnums.oUserType.User) || (user.mimicUserType >= gridOptions.viewAccessType && user.userType == (int)xEnums.oUserType.User));
 
                 if (e.Item.FindControl("tfRemove") != null)
-                    ((HtmlTableCell)e.Item.FindControl("tfRemove")).Visible = gridOptions.allowRemove && ((user.userType >= gridOptions.removeAccessType && user.userType != (int)global::xEnums.oUserType.User) || (user.mimicUserType >= gridOptions.removeAccessType && user.userType == (int)global::xEnums.oUserType.User));
+                    ((HtmlTableCell)e.Item.FindControl("tfRemove")).Visible = gridOptions.allowRemove && ((user.userType >= gridOptions.removeAccessType && user.userType != (int)xEnums.oUserType.User) || (user.mimicUserType >= gridOptions.removeAccessType && user.userType == (int)xEnums.oUserType.User));
 
                 if (e.Item.FindControl("tfClone") != null)
-                    ((HtmlTableCell)e.Item.FindControl("tfClone")).Visible = gridOptions.allowClone && ((user.userType >= gridOptions.cloneAccessType && user.userType != (int)global::xEnums.oUserType.User) || (user.mimicUserType >= gridOptions.cloneAccessType && user.userType == (int)global::xEnums.oUserType.User));
+                    ((HtmlTableCell)e.Item.FindControl("tfClone")).Visible = gridOptions.allowClone && ((user.userType >= gridOptions.cloneAccessType && user.userType != (int)xEnums.oUserType.User) || (user.mimicUserType >= gridOptions.cloneAccessType && user.userType == (int)xEnums.oUserType.User));
             }
         }
         catch (Exception ex)

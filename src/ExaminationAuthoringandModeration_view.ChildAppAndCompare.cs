@@ -88,18 +88,18 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
     {
         try
         {
-            oSurfaceField fltrfield = null;
+            oSurfaceField filterField = null;
 
             // Only the first filterable, comparable field by sequence is used; with none, the
             // method does nothing.
             foreach (oSurfaceField field in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField),
                     "surfaceId,isFilter,isComparable", surface.recId + ",1,1", "sequence", "pal_", false))
             {
-                fltrfield = field;
+                filterField = field;
                 break;
             }
 
-            if (fltrfield != null)
+            if (filterField != null)
             {
                 // Dropdown IDs follow "ddlCompare_{column}__{surfaceId}" with "__{parentSurface}"
                 // added for nested surfaces; the same pattern is built in the lookups below.
@@ -140,13 +140,13 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                         dt = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_GetChildSurfaceData", paramList, "pal_", false);
                         compareddl.DataSource = dt;
                         compareddl.DataValueField = "itemID";
-                        compareddl.DataTextField = fltrfield.surfaceFieldName;
-                        if (fltrfield.surfaceFieldTypeId == (int)framework_business.pNums.FieldType.DATE)
+                        compareddl.DataTextField = filterField.surfaceFieldName;
+                        if (filterField.surfaceFieldTypeId == (int)framework_business.pNums.FieldType.DATE)
                         {
                             // A date field is exposed as a computed DateTime column whose
                             // expression is the field name, so the format string can apply to a
                             // real date.
-                            dt.Columns.Add("dateField", typeof(DateTime), fltrfield.surfaceFieldName);
+                            dt.Columns.Add("dateField", typeof(DateTime), filterField.surfaceFieldName);
                             compareddl.DataTextField = "dateField";
                             compareddl.DataTextFormatString = "{0:dd/MM/yyyy}";
                         }
@@ -172,10 +172,10 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                             dt = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_GetChildSurfaceData", paramList, "pal_", false);
                             compareddl.DataSource = dt;
                             compareddl.DataValueField = "itemID";
-                            compareddl.DataTextField = fltrfield.surfaceFieldName;
-                            if (fltrfield.surfaceFieldTypeId == (int)framework_business.pNums.FieldType.DATE)
+                            compareddl.DataTextField = filterField.surfaceFieldName;
+                            if (filterField.surfaceFieldTypeId == (int)framework_business.pNums.FieldType.DATE)
                             {
-                                dt.Columns.Add("dateField", typeof(DateTime), fltrfield.surfaceFieldName);
+                                dt.Columns.Add("dateField", typeof(DateTime), filterField.surfaceFieldName);
                                 compareddl.DataTextField = "dateField";
                                 compareddl.DataTextFormatString = "{0:dd/MM/yyyy}";
                             }
@@ -185,11 +185,11 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                     {
                         // A top-level surface lists every stored value of the filter field, with
                         // the surface item id as the option value.
-                        ArrayList surfaceitems = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceFieldID", surface.recId.ToString() + "," + fltrfield.recId.ToString(), "", "pal_", false);
+                        ArrayList surfaceitems = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceFieldID", surface.recId.ToString() + "," + filterField.recId.ToString(), "", "pal_", false);
                         compareddl.DataSource = surfaceitems;
                         compareddl.DataValueField = "surfaceItemId";
 
-                        switch ((framework_business.pNums.FieldType)Enum.ToObject(typeof(framework_business.pNums.FieldType), fltrfield.surfaceFieldTypeId))
+                        switch ((framework_business.pNums.FieldType)Enum.ToObject(typeof(framework_business.pNums.FieldType), filterField.surfaceFieldTypeId))
                         {
                             case framework_business.pNums.FieldType.TEXT:
                                 compareddl.DataTextField = "surfaceFieldValueChar";
@@ -283,9 +283,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                         child.IsSubChildSurface = true;
                     }
 
-                    PlaceHolder childAppPlaceholder = (PlaceHolder)this.Parent.FindControl("plcChildApp" + tabMenu) as PlaceHolder;
-                    Label childAppTitle = (Label)this.Parent.FindControl("lblChildAppTitle" + tabMenu) as Label;
-                    UpdatePanel childAppUp = (UpdatePanel)this.Parent.FindControl("upChildApp" + tabMenu) as UpdatePanel;
+                    PlaceHolder childAppPlaceholder = (PlaceHolder)this.Parent.FindControl("plcChildApp" + tabMenu);
+                    Label childAppTitle = (Label)this.Parent.FindControl("lblChildAppTitle" + tabMenu);
+                    UpdatePanel childAppUp = (UpdatePanel)this.Parent.FindControl("upChildApp" + tabMenu);
                     if (childAppPlaceholder != null)
                     {
                         // Clearing first leaves only one child control in the placeholder.
@@ -354,9 +354,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                     child.IsSubChildSurface = true;
                                 }
 
-                                PlaceHolder childAppPlaceholder = (PlaceHolder)this.Parent.FindControl("plcChildApp" + tabMenu) as PlaceHolder;
-                                Label childAppTitle = (Label)this.Parent.FindControl("lblChildAppTitle" + tabMenu) as Label;
-                                UpdatePanel childAppUp = (UpdatePanel)this.Parent.FindControl("upChildApp" + tabMenu) as UpdatePanel;
+                                PlaceHolder childAppPlaceholder = (PlaceHolder)this.Parent.FindControl("plcChildApp" + tabMenu);
+                                Label childAppTitle = (Label)this.Parent.FindControl("lblChildAppTitle" + tabMenu);
+                                UpdatePanel childAppUp = (UpdatePanel)this.Parent.FindControl("upChildApp" + tabMenu);
                                 if (childAppPlaceholder != null)
                                 {
                                     childAppPlaceholder.Controls.Clear();
@@ -389,10 +389,10 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
     /// </summary>
     protected string getTotalFor(string field, string formatString)
     {
-        decimal d;
-        d = default(decimal);
-        SurfaceGridTotals.TryGetValue(field, out d);
-        return d.ToString(formatString);
+        decimal total;
+        total = 0;
+        SurfaceGridTotals.TryGetValue(field, out total);
+        return total.ToString(formatString);
     }
     /// <summary>
     /// Returns the stored average for the field, or zero in the given format when the field has no
@@ -400,10 +400,10 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
     /// </summary>
     protected string getAverageFor(string field, string formatString)
     {
-        decimal d;
-        d = default(decimal);
-        SurfaceGridAverages.TryGetValue(field, out d);
-        return d.ToString(formatString);
+        decimal average;
+        average = 0;
+        SurfaceGridAverages.TryGetValue(field, out average);
+        return average.ToString(formatString);
     }
 
 

@@ -370,28 +370,28 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                         if (rptItem.FindControl(surfaceField.surfaceFieldName).GetType().Name == "CheckBox")
                                         {
                                             CheckBox chkEdit = (CheckBox)rptItem.FindControl(surfaceField.surfaceFieldName);
-                                            CheckBox chkdel = (CheckBox)rptItem.FindControl("lblchk" + surfaceField.surfaceFieldName);
-                                            if (chkEdit == null || chkdel == null)
+                                            CheckBox chkLabel = (CheckBox)rptItem.FindControl("lblchk" + surfaceField.surfaceFieldName);
+                                            if (chkEdit == null || chkLabel == null)
                                             {
                                                 break;
                                             }
 
                                             if (editMode)
                                             {
-                                                chkdel.AddCssClass("noShow");
+                                                chkLabel.AddCssClass("noShow");
                                                 chkEdit.RemoveCssClass("noShow");
                                             }
                                             else
                                             {
-                                                chkdel.RemoveCssClass("noShow");
+                                                chkLabel.RemoveCssClass("noShow");
                                                 chkEdit.AddCssClass("noShow");
                                             }
                                         }
                                         else if (rptItem.FindControl(surfaceField.surfaceFieldName).GetType().Name == "HtmlInputCheckBox")
                                         {
                                             HtmlInputCheckBox chkEdit = (HtmlInputCheckBox)rptItem.FindControl(surfaceField.surfaceFieldName);
-                                            HtmlInputCheckBox chkdel = (HtmlInputCheckBox)rptItem.FindControl("lblchk" + surfaceField.surfaceFieldName);
-                                            if (chkEdit == null || chkdel == null)
+                                            HtmlInputCheckBox chkLabel = (HtmlInputCheckBox)rptItem.FindControl("lblchk" + surfaceField.surfaceFieldName);
+                                            if (chkEdit == null || chkLabel == null)
                                             {
                                                 break;
                                             }
@@ -401,13 +401,13 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                                 // The class attribute is replaced wholesale on these
                                                 // HTML checkboxes. Removing it clears every class,
                                                 // not just noShow.
-                                                chkdel.Attributes.Add("class", "noShow");
+                                                chkLabel.Attributes.Add("class", "noShow");
                                                 chkEdit.Attributes.Remove("class");
                                             }
                                             else
                                             {
                                                 chkEdit.Attributes.Add("class", "noShow");
-                                                chkdel.Attributes.Remove("class");
+                                                chkLabel.Attributes.Remove("class");
                                             }
                                         }
                                         break;

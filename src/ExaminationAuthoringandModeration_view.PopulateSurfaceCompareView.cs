@@ -45,13 +45,13 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
             {
                 // actionType 1 holds the Divide and Lookup actions, and actionType 6 holds Sum. A
                 // field's actionType must match the same numbers for its action to apply.
-                if (actionItem.actionType == 1)
+                if (actionItem.actionType == (int)pNums.ActionType.Calculation)
                 {
                     if (actionItem.action == "Divide")
                         actionDivide = actionItem;
                     else if (actionItem.action == "Lookup") actionLookup = actionItem;
                 }
-                else if (actionItem.actionType == 6)
+                else if (actionItem.actionType == (int)pNums.ActionType.Aggregation)
                 {
                     if (actionItem.action == "Sum") actionSum = actionItem;
                 }
@@ -142,7 +142,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                             // A Sum field shows an aggregate computed from stored data for this
                             // item instead of its own saved row. An actionValue that does not
                             // parse as an int leaves the label empty.
-                            if (surfaceField.actionType == 6 && surfaceField.action == actionSum.recId)
+                            if (surfaceField.actionType == (int)pNums.ActionType.Aggregation && surfaceField.action == actionSum.recId)
                             {
                                 int sourceId;
                                 sourceId = 0;
@@ -185,7 +185,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                         if (lblCaptureDecimal != null)
                         {
                             lblCaptureDecimal.Text = "";
-                            if (surfaceField.actionType == 6 && surfaceField.action == actionSum.recId) //SUM normal
+                            if (surfaceField.actionType == (int)pNums.ActionType.Aggregation && surfaceField.action == actionSum.recId) //SUM normal
                             {
                                 int sourceId;
                                 sourceId = 0;
@@ -487,14 +487,14 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                             // field, the one whose recId equals actionSource. It shows
                             // CalculateLookup's result for that value instead of the field's own
                             // stored value.
-                            if (surfaceField.actionType == 1 && surfaceField.action == actionLookup.recId)
+                            if (surfaceField.actionType == (int)pNums.ActionType.Calculation && surfaceField.action == actionLookup.recId)
                             {
-                                decimal opOutput;
-                                opOutput = 0;
-                                bool draftSave = false;
+                                decimal sourceValue;
+                                sourceValue = 0;
+                                bool valueFound = false;
 
                                 // Only fields of this surface are searched. If the source field is
-                                // not among them, or has no saved row, draftSave stays false and
+                                // not among them, or has no saved row, valueFound stays false and
                                 // the label stays blank.
                                 foreach (oSurfaceField lkupSurfaceField in surfaceFields)
                                 {
@@ -508,35 +508,35 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                                 // goes through its string form, so 12 becomes 12m.
                                                 if (lkupSurfaceField.surfaceFieldTypeId == (int) pNums.FieldType.CaptureNumeric)
                                                 {
-                                                    draftSave = decimal.TryParse(surfaceFieldValue.surfaceFieldValueNum.ToString(), out opOutput);
+                                                    valueFound = decimal.TryParse(surfaceFieldValue.surfaceFieldValueNum.ToString(), out sourceValue);
                                                     break;
                                                 }
                                                 // A decimal source is taken as is and always counts
                                                 // as read.
                                                 if (lkupSurfaceField.surfaceFieldTypeId == (int) pNums.FieldType.CaptureDecimal)
                                                 {
-                                                    draftSave = true;
-                                                    opOutput = surfaceFieldValue.surfaceFieldValueDecimal;
+                                                    valueFound = true;
+                                                    sourceValue = surfaceFieldValue.surfaceFieldValueDecimal;
                                                     break;
                                                 }
                                                 // Any other source type is parsed from its character
                                                 // value. Text that does not parse as a decimal
-                                                // leaves draftSave false, and nothing is shown.
-                                                draftSave =
+                                                // leaves valueFound false, and nothing is shown.
+                                                valueFound =
                                                     decimal.TryParse(surfaceFieldValue.surfaceFieldValueChar,
-                                                        out opOutput);
+                                                        out sourceValue);
                                                 break;
                                             }
 
                                         break;
                                     }
                                 }
-                                // draftSave only records whether a usable input was found. The
+                                // valueFound only records whether a usable input was found. The
                                 // label stays empty unless it is true.
-                                if (draftSave)
-                                    lblCalculated.Text = CalculateLookup(surfaceField, opOutput);
+                                if (valueFound)
+                                    lblCalculated.Text = CalculateLookup(surfaceField, sourceValue);
                             }
-                            else if (surfaceField.actionType == 6 && surfaceField.action == actionSum.recId)
+                            else if (surfaceField.actionType == (int)pNums.ActionType.Aggregation && surfaceField.action == actionSum.recId)
                             {
                                 int sourceId = 0;
                                 if (int.TryParse(surfaceField.actionValue, out sourceId))
@@ -556,7 +556,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                         // A Divide action keeps its result in the character
                                         // column, so that text is shown encoded rather than the
                                         // decimal column.
-                                        if (surfaceField.actionType == 1 && surfaceField.action == actionDivide.recId)
+                                        if (surfaceField.actionType == (int)pNums.ActionType.Calculation && surfaceField.action == actionDivide.recId)
                                             lblCalculated.Text = HttpUtility.HtmlEncode(surfaceFieldValue.surfaceFieldValueChar);
                                         else
                                             lblCalculated.Text =

@@ -37,7 +37,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
             oUser user = new oUser();
             if (utils.verifySession("user"))
                 user = (oUser)Session["user"];
-            if (user.userType >= MainGridOptions.editAccessType && user.userType != 5 || (user.mimicUserType >= MainGridOptions.editAccessType && user.userType == 5))
+            if (user.userType >= MainGridOptions.editAccessType && user.userType != (int)pNums.UserType.Mimic || (user.mimicUserType >= MainGridOptions.editAccessType && user.userType == (int)pNums.UserType.Mimic))
                 btnEdit.Visible = true;
             else
                 btnEdit.Visible = false;
@@ -48,14 +48,14 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
             oSurfaceAction sumAction = new oSurfaceAction();
             foreach (oSurfaceAction action in additionalActions)  //to get divide action
             {
-                if (action.actionType == 1)
+                if (action.actionType == (int)pNums.ActionType.Calculation)
                 {
                     if (action.action == "Divide")
                         divideAction = action;
                     else if (action.action == "Lookup")
                         lookupAction = action;
                 }
-                else if (action.actionType == 6)
+                else if (action.actionType == (int)pNums.ActionType.Aggregation)
                 {
                     if (action.action == "Sum")
                         sumAction = action;
@@ -69,7 +69,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                     Control parent = pnlSurfaceView.FindControl("divv" + divIdSuffix + field.surfaceFieldName);
                     if (parent != null)
                     {
-                        if ((user.userType >= field.accessLevel && user.userType != 5) || (user.mimicUserType >= field.accessLevel && user.userType == 5))
+                        if ((user.userType >= field.accessLevel && user.userType != (int)pNums.UserType.Mimic) || (user.mimicUserType >= field.accessLevel && user.userType == (int)pNums.UserType.Mimic))
                             parent.Visible = true;
                         else
                             parent.Visible = false;
@@ -90,10 +90,10 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                             isSpecial = false;
                             if (field.relationalSurface == "user")
                             {
-                                foreach (ovUserShared oUser in xData.GetTypedByCriteriaSpecific("recId", typeof(ovUserShared), "recId", (_surfaceItem.updatedBy > 0 ? _surfaceItem.updatedBy : _surfaceItem.createdBy).ToString()))
+                                foreach (ovUserShared sharedUser in xData.GetTypedByCriteriaSpecific("recId", typeof(ovUserShared), "recId", (_surfaceItem.updatedBy > 0 ? _surfaceItem.updatedBy : _surfaceItem.createdBy).ToString()))
                                 {
                                     _label = field.surfaceFieldDisplay;
-                                    _value = HttpUtility.HtmlEncode(oUser.userDisplay);
+                                    _value = HttpUtility.HtmlEncode(sharedUser.userDisplay);
                                 }
                             }
                             else if (field.relationalSurface == "date")
@@ -181,7 +181,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                             if (nLabel != null)
                             {
                                 nLabel.Text = "";
-                                if (field.actionType == 6 && field.action == sumAction.recId)
+                                if (field.actionType == (int)pNums.ActionType.Aggregation && field.action == sumAction.recId)
                                 {
                                     //field calc action in use to calc value.
                                     int sourceSurfaceRecid = 0;
@@ -210,7 +210,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                             if (dLabel != null)
                             {
                                 dLabel.Text = "";
-                                if (field.actionType == 6 && field.action == sumAction.recId)
+                                if (field.actionType == (int)pNums.ActionType.Aggregation && field.action == sumAction.recId)
                                 {
                                     //field calc action in use to calc value.
                                     int sourceSurfaceRecid = 0;
@@ -244,9 +244,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                     if (field.recId == fldData.surfaceFieldID)
                                     {
                                         var formatDate = "dd/MM/yyyy";
-                                        if (field.surfaceDateTypeId == (int)pNums.SurfaceDateType.MonthYear)
+                                        if (field.surfaceDateTypeId == pNums.SurfaceDateType.MonthYear)
                                             formatDate = "MMMM yyyy";
-                                        else if (field.surfaceDateTypeId == (int)pNums.SurfaceDateType.Year)
+                                        else if (field.surfaceDateTypeId == pNums.SurfaceDateType.Year)
                                             formatDate = "yyyy";
 
                                         if (field.defaultToCurrent)
@@ -443,12 +443,12 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                             if (mLabel != null)
                             {
                                 mLabel.Text = "";
-                                if (field.actionType == 1 && field.action == lookupAction.recId)
+                                if (field.actionType == (int)pNums.ActionType.Calculation && field.action == lookupAction.recId)
                                 {
                                     //field calc action in use to calc value.
-                                    decimal numerator;
-                                    numerator = 0;
-                                    bool numeratorSuccess = false;
+                                    decimal sourceValue;
+                                    sourceValue = 0;
+                                    bool valueFound = false;
                                     //goto each source and add that value.
                                     foreach (oSurfaceField fld in alSurfaceFields)
                                     {
@@ -460,17 +460,17 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                                 {
                                                     if (fld.surfaceFieldTypeId == (int)pNums.FieldType.Number)
                                                     {
-                                                        numeratorSuccess = Decimal.TryParse(fldData.surfaceFieldValueNum.ToString(), out numerator);
+                                                        valueFound = Decimal.TryParse(fldData.surfaceFieldValueNum.ToString(), out sourceValue);
 
                                                     }
                                                     else if (fld.surfaceFieldTypeId == (int)pNums.FieldType.Decimal)
                                                     {
-                                                        numeratorSuccess = true;
-                                                        numerator = fldData.surfaceFieldValueDecimal;
+                                                        valueFound = true;
+                                                        sourceValue = fldData.surfaceFieldValueDecimal;
                                                     }
                                                     else
                                                     {
-                                                        numeratorSuccess = Decimal.TryParse(fldData.surfaceFieldValueChar, out numerator);
+                                                        valueFound = Decimal.TryParse(fldData.surfaceFieldValueChar, out sourceValue);
 
                                                     }
                                                     break;
@@ -480,10 +480,10 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                             break;
                                         }
                                     }
-                                    if (numeratorSuccess)
-                                        mLabel.Text = CalculateLookup(field, numerator);
+                                    if (valueFound)
+                                        mLabel.Text = CalculateLookup(field, sourceValue);
                                 }
-                                else if (field.actionType == 6 && field.action == sumAction.recId)
+                                else if (field.actionType == (int)pNums.ActionType.Aggregation && field.action == sumAction.recId)
                                 {
                                     //field calc action in use to calc value.
                                     int sourceSurfaceRecid = 0;
@@ -500,7 +500,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                     {
                                         if (field.recId == fldData.surfaceFieldID)
                                         {
-                                            if (field.actionType == 1 && field.action == divideAction.recId)
+                                            if (field.actionType == (int)pNums.ActionType.Calculation && field.action == divideAction.recId)
                                             {
                                                 mLabel.Text = HttpUtility.HtmlEncode(fldData.surfaceFieldValueChar);
                                             }

@@ -25,10 +25,10 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
             //remove edit option for candidates for security's sake
             oUser user = handler.ReturnUser();
             oSetup setup = handler.ReturnSetup(false);
-            btnEdit.Visible = user.userType >= MainGridOptions.editAccessType && user.userType != 5 || (user.mimicUserType >= MainGridOptions.editAccessType && user.userType == 5) ;
+            btnEdit.Visible = user.userType >= MainGridOptions.editAccessType && user.userType != (int)pNums.UserType.Mimic || (user.mimicUserType >= MainGridOptions.editAccessType && user.userType == (int)pNums.UserType.Mimic) ;
 
             string accordList = "";
-            foreach (DataRow rw in baseDT.AsEnumerable().Where(groupHeads => groupHeads.Field<int>("surfaceFieldTypeId").Equals(16) ||groupHeads.Field<int>("surfaceFieldTypeId").Equals(2)).ToList()) {
+            foreach (DataRow rw in baseDT.AsEnumerable().Where(groupHeads => groupHeads.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.GroupHeading) ||groupHeads.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Group)).ToList()) {
                 string fieldName = rw["surfaceFieldName"].ToString();
                 Int32 intControlType = int.Parse(rw["surfaceFieldTypeId"].ToString());
                 Int32 userLevel = 0;
@@ -42,9 +42,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
 
             //Examination Authoring and moderation label binding
             oExaminationAuthoringandModeration entity = new oExaminationAuthoringandModeration();
-            foreach (oExaminationAuthoringandModeration surfaceField in xData.GetTypedByCriteriaSpecific("recId", typeof(oExaminationAuthoringandModeration), "itemId", _surfaceItem.recId.ToString(), "", "publ_", false))
+            foreach (oExaminationAuthoringandModeration record in xData.GetTypedByCriteriaSpecific("recId", typeof(oExaminationAuthoringandModeration), "itemId", _surfaceItem.recId.ToString(), "", "publ_", false))
             {
-                entity = surfaceField;
+                entity = record;
                 break;
             }
             Entity = entity;
@@ -70,9 +70,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
             }
             if (entity.SubjectOverview_SubjectInformation_Level.ToString() != String.Empty)
             {
-                foreach (oSurfaceLookup surfaceField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", entity.SubjectOverview_SubjectInformation_Level.ToString(), "", "pal_", false))
+                foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", entity.SubjectOverview_SubjectInformation_Level.ToString(), "", "pal_", false))
                 {
-                    lblvNone_SubjectSummary_LevelValue.Text = surfaceField.display;
+                    lblvNone_SubjectSummary_LevelValue.Text = lookup.display;
                     break;
                 }
             }
@@ -86,17 +86,17 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
             }
             if (entity.SubjectOverview_SubjectInformation_Type.ToString() != string.Empty)
             {
-                foreach (oSurfaceLookup surfaceField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", entity.SubjectOverview_SubjectInformation_Type.ToString(), "", "pal_", false))
+                foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", entity.SubjectOverview_SubjectInformation_Type.ToString(), "", "pal_", false))
                 {
-                    lblvSubjectOverview_SubjectInformation_Type.Text = surfaceField.display;
+                    lblvSubjectOverview_SubjectInformation_Type.Text = lookup.display;
                     break;
                 }
             }
             if (entity.SubjectOverview_SubjectInformation_Level.ToString() != string.Empty)
             {
-                foreach (oSurfaceLookup surfaceField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", entity.SubjectOverview_SubjectInformation_Level.ToString(), "", "pal_", false))
+                foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", entity.SubjectOverview_SubjectInformation_Level.ToString(), "", "pal_", false))
                 {
-                    lblvSubjectOverview_SubjectInformation_Level.Text = surfaceField.display;
+                    lblvSubjectOverview_SubjectInformation_Level.Text = lookup.display;
                     break;
                 }
             }
@@ -112,9 +112,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                 lblvNone_SubjectSummary_DocumentPasswordValue.Text = Server.HtmlEncode(entity.SubjectOverview_SubjectInformation_DocumentPassword.ToString());
             if (entity.SubjectOverview_SubjectInformation_Status.ToString() != string.Empty)
             {
-                foreach (oSurfaceLookup surfaceField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", entity.SubjectOverview_SubjectInformation_Status.ToString(), "", "pal_", false))
+                foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", entity.SubjectOverview_SubjectInformation_Status.ToString(), "", "pal_", false))
                 {
-                    lblvNone_SubjectSummary_StatusValue.Text = surfaceField.display;
+                    lblvNone_SubjectSummary_StatusValue.Text = lookup.display;
                     break;
                 }
             }
@@ -128,9 +128,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
             }
             if (entity.SubjectOverview_SubjectInformation_Paper.ToString() != string.Empty)
             {
-                foreach (oSurfaceLookup surfaceField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", entity.SubjectOverview_SubjectInformation_Paper.ToString(), "", "pal_", false))
+                foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", entity.SubjectOverview_SubjectInformation_Paper.ToString(), "", "pal_", false))
                 {
-                    lblvSubjectOverview_SubjectInformation_Paper.Text = surfaceField.display;
+                    lblvSubjectOverview_SubjectInformation_Paper.Text = lookup.display;
                     break;
                 }
             }
@@ -157,9 +157,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                 lblvSubjectOverview_SubjectInformation_DocumentPassword.Text = Server.HtmlEncode(entity.SubjectOverview_SubjectInformation_DocumentPassword);
             if (entity.SubjectOverview_SubjectInformation_Status.ToString() != string.Empty)
             {
-                foreach (oSurfaceLookup surfaceField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", entity.SubjectOverview_SubjectInformation_Status.ToString(), "", "pal_", false))
+                foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", entity.SubjectOverview_SubjectInformation_Status.ToString(), "", "pal_", false))
                 {
-                    lblvSubjectOverview_SubjectInformation_Status.Text = surfaceField.display;
+                    lblvSubjectOverview_SubjectInformation_Status.Text = lookup.display;
                     break;
                 }
             }
@@ -167,19 +167,19 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
             if (entity.SubjectOverview_SubjectInformation_TimeSinceStatusChange.Year > 1901)
                 lblvSubjectOverview_SubjectInformation_TimeSinceStatusChange.Text = utils.formatDateToString(entity.SubjectOverview_SubjectInformation_TimeSinceStatusChange);
 
-            foreach (DataRow rw in dt.Where(relFlds => relFlds.Field<int>("surfaceFieldTypeId").Equals(13)).ToList())
+            foreach (DataRow rw in dt.Where(relFlds => relFlds.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.RelatedFields)).ToList())
             {
                 string relFieldsList = rw["relationalFields"].ToString();
                 foreach (oSurfaceField sf in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "recId", relFieldsList, "", "pal_", false))
-                    if (sf.surfaceFieldTypeId == 28)
+                    if (sf.surfaceFieldTypeId == (int)pNums.FieldType.Control)
                         SetSurfaceControlState(_surfaceItem, rw, sf);
             }
 
             //do 'spare' controls - controls ending in button surface field control 
-            foreach (DataRow rw in dt.Where(ctrlFlds => ctrlFlds.Field<int>("surfaceFieldTypeId").Equals(28)).ToList())
+            foreach (DataRow rw in dt.Where(ctrlFlds => ctrlFlds.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Control)).ToList())
                 SetSurfaceControlState(_surfaceItem, rw, null);
 
-            foreach (DataRow rw in dt.Where(grids => grids.Field<int>("surfaceFieldTypeId").Equals(11)).ToList())
+            foreach (DataRow rw in dt.Where(grids => grids.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Grid)).ToList())
             {
                 //isControlled, children spawned based on a the parent's parent id
                 bool isControlled = false;
@@ -218,28 +218,28 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                     var surface = new oSurface();
                     bool relPublished = false;
 
-                    foreach (oSurface relSurface1 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "name", pickRelSurface, "", "pal_", false))
+                    foreach (oSurface relatedSurface in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "name", pickRelSurface, "", "pal_", false))
                     {
-                        relSurface = relSurface1.recId;
-                        surface = relSurface1;
-                        relPublished = relSurface1.isPublished;
+                        relSurface = relatedSurface.recId;
+                        surface = relatedSurface;
+                        relPublished = relatedSurface.isPublished;
                         break;
                     }
                     if (relSurface > 0)
                     {
-                        int surfaceItem = 0;
-                        Int32.TryParse(pickRelValues, out surfaceItem);
+                        int rowLimit = 0;
+                        Int32.TryParse(pickRelValues, out rowLimit);
 
                         if (isControlled)
                         {
-                            dtNew = xData.GetChildSurfaceQueryDataSummarized(relSurface, base.SurfaceAppItemId, surfaceItem, false);
+                            dtNew = xData.GetChildSurfaceQueryDataSummarized(relSurface, base.SurfaceAppItemId, rowLimit, false);
                         }
                         else
                         {
                             if (relPublished)
-                                dtNew = xData.GetChildPublishedSurfaceData(relSurface, base.SurfaceAppItemId, user.recId, surfaceItem, "", false);
+                                dtNew = xData.GetChildPublishedSurfaceData(relSurface, base.SurfaceAppItemId, user.recId, rowLimit, "", false);
                             else
-                                dtNew = xData.GetChildSurfaceQueryData(relSurface, base.SurfaceAppItemId, surfaceItem, false);
+                                dtNew = xData.GetChildSurfaceQueryData(relSurface, base.SurfaceAppItemId, rowLimit, false);
 
                             if (dtNew.Rows.Count == 0 && defaultToCurrent || (base.SurfaceAppItemId == 0 && defaultToCurrent && dtNew.Rows.Count > 0))
                             {
@@ -300,7 +300,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
             BindSurfaceNotes(_surfaceItem.recId, false);
 
             string ExpandSurfaceGroupAccordianIds = "";
-            foreach (DataRow rw in dt.Where(groups => groups.Field<int>("surfaceFieldTypeId").Equals(2)).ToList())
+            foreach (DataRow rw in dt.Where(groups => groups.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Group)).ToList())
             {
                 bool isControlled = false;
                 Boolean.TryParse(rw["isControlled"].ToString(), out isControlled);
@@ -423,9 +423,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
             if (sender.GetType() == typeof(LinkButton))
             {
                 RepeaterItem rItem = (RepeaterItem)((LinkButton)sender).Parent.Parent;
-                int surfaceItem = int.Parse(((LinkButton)sender).CommandArgument);
-                if (surfaceItem > 0)
-                    EditSurface(surfaceItem, rItem);
+                int surfaceItemId = int.Parse(((LinkButton)sender).CommandArgument);
+                if (surfaceItemId > 0)
+                    EditSurface(surfaceItemId, rItem);
             }
         }
         catch (Exception ex)
@@ -444,8 +444,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                 string ddlID = ((LinkButton)sender).ID.Replace("lnkEdit", "ddlCompare");
                 if (pnlSurfaceView.FindControl(ddlID) != null)
                 {
-                    int surfaceItem = System.Convert.ToInt32(((DropDownList)pnlSurfaceView.FindControl(ddlID)).SelectedValue);
-                    EditSurface(surfaceItem, null);
+                    int surfaceItemId = System.Convert.ToInt32(((DropDownList)pnlSurfaceView.FindControl(ddlID)).SelectedValue);
+                    EditSurface(surfaceItemId, null);
                 }
             }
         }
@@ -463,10 +463,10 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
             if (sender.GetType() == typeof(LinkButton))
             {
                 RepeaterItem rItem = (RepeaterItem)((LinkButton)sender).Parent.Parent;
-                int surfaceItem = int.Parse(((LinkButton)sender).CommandArgument);
-                if (surfaceItem > 0)
+                int surfaceItemId = int.Parse(((LinkButton)sender).CommandArgument);
+                if (surfaceItemId > 0)
                 {
-                    Session["userLinkItemId"] = surfaceItem;
+                    Session["userLinkItemId"] = surfaceItemId;
                     ((IControlBase)FindControl("userLink")).ReloadControl();
                     ScriptManager.RegisterStartupScript(Page, Page.GetType(), "myModalUserLink", "$('#modUserLinks" + SurfaceApp.name + "').modal();", true);
                 }
@@ -487,10 +487,10 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
             if (sender.GetType() == typeof(LinkButton))
             {
                 RepeaterItem rItem = (RepeaterItem)((LinkButton)sender).Parent;
-                int surfaceItem = int.Parse(((LinkButton)sender).CommandArgument);
-                if (surfaceItem > 0)
+                int surfaceItemId = int.Parse(((LinkButton)sender).CommandArgument);
+                if (surfaceItemId > 0)
                 {
-                    Session["userLinkItemId"] = surfaceItem;
+                    Session["userLinkItemId"] = surfaceItemId;
                     ((IControlBase)FindControl("userLink")).ReloadControl();
                     ScriptManager.RegisterStartupScript(Page, Page.GetType(), "myModalUserLink", "$('#modUserLinks" + SurfaceApp.name + "').modal();", true);
                 }
@@ -510,11 +510,11 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
             if (sender.GetType() == typeof(LinkButton))
             {
                 LinkButton l = (LinkButton)sender;
-                int surfaceItem = int.Parse(((LinkButton)sender).CommandArgument);
-                if (surfaceItem > 0 && SurfaceApp != null)
+                int surfaceItemId = int.Parse(((LinkButton)sender).CommandArgument);
+                if (surfaceItemId > 0 && SurfaceApp != null)
                 {
 
-                    foreach (oSurfaceItem o in xData.GetTypedByCriteriaSpecific("rcId", typeof(oSurfaceItem), "recId", surfaceItem.ToString(), "", "pal_", false))
+                    foreach (oSurfaceItem item in xData.GetTypedByCriteriaSpecific("rcId", typeof(oSurfaceItem), "recId", surfaceItemId.ToString(), "", "pal_", false))
                     {
                         oSurfaceControlParcel parcels = new oSurfaceControlParcel();
 
@@ -522,7 +522,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                             Session["childAppName"] = SurfaceApp.name;
 
                         parcels.SurfaceApp = this.SurfaceApp;
-                        parcels.SurfaceAppItem = o;
+                        parcels.SurfaceAppItem = item;
                         parcels.ParentSurfaceId = this.ParentSurfaceId;
                         parcels.ParentSurfaceItemId = this.ParentSurfaceItemId;
                         parcels.ChildParentSurfaceId = this.ChildParentSurfaceId;
@@ -551,11 +551,11 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
         {
             if (sender.GetType() == typeof(LinkButton))
             {
-                int surfaceItem = int.Parse(((LinkButton)sender).CommandArgument);
+                int surfaceItemId = int.Parse(((LinkButton)sender).CommandArgument);
                 //find the surface the parentId is set on
                 foreach (oSurfaceField sField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceFieldName", "ParentSurfaceItemId", "", "pal_", false))
                 {
-                    foreach (oSurfaceFieldData dField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceFieldID,surfaceFieldValueNum", sField.recId + "," + surfaceItem.ToString(), "", "pal_", false))
+                    foreach (oSurfaceFieldData dField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceFieldID,surfaceFieldValueNum", sField.recId + "," + surfaceItemId.ToString(), "", "pal_", false))
                     {
                         foreach (oSurfaceItem uItem in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", dField.surfaceItemId.ToString(), "", "pal_", false))
                         {
@@ -564,7 +564,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                         }
                     }
                 }
-                foreach (oSurfaceItem uItem in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", surfaceItem.ToString(), "", "pal_", false))
+                foreach (oSurfaceItem uItem in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", surfaceItemId.ToString(), "", "pal_", false))
                 {
                     uItem.isDeleted = true;
                     xData.UpdateTyped("recId", uItem.recId.ToString(), typeof(oSurfaceItem), uItem, "pal_", false);

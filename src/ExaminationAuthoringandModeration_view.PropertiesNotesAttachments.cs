@@ -66,8 +66,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
             {
                 oSurfaceGridOptions gridOptions = new oSurfaceGridOptions();
 
-                foreach (object o in xData.GetTypedByCriteriaSpecific("redId", typeof(oSurfaceGridOptions), "surfaceId", SurfaceApp.recId.ToString(), "", "pal_", false))
-                    gridOptions = (oSurfaceGridOptions)o;
+                foreach (oSurfaceGridOptions options in xData.GetTypedByCriteriaSpecific("redId", typeof(oSurfaceGridOptions), "surfaceId", SurfaceApp.recId.ToString(), "", "pal_", false))
+                    gridOptions = options;
 
                 return gridOptions;
             }
@@ -103,9 +103,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
         {
             if (ViewState["mainFieldTable"] == null)
             {
-                DataTable dtSurfaceField = new DataTable();
-                dtSurfaceField = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceField), "surfaceId,isActive", this.SurfaceApp.recId.ToString() + ",1", "sequence", "pal_", false);
-                return dtSurfaceField;
+                return xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceField), "surfaceId,isActive", this.SurfaceApp.recId.ToString() + ",1", "sequence", "pal_", false);
             }
             else
                 return (DataTable)ViewState["mainFieldTable"];
@@ -125,9 +123,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
         {
             if (ViewState["childFieldTable"] == null)
             {
-                DataTable dtSurfaceField = new DataTable();
-                dtSurfaceField = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceField), "surfaceId,isActive", this.ParentSurfaceId + ",1", "sequence", "pal_", false);
-                return dtSurfaceField;
+                return xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceField), "surfaceId,isActive", this.ParentSurfaceId + ",1", "sequence", "pal_", false);
             }
             else
                 return (DataTable)ViewState["childFieldTable"];
@@ -147,12 +143,12 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
         {
             if (ViewState["suburbTable"] == null)
             {
-                DataTable dtSururb = new DataTable();
+                DataTable dtSuburb = new DataTable();
                 foreach (oSurfaceLookupCategory oSuburbCategory in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookupCategory), "lookupCategory,isActive", "Suburbs,1", "", "pal_", false))
                 {
-                    dtSururb = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceLookup), "categoryId,isActive", oSuburbCategory.recId.ToString() + ",1", "", "pal_", false);
+                    dtSuburb = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceLookup), "categoryId,isActive", oSuburbCategory.recId.ToString() + ",1", "", "pal_", false);
                 }
-                return dtSururb;
+                return dtSuburb;
             }
             else
                 return (DataTable)ViewState["suburbTable"];

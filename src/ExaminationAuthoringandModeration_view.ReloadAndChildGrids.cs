@@ -199,26 +199,26 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
             // Aggregate slots are only prepared when some grid option row for this surface has
             // showAggregate set; otherwise the existing dictionaries are written back unchanged
             // and sumDataTable still runs over the data.
-            if (xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridOptions), "surfaceId", surfaceId.ToString() , "", "pal_").Cast<oSurfaceGridOptions>().Any(oItem => (oItem).showAggregate))
+            if (xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridOptions), "surfaceId", surfaceId.ToString() , "", "pal_").Cast<oSurfaceGridOptions>().Any(oItem => oItem.showAggregate))
             {
                 // find each aggregate type
-                foreach (object aggregates in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridAggregate), "surfaceId", surfaceId.ToString(), "", "pal_"))
+                foreach (oSurfaceGridAggregate aggregate in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridAggregate), "surfaceId", surfaceId.ToString(), "", "pal_"))
                 {
                     // find each total field
-                    foreach (object fields in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "recId", ((oSurfaceGridAggregate)aggregates).surfaceFieldId.ToString(), "", "pal_"))
+                    foreach (oSurfaceField field in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "recId", aggregate.surfaceFieldId.ToString(), "", "pal_"))
                     {
                         // add the total field to the totals dictionary
-                        if (totals.ContainsKey(((oSurfaceField)fields).surfaceFieldName))
-                            totals.Remove(((oSurfaceField)fields).surfaceFieldName);
+                        if (totals.ContainsKey(field.surfaceFieldName))
+                            totals.Remove(field.surfaceFieldName);
                         // An existing key is removed and re-added so every configured field
                         // restarts at zero on each bind; a field listed by two aggregate rows
                         // still ends up with a single zero entry rather than an ArgumentException
                         // from Add.
-                        totals.Add(((oSurfaceField)fields).surfaceFieldName, 0.0M);
+                        totals.Add(field.surfaceFieldName, 0.0M);
                         // add the average total field to the averages dictionary
-                        if (averages.ContainsKey(((oSurfaceField)fields).surfaceFieldName))
-                            averages.Remove(((oSurfaceField)fields).surfaceFieldName);
-                        averages.Add(((oSurfaceField)fields).surfaceFieldName, 0.0M);
+                        if (averages.ContainsKey(field.surfaceFieldName))
+                            averages.Remove(field.surfaceFieldName);
+                        averages.Add(field.surfaceFieldName, 0.0M);
                     }
                 }
             }
@@ -255,11 +255,11 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
             {
                 // Fields are read in sequence order, and only active fields of type 11 are
                 // considered.
-                foreach (oSurfaceField field in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", SurfaceApp.recId + ",1," + 11, "sequence", "pal_"))
+                foreach (oSurfaceField field in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", SurfaceApp.recId + ",1," + (int)pNums.FieldType.Grid, "sequence", "pal_"))
                 {
                     UpdatePanel up = null;
 
-                    foreach (oSurfaceField grandparentRow in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "recId", field.parentId.ToString(), "", "pal_"))
+                    foreach (oSurfaceField parentRow in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "recId", field.parentId.ToString(), "", "pal_"))
                     {
                         if (field.relationalSurface != surface.name)
                             continue;
@@ -285,11 +285,11 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
 
 
                         // parent panel
-                        if (pnlSurfaceView.FindControl("upv" + grandparentRow.surfaceFieldName) != null)
-                            up = (UpdatePanel)pnlSurfaceView.FindControl("upv" + grandparentRow.surfaceFieldName);
+                        if (pnlSurfaceView.FindControl("upv" + parentRow.surfaceFieldName) != null)
+                            up = (UpdatePanel)pnlSurfaceView.FindControl("upv" + parentRow.surfaceFieldName);
 
                         // Without the field's container div there is nowhere to render the child,
-                        // so the grandparent loop ends and nothing is bound or refreshed for this
+                        // so the parent loop ends and nothing is bound or refreshed for this
                         // field.
                         if (div == null)
                             break;
@@ -297,13 +297,13 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                         var childData = new DataTable();
 						
                         int nextSurfaceAppId = 0;
-                        oSurface se = new oSurface();
+                        oSurface relatedSurface = new oSurface();
                         foreach (oSurface s in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "name", field.relationalSurface, "", "pal_"))
                         {
                             // Only the first surface whose name matches the relational surface is
                             // used; any later ones are ignored.
                             nextSurfaceAppId = s.recId;
-                            se = s;
+                            relatedSurface = s;
                             break;
                         }
 
@@ -376,7 +376,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                             {
                                 // Comparable fields show the compare panel in place of the grid,
                                 // even though the grid has already been bound above.
-                                BindCompareDropdowns(se, field.surfaceFieldName);
+                                BindCompareDropdowns(relatedSurface, field.surfaceFieldName);
                                 pnlCompare.Visible = true;
                                 pnlSurfaceGrid.Visible = false;
                             }
@@ -387,12 +387,12 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                 // column, and the field is neither read-only nor controlled.
                                 if (grid != null && grid.Items.Count > 0 && childData.Rows.Count > 0 && childData.Columns["itemId"] != null && !field.isReadOnly && !field.isControlled)
                                 {
-                                    foreach (oSurfaceGridOptions gridOptions in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridOptions), "surfaceId", se.recId.ToString(), "", "pal_"))
+                                    foreach (oSurfaceGridOptions gridOptions in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridOptions), "surfaceId", relatedSurface.recId.ToString(), "", "pal_"))
                                     {
                                         // Only the first grid option row is examined; if it
                                         // doesn't allow edit type 3, the loop stops without
                                         // checking any further rows.
-                                        if (!gridOptions.allowEdit || gridOptions.surfaceGridEditTypeId != 3)
+                                        if (!gridOptions.allowEdit || gridOptions.surfaceGridEditTypeId != (int)SurfaceGridEditEnum.OnLoad)
                                             break;
 
                                         // int.Parse throws on a null or non-numeric itemId; the
@@ -419,17 +419,17 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                 //maintain itemId
                                 int itemId = childData.Rows[0].Field<int>("itemID");
 
-                                oSurfaceItem tempMessage = new oSurfaceItem();
+                                oSurfaceItem childItem = new oSurfaceItem();
                                 // If several items share the id, the last one wins; if none match,
                                 // an empty oSurfaceItem is passed on to be populated.
-                                foreach (object opters in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", itemId.ToString(), "", "pal_"))
-                                    tempMessage = (oSurfaceItem)opters;
+                                foreach (oSurfaceItem item in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", itemId.ToString(), "", "pal_"))
+                                    childItem = item;
 
                                 //populate dynamic controls
-                                PopulateSurfaceView(tempMessage, true);
+                                PopulateSurfaceView(childItem, true);
                                 
                                 //force update of child updatePanel (so data appears without save)
-                                foreach (oSurfaceField child in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId", surface.recId.ToString() + "," + 2, "", "pal_"))
+                                foreach (oSurfaceField child in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId", surface.recId.ToString() + "," + (int)pNums.FieldType.Group, "", "pal_"))
                                     if (pnlSurfaceView.FindControl("upv" + surfaceId.ToString() + child.surfaceFieldName) != null)
                                         up = (UpdatePanel)pnlSurfaceView.FindControl("upv" + surfaceId.ToString() + child.surfaceFieldName);
                             }
@@ -440,7 +440,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                         if (up == null) break;
 
                         up.Update();
-                        // Only the first grandparent row is processed for each field.
+                        // Only the first parent row is processed for each field.
                         break;
                     }
                 }
@@ -463,7 +463,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
         {
             foreach (oSurface surface in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "recId", surfaceId.ToString(), "", "pal_"))
             {
-                foreach (oSurfaceField field in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", SurfaceApp.recId + ",1," + 11, "sequence", "pal_"))
+                foreach (oSurfaceField field in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", SurfaceApp.recId + ",1," + (int)pNums.FieldType.Grid, "sequence", "pal_"))
                 {
                     if (field.relationalSurface != surface.name)
                         continue;

@@ -31,15 +31,15 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
 
             // The header cells sit in the first child of the repeater header. A repeater with no
             // header template makes this index fail, which the catch handles.
-            HtmlTableCell tdmaster_header = (HtmlTableCell)rptEdit.Controls[0].Controls[0].FindControl("thEdit");
-            HtmlTableCell tdmaster_headerdelete = (HtmlTableCell)rptEdit.Controls[0].Controls[0].FindControl("thDelete");
+            HtmlTableCell thEdit = (HtmlTableCell)rptEdit.Controls[0].Controls[0].FindControl("thEdit");
+            HtmlTableCell thDelete = (HtmlTableCell)rptEdit.Controls[0].Controls[0].FindControl("thDelete");
 
-            if (tdmaster_header != null)
-                tdmaster_header.InnerText = "Edit";
+            if (thEdit != null)
+                thEdit.InnerText = "Edit";
 
 
-            if (tdmaster_headerdelete != null)
-                tdmaster_headerdelete.InnerText = "Delete";
+            if (thDelete != null)
+                thDelete.InnerText = "Delete";
 
 
             int _parentSurfaceItemId = 0;
@@ -209,18 +209,18 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                     break;
                                 case pNums.FieldType.DropDownList:
 
-                                    DropDownList _dll = (DropDownList)item.FindControl(_surfaceField.surfaceFieldName);
-                                    if (_dll != null)
+                                    DropDownList _ddl = (DropDownList)item.FindControl(_surfaceField.surfaceFieldName);
+                                    if (_ddl != null)
                                     {
-                                        _dll.AddCssClass("noShow");
+                                        _ddl.AddCssClass("noShow");
                                         int _lookup = 0;
                                         // A non-numeric selection saves a lookup id of 0.
-                                        int.TryParse(_dll.SelectedValue, out _lookup);
+                                        int.TryParse(_ddl.SelectedValue, out _lookup);
 
                                         _surfaceFieldData.surfaceFieldLookupID = _lookup;
 
-                                        lblItemEdit.Text = HttpUtility.HtmlEncode(_dll.SelectedItem.Text);
-                                        lblItemView.Text = HttpUtility.HtmlEncode(_dll.SelectedItem.Text);
+                                        lblItemEdit.Text = HttpUtility.HtmlEncode(_ddl.SelectedItem.Text);
+                                        lblItemView.Text = HttpUtility.HtmlEncode(_ddl.SelectedItem.Text);
                                     }
 
                                     break;
@@ -508,23 +508,23 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
             _lookupTable.DefaultView.Sort = "Bottom";
             _lookupTable = _lookupTable.DefaultView.ToTable();
 
-            int _c = 0;
+            int count = 0;
             foreach (DataRow dr in _lookupTable.Rows)
             {
 
                 decimal _bottom = 0;
                 // The first row is taken even when its Bottom value does not parse, so it stays
                 // open downward and matches anything up to its Top.
-                if (Decimal.TryParse(dr["Bottom"].ToString(),out _bottom) || _c == 0)
+                if (Decimal.TryParse(dr["Bottom"].ToString(),out _bottom) || count == 0)
                 {
                     decimal _top = 0;
                     // The last row is taken even when its Top value does not parse, so it stays
                     // open upward and matches anything from its Bottom.
-                    if (Decimal.TryParse(dr["Top"].ToString(), out _top) || _c == (_lookupTable.Rows.Count - 1))
+                    if (Decimal.TryParse(dr["Top"].ToString(), out _top) || count == (_lookupTable.Rows.Count - 1))
                     {
                         // The first row is bounded only by Top. With rows 0-49 "Fail", 50-74
                         // "Pass", 75-100 "Merit", a value of -5 gives "Fail".
-                        if (_c == 0)
+                        if (count == 0)
                         {
                             if (sourceValue <= _top)
                             {
@@ -532,7 +532,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                 break;
                             }
                         }
-                        else if (_c == (_lookupTable.Rows.Count - 1))
+                        else if (count == (_lookupTable.Rows.Count - 1))
                         {
                             if (sourceValue >= _bottom)
                             {
@@ -548,7 +548,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
 
                         // The counter only moves on rows whose bounds parsed, and the first/last
                         // tests above compare it with the raw row count.
-                        _c++;
+                        count++;
 
                     }
                 }
@@ -590,19 +590,19 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
             _lookupTable.DefaultView.Sort = "Bottom";
             _lookupTable = _lookupTable.DefaultView.ToTable();
 
-            int _c = 0;
+            int count = 0;
             foreach (DataRow dr in _lookupTable.Rows)
             {
 
                 decimal _bottom = 0;
                 // The first row may leave Bottom blank and the last row may leave Top blank. Both
                 // are treated as open ends.
-                if (Decimal.TryParse(dr["Bottom"].ToString(), out _bottom) || _c == 0)
+                if (Decimal.TryParse(dr["Bottom"].ToString(), out _bottom) || count == 0)
                 {
                     decimal _top = 0;
-                    if (Decimal.TryParse(dr["Top"].ToString(), out _top) || _c == (_lookupTable.Rows.Count - 1))
+                    if (Decimal.TryParse(dr["Top"].ToString(), out _top) || count == (_lookupTable.Rows.Count - 1))
                     {
-                        if (_c == 0)
+                        if (count == 0)
                         {
                             if (sourceValue <= _top)
                             {
@@ -610,7 +610,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                 break;
                             }
                         }
-                        else if (_c == (_lookupTable.Rows.Count - 1))
+                        else if (count == (_lookupTable.Rows.Count - 1))
                         {
                             if (sourceValue >= _bottom)
                             {
@@ -624,7 +624,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                             break;
                         }
 
-                        _c++;
+                        count++;
 
                     }
                 }
@@ -691,8 +691,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
         ActiveTabPanel = string.Empty;
 
         
-        oSurfaceItem si = new oSurfaceItem();
-        si.surfaceId = surface.recId;
+        oSurfaceItem surfaceItem = new oSurfaceItem();
+        surfaceItem.surfaceId = surface.recId;
 
         
         bool _noCodes = false;
@@ -701,7 +701,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
         {
             ArrayList surfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField),
                         "surfaceId,isActive,surfaceFieldTypeId,actionType",
-                        si.surfaceId + ",1," + (int)pNums.FieldType.AutoLookup + "," + (int)pNums.TaskAutoLookup.NextAvailableCode);
+                        surfaceItem.surfaceId + ",1," + (int)pNums.FieldType.AutoLookup + "," + (int)pNums.TaskAutoLookup.NextAvailableCode);
 
             // The check runs once for each active field that takes the next available code.
             foreach (oSurfaceField surfaceField in surfaceFields)
@@ -709,13 +709,13 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                 int _currentUserId = 0;
                 if (utils.verifySession("user")) _currentUserId = ((oUser)Session["user"]).recId;
 
-                List<oDynamicParam> _ps1 = new List<oDynamicParam>();
-                oDynamicParam a1 = new oDynamicParam();
-                a1.paramDisplayName = "userId";
-                a1.paramObject = _currentUserId;
-                _ps1.Add(a1);
+                List<oDynamicParam> paramList = new List<oDynamicParam>();
+                oDynamicParam userIdParam = new oDynamicParam();
+                userIdParam.paramDisplayName = "userId";
+                userIdParam.paramObject = _currentUserId;
+                paramList.Add(userIdParam);
 
-                DataTable user_codes = xData.GetTypedTableByProc("recId", typeof(oSurfaceItemCode), "sp_GetNextSurfaceItemCodeByUserId", _ps1, "pal_");
+                DataTable user_codes = xData.GetTypedTableByProc("recId", typeof(oSurfaceItemCode), "sp_GetNextSurfaceItemCodeByUserId", paramList, "pal_");
 
                 // When no exam number is left for the user, a notice is shown and the new item is
                 // not opened.
@@ -754,7 +754,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
         {
             oSurfaceControlParcel parcel = new oSurfaceControlParcel();
             parcel.SurfaceApp = SurfaceApp;
-            parcel.SurfaceAppItem = si;
+            parcel.SurfaceAppItem = surfaceItem;
             parcel.ParentSurfaceId = ParentSurfaceId;
             parcel.ParentSurfaceItemId = ParentSurfaceItemId;
             parcel.IsChildSurface = IsChildSurface;

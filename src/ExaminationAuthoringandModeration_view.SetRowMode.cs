@@ -136,14 +136,14 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                 List<oSurfaceFieldData> fieldItems = utils.ConvertDataTableToList(fieldData, typeof(oSurfaceFieldData)).Cast<oSurfaceFieldData>().ToList();
                 if (fieldItems.Count == 0 && field.isGrid && field.isActive)
                     fieldItems.Add(new oSurfaceFieldData());
-                foreach (oSurfaceFieldData surfaceData1 in fieldItems)
+                foreach (oSurfaceFieldData fieldRecord in fieldItems)
                 {
                     // The keys are taken from the field and item being edited rather than trusted
                     // from the stored row. This keeps each record tied to this row and field when
                     // saved.
-                    surfaceData1.surfaceFieldID = field.recId;
-                    surfaceData1.surfaceId = surfaceItem.surfaceId;
-                    surfaceData1.surfaceItemId = surfaceItem.recId;
+                    fieldRecord.surfaceFieldID = field.recId;
+                    fieldRecord.surfaceId = surfaceItem.surfaceId;
+                    fieldRecord.surfaceItemId = surfaceItem.recId;
 
                     // The label is hidden while its input is shown, and shown again in view mode.
                     lblF = (Label)repeaterItem.FindControl("lbl" + field.surfaceFieldName);
@@ -206,9 +206,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                     else
                                     {
                                         txt.AddCssClass("noShow");
-                                        surfaceData1.surfaceFieldValueChar = txt.Text;
-                                        lbltxt.Text = HttpUtility.HtmlEncode(surfaceData1.surfaceFieldValueChar);
-                                        lblToSort.Text = HttpUtility.HtmlEncode(surfaceData1.surfaceFieldValueChar);
+                                        fieldRecord.surfaceFieldValueChar = txt.Text;
+                                        lbltxt.Text = HttpUtility.HtmlEncode(fieldRecord.surfaceFieldValueChar);
+                                        lblToSort.Text = HttpUtility.HtmlEncode(fieldRecord.surfaceFieldValueChar);
                                     }
                                 }
 
@@ -240,9 +240,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                         int num = 0;
                                         int.TryParse(txtNum.Text, out num);
 
-                                        surfaceData1.surfaceFieldValueNum = num;
-                                        lbltxt.Text = surfaceData1.surfaceFieldValueNum.ToString();
-                                        lblToSort.Text = surfaceData1.surfaceFieldValueNum.ToString();
+                                        fieldRecord.surfaceFieldValueNum = num;
+                                        lbltxt.Text = fieldRecord.surfaceFieldValueNum.ToString();
+                                        lblToSort.Text = fieldRecord.surfaceFieldValueNum.ToString();
                                     }
                                 }
 
@@ -275,11 +275,11 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                         // differently.
                                         Decimal.TryParse(txtDec.Text, out dec);
 
-                                        surfaceData1.surfaceFieldValueDecimal = dec;
+                                        fieldRecord.surfaceFieldValueDecimal = dec;
                                         // The labels show the formatted decimal, while the input
                                         // keeps what the user typed.
-                                        lbltxt.Text = utils.returnFormattedDecimal(Convert.ToString(surfaceData1.surfaceFieldValueDecimal), false); ;
-                                        lblToSort.Text = utils.returnFormattedDecimal(Convert.ToString(surfaceData1.surfaceFieldValueDecimal), false); ;
+                                        lbltxt.Text = utils.returnFormattedDecimal(Convert.ToString(fieldRecord.surfaceFieldValueDecimal), false); ;
+                                        lblToSort.Text = utils.returnFormattedDecimal(Convert.ToString(fieldRecord.surfaceFieldValueDecimal), false); ;
                                     }
                                 }
 
@@ -314,7 +314,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                         int num = 0;
                                         int.TryParse(ddl.SelectedValue, out num);
 
-                                        surfaceData1.surfaceFieldLookupID = num;
+                                        fieldRecord.surfaceFieldLookupID = num;
                                         lbltxt.Text = HttpUtility.HtmlEncode(ddl.SelectedItem.Text);
                                         lblToSort.Text = HttpUtility.HtmlEncode(ddl.SelectedItem.Text);
                                     }
@@ -348,9 +348,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                         // and leaves the labels unchanged.
                                         if (dtp.Text != string.Empty)
                                         {
-                                            surfaceData1.surfaceFieldValueDate = utils.formatStringToDate(dtp.Text);
-                                            lbltxt.Text = surfaceData1.surfaceFieldValueDate.ToString("dd/MM/yyyy");
-                                            lblToSort.Text = surfaceData1.surfaceFieldValueDate.ToString("dd/MM/yyyy");
+                                            fieldRecord.surfaceFieldValueDate = utils.formatStringToDate(dtp.Text);
+                                            lbltxt.Text = fieldRecord.surfaceFieldValueDate.ToString("dd/MM/yyyy");
+                                            lblToSort.Text = fieldRecord.surfaceFieldValueDate.ToString("dd/MM/yyyy");
                                         }
                                     }
                                 }
@@ -401,10 +401,10 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                             lblcb.RemoveCssClass("noShow");
                                             cb.AddCssClass("noShow");
 
-                                            surfaceData1.surfaceFieldValueBool = cb.Checked;
+                                            fieldRecord.surfaceFieldValueBool = cb.Checked;
                                             lblcb.Checked = cb.Checked;
 
-                                            if (surfaceData1.surfaceFieldValueBool)
+                                            if (fieldRecord.surfaceFieldValueBool)
                                             {
                                                 lblToSort.Text = "Yes";
                                             }
@@ -451,10 +451,10 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                             lblcb.Attributes.Remove("class");
                                             cb.Attributes.Add("class", "noShow");
 
-                                            surfaceData1.surfaceFieldValueBool = cb.Checked;
+                                            fieldRecord.surfaceFieldValueBool = cb.Checked;
                                             lblcb.Checked = cb.Checked;
 
-                                            if (surfaceData1.surfaceFieldValueBool)
+                                            if (fieldRecord.surfaceFieldValueBool)
                                             {
                                                 lblToSort.Text = "Yes";
                                             }
@@ -507,7 +507,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                                 selectedTexts.Add(li.Text.Trim());
                                             }
                                         }
-                                        surfaceData1.surfaceFieldValueChar = string.Join(",", selectedValues);
+                                        fieldRecord.surfaceFieldValueChar = string.Join(",", selectedValues);
                                         lbltxt.Text = string.Join("; ", selectedTexts);
                                         lblToSort.Text = lbltxt.Text;
                                     }
@@ -541,9 +541,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
                                         // so other classes on the textarea are dropped while
                                         // viewing.
                                         htmlArea.Attributes.Add("class", "noShow");
-                                        surfaceData1.surfaceFieldValueChar = htmlArea.Value;
-                                        lbltxt.Text = HttpUtility.HtmlEncode(surfaceData1.surfaceFieldValueChar);
-                                        lblToSort.Text = HttpUtility.HtmlEncode(surfaceData1.surfaceFieldValueChar);
+                                        fieldRecord.surfaceFieldValueChar = htmlArea.Value;
+                                        lbltxt.Text = HttpUtility.HtmlEncode(fieldRecord.surfaceFieldValueChar);
+                                        lblToSort.Text = HttpUtility.HtmlEncode(fieldRecord.surfaceFieldValueChar);
                                     }
                                 }
 
@@ -554,7 +554,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_v
 
                     // surfaceData is passed by ref and only ever appended to, so records from
                     // earlier calls stay in the list.
-                    surfaceData.Add(surfaceData1);
+                    surfaceData.Add(fieldRecord);
                     break;
                 }
                 #endregion

@@ -48,7 +48,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
 
         //potential read only control updates=============            
         //add
-        btnNew.Visible = (cUser.userType >= MainGridOptions.addAccessType && cUser.userType != 5) || (cUser.mimicUserType >= MainGridOptions.addAccessType && cUser.userType == 5); //users other than mimicked users
+        btnNew.Visible = (cUser.userType >= MainGridOptions.addAccessType && cUser.userType != (int)pNums.UserType.Mimic) || (cUser.mimicUserType >= MainGridOptions.addAccessType && cUser.userType == (int)pNums.UserType.Mimic); //users other than mimicked users
 
 
         //filters
@@ -108,12 +108,12 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
         int returnCount = 0;
         try
         {
-            oUser oU = framework_business.handler.ReturnUser();
+            oUser user = framework_business.handler.ReturnUser();
             oSetup setup = framework_business.handler.ReturnSetup(false);
 
             if (SurfaceApp != null)
             {
-                oSurface oSurface = SurfaceApp;
+                oSurface surface = SurfaceApp;
                 DataTable dt = new DataTable();
 
                 //build filter
@@ -126,23 +126,22 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                 // A session user replaces the one from ReturnUser. This user decides the linkUser
                 // restriction below.
                 if (utils.verifySession("user"))
-                    oU = (oUser)Session["user"];
+                    user = (oUser)Session["user"];
 
                 //users can only view surfaces, which are linked to their own user account
                 //this is specified with the 'restrict to logged in user' checkbox on a surface
-                if (oSurface.linkUser && oU.userType == 1)
-                    userId = oU.recId;
+                if (surface.linkUser && user.userType == (int)pNums.UserType.User)
+                    userId = user.recId;
 
-                // TRK-500192 Start: default get the count from query
                 //get grid entry count
                 int surfaceEntryCount = 0;
                 // Published surfaces read through the published data calls and the rest through
                 // the query calls. The count and the paged fetch must use the same source, or the
                 // page totals will not match the rows.
-                if (oSurface.isPublished)
-                    surfaceEntryCount = xData.GetPublishedSurfaceDataCount(oSurface.recId, userId, searchSurface, filter, false);
+                if (surface.isPublished)
+                    surfaceEntryCount = xData.GetPublishedSurfaceDataCount(surface.recId, userId, searchSurface, filter, false);
                 else
-                    surfaceEntryCount = xData.GetSurfaceQueryDataCount(oSurface.recId, userId, searchSurface, filter, false);
+                    surfaceEntryCount = xData.GetSurfaceQueryDataCount(surface.recId, userId, searchSurface, filter, false);
 
                 //set label
                 decimal surfacePageCount = surfaceEntryCount / maxRecords;
@@ -199,11 +198,10 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
 
                 //get and bind grid data
                 //collect surface data
-                if (oSurface.isPublished)
-                    dt = xData.GetPublishedSurfaceDataPaged(oSurface.recId, startIndex, maxRecords, orderBy, searchSurface, User.recId, userId, filter, false, false);
+                if (surface.isPublished)
+                    dt = xData.GetPublishedSurfaceDataPaged(surface.recId, startIndex, maxRecords, orderBy, searchSurface, User.recId, userId, filter, false, false);
                 else
-                    dt = xData.GetSurfaceQueryDataPaged(oSurface.recId, startIndex, maxRecords, orderBy, searchSurface, User.recId, userId, filter, false, false);
-                //TRK-500192 End
+                    dt = xData.GetSurfaceQueryDataPaged(surface.recId, startIndex, maxRecords, orderBy, searchSurface, User.recId, userId, filter, false, false);
 
 
                 if (dt != null)
@@ -218,7 +216,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                         Repeater repMain = (Repeater)c;
 
                         //add up aggregates
-                        SetAggregates(dt, oSurface.recId);
+                        SetAggregates(dt, surface.recId);
 
                         repMain.DataSource = dt;
                         repMain.DataBind();
@@ -226,7 +224,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                         // Column hiding must follow DataBind, because the header cells exist only
                         // once the repeater has bound.
                         if (setup.code == "STUD-1" && SurfaceApp.name.StartsWith("Profiles"))
-                            STUD1_SetProfilesVisibleColumns(repMain, oU);
+                            STUD1_SetProfilesVisibleColumns(repMain, user);
 
 
                     }
@@ -309,8 +307,6 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
     }
 
     ///<summary>
-    /// TRK-501647 etc
-    ///             
     /// this is a special arrangement to focus the Profile[canvas-title] surfaces on only their portion of the Profiles surface
     /// so the user sees only the relevant columns to the subject they are interested in and not fields relating to other subjects.
     /// 
@@ -396,8 +392,6 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
     }
 
     ///<summary>
-    /// TRK-509428 etc
-    ///             
     /// this is a special arrangement to focus the Profile[canvas-title] surfaces on only their portion of the Profiles surface
     /// dynamically
     /// 
@@ -488,13 +482,13 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                     if (field.surfaceFieldTypeId == (int)oDataType.numeric || field.surfaceFieldTypeId == (int)oDataType.checkbox)
                         bNumeric = true;
 
-                    int[] iSelected = colFilter.GetSelectedIndices();
+                    int[] selectedIndices = colFilter.GetSelectedIndices();
 
                     string sFilter = "";
-                    for (int i = 0; i < iSelected.Count(); i++)
+                    for (int i = 0; i < selectedIndices.Count(); i++)
                     {
                         // Single quotes are doubled so values are quoted as SQL string literals.
-                        string sValue = colFilter.Items[iSelected[i]].Value.Replace("'", "''");
+                        string sValue = colFilter.Items[selectedIndices[i]].Value.Replace("'", "''");
                         // The "(blank)" entry stands for an empty value.
                         if (sValue == "(blank)")
                             sValue = "";
@@ -561,15 +555,15 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
 
             //get grid entry count
             int userId = 0;
-            oUser oU = new oUser();
+            oUser user = new oUser();
 
             if (utils.verifySession("user"))
-                oU = (oUser)Session["user"];
+                user = (oUser)Session["user"];
 
             //users can only view surfaces, which are linked to their own user account
             //this is specified with the 'restrict to logged in user' checkbox on a surface
-            if (SurfaceApp.linkUser && oU.userType == 1)
-                userId = oU.recId;
+            if (SurfaceApp.linkUser && user.userType == (int)pNums.UserType.User)
+                userId = user.recId;
 
             int surfaceEntryCount = 0;
             if (SurfaceApp.isPublished)
@@ -670,10 +664,10 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
 
 
                     //get last selections
-                    int[] iSelected = filterList.GetSelectedIndices();
-                    string[] iSelectedValue = new string[iSelected.Count()];
-                    for (int i = 0; i < iSelected.Count(); i++)
-                        iSelectedValue[i] = filterList.Items[iSelected[i]].Value;
+                    int[] selectedIndices = filterList.GetSelectedIndices();
+                    string[] selectedValues = new string[selectedIndices.Count()];
+                    for (int i = 0; i < selectedIndices.Count(); i++)
+                        selectedValues[i] = filterList.Items[selectedIndices[i]].Value;
 
 
                     // DefaultView.ToTable with distinct set to true keeps one row per value of
@@ -694,10 +688,10 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                             // values are not skipped here.
                             if (field.surfaceDateTypeId == (int)oDataTypeDate.year)
                             {
-                                DateTime dt_test;
-                                dt_test = DateTime.MinValue;
-                                if (DateTime.TryParse(dr[0].ToString(), out dt_test))
-                                    dr[0] = dt_test.Year.ToString();
+                                DateTime parsedDate;
+                                parsedDate = DateTime.MinValue;
+                                if (DateTime.TryParse(dr[0].ToString(), out parsedDate))
+                                    dr[0] = parsedDate.Year.ToString();
 
                                 filterList.Items.Add(new ListItem(dr[0].ToString(), dr[0].ToString()));
                             }
@@ -706,9 +700,9 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                                 // The text uses the library's display format, while the value is
                                 // yyyy-MM-dd. Filter SQL is therefore built from the ISO value,
                                 // not the displayed text.
-                                string the_data = framework_library.utils.formatDateToString(DateTime.Parse(dr[0].ToString()));
-                                string the_value = String.Format("{0:yyyy-MM-dd}", dr[0]);
-                                filterList.Items.Add(new ListItem(the_data, the_value));
+                                string listItemText = framework_library.utils.formatDateToString(DateTime.Parse(dr[0].ToString()));
+                                string listItemValue = String.Format("{0:yyyy-MM-dd}", dr[0]);
+                                filterList.Items.Add(new ListItem(listItemText, listItemValue));
                             }
                         }
                         else if (dr[0].ToString().Trim() != string.Empty)
@@ -724,7 +718,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                     if (retainSelections)
                     {
                         //reselect
-                        foreach (string sSelected in iSelectedValue)
+                        foreach (string sSelected in selectedValues)
                             if (filterList.Items.FindByValue(sSelected) != null)
                                 filterList.Items.FindByValue(sSelected).Selected = true;
                             else if (framework_business.handler.ReturnSetup(false).code == "STUD-1" && SurfaceApp.name == "Profiles" )
@@ -765,14 +759,14 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
     {
         try
         {
-            foreach (oSurfaceItem oSurfaceItem in xData.GetTypedByCriteriaSpecific("rcId", typeof(oSurfaceItem), "recId", itemId.ToString(), string.Empty))
+            foreach (oSurfaceItem surfaceItem in xData.GetTypedByCriteriaSpecific("rcId", typeof(oSurfaceItem), "recId", itemId.ToString(), string.Empty))
             {
                 IsClone = true;
-                pNums.SurfaceGridEditType oSurfaceGridEdit = (pNums.SurfaceGridEditType)Enum.ToObject(typeof(pNums.SurfaceGridEditType), (int)SurfaceAppGridEditTypeId);
+                pNums.SurfaceGridEditType oSurfaceGridEdit = (pNums.SurfaceGridEditType)Enum.ToObject(typeof(pNums.SurfaceGridEditType), SurfaceAppGridEditTypeId);
 
                 oSurfaceControlParcel cSurfaceParcel = new oSurfaceControlParcel();
                 cSurfaceParcel.SurfaceApp = SurfaceApp;
-                cSurfaceParcel.SurfaceAppItem = oSurfaceItem;
+                cSurfaceParcel.SurfaceAppItem = surfaceItem;
                 cSurfaceParcel.IsClone = true;
 
                 Session["SurfaceControlParcel"] = cSurfaceParcel;

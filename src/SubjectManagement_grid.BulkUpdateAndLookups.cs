@@ -32,8 +32,8 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
             foreach (oSurfaceField bulkField in bulkFields)
             {
                 // skip long text and file field types.
-                if (bulkField.surfaceFieldTypeId != pNums.FieldType.LongText.GetHashCode() &&
-                    bulkField.surfaceFieldTypeId != pNums.FieldType.File.GetHashCode())
+                if (bulkField.surfaceFieldTypeId != (int)pNums.FieldType.LongText &&
+                    bulkField.surfaceFieldTypeId != (int)pNums.FieldType.File)
                 {
                     oSurfaceFieldData surfaceDataItem = new oSurfaceFieldData();
 
@@ -44,9 +44,9 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
 
                     // Only the first stored row for the field is used. If none exists, the new
                     // empty item made above is kept.
-                    foreach (oSurfaceFieldData surfaceData_ in utils.ConvertDataTableToList(dtBuffer, typeof(oSurfaceFieldData)))
+                    foreach (oSurfaceFieldData storedData in utils.ConvertDataTableToList(dtBuffer, typeof(oSurfaceFieldData)))
                     {
-                        surfaceDataItem = (oSurfaceFieldData)surfaceData_;
+                        surfaceDataItem = storedData;
                         break;
                     }
 
@@ -345,16 +345,16 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
             ArrayList listRootSurfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField),
                 "surfaceId,isActive,parentId,surfaceFieldTypeId", SurfaceApp.recId + ",1,0,1", "sequence");
 
-            int sheetNummy = 0;
+            int sheetNumber = 0;
 
             foreach (oSurfaceField surfaceField in listRootSurfaceFields)
             {
-                sheetNummy++;
+                sheetNumber++;
 
                 if (surfaceField.recId == rptSurfaceFieldId)
                 {
                     // jQuery :eq counts from zero, so the third sheet opens tab eq(2).
-                    string script = @"$('#gSurfaceTabs li:eq(" + (sheetNummy - 1) + @") a').tab('show');";
+                    string script = @"$('#gSurfaceTabs li:eq(" + (sheetNumber - 1) + @") a').tab('show');";
                     ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "ClickGridTab", script, true);
 
                     break; // we're done here
@@ -369,8 +369,8 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
     private static void BuildControl(oSurface surface)
     {
         // get module 10 and build its template on the surface
-        foreach (oModule jimmy in xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", "10", ""))
-            surfaceHandler.BuildSurfaceAppTemplate(surface, controlPath + jimmy.control, surfacePath, true);
+        foreach (oModule module in xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", "10", ""))
+            surfaceHandler.BuildSurfaceAppTemplate(surface, controlPath + module.control, surfacePath, true);
     }
 
     private void BindCompareDropdowns(oSurface surface, string parentSurface = "")
@@ -387,7 +387,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
             foreach (oSurfaceField field in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField),
                             "surfaceId,isFilter,isComparable", surface.recId + ",1,1", "sequence"))
             {
-                rootField = (oSurfaceField)field;
+                rootField = field;
                 break;
             }
 
@@ -546,11 +546,11 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
             {
                 // The keys are copied first because changing dictionary values while looping over
                 // its Keys would throw.
-                List<string> keys1 = new List<string>(SurfaceGridTotals.Keys);
+                List<string> totalKeys = new List<string>(SurfaceGridTotals.Keys);
 
                 for (int row = 0; row < dt.Rows.Count; row++)
                 {
-                    foreach (string key in keys1)
+                    foreach (string key in totalKeys)
                     {
                         if (dt.Columns.Contains(key))
                         {
@@ -560,8 +560,8 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                     }
                 }
 
-                List<string> keys2 = new List<string>(SurfaceGridAverages.Keys);
-                foreach (string key in keys2)
+                List<string> averageKeys = new List<string>(SurfaceGridAverages.Keys);
+                foreach (string key in averageKeys)
                 {
                     // Each average key must also be a total key, otherwise the lookup throws and
                     // the error handler runs.

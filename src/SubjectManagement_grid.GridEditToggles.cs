@@ -20,22 +20,22 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
 
             // The header controls sit at Controls[0].Controls[0]. A repeater with no controls
             // makes this index throw, and the catch below handles it.
-            var editLink = (HtmlTableCell)rptEdit.Controls[0].Controls[0].FindControl("thEdit");
-            var removeLink = (HtmlTableCell)rptEdit.Controls[0].Controls[0].FindControl("thRemove");
+            var thEdit = (HtmlTableCell)rptEdit.Controls[0].Controls[0].FindControl("thEdit");
+            var thRemove = (HtmlTableCell)rptEdit.Controls[0].Controls[0].FindControl("thRemove");
 
             if (editMode)
             {
-                if (editLink != null)
-                    editLink.InnerText = "Save";
-                if (removeLink != null)
-                    removeLink.InnerText = "Cancel";
+                if (thEdit != null)
+                    thEdit.InnerText = "Save";
+                if (thRemove != null)
+                    thRemove.InnerText = "Cancel";
             }
             else
             {
-                if (editLink != null)
-                    editLink.InnerText = "Edit";
-                if (removeLink != null)
-                    removeLink.InnerText = "Delete";
+                if (thEdit != null)
+                    thEdit.InnerText = "Edit";
+                if (thRemove != null)
+                    thRemove.InnerText = "Delete";
             }
 
             // Items holds only data rows, which is why the header links are set separately above.
@@ -329,17 +329,17 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                                     // The read-only display is a second checkbox whose id starts
                                     // with "lblchk". Both checkboxes must exist before either one
                                     // is toggled.
-                                    var cboxL = (CheckBox)item.FindControl("lblchk" + field.surfaceFieldName);
-                                    if (cbox != null && cboxL != null)
+                                    var cboxLabel = (CheckBox)item.FindControl("lblchk" + field.surfaceFieldName);
+                                    if (cbox != null && cboxLabel != null)
                                     {
                                         if (editMode)
                                         {
-                                            cboxL.AddCssClass("noShow");
+                                            cboxLabel.AddCssClass("noShow");
                                             cbox.RemoveCssClass("noShow");
                                         }
                                         else
                                         {
-                                            cboxL.RemoveCssClass("noShow");
+                                            cboxLabel.RemoveCssClass("noShow");
                                             cbox.AddCssClass("noShow");
                                         }
                                     }
@@ -347,21 +347,21 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                                 else if (item.FindControl(field.surfaceFieldName).GetType().Name == "HtmlInputCheckBox")
                                 {
                                     var cbox = (HtmlInputCheckBox)item.FindControl(field.surfaceFieldName);
-                                    var cboxL = (HtmlInputCheckBox)item.FindControl("lblchk" + field.surfaceFieldName);
+                                    var cboxLabel = (HtmlInputCheckBox)item.FindControl("lblchk" + field.surfaceFieldName);
 
-                                    if (cbox != null && cboxL != null)
+                                    if (cbox != null && cboxLabel != null)
                                     {
                                         // The class attribute is set or removed as a whole, not
                                         // merged with other classes.
                                         if (editMode)
                                         {
-                                            cboxL.Attributes.Add("class", "noShow"); ;
+                                            cboxLabel.Attributes.Add("class", "noShow"); ;
                                             cbox.Attributes.Remove("class");
                                         }
                                         else
                                         {
                                             cbox.Attributes.Add("class", "noShow");
-                                            cboxL.Attributes.Remove("class");
+                                            cboxLabel.Attributes.Remove("class");
                                         }
                                     }
                                 }

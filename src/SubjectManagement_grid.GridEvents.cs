@@ -117,8 +117,8 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
         ///Reload Grid and Grid Tools
         int page = 0;
         int.TryParse(txbPageNumber.Value, out page);
-        int pgNb = int.Parse(this.ddSurfaceEntries.SelectedValue);
-        BindSurfaceGrid(page, pgNb);
+        int pageSize = int.Parse(this.ddSurfaceEntries.SelectedValue);
+        BindSurfaceGrid(page, pageSize);
         BindSurfaceGridColumnFilters(true);
         this.TogglePanels("pnlSurfaceGrid");
         ScriptManager.RegisterStartupScript(Page, Page.GetType(), "showBulkUpdateModal", "$('.modal-backdrop').remove();  $('body').removeClass('modal-open');$('#modBulkUpdate').modal('show');", true);
@@ -343,8 +343,8 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
             xData.DeletePublishedSurfaceItem(lItem.surfaceId, lItem.recId);
             int page = 0;
             int.TryParse(txbPageNumber.Value, out page);
-            int pgNb = int.Parse(this.ddSurfaceEntries.SelectedValue);
-            this.BindSurfaceGrid(page, pgNb);
+            int pageSize = int.Parse(this.ddSurfaceEntries.SelectedValue);
+            this.BindSurfaceGrid(page, pageSize);
             this.BindSurfaceGridColumnFilters(true);
             }
           }
@@ -609,7 +609,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
         ArrayList itemFields = new ArrayList();
         if (this.SurfaceApp != null)
           {
-          if (this.SurfaceAppGridEditTypeId == 3)
+          if (this.SurfaceAppGridEditTypeId == (int)pNums.SurfaceGridEditType.Grid)
             {
             ////This is the main entry point for Grid->Form due to only one record being available at 
             ////the RepeaterItemEventArgs. All other Grid Edit Options populate the single Page->Form 
@@ -618,7 +618,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
             }
           else
             {///// Single Edit...
-            if ((object)SurfaceAppItem != null)
+            if (SurfaceAppItem != null)
               {
               LItem = SurfaceAppItem;
               SaveSurfaceRow(ref LItem, ref itemFields, li);
@@ -639,8 +639,8 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
             }
           int page = 0;
           int.TryParse(txbPageNumber.Value, out page);
-          int pgNb = int.Parse(this.ddSurfaceEntries.SelectedValue);
-          this.BindSurfaceGrid(page, pgNb);
+          int pageSize = int.Parse(this.ddSurfaceEntries.SelectedValue);
+          this.BindSurfaceGrid(page, pageSize);
           this.BindSurfaceGridColumnFilters(true);
           }
         }

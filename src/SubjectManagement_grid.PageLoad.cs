@@ -439,9 +439,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
 
                 if (this.SurfaceAppGridEditTypeId <= 0)
                 {
-                    int _surfaceAppEditTypeId = (int)uiControlEnums.GridEditType.NormalPopUpGrid; //default
-                    _surfaceAppEditTypeId = MainGridOptions.surfaceGridEditTypeId;
-                    this.SurfaceAppGridEditTypeId = _surfaceAppEditTypeId;
+                    this.SurfaceAppGridEditTypeId = MainGridOptions.surfaceGridEditTypeId;
                 }
             }
         }

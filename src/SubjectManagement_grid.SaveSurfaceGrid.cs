@@ -35,7 +35,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : framework_
         if (tdDelete != null)
           tdDelete.InnerText = "Delete";
         
-        int recId = 0;
+        int rowParentItemId = 0;
         int userId = 0;
        
         if(utils.verifySession("user"))
@@ -43,7 +43,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : framework_
 
         foreach (RepeaterItem rptItem in rptEdit.Items)
         {
-          // Only the first row is read for the parent id, so recId is set once and then applies to
+          // Only the first row is read for the parent id, so rowParentItemId is set once and then applies to
           // every later row in the loop.
           if (rptItem.ItemIndex == 0)
           {
@@ -53,9 +53,9 @@ public partial class controls_surface_custom_SubjectManagement_grid : framework_
               {
                 HiddenField hfParentSurfaceItemId = (HiddenField)rptItem.FindControl("hfParentSurfaceItemId");
                 if (hfParentSurfaceItemId.Value != "") {
-                  // A non-empty parent id makes recId non-zero, which sends every row down the
+                  // A non-empty parent id makes rowParentItemId non-zero, which sends every row down the
                   // lookup-and-update path instead of creating new items.
-                  recId = Convert.ToInt32(hfParentSurfaceItemId.Value);
+                  rowParentItemId = Convert.ToInt32(hfParentSurfaceItemId.Value);
                 }
               }
             }
@@ -78,7 +78,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : framework_
             int itemId = Int32.Parse(lnkEdit.CommandArgument);
 
             //save the surfaceitem details only if child_surface and new item
-            if (recId == 0)
+            if (rowParentItemId == 0)
             {
               if (base.IsChildSurface)
               {
@@ -122,14 +122,14 @@ public partial class controls_surface_custom_SubjectManagement_grid : framework_
             // several share the same name.
             foreach (oSurfaceAction surfaceAction in xData.GetTypedCollection("recId", typeof(oSurfaceAction), "", "pal_", false))
             {
-              if (surfaceAction.actionType == 1)//calculation action
+              if (surfaceAction.actionType == (int)pNums.ActionType.Calculation)//calculation action
               {
                 if (surfaceAction.action == "Divide")
                   saDivide = surfaceAction;
                 else if (surfaceAction.action == "Lookup")
                   saLookup = surfaceAction;
               }
-              else if (surfaceAction.actionType == 6)//sum action
+              else if (surfaceAction.actionType == (int)pNums.ActionType.Aggregation)//sum action
               {
                 if (surfaceAction.action == "Sum")
                   saSum = surfaceAction;
@@ -168,7 +168,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : framework_
 
                 // New items get fresh data records. Existing items reuse their stored record, and
                 // a field with no stored record gets a fresh one, so its entered value is saved.
-                if (recId == 0 && base.IsChildSurface)
+                if (rowParentItemId == 0 && base.IsChildSurface)
                 {
                   data = new oSurfaceFieldData();
                   data.surfaceId = surfaceId;
@@ -351,13 +351,13 @@ public partial class controls_surface_custom_SubjectManagement_grid : framework_
                     if (rptItem.FindControl(field.surfaceFieldName).GetType().Name == "CheckBox")
                     {
                       CheckBox chkBox = (CheckBox)rptItem.FindControl(field.surfaceFieldName);
-                      CheckBox chkDemo = (CheckBox)rptItem.FindControl("lblchk" + field.surfaceFieldName);
-                      if (chkBox != null && chkDemo != null)
+                      CheckBox chkLabel = (CheckBox)rptItem.FindControl("lblchk" + field.surfaceFieldName);
+                      if (chkBox != null && chkLabel != null)
                       {
                         chkBox.AddCssClass("noShow");
-                        chkDemo.RemoveCssClass("noShow");
+                        chkLabel.RemoveCssClass("noShow");
                         data.surfaceFieldValueBool = chkBox.Checked;
-                        chkDemo.Checked = chkBox.Checked;
+                        chkLabel.Checked = chkBox.Checked;
                         if (data.surfaceFieldValueBool)
                           lblTemp.Text = "Yes";
                         else
@@ -367,15 +367,15 @@ public partial class controls_surface_custom_SubjectManagement_grid : framework_
                     else if (rptItem.FindControl(field.surfaceFieldName).GetType().Name == "HtmlInputCheckBox")
                     {
                       HtmlInputCheckBox chkBox = (HtmlInputCheckBox)rptItem.FindControl(field.surfaceFieldName);
-                      HtmlInputCheckBox chkDemo = (HtmlInputCheckBox)rptItem.FindControl("lblchk" + field.surfaceFieldName);
-                      if (chkBox != null && chkDemo != null)
+                      HtmlInputCheckBox chkLabel = (HtmlInputCheckBox)rptItem.FindControl("lblchk" + field.surfaceFieldName);
+                      if (chkBox != null && chkLabel != null)
                       {
                         // Adding "class" replaces any classes the input already had, and removing
                         // it strips all classes from the display checkbox.
                         chkBox.Attributes.Add("class", "noShow");
-                        chkDemo.Attributes.Remove("class");
+                        chkLabel.Attributes.Remove("class");
                         data.surfaceFieldValueBool = chkBox.Checked;
-                        chkDemo.Checked = chkBox.Checked;
+                        chkLabel.Checked = chkBox.Checked;
                         if (data.surfaceFieldValueBool)
                           lblTemp.Text = "Yes";
                         else
@@ -411,7 +411,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : framework_
 
                         decimal? dividend = null;
                         decimal? divisor = null;
-                        bool isAveraging = false;
+                        bool keepDecimals = false;
 
                         foreach (oSurfaceField searchField in surfacefields)
                         {
@@ -453,7 +453,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : framework_
                             // When the dividend is a money field, the result keeps decimals;
                             // otherwise it is rounded to a whole number.
                             if (searchField.surfaceFieldTypeId == (int)pNums.FieldType.DOLLAR)
-                              isAveraging = true;
+                              keepDecimals = true;
                           }
                           else if (fieldId > 0 && searchField.recId == fieldId)
                           {
@@ -488,7 +488,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : framework_
                         //Calculate. if both are values, and divisor is not 0
                         if (dividend != null && divisor != null && divisor != 0.0M)
                         {
-                          if (isAveraging)
+                          if (keepDecimals)
                           {
                             // For example, 100.00 / 3 gives 33.333…, which is then shown through
                             // the decimal formatter.
@@ -768,10 +768,10 @@ public partial class controls_surface_custom_SubjectManagement_grid : framework_
 
             // The first active placeholder field's name is used as the log record title, and it
             // stays empty if there is none.
-            foreach (object objField in xData.GetTypedByCriteriaSpecific("recId",
+            foreach (oSurfaceField placeholderField in xData.GetTypedByCriteriaSpecific("recId",
               typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,isActive", SurfaceApp.recId + "," + (int)pNums.FieldType.PLACEHOLDER + ",1", "", "pal_", false))
             {
-              fieldName = ((oSurfaceField)objField).surfaceFieldName;
+              fieldName = placeholderField.surfaceFieldName;
               break;
             }
             //Log

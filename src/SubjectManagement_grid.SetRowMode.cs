@@ -35,7 +35,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
             ArrayList surfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId", surfaceItem.surfaceId.ToString(), "sequence", "pal_", false);
             // Loads all stored values for this one item across all fields. It is filtered per
             // field in the loop below, so it is fetched only once.
-            DataTable surfaceFieldsData = (DataTable)xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId", surfaceItem.surfaceId + "," + surfaceItem.recId, "recId", "pal_", false);
+            DataTable surfaceFieldsData = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId", surfaceItem.surfaceId + "," + surfaceItem.recId, "recId", "pal_", false);
             DataTable surfaceFieldsDataRow = new DataTable();
             // Clone copies only the schema, so this table starts empty. It is refilled for each
             // field and the columns still match for CopyToDataTable.
@@ -288,10 +288,10 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                                         string text = string.Empty;
                                         List<string> list = txtCurrency.Text.Split(',').Reverse().Distinct().ToList();
                                         if (list.Count > 0) text = list[0].Replace(",,,,", "").Replace(",,,,,", ""); else text = string.Empty;
-                                        decimal iNum = 0.00m;
+                                        decimal amount = 0.00m;
                                         // A value that does not parse is saved as 0.00.
-                                        decimal.TryParse(text, out iNum);
-                                        thisData.surfaceFieldValueDecimal = iNum;
+                                        decimal.TryParse(text, out amount);
+                                        thisData.surfaceFieldValueDecimal = amount;
                                         // Only the labels are formatted. thisData keeps the raw
                                         // decimal.
                                         lbl2.Text = utils.returnFormattedDecimal(Convert.ToString(thisData.surfaceFieldValueDecimal));
@@ -312,9 +312,9 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                                     else
                                     {
                                         txtCurrency.AddCssClass("noShow");
-                                        decimal iNum = 0.00m;
-                                        decimal.TryParse(txtCurrency.Text, out iNum);
-                                        thisData.surfaceFieldValueDecimal = iNum;
+                                        decimal amount = 0.00m;
+                                        decimal.TryParse(txtCurrency.Text, out amount);
+                                        thisData.surfaceFieldValueDecimal = amount;
                                         lbl2.Text = utils.returnFormattedDecimal(Convert.ToString(thisData.surfaceFieldValueDecimal));
                                         lblToSorter.Text = utils.returnFormattedDecimal(Convert.ToString(thisData.surfaceFieldValueDecimal));
                                     }
@@ -427,8 +427,8 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
 
                             case pNums.FieldType.Listbox:  //Listbox
 
-                                ListBox ListBox2 = (ListBox)repeaterItem.FindControl(field.surfaceFieldName);
-                                if (ListBox2 == null) break;
+                                ListBox listBox = (ListBox)repeaterItem.FindControl(field.surfaceFieldName);
+                                if (listBox == null) break;
 
                                 if (editMode)
                                 {
@@ -437,26 +437,26 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                                     // trimming. For example "A; B" selects items "A" and "B".
                                     string strList = lbl2.Text;
 
-                                    ListBox2.ClearSelection();
+                                    listBox.ClearSelection();
                                     foreach (string item in strList.Split(';'))
                                     {
-                                        foreach (ListItem li in ListBox2.Items)
+                                        foreach (ListItem li in listBox.Items)
                                         {
                                             if (li.Text.Trim() == item.Trim())
                                                 li.Selected = true;
                                         }
                                     }
 
-                                    ListBox2.Visible = true;
+                                    listBox.Visible = true;
                                 }
                                 else
                                 {
-                                    ListBox2.Visible = false;
+                                    listBox.Visible = false;
                                     // Selected values are stored joined with "," and their
                                     // texts shown joined with "; ", which edit mode reads back.
                                     List<string> selectedValues = new List<string>();
                                     List<string> selectedTexts = new List<string>();
-                                    foreach (ListItem li in ListBox2.Items)
+                                    foreach (ListItem li in listBox.Items)
                                     {
                                         if (li.Selected)
                                         {
@@ -479,8 +479,8 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                                 var dateFormat = "";
                                 // The display format follows the field's date type: Year shows as
                                 // yyyy, MonthYear as MMMM yyyy, and anything else as dd/MM/yyyy.
-                                if (field.surfaceDateTypeId == pNums.SurfaceDateType.Year.GetHashCode()) dateFormat = "yyyy";
-                                else if (field.surfaceDateTypeId == pNums.SurfaceDateType.MonthYear.GetHashCode()) dateFormat = "MMMM yyyy";
+                                if (field.surfaceDateTypeId == pNums.SurfaceDateType.Year) dateFormat = "yyyy";
+                                else if (field.surfaceDateTypeId == pNums.SurfaceDateType.MonthYear) dateFormat = "MMMM yyyy";
                                 else dateFormat = "dd/MM/yyyy";
 
                                 if (editMode)
@@ -520,7 +520,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                                         // A year-only entry gets "/01/01" appended before parsing.
                                         // For example "2020" becomes "2020/01/01", which is 1
                                         // January 2020.
-                                        if (list.Count > 0) if (field.surfaceDateTypeId == pNums.SurfaceDateType.Year.GetHashCode()) thisData.surfaceFieldValueDate = utils.formatStringToDate(list[0].Replace(",,,,", "").Replace(",,,,,", "") + "/01/01"); else thisData.surfaceFieldValueDate = utils.formatStringToDate(list[0].Replace(",,,,", "").Replace(",,,,,", ""));
+                                        if (list.Count > 0) if (field.surfaceDateTypeId == pNums.SurfaceDateType.Year) thisData.surfaceFieldValueDate = utils.formatStringToDate(list[0].Replace(",,,,", "").Replace(",,,,,", "") + "/01/01"); else thisData.surfaceFieldValueDate = utils.formatStringToDate(list[0].Replace(",,,,", "").Replace(",,,,,", ""));
                                         lbl2.Text = (thisData.surfaceFieldValueDate).ToString(dateFormat);
                                         lblToSorter.Text = (thisData.surfaceFieldValueDate).ToString(dateFormat);
                                     }
@@ -615,11 +615,11 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                                     // In edit mode the box is enabled only when the field is not
                                     // read-only.
                                     txtReadOnly.Enabled = !field.isReadOnly;
-                                    string sVal2 = string.Empty;
+                                    string sVal = string.Empty;
                                     string text = string.Empty;
-                                    if (surfaceFieldsDataRow.Rows.Count > 0) sVal2 = surfaceFieldsDataRow.Rows[0]["surfaceFieldValueChar"].ToString();
-                                    List<string> list2 = sVal2.Split(',').Reverse().Distinct().ToList();
-                                    if (list2.Count > 0) text = list2[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                    if (surfaceFieldsDataRow.Rows.Count > 0) sVal = surfaceFieldsDataRow.Rows[0]["surfaceFieldValueChar"].ToString();
+                                    List<string> list = sVal.Split(',').Reverse().Distinct().ToList();
+                                    if (list.Count > 0) text = list[0].Replace(",,,,", "").Replace(",,,,,", "");
                                     txtReadOnly.Text = text;
                                     lbl2.Text = HttpUtility.HtmlEncode(text);
                                     lblToSorter.Text = HttpUtility.HtmlEncode(text);
@@ -627,8 +627,8 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                                 else
                                 {
                                     txtReadOnly.AddCssClass("noShow");
-                                    List<string> list2 = txtReadOnly.Text.Split(',').Reverse().Distinct().ToList();
-                                    if (list2.Count > 0) thisData.surfaceFieldValueChar = list2[0].Replace(",,,,", "").Replace(",,,,,", ""); else thisData.surfaceFieldValueChar = string.Empty;
+                                    List<string> list = txtReadOnly.Text.Split(',').Reverse().Distinct().ToList();
+                                    if (list.Count > 0) thisData.surfaceFieldValueChar = list[0].Replace(",,,,", "").Replace(",,,,,", ""); else thisData.surfaceFieldValueChar = string.Empty;
                                     lbl2.Text = HttpUtility.HtmlEncode(thisData.surfaceFieldValueChar);
                                     lblToSorter.Text = HttpUtility.HtmlEncode(thisData.surfaceFieldValueChar);
                                 }
