@@ -227,7 +227,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
             #region Labels
             //Handle labels
-            foreach (DataRow label in _fields.Where<DataRow>(labels => labels.Field<int>("surfaceFieldTypeId").Equals(29)).ToList<DataRow>())
+            foreach (DataRow label in _fields.Where<DataRow>(labels => labels.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Label)).ToList<DataRow>())
             {
                 string _fieldname = label["surfaceFieldName"].ToString();
 
@@ -244,7 +244,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
             #region Textboxes
             //Handle textboxes
-            foreach (DataRow box in _fields.Where<DataRow>(textboxes => textboxes.Field<int>("surfaceFieldTypeId").Equals(3)).ToList<DataRow>())
+            foreach (DataRow box in _fields.Where<DataRow>(textboxes => textboxes.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Text)).ToList<DataRow>())
             {
                 string _fieldname = box["surfaceFieldName"].ToString();
 
@@ -256,7 +256,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
             #region Numbox
             //Handle numboxes
-            foreach (DataRow box in _fields.Where<DataRow>(numboxes => numboxes.Field<int>("surfaceFieldTypeId").Equals(4)).ToList<DataRow>())
+            foreach (DataRow box in _fields.Where<DataRow>(numboxes => numboxes.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Number)).ToList<DataRow>())
             {
                 bool _iscontrolled = false;
                 bool.TryParse(box["isControlled"].ToString(), out _iscontrolled);
@@ -284,7 +284,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
             #region Deconbox
             //Handle decimal
-            foreach (DataRow box in _fields.Where<DataRow>(decboxes => decboxes.Field<int>("surfaceFieldTypeId").Equals(5)).ToList<DataRow>())
+            foreach (DataRow box in _fields.Where<DataRow>(decboxes => decboxes.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Decimal)).ToList<DataRow>())
             {
 
                 string _fieldname = box["surfaceFieldName"].ToString();
@@ -297,13 +297,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
             #region PickList
             //Handle picklists
-            foreach (DataRow receptacle in _fields.Where<DataRow>(piclists => piclists.Field<int>("surfaceFieldTypeId").Equals(6)).ToList<DataRow>())
+            foreach (DataRow picklist in _fields.Where<DataRow>(piclists => piclists.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Picklist)).ToList<DataRow>())
             {
                 bool _iscustomsource = false;
-                bool.TryParse(receptacle["isCustomSource"].ToString(), out _iscustomsource);
+                bool.TryParse(picklist["isCustomSource"].ToString(), out _iscustomsource);
 
-                string _fieldname = receptacle["surfaceFieldName"].ToString();
-                string _fielddisplay = receptacle["surfaceFieldDisplay"].ToString();
+                string _fieldname = picklist["surfaceFieldName"].ToString();
+                string _fielddisplay = picklist["surfaceFieldDisplay"].ToString();
 
                 DropDownList thisDropDownList = (DropDownList)pnlSurfaceForm.FindControl(_fieldname);
                 TextBox thisReasonBox = (TextBox)pnlSurfaceForm.FindControl("reason" + _fieldname);
@@ -323,7 +323,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
             #region MultiPicklist
             //Handle multipicklist
-            foreach (DataRow box in _fields.Where<DataRow>(mpiclists => mpiclists.Field<int>("surfaceFieldTypeId").Equals(30)).ToList<DataRow>())
+            foreach (DataRow box in _fields.Where<DataRow>(mpiclists => mpiclists.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.ListBox)).ToList<DataRow>())
             {
                 string _fieldname = box["surfaceFieldName"].ToString();
 
@@ -336,7 +336,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
             #region Datebox
             //Handle dates
-            foreach (DataRow box in _fields.Where<DataRow>(dates => dates.Field<int>("surfaceFieldTypeId").Equals(7)).ToList<DataRow>())
+            foreach (DataRow box in _fields.Where<DataRow>(dates => dates.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Date)).ToList<DataRow>())
             {
                 string _fieldname = box["surfaceFieldName"].ToString();
 
@@ -356,9 +356,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     // Date type 2 shows month and year, 3 shows year only, and any other value
                     // uses day/month/year. The format applies only to the current date, because
                     // defaultValue is used exactly as stored.
-                    if (_datetype == 2)
+                    if (_datetype == pNums.SurfaceDateType.MonthYear)
                         newformat = "MMMM yyyy";
-                    else if (_datetype == 3)
+                    else if (_datetype == pNums.SurfaceDateType.Year)
                         newformat = "yyyy";
 
                     if (_choosedate)
@@ -373,7 +373,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
             #region Checkbox
             //Handle checkbox
-            foreach (DataRow box in _fields.Where<DataRow>(boxes => boxes.Field<int>("surfaceFieldTypeId").Equals(8)).ToList<DataRow>())
+            foreach (DataRow box in _fields.Where<DataRow>(boxes => boxes.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Checkbox)).ToList<DataRow>())
             {
                 string _fieldname = box["surfaceFieldName"].ToString();
 
@@ -386,7 +386,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
             #region Radiobuttons
             //Handle radio buttons
-            foreach (DataRow radio in _fields.Where<DataRow>(radios => radios.Field<int>("surfaceFieldTypeId").Equals(9)).ToList<DataRow>())
+            foreach (DataRow radio in _fields.Where<DataRow>(radios => radios.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.RadioList)).ToList<DataRow>())
             {
                 string _fieldname = radio["surfaceFieldName"].ToString();
 
@@ -422,7 +422,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
             #region Address
             //Handle address
-            foreach (DataRow fld in _fields.Where<DataRow>(addrFlds => addrFlds.Field<int>("surfaceFieldTypeId").Equals(25)).ToList<DataRow>())
+            foreach (DataRow fld in _fields.Where<DataRow>(addrFlds => addrFlds.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Address)).ToList<DataRow>())
             {
                 string _fieldname = fld["surfaceFieldName"].ToString();
 
@@ -448,7 +448,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
             #region CheckList
             //Handle check lists
-            foreach (DataRow fld in _fields.Where<DataRow>(checkblsts => checkblsts.Field<int>("surfaceFieldTypeId").Equals(26)).ToList<DataRow>())
+            foreach (DataRow fld in _fields.Where<DataRow>(checkblsts => checkblsts.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.CheckBoxList)).ToList<DataRow>())
             {
                 string _fieldname = fld["surfaceFieldName"].ToString();
 
@@ -484,7 +484,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
             #region Custom Images
             //Handle custome images
-            foreach (DataRow fld in _fields.Where<DataRow>(imgFlds => imgFlds.Field<int>("surfaceFieldTypeId").Equals(17)).ToList<DataRow>())
+            foreach (DataRow fld in _fields.Where<DataRow>(imgFlds => imgFlds.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Image)).ToList<DataRow>())
             {
                 string _fieldname = fld["surfaceFieldName"].ToString();
 
@@ -520,7 +520,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
             EnumerableRowCollection<DataRow> _fields = MainFieldTable.AsEnumerable();
 
             // Only type 28 fields have their state reapplied here.
-            foreach (DataRow _row in _fields.Where<DataRow>(ctrlFlds => ctrlFlds.Field<int>("surfaceFieldTypeId").Equals(28)).ToList<DataRow>())
+            foreach (DataRow _row in _fields.Where<DataRow>(ctrlFlds => ctrlFlds.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Control)).ToList<DataRow>())
             {
                 SetSurfaceControlState(_item, _row, null);
             }

@@ -24,9 +24,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     oSurface childSurface = new oSurface();
                     // Only the first surface whose name matches is used; with no match
                     // childSurface keeps recId 0 and the field is skipped.
-                    foreach (oSurface of in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "name", o.relationalSurface, "", "pal_", false))
+                    foreach (oSurface surface in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "name", o.relationalSurface, "", "pal_", false))
                     {
-                        childSurface = of;
+                        childSurface = surface;
                         break;
                     }
                     if (childSurface.recId > 0)

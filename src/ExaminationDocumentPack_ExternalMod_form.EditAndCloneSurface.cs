@@ -11,66 +11,66 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
     /* Set events for the fields on the surface form here */
     private void SetSurfaceControlState(oSurfaceItem _surfaceItem, DataRow fieldRow, oSurfaceField relatedField = null)
     {
-        var pcName = fieldRow["surfaceFieldName"].ToString();
-        var pcControlled = fieldRow["controlledValue"].ToString();
-        bool lIsControlled;
-        bool.TryParse(fieldRow["isControlled"].ToString(), out lIsControlled);
-        bool lIsPublishedInitial;
-        bool.TryParse(fieldRow["alternateView"].ToString(), out lIsPublishedInitial);
+        var fieldName = fieldRow["surfaceFieldName"].ToString();
+        var controlledValue = fieldRow["controlledValue"].ToString();
+        bool isControlled;
+        bool.TryParse(fieldRow["isControlled"].ToString(), out isControlled);
+        bool alternateView;
+        bool.TryParse(fieldRow["alternateView"].ToString(), out alternateView);
         // int.Parse throws here if recId is empty or not a whole number; the two TryParse calls
         // above instead fall back to false.
-        int pnUpdateFieldId = int.Parse(fieldRow["recId"].ToString());
+        int fieldRecId = int.Parse(fieldRow["recId"].ToString());
         // A related field takes over both the module lookup and the field id the data object is
         // built for, so the sub-control reloads against that field rather than this row.
         if (relatedField != null)
         {
-            pcControlled = relatedField.controlledValue;
-            pnUpdateFieldId = relatedField.recId;
+            controlledValue = relatedField.controlledValue;
+            fieldRecId = relatedField.recId;
         }
 
-        string pcControlType = string.Empty;
-        string pcControlName = string.Empty;
-        string pcObject = string.Empty;
+        string controlledModule = string.Empty;
+        string controlledControl = string.Empty;
+        string controlName = string.Empty;
         // If several modules match, the last one wins. If none match, all three strings stay empty
         // and the default branch searches for a control with an empty id.
-        foreach (oModule _module in xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", pcControlled, "", "pal_", false))
+        foreach (oModule _module in xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", controlledValue, "", "pal_", false))
         {
-            pcControlType = _module.module;
-            pcControlName = _module.control;
-            pcObject = _module.objectName + pcName;
+            controlledModule = _module.module;
+            controlledControl = _module.control;
+            controlName = _module.objectName + fieldName;
         }
 
         /* Build the data object to send to controls if necessary */
         oSurfaceFieldData surfaceFieldData = new oSurfaceFieldData();
-        surfaceFieldData.surfaceFieldID = pnUpdateFieldId;
+        surfaceFieldData.surfaceFieldID = fieldRecId;
         surfaceFieldData.surfaceItemId = _surfaceItem.recId;
         surfaceFieldData.surfaceId = _surfaceItem.surfaceId;
-        switch (pcControlType)
+        switch (controlledModule)
         {
             case ("BodyMap"): //pass area of body points
                 string sBodyPartValue = surfaceFieldData.surfaceFieldValueChar;
                 foreach (oSurfaceFieldData sfd in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData),
-                    "surfaceId,surfaceFieldID,surfaceItemId", _surfaceItem.surfaceId + "," + pnUpdateFieldId + "," + _surfaceItem.recId,
+                    "surfaceId,surfaceFieldID,surfaceItemId", _surfaceItem.surfaceId + "," + fieldRecId + "," + _surfaceItem.recId,
                     "", "pal_", false))
                     sBodyPartValue = sfd.surfaceFieldValueChar;
                 ScriptManager.RegisterStartupScript(Page, Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + System.Web.HttpUtility.JavaScriptStringEncode(sBodyPartValue) + "','1');", true);
                 break;
             case ("Surface Notes"):
-                dynamic dsn = FindControl(pcObject);
-                if (dsn != null)
+                dynamic notesControl = FindControl(controlName);
+                if (notesControl != null)
                 {
                     // Confidential is set before ReloadControl so the reload already sees the
                     // flag.
-                    dsn.Confidential = lIsControlled; dsn.ReloadControl(surfaceFieldData, lIsPublishedInitial);
+                    notesControl.Confidential = isControlled; notesControl.ReloadControl(surfaceFieldData, alternateView);
                 }
                 break;
             default:
                 // Any module type not named above is treated as a control with a
                 // ReloadControl(oSurfaceFieldData, bool) method; a control without one fails at
                 // run time and lands in the caller's error handling.
-                dynamic dtcs = FindControl(pcObject);
-                if (dtcs != null)
-                    dtcs.ReloadControl(surfaceFieldData, lIsPublishedInitial);
+                dynamic control = FindControl(controlName);
+                if (control != null)
+                    control.ReloadControl(surfaceFieldData, alternateView);
                 break;
         }
     }
@@ -84,7 +84,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
         {
             // The criteria values follow the field list by position: isActive=1, userType=1 and
             // customerCode taken from the current setup. The rows are sorted by name.
-            DataTable dtUsers = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oUser), "isActive,userType,customerCode", "1," + "1" + "," + handler.ReturnSetup(false).code.ToString() + "", "name", "pal_", true);
+            DataTable dtUsers = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oUser), "isActive,userType,customerCode", "1,1," + handler.ReturnSetup(false).code.ToString(), "name", "pal_", true);
             ddUserLink.DataSource = dtUsers;
             ddUserLink.DataTextField = "email";
             ddUserLink.DataValueField = "recId";

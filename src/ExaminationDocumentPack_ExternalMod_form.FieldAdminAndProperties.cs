@@ -193,15 +193,15 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 // loop all the fields and set the visibility of their inline controls
                 foreach (oSurfaceField sf in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive", SurfaceApp.recId + ",1", "sequence", "pal_", false))
                 {
-                    LinkButton lButE = (LinkButton)pnlSurfaceForm.FindControl("lnkInEd" + sf.surfaceFieldName);
-                    if (lButE != null)
-                        lButE.Visible = show;
-                    LinkButton lButA = (LinkButton)pnlSurfaceForm.FindControl("lnkInAd" + sf.surfaceFieldName);
-                    if (lButA != null)
-                        lButA.Visible = show;
-                    LinkButton lButD = (LinkButton)pnlSurfaceForm.FindControl("lnkInDel" + sf.surfaceFieldName);
-                    if (lButD != null)
-                        lButD.Visible = show;
+                    LinkButton lnkInlineEdit = (LinkButton)pnlSurfaceForm.FindControl("lnkInEd" + sf.surfaceFieldName);
+                    if (lnkInlineEdit != null)
+                        lnkInlineEdit.Visible = show;
+                    LinkButton lnkInlineAdd = (LinkButton)pnlSurfaceForm.FindControl("lnkInAd" + sf.surfaceFieldName);
+                    if (lnkInlineAdd != null)
+                        lnkInlineAdd.Visible = show;
+                    LinkButton lnkInlineDelete = (LinkButton)pnlSurfaceForm.FindControl("lnkInDel" + sf.surfaceFieldName);
+                    if (lnkInlineDelete != null)
+                        lnkInlineDelete.Visible = show;
                     HtmlAnchor lnkMove = (HtmlAnchor)pnlSurfaceForm.FindControl("lnkInMove" + sf.surfaceFieldName);
                     if (lnkMove != null)
                         lnkMove.Visible = show;
@@ -481,7 +481,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                         foreach (oSurfaceField osf in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldName",
                             surfaceId.ToString() + "," + fieldName, "", "pal_", false))
                         {
-                            field = (oSurfaceField)osf;
+                            field = osf;
                             break;
                         }
                         Session["surface"] = SurfaceApp;

@@ -51,15 +51,15 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
     private void CalculateAge(String sourceID, String destinationID)
     {
         oAge age = new oAge();
-        TextBox tb = (TextBox)pnlSurfaceForm.FindControl(sourceID);
-        TextBox tb2 = (TextBox)pnlSurfaceForm.FindControl(destinationID);
+        TextBox sourceBox = (TextBox)pnlSurfaceForm.FindControl(sourceID);
+        TextBox destinationBox = (TextBox)pnlSurfaceForm.FindControl(destinationID);
         // Age is written only when the source holds text and both boxes exist; otherwise the
         // destination keeps whatever it had.
-        if (tb != null && tb.Text != string.Empty && tb2 != null)
+        if (sourceBox != null && sourceBox.Text != string.Empty && destinationBox != null)
         {
-            age = utils.FormatAge(utils.formatStringToDate(tb.Text), DateTime.Now);
+            age = utils.FormatAge(utils.formatStringToDate(sourceBox.Text), DateTime.Now);
             // Only whole years go into the destination, so a date of birth 11 months ago gives 0.
-            tb2.Text = age.years.ToString();
+            destinationBox.Text = age.years.ToString();
         }
     }
 
@@ -229,9 +229,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 // The match is on the visible text and is case-sensitive, so any other wording,
                 // such as a lowercase "adult", is treated as a child.
                 if (ddlPatientType.SelectedItem.Text.Contains("Adult"))
-                    Session["PatientType"] = 1;
+                    Session["PatientType"] = (int)pNums.PatientTypes.Adult;
                 else
-                    Session["PatientType"] = 2;
+                    Session["PatientType"] = (int)pNums.PatientTypes.Child;
 
                 // This must follow the session write, because SetCustomVisible reads PatientType
                 // back from session.
@@ -251,7 +251,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
     /// </summary>
     private void SetRoomTypeCountTextField(DropDownList list)
     {
-        String sourceID = list.SelectedValue.ToString();
+        String sourceID = list.SelectedValue;
         DataTable dtRoomType = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceLookup), "recId", sourceID, "", "pal_", false);
 
         if (utils.TableIsValid(dtRoomType))
@@ -296,10 +296,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
     private void CalculatebirthdayFromID(String sourceID, String destinationID)
     {
         oAge age = new oAge();
-        TextBox tb = (TextBox)pnlSurfaceForm.FindControl(sourceID);
-        TextBox tb2 = (TextBox)pnlSurfaceForm.FindControl(destinationID);
-        if (tb != null && tb2 != null)
-            tb2.Text = utils.FormatBirthdayFromID(tb.Text).ToString("dd/MM/yyyy");
+        TextBox sourceBox = (TextBox)pnlSurfaceForm.FindControl(sourceID);
+        TextBox destinationBox = (TextBox)pnlSurfaceForm.FindControl(destinationID);
+        if (sourceBox != null && destinationBox != null)
+            destinationBox.Text = utils.FormatBirthdayFromID(sourceBox.Text).ToString("dd/MM/yyyy");
     }
 
     /// <summary>
@@ -410,8 +410,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
         {
             if (utils.verifySession("PatientType"))
             {
-                bool isAdult = Convert.ToInt32(Session["PatientType"].ToString()) == 1;
-                bool isChild = Convert.ToInt32(Session["PatientType"].ToString()) == 2;
+                bool isAdult = Convert.ToInt32(Session["PatientType"].ToString()) == (int)pNums.PatientTypes.Adult;
+                bool isChild = Convert.ToInt32(Session["PatientType"].ToString()) == (int)pNums.PatientTypes.Child;
                 // isAll is computed but no visibility below depends on it.
                 bool isAll = (Convert.ToInt32(Session["PatientType"].ToString()) == 3);
                 Control ctrl = FindControl("srtPatientInformation_PatientDetails_IDPassportNumber");
@@ -657,7 +657,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 {
                     // A tab is visible when the user's type reaches the tab's access level. For
                     // userType 5 the mimicked type is compared instead.
-                    if ((User.userType >= field.accessLevel && User.userType != 5) || (User.mimicUserType >= field.accessLevel && User.userType == 5))
+                    if ((User.userType >= field.accessLevel && User.userType != (int)pNums.UserType.Mimic) || (User.mimicUserType >= field.accessLevel && User.userType == (int)pNums.UserType.Mimic))
                     {
                         availTabs++;
                     }
@@ -671,7 +671,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 oSurfaceField field = (oSurfaceField)fieldTabs[i];
                 if (!field.isHiddenFromWizzard)
                 {
-                    if ((User.userType >= field.accessLevel && User.userType != 5) || (User.mimicUserType >= field.accessLevel && User.userType == 5))
+                    if ((User.userType >= field.accessLevel && User.userType != (int)pNums.UserType.Mimic) || (User.mimicUserType >= field.accessLevel && User.userType == (int)pNums.UserType.Mimic))
                     {
                         //keep recording the last tab a user can see
                         finalTab = i + 1;
@@ -683,7 +683,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
             foreach (oSurfaceField field in fieldTabs)
             {
                 x++;
-                if (!field.isHiddenFromWizzard && ((User.userType >= field.accessLevel && User.userType != 5) || (User.mimicUserType >= field.accessLevel && User.userType == 5)))
+                if (!field.isHiddenFromWizzard && ((User.userType >= field.accessLevel && User.userType != (int)pNums.UserType.Mimic) || (User.mimicUserType >= field.accessLevel && User.userType == (int)pNums.UserType.Mimic)))
                 {
                     curTab++;
                     if (tabId > 0)

@@ -22,7 +22,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
             {
                 DropDownList surfaceField = (DropDownList)sender;
                 String surfaceFieldName = surfaceField.ID;
-                String lastValueOfDropDownList = surfaceField.SelectedItem.Text.ToString();
+                String selectedText = surfaceField.SelectedItem.Text;
 
                 // This branch runs only under setup code STUD-1, for the DeviceManagement app or
                 // any app whose name starts with Mentorship, and only for a dropdown whose ID ends
@@ -32,12 +32,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     && (this.SurfaceApp.name == "DeviceManagement" || this.SurfaceApp.name.StartsWith("Mentorship"))
                     && surfaceFieldName.EndsWith("Email"))
                 {
-                    int idDevice = 0;
-                    // TryParse leaves idDevice at 0 when the value is not numeric, so a
+                    int profilesItemId = 0;
+                    // TryParse leaves profilesItemId at 0 when the value is not numeric, so a
                     // placeholder entry and an unparsable value both take the clearing path below.
-                    int.TryParse(surfaceField.SelectedItem.Value, out idDevice);
+                    int.TryParse(surfaceField.SelectedItem.Value, out profilesItemId);
 
-                    if (idDevice == 0)
+                    if (profilesItemId == 0)
                     {
                         // The search starts at the dropdown's grandparent container. It looks at
                         // direct TextBox children whose IDs end in ItemId, and at TextBoxes one
@@ -61,8 +61,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                         {
                             // Every surface named Profiles is tried in turn. A later surface that
                             // returns rows overwrites what an earlier one wrote.
-                            DataTable dt1 = xData.GetSurfaceItemData(surface.recId, idDevice);
-                            if (dt1 != null && dt1.Rows.Count > 0)
+                            DataTable profileData = xData.GetSurfaceItemData(surface.recId, profilesItemId);
+                            if (profileData != null && profileData.Rows.Count > 0)
                                 foreach (Control child in surfaceField.Parent.Parent.Controls)
                                 {
                                     if (child is TextBox && child.ID.EndsWith("ItemId"))
@@ -70,7 +70,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                         TextBox textBox = (TextBox)child;
                                         // Only the first row is used, even if the item id matches
                                         // more than one row.
-                                        if (dt1.Rows[0]["itemID"] != null) textBox.Text = dt1.Rows[0]["itemID"].ToString();
+                                        if (profileData.Rows[0]["itemID"] != null) textBox.Text = profileData.Rows[0]["itemID"].ToString();
                                     }
                                     else
                                         foreach (Control child1 in child.Controls)
@@ -78,8 +78,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                             if (child1 is TextBox && child1.ID.Contains("Profiles"))
                                             {
                                                 TextBox textBox = (TextBox)child1;
-                                                if (textBox.ID.EndsWith("ItemId") && dt1.Rows[0]["itemID"] != null)
-                                                    textBox.Text = dt1.Rows[0]["itemID"].ToString();
+                                                if (textBox.ID.EndsWith("ItemId") && profileData.Rows[0]["itemID"] != null)
+                                                    textBox.Text = profileData.Rows[0]["itemID"].ToString();
                                                 else
                                                 {
                                                     // The column suffix is built from the text after the
@@ -88,9 +88,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                                     // "_Phone", and that matches any column ending in
                                                     // "_Phone". If several columns match, the last one
                                                     // wins.
-                                                    String sql = "_" + textBox.ID.Substring(textBox.ID.LastIndexOf("_") + 1).Replace("Profiles", "");
-                                                    foreach (DataColumn column in dt1.Columns)
-                                                        if (column.ColumnName.EndsWith(sql)) textBox.Text = dt1.Rows[0][column].ToString();
+                                                    String columnSuffix = "_" + textBox.ID.Substring(textBox.ID.LastIndexOf("_") + 1).Replace("Profiles", "");
+                                                    foreach (DataColumn column in profileData.Columns)
+                                                        if (column.ColumnName.EndsWith(columnSuffix)) textBox.Text = profileData.Rows[0][column].ToString();
                                                 }
                                             }
                                         }
@@ -101,25 +101,25 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 {
                     // In the School branch, an id of 0 skips the lookup, so dean stays empty and
                     // the dean boxes are cleared below.
-                    int idDevice = 0;
-                    int.TryParse(surfaceField.SelectedItem.Value, out idDevice);
+                    int schoolId = 0;
+                    int.TryParse(surfaceField.SelectedItem.Value, out schoolId);
 
                     oUser user = new oUser();
                     if (utils.verifySession("user")) user = (oUser)Session["user"];
 
                     String dean = "";
 
-                    if (idDevice > 0)
+                    if (schoolId > 0)
                     {
                         String school = surfaceField.SelectedItem.Text;
                         foreach (oSurface surface in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "surface", "School Setup", "", "pal_"))
                         {
                             // Only the first 100 rows of each School Setup surface are read for
                             // this user. A school beyond that page finds no dean.
-                            DataTable dato = xData.GetSurfaceQueryDataPaged(surface.recId, 0, 100, "", "", user.recId, 0);
+                            DataTable schoolSetupData = xData.GetSurfaceQueryDataPaged(surface.recId, 0, 100, "", "", user.recId, 0);
                             DataColumn fieldSchool = null;
                             DataColumn fieldDean = null;
-                            foreach (DataColumn field in dato.Columns)
+                            foreach (DataColumn field in schoolSetupData.Columns)
                             {
                                 // A column whose name ends in School is never taken as the dean
                                 // column, because that test comes first. If several columns end
@@ -129,7 +129,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                             }
 
                             if (fieldSchool != null && fieldDean != null)
-                                foreach (DataRow row in dato.Rows)
+                                foreach (DataRow row in schoolSetupData.Rows)
                                 {
                                     // The match is on exact display text, so text differing only
                                     // in case or spacing finds no dean. If several rows match, the
@@ -155,10 +155,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     TextBox txt = (TextBox)surfaceField.Parent.FindControl("reason" + surfaceFieldName);
                     RequiredFieldValidator reqField = (RequiredFieldValidator)pnlSurfaceForm.FindControl("req" + surfaceFieldName);
 
-                    string aid = surfaceField.SelectedItem.Value;
+                    string lookupId = surfaceField.SelectedItem.Value;
                     // A value of "0" is the unselected entry. The reason box is disabled and
                     // emptied so no old reason stays with it.
-                    if (txt != null && aid == "0")
+                    if (txt != null && lookupId == "0")
                     {
                         txt.Enabled = false;
                         txt.Text = "";
@@ -168,8 +168,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                         // The lookup row is found by its recId, which is the selected value. Its
                         // wantsReason flag decides whether a reason must be typed. The validator
                         // is pointed at the box so the reason becomes required.
-                        foreach (oSurfaceLookup field in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", aid, "", "pal_"))
-                            if (field.wantsReason)
+                        foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", lookupId, "", "pal_"))
+                            if (lookup.wantsReason)
                             {
                                 txt.Enabled = true;
                                 if (reqField != null)
@@ -197,7 +197,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                 
                 // Lookup actions fire only for a real selection with non-empty display text.
-                if (surfaceField.SelectedItem.Value != "0" && lastValueOfDropDownList != "")
+                if (surfaceField.SelectedItem.Value != "0" && selectedText != "")
                 {
                     foreach (oSurfaceField actionSurfaceField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceFieldName", surfaceField.ID, "", "pal_"))
                     {
@@ -205,14 +205,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                         // field as its source. The three criteria values are joined with commas in
                         // the same order as the column list, for example "<REGEXP code>,19,42" for
                         // a source field with recId 42.
-                        foreach (oSurfaceField howToDeterminValueField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "actionType,action,actionSource", ((int)pNums.ActionType.REGEXP).GetHashCode() + ",19," + actionSurfaceField.recId, "", "pal_"))
+                        foreach (oSurfaceField howToDeterminValueField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "actionType,action,actionSource", (int)pNums.ActionType.REGEXP + ",19," + actionSurfaceField.recId, "", "pal_"))
                         {
                             List<oDynamicParam> pars = new List<oDynamicParam>();
                             pars.Add(new oDynamicParam() { paramDisplayName = "surfaceFieldId", paramObject = howToDeterminValueField.recId });
                             pars.Add(new oDynamicParam() { paramDisplayName = "surfaceItemId", paramObject = 0 });
                             // The procedure matches on the selected text rather than the value.
                             // The surfaceItemId of 0 marks a form that has not been saved yet.
-                            pars.Add(new oDynamicParam() { paramDisplayName = "unsavedItemValueToMatch", paramObject = lastValueOfDropDownList });
+                            pars.Add(new oDynamicParam() { paramDisplayName = "unsavedItemValueToMatch", paramObject = selectedText });
 
                             DataTable dt = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_GetSurfaceActionLookupFieldValue", pars, "pal_");
                             if (dt != null && dt.Rows.Count > 0)
@@ -220,12 +220,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 // The first cell of the first row is the value to apply. It is
                                 // written to the form text box whose ID equals the target field's
                                 // surfaceFieldName. If no such text box exists, it is skipped.
-                                string cssFileName = dt.Rows[0][0].ToString();
+                                string matchedValue = dt.Rows[0][0].ToString();
 
                                 TextBox target = (TextBox)pnlSurfaceForm.FindControl(howToDeterminValueField.surfaceFieldName);
 
                                 if (target != null)
-                                    target.Text = cssFileName;
+                                    target.Text = matchedValue;
                             }
                         }
 
@@ -254,7 +254,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
             // the section.
             if (surfaceCheckBox.ID == "PatientInformation_PersonResponsibleforAccountPaymentMainMemberofMedicalAid_InjuryonDuty")
             {
-                Control pnl = (Control)pnlSurfaceForm.FindControl("divvPatientInformation_EmployerDetailsInjuryonDuty");
+                Control pnl = pnlSurfaceForm.FindControl("divvPatientInformation_EmployerDetailsInjuryonDuty");
                 if (pnl != null)
                     pnl.Visible = surfaceCheckBox.Checked;
             }
@@ -277,11 +277,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                 // The companion text box has the checkbox ID plus "Text". When it is disabled it
                 // is also emptied, so unchecked options carry no text.
-                TextBox fc = (TextBox)surfaceField.Parent.FindControl(surfaceField.ID + "Text");
-                if (fc != null)
+                TextBox optionTextBox = (TextBox)surfaceField.Parent.FindControl(surfaceField.ID + "Text");
+                if (optionTextBox != null)
                 {
-                    fc.Enabled = surfaceField.Checked;
-                    if (fc.Enabled == false) fc.Text = "";
+                    optionTextBox.Enabled = surfaceField.Checked;
+                    if (optionTextBox.Enabled == false) optionTextBox.Text = "";
                 }
 
                 this.SetToggleViewActionVisibilityCheckboxList(surfaceField);
@@ -301,19 +301,19 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
         {
             RadioButtonList surfaceField = (RadioButtonList)sender;
             string surfaceFieldName = surfaceField.ID;
-            string lastValueOfDropDownList = surfaceField.SelectedItem.Text.ToString();
+            string selectedText = surfaceField.SelectedItem.Text;
             
             TextBox txt = (TextBox)surfaceField.Parent.FindControl("reason" +
                 surfaceFieldName);
             RequiredFieldValidator reqField = (RequiredFieldValidator)pnlSurfaceForm.FindControl("req" + surfaceFieldName);
 
-            string aid = surfaceField.SelectedItem.Value;
+            string lookupId = surfaceField.SelectedItem.Value;
 
             
 
-            foreach (oSurfaceLookup field in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", aid, "", "pal_"))
+            foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", lookupId, "", "pal_"))
             {
-                if (txt != null && field.wantsReason)
+                if (txt != null && lookup.wantsReason)
                 {
                     txt.Enabled = true;
                     if (reqField != null)
@@ -335,31 +335,31 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 // takes this path.
                 if (surfaceFieldName.ToLower() == "patientinformation_personresponsibleforaccountpaymentmainmemberofmedicalaid_injuryonduty")
                 {
-                    Control pnl = (Control)pnlSurfaceForm.FindControl("divfPatientInformation_EmployerDetailsInjuryonDuty");
+                    Control pnl = pnlSurfaceForm.FindControl("divfPatientInformation_EmployerDetailsInjuryonDuty");
                     // "Yes" shows the employer details and "No" hides them. These sections sit in
                     // their own UpdatePanels, which must be refreshed explicitly for the change to
                     // appear after a partial postback.
-                    if (pnl != null) pnl.Visible = (lastValueOfDropDownList == "Yes") ? true : false;
+                    if (pnl != null) pnl.Visible = selectedText == "Yes";
 
-                    System.Web.UI.UpdatePanel up = (System.Web.UI.UpdatePanel)pnlSurfaceForm.FindControl("upPatientInformation_EmployerDetailsInjuryonDuty");
-                    if ((Object)up != null) up.Update();
+                    UpdatePanel up = (UpdatePanel)pnlSurfaceForm.FindControl("upPatientInformation_EmployerDetailsInjuryonDuty");
+                    if (up != null) up.Update();
 
                     // On "Yes", the medical aid scheme is preset to the workers' compensation
                     // entry, found by its display text.
-                    if (lastValueOfDropDownList == "Yes")
+                    if (selectedText == "Yes")
                     {
                         DropDownList ddldft = (DropDownList)pnlSurfaceForm.FindControl("PatientInformation_MedicalAidIfapplicable_MedicalAidSchemeName");
                         if (ddldft != null && ddldft.Items.FindByText("Workmans Compensation Accident") != null) ddldft.SelectedValue = ddldft.Items.FindByText("Workmans Compensation Accident").Value;
                     }
-                    Control pnl2 = (Control)pnlSurfaceForm.FindControl("divfPatientInformation_MedicalAidIfapplicable");
+                    Control pnl2 = pnlSurfaceForm.FindControl("divfPatientInformation_MedicalAidIfapplicable");
                     // The medical aid section is shown only for "No", so any other answer hides
                     // it.
-                    if (pnl2 != null) pnl2.Visible = (lastValueOfDropDownList == "No") ? true : false;
+                    if (pnl2 != null) pnl2.Visible = selectedText == "No";
 
 
 
-                    System.Web.UI.UpdatePanel up2 = (System.Web.UI.UpdatePanel)pnlSurfaceForm.FindControl("upPatientInformation_MedicalAidIfapplicable");
-                    if ((Object)up2 != null) up2.Update();
+                    UpdatePanel up2 = (UpdatePanel)pnlSurfaceForm.FindControl("upPatientInformation_MedicalAidIfapplicable");
+                    if (up2 != null) up2.Update();
 
                 }
             }

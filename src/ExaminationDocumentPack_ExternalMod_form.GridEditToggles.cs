@@ -49,8 +49,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
             foreach (oSurfaceField item in bulkFields)
             {
                 // Heading types hold no value, so no data row is built for them.
-                if ((item.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.HTML_HEADING))
-               && (item.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.SURFACE_HEADING)))
+                if ((item.surfaceFieldTypeId != (int)pNums.FieldType.HTML_HEADING)
+               && (item.surfaceFieldTypeId != (int)pNums.FieldType.SURFACE_HEADING))
                 {
                     // Starts as a fresh object; if no saved row matches this field, this new
                     // instance is what gets filled and added.
@@ -103,7 +103,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                             if (txtDec != null)
                             {
-                                var val = Convert.ToDecimal(null);
+                                decimal val = 0;
                                 // A value that does not parse stores 0, as with the integer case.
                                 decimal.TryParse(txtDec.Text, out val);
 
@@ -127,7 +127,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                         d.surfaceFieldValueChar = ddl.SelectedItem.Text;
                                     }
                                     else
-                                        d.surfaceFieldValueChar = ddl.SelectedValue.ToString();
+                                        d.surfaceFieldValueChar = ddl.SelectedValue;
                                 }
                                 else
                                 {
@@ -384,23 +384,23 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     // The && conditions bind tighter than ||, so ParentSurfaceItemId is processed
                     // whatever its type, flags or activity.
                     if ((field.isGrid) && (field.isActive) &&
-                       (field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.HTML_HEADING)) &&
-                       (field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.SURFACE_HEADING)) &&
-                       (field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.CHECKBOX)) &&
-                       (field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.SURFACE_ATTACHMENT)) &&
-                       (field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.HTML_COLUMN)) &&
-                       (field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.PERCENTAGE)) &&
-                       (field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.IMAGE_BROWSER)) &&
-                       (field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.CURRENCY)) &&
-                       (field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.USER_LOOKUP)) &&
-                       (field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.HTML_INPUT_IMAGE)) &&
-                       (field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.HTML_TEXTBOX_MULTILINE)) &&
-                       (field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.INPUT_TYPE_CHECKBOX)) &&
-                       (field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.DROPDOWNLIST_CHECKBOX_LIST)) &&
-                       (field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.RAD_CALENDAR_INPUT)) &&
-                       (field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.TEXT_CURRENT_USER)) &&
-                       (field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.TEXTBOX_INVISIBLE)) &&
-                       (field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.SURFACE_SIGNOFF_PROPERTIES)) ||
+                       (field.surfaceFieldTypeId != (int)pNums.FieldType.HTML_HEADING) &&
+                       (field.surfaceFieldTypeId != (int)pNums.FieldType.SURFACE_HEADING) &&
+                       (field.surfaceFieldTypeId != (int)pNums.FieldType.CHECKBOX) &&
+                       (field.surfaceFieldTypeId != (int)pNums.FieldType.SURFACE_ATTACHMENT) &&
+                       (field.surfaceFieldTypeId != (int)pNums.FieldType.HTML_COLUMN) &&
+                       (field.surfaceFieldTypeId != (int)pNums.FieldType.PERCENTAGE) &&
+                       (field.surfaceFieldTypeId != (int)pNums.FieldType.IMAGE_BROWSER) &&
+                       (field.surfaceFieldTypeId != (int)pNums.FieldType.CURRENCY) &&
+                       (field.surfaceFieldTypeId != (int)pNums.FieldType.USER_LOOKUP) &&
+                       (field.surfaceFieldTypeId != (int)pNums.FieldType.HTML_INPUT_IMAGE) &&
+                       (field.surfaceFieldTypeId != (int)pNums.FieldType.HTML_TEXTBOX_MULTILINE) &&
+                       (field.surfaceFieldTypeId != (int)pNums.FieldType.INPUT_TYPE_CHECKBOX) &&
+                       (field.surfaceFieldTypeId != (int)pNums.FieldType.DROPDOWNLIST_CHECKBOX_LIST) &&
+                       (field.surfaceFieldTypeId != (int)pNums.FieldType.RAD_CALENDAR_INPUT) &&
+                       (field.surfaceFieldTypeId != (int)pNums.FieldType.TEXT_CURRENT_USER) &&
+                       (field.surfaceFieldTypeId != (int)pNums.FieldType.TEXTBOX_INVISIBLE) &&
+                       (field.surfaceFieldTypeId != (int)pNums.FieldType.SURFACE_SIGNOFF_PROPERTIES) ||
                        (field.surfaceFieldName == "ParentSurfaceItemId"))
                     {
 
@@ -608,9 +608,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 break;
 
                             case pNums.FieldType.LISTBOX:
-                                ListBox ld = (ListBox)item.FindControl(field.surfaceFieldName);
+                                ListBox listBox = (ListBox)item.FindControl(field.surfaceFieldName);
 
-                                if (ld == null)
+                                if (listBox == null)
                                     continue;
 
                                 if (editMode)
@@ -619,27 +619,27 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                     {
                                         var entries = lblGridview != null ? lblGridview.Text : null;
 
-                                        if (entries != null) ld.ClearSelection();
+                                        if (entries != null) listBox.ClearSelection();
 
                                         // The label holds the selected entries separated by ";",
                                         // and each one is matched against the item text with
                                         // spaces trimmed.
                                         foreach (string entry in (entries == null ? new string[0] : entries.Split(';')))
                                         {
-                                            foreach (ListItem li in ld.Items)
+                                            foreach (ListItem li in listBox.Items)
                                                 if (li.Text.Trim() == entry.Trim()) li.Selected = true;
                                         }
 
-                                        ld.Visible = true;
+                                        listBox.Visible = true;
                                     }
                                     else
                                     {
-                                        ld.Visible = false;
+                                        listBox.Visible = false;
                                     }
                                 }
                                 else
                                 {
-                                    ld.Visible = false;
+                                    listBox.Visible = false;
                                 }
                                 break;
                             case pNums.FieldType.TEXTBOX_DATE:

@@ -88,7 +88,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
             if (utils.verifySession("returnControl"))
             {
-                String sRet = (String)Session["returnControl"].ToString();
+                String sRet = Session["returnControl"].ToString();
                 HiddenField hdnReturnSource = (HiddenField)Page.Master.FindControl("hfControlID");
                 if (hdnReturnSource != null) hdnReturnSource.Value = sRet;
 
@@ -130,7 +130,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                     "recId",
                                     typeof(oSurfaceField),
                                     "surfaceId,isActive,parentId,surfaceFieldTypeId,isHiddenFromWizzard",
-                                    SurfaceApp.recId + ",1,0," + 1 + ",0",
+                                    SurfaceApp.recId + ",1,0," + (int)pNums.FieldType.Tab + ",0",
                                     "sequence",
                                     "pal_",
                                     false);
@@ -180,7 +180,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                     "recId",
                                     typeof(oSurfaceField),
                                     "surfaceId,isActive,parentId,surfaceFieldTypeId",
-                                    SurfaceApp.recId + ",1,0," + 1,
+                                    SurfaceApp.recId + ",1,0," + (int)pNums.FieldType.Tab,
                                     "sequence",
                                     "pal_",
                                     false);
@@ -222,7 +222,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 "recId",
                                 typeof(oSurfaceField),
                                 "surfaceId,isActive,parentId,surfaceFieldTypeId",
-                                SurfaceApp.recId + ",1,0," + 1,
+                                SurfaceApp.recId + ",1,0," + (int)pNums.FieldType.Tab,
                                 "sequence",
                                 "pal_",
                                 false);
@@ -271,7 +271,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 "recId",
                                 typeof(oSurfaceField),
                                 "surfaceId,isActive,parentId,surfaceFieldTypeId",
-                                SurfaceApp.recId + ",1,0," + 1,
+                                SurfaceApp.recId + ",1,0," + (int)pNums.FieldType.Tab,
                                 "sequence",
                                 "pal_",
                                 false);
@@ -310,7 +310,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                         }
                     }
 
-                    if ((user.userType > 3 && user.userType != 5) || (user.mimicUserType > 3 && user.userType == 5))
+                    if ((user.userType > 3 && user.userType != (int)pNums.UserType.Mimic) || (user.mimicUserType > 3 && user.userType == (int)pNums.UserType.Mimic))
                     {
                         CheckBox chk = (CheckBox)pnlSurfaceForm.FindControl("chkToggleLayout");
                         if (chk != null)
@@ -372,7 +372,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                         "recId",
                                         typeof(oSurfaceField),
                                         "surfaceId,isActive,parentId,surfaceFieldTypeId",
-                                        SurfaceApp.recId + ",1,0," + 1,
+                                        SurfaceApp.recId + ",1,0," + (int)pNums.FieldType.Tab,
                                         "sequence",
                                         "pal_",
                                         false);
@@ -387,9 +387,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                 if (SurfaceAppGridEditTypeId <= 0)
                 {
-                    int editTypeId = 1;
-                    editTypeId = MainGridOptions.surfaceGridEditTypeId;
-                    SurfaceAppGridEditTypeId = editTypeId;
+                    SurfaceAppGridEditTypeId = MainGridOptions.surfaceGridEditTypeId;
                 }
                 upSurface.Update();
             }
@@ -532,7 +530,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 {
                     Session["userLinkItemId"] = itemId;
                     ((IControlBase)FindControl("userLink")).ReloadControl();
-                    System.Web.UI.ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "myModalUserLink", "$('#modUserLinks" + SurfaceApp.name + "').modal();", true);
+                    ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "myModalUserLink", "$('#modUserLinks" + SurfaceApp.name + "').modal();", true);
                 }
                 
             }
@@ -558,7 +556,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 {
                     Session["userLinkItemId"] = itemId;
                     ((IControlBase)FindControl("userLink")).ReloadControl();
-                    System.Web.UI.ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "myModalUserLink", "$('#modUserLinks" + SurfaceApp.name + "').modal();", true);
+                    ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "myModalUserLink", "$('#modUserLinks" + SurfaceApp.name + "').modal();", true);
                 }
 
             }
@@ -591,19 +589,19 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                             "pal_",
                                             false);
 
-                    foreach (oSurfaceItem surface in alSurfaceItems)
+                    foreach (oSurfaceItem surfaceItem in alSurfaceItems)
                     {
-                        SurfaceAppItem = surface;
-                        SurfaceAppItemId = surface.recId;
+                        SurfaceAppItem = surfaceItem;
+                        SurfaceAppItemId = surfaceItem.recId;
                         ActiveTabPanel = string.Empty;
 
                         if (SurfaceApp.isPublished)
                         {
-                            PopulateSurfaceFormCustom(surface, false);
+                            PopulateSurfaceFormCustom(surfaceItem, false);
                         }
                         else
                         {
-                            PopulateSurfaceForm(surface, false);
+                            PopulateSurfaceForm(surfaceItem, false);
                         }
 
                         CalculateAge("PatientInformation_PatientDetails_DateofBirth", "PatientInformation_PatientDetails_Age");
@@ -618,7 +616,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                         TogglePanels("pnlSurfaceForm");
 
                         if (SurfaceApp.isModal)
-                            System.Web.UI.ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "showSurfaceFormModal", "$('#modSurfaceForm" + SurfaceApp.name + "').modal();", true);
+                            ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "showSurfaceFormModal", "$('#modSurfaceForm" + SurfaceApp.name + "').modal();", true);
                     }
                 }
 
@@ -651,16 +649,16 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                                 "pal_",
                                                 false);
 
-                    foreach (oSurfaceItem surface in alSurfaceItems)
+                    foreach (oSurfaceItem surfaceItem in alSurfaceItems)
                     {
-                        SurfaceAppItem = surface;
-                        SurfaceAppItemId = surface.recId;
+                        SurfaceAppItem = surfaceItem;
+                        SurfaceAppItemId = surfaceItem.recId;
                         ActiveTabPanel = string.Empty;
                         SurfaceApp.isWizzard = false;
 
                         oSurfaceControlParcel oParcel = new oSurfaceControlParcel();
                         oParcel.SurfaceApp = SurfaceApp;
-                        oParcel.SurfaceAppItem = surface;
+                        oParcel.SurfaceAppItem = surfaceItem;
                         oParcel.ParentSurfaceId = ParentSurfaceId;
                         oParcel.ParentSurfaceItemId = ParentSurfaceItemId;
                         oParcel.ChildParentSurfaceId = ChildParentSurfaceId;

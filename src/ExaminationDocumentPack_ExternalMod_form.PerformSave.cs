@@ -81,8 +81,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 {
                                     foreach (oSurfaceField f in fields)
                                     {
-                                        int _id = f.recId;
-                                        Repeater rpt = (Repeater)grid.FindControl("rpt" + childSurface.name + "Child" + _id + field.surfaceFieldName);
+                                        int tabId = f.recId;
+                                        Repeater rpt = (Repeater)grid.FindControl("rpt" + childSurface.name + "Child" + tabId + field.surfaceFieldName);
                                         // The repeater is processed only if it has rendered
                                         // content. Each row's edit link CommandArgument holds the
                                         // child item recId.
@@ -102,8 +102,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 }
                                 else
                                 {
-                                    int _id = 0;
-                                    Repeater rpt = (Repeater)grid.FindControl("rpt" + childSurface.name + "Child" + _id + field.surfaceFieldName);
+                                    int tabId = 0;
+                                    Repeater rpt = (Repeater)grid.FindControl("rpt" + childSurface.name + "Child" + tabId + field.surfaceFieldName);
                                     if (rpt != null && rpt.Controls.Count > 0 && rpt.Controls[0].Controls.Count > 0)
                                         foreach (RepeaterItem item in rpt.Items)
                                         {
@@ -123,16 +123,16 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 {
                                     foreach (oSurfaceField f in fields)
                                     {
-                                        int _id = f.recId;
-                                        Repeater rpt = (Repeater)grid.FindControl("rpt" + childSurface.name + "Child" + _id + field.surfaceFieldName);
+                                        int tabId = f.recId;
+                                        Repeater rpt = (Repeater)grid.FindControl("rpt" + childSurface.name + "Child" + tabId + field.surfaceFieldName);
                                         if (rpt != null && rpt.Controls.Count > 0 && rpt.Controls[0].Controls.Count > 0)
                                             SaveSurfaceGrid(rpt, childSurface.recId, true, parentSurfaceItemId);
                                     }
                                 }
                                 else
                                 {
-                                    int _id = 0;
-                                    Repeater rpt = (Repeater)grid.FindControl("rpt" + childSurface.name + "Child" + _id + field.surfaceFieldName);
+                                    int tabId = 0;
+                                    Repeater rpt = (Repeater)grid.FindControl("rpt" + childSurface.name + "Child" + tabId + field.surfaceFieldName);
                                     if (rpt != null && rpt.Controls.Count > 0 && rpt.Controls[0].Controls.Count > 0)
                                         SaveSurfaceGrid(rpt, childSurface.recId, true, parentSurfaceItemId);
                                 }
@@ -206,8 +206,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                         {
                                             foreach (oSurfaceField f in fields)
                                             {
-                                                int _id = f.recId;
-                                                Repeater rpt = (Repeater)grid.FindControl("rpt" + childSurface.name + "Child" + _id + field.surfaceFieldName);
+                                                int tabId = f.recId;
+                                                Repeater rpt = (Repeater)grid.FindControl("rpt" + childSurface.name + "Child" + tabId + field.surfaceFieldName);
                                                 if (rpt != null && rpt.Controls.Count > 0 && rpt.Controls[0].Controls.Count > 0)
                                                 {
                                                     foreach (RepeaterItem item in rpt.Items)
@@ -224,8 +224,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                         }
                                         else
                                         {
-                                            int _id = 0;
-                                            Repeater rpt = (Repeater)grid.FindControl("rpt" + childSurface.name + "Child" + _id + field.surfaceFieldName);
+                                            int tabId = 0;
+                                            Repeater rpt = (Repeater)grid.FindControl("rpt" + childSurface.name + "Child" + tabId + field.surfaceFieldName);
                                             if (rpt != null && rpt.Controls.Count > 0 && rpt.Controls[0].Controls.Count > 0)
                                                 foreach (RepeaterItem item in rpt.Items)
                                                 {
@@ -245,16 +245,16 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                         {
                                             foreach (oSurfaceField f in fields)
                                             {
-                                                int _id = f.recId;
-                                                Repeater rpt = (Repeater)grid.FindControl("rpt" + childSurface.name + "Child" + _id + field.surfaceFieldName);
+                                                int tabId = f.recId;
+                                                Repeater rpt = (Repeater)grid.FindControl("rpt" + childSurface.name + "Child" + tabId + field.surfaceFieldName);
                                                 if (rpt != null && rpt.Controls.Count > 0 && rpt.Controls[0].Controls.Count > 0)
                                                     SaveSurfaceGrid(rpt, childSurface.recId, true, parentSurfaceItemId);
                                             }
                                         }
                                         else
                                         {
-                                            int _id = 0;
-                                            Repeater rpt = (Repeater)grid.FindControl("rpt" + childSurface.name + "Child" + _id + field.surfaceFieldName);
+                                            int tabId = 0;
+                                            Repeater rpt = (Repeater)grid.FindControl("rpt" + childSurface.name + "Child" + tabId + field.surfaceFieldName);
                                             if (rpt != null && rpt.Controls.Count > 0 && rpt.Controls[0].Controls.Count > 0)
                                                 SaveSurfaceGrid(rpt, childSurface.recId, true, parentSurfaceItemId);
                                         }
@@ -476,7 +476,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                             note.recId = xData.SaveTyped("recId", typeof(oNote), note, "pal_");
                             // This flag makes the next finishing save of the same item skip the
                             // "edited" note, so a new item does not get a "created" note and an
-                            // "edited" note at once. Branch 309 clears it.
+                            // "edited" note at once. That save clears it.
                             Session["newItem"] = "saved";
 
                             // The save bubbles up to the hosting form so that a parent item is

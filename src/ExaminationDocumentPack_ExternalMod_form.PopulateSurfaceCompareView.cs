@@ -222,7 +222,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                         // An id that finds no lookup adds nothing, and the
                                         // separator is only added before a second shown value, so
                                         // no leading or doubled commas appear.
-                                        foreach (string _tempSelection in _tempSurfaceFieldData.surfaceFieldValueChar.ToString().Split(new char[] { ',' }))
+                                        foreach (string _tempSelection in _tempSurfaceFieldData.surfaceFieldValueChar.Split(','))
                                         {
                                             // Each id runs its own query, so a field with many
                                             // selections makes one database call per selection.
@@ -582,7 +582,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 {
                                     // Empty stored values are skipped, so the label stays empty
                                     // instead of trying to look up an empty id.
-                                    if (_surfaceField.recId == _tempSurfaceFieldData.surfaceFieldID && _tempSurfaceFieldData.surfaceFieldValueChar.ToString() != "")
+                                    if (_surfaceField.recId == _tempSurfaceFieldData.surfaceFieldID && _tempSurfaceFieldData.surfaceFieldValueChar != "")
                                     {
                                         string _selectionDisplay = "";
                                         // Entries are separated by "~|~"; each entry may carry a

@@ -75,7 +75,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     #region Divide (Lookup)
                     // int.Parse and bool.Parse throw on an empty or malformed column. That throw
                     // aborts the whole form load through the catch block at the end.
-                    if (int.Parse(actionRow["actionType"].ToString()) == 1)//calculation
+                    if (int.Parse(actionRow["actionType"].ToString()) == (int)pNums.ActionType.Calculation)//calculation
                     {
                         if (actionRow["action"].ToString() == "Divide")
                         {
@@ -103,7 +103,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                         }
                     }
                     #endregion
-                    else if (int.Parse(actionRow["actionType"].ToString()) == 6)//aggregate field
+                    else if (int.Parse(actionRow["actionType"].ToString()) == (int)pNums.ActionType.Aggregation)//aggregate field
                     {
                         if (actionRow["action"].ToString() == "Sum")
                         {
@@ -164,9 +164,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 // Group heads are field types 16 and 2. Only their wrapper divs ("divf" + name)
                 // get a visibility decision here. Divs that are flagged hidden, or that do not
                 // exist on the page, are left alone.
-                List<DataRow> groupdtFieldDisplay = dtFields.AsEnumerable().Where(groupHeads => groupHeads.Field<int>("surfaceFieldTypeId").Equals(16) || groupHeads.Field<int>("surfaceFieldTypeId").Equals(2)).ToList();
-                TextBox tbPatientInformation_PatientInformation_PersonalInformation_ReferringDoctor_EmailOne = null;
-                string vrelationalFields = "";
+                List<DataRow> groupdtFieldDisplay = dtFields.AsEnumerable().Where(groupHeads => groupHeads.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.GroupHeading) || groupHeads.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Group)).ToList();
+                TextBox deanTextBox = null;
+                string filledGroupIds = "";
                 foreach (DataRow drField in groupdtFieldDisplay)
                 {
                     string surfaceFieldName = drField["surfaceFieldName"].ToString();
@@ -174,7 +174,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     int accessLevel = 0;
                     int.TryParse(drField["accessLevel"].ToString(), out accessLevel);
 
-                    Control hideFieldControl = (Control)pnlSurfaceForm.FindControl("divf" + surfaceFieldName);
+                    Control hideFieldControl = pnlSurfaceForm.FindControl("divf" + surfaceFieldName);
                     bool isHidden = false;
                     bool.TryParse(drField["isHidden"].ToString(), out isHidden);
 
@@ -189,15 +189,15 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                         // Under GLOB-1, type 16 heads stay hidden until the wizard for this item
                         // has been completed.
-                        if (setup.code == "GLOB-1" && surfaceFieldTypeId == 16 && !_surfaceItem.isWizardCompleted)
+                        if (setup.code == "GLOB-1" && surfaceFieldTypeId == (int)pNums.FieldType.GroupHeading && !_surfaceItem.isWizardCompleted)
                             hideFieldControl.Visible = false;
                         else
-                            hideFieldControl.Visible = (loggedInUser.userType >= accessLevel && loggedInUser.userType != 5) || (loggedInUser.mimicUserType >= accessLevel && loggedInUser.userType == 5);
+                            hideFieldControl.Visible = (loggedInUser.userType >= accessLevel && loggedInUser.userType != (int)pNums.UserType.Mimic) || (loggedInUser.mimicUserType >= accessLevel && loggedInUser.userType == (int)pNums.UserType.Mimic);
                     }
                 }
 
                 #region Declare_Labels
-                var labels = dtFieldDisplay.Where(field => field.Field<int>("surfaceFieldTypeId").Equals(29));
+                var labels = dtFieldDisplay.Where(field => field.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Label));
                 foreach (DataRow dr in labels.ToList())
                 {
                     bool isControlled = false;
@@ -211,14 +211,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     // editable, including read-only ones. For example, a read-only field on a new
                     // item is editable, while a controlled field is never made editable by this
                     // rule.
-                    bool binding = ((!isReadOnly) && (!isControlled)) ? true : false;
+                    bool binding = (!isReadOnly) && (!isControlled);
                     if (isNew
                         || IsClone
                         || (SurfaceApp.isWizzard && !_surfaceItem.isWizardCompleted))
                         if (!isControlled)
                             binding = true;
 
-                    int labelId = int.Parse(dr["surfaceId"].ToString());
+                    int surfaceId = int.Parse(dr["surfaceId"].ToString());
                     string surfaceFieldNameLabel = dr["surfaceFieldName"].ToString();
                     string surfaceFieldDisplayLabel = dr["surfaceFieldDisplay"].ToString();
                     string controlText = dr["controlText"].ToString();
@@ -254,9 +254,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     // hidden instead.
                     if (isReadOnly)
                     {
-                        Control surfaceRadio = this.FindControl("srt" + surfaceFieldNameLabel);
-                        if (surfaceRadio != null)
-                            surfaceRadio.Visible = false;
+                        Control srtControl = this.FindControl("srt" + surfaceFieldNameLabel);
+                        if (srtControl != null)
+                            srtControl.Visible = false;
                     }
                     else
                     {
@@ -301,7 +301,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                             {
                                 labelText = surfaceFieldDisplayLabel;
 
-                                foreach (DataRow drData in dtData.Where((Func<DataRow, bool>)(data => data["surfaceFieldId"].ToString() == fieldRecIdLabel.ToString())).ToList())
+                                foreach (DataRow drData in dtData.Where(data => data["surfaceFieldId"].ToString() == fieldRecIdLabel.ToString()).ToList())
                                 {
                                     labelValue = drData["surfaceFieldValueChar"].ToString();
                                     break;
@@ -311,7 +311,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                             {
                                 labelText = surfaceFieldDisplayLabel;
 
-                                foreach (DataRow drData in dtData.Where((Func<DataRow, bool>)(data => data["surfaceFieldId"].ToString() == fieldRecIdLabel.ToString())).ToList())
+                                foreach (DataRow drData in dtData.Where(data => data["surfaceFieldId"].ToString() == fieldRecIdLabel.ToString()).ToList())
                                 {
                                     labelValue = drData["surfaceFieldValueChar"].ToString();
                                     break;
@@ -346,44 +346,44 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                     parentItemIdLabel = ParentSurfaceItemId.ToString();
                                 }
 
-                                foreach (oSurfaceField pSurfaceField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,recId", relationalSurface.ToString() + "," + relationalFields.ToString(), "", "pal_", false))
+                                foreach (oSurfaceField pSurfaceField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,recId", relationalSurface + "," + relationalFields, "", "pal_", false))
                                 {
                                     labelText = pSurfaceField.surfaceFieldDisplay;
 
-                                    foreach (oSurfaceFieldData sfd in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceFieldID,surfaceItemId", relationalSurface.ToString() + "," + relationalFields.ToString() + "," + parentItemIdLabel, "", "pal_", false))
+                                    foreach (oSurfaceFieldData sfd in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceFieldID,surfaceItemId", relationalSurface + "," + relationalFields + "," + parentItemIdLabel, "", "pal_", false))
                                     {
                                         // The label text is formatted according to the type of the
                                         // source field, not the type of the label.
                                         switch (pSurfaceField.surfaceFieldTypeId)
                                         {
-                                            case 3:
-                                            case 20:
-                                            case 25:
-                                            case 30:
+                                            case (int)pNums.FieldType.Text:
+                                            case (int)pNums.FieldType.TextMultiLine:
+                                            case (int)pNums.FieldType.Address:
+                                            case (int)pNums.FieldType.ListBox:
                                                 labelValue = sfd.surfaceFieldValueChar;
                                                 break;
-                                            case 4:
+                                            case (int)pNums.FieldType.Number:
                                                 labelValue = sfd.surfaceFieldValueNum.ToString();
                                                 break;
-                                            case 5:
+                                            case (int)pNums.FieldType.Decimal:
                                                 labelValue = sfd.surfaceFieldValueDecimal.ToString();
                                                 break;
-                                            case 7:
+                                            case (int)pNums.FieldType.Date:
                                                 // Date type 2 shows month and year, type 3 shows
                                                 // only the year, and anything else shows the full
                                                 // day. For example, 5 March 2021 becomes
                                                 // "05/03/2021", "March 2021" or "2021". The month
                                                 // name follows the current culture.
                                                 string dateFormat = "dd/MM/yyyy";
-                                                if (surfaceDateTypeId == 2)
+                                                if (surfaceDateTypeId == pNums.SurfaceDateType.MonthYear)
                                                     dateFormat = "MMMM yyyy";
-                                                else if (surfaceDateTypeId == 3)
+                                                else if (surfaceDateTypeId == pNums.SurfaceDateType.Year)
                                                     dateFormat = "yyyy";
 
                                                 labelValue = sfd.surfaceFieldValueDate.ToString(dateFormat);
                                                 break;
-                                            case 6:
-                                            case 9:
+                                            case (int)pNums.FieldType.Picklist:
+                                            case (int)pNums.FieldType.RadioList:
                                                 labelValue = "";
                                                 foreach (oSurfaceLookup sl in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", sfd.surfaceFieldLookupID.ToString(), "", "pal_", false))
                                                 {
@@ -391,16 +391,16 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                                     break;
                                                 }
                                                 break;
-                                            case 8:
+                                            case (int)pNums.FieldType.Checkbox:
                                                 labelValue = sfd.surfaceFieldValueBool ? "Yes" : "No";
                                                 break;
-                                            case 14:
+                                            case (int)pNums.FieldType.CalculatedLookup:
                                                 labelValue = "";
                                                 // Lookup calculation. The dividend comes from the
                                                 // source field named in actionSource. When several
                                                 // data rows exist, the last one wins. The label is
                                                 // set only if the parse succeeded.
-                                                if (pSurfaceField.actionType == 1 && pSurfaceField.action == actionLookup.recId)//Lookup
+                                                if (pSurfaceField.actionType == (int)pNums.ActionType.Calculation && pSurfaceField.action == actionLookup.recId)//Lookup
                                                 {
                                                     decimal dividend = 0;
                                                     bool success = false;
@@ -420,11 +420,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                                             decimal decimalValue = 0;
                                                             decimal.TryParse(drInnerVal["surfaceFieldValueDecimal"].ToString(), out decimalValue);
 
-                                                            if (lookupFieldTypeId == 4)
+                                                            if (lookupFieldTypeId == (int)pNums.FieldType.Number)
                                                             {
                                                                 success = decimal.TryParse(numValue.ToString(), out dividend);
                                                             }
-                                                            else if (lookupFieldTypeId == 5)
+                                                            else if (lookupFieldTypeId == (int)pNums.FieldType.Decimal)
                                                             {
                                                                 success = true;
                                                                 dividend = decimalValue;
@@ -438,7 +438,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                                     if (success)
                                                         labelValue = CalculateLookup(dr, dividend);
                                                 }
-                                                else if (pSurfaceField.actionType == 1 && pSurfaceField.action != actionDivide.recId)
+                                                else if (pSurfaceField.actionType == (int)pNums.ActionType.Calculation && pSurfaceField.action != actionDivide.recId)
                                                 {
                                                     // A calculation that is not a divide shows the
                                                     // stored decimal by default. The loop below replaces
@@ -471,7 +471,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                                         break;
                                                     }
                                                 }
-                                                else if (actionType == 6 && action == actionSum.recId)
+                                                else if (actionType == (int)pNums.ActionType.Aggregation && action == actionSum.recId)
                                                 {
                                                     int aggregateSiteFieldId = 0;
                                                     if (int.TryParse(actionValue, out aggregateSiteFieldId))
@@ -484,7 +484,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                                     labelValue = sfd.surfaceFieldValueChar;
                                                 }
                                                 break;
-                                            case 26:
+                                            case (int)pNums.FieldType.CheckBoxList:
                                                 labelValue = "";
 
                                                 // Multi-value text is stored as entries separated by
@@ -493,9 +493,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                                 // looks up ids 12 and 15 and shows "Display12,
                                                 // Display15". Ids with no lookup row are skipped.
                                                 string[] values = sfd.surfaceFieldValueChar.Split(new[] { "~|~" }, StringSplitOptions.None);
-                                                for (int intI = 0; intI < values.Length; intI++)
+                                                for (int i = 0; i < values.Length; i++)
                                                 {
-                                                    string value = values[intI];
+                                                    string value = values[i];
 
                                                     string val = "";
                                                     if (value.IndexOf("~R~") >= 0)
@@ -512,38 +512,38 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                                     }
                                                 }
                                                 break;
-                                            case 17:
+                                            case (int)pNums.FieldType.Image:
                                                 // The placeholder image is set first and then
                                                 // replaced by the uploaded file whenever the div
                                                 // exists, so the placeholder shows only if the
                                                 // second assignment is skipped.
-                                                HtmlGenericControl pnlSurfaceFormDiv = (HtmlGenericControl)pnlSurfaceForm.FindControl(surfaceFieldNameLabel + "Div");
-                                                if (pnlSurfaceFormDiv != null)
+                                                HtmlGenericControl imageDiv = (HtmlGenericControl)pnlSurfaceForm.FindControl(surfaceFieldNameLabel + "Div");
+                                                if (imageDiv != null)
                                                 {
                                                     string result = "/images/placeholder.png";
 
-                                                    pnlSurfaceFormDiv.Style.Add("background-image", "url(" + result + ")");
+                                                    imageDiv.Style.Add("background-image", "url(" + result + ")");
                                                 }
 
-                                                if (pnlSurfaceFormDiv != null)
+                                                if (imageDiv != null)
                                                 {
                                                     string result = "/upload/surface/" + sfd.surfaceFieldValueChar;
 
-                                                    pnlSurfaceFormDiv.Style.Add("background-image", "url(" + result + ")");
+                                                    imageDiv.Style.Add("background-image", "url(" + result + ")");
                                                 }
                                                 // Marks this label as already rendered, so the value
                                                 // Label further down is not overwritten with an
                                                 // empty string.
                                                 bind = true;
                                                 break;
-                                            case 12:
+                                            case (int)pNums.FieldType.Attachment:
                                                 HtmlGenericControl divLabelfAttachments = (HtmlGenericControl)pnlSurfaceForm.FindControl(surfaceFieldNameLabel + "LabelfAttachments");
                                                 int itemIdLabel = 0;
                                                 int.TryParse(parentItemIdLabel, out itemIdLabel);
                                                 if (divLabelfAttachments != null && itemIdLabel > 0)
                                                     BindAttachments(itemIdLabel, divLabelfAttachments, pSurfaceField.surfaceFieldName);
                                                 break;
-                                            case 21:
+                                            case (int)pNums.FieldType.Notes:
                                                 HtmlGenericControl divLabelfNotes = (HtmlGenericControl)pnlSurfaceForm.FindControl(surfaceFieldNameLabel + "LabelfNotes");
                                                 int notesItemIdLabel = 0;
                                                 int.TryParse(parentItemIdLabel, out notesItemIdLabel);
@@ -571,19 +571,19 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                         if (!bind)
                         {
-                            Label surfaceFieldValueLabelie = (Label)pnlSurfaceForm.FindControl("lbl" + surfaceFieldNameLabel + "Value");
-                            if (surfaceFieldValueLabelie != null)
-                                surfaceFieldValueLabelie.Text = Server.HtmlEncode(labelValue);
+                            Label valueLabel = (Label)pnlSurfaceForm.FindControl("lbl" + surfaceFieldNameLabel + "Value");
+                            if (valueLabel != null)
+                                valueLabel.Text = Server.HtmlEncode(labelValue);
                         }
                         #endregion
                     }
-                    // vrelationalFields is never null here. The line only keeps it non-null.
-                    vrelationalFields = (vrelationalFields == null) ? "" : vrelationalFields;
+                    // filledGroupIds is never null here. The line only keeps it non-null.
+                    filledGroupIds = (filledGroupIds == null) ? "" : filledGroupIds;
                 }
                 #endregion
 
                 #region Declare_Textboxes
-                var textboxes = dtFieldDisplay.Where(field => field.Field<int>("surfaceFieldTypeId").Equals(3));
+                var textboxes = dtFieldDisplay.Where(field => field.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Text));
                 foreach (DataRow dr in textboxes.ToList())
                 {
                     bool isControlled = false;
@@ -593,7 +593,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     bool.TryParse(dr["isReadOnly"].ToString(), out isReadOnly);
                     bool.TryParse(dr["isCloneable"].ToString(), out isCloneable);
 
-                    bool binding = ((!isReadOnly) && (!isControlled)) ? true : false;
+                    bool binding = (!isReadOnly) && (!isControlled);
                     if (isNew
                         || IsClone
                         || (SurfaceApp.isWizzard && !_surfaceItem.isWizardCompleted))
@@ -612,15 +612,15 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                     // Each textbox is cleared first, so a field with no stored row shows empty
                     // rather than a stale value.
-                    TextBox tbPatientInformation_PatientInformation_PersonalInformation_ReferringDoctor_Email = (TextBox)pnlSurfaceForm.FindControl(textSurfaceFieldName);
-                    if (tbPatientInformation_PatientInformation_PersonalInformation_ReferringDoctor_Email != null)
+                    TextBox textBox = (TextBox)pnlSurfaceForm.FindControl(textSurfaceFieldName);
+                    if (textBox != null)
                     {
-                        tbPatientInformation_PatientInformation_PersonalInformation_ReferringDoctor_Email.Text = "";
+                        textBox.Text = "";
 
                         // A "Lookup Field" value comes from a stored procedure for this field and
                         // item, using the first column of the first row. Such a field is never
                         // editable.
-                        if (actionTypeText == 1 && actionText == actionLookupField.recId)//Lookup Field
+                        if (actionTypeText == (int)pNums.ActionType.Calculation && actionText == actionLookupField.recId)//Lookup Field
                         {
                             List<oDynamicParam> prms = new List<oDynamicParam>();
                             oDynamicParam prm = new oDynamicParam();
@@ -635,14 +635,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                             DataTable dtLookupField = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_GetSurfaceActionLookupFieldValue", prms, "pal_", false);
                             if (dtLookupField != null && dtLookupField.Rows.Count > 0)
-                                tbPatientInformation_PatientInformation_PersonalInformation_ReferringDoctor_Email.Text = dtLookupField.Rows[0][0].ToString();
+                                textBox.Text = dtLookupField.Rows[0][0].ToString();
                             binding = false;
                         }
                         else if ((!IsClone) || (IsClone && isCloneable))
                         {
-                            foreach (DataRow drData in dtData.Where((Func<DataRow, bool>)(data => data["surfaceFieldId"].ToString() == fieldRecIdText.ToString())).ToList())
+                            foreach (DataRow drData in dtData.Where(data => data["surfaceFieldId"].ToString() == fieldRecIdText.ToString()).ToList())
                             {
-                                tbPatientInformation_PatientInformation_PersonalInformation_ReferringDoctor_Email.Text = drData["surfaceFieldValueChar"].ToString();
+                                textBox.Text = drData["surfaceFieldValueChar"].ToString();
                                 break;
                             }
                         }
@@ -653,8 +653,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                         if (handler.ReturnSetup(false).code == "STUD-1")
                             if (SurfaceApp.name == "Profiles")
                                 if (textSurfaceFieldName.EndsWith("Dean"))
-                                    if (tbPatientInformation_PatientInformation_PersonalInformation_ReferringDoctor_Email.Text == "")
-                                        tbPatientInformation_PatientInformation_PersonalInformation_ReferringDoctor_EmailOne = tbPatientInformation_PatientInformation_PersonalInformation_ReferringDoctor_Email;
+                                    if (textBox.Text == "")
+                                        deanTextBox = textBox;
 
                         // Under STUD-1 on DeviceManagement, fields whose name contains "Profiles"
                         // are display only.
@@ -663,20 +663,20 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 if (textSurfaceFieldName.Contains("Profiles"))
                                     binding = false;
 
-                        tbPatientInformation_PatientInformation_PersonalInformation_ReferringDoctor_Email.Enabled = binding;
+                        textBox.Enabled = binding;
 
-                        // vrelationalFields collects the parent group ids of fields that hold
+                        // filledGroupIds collects the parent group ids of fields that hold
                         // data, as "|id|" tokens. For example, "|12||40|". The Expand Groups
                         // section opens only groups listed here. The delimiters keep id 1 from
                         // matching inside "|12|".
-                        if (tbPatientInformation_PatientInformation_PersonalInformation_ReferringDoctor_Email.Text != "" && !vrelationalFields.Contains("|" + groupRecIdText + "|"))
-                            vrelationalFields = vrelationalFields + "|" + groupRecIdText + "|";
+                        if (textBox.Text != "" && !filledGroupIds.Contains("|" + groupRecIdText + "|"))
+                            filledGroupIds = filledGroupIds + "|" + groupRecIdText + "|";
                     }
                 }
                 #endregion
 
                 #region Declare_Numberboxes
-                var numboxes = dtFieldDisplay.Where(field => field.Field<int>("surfaceFieldTypeId").Equals(4));
+                var numboxes = dtFieldDisplay.Where(field => field.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Number));
                 foreach (DataRow dr in numboxes.ToList())
                 {
                     bool isControlled = false;
@@ -686,7 +686,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     bool.TryParse(dr["isReadOnly"].ToString(), out isReadOnly);
                     bool.TryParse(dr["isCloneable"].ToString(), out isCloneable);
 
-                    bool binding = ((!isReadOnly) && (!isControlled)) ? true : false;
+                    bool binding = (!isReadOnly) && (!isControlled);
                     if (isNew
                         || IsClone
                         || (SurfaceApp.isWizzard && !_surfaceItem.isWizardCompleted))
@@ -709,8 +709,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     int.TryParse(dr["actionSource"].ToString(), out actionSource);
                     string actionValue = dr["actionValue"].ToString();
 
-                    TextBox tbPatientInformation_PatientProfile_Phone = (TextBox)pnlSurfaceForm.FindControl(surfaceFieldName);
-                    if (tbPatientInformation_PatientProfile_Phone != null)
+                    TextBox numberBox = (TextBox)pnlSurfaceForm.FindControl(surfaceFieldName);
+                    if (numberBox != null)
                     {
                         // A controlled number shows controlledValue + 1 and is locked. For
                         // example, "7" shows "8", and an empty or non-numeric value shows "1".
@@ -720,11 +720,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                             int.TryParse(controlledValue, out cValue);
 
                             cValue++;
-                            tbPatientInformation_PatientProfile_Phone.Enabled = false;
-                            tbPatientInformation_PatientProfile_Phone.Text = cValue.ToString();
+                            numberBox.Enabled = false;
+                            numberBox.Text = cValue.ToString();
                         }
                         else
-                            tbPatientInformation_PatientProfile_Phone.Text = "";
+                            numberBox.Text = "";
 
                         // The three STUD-1 calculated numbers come from stored procedures. They
                         // run only when SurfaceAppItemId is not 0, are rounded down (66.7 shows
@@ -751,7 +751,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                         if (dtResult.Rows[0][0].ToString() != "")
                                         {
                                             decimal pVal = Convert.ToDecimal(dtResult.Rows[0][0].ToString());
-                                            tbPatientInformation_PatientProfile_Phone.Text = Math.Floor(pVal).ToString();
+                                            numberBox.Text = Math.Floor(pVal).ToString();
                                         }
 
                                 binding = false;
@@ -778,7 +778,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                         if (dtResult.Rows[0][0].ToString() != "")
                                         {
                                             decimal pVal = Convert.ToDecimal(dtResult.Rows[0][0].ToString());
-                                            tbPatientInformation_PatientProfile_Phone.Text = Math.Floor(pVal).ToString();
+                                            numberBox.Text = Math.Floor(pVal).ToString();
                                         }
 
                                 binding = false;
@@ -805,7 +805,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                         if (dtResult.Rows[0][0].ToString() != "")
                                         {
                                             decimal pVal = Convert.ToDecimal(dtResult.Rows[0][0].ToString());
-                                            tbPatientInformation_PatientProfile_Phone.Text = Math.Floor(pVal).ToString();
+                                            numberBox.Text = Math.Floor(pVal).ToString();
                                         }
 
                                 binding = false;
@@ -813,7 +813,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                         }
                         else if ((!IsClone) || (IsClone && (!isControlled || (IsClone && isCloneable))))
                         {
-                            if (actionType == 6 && actionCode == actionSum.recId)//Aggregates
+                            if (actionType == (int)pNums.ActionType.Aggregation && actionCode == actionSum.recId)//Aggregates
                             {
                                 int aggregateSiteFieldId = 0;
                                 if (int.TryParse(actionValue, out aggregateSiteFieldId))
@@ -821,56 +821,56 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                     decimal sum = xData.GetSurfaceAggregationSum(aggregateSiteFieldId, actionSource, _surfaceItem.recId);
                                     // Math.Floor rounds toward negative infinity, so 4.9 shows 4
                                     // and -2.5 shows -3.
-                                    tbPatientInformation_PatientProfile_Phone.Text = Math.Floor(sum).ToString();
+                                    numberBox.Text = Math.Floor(sum).ToString();
                                 }
                             }
                             else if (actionType == 8 && actionCode == actionAggregateSum.recId)//Aggregates
                             {
                                 decimal aggregateValue = xData.GetSurfaceFieldAggregationSum(_surfaceItem.recId, actionValue);
-                                tbPatientInformation_PatientProfile_Phone.Text = Math.Floor(aggregateValue).ToString();
+                                numberBox.Text = Math.Floor(aggregateValue).ToString();
                             }
                             else if (actionType == 8 && actionCode == actionDistinctionCount.recId)//Aggregates
                             {
                                 decimal aggregateValue = xData.GetSurfaceFieldAggregationDistinction(_surfaceItem.recId, actionValue);
-                                tbPatientInformation_PatientProfile_Phone.Text = Math.Floor(aggregateValue).ToString();
+                                numberBox.Text = Math.Floor(aggregateValue).ToString();
                             }
                             else if (actionType == 8 && actionCode == actionFailedCount.recId)//Aggregates
                             {
                                 decimal aggregateValue = xData.GetSurfaceFieldAggregationFailed(_surfaceItem.recId, actionValue);
-                                tbPatientInformation_PatientProfile_Phone.Text = Math.Floor(aggregateValue).ToString();
+                                numberBox.Text = Math.Floor(aggregateValue).ToString();
                             }
                             else if (actionType == 8 && actionCode == actionPassedCount.recId)//Aggregates
                             {
                                 decimal aggregateValue = xData.GetSurfaceFieldAggregationPassed(_surfaceItem.recId, actionValue);
-                                tbPatientInformation_PatientProfile_Phone.Text = Math.Floor(aggregateValue).ToString();
+                                numberBox.Text = Math.Floor(aggregateValue).ToString();
                             }
                             else
                             {
-                                foreach (DataRow drData in dtData.Where((Func<DataRow, bool>)(data => data["surfaceFieldId"].ToString() == fieldRecId.ToString())).ToList())
+                                foreach (DataRow drData in dtData.Where(data => data["surfaceFieldId"].ToString() == fieldRecId.ToString()).ToList())
                                 {
-                                    tbPatientInformation_PatientProfile_Phone.Text = drData["surfaceFieldValueNum"].ToString();
+                                    numberBox.Text = drData["surfaceFieldValueNum"].ToString();
                                     break;
                                 }
                             }
                         }
                         // Aggregate number fields are always locked, whatever the binding rule
                         // says, because their value is computed.
-                        if ((actionType == 6 && actionCode == actionSum.recId)
+                        if ((actionType == (int)pNums.ActionType.Aggregation && actionCode == actionSum.recId)
                             || (actionType == 8 && actionCode == actionDistinctionCount.recId)
                             || (actionType == 8 && actionCode == actionFailedCount.recId)
                             || (actionType == 8 && actionCode == actionPassedCount.recId)
                             || (actionType == 8 && actionCode == actionAggregateSum.recId))//Aggregates
-                            tbPatientInformation_PatientProfile_Phone.Enabled = false;
+                            numberBox.Enabled = false;
                         else
-                            tbPatientInformation_PatientProfile_Phone.Enabled = binding;
-                        if (tbPatientInformation_PatientProfile_Phone.Text != "" && !vrelationalFields.Contains("|" + groupRecId + "|"))
-                            vrelationalFields = vrelationalFields + "|" + groupRecId + "|";
+                            numberBox.Enabled = binding;
+                        if (numberBox.Text != "" && !filledGroupIds.Contains("|" + groupRecId + "|"))
+                            filledGroupIds = filledGroupIds + "|" + groupRecId + "|";
                     }
                 }
                 #endregion
 
                 #region Declare_Decimalboxes
-                var decboxes = dtFieldDisplay.Where(field => field.Field<int>("surfaceFieldTypeId").Equals(5));
+                var decboxes = dtFieldDisplay.Where(field => field.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Decimal));
                 foreach (DataRow dr in decboxes.ToList())
                 {
                     bool isControlled = false;
@@ -880,7 +880,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     bool.TryParse(dr["isReadOnly"].ToString(), out isReadOnly);
                     bool.TryParse(dr["isCloneable"].ToString(), out isCloneable);
 
-                    bool binding = ((!isReadOnly) && (!isControlled)) ? true : false;
+                    bool binding = (!isReadOnly) && (!isControlled);
                     if (isNew
                         || IsClone
                         || (SurfaceApp.isWizzard && !_surfaceItem.isWizardCompleted))
@@ -902,10 +902,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     int.TryParse(dr["actionSource"].ToString(), out actionSource);
                     string actionValue = dr["actionValue"].ToString();
 
-                    TextBox tbPatientInformation_PatientProfile_Phone = (TextBox)pnlSurfaceForm.FindControl(surfaceFieldName);
-                    if (tbPatientInformation_PatientProfile_Phone != null)
+                    TextBox decimalBox = (TextBox)pnlSurfaceForm.FindControl(surfaceFieldName);
+                    if (decimalBox != null)
                     {
-                        tbPatientInformation_PatientProfile_Phone.Text = "";
+                        decimalBox.Text = "";
 
                         // The "option" parameter is "Primary" when the display text contains
                         // "Primary", otherwise "Member" when it contains "Member", otherwise an
@@ -933,69 +933,69 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 DataTable dtResult = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_STUD1_CalculatePortionOfTotalMonthlyIncome", prms, "pal_", false);
                                 if (dtResult != null)
                                     if (dtResult.Rows.Count > 0)
-                                        tbPatientInformation_PatientProfile_Phone.Text = utils.returnFormattedDecimal(dtResult.Rows[0][0].ToString(),false);
+                                        decimalBox.Text = utils.returnFormattedDecimal(dtResult.Rows[0][0].ToString(),false);
 
                                 binding = false;
                             }
                         }
-                        else if (actionType == 6 && actionCode == actionSum.recId)//Aggregates
+                        else if (actionType == (int)pNums.ActionType.Aggregation && actionCode == actionSum.recId)//Aggregates
                         {
                             int aggregateSiteFieldId = 0;
                             if (int.TryParse(actionValue, out aggregateSiteFieldId))
                             {
                                 decimal decSum = xData.GetSurfaceAggregationSum(aggregateSiteFieldId, actionSource, _surfaceItem.recId);
-                                tbPatientInformation_PatientProfile_Phone.Text = utils.returnFormattedDecimal(Convert.ToString(decSum),false);
+                                decimalBox.Text = utils.returnFormattedDecimal(Convert.ToString(decSum),false);
                             }
                         }
                         else if (actionType == 8 && actionCode == actionAggregateSum.recId)//Aggregates
                         {
                             decimal aggregateValue = xData.GetSurfaceFieldAggregationSum(_surfaceItem.recId, actionValue);
-                            tbPatientInformation_PatientProfile_Phone.Text = utils.returnFormattedDecimal(Convert.ToString(aggregateValue),false);
+                            decimalBox.Text = utils.returnFormattedDecimal(Convert.ToString(aggregateValue),false);
                         }
                         else if (actionType == 8 && actionCode == actionDifference.recId)//Aggregates
                         {
                             decimal aggregateValue = xData.GetSurfaceFieldAggregationDiff(_surfaceItem.recId, actionValue);
-                            tbPatientInformation_PatientProfile_Phone.Text = utils.returnFormattedDecimal(Convert.ToString(aggregateValue),false);
+                            decimalBox.Text = utils.returnFormattedDecimal(Convert.ToString(aggregateValue),false);
                         }
                         else if (actionType == 8 && actionCode == actionAggregateSum.recId)//Aggregates
                         {
                             decimal aggregateValue = xData.GetSurfaceFieldAggregationSum(_surfaceItem.recId, actionValue);
-                            tbPatientInformation_PatientProfile_Phone.Text = utils.returnFormattedDecimal(Convert.ToString(aggregateValue), false);
+                            decimalBox.Text = utils.returnFormattedDecimal(Convert.ToString(aggregateValue), false);
                         }
                         else if (actionType == 8 && actionCode == actionDifference.recId)//Aggregates
                         {
                             decimal aggregateValue = xData.GetSurfaceFieldAggregationDiff(_surfaceItem.recId, actionValue);
-                            tbPatientInformation_PatientProfile_Phone.Text = utils.returnFormattedDecimal(Convert.ToString(aggregateValue), false);
+                            decimalBox.Text = utils.returnFormattedDecimal(Convert.ToString(aggregateValue), false);
                         }
                         else if ((!IsClone) || (IsClone && isCloneable))
                         {
-                            foreach (DataRow drData in dtData.Where((Func<DataRow, bool>)(data => data["surfaceFieldId"].ToString() == fieldRecId.ToString())).ToList())
+                            foreach (DataRow drData in dtData.Where(data => data["surfaceFieldId"].ToString() == fieldRecId.ToString()).ToList())
                             {
-                                tbPatientInformation_PatientProfile_Phone.Text = utils.returnFormattedDecimal(drData["surfaceFieldValueDecimal"].ToString(),false);
+                                decimalBox.Text = utils.returnFormattedDecimal(drData["surfaceFieldValueDecimal"].ToString(),false);
                                 break;
                             }
                         }
 
                         // In the decimal section, every actionType 8 field is locked, not only
                         // those whose action matches a known aggregate.
-                        if (actionType == 6 && actionCode == actionSum.recId)//Aggregates
+                        if (actionType == (int)pNums.ActionType.Aggregation && actionCode == actionSum.recId)//Aggregates
                         {
-                            tbPatientInformation_PatientProfile_Phone.Enabled = false;
+                            decimalBox.Enabled = false;
                         }
                         else if (actionType == 8)//Aggregates
                         {
-                            tbPatientInformation_PatientProfile_Phone.Enabled = false;
+                            decimalBox.Enabled = false;
                         }
                         else
-                            tbPatientInformation_PatientProfile_Phone.Enabled = binding;
-                        if (tbPatientInformation_PatientProfile_Phone.Text != "" && !vrelationalFields.Contains("|" + groupRecId + "|"))
-                            vrelationalFields = vrelationalFields + "|" + groupRecId + "|";
+                            decimalBox.Enabled = binding;
+                        if (decimalBox.Text != "" && !filledGroupIds.Contains("|" + groupRecId + "|"))
+                            filledGroupIds = filledGroupIds + "|" + groupRecId + "|";
                     }
                 }
                 #endregion
 
                 #region Declare_Picklist
-                var piclists = dtFieldDisplay.Where(field => field.Field<int>("surfaceFieldTypeId").Equals(6));
+                var piclists = dtFieldDisplay.Where(field => field.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Picklist));
                 foreach (DataRow dr in piclists.ToList())
                 {
                     bool isCustomSource = false;
@@ -1007,7 +1007,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     bool.TryParse(dr["isReadOnly"].ToString(), out isReadOnly);
                     bool.TryParse(dr["isCloneable"].ToString(), out isCloneable);
 
-                    bool binding = ((!isReadOnly) && (!isControlled)) ? true : false;
+                    bool binding = (!isReadOnly) && (!isControlled);
                     if (isNew
                         || IsClone
                         || (SurfaceApp.isWizzard && !_surfaceItem.isWizardCompleted))
@@ -1048,16 +1048,16 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                             {
                                 if (relationalObject != string.Empty)
                                 {
-                                    string ffd = string.Empty;
-                                    foreach (string ff in relationalFields.Split(char.Parse(",")))
+                                    string displayExpression = string.Empty;
+                                    foreach (string column in relationalFields.Split(char.Parse(",")))
                                     {
-                                        if (ffd == string.Empty)
-                                            ffd = ff;
+                                        if (displayExpression == string.Empty)
+                                            displayExpression = column;
                                         else
-                                            ffd = ffd + " + ' ' + " + ff;
+                                            displayExpression = displayExpression + " + ' ' + " + column;
                                     }
 
-                                    string sql = "Select " + relationalValues + ", " + ffd + " AS Display FROM " + relationalObject + " ";
+                                    string sql = "Select " + relationalValues + ", " + displayExpression + " AS Display FROM " + relationalObject + " ";
                                     if (relationalWhere != string.Empty)
                                         sql = sql + "WHERE " + relationalWhere + " ";
                                     if (relationalOrderBy != string.Empty)
@@ -1187,19 +1187,19 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                                 if (handler.ReturnSetup(false).code == "STUD-1")
                                                     if (SurfaceApp.name == "Profiles")
                                                         if (surfaceFieldName.EndsWith("School"))
-                                                            if (tbPatientInformation_PatientInformation_PersonalInformation_ReferringDoctor_EmailOne != null)
+                                                            if (deanTextBox != null)
                                                                 if (recIdValueChar != "")
                                                                 {
                                                                     String school = recIdValueChar;
 
-                                                                    foreach (oSurface sContacts in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "surface", "School Setup", "", "pal_", false))
+                                                                    foreach (oSurface schoolSetup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "surface", "School Setup", "", "pal_", false))
                                                                     {
                                                                         // Reads up to 100 School Setup rows. The School and
                                                                         // Dean columns are found by their name suffix, and
                                                                         // the last matching column wins. The Dean textbox is
                                                                         // filled from the first row whose School equals the
                                                                         // stored school.
-                                                                        DataTable dtSetups = xData.GetSurfaceQueryDataPaged(sContacts.recId, 0, 100, "", "", User.recId, 0, "", false);
+                                                                        DataTable dtSetups = xData.GetSurfaceQueryDataPaged(schoolSetup.recId, 0, 100, "", "", User.recId, 0, "", false);
 
                                                                         //loop through data and find the required columns
                                                                         DataColumn dcSchool = null;
@@ -1214,11 +1214,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                                                                         if (dcSchool != null && dcDean != null)
                                                                         {
-                                                                            foreach (DataRow dr1 in dtSetups.Rows)
+                                                                            foreach (DataRow setupRow in dtSetups.Rows)
                                                                             {
-                                                                                if (dr1[dcSchool].ToString() == school)
+                                                                                if (setupRow[dcSchool].ToString() == school)
                                                                                 {
-                                                                                    tbPatientInformation_PatientInformation_PersonalInformation_ReferringDoctor_EmailOne.Text = dr1[dcDean].ToString();
+                                                                                    deanTextBox.Text = setupRow[dcDean].ToString();
                                                                                     break;
                                                                                 }
                                                                             }
@@ -1256,8 +1256,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                             // editable, and wired to its validator, only when the
                                             // selected entry itself asks for a reason. Otherwise
                                             // its text is cleared.
-                                            var sls = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "categoryId,wantsReason", relationalCategoryId + ",1", "", "pal_", false);
-                                            if (sls != null && sls.Count > 0)
+                                            var reasonLookups = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "categoryId,wantsReason", relationalCategoryId + ",1", "", "pal_", false);
+                                            if (reasonLookups != null && reasonLookups.Count > 0)
                                             {
                                                 tbReason.Visible = true;
                                                 tbReason.Enabled = false;
@@ -1292,8 +1292,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                     if (tbReason != null)
                                     {
                                         tbReason.Enabled = false;
-                                        var sls = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "categoryId,wantsReason", relationalCategoryId + ",1", "", "pal_", false);
-                                        if (sls != null && sls.Count > 0)
+                                        var reasonLookups = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "categoryId,wantsReason", relationalCategoryId + ",1", "", "pal_", false);
+                                        if (reasonLookups != null && reasonLookups.Count > 0)
                                             tbReason.Visible = true;
                                         else
                                             tbReason.Visible = false;
@@ -1307,8 +1307,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 if (tbReason != null)
                                 {
                                     tbReason.Enabled = false;
-                                    var sls = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "categoryId,wantsReason", relationalCategoryId + ",1", "", "pal_", false);
-                                    if (sls != null && sls.Count > 0)
+                                    var reasonLookups = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "categoryId,wantsReason", relationalCategoryId + ",1", "", "pal_", false);
+                                    if (reasonLookups != null && reasonLookups.Count > 0)
                                         tbReason.Visible = true;
                                     else
                                         tbReason.Visible = false;
@@ -1328,8 +1328,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                             // The "0" placeholder does not count as data for expanding groups.
                             if (ddPIC.SelectedItem != null && ddPIC.SelectedIndex != -1 && ddPIC.SelectedValue != "0")
-                                if (!vrelationalFields.Contains("|" + groupRecId + "|"))
-                                    vrelationalFields = vrelationalFields + "|" + groupRecId + "|";
+                                if (!filledGroupIds.Contains("|" + groupRecId + "|"))
+                                    filledGroupIds = filledGroupIds + "|" + groupRecId + "|";
                         }
 
                         // The toggle visibility is applied after the selection is set, so
@@ -1341,7 +1341,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 #endregion
 
                 #region Declare_Lists
-                var cpiclists = dtFieldDisplay.Where(field => field.Field<int>("surfaceFieldTypeId").Equals(30));
+                var cpiclists = dtFieldDisplay.Where(field => field.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.ListBox));
 
                 foreach (DataRow dr in cpiclists.ToList())
                 {
@@ -1352,7 +1352,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     bool.TryParse(dr["isReadOnly"].ToString(), out isReadOnly);
                     bool.TryParse(dr["isCloneable"].ToString(), out isCloneable);
 
-                    bool binding = ((!isReadOnly) && (!isControlled)) ? true : false;
+                    bool binding = (!isReadOnly) && (!isControlled);
                     if (isNew
                         || IsClone
                         || (SurfaceApp.isWizzard && !_surfaceItem.isWizardCompleted))
@@ -1366,9 +1366,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     int relationalCategoryId = 0;
                     int.TryParse(dr["lookupCategory"].ToString(), out relationalCategoryId);
 
-                    System.Web.UI.WebControls.ListBox ddPIC = (System.Web.UI.WebControls.ListBox)pnlSurfaceForm.FindControl(surfaceFieldName);
+                    ListBox listBox = (ListBox)pnlSurfaceForm.FindControl(surfaceFieldName);
 
-                    if (ddPIC != null)
+                    if (listBox != null)
                     {
                         if (relationalObject.Length > 0 && relationalObject != "0")
                         {
@@ -1376,18 +1376,18 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                             foreach (DataRow moduleData in xData.GetTypedByCriteriaSpecificTable("recId", typeof(oModule), "objectName", relationalObject, "", "pal_", false).Rows)
                             {
-                                ddPIC.DataSource = xData.GetTypedByCriteriaSpecificTable("recId", t, "", "", "", "pal_", false);
-                                ddPIC.DataValueField = moduleData["valueField"].ToString();
-                                ddPIC.DataTextField = moduleData["displayField"].ToString();
+                                listBox.DataSource = xData.GetTypedByCriteriaSpecificTable("recId", t, "", "", "", "pal_", false);
+                                listBox.DataValueField = moduleData["valueField"].ToString();
+                                listBox.DataTextField = moduleData["displayField"].ToString();
                             }
 
-                            ddPIC.DataBind();
+                            listBox.DataBind();
                         }
 
                         // List boxes store several values as one comma-separated string. For
                         // example, "3,7" selects the items with values 3 and 7. Values not in the
                         // list are ignored.
-                        ddPIC.ClearSelection();
+                        listBox.ClearSelection();
 
                         var matchingValues = dtData.Where(dataPIC => dataPIC.Field<int>("surfaceFieldId").Equals(fieldRecId));
 
@@ -1401,10 +1401,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                                 string[] selectedValuesArr = selectedValues.Split(',');
 
-                                for (int intI = 0; intI < selectedValuesArr.Length; intI++)
+                                for (int i = 0; i < selectedValuesArr.Length; i++)
                                 {
-                                    string value = selectedValuesArr[intI];
-                                    foreach (ListItem li in ddPIC.Items)
+                                    string value = selectedValuesArr[i];
+                                    foreach (ListItem li in listBox.Items)
                                     {
                                         if (li.Value == value)
                                         {
@@ -1416,17 +1416,17 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                             }
                         }
 
-                        ddPIC.Enabled = binding;
+                        listBox.Enabled = binding;
 
-                        if (ddPIC.GetSelectedIndices().Count() > 0)
-                            if (!vrelationalFields.Contains("|" + groupRecId + "|"))
-                                vrelationalFields = vrelationalFields + "|" + groupRecId + "|";
+                        if (listBox.GetSelectedIndices().Count() > 0)
+                            if (!filledGroupIds.Contains("|" + groupRecId + "|"))
+                                filledGroupIds = filledGroupIds + "|" + groupRecId + "|";
                     }
                 }
                 #endregion
 
                 #region Declare_Date
-                var dates = dtFieldDisplay.Where(field => field.Field<int>("surfaceFieldTypeId").Equals(7));
+                var dates = dtFieldDisplay.Where(field => field.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Date));
                 foreach (DataRow dr in dates.ToList())
                 {
                     bool isControlled = false;
@@ -1436,7 +1436,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     bool.TryParse(dr["isReadOnly"].ToString(), out isReadOnly);
                     bool.TryParse(dr["isCloneable"].ToString(), out isCloneable);
 
-                    bool binding = ((!isReadOnly) && (!isControlled)) ? true : false;
+                    bool binding = (!isReadOnly) && (!isControlled);
                     if (isNew
                         || IsClone
                         || (SurfaceApp.isWizzard && !_surfaceItem.isWizardCompleted))
@@ -1454,25 +1454,25 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     int surfaceDateTypeId = 0;
                     int.TryParse(dr["surfaceDateTypeId"].ToString(), out surfaceDateTypeId);
 
-                    TextBox tbPatientProfile_PatientProfile_StartDate = (TextBox)pnlSurfaceForm.FindControl(surfaceFieldName);
-                    if (tbPatientProfile_PatientProfile_StartDate != null)
+                    TextBox dateBox = (TextBox)pnlSurfaceForm.FindControl(surfaceFieldName);
+                    if (dateBox != null)
                     {
                         string dateFormat = "dd/MM/yyyy";
-                        if (surfaceDateTypeId == 2)
+                        if (surfaceDateTypeId == pNums.SurfaceDateType.MonthYear)
                             dateFormat = "MMMM yyyy";
-                        else if (surfaceDateTypeId == 3)
+                        else if (surfaceDateTypeId == pNums.SurfaceDateType.Year)
                             dateFormat = "yyyy";
 
                         // A default is written first: today's date, or the configured default
                         // value. A stored date below overwrites it when the field is loadable.
                         if (defaultToCurrent)
-                            tbPatientProfile_PatientProfile_StartDate.Text = DateTime.Now.ToString(dateFormat);
+                            dateBox.Text = DateTime.Now.ToString(dateFormat);
                         else
                         {
                             if (defaultValue != "")
-                                tbPatientProfile_PatientProfile_StartDate.Text = defaultValue;
+                                dateBox.Text = defaultValue;
                             else
-                                tbPatientProfile_PatientProfile_StartDate.Text = "";
+                                dateBox.Text = "";
                         }
 
                         if ((!IsClone)
@@ -1481,34 +1481,34 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                             || (IsClone
                                 && isCloneable))
                         {
-                            foreach (DataRow drData in dtData.Where((Func<DataRow, bool>)(data => data["surfaceFieldId"].ToString() == fieldRecId.ToString())).ToList())
+                            foreach (DataRow drData in dtData.Where(data => data["surfaceFieldId"].ToString() == fieldRecId.ToString()).ToList())
                             {
                                 if (drData["surfaceFieldValueDate"].ToString() != "")
                                 {
-                                    tbPatientProfile_PatientProfile_StartDate.Text = DateTime.Parse(drData["surfaceFieldValueDate"].ToString()).ToString(dateFormat);
+                                    dateBox.Text = DateTime.Parse(drData["surfaceFieldValueDate"].ToString()).ToString(dateFormat);
                                     // 1900/01/01 is the stored "no date" marker and shows as
                                     // empty. DateTime.Parse follows the current culture.
                                     if (DateTime.Parse(drData["surfaceFieldValueDate"].ToString()) == DateTime.Parse("1900/01/01"))
-                                        tbPatientProfile_PatientProfile_StartDate.Text = "";
+                                        dateBox.Text = "";
                                 }
                                 // A date marks its group as having data only if it differs from
                                 // today and from the item's creation date. This way, dates filled
                                 // in by default do not expand groups.
-                                if (tbPatientProfile_PatientProfile_StartDate.Text != "")
-                                    if (tbPatientProfile_PatientProfile_StartDate.Text != DateTime.Now.ToString(dateFormat))
-                                        if(tbPatientProfile_PatientProfile_StartDate.Text != _surfaceItem.dateCreated.ToString(dateFormat))
+                                if (dateBox.Text != "")
+                                    if (dateBox.Text != DateTime.Now.ToString(dateFormat))
+                                        if(dateBox.Text != _surfaceItem.dateCreated.ToString(dateFormat))
                                             if (drData["surfaceFieldValueDate"].ToString() != "" && DateTime.Parse(drData["surfaceFieldValueDate"].ToString()) != DateTime.Parse("1900/01/01"))
-                                                if (!vrelationalFields.Contains("|" + groupRecId + "|"))
-                                                    vrelationalFields = vrelationalFields + "|" + groupRecId + "|";
+                                                if (!filledGroupIds.Contains("|" + groupRecId + "|"))
+                                                    filledGroupIds = filledGroupIds + "|" + groupRecId + "|";
                             }
                         }
-                        tbPatientProfile_PatientProfile_StartDate.Enabled = binding;
+                        dateBox.Enabled = binding;
                     }
                 }
                 #endregion
 
                 #region Declare_Checkbox
-                var boxes = dtFieldDisplay.Where(field => field.Field<int>("surfaceFieldTypeId").Equals(8));
+                var boxes = dtFieldDisplay.Where(field => field.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Checkbox));
                 foreach (DataRow dr in boxes.ToList())
                 {
                     bool isControlled = false;
@@ -1518,7 +1518,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     bool.TryParse(dr["isReadOnly"].ToString(), out isReadOnly);
                     bool.TryParse(dr["isCloneable"].ToString(), out isCloneable);
 
-                    bool binding = ((!isReadOnly) && (!isControlled)) ? true : false;
+                    bool binding = (!isReadOnly) && (!isControlled);
                     if (isNew
                         || IsClone
                         || (SurfaceApp.isWizzard && !_surfaceItem.isWizardCompleted))
@@ -1529,34 +1529,34 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     int groupRecId = int.Parse(dr["parentId"].ToString());
                     string surfaceFieldName = dr["surfaceFieldName"].ToString();
 
-                    CheckBox cbPatientProfile_IsActive = (CheckBox)pnlSurfaceForm.FindControl(surfaceFieldName);
-                    if (cbPatientProfile_IsActive != null)
+                    CheckBox checkBox = (CheckBox)pnlSurfaceForm.FindControl(surfaceFieldName);
+                    if (checkBox != null)
                     {
-                        cbPatientProfile_IsActive.Checked = false;
+                        checkBox.Checked = false;
 
                         if ((!IsClone)
                             || (IsClone
                                 && isCloneable))
                         {
-                            foreach (DataRow drData in dtData.Where((Func<DataRow, bool>)(data => data["surfaceFieldId"].ToString() == fieldRecId.ToString())).ToList())
+                            foreach (DataRow drData in dtData.Where(data => data["surfaceFieldId"].ToString() == fieldRecId.ToString()).ToList())
                             {
                                 // An empty stored value leaves the box unchecked.
                                 if (drData["surfaceFieldValueBool"].ToString() != "")
-                                    cbPatientProfile_IsActive.Checked = bool.Parse(drData["surfaceFieldValueBool"].ToString());
+                                    checkBox.Checked = bool.Parse(drData["surfaceFieldValueBool"].ToString());
                                 break;
                             }
                         }
-                        cbPatientProfile_IsActive.Enabled = binding;
+                        checkBox.Enabled = binding;
 
-                        if (cbPatientProfile_IsActive.Checked)
-                            if (!vrelationalFields.Contains("|" + groupRecId + "|"))
-                                vrelationalFields = vrelationalFields + "|" + groupRecId + "|";
+                        if (checkBox.Checked)
+                            if (!filledGroupIds.Contains("|" + groupRecId + "|"))
+                                filledGroupIds = filledGroupIds + "|" + groupRecId + "|";
                     }
                 }
                 #endregion
 
                 #region Declare_Radios
-                var radios = dtFieldDisplay.Where(field => field.Field<int>("surfaceFieldTypeId").Equals(9));
+                var radios = dtFieldDisplay.Where(field => field.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.RadioList));
                 foreach (DataRow dr in radios.ToList())
                 {
                     bool isCustomSource = false;
@@ -1570,7 +1570,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     bool.TryParse(dr["required"].ToString(), out required);
                     bool.TryParse(dr["isCloneable"].ToString(), out isCloneable);
 
-                    bool binding = ((!isReadOnly) && (!isControlled)) ? true : false;
+                    bool binding = (!isReadOnly) && (!isControlled);
                     if (isNew
                         || IsClone
                         || (SurfaceApp.isWizzard && !_surfaceItem.isWizardCompleted))
@@ -1590,48 +1590,48 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     int relationalCategoryId = 0;
                     int.TryParse(dr["lookupCategory"].ToString(), out relationalCategoryId);
 
-                    RadioButtonList ddPIC = (RadioButtonList)pnlSurfaceForm.FindControl(surfaceFieldName);
+                    RadioButtonList radioList = (RadioButtonList)pnlSurfaceForm.FindControl(surfaceFieldName);
 
                     TextBox tbReason = (TextBox)pnlSurfaceForm.FindControl("reason" + surfaceFieldName);
                     RequiredFieldValidator rfvReason = (RequiredFieldValidator)pnlSurfaceForm.FindControl("req" + surfaceFieldName);
 
-                    if (ddPIC != null)
+                    if (radioList != null)
                     {
                         if (isCustomSource)
                         {
                             if (relationalObject != string.Empty)
                             {
-                                string ffd = string.Empty;
-                                foreach (string ff in relationalFields.Split(char.Parse(",")))
+                                string displayExpression = string.Empty;
+                                foreach (string column in relationalFields.Split(char.Parse(",")))
                                 {
-                                    if (ffd == string.Empty)
-                                        ffd = ff;
+                                    if (displayExpression == string.Empty)
+                                        displayExpression = column;
                                     else
-                                        ffd = ffd + " + ' ' + " + ff;
+                                        displayExpression = displayExpression + " + ' ' + " + column;
                                 }
 
-                                string sql = "Select " + relationalValues + ", " + ffd + " AS Display FROM " + relationalObject + " ";
+                                string sql = "Select " + relationalValues + ", " + displayExpression + " AS Display FROM " + relationalObject + " ";
                                 if (relationalWhere != string.Empty)
                                     sql = sql + "WHERE " + relationalWhere + " ";
                                 if (relationalOrderBy != string.Empty)
                                     sql = sql + "ORDER By " + relationalOrderBy + " ";
 
                                 DataTable dt = xData.GetCustomTypedTable(sql, false);
-                                ddPIC.DataSource = dt;
-                                ddPIC.DataTextField = "Display";
-                                ddPIC.DataValueField = relationalValues;
-                                ddPIC.DataBind();
+                                radioList.DataSource = dt;
+                                radioList.DataTextField = "Display";
+                                radioList.DataValueField = relationalValues;
+                                radioList.DataBind();
                             }
                         }
                         else
                         {
-                            ddPIC.SelectedIndex = -1;
+                            radioList.SelectedIndex = -1;
                             if (tbReason != null)
                             {
                                 tbReason.Text = "";
                                 tbReason.Enabled = false;
-                                var sls = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "categoryId,wantsReason", relationalCategoryId + ",1", "", "pal_", false);
-                                if (sls != null && sls.Count > 0)
+                                var reasonLookups = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "categoryId,wantsReason", relationalCategoryId + ",1", "", "pal_", false);
+                                if (reasonLookups != null && reasonLookups.Count > 0)
                                     tbReason.Visible = true;
                                 else
                                     tbReason.Visible = false;
@@ -1648,32 +1648,32 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 foreach (DataRow drData in dataPICRows.ToList())
                                 {
                                     string recIdValueChar = drData["surfaceFieldValueChar"].ToString();
-                                    int parentContactId = 0;
-                                    int.TryParse(drData["surfaceFieldLookupID"].ToString(), out parentContactId);
+                                    int lookupId = 0;
+                                    int.TryParse(drData["surfaceFieldLookupID"].ToString(), out lookupId);
 
                                     // Custom-source radios store the value text. Lookup radios
                                     // store the lookup recId, which is selected only if present.
                                     if (isCustomSource)
                                     {
-                                        if (ddPIC.Items.FindByValue(recIdValueChar) != null)
-                                            ddPIC.SelectedValue = recIdValueChar;
+                                        if (radioList.Items.FindByValue(recIdValueChar) != null)
+                                            radioList.SelectedValue = recIdValueChar;
                                     }
                                     else
-                                        if (ddPIC.Items.FindByValue(parentContactId.ToString()) != null)
-                                        ddPIC.SelectedValue = parentContactId.ToString();
+                                        if (radioList.Items.FindByValue(lookupId.ToString()) != null)
+                                        radioList.SelectedValue = lookupId.ToString();
 
                                     // This radio decides which of the two divs skipped under
                                     // SHOU-1 at the top is shown: employer details when the
                                     // selected text is "Yes", medical aid otherwise. Both update
                                     // panels are refreshed so a partial postback redraws them.
-                                    if (ddPIC.ID == "PatientInformation_PersonResponsibleforAccountPaymentMainMemberofMedicalAid_InjuryOnDuty")
+                                    if (radioList.ID == "PatientInformation_PersonResponsibleforAccountPaymentMainMemberofMedicalAid_InjuryOnDuty")
                                     {
-                                        Control divLabelfInjuryOnDuty = (Control)pnlSurfaceForm.FindControl("divfPatientInformation_EmployerDetailsInjuryonDuty");
+                                        Control divLabelfInjuryOnDuty = pnlSurfaceForm.FindControl("divfPatientInformation_EmployerDetailsInjuryonDuty");
                                         if (divLabelfInjuryOnDuty != null)
-                                            divLabelfInjuryOnDuty.Visible = ddPIC.SelectedItem != null && ddPIC.SelectedItem.Text == "Yes";
-                                        Control divLabelfNotInjuryOnDuty = (Control)pnlSurfaceForm.FindControl("divfPatientInformation_MedicalAidIfapplicable");
+                                            divLabelfInjuryOnDuty.Visible = radioList.SelectedItem != null && radioList.SelectedItem.Text == "Yes";
+                                        Control divLabelfNotInjuryOnDuty = pnlSurfaceForm.FindControl("divfPatientInformation_MedicalAidIfapplicable");
                                         if (divLabelfNotInjuryOnDuty != null)
-                                            divLabelfNotInjuryOnDuty.Visible = ddPIC.SelectedItem == null || ddPIC.SelectedItem.Text != "Yes";
+                                            divLabelfNotInjuryOnDuty.Visible = radioList.SelectedItem == null || radioList.SelectedItem.Text != "Yes";
                                         UpdatePanel upPnlInjury = (UpdatePanel)pnlSurfaceForm.FindControl("upPatientInformation_EmployerDetailsInjuryonDuty");
                                         if (upPnlInjury != null)
                                             upPnlInjury.Update();
@@ -1688,13 +1688,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                                         tbReason.Text = recIdValueChar;
 
-                                        foreach (oSurfaceLookup sl in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", parentContactId.ToString(), "", "pal_", false))
+                                        foreach (oSurfaceLookup sl in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", lookupId.ToString(), "", "pal_", false))
                                         {
                                             // The reason box shows when the selected entry's
                                             // category has any entry that wants a reason. Its
                                             // validator is enabled only for required fields.
-                                            ArrayList s1 = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "categoryId,wantsReason", sl.categoryId + ",1", "", "pal_", false);
-                                            if (s1 != null && s1.Count > 0)
+                                            ArrayList reasonLookups = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "categoryId,wantsReason", sl.categoryId + ",1", "", "pal_", false);
+                                            if (reasonLookups != null && reasonLookups.Count > 0)
                                             {
                                                 tbReason.Visible = true;
                                                 if (sl.wantsReason)
@@ -1731,12 +1731,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                             {
                                 // With no stored value, the medical aid div shows and the employer
                                 // div hides.
-                                if (ddPIC.ID == "PatientInformation_PersonResponsibleforAccountPaymentMainMemberofMedicalAid_InjuryOnDuty")
+                                if (radioList.ID == "PatientInformation_PersonResponsibleforAccountPaymentMainMemberofMedicalAid_InjuryOnDuty")
                                 {
-                                    Control divLabelfInjuryOnDuty = (Control)pnlSurfaceForm.FindControl("divfPatientInformation_EmployerDetailsInjuryonDuty");
+                                    Control divLabelfInjuryOnDuty = pnlSurfaceForm.FindControl("divfPatientInformation_EmployerDetailsInjuryonDuty");
                                     if (divLabelfInjuryOnDuty != null)
                                         divLabelfInjuryOnDuty.Visible = false;
-                                    Control divLabelfNotInjuryOnDuty = (Control)pnlSurfaceForm.FindControl("divfPatientInformation_MedicalAidIfapplicable");
+                                    Control divLabelfNotInjuryOnDuty = pnlSurfaceForm.FindControl("divfPatientInformation_MedicalAidIfapplicable");
                                     if (divLabelfNotInjuryOnDuty != null)
                                         divLabelfNotInjuryOnDuty.Visible = true;
                                     UpdatePanel upPnlInjury = (UpdatePanel)pnlSurfaceForm.FindControl("upPatientInformation_EmployerDetailsInjuryonDuty");
@@ -1749,20 +1749,20 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                             }
                         }
 
-                        if (ddPIC.AutoPostBack)
-                            SetToggleViewActionVisibilityRadioButtonList(ddPIC);
+                        if (radioList.AutoPostBack)
+                            SetToggleViewActionVisibilityRadioButtonList(radioList);
 
                         // The toggle runs before the list is locked, so a read-only radio still
                         // drives dependent views.
-                        ddPIC.Enabled = binding;
+                        radioList.Enabled = binding;
 
                         if (tbReason != null)
-                            if(!ddPIC.Enabled)
+                            if(!radioList.Enabled)
                                 tbReason.Enabled = false;
 
-                        if (ddPIC.SelectedItem != null)
-                            if (!vrelationalFields.Contains("|" + groupRecId + "|"))
-                                vrelationalFields = vrelationalFields + "|" + groupRecId + "|";
+                        if (radioList.SelectedItem != null)
+                            if (!filledGroupIds.Contains("|" + groupRecId + "|"))
+                                filledGroupIds = filledGroupIds + "|" + groupRecId + "|";
                     }
                 }
                 #endregion
@@ -1778,7 +1778,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     bool.TryParse(dr["isReadOnly"].ToString(), out isReadOnly);
                     bool.TryParse(dr["required"].ToString(), out required);
 
-                    bool binding = ((!isReadOnly) && (!isControlled)) ? true : false;
+                    bool binding = (!isReadOnly) && (!isControlled);
                     if (isNew
                         || IsClone
                         || (SurfaceApp.isWizzard && !_surfaceItem.isWizardCompleted))
@@ -1789,10 +1789,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     int groupRecId = int.Parse(dr["parentId"].ToString());
                     string surfaceFieldName = dr["surfaceFieldName"].ToString();
 
-                    TextBox tbPatientProfile_PatientProfile_SecondCap = (TextBox)pnlSurfaceForm.FindControl(surfaceFieldName);
-                    if (tbPatientProfile_PatientProfile_SecondCap != null)
+                    TextBox captionBox = (TextBox)pnlSurfaceForm.FindControl(surfaceFieldName);
+                    if (captionBox != null)
                     {
-                        tbPatientProfile_PatientProfile_SecondCap.Text = "";
+                        captionBox.Text = "";
 
                         var matchingValues = dtData.Where(dataPIC => dataPIC.Field<int>("surfaceFieldId").Equals(fieldRecId));
                         if (matchingValues.Count() > 0)
@@ -1802,19 +1802,19 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 // Calendar interval values are plain text. If several rows exist,
                                 // the last one wins. This section ignores clone rules and always
                                 // loads.
-                                tbPatientProfile_PatientProfile_SecondCap.Text = drData["surfaceFieldValueChar"].ToString();
+                                captionBox.Text = drData["surfaceFieldValueChar"].ToString();
                             }
                         }
-                        tbPatientProfile_PatientProfile_SecondCap.Enabled = binding;
+                        captionBox.Enabled = binding;
 
-                        if (tbPatientProfile_PatientProfile_SecondCap.Text != "" && !vrelationalFields.Contains("|" + groupRecId + "|"))
-                            vrelationalFields = vrelationalFields + "|" + groupRecId + "|";
+                        if (captionBox.Text != "" && !filledGroupIds.Contains("|" + groupRecId + "|"))
+                            filledGroupIds = filledGroupIds + "|" + groupRecId + "|";
                     }
                 }
                 #endregion
 
                 #region Declare_CalculatedFields
-                var calculatedFields = dtFieldDisplay.Where(field => field.Field<int>("surfaceFieldTypeId").Equals(14));
+                var calculatedFields = dtFieldDisplay.Where(field => field.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.CalculatedLookup));
                 foreach (DataRow dr in calculatedFields.ToList())
                 {
                     bool isControlled = false;
@@ -1826,7 +1826,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     bool.TryParse(dr["required"].ToString(), out required);
                     bool.TryParse(dr["isCloneable"].ToString(), out isCloneable);
 
-                    bool binding = ((!isReadOnly) && (!isControlled)) ? true : false;
+                    bool binding = (!isReadOnly) && (!isControlled);
                     if (isNew
                         || IsClone
                         || (SurfaceApp.isWizzard && !_surfaceItem.isWizardCompleted))
@@ -1854,7 +1854,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     {
                         tbCalculatedField.Text = "";
 
-                        if (actionType == 1 && actionCode == actionLookup.recId)//Lookup
+                        if (actionType == (int)pNums.ActionType.Calculation && actionCode == actionLookup.recId)//Lookup
                         {
                             decimal dividend = 0;
                             bool success = false;
@@ -1877,11 +1877,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                         decimal.TryParse(drSourceData["surfaceFieldValueDecimal"].ToString(), out decimalValue);
                                         string value = drSourceData["surfaceFieldValueChar"].ToString();
 
-                                        if (sourceFieldTypeId == 4)
+                                        if (sourceFieldTypeId == (int)pNums.FieldType.Number)
                                         {
                                             success = decimal.TryParse(numValue.ToString(), out dividend);
                                         }
-                                        else if (sourceFieldTypeId == 5)
+                                        else if (sourceFieldTypeId == (int)pNums.FieldType.Decimal)
                                         {
                                             success = true;
                                             dividend = decimalValue;
@@ -1896,7 +1896,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                             if (success)
                                 tbCalculatedField.Text = CalculateLookup(dr, dividend);
                         }
-                        else if (actionType == 6 && actionCode == actionSum.recId)//Aggregates
+                        else if (actionType == (int)pNums.ActionType.Aggregation && actionCode == actionSum.recId)//Aggregates
                         {
                             int aggregateSiteFieldId = 0;
                             if (int.TryParse(actionValue, out aggregateSiteFieldId))
@@ -1918,11 +1918,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                     int itemId = int.Parse(drData["surfaceItemId"].ToString());
 
                                     // Divide results are stored as text and shown as is.
-                                    if (actionType == 1 && actionCode == actionDivide.recId)
+                                    if (actionType == (int)pNums.ActionType.Calculation && actionCode == actionDivide.recId)
                                         tbCalculatedField.Text = valueChar;
                                     else
                                     {
-                                        if (actionType == 1 && actionCode != actionDivide.recId)
+                                        if (actionType == (int)pNums.ActionType.Calculation && actionCode != actionDivide.recId)
                                         {
                                             foreach (oSurfaceAction sa in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceAction), "recId", actionCode.ToString(), "", "pal_", false))
                                             {
@@ -1964,7 +1964,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                         // Type 5 fields get the next item code for the session user, but only
                         // while empty. A returned "-1" means no code, and the box stays empty.
                         // Without a session user, userId 0 is sent.
-                        if (actionType == 5 && tbCalculatedField.Text == "")
+                        if (actionType == (int)pNums.ActionType.GenerateCode && tbCalculatedField.Text == "")
                         {
                             int userId = 0;
                             if (utils.verifySession("user"))
@@ -2000,21 +2000,21 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                         // Divide, Lookup, Sum and every type 8 calculation are locked. Other
                         // calculated fields follow the binding rule.
-                        if ((actionType == 1 && (actionCode == actionDivide.recId || actionCode == actionLookup.recId))
-                            || (actionType == 6 && actionCode == actionSum.recId)
+                        if ((actionType == (int)pNums.ActionType.Calculation && (actionCode == actionDivide.recId || actionCode == actionLookup.recId))
+                            || (actionType == (int)pNums.ActionType.Aggregation && actionCode == actionSum.recId)
                             || actionType == 8)
                             tbCalculatedField.Enabled = false;
                         else
                             tbCalculatedField.Enabled = binding;
 
-                        if (tbCalculatedField.Text != "" && !vrelationalFields.Contains("|" + groupRecId + "|"))
-                            vrelationalFields = vrelationalFields + "|" + groupRecId + "|";
+                        if (tbCalculatedField.Text != "" && !filledGroupIds.Contains("|" + groupRecId + "|"))
+                            filledGroupIds = filledGroupIds + "|" + groupRecId + "|";
                     }
                 }
                 #endregion
 
                 #region Declare_Address
-                var addresses = dtFieldDisplay.Where(field => field.Field<int>("surfaceFieldTypeId").Equals(25));
+                var addresses = dtFieldDisplay.Where(field => field.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Address));
                 foreach (DataRow dr in addresses.ToList())
                 {
                     bool isControlled = false;
@@ -2026,7 +2026,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     bool.TryParse(dr["required"].ToString(), out required);
                     bool.TryParse(dr["isCloneable"].ToString(), out isCloneable);
 
-                    bool binding = ((!isReadOnly) && (!isControlled)) ? true : false;
+                    bool binding = (!isReadOnly) && (!isControlled);
                     if (isNew
                         || IsClone
                         || (SurfaceApp.isWizzard && !_surfaceItem.isWizardCompleted))
@@ -2088,58 +2088,58 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                             {
                                 string surfaceFieldValueChar = drData["surfaceFieldValueChar"].ToString();
 
-                                int surfaceFieldScore = 0;
+                                int partNumber = 0;
                                 // A stored address is a "~|~"-separated list in part order. Each
                                 // entry has a three-character prefix whose second character must
                                 // equal the part number, and the part text starts at index 3.
                                 // Because only one character is compared, parts 10 and up never
                                 // load. Empty entries are skipped.
                                 string[] surfaceFieldValueCharArr = surfaceFieldValueChar.Split(new[] { "~|~" }, StringSplitOptions.None);
-                                for (int intI = 0; intI < surfaceFieldValueCharArr.Length; intI++)
+                                for (int i = 0; i < surfaceFieldValueCharArr.Length; i++)
                                 {
-                                    string value = surfaceFieldValueCharArr[intI];
-                                    surfaceFieldScore++;
-                                    if (surfaceFieldScore == 2 && setup.code == "STUD-1")
+                                    string value = surfaceFieldValueCharArr[i];
+                                    partNumber++;
+                                    if (partNumber == 2 && setup.code == "STUD-1")
                                     {
-                                        DropDownList cddPIC = (DropDownList)pnlSurfaceForm.FindControl(surfaceFieldName + surfaceFieldScore + "dd");
-                                        if (cddPIC != null)
+                                        DropDownList suburbDropDown = (DropDownList)pnlSurfaceForm.FindControl(surfaceFieldName + partNumber + "dd");
+                                        if (suburbDropDown != null)
                                         {
-                                            cddPIC.Items.Clear();
+                                            suburbDropDown.Items.Clear();
 
                                             if (SuburbTable.Rows.Count > 0)
                                             {
-                                                cddPIC.DataSource = SuburbTable;
-                                                cddPIC.DataValueField = "display";
-                                                cddPIC.DataTextField = "display";
-                                                cddPIC.DataBind();
+                                                suburbDropDown.DataSource = SuburbTable;
+                                                suburbDropDown.DataValueField = "display";
+                                                suburbDropDown.DataTextField = "display";
+                                                suburbDropDown.DataBind();
                                             }
 
-                                            cddPIC.Items.Insert(0, new ListItem("Select", "0"));
+                                            suburbDropDown.Items.Insert(0, new ListItem("Select", "0"));
 
-                                            cddPIC.SelectedIndex = 0;
+                                            suburbDropDown.SelectedIndex = 0;
                                             if (value != string.Empty)
-                                                if (cddPIC.Items.FindByValue(value.Substring(3)) != null)
-                                                    cddPIC.SelectedValue = value.Substring(3);
+                                                if (suburbDropDown.Items.FindByValue(value.Substring(3)) != null)
+                                                    suburbDropDown.SelectedValue = value.Substring(3);
                                         }
                                     }
                                     else
                                     {
-                                        TextBox etPatientProfile_PatientProfile_SecondCap = (TextBox)pnlSurfaceForm.FindControl(surfaceFieldName + surfaceFieldScore);
-                                        if (etPatientProfile_PatientProfile_SecondCap != null)
-                                            if (value != string.Empty && value.Substring(1, 1) == surfaceFieldScore.ToString())
+                                        TextBox partTextBox = (TextBox)pnlSurfaceForm.FindControl(surfaceFieldName + partNumber);
+                                        if (partTextBox != null)
+                                            if (value != string.Empty && value.Substring(1, 1) == partNumber.ToString())
                                             {
                                                 // A part becomes editable per the binding rule only
                                                 // when it has a stored value. Parts without data
                                                 // keep the Enabled state they had.
-                                                etPatientProfile_PatientProfile_SecondCap.Enabled = binding;
-                                                etPatientProfile_PatientProfile_SecondCap.Text = value.Substring(3);
-                                                if (surfaceFieldScore == 4 && setup.code == "STUD-1")
+                                                partTextBox.Enabled = binding;
+                                                partTextBox.Text = value.Substring(3);
+                                                if (partNumber == 4 && setup.code == "STUD-1")
                                                 {
-                                                    etPatientProfile_PatientProfile_SecondCap.Text = "Western Cape";
-                                                    etPatientProfile_PatientProfile_SecondCap.Enabled = false;
+                                                    partTextBox.Text = "Western Cape";
+                                                    partTextBox.Enabled = false;
                                                 }
-                                                if (etPatientProfile_PatientProfile_SecondCap.Text != "" && !vrelationalFields.Contains("|" + groupRecId + "|"))
-                                                    vrelationalFields = vrelationalFields + "|" + groupRecId + "|";
+                                                if (partTextBox.Text != "" && !filledGroupIds.Contains("|" + groupRecId + "|"))
+                                                    filledGroupIds = filledGroupIds + "|" + groupRecId + "|";
                                             }
                                     }
                                 }
@@ -2150,7 +2150,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 #endregion
 
                 #region Declare_TextboxList
-                var tlists = dtFieldDisplay.Where(field => field.Field<int>("surfaceFieldTypeId").Equals(26));
+                var tlists = dtFieldDisplay.Where(field => field.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.CheckBoxList));
                 foreach (DataRow dr in tlists.ToList())
                 {
                     bool isControlled = false;
@@ -2165,7 +2165,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     bool alternatePanel = false;
                     bool.TryParse(dr["alternateView"].ToString(), out alternatePanel);
 
-                    bool binding = ((!isReadOnly) && (!isControlled)) ? true : false;
+                    bool binding = (!isReadOnly) && (!isControlled);
                     if (isNew
                         || IsClone
                         || (SurfaceApp.isWizzard && !_surfaceItem.isWizardCompleted))
@@ -2181,10 +2181,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     // single checkboxes, each with an optional "Text" box.
                     if (alternatePanel)
                     {
-                        CheckBoxList ddPIC = (CheckBoxList)pnlSurfaceForm.FindControl(surfaceFieldName);
-                        if (ddPIC != null)
+                        CheckBoxList checkBoxList = (CheckBoxList)pnlSurfaceForm.FindControl(surfaceFieldName);
+                        if (checkBoxList != null)
                         {
-                            ddPIC.SelectedIndex = -1;
+                            checkBoxList.SelectedIndex = -1;
                             if ((!IsClone)
                                 || (IsClone
                                     && isCloneable))
@@ -2195,9 +2195,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                     foreach (DataRow drData in matchingValues.ToList())
                                     {
                                         string[] selectedValues = drData["surfaceFieldValueChar"].ToString().Split(new[] { "~|~" }, StringSplitOptions.None);
-                                        for (int intI = 0; intI < selectedValues.Length; intI++)
+                                        for (int i = 0; i < selectedValues.Length; i++)
                                         {
-                                            string value = selectedValues[intI];
+                                            string value = selectedValues[i];
 
                                             string title = "";
                                             if (value.IndexOf("~R~") >= 0)
@@ -2205,28 +2205,28 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                             else
                                                 title = value;
 
-                                            var liPatientProfile_PatientProfile_SecondaryContactType = ddPIC.Items.FindByValue(title);
-                                            if (liPatientProfile_PatientProfile_SecondaryContactType != null)
-                                                liPatientProfile_PatientProfile_SecondaryContactType.Selected = true;
+                                            var listItem = checkBoxList.Items.FindByValue(title);
+                                            if (listItem != null)
+                                                listItem.Selected = true;
                                         }
                                     }
                                 }
                             }
-                            ddPIC.Enabled = binding;
+                            checkBoxList.Enabled = binding;
 
-                            if (Extensions.GetSelectedItems(ddPIC.Items).Count() > 0)
-                                if (!vrelationalFields.Contains("|" + groupRecId + "|"))
-                                    vrelationalFields = vrelationalFields + "|" + groupRecId + "|";
+                            if (Extensions.GetSelectedItems(checkBoxList.Items).Count() > 0)
+                                if (!filledGroupIds.Contains("|" + groupRecId + "|"))
+                                    filledGroupIds = filledGroupIds + "|" + groupRecId + "|";
                         }
                     }
                     else
                     {
-                        Panel ddPIC = (Panel)pnlSurfaceForm.FindControl(surfaceFieldName);
-                        if (ddPIC != null)
+                        Panel checkPanel = (Panel)pnlSurfaceForm.FindControl(surfaceFieldName);
+                        if (checkPanel != null)
                         {
                             // Every checkbox in the panel is cleared and its text box emptied and
                             // locked first, so entries not in the stored value show unchecked.
-                            foreach (Control ct in ddPIC.Controls)
+                            foreach (Control ct in checkPanel.Controls)
                             {
                                 if (ct != null)
                                     if (ct.Controls.Count > 0)
@@ -2258,9 +2258,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                     foreach (DataRow drData in matchingValues.ToList())
                                     {
                                         string[] selectedValues = drData["surfaceFieldValueChar"].ToString().Split(new[] { "~|~" }, StringSplitOptions.None);
-                                        for (int intI = 0; intI < selectedValues.Length; intI++)
+                                        for (int i = 0; i < selectedValues.Length; i++)
                                         {
-                                            string value = selectedValues[intI];
+                                            string value = selectedValues[i];
                                             string title = "";
                                             string extra = "";
                                             if (value.IndexOf("~R~") >= 0)
@@ -2274,25 +2274,25 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                             else
                                                 title = value;
 
-                                            foreach (Control pnl in ddPIC.Controls)
+                                            foreach (Control pnl in checkPanel.Controls)
                                             {
                                                 // Checkboxes are found by id as fieldName + "_" +
                                                 // entry value.
-                                                CheckBox cbPatientProfile_PatientProfile_SecondaryContactType = (CheckBox)pnl.FindControl(surfaceFieldName + "_" + title);
-                                                if (cbPatientProfile_PatientProfile_SecondaryContactType != null)
+                                                CheckBox optionCheckBox = (CheckBox)pnl.FindControl(surfaceFieldName + "_" + title);
+                                                if (optionCheckBox != null)
                                                 {
-                                                    cbPatientProfile_PatientProfile_SecondaryContactType.Checked = true;
+                                                    optionCheckBox.Checked = true;
 
-                                                    TextBox tbPatientProfile_PatientProfile_SecondaryContactTypeText =
-                                                        (TextBox)cbPatientProfile_PatientProfile_SecondaryContactType.Parent.FindControl(cbPatientProfile_PatientProfile_SecondaryContactType.ID + "Text");
-                                                    if (tbPatientProfile_PatientProfile_SecondaryContactTypeText != null)
+                                                    TextBox optionTextBox =
+                                                        (TextBox)optionCheckBox.Parent.FindControl(optionCheckBox.ID + "Text");
+                                                    if (optionTextBox != null)
                                                     {
-                                                        tbPatientProfile_PatientProfile_SecondaryContactTypeText.Text = extra;
-                                                        tbPatientProfile_PatientProfile_SecondaryContactTypeText.Enabled = true;
+                                                        optionTextBox.Text = extra;
+                                                        optionTextBox.Enabled = true;
                                                     }
 
-                                                    if (!vrelationalFields.Contains("|" + groupRecId + "|"))
-                                                        vrelationalFields = vrelationalFields + "|" + groupRecId + "|";
+                                                    if (!filledGroupIds.Contains("|" + groupRecId + "|"))
+                                                        filledGroupIds = filledGroupIds + "|" + groupRecId + "|";
                                                 }
                                             }
                                         }
@@ -2300,9 +2300,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 }
                             }
 
-                            foreach (Control ct in ddPIC.Controls)
+                            foreach (Control ct in checkPanel.Controls)
                             {
-                                Control c = (Control)ct;
+                                Control c = ct;
                                 if (c.GetType() == typeof(CheckBox))
                                 {
                                     CheckBox cb = (CheckBox)c;
@@ -2311,7 +2311,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 }
                             }
 
-                            ddPIC.Enabled = binding;
+                            checkPanel.Enabled = binding;
                         }
                     }
                 }
@@ -2321,26 +2321,26 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 #region Declare_Relational_Controls
                 // Type 13 fields that reference a type 28 field set that control's state first.
                 // Then every type 28 field sets its own state.
-                var relFlds = dtFieldDisplay.Where(field => field.Field<int>("surfaceFieldTypeId").Equals(13));
-                foreach (DataRow drPIC in relFlds.ToList())
+                var relFlds = dtFieldDisplay.Where(field => field.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.RelatedFields));
+                foreach (DataRow fieldRow in relFlds.ToList())
                 {
-                    string tPIC = drPIC["relationalFields"].ToString();
-                    foreach (oSurfaceField sf in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "recId", tPIC, "", "pal_", false))
+                    string relatedFieldId = fieldRow["relationalFields"].ToString();
+                    foreach (oSurfaceField sf in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "recId", relatedFieldId, "", "pal_", false))
                     {
-                        if (sf.surfaceFieldTypeId == 28)
-                            SetSurfaceControlState(_surfaceItem, dtData, drPIC, sf);
+                        if (sf.surfaceFieldTypeId == (int)pNums.FieldType.Control)
+                            SetSurfaceControlState(_surfaceItem, dtData, fieldRow, sf);
                     }
                 }
 
-                var ctrlFlds = dtFieldDisplay.Where(field => field.Field<int>("surfaceFieldTypeId").Equals(28));
-                foreach (DataRow drPIC in ctrlFlds.ToList())
+                var ctrlFlds = dtFieldDisplay.Where(field => field.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Control));
+                foreach (DataRow fieldRow in ctrlFlds.ToList())
                 {
-                    SetSurfaceControlState(_surfaceItem, dtData, drPIC, null);
+                    SetSurfaceControlState(_surfaceItem, dtData, fieldRow, null);
                 }
                 #endregion
 
                 #region Declare_UPLOADS
-                var btnFlds = dtFieldDisplay.Where(field => field.Field<int>("surfaceFieldTypeId").Equals(10));
+                var btnFlds = dtFieldDisplay.Where(field => field.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Button));
                 foreach (DataRow dr in btnFlds.ToList())
                 {
                     bool isControlled = false;
@@ -2350,7 +2350,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     bool.TryParse(dr["isReadOnly"].ToString(), out isReadOnly);
                     bool.TryParse(dr["required"].ToString(), out required);
 
-                    bool binding = ((!isReadOnly) && (!isControlled)) ? true : false;
+                    bool binding = (!isReadOnly) && (!isControlled);
                     if (isNew
                         || IsClone
                         || (SurfaceApp.isWizzard && !_surfaceItem.isWizardCompleted))
@@ -2395,7 +2395,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 #endregion
 
                 #region Declare_Images
-                var imgFlds = dtFieldDisplay.Where(field => field.Field<int>("surfaceFieldTypeId").Equals(17));
+                var imgFlds = dtFieldDisplay.Where(field => field.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Image));
                 foreach (DataRow dr in imgFlds.ToList())
                 {
                     bool isControlled = false;
@@ -2410,7 +2410,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     bool alternatePanel = false;
                     bool.TryParse(dr["alternateView"].ToString(), out alternatePanel);
 
-                    bool binding = ((!isReadOnly) && (!isControlled)) ? true : false;
+                    bool binding = (!isReadOnly) && (!isControlled);
                     if (isNew
                         || IsClone
                         || (SurfaceApp.isWizzard && !_surfaceItem.isWizardCompleted))
@@ -2422,8 +2422,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     int surfaceId = int.Parse(dr["surfaceId"].ToString());
                     string surfaceFieldName = dr["surfaceFieldName"].ToString();
 
-                    HtmlGenericControl divProfilePicturePatientInformation = (HtmlGenericControl)pnlSurfaceForm.FindControl(surfaceFieldName + "Div");
-                    if (divProfilePicturePatientInformation != null)
+                    HtmlGenericControl imageDiv = (HtmlGenericControl)pnlSurfaceForm.FindControl(surfaceFieldName + "Div");
+                    if (imageDiv != null)
                     {
                         // The placeholder shows unless a stored image exists. If several rows
                         // exist, the last one wins.
@@ -2432,22 +2432,22 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                             || (IsClone
                                 && isCloneable))
                         {
-                            foreach (DataRow drData in dtData.Where((Func<DataRow, bool>)(data => data["surfaceFieldId"].ToString() == fieldRecId.ToString())).ToList())
+                            foreach (DataRow drData in dtData.Where(data => data["surfaceFieldId"].ToString() == fieldRecId.ToString()).ToList())
                             {
                                 result = "/upload/surface/" + drData["surfaceFieldValueChar"].ToString();
 
-                                if (!vrelationalFields.Contains("|" + groupRecId + "|"))
-                                    vrelationalFields = vrelationalFields + "|" + groupRecId + "|";
+                                if (!filledGroupIds.Contains("|" + groupRecId + "|"))
+                                    filledGroupIds = filledGroupIds + "|" + groupRecId + "|";
                             }
                         }
 
-                        divProfilePicturePatientInformation.Style.Add("background-image", "url(" + result + ")");
+                        imageDiv.Style.Add("background-image", "url(" + result + ")");
                     }
                 }
                 #endregion
 
                 #region Declare_Panels
-                var groups = dtFieldDisplay.Where(panel => panel.Field<int>("surfaceFieldTypeId").Equals(11));
+                var groups = dtFieldDisplay.Where(panel => panel.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Grid));
                 foreach (DataRow dr in groups.ToList())
                 {
                     bool isControlled = false;
@@ -2455,7 +2455,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     bool.TryParse(dr["isControlled"].ToString(), out isControlled);
                     bool.TryParse(dr["isReadOnly"].ToString(), out isReadOnly);
 
-                    bool binding = ((!isReadOnly) && (!isControlled)) ? true : false;
+                    bool binding = (!isReadOnly) && (!isControlled);
                     if (isNew
                         || IsClone
                         || (SurfaceApp.isWizzard && !_surfaceItem.isWizardCompleted))
@@ -2491,14 +2491,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                         DataTable dtSource = new DataTable();
                         int relationalSurfaceId = 0;
 
-                        oSurface relSup = new oSurface();
+                        oSurface relationalSurface = new oSurface();
 
                         bool relationalSurfaceIsPublished = false;
-                        foreach (oSurface s1 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "name", relationalObject, "", "pal_", false))
+                        foreach (oSurface surface in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "name", relationalObject, "", "pal_", false))
                         {
-                            relationalSurfaceId = s1.recId;
-                            relSup = s1;
-                            relationalSurfaceIsPublished = s1.isPublished;
+                            relationalSurfaceId = surface.recId;
+                            relationalSurface = surface;
+                            relationalSurfaceIsPublished = surface.isPublished;
                             break;
                         }
 
@@ -2511,7 +2511,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                             // procedures, then the summarized query for controlled groups, then
                             // published or unpublished child data. The DeviceManagement grid under
                             // Profiles is display only.
-                            if (handler.ReturnSetup(false).code == "STUD-1" && SurfaceApp.name == "Profiles" && relSup.name.EndsWith("DeviceManagement"))
+                            if (handler.ReturnSetup(false).code == "STUD-1" && SurfaceApp.name == "Profiles" && relationalSurface.name.EndsWith("DeviceManagement"))
                             {
                                 List<oDynamicParam> prms = new List<oDynamicParam>();
                                 oDynamicParam prm = new oDynamicParam();
@@ -2524,7 +2524,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 if (pnlSurfaceGrid != null)
                                     pnlSurfaceGrid.Enabled = false;
                             }
-                            else if (handler.ReturnSetup(false).code == "STUD-1" && SurfaceApp.name == "ScholarInformation" && relSup.name.Contains("Mentorship"))
+                            else if (handler.ReturnSetup(false).code == "STUD-1" && SurfaceApp.name == "ScholarInformation" && relationalSurface.name.Contains("Mentorship"))
                             {
                                 List<oDynamicParam> prms = new List<oDynamicParam>();
                                 oDynamicParam prm = new oDynamicParam();
@@ -2590,7 +2590,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 // Comparable groups show the compare panel in place of the grid.
                                 if (isComparable && pnlSurfaceCompare != null)
                                 {
-                                    BindCompareDropdowns(relSup, surfaceFieldName);
+                                    BindCompareDropdowns(relationalSurface, surfaceFieldName);
                                     pnlSurfaceCompare.Visible = true;
                                     pnlSurfaceGrid.Visible = false;
                                 }
@@ -2606,7 +2606,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                                 {
                                                     if (!isReadOnly && !isControlled)
                                                     {
-                                                        foreach (oSurfaceGridOptions sfgo in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridOptions), "surfaceId", relSup.recId.ToString(), "", "pal_", false))
+                                                        foreach (oSurfaceGridOptions sfgo in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridOptions), "surfaceId", relationalSurface.recId.ToString(), "", "pal_", false))
                                                         {
                                                             if (sfgo.allowEdit)
                                                             {
@@ -2614,11 +2614,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                                                 // edit type 3, the first child row opens for inline
                                                                 // editing, but only when the group is neither
                                                                 // read-only nor controlled.
-                                                                if (sfgo.surfaceGridEditTypeId == 3)
+                                                                if (sfgo.surfaceGridEditTypeId == (int)pNums.SurfaceGridEditType.Inline)
                                                                 {
-                                                                    int cItemId = int.Parse(dtSource.Rows[0]["itemId"].ToString());
+                                                                    int childItemId = int.Parse(dtSource.Rows[0]["itemId"].ToString());
                                                                     RepeaterItem childRow = rpGrid.Items[0];
-                                                                    EditChild(cItemId, childRow, false);
+                                                                    EditChild(childItemId, childRow, false);
                                                                 }
                                                             }
                                                             break;
@@ -2649,7 +2649,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 // "tog" + name. For example, groups A and B give "togA,togB". The list is kept in
                 // ViewState for the page to open them.
                 string expandValues = "";
-                var groupsExpand = dtFields.AsEnumerable().Where((Func<DataRow, bool>)(field => field.Field<int>("surfaceFieldTypeId").Equals(2)));
+                var groupsExpand = dtFields.AsEnumerable().Where(field => field.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Group));
                 foreach (DataRow dr in groupsExpand.ToList())
                 {
                     bool isControlled = false;
@@ -2659,7 +2659,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     string surfaceFieldName = dr["surfaceFieldName"].ToString();
 
                     if (isControlled)
-                        if (vrelationalFields.Contains("|" + groupRecId + "|"))
+                        if (filledGroupIds.Contains("|" + groupRecId + "|"))
                             if (expandValues == string.Empty)
                                 expandValues = "tog" + surfaceFieldName;
                             else
@@ -2684,7 +2684,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     {
                         // Tabs are active top-level type 1 fields in sequence order. Field<bool>
                         // throws if isActive is null.
-                        var tabs = (dtFields.AsEnumerable().Where(field => field.Field<int>("surfaceFieldTypeId").Equals(1) && field.Field<bool>("isActive").Equals(true) && field.Field<int>("parentId").Equals(0)).OrderBy(field => field.Field<int>("sequence")));
+                        var tabs = (dtFields.AsEnumerable().Where(field => field.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Tab) && field.Field<bool>("isActive").Equals(true) && field.Field<int>("parentId").Equals(0)).OrderBy(field => field.Field<int>("sequence")));
                         if (tabs.Count() > 0)
                         {
                             ArrayList items = utils.ConvertDataTableToList(tabs.CopyToDataTable(), typeof(oSurfaceField));
@@ -2699,7 +2699,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     }
                     else
                     {
-                        var tabs = (dtFields.AsEnumerable().Where(field => field.Field<int>("surfaceFieldTypeId").Equals(1) && field.Field<bool>("isActive").Equals(true) && field.Field<int>("parentId").Equals(0)).OrderBy(field => field.Field<int>("sequence")));
+                        var tabs = (dtFields.AsEnumerable().Where(field => field.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Tab) && field.Field<bool>("isActive").Equals(true) && field.Field<int>("parentId").Equals(0)).OrderBy(field => field.Field<int>("sequence")));
                         ArrayList items = new ArrayList();
                         if (tabs.Count() > 0)
                         {
@@ -2710,8 +2710,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                         }
 
                         if (setup.code == "SHOU-1" || setup.code == "GLOB-1")
-                            if (loggedInUser.userType >= 2 && loggedInUser.userType != 5
-                                || loggedInUser.mimicUserType >= 2 && loggedInUser.userType == 5)
+                            if (loggedInUser.userType >= 2 && loggedInUser.userType != (int)pNums.UserType.Mimic
+                                || loggedInUser.mimicUserType >= 2 && loggedInUser.userType == (int)pNums.UserType.Mimic)
                                 if (SurfaceApp.isWizzard && SurfaceAppItem != null && SurfaceAppItem.recId != 0)
                                 {
                                     int wizzardHideTab = 0;
@@ -2723,8 +2723,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                     foreach (oSurfaceField sf in items)
                                     {
                                         wizzardHideTab++;
-                                        if (sf.isHiddenFromWizzard && (User.userType >= sf.accessLevel && User.userType != 5
-                                            || User.mimicUserType >= sf.accessLevel && User.userType == 5)
+                                        if (sf.isHiddenFromWizzard && (User.userType >= sf.accessLevel && User.userType != (int)pNums.UserType.Mimic
+                                            || User.mimicUserType >= sf.accessLevel && User.userType == (int)pNums.UserType.Mimic)
                                         )
                                             break;
                                     }
@@ -2745,8 +2745,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                         // validation group is cleared so that client-side tab validation decides
                         // instead.
                         if (setup.code == "SHOU-1"
-                            && (loggedInUser.userType < 2 && loggedInUser.userType != 5
-                                || loggedInUser.mimicUserType < 2 && loggedInUser.userType == 5))
+                            && (loggedInUser.userType < 2 && loggedInUser.userType != (int)pNums.UserType.Mimic
+                                || loggedInUser.mimicUserType < 2 && loggedInUser.userType == (int)pNums.UserType.Mimic))
                         {
                             pnlFormButtons.Visible = false;
                             pnlFormButtonsSingleItem.Visible = true;
@@ -2784,7 +2784,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     lnkSave.Visible = true;
                     lnkRefresh.Visible = true;
                     lnkBack.Visible = true;
-                    var tabs = (dtFields.AsEnumerable().Where(field => field.Field<int>("surfaceFieldTypeId").Equals(1) && field.Field<bool>("isActive").Equals(true) && field.Field<int>("parentId").Equals(0)).OrderBy(field => field.Field<int>("sequence")));
+                    var tabs = (dtFields.AsEnumerable().Where(field => field.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Tab) && field.Field<bool>("isActive").Equals(true) && field.Field<int>("parentId").Equals(0)).OrderBy(field => field.Field<int>("sequence")));
                     if (tabs.Count() > 0)
                     {
                         ArrayList items = utils.ConvertDataTableToList(tabs.CopyToDataTable(), typeof(oSurfaceField));

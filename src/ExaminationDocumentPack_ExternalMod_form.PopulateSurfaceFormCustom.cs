@@ -75,7 +75,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 {
                     // int.Parse throws on a blank or non-numeric actionType, and that lands in the
                     // catch at the end, which redirects to the error page.
-                    if (int.Parse(_surfaceActionRow["actionType"].ToString()) == 1)
+                    if (int.Parse(_surfaceActionRow["actionType"].ToString()) == (int)pNums.ActionType.Calculation)
                     {
                         //Divide Action Type:
                         if (_surfaceActionRow["action"].ToString() == "Divide")
@@ -96,7 +96,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                         }
 
                     }
-                    else if (int.Parse(_surfaceActionRow["actionType"].ToString()) == 6)
+                    else if (int.Parse(_surfaceActionRow["actionType"].ToString()) == (int)pNums.ActionType.Aggregation)
                     {
                         //Sum Action Type:
                         if (_surfaceActionRow["action"].ToString() == "Sum")
@@ -331,7 +331,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 // here, so one source field is expected per label.
                                 foreach (oSurfaceField sourceField in xData.GetTypedByCriteriaSpecific
                                              ("recId", typeof(oSurfaceField), "surfaceId,recId",
-                                             _relationalSurface.ToString() + "," + _relationalFields.ToString(), "", "pal_"))
+                                             _relationalSurface + "," + _relationalFields, "", "pal_"))
                                 {
                                     _labelValue = sourceField.surfaceFieldDisplay;
 
@@ -339,7 +339,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                     foreach (oSurfaceFieldData
                                                     _fieldData in xData.GetTypedByCriteriaSpecific
                                                     ("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceFieldID,surfaceItemId",
-                        "" + _relationalSurface.ToString() + "," + _relationalFields.ToString() + "," + _surfaceItemId,
+                        "" + _relationalSurface + "," + _relationalFields + "," + _surfaceItemId,
                                                     "", "pal_"))
                                     {
 
@@ -366,9 +366,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                                 // year-only date types shorten this, for example to
                                                 // "March 2021" or "2021".
                                                 String dateFormat = "dd/MM/yyyy";
-                                                if (_surfaceDateTypeId == (int)pNums.SurfaceDateType.MonthYear)
+                                                if (_surfaceDateTypeId == pNums.SurfaceDateType.MonthYear)
                                                     dateFormat = "MMMM yyyy";
-                                                else if (_surfaceDateTypeId == (int)pNums.SurfaceDateType.Year)
+                                                else if (_surfaceDateTypeId == pNums.SurfaceDateType.Year)
                                                     dateFormat = "yyyy";
                                                 _relatedValue = _fieldData.surfaceFieldValueDate.ToString(dateFormat);
                                                 break;
@@ -394,7 +394,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                                 // Lookup-driven calculated fields are worked out
                                                 // through CalculateLookup. The action id has to
                                                 // match the Lookup action collected above.
-                                                if (sourceField.actionType == 1 && sourceField.action == _lookupAction.recId)
+                                                if (sourceField.actionType == (int)pNums.ActionType.Calculation && sourceField.action == _lookupAction.recId)
                                                 {
                                                     decimal _fResult = 0;
                                                     Boolean valid = false;
@@ -413,8 +413,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                                          ("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId,surfaceFieldID",
                                                          sourceField.surfaceId + "," + _fieldData.surfaceItemId + "," + _fId1, "", "pal_"))
                                                         {
-                                                            _dataValueInt = Convert.ToInt32(_srcData.surfaceFieldValueNum);
-                                                            _dataValueDecimal = Convert.ToDecimal(_srcData.surfaceFieldValueDecimal);
+                                                            _dataValueInt = _srcData.surfaceFieldValueNum;
+                                                            _dataValueDecimal = _srcData.surfaceFieldValueDecimal;
                                                             _dataValueStr = _srcData.surfaceFieldValueChar;
                                                             break;
                                                         }
@@ -441,7 +441,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                                     // stored decimal. When the source action is "Age",
                                                     // that value is replaced with the age in whole
                                                     // years.
-                                                    if (sourceField.actionType == 1 && sourceField.action != _divideAction.recId)
+                                                    if (sourceField.actionType == (int)pNums.ActionType.Calculation && sourceField.action != _divideAction.recId)
                                                     {
                                                         _relatedValue = utils.returnFormattedDecimal(Convert.ToString(_fieldData.surfaceFieldValueDecimal), false);
                                                         foreach (oSurfaceAction _sourceAction in xData.GetTypedByCriteriaSpecific
@@ -466,7 +466,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                                             break;
                                                         }
                                                     }
-                                                    else if (_actionType == 6 && _action == _sumAction.recId)
+                                                    else if (_actionType == (int)pNums.ActionType.Aggregation && _action == _sumAction.recId)
                                                     {
                                                         int _sourceFieldlID = 0;
                                                         if (int.TryParse(_actionValue, out _sourceFieldlID))
@@ -594,7 +594,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     Boolean _fReadOnly = false;
                     Boolean _fRequired = false;
                     Boolean _isCloneable = false;
-                    Boolean __populateControlled = false;
+                    Boolean _isEditable = false;
                     Boolean.TryParse(_rFields["isControlled"].ToString(), out _fControlled);
                     Boolean.TryParse(_rFields["isReadOnly"].ToString(), out _fReadOnly);
                     Boolean.TryParse(_rFields["required"].ToString(), out _fRequired);
@@ -603,12 +603,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     // A calculated field can be edited only when it is neither read-only nor
                     // controlled. On a new item, a clone or an unfinished wizard, read-only is
                     // ignored, but controlled fields still stay locked.
-                    __populateControlled = (!_fReadOnly && !_fControlled) ? true : false;
+                    _isEditable = !_fReadOnly && !_fControlled;
 
                     if (isNew || IsClone || (SurfaceApp.isWizzard && !_surfaceItem.isWizardCompleted))
                     {
                         if (!_fControlled)
-                            __populateControlled = true;
+                            _isEditable = true;
                     }
 
                     Int32 _fId = int.Parse(_rFields["recId"].ToString());
@@ -633,7 +633,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
 
                         //Lookup Action Surpasses all
-                        if (_actionType == 1 && _action == _lookupAction.recId)
+                        if (_actionType == (int)pNums.ActionType.Calculation && _action == _lookupAction.recId)
                         {
                             decimal _fResult = 0;
                             Boolean valid = false;
@@ -653,8 +653,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                  ("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId,surfaceFieldID",
                                  _fSurfaceId + "," + _surfaceItem.recId + "," + _fId1, "", "pal_"))
                                 {
-                                    _dataValueInt = Convert.ToInt32(_srcData.surfaceFieldValueNum);
-                                    _dataValueDecimal = Convert.ToDecimal(_srcData.surfaceFieldValueDecimal);
+                                    _dataValueInt = _srcData.surfaceFieldValueNum;
+                                    _dataValueDecimal = _srcData.surfaceFieldValueDecimal;
                                     _dataValueStr = _srcData.surfaceFieldValueChar;
                                     break;
                                 }
@@ -676,7 +676,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 _fControl.Text = CalculateLookup(_rFields, _fResult);
                         }
                         //Item Code Action:
-                        else if (_actionType == 5)
+                        else if (_actionType == (int)pNums.ActionType.GenerateCode)
                         {
                             if (_fControl.Text == "")
                             {
@@ -690,7 +690,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 _dpUserId.paramObject = _userId;
                                 _dParams.Add(_dpUserId);
 
-                                DataTable _sicDt = (DataTable)xData.GetTypedTableByProc("recId", typeof(oSurfaceItemCode), "sp_GetNextSurfaceItemCodeByUserId", _dParams,
+                                DataTable _sicDt = xData.GetTypedTableByProc("recId", typeof(oSurfaceItemCode), "sp_GetNextSurfaceItemCodeByUserId", _dParams,
                                         "pal_");
                                 if (_sicDt.Rows.Count > 0)
                                 {
@@ -706,7 +706,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                         }
 
                         //Sum Action Surpasses all Type-6
-                        if (_actionType == 6 && _action == _sumAction.recId)
+                        if (_actionType == (int)pNums.ActionType.Aggregation && _action == _sumAction.recId)
                         {
                             //Get the data from the recordset that we're connecting as the summation source:
                             int _sourceFieldlID = 0;
@@ -729,10 +729,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                         // Fields whose values are calculated, meaning Divide, Lookup, Sum and all
                         // of type 8, are always disabled. Everything else follows the editability
                         // worked out above.
-                        if ((_actionType == 1 && (_action == _divideAction.recId || _action == _lookupAction.recId)) || (_actionType == 6 && (_action == _sumAction.recId)) || _actionType == 8)
+                        if ((_actionType == (int)pNums.ActionType.Calculation && (_action == _divideAction.recId || _action == _lookupAction.recId)) || (_actionType == (int)pNums.ActionType.Aggregation && (_action == _sumAction.recId)) || _actionType == 8)
                         { _fControl.Enabled = false; }
                         else
-                        { _fControl.Enabled = __populateControlled; }
+                        { _fControl.Enabled = _isEditable; }
 
 
                         // Records the parent group of each filled field once, wrapped in pipes,
@@ -846,7 +846,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     Boolean.TryParse(_rGrids["isComparable"].ToString(), out _performCompare);
 
                     //Controls Surface Attributes:
-                    Boolean _cFieldControlled = (!_fReadOnly && !_fControlled) ? true : false;
+                    Boolean _cFieldControlled = !_fReadOnly && !_fControlled;
 
                     //And the Grid Controls to thsi Surface:
                     HtmlGenericControl _rowDiv = (HtmlGenericControl)this.pnlSurfaceForm.FindControl("div" + _surfaceFieldName);
@@ -983,16 +983,16 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     Boolean.TryParse(_rGroups["isControlled"].ToString(), out _fControlled);
 
                     int _fId = int.Parse(_rGroups["recId"].ToString());
-                    String _graphName = _rGroups["surfaceFieldName"].ToString();
+                    String _groupName = _rGroups["surfaceFieldName"].ToString();
 
                     if (_fControlled)
                     {
                         if (_groupControls.Contains("|" + _fId + "|"))
                         {
                             if (_groupToggleButtons == string.Empty)
-                                _groupToggleButtons = "tog" + _graphName;
+                                _groupToggleButtons = "tog" + _groupName;
                             else
-                                _groupToggleButtons += "," + "tog" + _graphName;
+                                _groupToggleButtons += "," + "tog" + _groupName;
                         }
                     }
 
@@ -1001,7 +1001,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 // so it reruns after partial updates.
                 this.ViewState["ExpandSurfaceGroupAccordianIds"] = _groupToggleButtons;
                 if (this.Page.IsPostBack)
-                    System.Web.UI.ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "expandGroupsPopulate", "ExpandSurfaceGroupAccordian('" + _groupToggleButtons + "');", true);
+                    ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "expandGroupsPopulate", "ExpandSurfaceGroupAccordian('" + _groupToggleButtons + "');", true);
 
                 //Wizard Buttons:
                 if (SurfaceApp.isWizzard)
@@ -1062,7 +1062,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                             if (_tTab > 0)
                             {
 
-                                HiddenField _fTabIndex = (HiddenField)(this.Page.Master.FindControl("hfTabIndex") as HiddenField);
+                                HiddenField _fTabIndex = this.Page.Master.FindControl("hfTabIndex") as HiddenField;
                                 if (!this.Page.IsPostBack)
                                     _fTabIndex.Value = (_tTab - 1).ToString();
                                 else

@@ -25,7 +25,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
         {
             // && binds tighter than ||, so this reads as staff (type above 3 but not 5) or a type
             // 5 user mimicking a type above 3.
-            if (user.userType > 3 && user.userType != 5 || (user.mimicUserType > 3 && user.userType == 5))
+            if (user.userType > 3 && user.userType != (int)pNums.UserType.Mimic || (user.mimicUserType > 3 && user.userType == (int)pNums.UserType.Mimic))
             {
                 chkToggleLayout.Visible = true;
             }
@@ -64,8 +64,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
     {
         try
         {
-            Dictionary<string, decimal> dic = this.SurfaceGridTotals;
-            Dictionary<string, decimal> dic1 = this.SurfaceGridAverages;
+            Dictionary<string, decimal> totals = this.SurfaceGridTotals;
+            Dictionary<string, decimal> averages = this.SurfaceGridAverages;
 
             foreach (oSurfaceGridOptions opt in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridOptions), "surfaceId", surfaceId.ToString(), "", "pal_"))
             {
@@ -76,22 +76,22 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                         {
                             // Remove-then-add resets a key left from an earlier grid. A plain Add
                             // would throw on the duplicate key.
-                            if (dic.ContainsKey(fld.surfaceFieldName))
-                                dic.Remove(fld.surfaceFieldName);
+                            if (totals.ContainsKey(fld.surfaceFieldName))
+                                totals.Remove(fld.surfaceFieldName);
 
-                            dic.Add(fld.surfaceFieldName, 0);
+                            totals.Add(fld.surfaceFieldName, 0);
 
-                            if (dic1.ContainsKey(fld.surfaceFieldName))
-                                dic1.Remove(fld.surfaceFieldName);
+                            if (averages.ContainsKey(fld.surfaceFieldName))
+                                averages.Remove(fld.surfaceFieldName);
 
-                            dic1.Add(fld.surfaceFieldName, 0);
+                            averages.Add(fld.surfaceFieldName, 0);
                         }
                     }
             }
 
             // Written back before sumDataTable runs, so the sums start from the zeroed entries.
-            this.SurfaceGridTotals = dic;
-            this.SurfaceGridAverages = dic1;
+            this.SurfaceGridTotals = totals;
+            this.SurfaceGridAverages = averages;
             this.sumDataTable(surfaceData);
         }
         catch (Exception ex)
@@ -126,40 +126,40 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                     // int.Parse throws on an empty or non-numeric value, and the catch below
                     // handles it.
-                    int surfaceFieldId = int.Parse(r["surfaceId"].ToString());
-                    int intParentId = int.Parse(r["parentId"].ToString());
+                    int surfaceId = int.Parse(r["surfaceId"].ToString());
+                    int parentId = int.Parse(r["parentId"].ToString());
                     string surfaceFieldName = r["surfaceFieldName"].ToString();
 
                     string readSurfaceName = r["relationalSurface"].ToString();
-                    string argVal = r["relationalValues"].ToString();
-                    bool currentPopulate = false;
-                    bool.TryParse(r["defaultToCurrent"].ToString(), out currentPopulate);
-                    bool isAttributable = false;
-                    bool.TryParse(r["isComparable"].ToString(), out isAttributable);
+                    string relationalValues = r["relationalValues"].ToString();
+                    bool defaultToCurrent = false;
+                    bool.TryParse(r["defaultToCurrent"].ToString(), out defaultToCurrent);
+                    bool isComparable = false;
+                    bool.TryParse(r["isComparable"].ToString(), out isComparable);
 
 
                     // Every path through this loop ends in a break, so only the first parent row
                     // is used.
-                    foreach (DataRow o in MainFieldTable.AsEnumerable().Where(f => f.Field<int>("recId") == intParentId).ToList<DataRow>())
+                    foreach (DataRow parentRow in MainFieldTable.AsEnumerable().Where(f => f.Field<int>("recId") == parentId).ToList<DataRow>())
                     {
                         HtmlGenericControl div = null;
-                        System.Web.UI.WebControls.Panel pnlg = null;
-                        System.Web.UI.WebControls.Panel pnlc = null;
-                        System.Web.UI.WebControls.Panel pnlf = null;
+                        Panel gridPanel = null;
+                        Panel comparePanel = null;
+                        Panel formPanel = null;
                         UpdatePanel up = null;
-                        string surfaceFieldNameMain = o["surfaceFieldName"].ToString();
+                        string surfaceFieldNameMain = parentRow["surfaceFieldName"].ToString();
 
                         if (this.pnlSurfaceForm.FindControl("div" + surfaceFieldName) != null)
                             div = (HtmlGenericControl)this.pnlSurfaceForm.FindControl("div" + surfaceFieldName);
 
                         if (this.pnlSurfaceForm.FindControl("pnlSurfaceGrid_" + base.SurfaceApp.recId.ToString() + "_" + surfaceFieldName) != null)
-                            pnlg = (System.Web.UI.WebControls.Panel)this.pnlSurfaceForm.FindControl("pnlSurfaceGrid_" + base.SurfaceApp.recId.ToString() + "_" + surfaceFieldName);
+                            gridPanel = (Panel)this.pnlSurfaceForm.FindControl("pnlSurfaceGrid_" + base.SurfaceApp.recId.ToString() + "_" + surfaceFieldName);
 
                         if (this.pnlSurfaceForm.FindControl("pnlSurfaceCompare_" + base.SurfaceApp.recId.ToString() + "_" + surfaceFieldName) != null)
-                            pnlc = (System.Web.UI.WebControls.Panel)this.pnlSurfaceForm.FindControl("pnlSurfaceCompare_" + base.SurfaceApp.recId.ToString() + "_" + surfaceFieldName);
+                            comparePanel = (Panel)this.pnlSurfaceForm.FindControl("pnlSurfaceCompare_" + base.SurfaceApp.recId.ToString() + "_" + surfaceFieldName);
 
                         if (this.pnlSurfaceForm.FindControl("pnlSurfaceForm_" + base.SurfaceApp.recId.ToString() + "_" + surfaceFieldName) != null)
-                            pnlf = (System.Web.UI.WebControls.Panel)this.pnlSurfaceForm.FindControl("pnlSurfaceForm_" + base.SurfaceApp.recId.ToString() + "_" + surfaceFieldName);
+                            formPanel = (Panel)this.pnlSurfaceForm.FindControl("pnlSurfaceForm_" + base.SurfaceApp.recId.ToString() + "_" + surfaceFieldName);
 
                         if (this.pnlSurfaceForm.FindControl("up" + surfaceFieldNameMain) != null)
                             up = (UpdatePanel)this.pnlSurfaceForm.FindControl("up" + surfaceFieldNameMain);
@@ -176,7 +176,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                         int valueId = 0;
                         // A non-numeric relationalValues leaves valueId at 0.
-                        int.TryParse(argVal, out valueId);
+                        int.TryParse(relationalValues, out valueId);
 
 
                         DataTable data = new DataTable();
@@ -199,7 +199,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                             data = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_STUD1_GetDeviceManagerChildData", dyns);
 
                             // The device management grid is shown but disabled.
-                            if (pnlg != null) pnlg.Enabled = false;
+                            if (gridPanel != null) gridPanel.Enabled = false;
                         }
 
                         else if (handler.ReturnSetup().code == "STUD-1" && base.SurfaceApp.name == "ScholarInformation" && childSurface.name.Contains("Mentorship"))
@@ -235,7 +235,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                             // When there are no rows and defaultToCurrent is set, the query is
                             // repeated with item 0 and value 0.
-                            if (data.Rows.Count == 0 && currentPopulate)
+                            if (data.Rows.Count == 0 && defaultToCurrent)
                             {
                                 int userId = 0;
                                 if (utils.verifySession("user")) userId = ((oUser)Session["user"]).recId;
@@ -245,20 +245,20 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                         }
 
 
-                        if (pnlg != null)
+                        if (gridPanel != null)
                         {
-                            Repeater rptg = null;
+                            Repeater gridRepeater = null;
 
-                            foreach (Control oc in pnlg.Controls)
-                                if (oc.GetType() == typeof(Repeater))
+                            foreach (Control ctrl in gridPanel.Controls)
+                                if (ctrl.GetType() == typeof(Repeater))
                                 {
-                                    rptg = (Repeater)oc;
+                                    gridRepeater = (Repeater)ctrl;
 
                                     // Aggregates are reset and computed just before binding, so
                                     // totals and averages match this data.
                                     this.SetAggregates(data, childSurface.recId);
-                                    rptg.DataSource = data;
-                                    rptg.DataBind();
+                                    gridRepeater.DataSource = data;
+                                    gridRepeater.DataBind();
 
                                     // The cached child buttons are cleared after each bind.
                                     utils.disposeSession("childButtons");
@@ -266,14 +266,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                             // intialize inline button
 
-                            if (rptg != null && rptg.Items.Count > 0 && data.Rows.Count > 0 && data.Columns["itemId"] != null && !isReadOnly && !isControlled)
+                            if (gridRepeater != null && gridRepeater.Items.Count > 0 && data.Rows.Count > 0 && data.Columns["itemId"] != null && !isReadOnly && !isControlled)
                             {
                                 foreach (oSurfaceGridOptions opt in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridOptions), "surfaceId", childSurface.recId.ToString(), "", "pal_"))
                                 {
                                     if (opt.allowEdit && opt.surfaceGridEditTypeId == (int)pNums.SurfaceGridEditType.Inline)
                                     {
                                         int itemId = int.Parse(data.Rows[0]["itemId"].ToString());
-                                        RepeaterItem item = rptg.Items[0];
+                                        RepeaterItem item = gridRepeater.Items[0];
                                         EditChild(itemId, item, false);
                                     }
                                     // Only the first grid options record is checked, whether or
@@ -286,9 +286,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                         // A relationalValues of "1" shows the child as a form instead of only a
                         // grid.
-                        if (argVal == "1" && pnlf != null)
+                        if (relationalValues == "1" && formPanel != null)
                         {
-                            pnlf.Visible = true;
+                            formPanel.Visible = true;
                             if (data.Rows.Count > 0)
                             {
                                 // Field<int> throws if itemID is null or not an int.
@@ -344,18 +344,18 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 {
                     if (r.relationalSurface == s.name)
                     {
-                        foreach (oSurfaceField o in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "recId", r.parentId.ToString(), "", "pal_"))
+                        foreach (oSurfaceField groupField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "recId", r.parentId.ToString(), "", "pal_"))
                         {
-                            foreach (oSurfaceField o1 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "recId", o.parentId.ToString(), "", "pal_"))
+                            foreach (oSurfaceField tabField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "recId", groupField.parentId.ToString(), "", "pal_"))
                             {
                                 HtmlGenericControl li;
 
                                 // The tab items carry an "li_f" prefix in form mode and "li_v" in
                                 // view mode.
                                 if (this.pnlSurfaceForm.Visible == true)
-                                    li = (HtmlGenericControl)this.pnlSurfaceForm.FindControl("li_f" + o1.surfaceFieldName);
+                                    li = (HtmlGenericControl)this.pnlSurfaceForm.FindControl("li_f" + tabField.surfaceFieldName);
                                 else
-                                    li = (HtmlGenericControl)this.pnlSurfaceForm.FindControl("li_v" + o1.surfaceFieldName);
+                                    li = (HtmlGenericControl)this.pnlSurfaceForm.FindControl("li_v" + tabField.surfaceFieldName);
 
                                 // When the tab item does not exist, the active tab stays as it
                                 // was.

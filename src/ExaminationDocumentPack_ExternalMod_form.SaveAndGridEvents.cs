@@ -162,7 +162,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
         {
           // Resets the tab strip to the first tab; only registered on postback, when the page
           // already holds the tabs.
-          string newTabScript = "setCurrentTab(" + 0 + ",'fsurfaceTabs" + SurfaceApp.name + "')";
+          string newTabScript = "setCurrentTab(0,'fsurfaceTabs" + SurfaceApp.name + "')";
           if (Page.IsPostBack) ScriptManager.RegisterStartupScript(Page, Page.GetType(), "clickResetTrigger", newTabScript, true);
 
           ScriptManager.RegisterStartupScript(Page, Page.GetType(), "forceRefresh", "forcePostBack('" + this.pnlSurfaceForm.ClientID + "');", true);
@@ -242,7 +242,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
       if (e.Item.ItemType == ListItemType.Header)
       {
         // The user-link column is only for user type 4.
-        if (e.Item.FindControl("thUserLink") != null) ((HtmlTableCell)e.Item.FindControl("thUserLink")).Visible = (this.SurfaceApp.linkUser && user.userType == 4);
+        if (e.Item.FindControl("thUserLink") != null) ((HtmlTableCell)e.Item.FindControl("thUserLink")).Visible = (this.SurfaceApp.linkUser && user.userType == (int)pNums.UserType.Admin);
 
         // Field type 22 marks grid columns; each header cell is named "th" plus the field name.
         foreach (oSurfaceField surfaceField in from oSurfaceField boundField in MainFieldTable.Select("surfaceFieldTypeId=" + 22).AsEnumerable()
@@ -250,53 +250,53 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
         {
           // A user of type 5 is judged by the mimicked user type instead of their own; any other
           // type is compared directly to the field's access level.
-          if (e.Item.FindControl("th" + surfaceField.surfaceFieldName) != null) ((HtmlTableCell)e.Item.FindControl("th" + surfaceField.surfaceFieldName)).Visible = ((int)user.userType >= (int)surfaceField.accessLevel && user.userType != 5) || ((int)user.mimicUserType >= (int)surfaceField.accessLevel && (int)user.userType == 5);
+          if (e.Item.FindControl("th" + surfaceField.surfaceFieldName) != null) ((HtmlTableCell)e.Item.FindControl("th" + surfaceField.surfaceFieldName)).Visible = (user.userType >= surfaceField.accessLevel && user.userType != (int)pNums.UserType.Mimic) || (user.mimicUserType >= surfaceField.accessLevel && user.userType == (int)pNums.UserType.Mimic);
         }
 
         if (e.Item.FindControl("thStatus") != null) ((HtmlTableCell)e.Item.FindControl("thStatus")).Visible = MainGridOptions.showWizardStatus;
         // Each action column needs both the grid option switched on and enough access, with the
         // same type 5 mimic rule as fields.
-        if (e.Item.FindControl("thEdit") != null) ((HtmlTableCell)e.Item.FindControl("thEdit")).Visible = MainGridOptions.allowEdit && (((int)user.userType >= (int)MainGridOptions.editAccessType && user.userType != 5) || ((int)user.mimicUserType >= (int)MainGridOptions.editAccessType && (int)user.userType == 5));
-        if (e.Item.FindControl("thView") != null) ((HtmlTableCell)e.Item.FindControl("thView")).Visible = MainGridOptions.allowView && (((int)user.userType >= (int)MainGridOptions.viewAccessType && user.userType != 5) || ((int)user.mimicUserType >= (int)MainGridOptions.viewAccessType && (int)user.userType == 5));
-        if (e.Item.FindControl("thRemove") != null) ((HtmlTableCell)e.Item.FindControl("thRemove")).Visible = MainGridOptions.allowRemove && (((int)user.userType >= (int)MainGridOptions.removeAccessType && user.userType != 5) || ((int)user.mimicUserType >= (int)MainGridOptions.removeAccessType && (int)user.userType == 5));
-        if (e.Item.FindControl("thClone") != null) ((HtmlTableCell)e.Item.FindControl("thClone")).Visible = MainGridOptions.allowClone && (((int)user.userType >= (int)MainGridOptions.cloneAccessType && user.userType != 5) || ((int)user.mimicUserType >= (int)MainGridOptions.cloneAccessType && (int)user.userType == 5));
+        if (e.Item.FindControl("thEdit") != null) ((HtmlTableCell)e.Item.FindControl("thEdit")).Visible = MainGridOptions.allowEdit && ((user.userType >= MainGridOptions.editAccessType && user.userType != (int)pNums.UserType.Mimic) || (user.mimicUserType >= MainGridOptions.editAccessType && user.userType == (int)pNums.UserType.Mimic));
+        if (e.Item.FindControl("thView") != null) ((HtmlTableCell)e.Item.FindControl("thView")).Visible = MainGridOptions.allowView && ((user.userType >= MainGridOptions.viewAccessType && user.userType != (int)pNums.UserType.Mimic) || (user.mimicUserType >= MainGridOptions.viewAccessType && user.userType == (int)pNums.UserType.Mimic));
+        if (e.Item.FindControl("thRemove") != null) ((HtmlTableCell)e.Item.FindControl("thRemove")).Visible = MainGridOptions.allowRemove && ((user.userType >= MainGridOptions.removeAccessType && user.userType != (int)pNums.UserType.Mimic) || (user.mimicUserType >= MainGridOptions.removeAccessType && user.userType == (int)pNums.UserType.Mimic));
+        if (e.Item.FindControl("thClone") != null) ((HtmlTableCell)e.Item.FindControl("thClone")).Visible = MainGridOptions.allowClone && ((user.userType >= MainGridOptions.cloneAccessType && user.userType != (int)pNums.UserType.Mimic) || (user.mimicUserType >= MainGridOptions.cloneAccessType && user.userType == (int)pNums.UserType.Mimic));
       }
 
       if (e.Item.ItemType == ListItemType.Footer)
       {
-        if (e.Item.FindControl("tfUserLink") != null) ((HtmlTableCell)e.Item.FindControl("tfUserLink")).Visible = (this.SurfaceApp.linkUser && user.userType == 4);
+        if (e.Item.FindControl("tfUserLink") != null) ((HtmlTableCell)e.Item.FindControl("tfUserLink")).Visible = (this.SurfaceApp.linkUser && user.userType == (int)pNums.UserType.Admin);
 
         foreach (oSurfaceField surfaceField in from oSurfaceField boundField in MainFieldTable.Select("surfaceFieldTypeId=" + 22).AsEnumerable()
                                                select boundField)
         {
-          if (e.Item.FindControl("tf" + surfaceField.surfaceFieldName) != null) ((HtmlTableCell)e.Item.FindControl("tf" + surfaceField.surfaceFieldName)).Visible = ((int)user.userType >= (int)surfaceField.accessLevel && user.userType != 5) || ((int)user.mimicUserType >= (int)surfaceField.accessLevel && (int)user.userType == 5);
+          if (e.Item.FindControl("tf" + surfaceField.surfaceFieldName) != null) ((HtmlTableCell)e.Item.FindControl("tf" + surfaceField.surfaceFieldName)).Visible = (user.userType >= surfaceField.accessLevel && user.userType != (int)pNums.UserType.Mimic) || (user.mimicUserType >= surfaceField.accessLevel && user.userType == (int)pNums.UserType.Mimic);
         }
 
         if (e.Item.FindControl("tfStatus") != null) ((HtmlTableCell)e.Item.FindControl("tfStatus")).Visible = MainGridOptions.showWizardStatus;
-        if (e.Item.FindControl("tfEdit") != null) ((HtmlTableCell)e.Item.FindControl("tfEdit")).Visible = MainGridOptions.allowEdit && (((int)user.userType >= (int)MainGridOptions.editAccessType && user.userType != 5) || ((int)user.mimicUserType >= (int)MainGridOptions.editAccessType && (int)user.userType == 5));
-        if (e.Item.FindControl("tfView") != null) ((HtmlTableCell)e.Item.FindControl("tfView")).Visible = MainGridOptions.allowView && (((int)user.userType >= (int)MainGridOptions.viewAccessType && user.userType != 5) || ((int)user.mimicUserType >= (int)MainGridOptions.viewAccessType && (int)user.userType == 5));
-        if (e.Item.FindControl("tfRemove") != null) ((HtmlTableCell)e.Item.FindControl("tfRemove")).Visible = MainGridOptions.allowRemove && (((int)user.userType >= (int)MainGridOptions.removeAccessType && user.userType != 5) || ((int)user.mimicUserType >= (int)MainGridOptions.removeAccessType && (int)user.userType == 5));
-        if (e.Item.FindControl("tfClone") != null) ((HtmlTableCell)e.Item.FindControl("tfClone")).Visible = MainGridOptions.allowClone && (((int)user.userType >= (int)MainGridOptions.cloneAccessType && user.userType != 5) || ((int)user.mimicUserType >= (int)MainGridOptions.cloneAccessType && (int)user.userType == 5));
+        if (e.Item.FindControl("tfEdit") != null) ((HtmlTableCell)e.Item.FindControl("tfEdit")).Visible = MainGridOptions.allowEdit && ((user.userType >= MainGridOptions.editAccessType && user.userType != (int)pNums.UserType.Mimic) || (user.mimicUserType >= MainGridOptions.editAccessType && user.userType == (int)pNums.UserType.Mimic));
+        if (e.Item.FindControl("tfView") != null) ((HtmlTableCell)e.Item.FindControl("tfView")).Visible = MainGridOptions.allowView && ((user.userType >= MainGridOptions.viewAccessType && user.userType != (int)pNums.UserType.Mimic) || (user.mimicUserType >= MainGridOptions.viewAccessType && user.userType == (int)pNums.UserType.Mimic));
+        if (e.Item.FindControl("tfRemove") != null) ((HtmlTableCell)e.Item.FindControl("tfRemove")).Visible = MainGridOptions.allowRemove && ((user.userType >= MainGridOptions.removeAccessType && user.userType != (int)pNums.UserType.Mimic) || (user.mimicUserType >= MainGridOptions.removeAccessType && user.userType == (int)pNums.UserType.Mimic));
+        if (e.Item.FindControl("tfClone") != null) ((HtmlTableCell)e.Item.FindControl("tfClone")).Visible = MainGridOptions.allowClone && ((user.userType >= MainGridOptions.cloneAccessType && user.userType != (int)pNums.UserType.Mimic) || (user.mimicUserType >= MainGridOptions.cloneAccessType && user.userType == (int)pNums.UserType.Mimic));
       }
 
       if (e.Item.ItemType == ListItemType.Item || e.Item.ItemType == ListItemType.AlternatingItem)
       {
         if (this.SurfaceApp.linkUser && e.Item.FindControl("lnkUserLink") != null)
         {
-          ((HtmlTableCell)e.Item.FindControl("tdUserLink")).Visible = (user.userType == 4);
+          ((HtmlTableCell)e.Item.FindControl("tdUserLink")).Visible = (user.userType == (int)pNums.UserType.Admin);
           LinkButton linkButton = (LinkButton)e.Item.FindControl("lnkUserLink");
 
           // The command argument must hold the item's record ID as an integer, or the conversion
           // throws and the error page is shown.
-          int appItemId = Convert.ToInt32(linkButton.CommandArgument.ToString());
+          int appItemId = Convert.ToInt32(linkButton.CommandArgument);
 
-          foreach (oSurfaceItem surApp in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", appItemId.ToString(), ""))
+          foreach (oSurfaceItem surfaceItem in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", appItemId.ToString(), ""))
           {
             bool linkFound = false;
             // The old tooltip is removed first so a rebound row never keeps a stale email.
             linkButton.Attributes.Remove("title");
 
-            foreach (ovUserShared usrLink in xData.GetTypedByCriteriaSpecific("recId", typeof(ovUserShared), "recId", surApp.userLink.ToString(), ""))
+            foreach (ovUserShared usrLink in xData.GetTypedByCriteriaSpecific("recId", typeof(ovUserShared), "recId", surfaceItem.userLink.ToString(), ""))
             {
               linkFound = true;
 
@@ -343,18 +343,18 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
   {
     try
     {
-      if (sender.GetType() == typeof(System.Web.UI.WebControls.LinkButton))
+      if (sender.GetType() == typeof(LinkButton))
       {
         // The save link sits two levels below its repeater item, so moving it in the markup breaks
         // this cast.
-        RepeaterItem ri = (RepeaterItem)((System.Web.UI.WebControls.LinkButton)sender).Parent.Parent;
+        RepeaterItem ri = (RepeaterItem)((LinkButton)sender).Parent.Parent;
         oSurfaceItem surfaceAppItem = new oSurfaceItem();
         ArrayList updColl = new ArrayList();
 
         if (SurfaceApp != null)
         {
           // save multiple rows from grid
-          if (SurfaceAppGridEditTypeId == 3)
+          if (SurfaceAppGridEditTypeId == (int)pNums.SurfaceGridEditType.gridEdit)
           {
             SaveSurfaceGrid((Repeater)ri.Parent, SurfaceApp.recId, false, 0);
           }
@@ -386,7 +386,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
           }
 
           // return to gridTab selection on last save
-          if (ri.Parent != null && ri.Parent.GetType() == typeof(System.Web.UI.WebControls.Repeater)) KeepSelectedGridTab((Repeater)ri.Parent);
+          if (ri.Parent != null && ri.Parent.GetType() == typeof(Repeater)) KeepSelectedGridTab((Repeater)ri.Parent);
         }
       }
     }
@@ -402,10 +402,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
   {
     try
     {
-      if (sender.GetType() == typeof(System.Web.UI.WebControls.LinkButton))
+      if (sender.GetType() == typeof(LinkButton))
       {
         // Like save, the cancel link sits one container below the repeater item.
-        RepeaterItem ri = (RepeaterItem)((System.Web.UI.WebControls.LinkButton)sender).Parent.Parent;
+        RepeaterItem ri = (RepeaterItem)((LinkButton)sender).Parent.Parent;
         oSurfaceItem surfaceAppItem = new oSurfaceItem();
         ArrayList updColl = new ArrayList();
 
@@ -421,7 +421,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
         }
 
         // return to gridTab selection on last save
-        if (ri.Parent.GetType() == typeof(System.Web.UI.WebControls.Repeater)) KeepSelectedGridTab((Repeater)ri.Parent);
+        if (ri.Parent.GetType() == typeof(Repeater)) KeepSelectedGridTab((Repeater)ri.Parent);
       }
     }
     catch (Exception ex)
@@ -471,7 +471,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
             case "Age":
               // Field type 7 passes a parsed date; other types pass the raw text for the helper to
               // read.
-              if (surfaceField.surfaceFieldTypeId == 7)
+              if (surfaceField.surfaceFieldTypeId == (int)pNums.FieldType.Date)
               {
                 DateTime calcDob;
                 if (DateTime.TryParse(txtSender.Text, out calcDob))

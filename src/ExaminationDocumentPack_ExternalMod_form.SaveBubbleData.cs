@@ -79,31 +79,31 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), field.surfaceFieldTypeId))
 				{
                     case pNums.FieldType.Text:
-                        TextBox T1 = (TextBox)pnlSurfaceForm.FindControl(field.surfaceFieldName);
-                        if (T1 != null)
+                        TextBox textBox = (TextBox)pnlSurfaceForm.FindControl(field.surfaceFieldName);
+                        if (textBox != null)
 						{
                             if (field.actionType == (int)pNums.SurfaceFieldActionType.MathsFunction && field.action == lookupFieldAction.recId)
                             {
-                                List<oDynamicParam> paramLL = new List<oDynamicParam>();
-                                oDynamicParam paramLL1 = new oDynamicParam();
-                                paramLL1.paramDisplayName = "surfaceFieldId";
-                                paramLL1.paramObject = field.recId;
-                                paramLL.Add(paramLL1);
-                                oDynamicParam paramLL2 = new oDynamicParam();
-                                paramLL2.paramDisplayName = "surfaceItemId";
-                                paramLL2.paramObject = surfaceItem.recId;
-                                paramLL.Add(paramLL2);
+                                List<oDynamicParam> lookupParams = new List<oDynamicParam>();
+                                oDynamicParam fieldIdParam = new oDynamicParam();
+                                fieldIdParam.paramDisplayName = "surfaceFieldId";
+                                fieldIdParam.paramObject = field.recId;
+                                lookupParams.Add(fieldIdParam);
+                                oDynamicParam itemIdParam = new oDynamicParam();
+                                itemIdParam.paramDisplayName = "surfaceItemId";
+                                itemIdParam.paramObject = surfaceItem.recId;
+                                lookupParams.Add(itemIdParam);
 
-                                DataTable dt = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_GetSurfaceActionLookupFieldValue", paramLL, "pal_", false);
+                                DataTable dt = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_GetSurfaceActionLookupFieldValue", lookupParams, "pal_", false);
 
                                 if (dt != null && dt.Rows.Count > 0)
                                 {
-                                    T1.Text = dt.Rows[0][0].ToString();
-                                    fieldData.surfaceFieldValueChar = T1.Text;
+                                    textBox.Text = dt.Rows[0][0].ToString();
+                                    fieldData.surfaceFieldValueChar = textBox.Text;
                                 }
                                 else
                                 {
-                                    T1.Text = "";
+                                    textBox.Text = "";
                                     fieldData.surfaceFieldValueChar = "";
                                 }
                                 // This break leaves the switch, so a looked-up value skips the
@@ -114,25 +114,25 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                             if (field.isUnique)
                             {
-                                string Uvalue = T1.Text;
+                                string Uvalue = textBox.Text;
                                 // A duplicate aborts the whole save. Nothing from the loop is
                                 // written, no email is sent, and the caller receives false.
                                 if (IsDuplicate(fieldData.surfaceItemId, field, Uvalue, false))
                                     return false;
                             }
 
-							fieldDataValue = T1.Text;
+							fieldDataValue = textBox.Text;
                             fieldData.surfaceFieldValueChar = fieldDataValue;
 
-                            if (field.surfaceFieldName == "PatientInformation_PatientDetails_FirstNames") tempFirstname = T1.Text;
-                            if (field.surfaceFieldName == "PatientInformation_PatientDetails_Surname") tempSurname = T1.Text;
-                            if (field.surfaceFieldName == "PatientInformation_PatientDetails_EmailAddress") tempEmail = T1.Text;
-                            if (field.surfaceFieldName == "PatientInformation_PatientDetails_MobileNumber") tempMobile = T1.Text;
+                            if (field.surfaceFieldName == "PatientInformation_PatientDetails_FirstNames") tempFirstname = textBox.Text;
+                            if (field.surfaceFieldName == "PatientInformation_PatientDetails_Surname") tempSurname = textBox.Text;
+                            if (field.surfaceFieldName == "PatientInformation_PatientDetails_EmailAddress") tempEmail = textBox.Text;
+                            if (field.surfaceFieldName == "PatientInformation_PatientDetails_MobileNumber") tempMobile = textBox.Text;
                         }
                         break;
                     case pNums.FieldType.NumberWhole:
-                        TextBox T2 = (TextBox)pnlSurfaceForm.FindControl(field.surfaceFieldName);
-                        if (T2 != null)
+                        TextBox numberBox = (TextBox)pnlSurfaceForm.FindControl(field.surfaceFieldName);
+                        if (numberBox != null)
                         {
                             if (field.surfaceFieldName != "ParentSurfaceItemId")
                             {
@@ -143,28 +143,28 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                     // Any value already loaded for this field stays unchanged.
                                     if (!int.TryParse(field.actionValue, out sourceField))
                                         break;
-                                    decimal tempNo = xData.GetSurfaceAggregationSum(sourceField, field.actionSource, surfaceItem.recId, false);
-                                    int tempDecimal = 0;
-                                    decimal TruncedD = Math.Truncate(tempNo);
+                                    decimal aggregateSum = xData.GetSurfaceAggregationSum(sourceField, field.actionSource, surfaceItem.recId, false);
+                                    int wholeSum = 0;
+                                    decimal truncatedSum = Math.Truncate(aggregateSum);
                                     // The sum is cut toward zero before conversion, so 12.7 is
                                     // stored as 12 and -3.9 as -3. A truncated sum that is outside
                                     // the int range does not parse and is stored as 0.
-                                    if (!int.TryParse(TruncedD.ToString(), out tempDecimal)) tempDecimal = 0;
+                                    if (!int.TryParse(truncatedSum.ToString(), out wholeSum)) wholeSum = 0;
                                    
-                                    fieldData.surfaceFieldValueNum = tempDecimal;
+                                    fieldData.surfaceFieldValueNum = wholeSum;
                                     break;
                                 }
 
                                 if (field.isUnique)
                                 {
-                                    string Uvalue = T2.Text;
+                                    string Uvalue = numberBox.Text;
                                     if (IsDuplicate(fieldData.surfaceItemId, field, Uvalue, true))
                                         return false;
                                 }
 
                                 int tempInt = 0;
                                 // Text that does not parse as a whole number is stored as 0.
-                                int.TryParse(T2.Text, out tempInt);
+                                int.TryParse(numberBox.Text, out tempInt);
 
                                 fieldData.surfaceFieldValueNum = tempInt;
 
@@ -194,8 +194,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                         }
                         break;
                     case pNums.FieldType.NumberDecimal:
-                        TextBox T3 = (TextBox)pnlSurfaceForm.FindControl(field.surfaceFieldName);
-                        if (T3 != null)
+                        TextBox decimalBox = (TextBox)pnlSurfaceForm.FindControl(field.surfaceFieldName);
+                        if (decimalBox != null)
 						{
                             if (field.actionType == (int)pNums.SurfaceFieldActionType.AggregateFunction && field.action == sumAction.recId)
                             {
@@ -217,28 +217,28 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 // 10 and 4 give 2.5.
                                 foreach (oSurfaceField oField in SurfaceFields)
                                 {
-                                    int oA = 0;
-                                    int.TryParse(field.actionValue, out oA);
+                                    int denominatorFieldId = 0;
+                                    int.TryParse(field.actionValue, out denominatorFieldId);
                                     decimal fieldVal = 0;
                                     if (oField.recId == field.actionSource)
                                     {
                                         switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), oField.surfaceFieldTypeId))
                                         {
                                             case pNums.FieldType.Text:
-                                                TextBox nW1 = (TextBox)pnlSurfaceForm.FindControl(oField.surfaceFieldName);
-                                                if (nW1 != null)
+                                                TextBox operandTextBox = (TextBox)pnlSurfaceForm.FindControl(oField.surfaceFieldName);
+                                                if (operandTextBox != null)
                                                 {
-                                                    if (!decimal.TryParse(nW1.Text, out fieldVal))
+                                                    if (!decimal.TryParse(operandTextBox.Text, out fieldVal))
                                                         continue;
                                                     firstDecimal = fieldVal;
                                                 }
                                                 break;
                                             case pNums.FieldType.NumberWhole:
                                             case pNums.FieldType.NumberDecimal:
-                                                TextBox nW2 = (TextBox)pnlSurfaceForm.FindControl(oField.surfaceFieldName);
-                                                if (nW2 != null)
+                                                TextBox operandNumberBox = (TextBox)pnlSurfaceForm.FindControl(oField.surfaceFieldName);
+                                                if (operandNumberBox != null)
                                                 {
-                                                    if (!decimal.TryParse(nW2.Text, out fieldVal))
+                                                    if (!decimal.TryParse(operandNumberBox.Text, out fieldVal))
                                                         continue;
                                                     firstDecimal = fieldVal;
                                                 }
@@ -249,25 +249,25 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                         continue;
                                     }
 
-                                    if (oA > 0 && oField.recId == oA)
+                                    if (denominatorFieldId > 0 && oField.recId == denominatorFieldId)
                                     {
                                         switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), oField.surfaceFieldTypeId))
                                         {
                                             case pNums.FieldType.Text:
-                                                TextBox nW1 = (TextBox)pnlSurfaceForm.FindControl(oField.surfaceFieldName);
-                                                if (nW1 != null)
+                                                TextBox operandTextBox = (TextBox)pnlSurfaceForm.FindControl(oField.surfaceFieldName);
+                                                if (operandTextBox != null)
                                                 {
-                                                    if (!decimal.TryParse(nW1.Text, out fieldVal))
+                                                    if (!decimal.TryParse(operandTextBox.Text, out fieldVal))
                                                         continue;
                                                     secondDecimal = fieldVal;
                                                 }
                                                 break;
                                             case pNums.FieldType.NumberWhole:
                                             case pNums.FieldType.NumberDecimal:
-                                                TextBox nW2 = (TextBox)pnlSurfaceForm.FindControl(oField.surfaceFieldName);
-                                                if (nW2 != null)
+                                                TextBox operandNumberBox = (TextBox)pnlSurfaceForm.FindControl(oField.surfaceFieldName);
+                                                if (operandNumberBox != null)
                                                 {
-                                                    if (!decimal.TryParse(nW2.Text, out fieldVal))
+                                                    if (!decimal.TryParse(operandNumberBox.Text, out fieldVal))
                                                         continue;
                                                     secondDecimal = fieldVal;
                                                 }
@@ -292,7 +292,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                             }
                             
 							decimal tempDecimal = 0;
-							decimal.TryParse(T3.Text, out tempDecimal);
+							decimal.TryParse(decimalBox.Text, out tempDecimal);
 							fieldData.surfaceFieldValueDecimal = tempDecimal;
 						}
                         break;
@@ -310,7 +310,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 								}
 								else
 								{
-									fieldData.surfaceFieldValueChar = ddlDropdown.SelectedValue.ToString();
+									fieldData.surfaceFieldValueChar = ddlDropdown.SelectedValue;
 								}
 							}
 							else
@@ -322,25 +322,25 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 								int.TryParse(ddlDropdown.SelectedValue, out val);
 								fieldData.surfaceFieldLookupID = val;
 
-                                TextBox T4 = (TextBox)pnlSurfaceForm.FindControl("reason" + field.surfaceFieldName);
-                                if (T4 != null)
-                                    fieldData.surfaceFieldValueChar = T4.Text;
+                                TextBox dropdownReasonBox = (TextBox)pnlSurfaceForm.FindControl("reason" + field.surfaceFieldName);
+                                if (dropdownReasonBox != null)
+                                    fieldData.surfaceFieldValueChar = dropdownReasonBox.Text;
 							}
 						}
 						break;
                     case pNums.FieldType.Lookup:
-                        ListBox listL = (ListBox)pnlSurfaceForm.FindControl(field.surfaceFieldName);
-                        if (listL != null)
+                        ListBox listBox = (ListBox)pnlSurfaceForm.FindControl(field.surfaceFieldName);
+                        if (listBox != null)
 						{
                             string selectedCSV = string.Empty;
 
                             // Selected values are joined in list order with commas, for example
                             // "3,7". An empty string means nothing is selected.
-                            foreach (ListItem item in listL.Items)
+                            foreach (ListItem item in listBox.Items)
                             {
                                 if (item.Selected)
                                     if (selectedCSV == string.Empty)
-                                        selectedCSV = item.Value.ToString();
+                                        selectedCSV = item.Value;
                                     else
                                         selectedCSV = selectedCSV + "," + item.Value;
                             }
@@ -348,14 +348,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 						}
 						break;
                     case pNums.FieldType.Date:
-                        TextBox T5 = (TextBox)pnlSurfaceForm.FindControl(field.surfaceFieldName);
-                        if (T5 != null) 
+                        TextBox dateBox = (TextBox)pnlSurfaceForm.FindControl(field.surfaceFieldName);
+                        if (dateBox != null) 
 						{
 							// An empty date box leaves the date value as it was loaded.
-							if (T5.Text != string.Empty)
-								fieldData.surfaceFieldValueDate = utils.formatStringToDate(T5.Text);
+							if (dateBox.Text != string.Empty)
+								fieldData.surfaceFieldValueDate = utils.formatStringToDate(dateBox.Text);
 
-                            if (field.surfaceFieldName == "PatientInformation_PatientDetails_RegistrationDate") tempRegistrationDate = T5.Text;
+                            if (field.surfaceFieldName == "PatientInformation_PatientDetails_RegistrationDate") tempRegistrationDate = dateBox.Text;
 						}
                         break;
                     case pNums.FieldType.YesNo:
@@ -379,21 +379,21 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 							int.TryParse(radioButtonList.SelectedValue, out radioLookupId);
 							fieldData.surfaceFieldLookupID = radioLookupId;
 
-                            TextBox T6 = (TextBox)pnlSurfaceForm.FindControl("reason" + field.surfaceFieldName);
-                            if (T6 != null)
-                                fieldData.surfaceFieldValueChar = T6.Text;
+                            TextBox radioReasonBox = (TextBox)pnlSurfaceForm.FindControl("reason" + field.surfaceFieldName);
+                            if (radioReasonBox != null)
+                                fieldData.surfaceFieldValueChar = radioReasonBox.Text;
 						}
 						break;
                     case pNums.FieldType.MoneyGroup:
-                        TextBox T7 = (TextBox)pnlSurfaceForm.FindControl(field.surfaceFieldName);
-                        if (T7 != null)
+                        TextBox moneyGroupBox = (TextBox)pnlSurfaceForm.FindControl(field.surfaceFieldName);
+                        if (moneyGroupBox != null)
 						{
-							fieldData.surfaceFieldValueChar = T7.Text;
+							fieldData.surfaceFieldValueChar = moneyGroupBox.Text;
 						}
 						break;
                     case pNums.FieldType.Currency:
-                        TextBox T8 = (TextBox)pnlSurfaceForm.FindControl(field.surfaceFieldName);
-                        if (T8 != null)
+                        TextBox currencyBox = (TextBox)pnlSurfaceForm.FindControl(field.surfaceFieldName);
+                        if (currencyBox != null)
 						{
                             // A Currency divide writes the formatted result into the text box and
                             // stores it, or empties the box, and then leaves the switch.
@@ -404,28 +404,28 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                                 foreach (oSurfaceField oField in SurfaceFields)
                                 {
-                                    int oA = 0;
-                                    int.TryParse(field.actionValue, out oA);
+                                    int denominatorFieldId = 0;
+                                    int.TryParse(field.actionValue, out denominatorFieldId);
                                     decimal fieldVal = 0;
                                     if (oField.recId == field.actionSource)
                                     {
                                         switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), oField.surfaceFieldTypeId))
                                         {
                                             case pNums.FieldType.Text:
-                                                TextBox nW1 = (TextBox)pnlSurfaceForm.FindControl(oField.surfaceFieldName);
-                                                if (nW1 != null)
+                                                TextBox operandTextBox = (TextBox)pnlSurfaceForm.FindControl(oField.surfaceFieldName);
+                                                if (operandTextBox != null)
                                                 {
-                                                    if (!decimal.TryParse(nW1.Text, out fieldVal))
+                                                    if (!decimal.TryParse(operandTextBox.Text, out fieldVal))
                                                         continue;
                                                     firstDecimal = fieldVal;
                                                 }
                                                 break;
                                             case pNums.FieldType.NumberWhole:
                                             case pNums.FieldType.NumberDecimal:
-                                                TextBox nW2 = (TextBox)pnlSurfaceForm.FindControl(oField.surfaceFieldName);
-                                                if (nW2 != null)
+                                                TextBox operandNumberBox = (TextBox)pnlSurfaceForm.FindControl(oField.surfaceFieldName);
+                                                if (operandNumberBox != null)
                                                 {
-                                                    if (!decimal.TryParse(nW2.Text, out fieldVal))
+                                                    if (!decimal.TryParse(operandNumberBox.Text, out fieldVal))
                                                         continue;
                                                     firstDecimal = fieldVal;
                                                 }
@@ -434,25 +434,25 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                         continue;
                                     }
 
-                                    if (oA > 0 && oField.recId == oA)
+                                    if (denominatorFieldId > 0 && oField.recId == denominatorFieldId)
                                     {
                                         switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), oField.surfaceFieldTypeId))
                                         {
                                             case pNums.FieldType.Text:
-                                                TextBox nW1 = (TextBox)pnlSurfaceForm.FindControl(oField.surfaceFieldName);
-                                                if (nW1 != null)
+                                                TextBox operandTextBox = (TextBox)pnlSurfaceForm.FindControl(oField.surfaceFieldName);
+                                                if (operandTextBox != null)
                                                 {
-                                                    if (!decimal.TryParse(nW1.Text, out fieldVal))
+                                                    if (!decimal.TryParse(operandTextBox.Text, out fieldVal))
                                                         continue;
                                                     secondDecimal = fieldVal;
                                                 }
                                                 break;
                                             case pNums.FieldType.NumberWhole:
                                             case pNums.FieldType.NumberDecimal:
-                                                TextBox nW2 = (TextBox)pnlSurfaceForm.FindControl(oField.surfaceFieldName);
-                                                if (nW2 != null)
+                                                TextBox operandNumberBox = (TextBox)pnlSurfaceForm.FindControl(oField.surfaceFieldName);
+                                                if (operandNumberBox != null)
                                                 {
-                                                    if (!decimal.TryParse(nW2.Text, out fieldVal))
+                                                    if (!decimal.TryParse(operandNumberBox.Text, out fieldVal))
                                                         continue;
                                                     secondDecimal = fieldVal;
                                                 }
@@ -465,18 +465,18 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 {
                                     if (secondDecimal != 0)
                                     {
-                                        T8.Text = utils.returnFormattedDecimal((firstDecimal / secondDecimal).ToString(), false);
+                                        currencyBox.Text = utils.returnFormattedDecimal((firstDecimal / secondDecimal).ToString(), false);
                                         decimal quotientDecimal = 0;
-                                        if (decimal.TryParse(T8.Text, out quotientDecimal))
+                                        if (decimal.TryParse(currencyBox.Text, out quotientDecimal))
                                             fieldData.surfaceFieldValueDecimal = quotientDecimal;
                                         else
-                                            fieldData.surfaceFieldValueChar = T8.Text;
+                                            fieldData.surfaceFieldValueChar = currencyBox.Text;
                                     }
                                     else
-                                        T8.Text = "";
+                                        currencyBox.Text = "";
                                 }
                                 else
-                                    T8.Text = "";
+                                    currencyBox.Text = "";
 
                                 break;
                             }
@@ -513,10 +513,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
 							// Text that is not numeric is still kept, as a character value.
 							decimal cTempDecimal = 0;
-							if (decimal.TryParse(T8.Text, out cTempDecimal))
+							if (decimal.TryParse(currencyBox.Text, out cTempDecimal))
 								fieldData.surfaceFieldValueDecimal = cTempDecimal;
 							else
-								fieldData.surfaceFieldValueChar = T8.Text;
+								fieldData.surfaceFieldValueChar = currencyBox.Text;
 						}
 						break;
                     case pNums.FieldType.MoneyRan:
@@ -554,7 +554,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 foreach (ListItem li in chkListMulti.Items)
                                 {
                                     if (li.Selected)
-                                        mulitChk += li.Value.ToString() + "~R~~|~";
+                                        mulitChk += li.Value + "~R~~|~";
                                 }
 
                                 fieldData.surfaceFieldValueChar = mulitChk;
@@ -659,46 +659,46 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     if (!File.Exists(Server.MapPath(surfacePath + o.name + ".ascx")))
                         BuildControl(o);
 
-                    ISurfaceBase moControl = (ISurfaceBase)LoadControl(surfacePath + o.name + ".ascx");
+                    ISurfaceBase control = (ISurfaceBase)LoadControl(surfacePath + o.name + ".ascx");
                     // Adding the child item id keeps the control ID distinct for each loaded item.
-                    moControl.ID = o.name + ChildAppItem.recId;
+                    control.ID = o.name + ChildAppItem.recId;
 
-                    moControl.SurfaceApp = o;
-                    moControl.ParentSurfaceItemId = SurfaceAppItemId;
-                    moControl.ParentSurfaceId = SurfaceApp.recId;
-                    moControl.SurfaceAppItem = ChildAppItem;
-                    moControl.SurfaceAppItemId = ChildAppItem.recId;
-                    moControl.IsClone = ChildIsClone;
+                    control.SurfaceApp = o;
+                    control.ParentSurfaceItemId = SurfaceAppItemId;
+                    control.ParentSurfaceId = SurfaceApp.recId;
+                    control.SurfaceAppItem = ChildAppItem;
+                    control.SurfaceAppItemId = ChildAppItem.recId;
+                    control.IsClone = ChildIsClone;
 
-                    moControl.IsChildSurface = true;
+                    control.IsChildSurface = true;
 
-                    Panel p = (Panel)moControl.FindControl("pnlSurfaceFieldModal");
-                    if (p != null)
-                        p.Visible = false;
+                    Panel modal = (Panel)control.FindControl("pnlSurfaceFieldModal");
+                    if (modal != null)
+                        modal.Visible = false;
 
-                    string subClass = string.Empty;
+                    string subChild = string.Empty;
                     // A child form that itself loads a child uses the "Sub" placeholder, label and
                     // update panel, so it does not replace its own container.
                     if (IsChildSurface)
                     {
-                        subClass = "Sub";
-                        moControl.IsSubChildSurface = true;
+                        subChild = "Sub";
+                        control.IsSubChildSurface = true;
                     }
 
-                    PlaceHolder plcChildApp = Parent.FindControl("plcChildApp" + subClass) as PlaceHolder;
+                    PlaceHolder plcChildApp = Parent.FindControl("plcChildApp" + subChild) as PlaceHolder;
 
-                    Label lblChildAppTitle = Parent.FindControl("lblChildAppTitle" + subClass) as Label;
+                    Label lblChildAppTitle = Parent.FindControl("lblChildAppTitle" + subChild) as Label;
                     
-                    UpdatePanel upChildApp = Parent.FindControl("upChildApp" + subClass) as UpdatePanel;
+                    UpdatePanel upChildApp = Parent.FindControl("upChildApp" + subChild) as UpdatePanel;
 
                     if (plcChildApp != null)
                     {
                         // The placeholder is cleared first, so only one child form is shown at a
                         // time.
                         plcChildApp.Controls.Clear();
-                        plcChildApp.Controls.Add(moControl);
+                        plcChildApp.Controls.Add(control);
                         lblChildAppTitle.Text = o.surface;
-                        moControl.ReloadControl(ChildAppItem, ChildIsView, ChildIsNew, true);
+                        control.ReloadControl(ChildAppItem, ChildIsView, ChildIsNew, true);
                         // This refreshes only the child's update panel on an async postback.
                         upChildApp.Update();
                         BindChildGrid(o);

@@ -61,7 +61,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
     // several actions share a name, the last one in the collection wins.
     foreach (oSurfaceAction sa in xData.GetTypedCollection("recId",typeof(oSurfaceAction),"","pal_",false))
     {
-      if (sa.actionType == 1)
+      if (sa.actionType == (int)pNums.ActionType.Calculation)
       {
         if (sa.action == "Divide")
           divideAction = sa;
@@ -70,7 +70,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
         else if (sa.action == "Lookup Field")
           lookupFieldAction = sa;
       }
-      else if (sa.actionType == 6)
+      else if (sa.actionType == (int)pNums.ActionType.Aggregation)
       {
         if (sa.action == "Sum")
           sumAction = sa;
@@ -125,7 +125,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 					{
             // A Lookup Field text box is always overwritten from the stored procedure, and
             // anything the user typed is discarded.
-            if (field.actionType == 1 && field.action == lookupFieldAction.recId)
+            if (field.actionType == (int)pNums.ActionType.Calculation && field.action == lookupFieldAction.recId)
             {
               string compareValue = "";
               // The comparison value is read from the page only while the item is unsaved. For a
@@ -213,7 +213,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
             // branch below, never as a normal number.
             if (field.surfaceFieldName != "ParentSurfaceItemId")
             {
-              if (field.actionType == 6 && field.action == sumAction.recId)
+              if (field.actionType == (int)pNums.ActionType.Aggregation && field.action == sumAction.recId)
               {
                 int actionVal = 0;
                 // When actionValue is not an integer, the sum is skipped and the value loaded from
@@ -225,8 +225,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                   // The sum is truncated toward zero, then stored as an int. When the result does
                   // not fit in Int32, 0 is stored instead. For example, 12.9 becomes 12 and -3.7
                   // becomes -3.
-                  decimal t = decimal.Truncate(result);
-                  if (!Int32.TryParse(t.ToString(), out val))
+                  decimal truncatedSum = decimal.Truncate(result);
+                  if (!Int32.TryParse(truncatedSum.ToString(), out val))
                     val = 0;
                   fieldData.surfaceFieldValueNum = val;
                 }
@@ -363,13 +363,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 fieldData.surfaceFieldValueDecimal = monthlyIncome;
               }
             }
-            else if (field.actionType == 6 && field.action == sumAction.recId)
+            else if (field.actionType == (int)pNums.ActionType.Aggregation && field.action == sumAction.recId)
             {
               int actionVal = 0;
               if (Int32.TryParse(field.actionValue, out actionVal))
                 fieldData.surfaceFieldValueDecimal = framework_business.xData.GetSurfaceAggregationSum(actionVal, field.actionSource, _surfaceItem.recId, false);
             }
-            else if (field.actionType == 1 && field.action == divideAction.recId)
+            else if (field.actionType == (int)pNums.ActionType.Calculation && field.action == divideAction.recId)
             {
               // value1 is the dividend from the field named by actionSource. value2 is the divisor
               // from the field whose recId is actionValue. For example, 150 and 12 store 12.5.
@@ -448,11 +448,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
             }
             else
             {
-              decimal dTest;
-              dTest = 0;
+              decimal numberValue = 0;
               // Text that is empty or not a number is stored as 0.
-              decimal.TryParse(textNumberBox.Text, out dTest);
-              fieldData.surfaceFieldValueDecimal = dTest;
+              decimal.TryParse(textNumberBox.Text, out numberValue);
+              fieldData.surfaceFieldValueDecimal = numberValue;
             }
 					} 
           break;
@@ -492,7 +491,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                   fieldData.surfaceFieldValueChar = comboBox.SelectedItem.Text;
               }
               else
-                fieldData.surfaceFieldValueChar = comboBox.SelectedValue.ToString();
+                fieldData.surfaceFieldValueChar = comboBox.SelectedValue;
             }
             else
             {
@@ -501,7 +500,6 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
               // Lookup lists store the selected id. A value that is not an integer stores 0.
               fieldData.surfaceFieldLookupID = comboboxId;
 
-              // MODU-29/30
               if (SurfaceApp.name == "Profiles" && field.surfaceFieldName.EndsWith("_Status") && comboboxId == 0 && comboBox.Items.FindByText("Applicant") != null &&
                 Int32.TryParse(comboBox.Items.FindByText("Applicant").Value, out comboboxId))
               {
@@ -546,7 +544,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 							foreach (ListItem li in listBox.Items)
 									if (li.Selected)
 											if (valuesSelected == string.Empty)
-													valuesSelected = li.Value.ToString();
+													valuesSelected = li.Value;
 											else
 													valuesSelected = valuesSelected + "," + li.Value;
 
@@ -568,7 +566,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
             {
               // A year-only field gets "/01/01" appended, so "2020" is parsed as the first of
               // January of that year.
-              if(field.surfaceDateTypeId == 3) // year
+              if(field.surfaceDateTypeId == pNums.SurfaceDateType.Year) // year
                 fieldData.surfaceFieldValueDate = utils.formatStringToDate(fieldTextBox.Text + "/01/01");
               else
                 fieldData.surfaceFieldValueDate = utils.formatStringToDate(fieldTextBox.Text);
@@ -647,7 +645,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
           TextBox textLookupBox = (TextBox)pnlSurfaceForm.FindControl(field.surfaceFieldName);
 					if (textLookupBox != null)
           {
-            if (field.actionType == 1 && field.action == divideAction.recId)
+            if (field.actionType == (int)pNums.ActionType.Calculation && field.action == divideAction.recId)
             {
               decimal? value1 = null;
               decimal? value2 = null;
@@ -723,30 +721,30 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 fieldData.surfaceFieldValueChar = "";
               }
             }
-            else if (field.actionType == 1 && field.action == lookupAction.recId)
+            else if (field.actionType == (int)pNums.ActionType.Calculation && field.action == lookupAction.recId)
             {
               decimal value = 0;
-              bool test = false;
+              bool parsed = false;
               foreach (oSurfaceField lookupfield in surfaceFields)
               {
                 if (lookupfield.recId == field.actionSource)
                 {
                   TextBox txtLookupSource = (TextBox)pnlSurfaceForm.FindControl(lookupfield.surfaceFieldName);
-                  // A source field that is missing from the page leaves test false, so nothing is
+                  // A source field that is missing from the page leaves parsed false, so nothing is
                   // computed and the stored value stays empty.
                   if (txtLookupSource == null)
                     break;
-                  test = decimal.TryParse(txtLookupSource.Text, out value);
+                  parsed = decimal.TryParse(txtLookupSource.Text, out value);
                   break;
                 }
               }
-              if (test)
+              if (parsed)
               {
                 fieldData.surfaceFieldValueChar = CalculateLookup(field,value);
                 textLookupBox.Text = fieldData.surfaceFieldValueChar;
               }
             }
-            else if (field.actionType == 6 && field.action == sumAction.recId)
+            else if (field.actionType == (int)pNums.ActionType.Aggregation && field.action == sumAction.recId)
             {
               int actionVal = 0;
               if(Int32.TryParse(field.actionValue,out actionVal))
@@ -754,16 +752,16 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
             }
             else
             {
-              decimal test;
+              decimal decimalValue;
               // Numeric text is stored as a decimal and any other text as char, so only one of the
               // two holds the value.
-              if (decimal.TryParse(textLookupBox.Text, out test))
-                fieldData.surfaceFieldValueDecimal = test;
+              if (decimal.TryParse(textLookupBox.Text, out decimalValue))
+                fieldData.surfaceFieldValueDecimal = decimalValue;
               else
                 fieldData.surfaceFieldValueChar = textLookupBox.Text;
 
               // For actionType 5, the code entered is also kept in session for use after the save.
-              if (field.actionType == 5)
+              if (field.actionType == (int)pNums.ActionType.GenerateCode)
                 Session["surfaceCodeUsed"] = textLookupBox.Text;
             }
 					}
@@ -824,7 +822,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
               string valuesSelected = "";
               foreach (ListItem li in cbl.Items)
                 if (li.Selected)
-                  valuesSelected += li.Value.ToString() + "~R~~|~";
+                  valuesSelected += li.Value + "~R~~|~";
               fieldData.surfaceFieldValueChar = valuesSelected;
             }
           }
@@ -852,9 +850,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     if (cb.ID.LastIndexOf("_") > 0)
                     {
                       controlId = cb.ID.Substring(cb.ID.LastIndexOf("_") + 1);
-                      TextBox tb2 = (TextBox)cb.Parent.FindControl(cb.ID + "Text");
-                      if (tb2 != null)
-                        value += tb2.Text;
+                      TextBox optionTextBox = (TextBox)cb.Parent.FindControl(cb.ID + "Text");
+                      if (optionTextBox != null)
+                        value += optionTextBox.Text;
                     }
                     valuesSelected += controlId + "~R~" + value + "~|~";
                   }
@@ -925,13 +923,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
           // determine the control type from the module's id and then call the control's SaveControlData method
           string controlType = string.Empty;
-          string controlId2 = string.Empty;
+          string controlName = string.Empty;
           // controlledValue holds a module id here. When several modules match, the last one sets
           // the type and control id.
           foreach (oModule module in xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", field.controlledValue, "", "pal_", false))
           {
             controlType = module.module;
-            controlId2 = module.objectName + field.surfaceFieldName;
+            controlName = module.objectName + field.surfaceFieldName;
           }
 
           // special controls
@@ -949,7 +947,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
           {
             // The control is looked up by module object name plus field name and must expose
             // SaveControlData. If it is not found, the field is saved with whatever it loaded.
-            dynamic objectControl = this.FindControl(controlId2);
+            dynamic objectControl = this.FindControl(controlName);
             if (objectControl != null)
               objectControl.SaveControlData(ref fieldData);
           }

@@ -126,8 +126,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 								// and style class for the overall status. If no row matches, the
 								// extra text ends with just the heading.
 								foreach (oSurfaceLookup _sa in framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EM12ComplianceSummary.SelectedValue,"","pal_", false)) {
-									var _overallComplianceClass = string.Empty;
-									_overallComplianceClass = examHandler.ReturnOverallComplianceClass(_sa.recId);
+									var _overallComplianceClass = examHandler.ReturnOverallComplianceClass(_sa.recId);
 									_parcel.collabMsgExtra += "<span class=\"" + _overallComplianceClass + "\"><strong>" + _sa.display + "</strong></span>";
 									break;
 								}

@@ -32,8 +32,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
             EnumerableRowCollection<DataRow> currentSurfaceFields = dtSurfaceFields.AsEnumerable();
             EnumerableRowCollection<DataRow> surfaceFieldItemIdData = dataFieldItemIdData.AsEnumerable();
 
-            System.Web.UI.HtmlControls.HtmlTableCell thEdit = (System.Web.UI.HtmlControls.HtmlTableCell)rptEdit.Controls[0].Controls[0].FindControl("thEdit");
-            System.Web.UI.HtmlControls.HtmlTableCell thDelete = (System.Web.UI.HtmlControls.HtmlTableCell)rptEdit.Controls[0].Controls[0].FindControl("thDelete");
+            HtmlTableCell thEdit = (HtmlTableCell)rptEdit.Controls[0].Controls[0].FindControl("thEdit");
+            HtmlTableCell thDelete = (HtmlTableCell)rptEdit.Controls[0].Controls[0].FindControl("thDelete");
 
             if (thEdit != null)
                 thEdit.InnerText = "Edit";
@@ -64,26 +64,26 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
             oSurfaceAction divideSurfaceAction = new oSurfaceAction();
             oSurfaceAction LookupActionSurfaceAction = new oSurfaceAction();
             oSurfaceAction LookupFieldActionSurfaceAction = new oSurfaceAction();
-            oSurfaceAction SumSuraceAction = new oSurfaceAction();
+            oSurfaceAction SumSurfaceAction = new oSurfaceAction();
 
             // Only the first matching action of each kind is kept. The early exit waits until
             // Divide, Lookup, Lookup Field and Sum have all been found.
             foreach (oSurfaceAction oSA in xData.GetTypedCollection("recId", typeof(oSurfaceAction), "", "pal_", false))
             {
-                if (oSA.actionType == 1)
+                if (oSA.actionType == (int)pNums.ActionType.Calculation)
                 {
                     if (oSA.action == "Divide") divideSurfaceAction = oSA;
                     else if (oSA.action == "Lookup") LookupActionSurfaceAction = oSA;
                     else if (oSA.action == "Lookup Field") LookupFieldActionSurfaceAction = oSA;
                 }
-                else if (oSA.actionType == 6)
+                else if (oSA.actionType == (int)pNums.ActionType.Aggregation)
                 {
-                    if (oSA.action == "Sum") SumSuraceAction = oSA;
+                    if (oSA.action == "Sum") SumSurfaceAction = oSA;
                 }
 
                 // If an action is never found, its recId stays 0, and a field whose action id is 0
                 // would then match it in the switch below.
-                if ((divideSurfaceAction.recId > 0) && (LookupActionSurfaceAction.recId > 0) && (LookupFieldActionSurfaceAction.recId > 0) && (SumSuraceAction.recId > 0))
+                if ((divideSurfaceAction.recId > 0) && (LookupActionSurfaceAction.recId > 0) && (LookupFieldActionSurfaceAction.recId > 0) && (SumSurfaceAction.recId > 0))
                 {
                     break;
                 }
@@ -99,7 +99,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 // in the field order, which is sorted by sequence, or the fallback sees empty or
                 // zero.
                 string incomeType = string.Empty;
-                decimal preInterviewIncome = default(decimal);
+                decimal preInterviewIncome = 0;
                 // Only the first row is read for the parent id, and the value then holds for every
                 // later row of this call. Once it is non-zero, later rows never create a new item.
                 // The single '&' still evaluates both operands, which is harmless here.
@@ -107,7 +107,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 {
                     HiddenField hfPSID = (HiddenField)item.FindControl("hfParentSurfaceItemId");
                     if (hfPSID.Value != "")
-                        maintainCommandArg = System.Convert.ToInt32(hfPSID.Value);
+                        maintainCommandArg = Convert.ToInt32(hfPSID.Value);
                 }
 
 
@@ -125,7 +125,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                 if (LinkButtonEdit != null)
                 {
-                    itemId = int.Parse(LinkButtonEdit.CommandArgument.ToString());
+                    itemId = int.Parse(LinkButtonEdit.CommandArgument);
 
                     // Only a child surface whose first row's hidden parent id was empty or absent
                     // creates a fresh surface item here; the edit link's argument is then replaced
@@ -178,7 +178,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                                   select g).ToList()) {
 
                         int surfaceFieldTypeId = int.Parse(grdFields["surfaceFieldTypeId"].ToString());
-                        int _recId = int.Parse(grdFields["recId"].ToString());
+                        int fieldRecId = int.Parse(grdFields["recId"].ToString());
                         int surfaceDateTypeId = 0;
                         int.TryParse(grdFields["surfaceDateTypeId"].ToString(), out surfaceDateTypeId);
                         string ctrlName = grdFields["surfaceFieldName"].ToString();
@@ -198,13 +198,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                         if (maintainCommandArg == 0 & isChildSurface)
                         {
                             _surfaceFieldData.surfaceId = surfaceId;
-                            _surfaceFieldData.surfaceFieldID = _recId;
+                            _surfaceFieldData.surfaceFieldID = fieldRecId;
                             _surfaceFieldData.surfaceItemId = itemId;
                         }
                         else
                         {
                             EnumerableRowCollection<DataRow> currentRecordItemIdData = surfaceFieldItemIdData
-                                                              .Where(r => r.Field<int>("surfaceFieldId") == _recId && r.Field<int>("surfaceItemId") == itemId);
+                                                              .Where(r => r.Field<int>("surfaceFieldId") == fieldRecId && r.Field<int>("surfaceItemId") == itemId);
 
                             // A field with no stored data and no real item id (zero or negative)
                             // is skipped entirely, so nothing is saved for it on that row.
@@ -215,7 +215,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                             {
                                 //No surface field data item so must create one
                                 _surfaceFieldData.surfaceId = surfaceId;
-                                _surfaceFieldData.surfaceFieldID = _recId;
+                                _surfaceFieldData.surfaceFieldID = fieldRecId;
                                 _surfaceFieldData.surfaceItemId = itemId;
                             }
                             else
@@ -227,7 +227,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 foreach (DataRow recordData in currentRecordItemIdData.ToList())
                                 {
                                     _surfaceFieldData.recId = int.Parse(recordData["recId"].ToString());
-                                    _surfaceFieldData.surfaceFieldID = _recId;
+                                    _surfaceFieldData.surfaceFieldID = fieldRecId;
                                     _surfaceFieldData.surfaceItemId = itemId;
 
                                     _surfaceFieldData.surfaceId = surfaceId;
@@ -289,12 +289,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                     // A lookup-field action overwrites whatever was typed with the
                                     // procedure's first cell for this field and item. No row gives
                                     // an empty string.
-                                    if (actionTypeId == 1 && actionId == LookupFieldActionSurfaceAction.recId)
+                                    if (actionTypeId == (int)pNums.ActionType.Calculation && actionId == LookupFieldActionSurfaceAction.recId)
                                     {
                                         List<oDynamicParam> dParams = new List<oDynamicParam>();
                                         oDynamicParam surfaceFieldId = new oDynamicParam();
                                         surfaceFieldId.paramDisplayName = "surfaceFieldId";
-                                        surfaceFieldId.paramObject = _recId;
+                                        surfaceFieldId.paramObject = fieldRecId;
                                         dParams.Add(surfaceFieldId);
 
                                         oDynamicParam surfaceItemId = new oDynamicParam();
@@ -338,13 +338,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 else
                                 {
 
-                                    TextBox tbfn = (TextBox)item.FindControl(ctrlName);
-                                    if (tbfn != null)
+                                    TextBox fileNoBox = (TextBox)item.FindControl(ctrlName);
+                                    if (fileNoBox != null)
                                     {
-                                        tbfn.AddCssClass("noShow");
+                                        fileNoBox.AddCssClass("noShow");
 
                                         int _fileNoValue = 0;
-                                        int.TryParse(tbfn.Text, out _fileNoValue);
+                                        int.TryParse(fileNoBox.Text, out _fileNoValue);
 
                                         _surfaceFieldData.surfaceFieldValueNum = _fileNoValue;
                                         lblc.Text = _surfaceFieldData.surfaceFieldValueNum.ToString();
@@ -356,8 +356,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                             case pNums.FieldType.Decimal2:
 
-                                TextBox tbd = (TextBox)item.FindControl(ctrlName);
-                                if (tbd != null)
+                                TextBox decimalBox = (TextBox)item.FindControl(ctrlName);
+                                if (decimalBox != null)
                                 {
                                     if (handler.ReturnSetup(false).code == "STUD-1" & isChildSurface && SurfaceApp != null && SurfaceApp.name.Contains("PrimaryCaregivers") && parentSurfaceItemId != 0 && caption.Contains("Post Interview"))
                                     {
@@ -368,8 +368,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                         // been seen yet.
                                         if (incomeType != string.Empty && dtSTU1_ParentValues.Rows.Count > 0 && dtSTU1_ParentValues.Columns[incomeType] != null)
                                         {
-                                            decimal dVal;
-                                            dVal = default(decimal);
+                                            decimal dVal = 0;
                                             decimal.TryParse(dtSTU1_ParentValues.Rows[0][incomeType].ToString(), out dVal);
                                             _surfaceFieldData.surfaceFieldValueDecimal = dVal;
                                         }
@@ -381,16 +380,15 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                     {
 
 
-                                        decimal _fieldValueDecimal;
-                                        _fieldValueDecimal = 0;
-                                        decimal.TryParse(tbd.Text, out _fieldValueDecimal);
+                                        decimal _fieldValueDecimal = 0;
+                                        decimal.TryParse(decimalBox.Text, out _fieldValueDecimal);
 
                                         _surfaceFieldData.surfaceFieldValueDecimal = _fieldValueDecimal;
                                     }
-                                    tbd.AddCssClass("noShow");
+                                    decimalBox.AddCssClass("noShow");
 
-                                    lblc.Text = utils.returnFormattedDecimal(System.Convert.ToString(_surfaceFieldData.surfaceFieldValueDecimal),false);
-                                    lblToSort.Text = utils.returnFormattedDecimal(System.Convert.ToString(_surfaceFieldData.surfaceFieldValueDecimal),false);
+                                    lblc.Text = utils.returnFormattedDecimal(Convert.ToString(_surfaceFieldData.surfaceFieldValueDecimal),false);
+                                    lblToSort.Text = utils.returnFormattedDecimal(Convert.ToString(_surfaceFieldData.surfaceFieldValueDecimal),false);
 
                                     if (handler.ReturnSetup(false).code == "STUD-1" & isChildSurface && SurfaceApp != null && SurfaceApp.name.Contains("PrimaryCaregivers") && parentSurfaceItemId != 0 && caption.Contains("Pre-Interview"))
                                         preInterviewIncome = _surfaceFieldData.surfaceFieldValueDecimal; //For Post Interview Pass.  Must go outside of data table
@@ -401,21 +399,21 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                             case pNums.FieldType.single_select_dropdown:
 
-                                DropDownList ddlsL = (DropDownList)item.FindControl(ctrlName);
-                                if (ddlsL != null)
+                                DropDownList ddl = (DropDownList)item.FindControl(ctrlName);
+                                if (ddl != null)
                                 {
-                                    ddlsL.AddCssClass("noShow");
+                                    ddl.AddCssClass("noShow");
 
                                     int _fieldValueDDL = 0;
-                                    int.TryParse(ddlsL.SelectedValue, out _fieldValueDDL);
+                                    int.TryParse(ddl.SelectedValue, out _fieldValueDDL);
 
                                     // A non-positive or non-numeric selection leaves the previous
                                     // lookup id in place instead of clearing it.
                                     if (_fieldValueDDL > 0)
                                         _surfaceFieldData.surfaceFieldLookupID = _fieldValueDDL;
 
-                                    lblc.Text = ddlsL.SelectedItem.Text;
-                                    lblToSort.Text = ddlsL.SelectedItem.Text;
+                                    lblc.Text = ddl.SelectedItem.Text;
+                                    lblToSort.Text = ddl.SelectedItem.Text;
                                 }
 
                                 break;
@@ -427,8 +425,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 if (lb != null)
                                 {
 
-                                    string lbCHar = string.Empty;
-                                    string lbValue = string.Empty;
+                                    string selectedValues = string.Empty;
+                                    string selectedTexts = string.Empty;
 
                                     foreach (ListItem li in lb.Items)
                                     {
@@ -438,46 +436,46 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                             // with "; " for display. For example, values 3 and 7
                                             // store "3,7". With nothing selected, an empty string
                                             // is stored.
-                                            if (lbCHar == string.Empty)
+                                            if (selectedValues == string.Empty)
                                             {
-                                                lbCHar = li.Value.ToString();
-                                                lbValue = li.Text.ToString();
+                                                selectedValues = li.Value;
+                                                selectedTexts = li.Text;
                                             }
                                             else
                                             {
-                                                lbCHar = lbCHar + "," + li.Value;
-                                                lbValue = lbValue + "; " + li.Text.ToString();
+                                                selectedValues = selectedValues + "," + li.Value;
+                                                selectedTexts = selectedTexts + "; " + li.Text;
                                             }
                                         }
                                     }
 
                                     lb.Visible = false;
 
-                                    _surfaceFieldData.surfaceFieldValueChar = lbCHar;
-                                    lblc.Text = lbValue;
-                                    lblToSort.Text = lbValue;
+                                    _surfaceFieldData.surfaceFieldValueChar = selectedValues;
+                                    lblc.Text = selectedTexts;
+                                    lblToSort.Text = selectedTexts;
 
                                 }
 
                                 break;
 
                             case pNums.FieldType.Date:
-                                TextBox tbD = (TextBox)item.FindControl(ctrlName);
-                                if (tbD != null)
+                                TextBox dateBox = (TextBox)item.FindControl(ctrlName);
+                                if (dateBox != null)
                                 {
-                                    tbD.AddCssClass("noShow");
+                                    dateBox.AddCssClass("noShow");
 
-                                    if (tbD.Text != string.Empty)
+                                    if (dateBox.Text != string.Empty)
                                     {
                                         // Date type 3 holds a year only. For example, "2020"
                                         // becomes "2020/01/01" before parsing. An empty textbox
                                         // keeps the previously loaded date.
-                                        if (surfaceDateTypeId == 3)
+                                        if (surfaceDateTypeId == pNums.SurfaceDateType.Year)
                                         {
-                                            _surfaceFieldData.surfaceFieldValueDate = utils.formatStringToDate(tbD.Text + "/01/01");
+                                            _surfaceFieldData.surfaceFieldValueDate = utils.formatStringToDate(dateBox.Text + "/01/01");
                                         }
                                         else
-                                            _surfaceFieldData.surfaceFieldValueDate = utils.formatStringToDate(tbD.Text);
+                                            _surfaceFieldData.surfaceFieldValueDate = utils.formatStringToDate(dateBox.Text);
 
                                         lblc.Text = _surfaceFieldData.surfaceFieldValueDate.ToString("dd/MM/yyyy");
                                         lblToSort.Text = _surfaceFieldData.surfaceFieldValueDate.ToString("dd/MM/yyyy");
@@ -539,11 +537,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                             case pNums.FieldType.Character2:
 
-                                TextBox tbc = (TextBox)item.FindControl(ctrlName);
-                                if (tbc != null)
+                                TextBox charBox = (TextBox)item.FindControl(ctrlName);
+                                if (charBox != null)
                                 {
-                                    tbc.AddCssClass("noShow");
-                                    _surfaceFieldData.surfaceFieldValueChar = tbc.Text;
+                                    charBox.AddCssClass("noShow");
+                                    _surfaceFieldData.surfaceFieldValueChar = charBox.Text;
                                     lblc.Text = Server.HtmlEncode(_surfaceFieldData.surfaceFieldValueChar);
                                     lblToSort.Text = Server.HtmlEncode(_surfaceFieldData.surfaceFieldValueChar);
                                 }
@@ -554,50 +552,49 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 //Always update to not show actual value from proc but the last cached one
                                 _surfaceFieldData.surfaceFieldValueChar = "";
 
-                                TextBox tbf = (TextBox)item.FindControl(ctrlName);
-                                if (tbf != null)
+                                TextBox calculatedBox = (TextBox)item.FindControl(ctrlName);
+                                if (calculatedBox != null)
                                 {
 
                                     #region FieldCalculation
-                                    if (actionTypeId == 1 && actionId == divideSurfaceAction.recId)
+                                    if (actionTypeId == (int)pNums.ActionType.Calculation && actionId == divideSurfaceAction.recId)
                                     {
-                                        int src2FielId = 0;
-                                        int.TryParse(actionValue, out src2FielId);
+                                        int src2FieldId = 0;
+                                        int.TryParse(actionValue, out src2FieldId);
 
-                                        decimal value;
-                                        value = default(decimal);
-                                        Nullable<decimal> src1Input = null, src2Input = null;
+                                        decimal value = 0;
+                                        decimal? src1Input = null, src2Input = null;
                                         bool isMoney = false;
 
                                         // Source 1 is the action source field and source 2 is the
                                         // field id held in actionValue. Both are read from this
                                         // row's live inputs, not from stored data.
-                                        foreach (DataRow gfdr in (from g in currentSurfaceFields where g.Field<int>("recId").Equals(actionSourceFieldId) || g.Field<int>("recId").Equals(src2FielId) select g).ToList())
+                                        foreach (DataRow sourceRow in (from g in currentSurfaceFields where g.Field<int>("recId").Equals(actionSourceFieldId) || g.Field<int>("recId").Equals(src2FieldId) select g).ToList())
                                         {
-                                            int gfrFieldId = int.Parse(gfdr["recId"].ToString());
-                                            int gfiFieldTypeId = int.Parse(gfdr["surfaceFieldTypeId"].ToString());
-                                            string gfiControlName = gfdr["surfaceFieldName"].ToString();
+                                            int sourceFieldId = int.Parse(sourceRow["recId"].ToString());
+                                            int sourceFieldTypeId = int.Parse(sourceRow["surfaceFieldTypeId"].ToString());
+                                            string sourceControlName = sourceRow["surfaceFieldName"].ToString();
 
                                             //if sourceFieldId found
-                                            if (gfrFieldId == actionSourceFieldId)
+                                            if (sourceFieldId == actionSourceFieldId)
                                             {
                                                 //Check types; only number types
-                                                switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), gfiFieldTypeId))
+                                                switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), sourceFieldTypeId))
                                                 {
                                                     case pNums.FieldType.Title:
-                                                        TextBox gfiTitle = (TextBox)item.FindControl(gfiControlName);
-                                                        if (gfiTitle != null && decimal.TryParse(gfiTitle.Text, out value))
+                                                        TextBox sourceTitleBox = (TextBox)item.FindControl(sourceControlName);
+                                                        if (sourceTitleBox != null && decimal.TryParse(sourceTitleBox.Text, out value))
                                                             src1Input = value;
                                                         break;
 
                                                     case pNums.FieldType.File_No:
-                                                        TextBox gfiFileNo = (TextBox)item.FindControl(gfiControlName);
-                                                        if (gfiFileNo != null && decimal.TryParse(gfiFileNo.Text, out value))
+                                                        TextBox sourceFileNoBox = (TextBox)item.FindControl(sourceControlName);
+                                                        if (sourceFileNoBox != null && decimal.TryParse(sourceFileNoBox.Text, out value))
                                                             src1Input = value;
                                                         break;
                                                     case pNums.FieldType.Decimal2:
-                                                        TextBox gfiDecimal = (TextBox)item.FindControl(gfiControlName);
-                                                        if (gfiDecimal != null && decimal.TryParse(gfiDecimal.Text, out value))
+                                                        TextBox sourceDecimalBox = (TextBox)item.FindControl(sourceControlName);
+                                                        if (sourceDecimalBox != null && decimal.TryParse(sourceDecimalBox.Text, out value))
                                                             src1Input = value;
                                                         break;
                                                 }
@@ -605,41 +602,41 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                                 // The type is checked after the switch, so a
                                                 // Decimal2 source 1 marks the result as money even
                                                 // if its text did not parse.
-                                                if (gfiFieldTypeId == (int)pNums.FieldType.Decimal2)
+                                                if (sourceFieldTypeId == (int)pNums.FieldType.Decimal2)
                                                 {
                                                     isMoney = true;
                                                 }
                                             }
-                                            else if (gfrFieldId == src2FielId)
+                                            else if (sourceFieldId == src2FieldId)
                                             {
-                                                TextBox gfiTitle, gfiFileNo, gfiDecimal;
-                                                switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), gfiFieldTypeId))
+                                                TextBox sourceTitleBox, sourceFileNoBox, sourceDecimalBox;
+                                                switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), sourceFieldTypeId))
                                                 {
                                                     case pNums.FieldType.Title:
-                                                        gfiTitle = (TextBox)item.FindControl(gfiControlName);
-                                                        if (gfiTitle != null)
+                                                        sourceTitleBox = (TextBox)item.FindControl(sourceControlName);
+                                                        if (sourceTitleBox != null)
                                                         {
-                                                            if (decimal.TryParse(gfiTitle.Text, out value))
+                                                            if (decimal.TryParse(sourceTitleBox.Text, out value))
                                                                 src2Input = value;
                                                             else
                                                                 continue;
                                                         }
                                                         break;
                                                     case pNums.FieldType.File_No:
-                                                        gfiFileNo = (TextBox)item.FindControl(gfiControlName);
-                                                        if (gfiFileNo != null)
+                                                        sourceFileNoBox = (TextBox)item.FindControl(sourceControlName);
+                                                        if (sourceFileNoBox != null)
                                                         {
-                                                            if (decimal.TryParse(gfiFileNo.Text, out value))
+                                                            if (decimal.TryParse(sourceFileNoBox.Text, out value))
                                                                 src2Input = value;
                                                             else
                                                                 continue;
                                                         }
                                                         break;
                                                     case pNums.FieldType.Decimal2:
-                                                        gfiDecimal = (TextBox)item.FindControl(gfiControlName);
-                                                        if (gfiDecimal != null)
+                                                        sourceDecimalBox = (TextBox)item.FindControl(sourceControlName);
+                                                        if (sourceDecimalBox != null)
                                                         {
-                                                            if (decimal.TryParse(gfiDecimal.Text, out value))
+                                                            if (decimal.TryParse(sourceDecimalBox.Text, out value))
                                                                 src2Input = value;
                                                             else
                                                                 continue;
@@ -672,23 +669,23 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                                     #region LookupAction
 
-                                    else if (actionTypeId == 1 && actionId == LookupActionSurfaceAction.recId)
+                                    else if (actionTypeId == (int)pNums.ActionType.Calculation && actionId == LookupActionSurfaceAction.recId)
                                     {
 
-                                        decimal srcInput = default(decimal);
+                                        decimal srcInput = 0;
                                         bool fieldFound = false;
 
                                         foreach (DataRow dr in (from g in currentSurfaceFields where g.Field<int>("recId").Equals(actionSourceFieldId) select g).ToList())
                                         {
                                             string lFieldName = dr["surfaceFieldName"].ToString();
 
-                                            TextBox tbCLK = (TextBox)item.FindControl(lFieldName);
-                                            if (tbCLK == null)
+                                            TextBox sourceBox = (TextBox)item.FindControl(lFieldName);
+                                            if (sourceBox == null)
                                             {
                                                 break;
                                             }
 
-                                            fieldFound = decimal.TryParse(tbCLK.Text, out srcInput);
+                                            fieldFound = decimal.TryParse(sourceBox.Text, out srcInput);
                                             break;
 
                                         }
@@ -699,7 +696,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                     #endregion
 
                                     #region sum
-                                    else if (actionTypeId == 6 && actionId == SumSuraceAction.recId)
+                                    else if (actionTypeId == (int)pNums.ActionType.Aggregation && actionId == SumSurfaceAction.recId)
                                     {
                                         int actionSourceFlId = 0;
                                         // For a sum action, actionValue must hold an integer field
@@ -711,20 +708,20 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                     #endregion
                                     else
                                     {
-                                        decimal _tbValue = default(decimal);
+                                        decimal _tbValue = 0;
                                         // Numeric text goes to the decimal value; anything else is
                                         // stored as text.
-                                        if (decimal.TryParse(tbf.Text, out _tbValue))
+                                        if (decimal.TryParse(calculatedBox.Text, out _tbValue))
                                             _surfaceFieldData.surfaceFieldValueDecimal = _tbValue;
                                         else
-                                            _surfaceFieldData.surfaceFieldValueChar = tbf.Text;
+                                            _surfaceFieldData.surfaceFieldValueChar = calculatedBox.Text;
 
 
-                                        if(actionTypeId == 5)
+                                        if(actionTypeId == (int)pNums.ActionType.GenerateCode)
                                         {
                                             // Action type 5 puts the entered code into the session
                                             // for use elsewhere.
-                                            Session["surfaceCodeUsed"] = tbf.Text;
+                                            Session["surfaceCodeUsed"] = calculatedBox.Text;
                                         }
 
                                     }

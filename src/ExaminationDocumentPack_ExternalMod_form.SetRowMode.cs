@@ -549,8 +549,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                     // "yyyy", month types use "MMMM yyyy", and all others use
                                     // "dd/MM/yyyy". The same format is used for loading and for
                                     // display.
-                                    if (field.surfaceDateTypeId == ((int)pNums.SurfaceDateType._Year)) format = "yyyy";
-                                    else if (field.surfaceDateTypeId == ((int)pNums.SurfaceDateType._Month)) format = "MMMM yyyy";
+                                    if (field.surfaceDateTypeId == pNums.SurfaceDateType._Year) format = "yyyy";
+                                    else if (field.surfaceDateTypeId == pNums.SurfaceDateType._Month) format = "MMMM yyyy";
                                     else format = "dd/MM/yyyy";
 
                                     if (editMode)
@@ -562,20 +562,20 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                         // registered at most once per page no matter how many date
                                         // fields there are.
                                         ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "myGridDatePicker", "SetDatePicker();", true);
-                                        string dt = String.Empty;
+                                        string dateText = String.Empty;
                                         // Precedence for the date shown: a stored date first, then
                                         // the current date if defaultToCurrent is set, then the
                                         // field's default value.
-                                        if (field.defaultToCurrent) dt = DateTime.Now.ToString(format);
-                                        else if (field.defaultValue != "") dt = field.defaultValue;
-                                        else dt = "";
+                                        if (field.defaultToCurrent) dateText = DateTime.Now.ToString(format);
+                                        else if (field.defaultValue != "") dateText = field.defaultValue;
+                                        else dateText = "";
 
                                         if (dTable.Rows.Count > 0 && dTable.Rows[0]["surfaceFieldValueDate"].ToString() != string.Empty)
-                                            dt = Convert.ToDateTime(dTable.Rows[0]["surfaceFieldValueDate"].ToString()).ToString(format);
+                                            dateText = Convert.ToDateTime(dTable.Rows[0]["surfaceFieldValueDate"].ToString()).ToString(format);
                                         
-                                        date.Text = dt;
-                                        fieldLabel.Text = HttpUtility.HtmlEncode(dt);
-                                        lblToSort.Text = HttpUtility.HtmlEncode(dt);
+                                        date.Text = dateText;
+                                        fieldLabel.Text = HttpUtility.HtmlEncode(dateText);
+                                        lblToSort.Text = HttpUtility.HtmlEncode(dateText);
 
                                     }
                                     else
@@ -591,7 +591,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                             // empty date box leaves fld's date and the labels
                                             // unchanged.
                                             if (Values.Count > 0)
-                                                if (field.surfaceDateTypeId == ((int)pNums.SurfaceDateType._Year)) fld.surfaceFieldValueDate = framework_library.utils.formatStringToDate(Values[0].Replace(",,,,", "").Replace(",,,,,", "") + "/01/01");
+                                                if (field.surfaceDateTypeId == pNums.SurfaceDateType._Year) fld.surfaceFieldValueDate = framework_library.utils.formatStringToDate(Values[0].Replace(",,,,", "").Replace(",,,,,", "") + "/01/01");
                                                 else fld.surfaceFieldValueDate = framework_library.utils.formatStringToDate(Values[0].Replace(",,,,", "").Replace(",,,,,", ""));
 
                                             fieldLabel.Text = fld.surfaceFieldValueDate.ToString(format);
@@ -674,29 +674,29 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 break;
 
                             case pNums.FieldType._fldEmailFieldForEmailNotification:
-                                TextBox lst = (TextBox)repeaterItem.FindControl(field.surfaceFieldName);
-                                if (lst != null)
+                                TextBox emailBox = (TextBox)repeaterItem.FindControl(field.surfaceFieldName);
+                                if (emailBox != null)
                                 {
                                     if (editMode)
                                     {
-                                        lst.RemoveCssClass("noShow");
+                                        emailBox.RemoveCssClass("noShow");
                                         // An email field is disabled in edit mode when the field
                                         // is read-only. Its value is still read back in view mode.
-                                        lst.Enabled = !field.isReadOnly;
+                                        emailBox.Enabled = !field.isReadOnly;
                                         string name = string.Empty;
                                         string name2 = string.Empty;
                                         if (dTable.Rows.Count > 0) name = dTable.Rows[0]["surfaceFieldValueChar"].ToString();
                                         List<string> names = name.Split(',').Reverse().Distinct().ToList<string>();
                                         if (names.Count > 0) name2 = names[0].Replace(",,,,", "").Replace(",,,,,", "");
 
-                                        lst.Text = name2;
+                                        emailBox.Text = name2;
                                         fieldLabel.Text = HttpUtility.HtmlEncode(name2);
                                         lblToSort.Text = HttpUtility.HtmlEncode(name2);
                                     }
                                     else
                                     {
-                                        lst.AddCssClass("noShow");
-                                        List<string> names = lst.Text.Split(',').Reverse().Distinct().ToList<string>();
+                                        emailBox.AddCssClass("noShow");
+                                        List<string> names = emailBox.Text.Split(',').Reverse().Distinct().ToList<string>();
                                         if (names.Count > 0) fld.surfaceFieldValueChar = names[0].Replace(",,,,", "").Replace(",,,,,", "");
                                         else fld.surfaceFieldValueChar = string.Empty;
 

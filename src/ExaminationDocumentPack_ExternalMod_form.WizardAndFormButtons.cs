@@ -203,7 +203,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     oSetup setup = handler.ReturnSetup(false);
                     // Users of type 2 or higher, or any user under the GLOB-1 setup, go back to
                     // the list or to the parent. Type 5 is always excluded from this branch.
-                    if ((user.userType >= 2 || handler.ReturnSetup(false).code == "GLOB-1") && user.userType != 5)
+                    if ((user.userType >= 2 || handler.ReturnSetup(false).code == "GLOB-1") && user.userType != (int)pNums.UserType.Mimic)
                     {
                         // The current item and tab state are cleared before redirecting, so the
                         // next load does not reopen the finished entry.
@@ -256,7 +256,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                     // Passing false to Response.Redirect avoids aborting the
                                     // thread. Code after the loop still runs, including the modal
                                     // close script below.
-                                    Response.Redirect(Request.Url.AbsoluteUri.Split(new char[] { '?' })[0] + "?mode=form", false);
+                                    Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0] + "?mode=form", false);
                                     break;
                                 }
                                 break;
@@ -279,7 +279,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                             Session["SurfaceControlParcel"] = scParcel;
 
-                            Response.Redirect(Request.Url.AbsoluteUri.Split(new char[] { '?' })[0], false);
+                            Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0], false);
                         }
                     }
                     else if (user.userType == 1 && setup.code != "SHOU-1")
@@ -319,7 +319,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                                     Session["childAppName"] = saChild.name;
 
-                                    Response.Redirect(Request.Url.AbsoluteUri.Split(new char[] { '?' })[0] + "?mode=form", false);
+                                    Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0] + "?mode=form", false);
                                     break;
                                 }
                                 break;
@@ -340,7 +340,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                             Session["SurfaceControlParcel"] = scParcel;
 
-                            Response.Redirect(Request.Url.AbsoluteUri.Split(new char[] { '?' })[0], false);
+                            Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0], false);
                         }
                     }
                     else
@@ -373,14 +373,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
             // This loads the active, editable, top-level fields of the tab type, in sequence
             // order. The criteria values must line up with the five criteria names: surfaceId,
             // isActive=1, isReadonly=0, parentId=0, and type 1.
-            ArrayList s_fs = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField),
+            ArrayList tabFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField),
                     "surfaceId,isActive,isReadonly,parentId,surfaceFieldTypeId", SurfaceApp.recId
-                        + ",1,0,0," + 1, "sequence", "pal_", false);
+                        + ",1,0,0," + (int)pNums.FieldType.Tab, "sequence", "pal_", false);
             // Moving forward is a partial save. On failure the current tab is shown again so
             // validation messages stay visible.
             if (PerformSave(false, false, false))
             {
-                SetNextTab(s_fs);
+                SetNextTab(tabFields);
                 SetCustomVisible();
 
                 // An update panel postback closes the modal, so it is reopened for modal surfaces.
@@ -389,7 +389,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
             }
             else
             {
-                MaintainActiveTab(s_fs, false);
+                MaintainActiveTab(tabFields, false);
             }
             upSurface.Update();
         }
@@ -406,10 +406,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
         {
             // Unlike Next, this query includes read-only tabs and does not save. Going back never
             // writes data.
-            ArrayList s_fs = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId",
-                    SurfaceApp.recId + ",1,0," + 1, "sequence", "pal_", false);
+            ArrayList tabFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId",
+                    SurfaceApp.recId + ",1,0," + (int)pNums.FieldType.Tab, "sequence", "pal_", false);
 
-            SetPreviousTab(s_fs);
+            SetPreviousTab(tabFields);
             upSurface.Update();
             if (SurfaceApp.isModal)
                 ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "showSurfaceFormModal", "$('#modSurfaceForm" + SurfaceApp.name + "').modal();", true);
@@ -467,7 +467,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                         Session["childAppName"] = saChild.name;
 
-                        Response.Redirect(Request.Url.AbsoluteUri.Split(new char[] { '?' })[0] + "?mode=form", false);
+                        Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0] + "?mode=form", false);
                         break;
                     }
                     break;
@@ -488,7 +488,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                 Session["SurfaceControlParcel"] = scParcel;
 
-                Response.Redirect(Request.Url.AbsoluteUri.Split(new char[] { '?' })[0], false);
+                Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0], false);
             }
         }
         catch (Exception ex)
@@ -575,7 +575,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
             scParcel.IsClone = IsClone;
             Session["SurfaceControlParcel"] = scParcel;
 
-            Response.Redirect(Request.Url.AbsoluteUri.Split(new char[] { '?' })[0], false);
+            Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0], false);
         }
         catch (Exception ex)
         {
@@ -600,10 +600,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 // to the catch block and returns false.
                 int parentSurfaceItemId = int.Parse(ceArgs.CommandArgument.ToString());
 
-                ArrayList si_s = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", parentSurfaceItemId.ToString(), "", "pal_", false);
-                if (si_s != null && si_s.Count > 0)
+                ArrayList parentItems = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", parentSurfaceItemId.ToString(), "", "pal_", false);
+                if (parentItems != null && parentItems.Count > 0)
                 {
-                    oSurfaceItem appItem = (oSurfaceItem)si_s[0];
+                    oSurfaceItem appItem = (oSurfaceItem)parentItems[0];
                     // Bubbled data is saved into the parent first, and then the parent becomes the
                     // current item, so the note below records its id.
                     SaveBubbleData(appItem);
@@ -633,7 +633,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     createNote.fieldName = saveFlagFieldName;
                     // The note is saved on every parent save, with the item's creator as the
                     // saving user, and the new record id is read back from the save.
-                    createNote.recId = Convert.ToInt32(xData.SaveTyped("recId", typeof(oNote), createNote, "pal_", false));
+                    createNote.recId = xData.SaveTyped("recId", typeof(oNote), createNote, "pal_", false);
 
                     Session["newItem"] = "saved";
 
@@ -694,7 +694,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
         // The parcel keeps the current item and opens it in view mode. The ChildParent and
         // sub-child fields are left at their defaults.
-        Response.Redirect(Request.Url.AbsoluteUri.Split(new char[] { '?' })[0] + "?mode=view", false);
+        Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0] + "?mode=view", false);
     }
 
     /// <summary>

@@ -38,8 +38,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 // Users whose type is 5 are checked through mimicUserType rather than their own
                 // userType. The same rule is repeated in every method here.
                 if (
-                    (sessionUser.userType >= field.accessLevel && sessionUser.userType != 5) ||
-                    (sessionUser.mimicUserType >= field.accessLevel && sessionUser.userType == 5))
+                    (sessionUser.userType >= field.accessLevel && sessionUser.userType != (int)pNums.UserType.Mimic) ||
+                    (sessionUser.mimicUserType >= field.accessLevel && sessionUser.userType == (int)pNums.UserType.Mimic))
                 {
                     if (SurfaceApp.isWizzard && field.isHiddenFromWizzard == false)
                     {
@@ -186,8 +186,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
     {
         try
         {
-            //Determine int of TotalSteps
-            var totalSteps = 0;
+            //Determine int of lastVisibleStep
+            var lastVisibleStep = 0;
             var lastStep = 0;
 
             var activeFound = false;
@@ -195,31 +195,31 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
             {
                 var surfaceField = (oSurfaceField) fieldTabs[i];
                 // A visible step needs both a wizard flag off and a passing access check; the same
-                // check gates totalSteps, totalSteps2 and the walk below, so all three agree on
+                // check gates lastVisibleStep, stepCount and the walk below, so all three agree on
                 // which tabs count.
                 if (surfaceField.isHiddenFromWizzard == false)
                 {
-                    if ((User.userType >= surfaceField.accessLevel && User.userType != 5) || (User.mimicUserType >= surfaceField.accessLevel && User.userType == 5))                    
+                    if ((User.userType >= surfaceField.accessLevel && User.userType != (int)pNums.UserType.Mimic) || (User.mimicUserType >= surfaceField.accessLevel && User.userType == (int)pNums.UserType.Mimic))                    
                     {
-                        // totalSteps is the one-based position of the last visible step in
+                        // lastVisibleStep is the one-based position of the last visible step in
                         // fieldTabs, not a count. With tabs A, B, C, D where only A and C are
                         // visible, it ends at 3; lastStep is compared against it to decide when
                         // Finish replaces Next.
-                        totalSteps = i + 1;
+                        lastVisibleStep = i + 1;
                     }
                 }
             }
-            var totalSteps1 = 0;
-            var totalSteps2 = 0;
+            var stepNumber = 0;
+            var stepCount = 0;
             foreach (oSurfaceField surfaceField in fieldTabs)
             {
                 if (!surfaceField.isHiddenFromWizzard)
                 {
-                    if ((User.userType >= surfaceField.accessLevel && User.userType != 5) || (User.mimicUserType >= surfaceField.accessLevel && User.userType == 5))
+                    if ((User.userType >= surfaceField.accessLevel && User.userType != (int)pNums.UserType.Mimic) || (User.mimicUserType >= surfaceField.accessLevel && User.userType == (int)pNums.UserType.Mimic))
                     {
-                        // totalSteps2 counts the visible steps, regardless of whether their header
+                        // stepCount counts the visible steps, regardless of whether their header
                         // exists. It is the "of N" figure in the step label.
-                        totalSteps2++;
+                        stepCount++;
                     }
                 }                
             }
@@ -234,11 +234,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                 if (!surfaceField.isHiddenFromWizzard)
                 {
-                    if ((User.userType >= surfaceField.accessLevel && User.userType != 5) || (User.mimicUserType >= surfaceField.accessLevel && User.userType == 5))
+                    if ((User.userType >= surfaceField.accessLevel && User.userType != (int)pNums.UserType.Mimic) || (User.mimicUserType >= surfaceField.accessLevel && User.userType == (int)pNums.UserType.Mimic))
                     {
                         if (header != null)
                         {
-                            totalSteps1++;
+                            stepNumber++;
                             // The tab after the current one is found on the pass after activeFound
                             // is set. The break below stops at the first visible one, so tabs that
                             // are hidden or not allowed are skipped.
@@ -264,7 +264,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 // Only the last visible step shows Finish. Its validation group is
                                 // the tab's field name with "li_" removed, so only the controls of
                                 // this tab are validated.
-                                if (lastStep == totalSteps)
+                                if (lastStep == lastVisibleStep)
                                 {
                                     btnFinish.Visible = true;
                                     // When isDisableRequired is set and the item already has a
@@ -302,7 +302,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                     // being added if the label keeps its text across postbacks.
                                     if (!label.Text.Contains("(Step "))
                                     {
-                                        label.Text = label.Text + " (Step " + totalSteps1 + " of " + totalSteps2 + ")";
+                                        label.Text = label.Text + " (Step " + stepNumber + " of " + stepCount + ")";
                                     }
                                 }
 
@@ -353,28 +353,28 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 var surfaceField = (oSurfaceField) fieldTabs[i];
                 if (surfaceField.isHiddenFromWizzard == false)
                 {
-                    if ((User.userType >= surfaceField.accessLevel && User.userType != 5) || (User.mimicUserType >= surfaceField.accessLevel && User.userType == 5))                    
+                    if ((User.userType >= surfaceField.accessLevel && User.userType != (int)pNums.UserType.Mimic) || (User.mimicUserType >= surfaceField.accessLevel && User.userType == (int)pNums.UserType.Mimic))                    
                     {
                         firstStep = i;
                     }
                 }
             }
-            var totalSteps = 0;
-            var totalSteps1 = 0;
+            var stepCount = 0;
+            var stepNumber = 0;
             foreach (oSurfaceField surfaceField in fieldTabs)
             {
                 if (!surfaceField.isHiddenFromWizzard)
                 {
-                    if ((User.userType >= surfaceField.accessLevel && User.userType != 5) || (User.mimicUserType >= surfaceField.accessLevel && User.userType == 5))
+                    if ((User.userType >= surfaceField.accessLevel && User.userType != (int)pNums.UserType.Mimic) || (User.mimicUserType >= surfaceField.accessLevel && User.userType == (int)pNums.UserType.Mimic))
                     {
-                        totalSteps++;
+                        stepCount++;
                     }
                 }
             }
-            // totalSteps1 starts at one past the total and drops once for each visible header met
+            // stepNumber starts at one past the total and drops once for each visible header met
             // from the end. The tab it stops on therefore gets its one-based step number: with 3
             // visible steps, the last is 3 and the first is 1.
-            totalSteps1 = totalSteps + 1;
+            stepNumber = stepCount + 1;
 
             // lastStep starts at Count and is decremented before use, so it equals the zero-based
             // index of each tab in the original order.
@@ -389,12 +389,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                 lastStep--;
                 if (surfaceField.isHiddenFromWizzard == false)
                 {
-                    if ((User.userType >= surfaceField.accessLevel && User.userType != 5) || (User.mimicUserType >= surfaceField.accessLevel && User.userType == 5))
+                    if ((User.userType >= surfaceField.accessLevel && User.userType != (int)pNums.UserType.Mimic) || (User.mimicUserType >= surfaceField.accessLevel && User.userType == (int)pNums.UserType.Mimic))
                     {
                         var header = (HtmlGenericControl) pnlSurfaceForm.FindControl("li_f" + surfaceField.surfaceFieldName);
                         if (header != null)
                         {
-                            totalSteps1--;
+                            stepNumber--;
                             if (activeFound)
                             {
                                 header.Attributes.Remove("style");
@@ -433,7 +433,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                 {
                                     if (!label.Text.Contains("(Step "))
                                     {
-                                        label.Text = label.Text + " (Step " + totalSteps1 + " of " + totalSteps + ")";
+                                        label.Text = label.Text + " (Step " + stepNumber + " of " + stepCount + ")";
                                     }
                                 }
 
@@ -482,8 +482,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                     {
                         if (field.isHiddenFromWizzard)
                         {
-                            if ((sessionUser.userType >= 2 && sessionUser.userType != 5) ||
-                                (sessionUser.mimicUserType >= 2 && sessionUser.userType == 5))
+                            if ((sessionUser.userType >= 2 && sessionUser.userType != (int)pNums.UserType.Mimic) ||
+                                (sessionUser.mimicUserType >= 2 && sessionUser.userType == (int)pNums.UserType.Mimic))
                             {
                                 header.Attributes.Remove("style");
                             }
@@ -500,9 +500,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                             if ((field.isHiddenFromForm == false ||
                                  (isView && field.isHiddenFromView == false)))
                             {
-                                if ((sessionUser.userType >= field.accessLevel && sessionUser.userType != 5) ||
+                                if ((sessionUser.userType >= field.accessLevel && sessionUser.userType != (int)pNums.UserType.Mimic) ||
                                     (sessionUser.mimicUserType >= field.accessLevel &&
-                                     sessionUser.userType == 5))
+                                     sessionUser.userType == (int)pNums.UserType.Mimic))
                                 {
                                     header.Attributes.Remove("style");
                                 }
@@ -524,8 +524,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                         if ((field.isHiddenFromForm == false ||
                              (isView && field.isHiddenFromView == false)))
                         {
-                            if ((sessionUser.userType >= field.accessLevel && sessionUser.userType != 5) ||
-                                (sessionUser.mimicUserType >= field.accessLevel && sessionUser.userType == 5))
+                            if ((sessionUser.userType >= field.accessLevel && sessionUser.userType != (int)pNums.UserType.Mimic) ||
+                                (sessionUser.mimicUserType >= field.accessLevel && sessionUser.userType == (int)pNums.UserType.Mimic))
                             {
                                 header.Attributes.Remove("style");
                             }
@@ -562,45 +562,45 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
             if (utils.verifySession("user")) sessionUser = (oUser) Session["user"];
 
             // tabCount starts at -1, so it ends as the zero-based index of the last allowed tab.
-            // This lets it be compared directly with acc.
+            // This lets it be compared directly with allowedIndex.
             var tabCount = -1;
             foreach (oSurfaceField field in fieldTabs)
             {
-                if ((sessionUser.userType >= field.accessLevel && sessionUser.userType != 5) ||
-                    (sessionUser.mimicUserType >= field.accessLevel && sessionUser.userType == 5)) tabCount++;
+                if ((sessionUser.userType >= field.accessLevel && sessionUser.userType != (int)pNums.UserType.Mimic) ||
+                    (sessionUser.mimicUserType >= field.accessLevel && sessionUser.userType == (int)pNums.UserType.Mimic)) tabCount++;
             }
 
-            var acc = -1;
+            var allowedIndex = -1;
             foreach (oSurfaceField field in fieldTabs)
             {
                 var header = (HtmlGenericControl)pnlSurfaceForm.FindControl("li_" + v + field.surfaceFieldName);
                 // A tab takes part only if its header, counter and both arrow anchors all exist.
-                // Otherwise it is skipped and acc is not advanced.
+                // Otherwise it is skipped and allowedIndex is not advanced.
                 var headerCount = (HtmlGenericControl)pnlSurfaceForm.FindControl(v + field.surfaceFieldName + "Hidden" + field.recId);
                 var btnLeft = (HtmlAnchor)pnlSurfaceForm.FindControl("btn" + field.surfaceFieldName + "Left");
                 var btnRight = (HtmlAnchor)pnlSurfaceForm.FindControl("btn" + field.surfaceFieldName + "Right");
 
                 if ((header != null) && (headerCount != null) && (btnLeft != null) && (btnRight != null))
                 {
-                    if ((sessionUser.userType >= field.accessLevel && sessionUser.userType != 5) || (sessionUser.mimicUserType >= field.accessLevel && sessionUser.userType == 5)) header.Visible = true;
+                    if ((sessionUser.userType >= field.accessLevel && sessionUser.userType != (int)pNums.UserType.Mimic) || (sessionUser.mimicUserType >= field.accessLevel && sessionUser.userType == (int)pNums.UserType.Mimic)) header.Visible = true;
                     else
                     {
                         header.Visible = false;
                         continue;
                     }
                     
-                    acc++;
+                    allowedIndex++;
                     // The counter holds the tab's zero-based position among the allowed tabs.
-                    headerCount.InnerText = acc.ToString();
+                    headerCount.InnerText = allowedIndex.ToString();
 
-                    // With a single allowed tab, acc and tabCount are both 0, and the first branch
+                    // With a single allowed tab, allowedIndex and tabCount are both 0, and the first branch
                     // wins, so only the right arrow shows.
-                    if (acc == 0) //IF First In List
+                    if (allowedIndex == 0) //IF First In List
                     {
                         btnLeft.Visible = false;
                         btnRight.Visible = true;
                     }
-                    else if (acc == tabCount) //If Last In List 
+                    else if (allowedIndex == tabCount) //If Last In List 
                     {
                         btnLeft.Visible = true;
                         btnRight.Visible = false;
@@ -635,7 +635,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
             );
         if ((list != null) && (list.Count > 0))
         {
-            var rbl = (oSurfaceField) list[0];
+            var sourceField = (oSurfaceField) list[0];
 
             {
                 var actionId = "";
@@ -658,7 +658,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                                          typeof (oSurfaceField),
                                                          "surfaceId,actionType,action,actionSource",
                                                          SurfaceApp.recId + ",3" +
-                                                         "," + actionId + "," + rbl.recId, "", "pal_"
+                                                         "," + actionId + "," + sourceField.recId, "", "pal_"
                             ))
                 {
                     // Only fields whose actionValue equals this checkbox's text are toggled.
@@ -778,7 +778,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
             );
         if ((list != null) && (list.Count > 0))
         {
-            var control = (oSurfaceField) list[0];
+            var sourceField = (oSurfaceField) list[0];
 
             {
                 var actionId = "";
@@ -799,7 +799,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                                          typeof (oSurfaceField),
                                                          "surfaceId,actionType,action,actionSource",
                                                          SurfaceApp.recId + ",3" +
-                                                         "," + actionId + "," + control.recId, "", "pal_"
+                                                         "," + actionId + "," + sourceField.recId, "", "pal_"
                             ))
                 {
                     var pnl = pnlSurfaceForm.FindControl("divToggleView" + field.surfaceFieldName);
