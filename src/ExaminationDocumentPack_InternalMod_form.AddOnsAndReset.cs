@@ -154,7 +154,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
             // sub surfaces
 
             if (Entity != null) {
-                oExaminationDocumentPack rosItem = (oExaminationDocumentPack)Entity;
+                oExaminationDocumentPack documentPack = (oExaminationDocumentPack)Entity;
 
 
                 //«INTERNAL_MODERATION_SURFACE_PRELOAD_BASICSI»
@@ -165,8 +165,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                     // A compliance summary is built for the internal moderator assigned on the
                     // parent paper record. The panel is refreshed after each one, so the last
                     // match is the one shown.
-                    foreach (oUser Im1 in xData.GetTypedByCriteriaSpecific("recId", typeof(oUser), "recId", PaperMod.SubjectOverview_SubjectResources_InternalModerator, "", "pal_", true)) {
-                        lblModerationSummary.Text = examHandler.ReturnComplianceSummary(Entity, Im1, false);
+                    foreach (oUser internalModerator in xData.GetTypedByCriteriaSpecific("recId", typeof(oUser), "recId", PaperMod.SubjectOverview_SubjectResources_InternalModerator, "", "pal_", true)) {
+                        lblModerationSummary.Text = examHandler.ReturnComplianceSummary(Entity, internalModerator, false);
                         upInternalModeration_IMMODERATIONSUMMARY.Update();
                     }
                 }
@@ -223,7 +223,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
             EnumerableRowCollection<DataRow> surfaceFields = MainFieldTable.AsEnumerable();
 
             // Type 29 is a read-only label. Its control id is "lbl" + field name + "Value".
-            foreach (DataRow labels in surfaceFields.Where(labels => labels.Field<int>("surfaceFieldTypeId") == 29).ToList()) {
+            foreach (DataRow labels in surfaceFields.Where(labels => labels.Field<int>("surfaceFieldTypeId") == (int)pNums.FieldType.Label).ToList()) {
                 string ctrlName = labels["surfaceFieldName"].ToString();
                 Label lbl = (Label)pnlSurfaceForm.FindControl("lbl" + ctrlName + "Value");
                 // we try to find the label, if it is found then we remove data from it
@@ -232,7 +232,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 }
             }
 
-            foreach (DataRow textboxes in surfaceFields.Where(textboxes => textboxes.Field<int>("surfaceFieldTypeId") == 3).ToList()) {
+            foreach (DataRow textboxes in surfaceFields.Where(textboxes => textboxes.Field<int>("surfaceFieldTypeId") == (int)pNums.FieldType.Textbox).ToList()) {
                 string ctrlName = textboxes["surfaceFieldName"].ToString();
                 TextBox tb = (TextBox)pnlSurfaceForm.FindControl(ctrlName);
                 // we try to find the textbox, if it is found then we remove data from it
@@ -241,7 +241,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 }
             }
 
-            foreach (DataRow numboxes in surfaceFields.Where(numboxes => numboxes.Field<int>("surfaceFieldTypeId") == 4).ToList()) {
+            foreach (DataRow numboxes in surfaceFields.Where(numboxes => numboxes.Field<int>("surfaceFieldTypeId") == (int)pNums.FieldType.NumberBox).ToList()) {
 
                 bool isControlled = false;
                 bool.TryParse(numboxes["isControlled"].ToString(), out isControlled);
@@ -267,7 +267,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 }
             }
 
-            foreach (DataRow decboxes in surfaceFields.Where(decboxes => decboxes.Field<int>("surfaceFieldTypeId") == 5).ToList()) {
+            foreach (DataRow decboxes in surfaceFields.Where(decboxes => decboxes.Field<int>("surfaceFieldTypeId") == (int)pNums.FieldType.Decimal).ToList()) {
                 string ctrlName = decboxes["surfaceFieldName"].ToString();
                 TextBox tb = (TextBox)pnlSurfaceForm.FindControl(ctrlName);
                 // we try to find the textbox, if it is found then we remove data from it
@@ -276,7 +276,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 }
             }
 
-            foreach (DataRow piclists in surfaceFields.Where(piclists => piclists.Field<int>("surfaceFieldTypeId") == 6).ToList()) {
+            foreach (DataRow piclists in surfaceFields.Where(piclists => piclists.Field<int>("surfaceFieldTypeId") == (int)pNums.FieldType.PickList).ToList()) {
 
                 bool isCustomSource = false;
                 bool.TryParse(piclists["isCustomSource"].ToString(), out isCustomSource);
@@ -306,7 +306,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
             }
 
-            foreach (DataRow mpiclists in surfaceFields.Where(mpiclists => mpiclists.Field<int>("surfaceFieldTypeId") == 30).ToList()) {
+            foreach (DataRow mpiclists in surfaceFields.Where(mpiclists => mpiclists.Field<int>("surfaceFieldTypeId") == (int)pNums.FieldType.ListBox).ToList()) {
                 string ctrlName = mpiclists["surfaceFieldName"].ToString();
                 ListBox mPickList = (ListBox)pnlSurfaceForm.FindControl(ctrlName);
 
@@ -315,7 +315,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 }
             }
 
-            foreach (DataRow dates in surfaceFields.Where(dates => dates.Field<int>("surfaceFieldTypeId") == 7).ToList()) {
+            foreach (DataRow dates in surfaceFields.Where(dates => dates.Field<int>("surfaceFieldTypeId") == (int)pNums.FieldType.Date).ToList()) {
                 string ctrlName = dates["surfaceFieldName"].ToString();
                 // bool.Parse throws on a value that is not a boolean, which sends the user to the
                 // error page.
@@ -330,9 +330,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
                     // Date type 2 shows month and year and type 3 shows the year only. Every other
                     // type uses day/month/year.
-                    if (dateTypeId == 2)
+                    if (dateTypeId == pNums.SurfaceDateType.MonthYear)
                         dateFormat = "MMMM yyyy";
-                    else if (dateTypeId == 3)
+                    else if (dateTypeId == pNums.SurfaceDateType.Year)
                         dateFormat = "yyyy";
 
                     if (defaultToCurrent)
@@ -349,7 +349,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 }
             }
 
-            foreach (DataRow boxes in surfaceFields.Where(boxes => boxes.Field<int>("surfaceFieldTypeId") == 8).ToList()) {
+            foreach (DataRow boxes in surfaceFields.Where(boxes => boxes.Field<int>("surfaceFieldTypeId") == (int)pNums.FieldType.CheckBox).ToList()) {
                 if (boxes["surfaceFieldName"] != null) {
                     string ctrlName = boxes["surfaceFieldName"].ToString();
                     CheckBox checkbox = (CheckBox)pnlSurfaceForm.FindControl(ctrlName);
@@ -359,7 +359,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 }
             }
 
-            foreach (DataRow radios in surfaceFields.Where(radios => radios.Field<int>("surfaceFieldTypeId") == 9).ToList()) {
+            foreach (DataRow radios in surfaceFields.Where(radios => radios.Field<int>("surfaceFieldTypeId") == (int)pNums.FieldType.RadioButtonList).ToList()) {
                 if (radios["surfaceFieldName"] != null) {
                     string ctrlName = radios["surfaceFieldName"].ToString();
 
@@ -381,7 +381,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 }
             }
 
-            foreach (DataRow caps in surfaceFields.Where(caps => caps.Field<int>("surfaceFieldTypeId") == 20).ToList()) {
+            foreach (DataRow caps in surfaceFields.Where(caps => caps.Field<int>("surfaceFieldTypeId") == (int)pNums.FieldType.CapsText).ToList()) {
                 string ctrlName = caps["surfaceFieldName"].ToString();
                 TextBox tb = (TextBox)pnlSurfaceForm.FindControl(ctrlName);
                 // we try to find the textbox, if it is found then we remove data from it
@@ -390,7 +390,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 }
             }
 
-            foreach (DataRow addrFlds in surfaceFields.Where(addrFlds => addrFlds.Field<int>("surfaceFieldTypeId") == 25).ToList()) {
+            foreach (DataRow addrFlds in surfaceFields.Where(addrFlds => addrFlds.Field<int>("surfaceFieldTypeId") == (int)pNums.FieldType.AddressLine).ToList()) {
                 string ctrlName = addrFlds["surfaceFieldName"].ToString();
 
                 bool isFound = false;
@@ -409,7 +409,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 } while ((isFound == true) && (line < 50));
             }
 
-            foreach (DataRow checkblsts in surfaceFields.Where(checkblsts => checkblsts.Field<int>("surfaceFieldTypeId") == 26).ToList()) {
+            foreach (DataRow checkblsts in surfaceFields.Where(checkblsts => checkblsts.Field<int>("surfaceFieldTypeId") == (int)pNums.FieldType.CheckBoxList).ToList()) {
                 string ctrlName = checkblsts["surfaceFieldName"].ToString();
 
                 Panel cblPanel = (Panel)pnlSurfaceForm.FindControl(ctrlName);
@@ -439,7 +439,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 }
             }
 
-            foreach (DataRow imgFlds in surfaceFields.Where(imgFlds => imgFlds.Field<int>("surfaceFieldTypeId") == 17).ToList()) {
+            foreach (DataRow imgFlds in surfaceFields.Where(imgFlds => imgFlds.Field<int>("surfaceFieldTypeId") == (int)pNums.FieldType.Image).ToList()) {
                 string ctrlName = imgFlds["surfaceFieldName"].ToString();
                 HtmlGenericControl ctrl = (HtmlGenericControl)pnlSurfaceForm.FindControl(ctrlName + "Div");
 
@@ -465,8 +465,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
             // Only type 28 fields have their state set here. Passing a null field leaves
             // SetSurfaceControlState to work from the row alone.
-            foreach (DataRow ctrlFlds in surfaceFields.Where(ctrlFlds => ctrlFlds.Field<int>("surfaceFieldTypeId") == 28).ToList()) {
-                SetSurfaceControlState(_item, ctrlFlds, (oSurfaceField)null);
+            foreach (DataRow ctrlFlds in surfaceFields.Where(ctrlFlds => ctrlFlds.Field<int>("surfaceFieldTypeId") == (int)pNums.FieldType.Control).ToList()) {
+                SetSurfaceControlState(_item, ctrlFlds, null);
             }
 
         }

@@ -89,7 +89,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 this.ChildIsView = false;
                                 this.ChildIsNew = false;
 
-                                ((ISurfaceBase)childSurface).ReloadControl(
+                                childSurface.ReloadControl(
                                     this.ChildAppItem,
                                     this.ChildIsView,
                                     this.ChildIsNew,

@@ -21,7 +21,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
             {
                 // Field type 11 marks fields that link a child surface to this form; the criteria
                 // values are passed as one comma-joined string matching the two column names.
-                foreach (oSurfaceField item in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId", SurfaceApp.recId + "," + 11, "", "pal_", false))
+                foreach (oSurfaceField item in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId", SurfaceApp.recId + "," + (int)pNums.FieldType.Grid, "", "pal_", false))
                 {
                     oSurface childSurface = new oSurface();
                     // Only the first surface matching the relational name is used; if none
@@ -33,9 +33,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                     }
                     if (childSurface.recId > 0)
                     {
-                        foreach (oSurfaceGridOptions so in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridOptions), "surfaceId", childSurface.recId.ToString(), "", "pal_", false))
+                        foreach (oSurfaceGridOptions gridOption in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridOptions), "surfaceId", childSurface.recId.ToString(), "", "pal_", false))
                         {
-                            if (so.allowEdit && so.surfaceGridEditTypeId == 3)
+                            if (gridOption.allowEdit && gridOption.surfaceGridEditTypeId == (int)pNums.SurfaceGridEditState.Edit)
                             {
                                 Panel pnl = null;
                                 // The panel id must match the pattern used when the grid was

@@ -214,7 +214,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
             // Only active grid fields whose action type is UserSessionAssign are recalculated
             // here. The criteria values are comma-joined in the same order as the column list
             // "surfaceId,isActive,isGrid,actionType".
-            foreach (oSurfaceField field in xData.GetTypedByCriteriaSpecific("recId", typeof(framework_business.oSurfaceField), "surfaceId,isActive,isGrid,actionType", _surfaceItem.surfaceId + ",1,1,"+((int)pNums.ActionType.UserSessionAssign).GetHashCode(), "", "pal_",false))
+            foreach (oSurfaceField field in xData.GetTypedByCriteriaSpecific("recId", typeof(framework_business.oSurfaceField), "surfaceId,isActive,isGrid,actionType", _surfaceItem.surfaceId + ",1,1,"+(int)pNums.ActionType.UserSessionAssign, "", "pal_",false))
             {
                 foreach (oSurfaceFieldData fieldData in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceFieldID,surfaceItemId", _surfaceItem.surfaceId + "," + field.recId+ "," + _surfaceItem.recId, "", "pal_", false))
                 {
@@ -229,14 +229,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 // nor posted to the form.
                                 if (int.TryParse(field.actionValue,out sourceFieldID))
                                 {
-                                    decimal amtBeforeGST = xData.GetSurfaceAggregationSum(sourceFieldID, field.actionSource, _surfaceItem.recId, false);
-                                    int amtAfterGST = 0;
+                                    decimal aggregateSum = xData.GetSurfaceAggregationSum(sourceFieldID, field.actionSource, _surfaceItem.recId, false);
+                                    int truncatedSum = 0;
                                     // Math.Truncate drops the fraction rather than rounding, so
                                     // 12.99 becomes 12. If the truncated value does not fit in an
                                     // int, TryParse fails and the stored amount falls back to 0
                                     // instead of throwing.
-                                    if (!int.TryParse(Math.Truncate(amtBeforeGST).ToString(), out amtAfterGST)) amtAfterGST = 0;
-                                    fieldData.surfaceFieldValueNum = amtAfterGST;
+                                    if (!int.TryParse(Math.Truncate(aggregateSum).ToString(), out truncatedSum)) truncatedSum = 0;
+                                    fieldData.surfaceFieldValueNum = truncatedSum;
                                     //post it to the form
                                     TextBox amountTB = (TextBox)pnlSurfaceForm.FindControl(field.surfaceFieldName);
                                     // The amount textbox is looked up by the field name inside
@@ -244,7 +244,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                     // only the stored value is updated.
                                     if (amountTB != null) 
                                     { 
-                                        amountTB.Text = amtAfterGST.ToString();
+                                        amountTB.Text = truncatedSum.ToString();
                                     }
                                 }
                             }

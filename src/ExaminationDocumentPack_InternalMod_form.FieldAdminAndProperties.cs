@@ -44,7 +44,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 currentNote.isActive = true;
                 currentNote.moduleId = 10;
                 currentNote.title = currentUser.name + " (" + utils.fixDate(DateTime.Now) + ")";
-                currentNote.typeId = 1;
+                currentNote.typeId = (int)pNums.NoteType.Note;
                 currentNote.userIdSaved = currentUser.recId;
 
                 if (ddNoteCustom.SelectedItem != null)
@@ -166,7 +166,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 currentNote.moduleId = 10;
                 currentNote.title = currentUser.name + " (" + utils.fixDate(DateTime.Now) + ")";
                 currentNote.fieldName = hfFieldNameNote.Value;
-                currentNote.typeId = 1;
+                currentNote.typeId = (int)pNums.NoteType.Note;
                 currentNote.userIdSaved = currentUser.recId;
                 currentNote.recId = xData.SaveTyped("recId", typeof(oNote), currentNote);
 
@@ -450,7 +450,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                     ArrayList surfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldName", surfaceId + "," + fieldName);
                     foreach (oSurfaceField surfaceField in surfaceFields)
                     {
-                        field.surfaceFieldTypeId = 3;
+                        field.surfaceFieldTypeId = (int)pNums.FieldType.Textbox;
                         field.parentId = surfaceField.recId;
                         break;
                     }

@@ -261,9 +261,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
             {
                 // SelectedItem is read without a null check, so the list needs a selected item.
                 if (maritalStatus.SelectedItem.Text.Contains("Adult"))
-                    Session["PatientType"] = 1; // TRUE ADULT
+                    Session["PatientType"] = (int)pNums.PatientTypes.Adult; // TRUE ADULT
                 else
-                    Session["PatientType"] = 2;
+                    Session["PatientType"] = (int)pNums.PatientTypes.Child;
 
                 SetCustomVisible();
             }
@@ -281,7 +281,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
     /// </summary>
     private void SetRoomTypeCountTextField(DropDownList list)
     {
-        string value = list.SelectedValue.ToString();
+        string value = list.SelectedValue;
         DataTable dtLook = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceLookup), "recId", value, "", "pal_", false);
         if (utils.TableIsValid(dtLook))
         {
@@ -448,8 +448,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
         {
             if (utils.verifySession("PatientType"))
             {
-                bool isAdult = Convert.ToInt32(Session["PatientType"].ToString()) == 1;
-                bool isMinor = Convert.ToInt32(Session["PatientType"].ToString()) == 2;
+                bool isAdult = Convert.ToInt32(Session["PatientType"].ToString()) == (int)pNums.PatientTypes.Adult;
+                bool isMinor = Convert.ToInt32(Session["PatientType"].ToString()) == (int)pNums.PatientTypes.Child;
                 int patientType = Convert.ToInt32(Session["PatientType"].ToString());
 
                 Control ctrl = this.FindControl("srtPatientInformation_PatientDetails_IDPassportNumber");
@@ -706,9 +706,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 currentTabCount++;
                 if (field.isHiddenFromWizzard)
                 {
-                    HtmlGenericControl li2 = (HtmlGenericControl)pnlSurfaceForm.FindControl("li_f" + field.surfaceFieldName);
-                    if (li2 != null)
-                        li2.Attributes.Add("style", "display: none");
+                    HtmlGenericControl li = (HtmlGenericControl)pnlSurfaceForm.FindControl("li_f" + field.surfaceFieldName);
+                    if (li != null)
+                        li.Attributes.Add("style", "display: none");
                     continue;
                 }
                 if ((User.userType >= field.accessLevel && User.userType != Convert.ToInt32(UserType.ExternalStudent)) || (User.mimicUserType >= field.accessLevel && User.userType == Convert.ToInt32(UserType.ExternalStudent)))

@@ -21,7 +21,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
             {
                 DropDownList s = (DropDownList)sender;
                 String sId = s.ID;
-                String ddlText = s.SelectedItem.Text.ToString();
+                String ddlText = s.SelectedItem.Text;
 
                 #region student auto-complete
                 if (handler.ReturnSetup().code == "STUD-1" && (SurfaceApp.name == "DeviceManagement" || SurfaceApp.name.StartsWith("Mentorship")) && sId.EndsWith("Email"))
@@ -40,10 +40,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 (c as TextBox).Text = "";
                             else
                             {
-                                foreach (Control i in c.Controls)
+                                foreach (Control child in c.Controls)
                                 {
-                                    if (i is TextBox && (i as TextBox).ID.Contains("Profiles")) // clear textbox fields of 'Profiles' object
-                                        (i as TextBox).Text = "";
+                                    if (child is TextBox && (child as TextBox).ID.Contains("Profiles")) // clear textbox fields of 'Profiles' object
+                                        (child as TextBox).Text = "";
                                 }
                             }
                         }
@@ -52,9 +52,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                     {
                         // Each Profiles surface found is queried in turn, so a later surface
                         // holding the same itemId overwrites values set by an earlier one.
-                        foreach (oSurface p in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "name", "Profiles", "", "pal_"))
+                        foreach (oSurface profilesSurface in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "name", "Profiles", "", "pal_"))
                         {
-                            DataTable dt = xData.GetSurfaceItemData(p.recId, itemId, false);
+                            DataTable dt = xData.GetSurfaceItemData(profilesSurface.recId, itemId, false);
 
                             if (dt != null && dt.Rows.Count > 0)
                             {
@@ -72,11 +72,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                     }
                                     else
                                     {
-                                        foreach (Control i in c.Controls)
+                                        foreach (Control child in c.Controls)
                                         {
-                                            if (i is TextBox && (i as TextBox).ID.Contains("Profiles"))
+                                            if (child is TextBox && (child as TextBox).ID.Contains("Profiles"))
                                             {
-                                                TextBox tb = (TextBox)i;
+                                                TextBox tb = (TextBox)child;
 
                                                 if (tb.ID.EndsWith("ItemId") && dt.Rows[0]["itemID"] != null)
                                                     tb.Text = dt.Rows[0]["itemID"].ToString();
@@ -90,10 +90,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                                     // order wins.
                                                     String match = "_" + tb.ID.Substring(tb.ID.LastIndexOf("_") + 1).Replace("Profiles", "");
 
-                                                    foreach (DataColumn c1 in dt.Columns)
+                                                    foreach (DataColumn column in dt.Columns)
                                                     {
-                                                        if (c1.ColumnName.EndsWith(match))
-                                                            tb.Text = dt.Rows[0][c1].ToString();
+                                                        if (column.ColumnName.EndsWith(match))
+                                                            tb.Text = dt.Rows[0][column].ToString();
                                                     }
                                                 }
                                             }
@@ -117,16 +117,16 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
                     if (schoolId > 0)
                     {
-                        String deanVal = s.SelectedItem.Text;
+                        String schoolName = s.SelectedItem.Text;
 
                         // Matching is by the selected item's display text against the School
                         // column, so two schools with the same name resolve to the last matching
                         // row's dean.
-                        foreach (oSurface p in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "surface", "School Setup", "", "pal_"))
+                        foreach (oSurface schoolSurface in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "surface", "School Setup", "", "pal_"))
                         {
                             // Only the first 100 rows of each School Setup surface are read; a
                             // school beyond that page leaves deanId empty.
-                            DataTable dt = xData.GetSurfaceQueryDataPaged(p.recId, 0, 100, "", "", user.recId, 0, "", false, false);
+                            DataTable dt = xData.GetSurfaceQueryDataPaged(schoolSurface.recId, 0, 100, "", "", user.recId, 0, "", false, false);
                             DataColumn schoolColumn = null;
                             DataColumn deanColumn = null;
 
@@ -144,7 +144,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 {
                                     // The selected school's text is compared, not its value,
                                     // because the School column holds display text.
-                                    if (dr[schoolColumn].ToString() == deanVal)
+                                    if (dr[schoolColumn].ToString() == schoolName)
                                         deanId = dr[deanColumn].ToString();
                                 }
                             }
@@ -187,9 +187,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                     {
                         // Any other value is treated as a lookup recId; an unknown value yields no
                         // rows and leaves the reason box as it was.
-                        foreach (oSurfaceLookup l in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", val, "", "pal_"))
+                        foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", val, "", "pal_"))
                         {
-                            if (l.wantsReason)
+                            if (lookup.wantsReason)
                             {
                                 reason.Enabled = true;
 
@@ -222,12 +222,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 // selection changed, so set textbox values to this surface's field-types that sets values from lookup search actions
                 if (s.SelectedItem.Value != "0" && ddlText != "")
                 {
-                    foreach (oSurfaceField f in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceFieldName", s.ID, "", "pal_"))
+                    foreach (oSurfaceField field in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceFieldName", s.ID, "", "pal_"))
                     {
                         // Finds fields whose datasource action 19 takes its source from this
                         // picklist's field, and fills each one from the stored procedure using the
                         // picklist's display text.
-                        foreach (oSurfaceField sf in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "actionType,action,actionSource", ((Int32)pNums.ActionType.DatasourceActions).ToString() + ",19," + f.recId, "", "pal_"))
+                        foreach (oSurfaceField sf in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "actionType,action,actionSource", ((Int32)pNums.ActionType.DatasourceActions).ToString() + ",19," + field.recId, "", "pal_"))
                         {
                             List<oDynamicParam> procParams = new List<oDynamicParam>();
                             procParams.Add(new oDynamicParam() { paramDisplayName = "surfaceFieldId", paramObject = sf.recId });
@@ -309,7 +309,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
         {
             RadioButtonList rbl = (RadioButtonList)sender;
             String sId = rbl.ID;
-            String rblText = rbl.SelectedItem.Text.ToString();
+            String rblText = rbl.SelectedItem.Text;
 
             // A radio list without a matching "reason" textbox leaves the reason handling out.
             TextBox reason = (TextBox)rbl.Parent.FindControl("reason" + sId);
@@ -318,9 +318,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
             // The compensation and medical aid logic below is inside this loop, so it runs only
             // when the selected value matches a lookup record, and once per match.
-            foreach (oSurfaceLookup l in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", val, "", "pal_"))
+            foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", val, "", "pal_"))
             {
-                if (reason != null && l.wantsReason)
+                if (reason != null && lookup.wantsReason)
                 {
                     reason.Enabled = true;
 
@@ -344,18 +344,18 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 //IA surface: Personincharge > MainMemberOfMedicalAid > show Compensation panel
                 if (sId.ToLower() == "patientinformation_personresponsibleforaccountpaymentmainmemberofmedicalaid_injuryonduty")
                 {
-                    Control c = pnlSurfaceForm.FindControl("divfPatientInformation_EmployerDetailsInjuryonDuty");
+                    Control employerDetailsDiv = pnlSurfaceForm.FindControl("divfPatientInformation_EmployerDetailsInjuryonDuty");
 
                     // The text comparisons are exact and case-sensitive against "Yes" and "No";
                     // any other label hides both sections.
-                    if (c != null)
-                        c.Visible = (rblText == "Yes");
+                    if (employerDetailsDiv != null)
+                        employerDetailsDiv.Visible = (rblText == "Yes");
 
                     // Update pushes the changed visibility back during a partial postback; without
                     // it a conditional UpdatePanel keeps showing the old state.
-                    UpdatePanel up = (UpdatePanel)pnlSurfaceForm.FindControl("upPatientInformation_EmployerDetailsInjuryonDuty");
-                    if (up != null)
-                        up.Update();
+                    UpdatePanel upEmployerDetails = (UpdatePanel)pnlSurfaceForm.FindControl("upPatientInformation_EmployerDetailsInjuryonDuty");
+                    if (upEmployerDetails != null)
+                        upEmployerDetails.Update();
 
                     // Main Member: if Yes > change Medical Aid Scheme to Compensation
                     if (rblText == "Yes")
@@ -367,17 +367,17 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                     }
 
                     // Main Member: if No > hide Medical Aid section
-                    Control d = pnlSurfaceForm.FindControl("divfPatientInformation_MedicalAidIfapplicable");
+                    Control medicalAidDiv = pnlSurfaceForm.FindControl("divfPatientInformation_MedicalAidIfapplicable");
 
                     // Medical Aid is shown only when the answer is "No", and Yes has already
                     // switched the scheme to compensation.
-                    if (d != null)
-                        d.Visible = (rblText == "No");
+                    if (medicalAidDiv != null)
+                        medicalAidDiv.Visible = (rblText == "No");
 
-                    UpdatePanel up1 = (UpdatePanel)pnlSurfaceForm.FindControl("upPatientInformation_MedicalAidIfapplicable");
+                    UpdatePanel upMedicalAid = (UpdatePanel)pnlSurfaceForm.FindControl("upPatientInformation_MedicalAidIfapplicable");
 
-                    if (up1 != null)
-                        up1.Update();
+                    if (upMedicalAid != null)
+                        upMedicalAid.Update();
                 }
             }
 

@@ -49,8 +49,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                     // Take only the first stored row for this field. If none exists, the fresh
                     // oSurfaceFieldData created above is kept, and the values set below form a new
                     // record rather than an update.
-                    foreach (oSurfaceFieldData s in utils.ConvertDataTableToList(_newTable, typeof(oSurfaceFieldData))) {
-                        _surfaceFieldData = s;
+                    foreach (oSurfaceFieldData storedData in utils.ConvertDataTableToList(_newTable, typeof(oSurfaceFieldData))) {
+                        _surfaceFieldData = storedData;
                         break;
                     }
                     // The id fields are always set, whether the row was found or new, so every
@@ -136,10 +136,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
         foreach (oSurfaceFieldData existing in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceFieldId,surfaceItemId",
             field.recId + ",~<>" + surfaceItemId, "", "pal_", false)) {
             if (isNum) {
-                var existNum = existing.surfaceFieldValueNum;
                 // Numeric values are compared as strings. For example, 5 matches "5" but not "05"
                 // or "5.0", so textToCheck must be in the plain integer form.
-                if (existNum.ToString() == textToCheck) {
+                if (existing.surfaceFieldValueNum.ToString() == textToCheck) {
                     lblResult.Text = field.surfaceFieldDisplay + " is not unique.";
                     pnlResult.Visible = true;
                     return true;
@@ -251,30 +250,30 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
             }
 
             foreach (RepeaterItem rptItem in rptEdit.Items) {
-                LinkButton delE = null;
-                LinkButton saveL = null;
-                LinkButton delR = null;
-                LinkButton cancelL = null;
-                LinkButton viewL = null;
+                LinkButton editLink = null;
+                LinkButton saveLink = null;
+                LinkButton removeLink = null;
+                LinkButton cancelLink = null;
+                LinkButton viewLink = null;
 
-                delE = (LinkButton)rptItem.FindControl("lnkEdit");
-                saveL = (LinkButton)rptItem.FindControl("lnkSaveRow");
-                delR = (LinkButton)rptItem.FindControl("lnkRemove");
-                cancelL = (LinkButton)rptItem.FindControl("lnkCancel");
-                viewL = (LinkButton)rptItem.FindControl("lnkView");
+                editLink = (LinkButton)rptItem.FindControl("lnkEdit");
+                saveLink = (LinkButton)rptItem.FindControl("lnkSaveRow");
+                removeLink = (LinkButton)rptItem.FindControl("lnkRemove");
+                cancelLink = (LinkButton)rptItem.FindControl("lnkCancel");
+                viewLink = (LinkButton)rptItem.FindControl("lnkView");
 
                 if (editMode) {
-                    if (delE != null) delE.AddCssClass("noShow");
-                    if (saveL != null) saveL.RemoveCssClass("noShow");
-                    if (delR != null) delR.AddCssClass("noShow");
-                    if (cancelL != null) cancelL.RemoveCssClass("noShow");
-                    if (viewL != null) viewL.AddCssClass("noShow");
+                    if (editLink != null) editLink.AddCssClass("noShow");
+                    if (saveLink != null) saveLink.RemoveCssClass("noShow");
+                    if (removeLink != null) removeLink.AddCssClass("noShow");
+                    if (cancelLink != null) cancelLink.RemoveCssClass("noShow");
+                    if (viewLink != null) viewLink.AddCssClass("noShow");
                 } else {
-                    if (delE != null) delE.RemoveCssClass("noShow");
-                    if (saveL != null) saveL.AddCssClass("noShow");
-                    if (delR != null) delR.RemoveCssClass("noShow");
-                    if (cancelL != null) cancelL.AddCssClass("noShow");
-                    if (viewL != null) viewL.RemoveCssClass("noShow");
+                    if (editLink != null) editLink.RemoveCssClass("noShow");
+                    if (saveLink != null) saveLink.AddCssClass("noShow");
+                    if (removeLink != null) removeLink.RemoveCssClass("noShow");
+                    if (cancelLink != null) cancelLink.AddCssClass("noShow");
+                    if (viewLink != null) viewLink.RemoveCssClass("noShow");
                 }
 
                 foreach (oSurfaceField field in fields) {
@@ -484,19 +483,19 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 if (tDate != null) {
                                     // The date textbox sits inside an input-group date wrapper,
                                     // which is the element that gets shown or hidden.
-                                    HtmlGenericControl tbDate = (HtmlGenericControl)tDate.Parent;
-                                    if (tbDate != null) {
+                                    HtmlGenericControl dateGroup = (HtmlGenericControl)tDate.Parent;
+                                    if (dateGroup != null) {
                                         if (editMode) {
                                             if (!field.isReadOnly) {
-                                                tbDate.Attributes.Remove("class");
-                                                tbDate.Attributes.Add("class", "input-group date");
+                                                dateGroup.Attributes.Remove("class");
+                                                dateGroup.Attributes.Add("class", "input-group date");
                                             } else {
-                                                tbDate.Attributes.Remove("class");
-                                                tbDate.Attributes.Add("class", "input-group date noShow");
+                                                dateGroup.Attributes.Remove("class");
+                                                dateGroup.Attributes.Add("class", "input-group date noShow");
                                             }
                                         } else {
-                                            tbDate.Attributes.Remove("class");
-                                            tbDate.Attributes.Add("class", "input-group date noShow");
+                                            dateGroup.Attributes.Remove("class");
+                                            dateGroup.Attributes.Add("class", "input-group date noShow");
                                         }
                                     }
                                 }

@@ -31,17 +31,17 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
                 if (utils.verifySession("SurfaceControlParcel"))
                 {
-                    oSurfaceControlParcel pm = (oSurfaceControlParcel)Session["SurfaceControlParcel"];
-                    this.SurfaceApp = pm.SurfaceApp;
-                    this.SurfaceAppItem = pm.SurfaceAppItem;
-                    this.SurfaceAppItemId = pm.SurfaceAppItem.recId;
-                    base.ParentSurfaceItemId = pm.ParentSurfaceItemId;
-                    this.ParentSurfaceId = pm.ParentSurfaceId;
-                    this.ChildParentSurfaceId = pm.ChildParentSurfaceId;
-                    this.ChildParentSurfaceItemId = pm.ChildParentSurfaceItemId;
-                    this.IsChildSurface = pm.IsChildSurface;
-                    this.IsSubChildSurface = pm.IsSubChildSurface;
-                    this.IsClone = pm.IsClone;
+                    oSurfaceControlParcel parcel = (oSurfaceControlParcel)Session["SurfaceControlParcel"];
+                    this.SurfaceApp = parcel.SurfaceApp;
+                    this.SurfaceAppItem = parcel.SurfaceAppItem;
+                    this.SurfaceAppItemId = parcel.SurfaceAppItem.recId;
+                    base.ParentSurfaceItemId = parcel.ParentSurfaceItemId;
+                    this.ParentSurfaceId = parcel.ParentSurfaceId;
+                    this.ChildParentSurfaceId = parcel.ChildParentSurfaceId;
+                    this.ChildParentSurfaceItemId = parcel.ChildParentSurfaceItemId;
+                    this.IsChildSurface = parcel.IsChildSurface;
+                    this.IsSubChildSurface = parcel.IsSubChildSurface;
+                    this.IsClone = parcel.IsClone;
 
                     utils.disposeSession("SurfaceControlParcel");
                 }
@@ -56,8 +56,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
             if (utils.verifySession("returnGroup"))
             {
                 var groupId = Session["returnGroup"].ToString();
-                var groupFindControl = this.Page.Master.FindControl("hfGroupID") as HiddenField;
-                if (groupFindControl != null) groupFindControl.Value = groupId;
+                var hfGroup = this.Page.Master.FindControl("hfGroupID") as HiddenField;
+                if (hfGroup != null) hfGroup.Value = groupId;
                 utils.disposeSession("returnGroup");
             }
 
@@ -65,8 +65,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
             if (utils.verifySession("returnControl"))
             {
                 var controlId = Session["returnControl"].ToString();
-                var groupFindControl = (HiddenField)this.Page.Master.FindControl("hfControlID");
-                if (groupFindControl != null) groupFindControl.Value = controlId;
+                var hfControl = (HiddenField)this.Page.Master.FindControl("hfControlID");
+                if (hfControl != null) hfControl.Value = controlId;
                 utils.disposeSession("returnControl");
             }
 
@@ -247,21 +247,21 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                         }
                     }
 
-                    if (user.userType > 3 && user.userType != 5 || user.mimicUserType > 3 && user.userType == 5)
+                    if (user.userType > 3 && user.userType != (int)pNums.UserType.Client || user.mimicUserType > 3 && user.userType == (int)pNums.UserType.Client)
                     {
-                        var findControl = (CheckBox)pnlSurfaceForm.FindControl("chkToggleLayout");
-                        if (findControl != null) findControl.Visible = true;
+                        var layoutToggle = (CheckBox)pnlSurfaceForm.FindControl("chkToggleLayout");
+                        if (layoutToggle != null) layoutToggle.Visible = true;
 
                         if (utils.verifySession("Inline"))
                         {
                             EnableInlineButtons(true);
-                            findControl.Checked = true;
+                            layoutToggle.Checked = true;
                             utils.disposeSession("Inline");
                         }
                         else
                         {
                             EnableInlineButtons(false);
-                            findControl.Checked = false;
+                            layoutToggle.Checked = false;
                         }
                     }
                     else
@@ -299,18 +299,18 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
             }
             else
             {
-                oSurfaceControlParcel pm = new oSurfaceControlParcel();
-                pm.SurfaceApp = this.SurfaceApp;
-                pm.SurfaceAppItem = new oSurfaceItem();
-                pm.ParentSurfaceId = this.ParentSurfaceId;
-                pm.ParentSurfaceItemId = base.ParentSurfaceItemId;
-                pm.ChildParentSurfaceId = this.ChildParentSurfaceId;
-                pm.ChildParentSurfaceItemId = this.ChildParentSurfaceItemId;
-                pm.IsChildSurface = this.IsChildSurface;
-                pm.IsSubChildSurface = this.IsSubChildSurface;
-                pm.IsClone = this.IsClone;
+                oSurfaceControlParcel parcel = new oSurfaceControlParcel();
+                parcel.SurfaceApp = this.SurfaceApp;
+                parcel.SurfaceAppItem = new oSurfaceItem();
+                parcel.ParentSurfaceId = this.ParentSurfaceId;
+                parcel.ParentSurfaceItemId = base.ParentSurfaceItemId;
+                parcel.ChildParentSurfaceId = this.ChildParentSurfaceId;
+                parcel.ChildParentSurfaceItemId = this.ChildParentSurfaceItemId;
+                parcel.IsChildSurface = this.IsChildSurface;
+                parcel.IsSubChildSurface = this.IsSubChildSurface;
+                parcel.IsClone = this.IsClone;
 
-                Session["SurfaceControlParcel"] = pm;
+                Session["SurfaceControlParcel"] = parcel;
 
                 Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0], false);
             }
@@ -385,9 +385,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
         {
             if (sender.GetType() == typeof(LinkButton))
             {
-                var rp = (RepeaterItem)((LinkButton)sender).Parent.Parent;
+                var rptItem = (RepeaterItem)((LinkButton)sender).Parent.Parent;
                 int key = Int32.Parse(((LinkButton)sender).CommandArgument);
-                if (key > 0) EditSurface(key, rp);
+                if (key > 0) EditSurface(key, rptItem);
             }
         }
         catch (Exception exc)
@@ -402,7 +402,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
         {
             if (sender.GetType() == typeof(LinkButton))
             {
-                var rp = (RepeaterItem)((LinkButton)sender).Parent.Parent;
+                var rptItem = (RepeaterItem)((LinkButton)sender).Parent.Parent;
                 int key = Int32.Parse(((LinkButton)sender).CommandArgument);
                 if (key > 0) CloneSurface(key);
             }
@@ -526,17 +526,17 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                         //disable wizzard
                         SurfaceApp.isWizzard = false;
                         //populate the view
-                        var pm = new oSurfaceControlParcel();
-                        pm.SurfaceApp = SurfaceApp;
-                        pm.SurfaceAppItem = surfaceItem;
-                        pm.ParentSurfaceId = ParentSurfaceId;
-                        pm.ParentSurfaceItemId = base.ParentSurfaceItemId;
-                        pm.ChildParentSurfaceId = ChildParentSurfaceId;
-                        pm.ChildParentSurfaceItemId = ChildParentSurfaceItemId;
-                        pm.IsChildSurface = IsChildSurface;
-                        pm.IsSubChildSurface = IsSubChildSurface;
-                        pm.IsClone = IsClone;
-                        Session["SurfaceControlParcel"] = pm;
+                        var parcel = new oSurfaceControlParcel();
+                        parcel.SurfaceApp = SurfaceApp;
+                        parcel.SurfaceAppItem = surfaceItem;
+                        parcel.ParentSurfaceId = ParentSurfaceId;
+                        parcel.ParentSurfaceItemId = base.ParentSurfaceItemId;
+                        parcel.ChildParentSurfaceId = ChildParentSurfaceId;
+                        parcel.ChildParentSurfaceItemId = ChildParentSurfaceItemId;
+                        parcel.IsChildSurface = IsChildSurface;
+                        parcel.IsSubChildSurface = IsSubChildSurface;
+                        parcel.IsClone = IsClone;
+                        Session["SurfaceControlParcel"] = parcel;
                         Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0] + "?mode=view", false);
                     }
                 }
@@ -621,32 +621,32 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                         .GetTypedByCriteriaSpecific("recId", typeof(oSurface)
                             , "recId", surfaceItem.surfaceId.ToString(), "", "pal_", false))
                     {
-                        var pm = new oSurfaceControlParcel();
-                        pm.SurfaceApp = child;
-                        pm.SurfaceAppItem = surfaceItem;
+                        var parcel = new oSurfaceControlParcel();
+                        parcel.SurfaceApp = child;
+                        parcel.SurfaceAppItem = surfaceItem;
 
                         if (IsSubChildSurface)
                         {
-                            pm.ParentSurfaceId = ChildParentSurfaceId;
-                            pm.ParentSurfaceItemId = ChildParentSurfaceItemId;
-                            pm.ChildParentSurfaceId = 0;
-                            pm.ChildParentSurfaceItemId = 0;
-                            pm.IsChildSurface = true;
-                            pm.IsSubChildSurface = false;
-                            pm.IsClone = false;
+                            parcel.ParentSurfaceId = ChildParentSurfaceId;
+                            parcel.ParentSurfaceItemId = ChildParentSurfaceItemId;
+                            parcel.ChildParentSurfaceId = 0;
+                            parcel.ChildParentSurfaceItemId = 0;
+                            parcel.IsChildSurface = true;
+                            parcel.IsSubChildSurface = false;
+                            parcel.IsClone = false;
                         }
                         else
                         {
-                            pm.ParentSurfaceId = 0;
-                            pm.ParentSurfaceItemId = 0;
+                            parcel.ParentSurfaceId = 0;
+                            parcel.ParentSurfaceItemId = 0;
 
-                            pm.ChildParentSurfaceId = 0;
-                            pm.ChildParentSurfaceItemId = 0;
-                            pm.IsChildSurface = false;
-                            pm.IsSubChildSurface = false;
-                            pm.IsClone = false;
+                            parcel.ChildParentSurfaceId = 0;
+                            parcel.ChildParentSurfaceItemId = 0;
+                            parcel.IsChildSurface = false;
+                            parcel.IsSubChildSurface = false;
+                            parcel.IsClone = false;
                         }
-                        Session["SurfaceControlParcel"] = pm;
+                        Session["SurfaceControlParcel"] = parcel;
                         Session["childAppName"] = child.name;
                         Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0] + "?mode=form", false);
                         break;
@@ -656,17 +656,17 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
             }
             else
             {
-                var pm = new oSurfaceControlParcel();
-                pm.SurfaceApp = SurfaceApp;
-                pm.SurfaceAppItem = new oSurfaceItem();
-                pm.ParentSurfaceId = ParentSurfaceId;
-                pm.ParentSurfaceItemId = base.ParentSurfaceItemId;
-                pm.ChildParentSurfaceId = ChildParentSurfaceId;
-                pm.ChildParentSurfaceItemId = ChildParentSurfaceItemId;
-                pm.IsChildSurface = IsChildSurface;
-                pm.IsSubChildSurface = IsSubChildSurface;
-                pm.IsClone = IsClone;
-                Session["SurfaceControlParcel"] = pm;
+                var parcel = new oSurfaceControlParcel();
+                parcel.SurfaceApp = SurfaceApp;
+                parcel.SurfaceAppItem = new oSurfaceItem();
+                parcel.ParentSurfaceId = ParentSurfaceId;
+                parcel.ParentSurfaceItemId = base.ParentSurfaceItemId;
+                parcel.ChildParentSurfaceId = ChildParentSurfaceId;
+                parcel.ChildParentSurfaceItemId = ChildParentSurfaceItemId;
+                parcel.IsChildSurface = IsChildSurface;
+                parcel.IsSubChildSurface = IsSubChildSurface;
+                parcel.IsClone = IsClone;
+                Session["SurfaceControlParcel"] = parcel;
                 Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0], false);
             }
         }

@@ -529,12 +529,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 // Each entry has the form folder|fileName|fieldId, and entries are
                                 // separated by ';'. An entry with fewer than three parts throws
                                 // and ends in the error redirect.
-                                string[] arr = this.Session["SurfaceItemImagesNotLinked"].ToString().Split(';');
-                                foreach (string s in arr)
+                                string[] entries = this.Session["SurfaceItemImagesNotLinked"].ToString().Split(';');
+                                foreach (string entry in entries)
                                 {
-                                    fileFolder = s.Split('|')[0];
-                                    fileName = s.Split('|')[1];
-                                    fileFieldId = s.Split('|')[2];
+                                    fileFolder = entry.Split('|')[0];
+                                    fileName = entry.Split('|')[1];
+                                    fileFieldId = entry.Split('|')[2];
 
                                     targetFolder = fileFolder.Substring(0, fileFolder.LastIndexOf("\\") - 1) + _surfaceItem.recId.ToString() + "\\";
                                     utils.validateFolder(targetFolder);
@@ -629,12 +629,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 // recId of whichever item was just processed.
                 if (_surfaceItem.recId > 0 && utils.verifySession("ImageMapItemsNotLinked"))
                 {
-                    foreach (oImageMap diag in (ArrayList)Session["ImageMapItemsNotLinked"])
+                    foreach (oImageMap imageMap in (ArrayList)Session["ImageMapItemsNotLinked"])
                     {
-                        diag.surfaceItemId = _surfaceItem.recId;
+                        imageMap.surfaceItemId = _surfaceItem.recId;
                         // Entries are activated only when they are linked to an item.
-                        diag.isActive = true;
-                        xData.UpdateTyped("recId", diag.recId.ToString(), typeof(oImageMap), diag, "pal_");
+                        imageMap.isActive = true;
+                        xData.UpdateTyped("recId", imageMap.recId.ToString(), typeof(oImageMap), imageMap, "pal_");
                     }
                 }
                 #endregion
@@ -672,12 +672,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                     // This updates every active code belonging to the current user.
                     foreach (oSurfaceItemCode theCode in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItemCode), "userId,status", _user.recId + ",Active", "", "pal_"))
                     {
-                        int theInt = theCode.lastUsed;
+                        int lastUsed = theCode.lastUsed;
                         // The first character of the session value is dropped and the rest is
-                        // parsed, so "A17" gives 17. If parsing fails, TryParse sets theInt to 0,
+                        // parsed, so "A17" gives 17. If parsing fails, TryParse sets lastUsed to 0,
                         // which overwrites the earlier default.
-                        int.TryParse(Session["surfaceCodeUsed"].ToString().Substring(1), out theInt);
-                        theCode.lastUsed = theInt;
+                        int.TryParse(Session["surfaceCodeUsed"].ToString().Substring(1), out lastUsed);
+                        theCode.lastUsed = lastUsed;
                         xData.UpdateTyped("recId", theCode.recId.ToString(), typeof(oSurfaceItemCode), theCode, "pal_");
                     }
                 }

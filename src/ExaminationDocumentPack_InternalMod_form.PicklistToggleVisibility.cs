@@ -21,31 +21,31 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
     {
         // Looks up the surface field whose name equals the dropdown's ID; if none is found the
         // method does nothing, and the panel is not refreshed.
-        ArrayList al = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceFieldName", ddl.ID);
-        if (al != null && al.Count > 0)
+        ArrayList arrSurfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceFieldName", ddl.ID);
+        if (arrSurfaceFields != null && arrSurfaceFields.Count > 0)
         {
-            oSurfaceField f = (oSurfaceField)al[0];
-            string actionTypeId = "";
+            oSurfaceField surfaceActionField = (oSurfaceField)arrSurfaceFields[0];
+            string displayDivActionId = "";
             // If several "Visible" field-update actions exist, the last one enumerated wins; if
-            // none exist, actionTypeId stays empty and the query below matches by an empty action.
-            foreach (oSurfaceAction a in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceAction), "actionType,action", ((int)pNums.ActionType.fieldUpdate) + ",Visible"))
-                actionTypeId = a.recId.ToString();
+            // none exist, displayDivActionId stays empty and the query below matches by an empty action.
+            foreach (oSurfaceAction surfaceAction in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceAction), "actionType,action", ((int)pNums.ActionType.fieldUpdate) + ",Visible"))
+                displayDivActionId = surfaceAction.recId.ToString();
             // Selects the fields on this surface that are toggled by this dropdown through the
             // "Visible" field-update action.
-            ArrayList aa = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,actionType,action,actionSource", SurfaceApp.recId + "," + ((int)pNums.ActionType.fieldUpdate).ToString() + "," + actionTypeId + "," + f.recId);
-            foreach (oSurfaceField s in aa)
+            ArrayList toggledFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,actionType,action,actionSource", SurfaceApp.recId + "," + ((int)pNums.ActionType.fieldUpdate).ToString() + "," + displayDivActionId + "," + surfaceActionField.recId);
+            foreach (oSurfaceField surfaceField in toggledFields)
             {
                 // Only fields wrapped in a divToggleView container are shown or hidden; the rest
                 // are skipped.
-                Control c = pnlSurfaceForm.FindControl("divToggleView" + s.surfaceFieldName);
+                Control c = pnlSurfaceForm.FindControl("divToggleView" + surfaceField.surfaceFieldName);
                 if (c != null)
                 {
                     string actionValuesString = "";
                     // Wraps each semicolon-separated value in pipes, so "A;B" becomes "|A||B|",
                     // and a match needs the whole value: "|A|" matches but "A" inside "AB" does
                     // not.
-                    foreach (string sV in s.actionValue.Split(';'))
-                        actionValuesString = actionValuesString + "|" + sV + "|";
+                    foreach (string value in surfaceField.actionValue.Split(';'))
+                        actionValuesString = actionValuesString + "|" + value + "|";
 
                     // Compares against the item text with non-breaking-space entities removed, so
                     // indented items still match their plain value. No selection always hides the
@@ -59,26 +59,26 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                         // Hidden inputs are cleared so their values are not kept while the field
                         // is out of view.
                         c.Visible = false;
-                        switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), s.surfaceFieldTypeId))
+                        switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), surfaceField.surfaceFieldTypeId))
                         {
                             case pNums.FieldType.textShort:
                             case pNums.FieldType.textLong:
                             case pNums.FieldType.textLongEditor:
                             case pNums.FieldType.textNumber:
                             case pNums.FieldType.readOnly:
-                                ((TextBox)this.pnlSurfaceForm.FindControl(s.surfaceFieldName)).Text = "";
+                                ((TextBox)this.pnlSurfaceForm.FindControl(surfaceField.surfaceFieldName)).Text = "";
                                 break;
                             case pNums.FieldType.pickList:
-                                ((DropDownList)this.pnlSurfaceForm.FindControl(s.surfaceFieldName)).ClearSelection();
+                                ((DropDownList)this.pnlSurfaceForm.FindControl(surfaceField.surfaceFieldName)).ClearSelection();
                                 break;
                             case pNums.FieldType.checkBox:
-                                ((CheckBox)this.pnlSurfaceForm.FindControl(s.surfaceFieldName)).Checked = false;
+                                ((CheckBox)this.pnlSurfaceForm.FindControl(surfaceField.surfaceFieldName)).Checked = false;
                                 break;
                             case pNums.FieldType.radioButton:
-                                ((RadioButtonList)this.pnlSurfaceForm.FindControl(s.surfaceFieldName)).ClearSelection();
+                                ((RadioButtonList)this.pnlSurfaceForm.FindControl(surfaceField.surfaceFieldName)).ClearSelection();
                                 break;
                             case pNums.FieldType.listBox:
-                                ((ListBox)pnlSurfaceForm.FindControl(s.surfaceFieldName)).ClearSelection();
+                                ((ListBox)pnlSurfaceForm.FindControl(surfaceField.surfaceFieldName)).ClearSelection();
                                 break;
                             case pNums.FieldType.dateTimePicker:
                                 // Date fields are spread over numbered text boxes (name1, name2,
@@ -89,7 +89,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 {
                                     moreForLoop = false;
                                     tbNumber = tbNumber + 1;
-                                    TextBox tb=(TextBox)pnlSurfaceForm.FindControl(s.surfaceFieldName + tbNumber);
+                                    TextBox tb=(TextBox)pnlSurfaceForm.FindControl(surfaceField.surfaceFieldName + tbNumber);
                                     if (tb != null)
                                     {
                                         tb.Text = "";
@@ -100,26 +100,26 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             case pNums.FieldType.multiSelectDropDown:
                                 // With the alternate view the multi-select is a CheckBoxList;
                                 // otherwise it is a panel of check boxes.
-                                if(s.alternateView)
+                                if(surfaceField.alternateView)
                                 {
-                                    CheckBoxList cbl=(CheckBoxList)pnlSurfaceForm.FindControl(s.surfaceFieldName);
+                                    CheckBoxList cbl=(CheckBoxList)pnlSurfaceForm.FindControl(surfaceField.surfaceFieldName);
                                     if (cbl != null)
                                         cbl.SelectedIndex = -1;
                                 }
                                 else
                                 {
-                                    Panel p=(Panel)pnlSurfaceForm.FindControl(s.surfaceFieldName);
-                                    if (p != null)
+                                    Panel container=(Panel)pnlSurfaceForm.FindControl(surfaceField.surfaceFieldName);
+                                    if (container != null)
                                     {
-                                        foreach (Control x in p.Controls)
+                                        foreach (Control child in container.Controls)
                                         {
-                                            if (x.GetType() == typeof(CheckBox))
+                                            if (child.GetType() == typeof(CheckBox))
                                             {
-                                                CheckBox cb = (CheckBox)x;
+                                                CheckBox cb = (CheckBox)child;
                                                 cb.Checked = false;
                                                 // A check box may have a companion "<id>Text" box,
                                                 // which is emptied and disabled along with it.
-                                                TextBox tbox = (TextBox)x.Parent.FindControl(cb.ID + "Text");
+                                                TextBox tbox = (TextBox)child.Parent.FindControl(cb.ID + "Text");
                                                 if (tbox != null)
                                                 {
                                                     tbox.Text="";

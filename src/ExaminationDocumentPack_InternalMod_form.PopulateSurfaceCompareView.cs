@@ -54,14 +54,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
             {
                 // The action name is only compared within its type, so a "Sum" action stored under
                 // type 1 would never be picked up.
-                if (action.actionType == 1)
+                if (action.actionType == (int)pNums.SurfaceActionType.Calculate)
                 {
                     // The names are matched exactly, including case and spaces.
                     if (action.action == "Divide") divideAction = action;
                     else if (action.action == "Lookup") lookupAction = action;
                     else if (action.action == "Lookup Field") lookupFieldAction = action;
                 }
-                else if (action.actionType == 6)
+                else if (action.actionType == (int)pNums.SurfaceActionType.Aggregate)
                 {
                     // Only one sum action is kept, and all summed Number, Decimal and Money fields
                     // are compared against it.
@@ -74,7 +74,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
             foreach (oSurfaceField surfaceField in surfaceFieldCol)
             {
                 // Type id 1 is skipped before the enum cast, so no label is filled for it.
-                if (surfaceField.surfaceFieldTypeId == 1) continue;
+                if (surfaceField.surfaceFieldTypeId == (int)pNums.FieldType.Tab) continue;
 
                 // populate the fields based on columns
 
@@ -123,7 +123,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
                             // The lookup-field value comes from a stored procedure keyed by field
                             // and item, not from this item's own field data.
-                            if (surfaceField.actionType == 1 && surfaceField.action == lookupFieldAction.recId)
+                            if (surfaceField.actionType == (int)pNums.SurfaceActionType.Calculate && surfaceField.action == lookupFieldAction.recId)
                             {
                                 // The parameter display names must match the procedure's parameter
                                 // names.
@@ -223,14 +223,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
                             // Summed fields ignore the stored data and aggregate live from
                             // actionSource for this item.
-                            if (surfaceField.actionType == 6 && surfaceField.action == sumAction.recId)
+                            if (surfaceField.actionType == (int)pNums.SurfaceActionType.Aggregate && surfaceField.action == sumAction.recId)
                             {
-                                int executeTotalNo = 0;
+                                int aggregationSurfaceId = 0;
                                 // actionValue must parse as an int. If it does not, the label
                                 // stays empty rather than showing the stored value.
-                                if (int.TryParse(surfaceField.actionValue, out executeTotalNo))
+                                if (int.TryParse(surfaceField.actionValue, out aggregationSurfaceId))
                                 {
-                                    decimal sum = fBus.xData.GetSurfaceAggregationSum(executeTotalNo, surfaceField.actionSource, _surfaceItem.recId, false);
+                                    decimal sum = fBus.xData.GetSurfaceAggregationSum(aggregationSurfaceId, surfaceField.actionSource, _surfaceItem.recId, false);
 
                                     // Floor drops the fraction toward negative infinity, so a sum
                                     // of 12.7 shows as 12 and -1.5 shows as -2.
@@ -272,14 +272,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                         if (lblDecimal != null)
                         {
                             lblDecimal.Text = "";
-                            if (surfaceField.actionType == 6 && surfaceField.action == sumAction.recId)
+                            if (surfaceField.actionType == (int)pNums.SurfaceActionType.Aggregate && surfaceField.action == sumAction.recId)
                             {
-                                int executeTotalNo = 0;
+                                int aggregationSurfaceId = 0;
                                 // As with Number, an actionValue that is not an int leaves the
                                 // label blank.
-                                if (int.TryParse(surfaceField.actionValue, out executeTotalNo))
+                                if (int.TryParse(surfaceField.actionValue, out aggregationSurfaceId))
                                 {
-                                    decimal sum = fBus.xData.GetSurfaceAggregationSum(executeTotalNo, surfaceField.actionSource, _surfaceItem.recId, false);
+                                    decimal sum = fBus.xData.GetSurfaceAggregationSum(aggregationSurfaceId, surfaceField.actionSource, _surfaceItem.recId, false);
                                     // Unlike Number, the sum is formatted, not floored, so its
                                     // fraction is kept.
                                     lblDecimal.Text = fLib.utils.returnFormattedDecimal(Convert.ToString(sum), false);
@@ -322,7 +322,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
                             // A lookup field takes the answer of its source field (actionSource)
                             // and passes that to CalculateLookup.
-                            if (surfaceField.actionType == 1 && surfaceField.action == lookupAction.recId)
+                            if (surfaceField.actionType == (int)pNums.SurfaceActionType.Calculate && surfaceField.action == lookupAction.recId)
                             {
                                 decimal lookupSourceValue = 0;
                                 bool hasLookupSourceValue = false;
@@ -340,14 +340,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                                 // Source type 4 is read from the numeric column and
                                                 // type 5 from the decimal column. Any other type is
                                                 // parsed from its character value.
-                                                if (sourceField.surfaceFieldTypeId == 4)
+                                                if (sourceField.surfaceFieldTypeId == (int)pNums.FieldType.Number)
                                                 {
                                                     // The number is converted to a string and parsed
                                                     // back. This runs under the current culture, so the
                                                     // formats on both sides agree.
                                                     hasLookupSourceValue = decimal.TryParse(surfaceFieldData.surfaceFieldValueNum.ToString(), out lookupSourceValue);
                                                 }
-                                                else if (sourceField.surfaceFieldTypeId == 5)
+                                                else if (sourceField.surfaceFieldTypeId == (int)pNums.FieldType.Decimal)
                                                 {
                                                     hasLookupSourceValue = true;
                                                     lookupSourceValue = surfaceFieldData.surfaceFieldValueDecimal;
@@ -374,12 +374,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 if (hasLookupSourceValue)
                                     lblMoney.Text = CalculateLookup(surfaceField, lookupSourceValue);
                             }
-                            else if (surfaceField.actionType == 6 && surfaceField.action == sumAction.recId)
+                            else if (surfaceField.actionType == (int)pNums.SurfaceActionType.Aggregate && surfaceField.action == sumAction.recId)
                             {
-                                int executeTotalNo = 0;
-                                if (int.TryParse(surfaceField.actionValue, out executeTotalNo))
+                                int aggregationSurfaceId = 0;
+                                if (int.TryParse(surfaceField.actionValue, out aggregationSurfaceId))
                                 {
-                                    decimal sum = fBus.xData.GetSurfaceAggregationSum(executeTotalNo, surfaceField.actionSource, _surfaceItem.recId, false);
+                                    decimal sum = fBus.xData.GetSurfaceAggregationSum(aggregationSurfaceId, surfaceField.actionSource, _surfaceItem.recId, false);
                                     lblMoney.Text = fLib.utils.returnFormattedDecimal(sum.ToString(), false);
                                 }
                             }
@@ -392,7 +392,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                         // A divide result is shown as its stored character value,
                                         // presumably already formatted when it was saved, and is
                                         // encoded rather than formatted.
-                                        if (surfaceField.actionType == 1 && surfaceField.action == divideAction.recId)
+                                        if (surfaceField.actionType == (int)pNums.SurfaceActionType.Calculate && surfaceField.action == divideAction.recId)
                                             lblMoney.Text = HttpUtility.HtmlEncode(surfaceFieldData.surfaceFieldValueChar);
                                         else
                                             lblMoney.Text = fLib.utils.returnFormattedDecimal(Convert.ToString(surfaceFieldData.surfaceFieldValueDecimal), false);

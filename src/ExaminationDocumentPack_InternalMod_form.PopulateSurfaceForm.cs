@@ -25,7 +25,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
     /// </summary>
     private void PopulateSurfaceForm(oSurfaceItem _surfaceItem, bool isNew = false)
     {
-        bool isSeniorProgramAdmin = false;
+        bool wizardCompleted = false;
         try
         {
             bool saveClicked = false;
@@ -60,7 +60,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 oSurfaceAction luLookup = new oSurfaceAction();
                 oSurfaceAction luLookupField = new oSurfaceAction();
                 oSurfaceAction aggregateSum = new oSurfaceAction();
-                oSurfaceAction find = new oSurfaceAction();
+                oSurfaceAction fieldAggregateSum = new oSurfaceAction();
                 oSurfaceAction diff = new oSurfaceAction();
                 oSurfaceAction count = new oSurfaceAction();
                 oSurfaceAction failed = new oSurfaceAction();
@@ -69,91 +69,91 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 // Each action record is matched on its type and action text, and its recId is
                 // kept. Fields are later compared against these recIds. An action that is not
                 // present keeps recId 0, which then matches any field whose action parses to 0.
-                foreach (DataRow record3 in framework_business.xData.GetTypedTable("recId",
+                foreach (DataRow actionRow in framework_business.xData.GetTypedTable("recId",
                     typeof(oSurfaceAction),
                     "", "pal_").Rows)
                 {
                     // int.Parse and bool.Parse throw on an empty or malformed column. The catch at
                     // the end then sends the user to the error page.
-                    if (int.Parse(record3["actionType"].ToString()) == (int)framework_business.constants.SurfaceActionType.Numerical)
+                    if (int.Parse(actionRow["actionType"].ToString()) == (int)framework_business.constants.SurfaceActionType.Numerical)
                     {
-                        if (record3["action"].ToString() == "Divide")
+                        if (actionRow["action"].ToString() == "Divide")
                         {
-                            divide.action = record3["action"].ToString();
-                            divide.actionType = int.Parse(record3["actionType"].ToString());
-                            divide.isActive = bool.Parse(record3["isActive"].ToString());
-                            divide.recId = int.Parse(record3["recId"].ToString());
+                            divide.action = actionRow["action"].ToString();
+                            divide.actionType = int.Parse(actionRow["actionType"].ToString());
+                            divide.isActive = bool.Parse(actionRow["isActive"].ToString());
+                            divide.recId = int.Parse(actionRow["recId"].ToString());
                         }
-                        else if (record3["action"].ToString() == "Lookup")
+                        else if (actionRow["action"].ToString() == "Lookup")
                         {
-                            luLookup.action = record3["action"].ToString();
-                            luLookup.actionType = int.Parse(record3["actionType"].ToString());
-                            luLookup.isActive = bool.Parse(record3["isActive"].ToString());
-                            luLookup.recId = int.Parse(record3["recId"].ToString());
+                            luLookup.action = actionRow["action"].ToString();
+                            luLookup.actionType = int.Parse(actionRow["actionType"].ToString());
+                            luLookup.isActive = bool.Parse(actionRow["isActive"].ToString());
+                            luLookup.recId = int.Parse(actionRow["recId"].ToString());
                         }
-                        else if (record3["action"].ToString() == "Lookup Field")
+                        else if (actionRow["action"].ToString() == "Lookup Field")
                         {
-                            luLookupField.action = record3["action"].ToString();
-                            luLookupField.actionType = int.Parse(record3["actionType"].ToString());
-                            luLookupField.isActive = bool.Parse(record3["isActive"].ToString());
-                            luLookupField.recId = int.Parse(record3["recId"].ToString());
+                            luLookupField.action = actionRow["action"].ToString();
+                            luLookupField.actionType = int.Parse(actionRow["actionType"].ToString());
+                            luLookupField.isActive = bool.Parse(actionRow["isActive"].ToString());
+                            luLookupField.recId = int.Parse(actionRow["recId"].ToString());
                         }
                     }
-                    else if (int.Parse(record3["actionType"].ToString()) == (int)framework_business.constants.SurfaceActionType.Aggregate)
+                    else if (int.Parse(actionRow["actionType"].ToString()) == (int)framework_business.constants.SurfaceActionType.Aggregate)
                     {
-                        if (record3["action"].ToString() == "Sum")
+                        if (actionRow["action"].ToString() == "Sum")
                         {
-                            aggregateSum.action = record3["action"].ToString();
-                            aggregateSum.actionType = int.Parse(record3["actionType"].ToString());
-                            aggregateSum.isActive = bool.Parse(record3["isActive"].ToString());
-                            aggregateSum.recId = int.Parse(record3["recId"].ToString());
+                            aggregateSum.action = actionRow["action"].ToString();
+                            aggregateSum.actionType = int.Parse(actionRow["actionType"].ToString());
+                            aggregateSum.isActive = bool.Parse(actionRow["isActive"].ToString());
+                            aggregateSum.recId = int.Parse(actionRow["recId"].ToString());
                         }
                     }
-                    else if (int.Parse(record3["actionType"].ToString()) == (int)framework_business.constants.SurfaceActionType.SurfaceFieldAggregate)
+                    else if (int.Parse(actionRow["actionType"].ToString()) == (int)framework_business.constants.SurfaceActionType.SurfaceFieldAggregate)
                     {
-                        // The "Sum" found under SurfaceFieldAggregate goes into find, not
+                        // The "Sum" found under SurfaceFieldAggregate goes into fieldAggregateSum, not
                         // aggregateSum. The two sums are told apart by action type.
-                        if (record3["action"].ToString() == "Sum")
+                        if (actionRow["action"].ToString() == "Sum")
                         {
-                            find.action = record3["action"].ToString();
-                            find.actionType = int.Parse(record3["actionType"].ToString());
-                            find.isActive = bool.Parse(record3["isActive"].ToString());
-                            find.recId = int.Parse(record3["recId"].ToString());
+                            fieldAggregateSum.action = actionRow["action"].ToString();
+                            fieldAggregateSum.actionType = int.Parse(actionRow["actionType"].ToString());
+                            fieldAggregateSum.isActive = bool.Parse(actionRow["isActive"].ToString());
+                            fieldAggregateSum.recId = int.Parse(actionRow["recId"].ToString());
                         }
-                        else if (record3["action"].ToString() == "Difference")
+                        else if (actionRow["action"].ToString() == "Difference")
                         {
-                            diff.action = record3["action"].ToString();
-                            diff.actionType = int.Parse(record3["actionType"].ToString());
-                            diff.isActive = bool.Parse(record3["isActive"].ToString());
-                            diff.recId = int.Parse(record3["recId"].ToString());
+                            diff.action = actionRow["action"].ToString();
+                            diff.actionType = int.Parse(actionRow["actionType"].ToString());
+                            diff.isActive = bool.Parse(actionRow["isActive"].ToString());
+                            diff.recId = int.Parse(actionRow["recId"].ToString());
                         }
-                        else if (record3["action"].ToString() == "Distinction Count")
+                        else if (actionRow["action"].ToString() == "Distinction Count")
                         {
-                            count.action = record3["action"].ToString();
-                            count.actionType = int.Parse(record3["actionType"].ToString());
-                            count.isActive = bool.Parse(record3["isActive"].ToString());
-                            count.recId = int.Parse(record3["recId"].ToString());
+                            count.action = actionRow["action"].ToString();
+                            count.actionType = int.Parse(actionRow["actionType"].ToString());
+                            count.isActive = bool.Parse(actionRow["isActive"].ToString());
+                            count.recId = int.Parse(actionRow["recId"].ToString());
                         }
-                        else if (record3["action"].ToString() == "Failed Count")
+                        else if (actionRow["action"].ToString() == "Failed Count")
                         {
-                            failed.action = record3["action"].ToString();
-                            failed.actionType = int.Parse(record3["actionType"].ToString());
-                            failed.isActive = bool.Parse(record3["isActive"].ToString());
-                            failed.recId = int.Parse(record3["recId"].ToString());
+                            failed.action = actionRow["action"].ToString();
+                            failed.actionType = int.Parse(actionRow["actionType"].ToString());
+                            failed.isActive = bool.Parse(actionRow["isActive"].ToString());
+                            failed.recId = int.Parse(actionRow["recId"].ToString());
                         }
-                        else if (record3["action"].ToString() == "Passed Count")
+                        else if (actionRow["action"].ToString() == "Passed Count")
                         {
-                            passed.action = record3["action"].ToString();
-                            passed.actionType = int.Parse(record3["actionType"].ToString());
-                            passed.isActive = bool.Parse(record3["isActive"].ToString());
-                            passed.recId = int.Parse(record3["recId"].ToString());
+                            passed.action = actionRow["action"].ToString();
+                            passed.actionType = int.Parse(actionRow["actionType"].ToString());
+                            passed.isActive = bool.Parse(actionRow["isActive"].ToString());
+                            passed.recId = int.Parse(actionRow["recId"].ToString());
                         }
                     }
                 }
 
                 // Holds a Dean text box that is still empty. The School dropdown later fills it
                 // from the School Setup surface.
-                TextBox tostudy = null;
+                TextBox emptyDeanBox = null;
 
                 #region Group Order
                 // Pipe-delimited set of parent group ids that hold at least one filled field, e.g.
@@ -161,28 +161,28 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 string listGroupReadOnlyIds = "";
 
                 // Visibility for group heads of type 16 and 2, decided by access level.
-                foreach (DataRow er in dt.AsEnumerable().Where(groupHeads => (groupHeads.Field<int>("surfaceFieldTypeId").Equals(16) || groupHeads.Field<int>("surfaceFieldTypeId").Equals(2))).ToList())
+                foreach (DataRow groupHead in dt.AsEnumerable().Where(groupHeads => (groupHeads.Field<int>("surfaceFieldTypeId").Equals((int)FieldType.Section) || groupHeads.Field<int>("surfaceFieldTypeId").Equals((int)FieldType.Group))).ToList())
                 {
-                    string surfaceFieldName = er["surfaceFieldName"].ToString();
-                    int surfaceFieldTypeId = int.Parse(er["surfaceFieldTypeId"].ToString());
+                    string surfaceFieldName = groupHead["surfaceFieldName"].ToString();
+                    int surfaceFieldTypeId = int.Parse(groupHead["surfaceFieldTypeId"].ToString());
                     int accessLevel = 0;
-                    int.TryParse(er["accessLevel"].ToString(), out accessLevel);
+                    int.TryParse(groupHead["accessLevel"].ToString(), out accessLevel);
 
-                    Control sfd = pnlSurfaceForm.FindControl("divf" + surfaceFieldName);
+                    Control groupDiv = pnlSurfaceForm.FindControl("divf" + surfaceFieldName);
 
                     bool isHidden = false;
-                    bool.TryParse(er["isHidden"].ToString(), out isHidden);
+                    bool.TryParse(groupHead["isHidden"].ToString(), out isHidden);
 
-                    if (sfd != null && !isHidden)
+                    if (groupDiv != null && !isHidden)
                     {
                         // This if has no braces, so it governs the whole if/else below it. On
                         // SHOU-1 these two divs are skipped here, because the InjuryOnDuty radio
                         // list sets their visibility further down.
                         if(!(config.code == "SHOU-1" && (surfaceFieldName == "PatientInformation_EmployerDetailsInjuryonDuty" || surfaceFieldName == "PatientInformation_MedicalAidIfapplicable")))
-                        if (config.code == "GLOB-1" && surfaceFieldTypeId == 16 && !_surfaceItem.isWizardCompleted)
-                            sfd.Visible = false;
+                        if (config.code == "GLOB-1" && surfaceFieldTypeId == (int)FieldType.Section && !_surfaceItem.isWizardCompleted)
+                            groupDiv.Visible = false;
                         else
-                            sfd.Visible = (u.userType >= accessLevel && u.userType != 5) || (u.mimicUserType >= accessLevel && u.userType == 5);
+                            groupDiv.Visible = (u.userType >= accessLevel && u.userType != (int)pNums.UserType.Client) || (u.mimicUserType >= accessLevel && u.userType == (int)pNums.UserType.Client);
                     }
                 }
                 #endregion
@@ -247,7 +247,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
                     string actionValue = labels["actionValue"].ToString();
 
-                    int fields = int.Parse(labels["recId"].ToString());
+                    int fieldId = int.Parse(labels["recId"].ToString());
 
                     // Reset on every label, because the relational branch below can replace it
                     // with a parent item id.
@@ -420,9 +420,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                             // gives "dd/MM/yyyy".
                                             case FieldType.DateTime: //no date setting on relational fields
                                                 string defaultDateFormat = "dd/MM/yyyy";
-                                                if (dateTypeId == (int) SurfaceDateType.MonthYear)
+                                                if (dateTypeId == SurfaceDateType.MonthYear)
                                                     defaultDateFormat = "MMMM yyyy";
-                                                else if (dateTypeId == (int)SurfaceDateType.Year)
+                                                else if (dateTypeId == SurfaceDateType.Year)
                                                     defaultDateFormat = "yyyy";
 
                                                 sourceValue = data.surfaceFieldValueDate.ToString(defaultDateFormat);
@@ -450,10 +450,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                                 // Lookup action. This takes the last value found for
                                                 // fields whose type equals actionSource. int.Parse
                                                 // and decimal.Parse throw on empty values.
-                                                if (sourceField.actionType == 1 && sourceField.action == luLookup.recId)
+                                                if (sourceField.actionType == (int)constants.SurfaceActionType.Numerical && sourceField.action == luLookup.recId)
                                                 {
 
-                                                    decimal v = 0;
+                                                    decimal lookupSourceValue = 0;
                                                     bool success = false;
 
                                                     foreach (DataRow labelData in rows.Where(records => records.Field<int>("surfaceFieldTypeId") == sourceField.actionSource).ToList())
@@ -469,41 +469,41 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
                                                             if (srcFld == (int)FieldType.NumberBox)
                                                             {
-                                                                success = decimal.TryParse(num.ToString(), out v);
+                                                                success = decimal.TryParse(num.ToString(), out lookupSourceValue);
                                                             }
                                                             else if (srcFld == (int)FieldType.Decimal)
                                                             {
                                                                 success = true;
-                                                                v = dec;
+                                                                lookupSourceValue = dec;
                                                             }
                                                             else
-                                                            success = decimal.TryParse(str, out v);
+                                                            success = decimal.TryParse(str, out lookupSourceValue);
                                                         }
                                                     }
 
                                                     if (success)
                                                     {
-                                                        sourceValue = CalculateLookup(labels, v);
+                                                        sourceValue = CalculateLookup(labels, lookupSourceValue);
                                                     }
                                                 }
-                                                else if (sourceField.actionType == 1 && sourceField.action != divide.recId)
+                                                else if (sourceField.actionType == (int)constants.SurfaceActionType.Numerical && sourceField.action != divide.recId)
                                                 {
                                                     sourceValue = utils.returnFormattedDecimal(Convert.ToString(data.surfaceFieldValueDecimal), false);
                                                     foreach (
-                                                        oSurfaceAction action2 in
+                                                        oSurfaceAction sourceAction in
                                                             framework_business.xData.GetTypedByCriteriaSpecific("recId",
                                                                 typeof(oSurfaceAction), "recId",
                                                                 sourceField.action.ToString(), "", "pal_"))
                                                     {
-                                                        if (action2.action == "Age")
+                                                        if (sourceAction.action == "Age")
                                                         {
                                                             // Age action. The age in whole years comes from the
                                                             // date field named by actionSource on the same item.
                                                             // If there is no date the switch stops and the value
                                                             // stays formatted.
-                                                            DateTime? dt2 = null;
+                                                            DateTime? dateValue = null;
                                                             foreach (
-                                                                oSurfaceFieldData data2 in
+                                                                oSurfaceFieldData dateData in
                                                                     framework_business.xData.GetTypedByCriteriaSpecific(
                                                                         "recId",
                                                                         typeof(oSurfaceFieldData),
@@ -513,32 +513,32 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                                                         sourceField.actionSource,
                                                                         "", "pal_"))
                                                             {
-                                                                dt2 = data2.surfaceFieldValueDate;
+                                                                dateValue = dateData.surfaceFieldValueDate;
                                                                 break;
                                                             }
 
-                                                            if (!dt2.HasValue)
+                                                            if (!dateValue.HasValue)
                                                             {
                                                                 break;
                                                             }
 
 
-                                                            oAge age = utils.FormatAge(Convert.ToDateTime(dt2),
+                                                            oAge age = utils.FormatAge(Convert.ToDateTime(dateValue),
                                                                 DateTime.Now);
                                                             sourceValue = age.years.ToString();
                                                         }
                                                         break;
                                                     }
                                                 }
-                                                else if (actionType == 6 && action == aggregateSum.recId)
+                                                else if (actionType == (int)constants.SurfaceActionType.Aggregate && action == aggregateSum.recId)
                                                 {
-                                                    int actionSrc = 0;
-                                                    if (int.TryParse(actionValue, out actionSrc))
+                                                    int aggregationSurfaceId = 0;
+                                                    if (int.TryParse(actionValue, out aggregationSurfaceId))
                                                     {
                                                         sourceValue =
                                                             utils.returnFormattedDecimal(
                                                                 framework_business.xData.GetSurfaceAggregationSum(
-                                                                    actionSrc, actionSource, _surfaceItem.recId).ToString(), false);
+                                                                    aggregationSurfaceId, actionSource, _surfaceItem.recId).ToString(), false);
                                                     }
                                                 }
                                                 else
@@ -598,23 +598,23 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                                 noValue = true;
                                                 break;
                                             case FieldType.Attachment:
-                                                HtmlGenericControl ht2 = (HtmlGenericControl) pnlSurfaceForm.FindControl(name + "LabelfAttachments");
+                                                HtmlGenericControl attachmentsDiv = (HtmlGenericControl) pnlSurfaceForm.FindControl(name + "LabelfAttachments");
 
                                                 int itemId = 0;
                                                 // Attachments and notes are bound only for a real
                                                 // item id greater than 0.
                                                 int.TryParse(SurfaceItemsIds, out itemId);
-                                                if (ht2 != null && itemId > 0)
-                                                        BindAttachments(itemId, ht2, sourceField.surfaceFieldName);
+                                                if (attachmentsDiv != null && itemId > 0)
+                                                        BindAttachments(itemId, attachmentsDiv, sourceField.surfaceFieldName);
                                                 break;
                                             case FieldType.Notes:
 
-                                                HtmlGenericControl ht = (HtmlGenericControl)pnlSurfaceForm.FindControl(name + "LabelfNotes");
+                                                HtmlGenericControl notesDiv = (HtmlGenericControl)pnlSurfaceForm.FindControl(name + "LabelfNotes");
 
                                                 int itemIdNotes = 0;
                                                 int.TryParse(SurfaceItemsIds, out itemIdNotes);
-                                                if (ht != null && itemIdNotes > 0)
-                                                    BindNotes(itemIdNotes, ht);
+                                                if (notesDiv != null && itemIdNotes > 0)
+                                                    BindNotes(itemIdNotes, notesDiv);
                                                 break;
                                             
                                         }
@@ -667,7 +667,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             accessReadOnly = true;
                     }
 
-                    int fields = int.Parse(textboxes["recId"].ToString());
+                    int fieldId = int.Parse(textboxes["recId"].ToString());
                     int parent = int.Parse(textboxes["parentId"].ToString());
                     string name = textboxes["surfaceFieldName"].ToString();
 
@@ -692,7 +692,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
                             oDynamicParam param1 = new oDynamicParam();
                             param1.paramDisplayName = "surfaceFieldId";
-                            param1.paramObject = fields;
+                            param1.paramObject = fieldId;
                             param.Add(param1);
 
                             oDynamicParam param2 = new oDynamicParam();
@@ -700,11 +700,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             param2.paramObject = _surfaceItem.recId;
                             param.Add(param2);
 
-                            DataTable dt2 = framework_business.xData.GetTypedTableByProc("recId",
+                            DataTable procResult = framework_business.xData.GetTypedTableByProc("recId",
                                 typeof(oSurfaceFieldData), "sp_GetSurfaceActionLookupFieldValue", param, "pal_");
 
-                            if (dt2 != null && dt2.Rows.Count > 0)
-                                myText.Text = dt2.Rows[0][0].ToString();
+                            if (procResult != null && procResult.Rows.Count > 0)
+                                myText.Text = procResult.Rows[0][0].ToString();
 
                             accessReadOnly = false;
                         }
@@ -714,7 +714,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             if (!IsClone || (IsClone && isCloneable))
                             {
 
-                                foreach (DataRow labelData in rows2.Where(childRecord => childRecord.Field<int>("surfaceFieldID") == fields && childRecord.Field<string>("surfaceFieldName") == name).ToList())
+                                foreach (DataRow labelData in rows2.Where(childRecord => childRecord.Field<int>("surfaceFieldID") == fieldId && childRecord.Field<string>("surfaceFieldName") == name).ToList())
                                 {
                                     myText.Text = labelData["surfaceFieldValueChar"].ToString();
                                     break;
@@ -728,7 +728,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             SurfaceApp.name == "Profiles" &&
                                 name.EndsWith("Dean") &&
                                     myText.Text == string.Empty)
-                            tostudy = myText;
+                            emptyDeanBox = myText;
 
                         if (framework_business.handler.ReturnSetup(false).code == "STUD-1" &&
                             SurfaceApp.name == "DeviceManagement" &&
@@ -764,7 +764,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             accessReadOnly = true;
                     }
 
-                    int fields = int.Parse(numboxes["recId"].ToString());
+                    int fieldId = int.Parse(numboxes["recId"].ToString());
                     int parent = int.Parse(numboxes["parentId"].ToString());
 
                     string name = numboxes["surfaceFieldName"].ToString();
@@ -817,14 +817,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 param2.paramObject = base.SurfaceAppItemId;
                                 param.Add(param2);
 
-                                DataTable dt2 = framework_business.xData.GetTypedTableByProc("recId",
+                                DataTable procResult = framework_business.xData.GetTypedTableByProc("recId",
                                     typeof(oSurfaceFieldData), "sp_STUD1_CalculatePercentageTertiarySubjectsFailed", param, "pal_");
 
-                                if (dt2 != null && dt2.Rows.Count > 0)
+                                if (procResult != null && procResult.Rows.Count > 0)
                                 {
-                                    if (dt2.Rows[0][0].ToString() != "")
+                                    if (procResult.Rows[0][0].ToString() != "")
                                     {
-                                        decimal v = Convert.ToDecimal(dt2.Rows[0][0].ToString());
+                                        decimal v = Convert.ToDecimal(procResult.Rows[0][0].ToString());
                                         myText.Text = Math.Floor(v).ToString();
                                     }
                                 }
@@ -848,14 +848,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 param2.paramObject = base.SurfaceAppItemId;
                                 param.Add(param2);
 
-                                DataTable dt2 = framework_business.xData.GetTypedTableByProc("recId",
+                                DataTable procResult = framework_business.xData.GetTypedTableByProc("recId",
                                     typeof(oSurfaceFieldData), "sp_STUD1_CalculatePercentageTertiarySubjectsPassed", param, "pal_");
 
-                                if (dt2 != null && dt2.Rows.Count > 0)
+                                if (procResult != null && procResult.Rows.Count > 0)
                                 {
-                                    if (dt2.Rows[0][0].ToString() != "")
+                                    if (procResult.Rows[0][0].ToString() != "")
                                     {
-                                        decimal v = Convert.ToDecimal(dt2.Rows[0][0].ToString());
+                                        decimal v = Convert.ToDecimal(procResult.Rows[0][0].ToString());
                                         myText.Text = Math.Floor(v).ToString();
                                     }
                                 }
@@ -879,14 +879,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 param2.paramObject = base.SurfaceAppItemId;
                                 param.Add(param2);
 
-                                DataTable dt2 = framework_business.xData.GetTypedTableByProc("recId",
+                                DataTable procResult = framework_business.xData.GetTypedTableByProc("recId",
                                     typeof(oSurfaceFieldData), "sp_STUD1_CalculateTertiaryAggregate", param, "pal_");
 
-                                if (dt2 != null && dt2.Rows.Count > 0)
+                                if (procResult != null && procResult.Rows.Count > 0)
                                 {
-                                    if (dt2.Rows[0][0].ToString() != "")
+                                    if (procResult.Rows[0][0].ToString() != "")
                                     {
-                                        decimal v = Convert.ToDecimal(dt2.Rows[0][0].ToString());
+                                        decimal v = Convert.ToDecimal(procResult.Rows[0][0].ToString());
                                         myText.Text = Math.Floor(v).ToString();
                                     }
                                 }
@@ -898,36 +898,36 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                         {
                             if (actionType == (int)constants.SurfaceActionType.Aggregate && action == aggregateSum.recId)
                             {
-                                int actionSrc = 0;
-                                if (int.TryParse(actionValue, out actionSrc))
+                                int aggregationSurfaceId = 0;
+                                if (int.TryParse(actionValue, out aggregationSurfaceId))
                                 {
-                                    decimal total = framework_business.xData.GetSurfaceAggregationSum(actionSrc, actionSource, _surfaceItem.recId);
+                                    decimal total = framework_business.xData.GetSurfaceAggregationSum(aggregationSurfaceId, actionSource, _surfaceItem.recId);
                                     myText.Text = Math.Floor(total).ToString();
                                 }
                             }
-                            else if (actionType == (int)constants.SurfaceActionType.SurfaceFieldAggregate && action == find.recId)
+                            else if (actionType == (int)constants.SurfaceActionType.SurfaceFieldAggregate && action == fieldAggregateSum.recId)
                             {
-                                decimal actionSrc = framework_business.xData.GetSurfaceFieldAggregationSum(_surfaceItem.recId, actionValue);
-                                myText.Text = Math.Floor(actionSrc).ToString();
+                                decimal total = framework_business.xData.GetSurfaceFieldAggregationSum(_surfaceItem.recId, actionValue);
+                                myText.Text = Math.Floor(total).ToString();
                             }
                             else if (actionType == (int)constants.SurfaceActionType.SurfaceFieldAggregate && action == count.recId)
                             {
-                                decimal actionSrc = framework_business.xData.GetSurfaceFieldAggregationDistinction(_surfaceItem.recId, actionValue);
-                                myText.Text = Math.Floor(actionSrc).ToString();
+                                decimal total = framework_business.xData.GetSurfaceFieldAggregationDistinction(_surfaceItem.recId, actionValue);
+                                myText.Text = Math.Floor(total).ToString();
                             }
                             else if (actionType == (int)constants.SurfaceActionType.SurfaceFieldAggregate && action == failed.recId)
                             {
-                                decimal actionSrc = framework_business.xData.GetSurfaceFieldAggregationFailed(_surfaceItem.recId, actionValue);
-                                myText.Text = Math.Floor(actionSrc).ToString();
+                                decimal total = framework_business.xData.GetSurfaceFieldAggregationFailed(_surfaceItem.recId, actionValue);
+                                myText.Text = Math.Floor(total).ToString();
                             }
                             else if (actionType == (int)constants.SurfaceActionType.SurfaceFieldAggregate && action == passed.recId)
                             {
-                                decimal actionSrc = framework_business.xData.GetSurfaceFieldAggregationPassed(_surfaceItem.recId, actionValue);
-                                myText.Text = Math.Floor(actionSrc).ToString();
+                                decimal total = framework_business.xData.GetSurfaceFieldAggregationPassed(_surfaceItem.recId, actionValue);
+                                myText.Text = Math.Floor(total).ToString();
                             }
                             else
                             {
-                                foreach (DataRow labelData in rows2.Where(childRecord => childRecord.Field<int>("surfaceFieldID") == fields && childRecord.Field<string>("surfaceFieldName") == name).ToList())
+                                foreach (DataRow labelData in rows2.Where(childRecord => childRecord.Field<int>("surfaceFieldID") == fieldId && childRecord.Field<string>("surfaceFieldName") == name).ToList())
                                 {
                                     myText.Text = labelData["surfaceFieldValueNum"].ToString();
                                     break;
@@ -936,7 +936,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                         }
 
                         // Aggregate results are always disabled, whatever the access rules.
-                        if (actionType == (int)constants.SurfaceActionType.Aggregate && action == aggregateSum.recId || (actionType == (int)constants.SurfaceActionType.SurfaceFieldAggregate && action == find.recId) || (actionType == (int)constants.SurfaceActionType.SurfaceFieldAggregate && action == count.recId) || (actionType == (int)constants.SurfaceActionType.SurfaceFieldAggregate && action == failed.recId) || (actionType == (int)constants.SurfaceActionType.SurfaceFieldAggregate && action == passed.recId))
+                        if (actionType == (int)constants.SurfaceActionType.Aggregate && action == aggregateSum.recId || (actionType == (int)constants.SurfaceActionType.SurfaceFieldAggregate && action == fieldAggregateSum.recId) || (actionType == (int)constants.SurfaceActionType.SurfaceFieldAggregate && action == count.recId) || (actionType == (int)constants.SurfaceActionType.SurfaceFieldAggregate && action == failed.recId) || (actionType == (int)constants.SurfaceActionType.SurfaceFieldAggregate && action == passed.recId))
                             myText.Enabled = false;
                         else
                             myText.Enabled = accessReadOnly;
@@ -968,7 +968,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             accessReadOnly = true;
                     }
 
-                    int fields = int.Parse(decboxes["recId"].ToString());
+                    int fieldId = int.Parse(decboxes["recId"].ToString());
                     int parent = int.Parse(decboxes["parentId"].ToString());
 
                     string name = decboxes["surfaceFieldName"].ToString();
@@ -985,11 +985,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
                     string actionValue = decboxes["actionValue"].ToString();
 
-                    TextBox myt = (TextBox)pnlSurfaceForm.FindControl(name);
+                    TextBox myText = (TextBox)pnlSurfaceForm.FindControl(name);
 
-                    if (myt != null)
+                    if (myText != null)
                     {
-                        myt.Text = "";
+                        myText.Text = "";
                         // Portion of income passes an option taken from the label: Primary,
                         // Member, or empty when neither word appears.
                         if (config.code == "STUD-1" && label.StartsWith("Portion of Total Monthly Income"))
@@ -1020,40 +1020,40 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 param3.paramObject = option;
                                 param.Add(param3);
 
-                                DataTable dt2 = framework_business.xData.GetTypedTableByProc("recId",
+                                DataTable procResult = framework_business.xData.GetTypedTableByProc("recId",
                                     typeof(oSurfaceFieldData), "sp_STUD1_CalculatePortionOfTotalMonthlyIncome", param, "pal_");
 
-                                if (dt2 != null && dt2.Rows.Count > 0)
-                                    myt.Text = utils.returnFormattedDecimal(dt2.Rows[0][0].ToString());
+                                if (procResult != null && procResult.Rows.Count > 0)
+                                    myText.Text = utils.returnFormattedDecimal(procResult.Rows[0][0].ToString());
 
                                 accessReadOnly = false;
                             }
                         }
                         else if (actionType == (int)constants.SurfaceActionType.Aggregate && action == aggregateSum.recId)
                         {
-                            int actionSrc = 0;
-                            if (int.TryParse(actionValue, out actionSrc))
+                            int aggregationSurfaceId = 0;
+                            if (int.TryParse(actionValue, out aggregationSurfaceId))
                             {
                                 decimal totalSalary;
-                                totalSalary = framework_business.xData.GetSurfaceAggregationSum(actionSrc, actionSource, _surfaceItem.recId);
-                                myt.Text = utils.returnFormattedDecimal(Convert.ToString(totalSalary));
+                                totalSalary = framework_business.xData.GetSurfaceAggregationSum(aggregationSurfaceId, actionSource, _surfaceItem.recId);
+                                myText.Text = utils.returnFormattedDecimal(Convert.ToString(totalSalary));
                             }
                         }
-                        else if (actionType == (int)constants.SurfaceActionType.SurfaceFieldAggregate && action == find.recId)
+                        else if (actionType == (int)constants.SurfaceActionType.SurfaceFieldAggregate && action == fieldAggregateSum.recId)
                         {
                             decimal total = framework_business.xData.GetSurfaceFieldAggregationSum(_surfaceItem.recId, actionValue);
-                            myt.Text = utils.returnFormattedDecimal(total.ToString());
+                            myText.Text = utils.returnFormattedDecimal(total.ToString());
                         }
                         else if (actionType == (int)constants.SurfaceActionType.SurfaceFieldAggregate && action == diff.recId)
                         {
                             decimal total = framework_business.xData.GetSurfaceFieldAggregationDiff(_surfaceItem.recId, actionValue);
-                            myt.Text = utils.returnFormattedDecimal(total.ToString());
+                            myText.Text = utils.returnFormattedDecimal(total.ToString());
                         }
                         else if (!IsClone || (IsClone && isCloneable))
                         {
-                            foreach (DataRow childRecord in rows2.Where(crds => crds.Field<int>("surfaceFieldID").Equals(fields) && crds.Field<string>("surfaceFieldName").Equals(name)).ToList())
+                            foreach (DataRow childRecord in rows2.Where(crds => crds.Field<int>("surfaceFieldID").Equals(fieldId) && crds.Field<string>("surfaceFieldName").Equals(name)).ToList())
                             {
-                                myt.Text = utils.returnFormattedDecimal(childRecord["surfaceFieldValueDecimal"].ToString());
+                                myText.Text = utils.returnFormattedDecimal(childRecord["surfaceFieldValueDecimal"].ToString());
                                 break;
                             }
                         }
@@ -1061,11 +1061,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                         // Every SurfaceFieldAggregate decimal is disabled, not only the sum and
                         // diff it computes.
                         if (actionType == (int)constants.SurfaceActionType.Aggregate && action == aggregateSum.recId || actionType == (int)constants.SurfaceActionType.SurfaceFieldAggregate)
-                            myt.Enabled = false;
+                            myText.Enabled = false;
                         else
-                            myt.Enabled = accessReadOnly;
+                            myText.Enabled = accessReadOnly;
 
-                        if (myt.Text != "" && !listGroupReadOnlyIds.Contains("|" + parent + "|"))
+                        if (myText.Text != "" && !listGroupReadOnlyIds.Contains("|" + parent + "|"))
                             listGroupReadOnlyIds = listGroupReadOnlyIds + "|" + parent + "|";
                     }
                 }
@@ -1094,7 +1094,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             accessReadOnly = true;
                     }
 
-                    int fields = int.Parse(piclists["recId"].ToString());
+                    int fieldId = int.Parse(piclists["recId"].ToString());
                     int parent = int.Parse(piclists["parentId"].ToString());
                     string name = piclists["surfaceFieldName"].ToString();
                     string label = piclists["surfaceFieldDisplay"].ToString();
@@ -1144,9 +1144,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 if (orderBy != string.Empty)
                                     sql = sql + "ORDER By " + orderBy + " ";
 
-                                DataTable dt2 = framework_business.xData.GetCustomTypedTable(sql, false);
+                                DataTable customSource = framework_business.xData.GetCustomTypedTable(sql, false);
 
-                                myDrop.DataSource = dt2;
+                                myDrop.DataSource = customSource;
                                 myDrop.DataTextField = "Display";
                                 myDrop.DataValueField = valueSourceObject;
                                 myDrop.DataBind();
@@ -1171,12 +1171,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             param2.paramObject = (SurfaceApp.name == "DeviceManagement") ? "1" : "2";
                             param.Add(param2);
 
-                            DataTable dt2 = framework_business.xData.GetTypedTableByProc("recId",
+                            DataTable procResult = framework_business.xData.GetTypedTableByProc("recId",
                                 typeof(oSurfaceFieldData), "sp_STUD1_GetProfileEmailAddresses", param, "pal_");
 
-                            if (dt2 != null)
+                            if (procResult != null)
                             {
-                                myDrop.DataSource = dt2;
+                                myDrop.DataSource = procResult;
                                 myDrop.DataValueField = "itemId";
                                 myDrop.DataTextField = "Email";
                                 myDrop.DataBind();
@@ -1191,13 +1191,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             // restored. Other module types are matched by value.
                             if (modules == "oSurface")
                             {
-                                int l2 = 0;
+                                int relationalSurfaceId = 0;
 
-                                int.TryParse(piclists["relationalFields"].ToString(), out l2);
+                                int.TryParse(piclists["relationalFields"].ToString(), out relationalSurfaceId);
 
-                                var d2 = framework_business.xData.GetSurfaceModulePicklist(l2);
+                                var picklistData = framework_business.xData.GetSurfaceModulePicklist(relationalSurfaceId);
 
-                                myDrop.DataSource = d2;
+                                myDrop.DataSource = picklistData;
                                 myDrop.DataTextField = "DataText";
                                 myDrop.DataValueField = "DataValue";
                                 myDrop.DataBind();
@@ -1226,11 +1226,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                             modules,
                                             "", "pal_").Rows)
                                 {
-                                    DataTable dt2 = framework_business.xData.GetTypedByCriteriaSpecificTable("recId",
+                                    DataTable moduleData = framework_business.xData.GetTypedByCriteriaSpecificTable("recId",
                                         type,
                                         "",
                                         "", "", "pal_");
-                                    myDrop.DataSource = dt2;
+                                    myDrop.DataSource = moduleData;
                                     myDrop.DataValueField = drow["valueField"].ToString();
                                     myDrop.DataTextField = drow["displayField"].ToString();
                                 }
@@ -1252,7 +1252,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             var findChildRecords =
                             rows2.Where(
                                 expr =>
-                                    expr.Field<int>("surfaceFieldID").Equals(fields) &&
+                                    expr.Field<int>("surfaceFieldID").Equals(fieldId) &&
                                     expr.Field<string>("surfaceFieldName").Equals(name));
 
                             // Only the first stored record is used; the loop breaks at the end.
@@ -1286,7 +1286,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                                 if (framework_business.handler.ReturnSetup(false).code == "STUD-1" &&
                                                 SurfaceApp.name == "Profiles" &&
                                                     name.EndsWith("School") &&
-                                                        tostudy != null &&
+                                                        emptyDeanBox != null &&
                                                             labelText != string.Empty)
                                                 {
                                                     string schoolVal = labelText;
@@ -1297,23 +1297,23 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                                                 typeof(oSurface), "surface", "School Setup", "", "pal_")
                                                         )
                                                     {
-                                                        DataTable dt4 = framework_business.xData.GetSurfaceQueryDataPaged((int)setup.recId, 0, 100, "", "", User.recId, 0);
+                                                        DataTable setupData = framework_business.xData.GetSurfaceQueryDataPaged(setup.recId, 0, 100, "", "", User.recId, 0);
                                                         DataColumn colSchool = null;
                                                         DataColumn colDean = null;
 
-                                                        foreach (DataColumn column1 in dt4.Columns)
+                                                        foreach (DataColumn column in setupData.Columns)
                                                         {
-                                                            if (column1.ColumnName.EndsWith("School")) colSchool = column1;
-                                                            else if (column1.ColumnName.EndsWith("Dean")) colDean = column1;
+                                                            if (column.ColumnName.EndsWith("School")) colSchool = column;
+                                                            else if (column.ColumnName.EndsWith("Dean")) colDean = column;
                                                         }
 
                                                         if (colSchool != null && colDean != null)
                                                         {
-                                                            foreach (DataRow record in dt4.Rows)
+                                                            foreach (DataRow record in setupData.Rows)
                                                             {
                                                                 if (record[colSchool].ToString() == schoolVal)
                                                                 {
-                                                                    tostudy.Text = record[colDean].ToString();
+                                                                    emptyDeanBox.Text = record[colDean].ToString();
                                                                     break;
                                                                 }
                                                             }
@@ -1332,10 +1332,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                     {
                                         // Lookup lists store the chosen id in surfaceFieldLookupID
                                         // and the reason text in surfaceFieldValueChar.
-                                        int actionId = 0;
-                                        int.TryParse(childRecord["surfaceFieldLookupID"].ToString(), out actionId);
-                                        if (myDrop.Items.FindByValue(actionId.ToString()) != null)
-                                            myDrop.SelectedValue = actionId.ToString();
+                                        int lookupId = 0;
+                                        int.TryParse(childRecord["surfaceFieldLookupID"].ToString(), out lookupId);
+                                        if (myDrop.Items.FindByValue(lookupId.ToString()) != null)
+                                            myDrop.SelectedValue = lookupId.ToString();
 
                                         if (myReason != null)
                                         {
@@ -1344,24 +1344,24 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                             // The reason box is shown only when the category holds
                                             // some option that wants a reason. It becomes editable
                                             // only when the chosen option wants one.
-                                            ArrayList test =
+                                            ArrayList reasonLookups =
                                                 framework_business.xData.GetTypedByCriteriaSpecific("recId",
                                                     typeof(oSurfaceLookup), "categoryId,wantsReason",
                                                     lookupCategory + ",1", "", "pal_");
 
                             
-                                            if (test != null && test.Count > 0)
+                                            if (reasonLookups != null && reasonLookups.Count > 0)
                                             {
                                                 myReason.Visible = true;
                                                 myReason.Enabled = false;
 
                                                 foreach (
-                                                    oSurfaceLookup nm in
+                                                    oSurfaceLookup selectedLookup in
                                                         framework_business.xData.GetTypedByCriteriaSpecific("recId",
-                                                            typeof(oSurfaceLookup), "recId", actionId.ToString(), "", "pal_")
+                                                            typeof(oSurfaceLookup), "recId", lookupId.ToString(), "", "pal_")
                                                     )
                                                 {
-                                                    if (nm.wantsReason)
+                                                    if (selectedLookup.wantsReason)
                                                     {
                                                         myReason.Enabled = true;
 
@@ -1389,12 +1389,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 {
                                     myReason.Enabled = false;
 
-                                    ArrayList test =
+                                    ArrayList reasonLookups =
                                         framework_business.xData.GetTypedByCriteriaSpecific("recId",
                                             typeof(oSurfaceLookup), "categoryId,wantsReason",
                                             lookupCategory + ",1", "", "pal_");
 
-                                    if (test != null && test.Count > 0)
+                                    if (reasonLookups != null && reasonLookups.Count > 0)
                                         myReason.Visible = true;
                                     else
                                         myReason.Visible = false;
@@ -1406,12 +1406,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             if (myReason != null)
                             {
                                 myReason.Enabled = false;
-                                ArrayList test =
+                                ArrayList reasonLookups =
                                     framework_business.xData.GetTypedByCriteriaSpecific("recId",
                                         typeof(oSurfaceLookup), "categoryId,wantsReason",
                                         lookupCategory + ",1", "", "pal_");
 
-                                if (test != null && test.Count > 0)
+                                if (reasonLookups != null && reasonLookups.Count > 0)
                                     myReason.Visible = true;
                                 else
                                     myReason.Visible = false;
@@ -1457,7 +1457,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             accessReadOnly = true;
                     }
 
-                    int fields = int.Parse(piclists["recId"].ToString());
+                    int fieldId = int.Parse(piclists["recId"].ToString());
                     int parent = int.Parse(piclists["parentId"].ToString());
 
                     string name = piclists["surfaceFieldName"].ToString();
@@ -1483,11 +1483,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                         modules,
                                         "", "pal_").Rows)
                             {
-                                DataTable dt2 = framework_business.xData.GetTypedByCriteriaSpecificTable("recId",
+                                DataTable moduleData = framework_business.xData.GetTypedByCriteriaSpecificTable("recId",
                                     type,
                                     "",
                                     "", "", "pal_");
-                                myDrop.DataSource = dt2;
+                                myDrop.DataSource = moduleData;
                                 myDrop.DataValueField = drow["valueField"].ToString();
                                 myDrop.DataTextField = drow["displayField"].ToString();
                             }
@@ -1502,7 +1502,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                         var findChildRecords =
                             rows2.Where(
                                 expr =>
-                                    expr.Field<int>("surfaceFieldID").Equals(fields) &&
+                                    expr.Field<int>("surfaceFieldID").Equals(fieldId) &&
                                     expr.Field<string>("surfaceFieldName").Equals(name));
 
                         if (!IsClone || (IsClone && isCloneable))
@@ -1558,7 +1558,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             accessReadOnly = true;
                     }
 
-                    int fields = int.Parse(dates["recId"].ToString());
+                    int fieldId = int.Parse(dates["recId"].ToString());
                     int parent = int.Parse(dates["parentId"].ToString());
 
                     string name = dates["surfaceFieldName"].ToString();
@@ -1575,9 +1575,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                     if (myDrop != null)
                     {
                         string defaultDateFormat = "dd/MM/yyyy";
-                        if (dateTypeId == (int)SurfaceDateType.MonthYear)
+                        if (dateTypeId == SurfaceDateType.MonthYear)
                             defaultDateFormat = "MMMM yyyy";
-                        else if (dateTypeId == (int)SurfaceDateType.Year)
+                        else if (dateTypeId == SurfaceDateType.Year)
                             defaultDateFormat = "yyyy";
 
 
@@ -1594,7 +1594,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                         // is cloneable.
                         if (!IsClone || (IsClone && !defaultToCurrent) || (IsClone && isCloneable))
                         {
-                            foreach (DataRow childRecord in rows2.Where(expr => expr.Field<int>("surfaceFieldID").Equals(fields) && expr.Field<string>("surfaceFieldName").Equals(name)).ToList())
+                            foreach (DataRow childRecord in rows2.Where(expr => expr.Field<int>("surfaceFieldID").Equals(fieldId) && expr.Field<string>("surfaceFieldName").Equals(name)).ToList())
                             {
                                 if (childRecord["surfaceFieldValueDate"].ToString() != "")
                                 {
@@ -1647,7 +1647,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             accessReadOnly = true;
                     }
 
-                    int fields = int.Parse(boxes["recId"].ToString());
+                    int fieldId = int.Parse(boxes["recId"].ToString());
                     int parent = int.Parse(boxes["parentId"].ToString());
                     string name = boxes["surfaceFieldName"].ToString();
 
@@ -1658,7 +1658,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
                         if (!IsClone || (IsClone && isCloneable))
                         {
-                            foreach (DataRow childRecord in rows2.Where(expr => expr.Field<int>("surfaceFieldID").Equals(fields) && expr.Field<string>("surfaceFieldName").Equals(name)).ToList())
+                            foreach (DataRow childRecord in rows2.Where(expr => expr.Field<int>("surfaceFieldID").Equals(fieldId) && expr.Field<string>("surfaceFieldName").Equals(name)).ToList())
                             {
                                 // An empty stored bool leaves the box unchecked.
                                 if (childRecord["surfaceFieldValueBool"].ToString() != "")
@@ -1700,7 +1700,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             accessReadOnly = true;
                     }
 
-                    int fields = int.Parse(radios["recId"].ToString());
+                    int fieldId = int.Parse(radios["recId"].ToString());
                     int parent = int.Parse(radios["parentId"].ToString());
                     string name = radios["surfaceFieldName"].ToString();
 
@@ -1742,9 +1742,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 if (orderBy != string.Empty)
                                     sql = sql + "ORDER By " + orderBy + " ";
 
-                                DataTable dt2 = framework_business.xData.GetCustomTypedTable(sql, false);
+                                DataTable customSource = framework_business.xData.GetCustomTypedTable(sql, false);
 
-                                myList.DataSource = dt2;
+                                myList.DataSource = customSource;
                                 myList.DataTextField = "Display";
                                 myList.DataValueField = valueSourceObject;
                                 myList.DataBind();
@@ -1759,8 +1759,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 myreason.Text = "";
                                 myreason.Enabled = false;
 
-                                ArrayList test = framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "categoryId,wantsReason", lookupCategory + ",1", "", "pal_");
-                                if (test != null && test.Count > 0)
+                                ArrayList reasonLookups = framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "categoryId,wantsReason", lookupCategory + ",1", "", "pal_");
+                                if (reasonLookups != null && reasonLookups.Count > 0)
                                     myreason.Visible = true;
                                 else
                                     myreason.Visible = false;
@@ -1772,7 +1772,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             var findChildRecords =
                             rows2.Where(
                                 expr =>
-                                    expr.Field<int>("surfaceFieldID").Equals(fields) &&
+                                    expr.Field<int>("surfaceFieldID").Equals(fieldId) &&
                                     expr.Field<string>("surfaceFieldName").Equals(name));
 
                             if (findChildRecords.Count() > 0)
@@ -1781,8 +1781,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 {
                                     String labelText = childRecord["surfaceFieldValueChar"].ToString();
 
-                                    int actionId = 0;
-                                    int.TryParse(childRecord["surfaceFieldLookupID"].ToString(), out actionId);
+                                    int lookupId = 0;
+                                    int.TryParse(childRecord["surfaceFieldLookupID"].ToString(), out lookupId);
 
                                     // Custom sources store the raw value in the text column;
                                     // lookups store an id.
@@ -1793,8 +1793,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                     }
                                     else
                                     {
-                                        if (myList.Items.FindByValue(actionId.ToString()) != null)
-                                            myList.SelectedValue = actionId.ToString();
+                                        if (myList.Items.FindByValue(lookupId.ToString()) != null)
+                                            myList.SelectedValue = lookupId.ToString();
                                     }
 
                                     // The InjuryOnDuty answer toggles the employer and medical aid
@@ -1825,19 +1825,19 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                         myreason.Text = labelText;
 
                                         foreach (
-                                            oSurfaceLookup nm in
+                                            oSurfaceLookup selectedLookup in
                                                 framework_business.xData.GetTypedByCriteriaSpecific("recId",
-                                                    typeof(oSurfaceLookup), "recId", actionId.ToString(), "", "pal_")
+                                                    typeof(oSurfaceLookup), "recId", lookupId.ToString(), "", "pal_")
                                             )
                                         {
-                                            ArrayList test =
+                                            ArrayList reasonLookups =
                                                 framework_business.xData.GetTypedByCriteriaSpecific("recId",
                                                     typeof(oSurfaceLookup), "categoryId,wantsReason",
-                                                    nm.categoryId + ",1", "", "pal_");
-                                            if (test != null && test.Count > 0)
+                                                    selectedLookup.categoryId + ",1", "", "pal_");
+                                            if (reasonLookups != null && reasonLookups.Count > 0)
                                             {
                                                 myreason.Visible = true;
-                                                if (nm.wantsReason)
+                                                if (selectedLookup.wantsReason)
                                                 {
                                                     myreason.Enabled = true;
 
@@ -1919,7 +1919,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             accessReadOnly = true;
                     }
 
-                    int fields = int.Parse(caps["recId"].ToString());
+                    int fieldId = int.Parse(caps["recId"].ToString());
                     int parent = int.Parse(caps["parentId"].ToString());
 
                     string name = caps["surfaceFieldName"].ToString();
@@ -1929,7 +1929,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                     {
                         myText.Text = "";
 
-                        var findChildRecords = rows2.Where(crds => crds.Field<int>("surfaceFieldID").Equals(fields) && crds.Field<string>("surfaceFieldName").Equals(name));
+                        var findChildRecords = rows2.Where(crds => crds.Field<int>("surfaceFieldID").Equals(fieldId) && crds.Field<string>("surfaceFieldName").Equals(name));
                         if (findChildRecords.Count() > 0)
                         {
                             // The last stored record wins for caps text; other types stop at the
@@ -1970,7 +1970,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             accessReadOnly = true;
                     }
 
-                    int fields = int.Parse(actionFields["recId"].ToString());
+                    int fieldId = int.Parse(actionFields["recId"].ToString());
                     int parent = int.Parse(actionFields["parentId"].ToString());
                     int surface = int.Parse(actionFields["surfaceId"].ToString());
                     string name = actionFields["surfaceFieldName"].ToString();
@@ -1993,11 +1993,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                     {
                         myText.Text = "";
 
-                        // actionType 1 is numerical and 6 is aggregate, the same values as the
-                        // named constants used above.
-                        if (actionType == 1 && action == luLookup.recId)
+                        if (actionType == (int)constants.SurfaceActionType.Numerical && action == luLookup.recId)
                         {
-                            decimal v = 0;
+                            decimal lookupSourceValue = 0;
                             bool success = false;
 
                             foreach (DataRow sourceRow in rows.Where(records => records.Field<int>("surfaceFieldTypeId") == actionSource).ToList())
@@ -2017,33 +2015,33 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                         string str = dataRow["surfaceFieldValueChar"].ToString();
 
                                         if (srcFld == (int)FieldType.NumberBox)
-                                            success = decimal.TryParse(num.ToString(), out v);
+                                            success = decimal.TryParse(num.ToString(), out lookupSourceValue);
                                         else if (srcFld == (int)FieldType.Decimal)
                                         {
                                             success = true;
-                                            v = dec;
+                                            lookupSourceValue = dec;
                                         }
                                         else
-                                            success = decimal.TryParse(str, out v);
+                                            success = decimal.TryParse(str, out lookupSourceValue);
                                     }
                                 }
                             }
 
                             if (success)
-                                myText.Text = CalculateLookup(actionFields, v);
+                                myText.Text = CalculateLookup(actionFields, lookupSourceValue);
                         }
-                        else if (actionType == 6 && action == aggregateSum.recId)
+                        else if (actionType == (int)constants.SurfaceActionType.Aggregate && action == aggregateSum.recId)
                         {
-                            int actionSrc = 0;
-                            if (int.TryParse(actionValue, out actionSrc))
+                            int aggregationSurfaceId = 0;
+                            if (int.TryParse(actionValue, out aggregationSurfaceId))
                             {
-                                decimal total = framework_business.xData.GetSurfaceAggregationSum(actionSrc, actionSource, _surfaceItem.recId);
+                                decimal total = framework_business.xData.GetSurfaceAggregationSum(aggregationSurfaceId, actionSource, _surfaceItem.recId);
                                 myText.Text = utils.returnFormattedDecimal(total.ToString(), false);
                             }
                         }
                         else if (!IsClone || (IsClone && isCloneable))
                         {
-                            var findChildRecords = rows2.Where(childRecord => childRecord.Field<int>("surfaceFieldID") == fields && childRecord.Field<string>("surfaceFieldName") == name);
+                            var findChildRecords = rows2.Where(childRecord => childRecord.Field<int>("surfaceFieldID") == fieldId && childRecord.Field<string>("surfaceFieldName") == name);
                             if (findChildRecords.Count() > 0)
                             {
                                 foreach (DataRow childRecord in findChildRecords.ToList())
@@ -2053,21 +2051,21 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                     decimal.TryParse(childRecord["surfaceFieldValueDecimal"].ToString(), out decValue);
                                     int itemId = int.Parse(childRecord["surfaceItemId"].ToString());
 
-                                    if (actionType == 1 && action == divide.recId)
+                                    if (actionType == (int)constants.SurfaceActionType.Numerical && action == divide.recId)
                                         myText.Text = strValue;
-                                    else if (actionType == 1 && action != divide.recId)
+                                    else if (actionType == (int)constants.SurfaceActionType.Numerical && action != divide.recId)
                                     {
-                                        foreach (oSurfaceAction action2 in framework_business.xData.GetTypedByCriteriaSpecific("recId",
+                                        foreach (oSurfaceAction sourceAction in framework_business.xData.GetTypedByCriteriaSpecific("recId",
                                             typeof(oSurfaceAction), "recId", action.ToString(), "", "pal_"))
                                         {
-                                            if (action2.action == "Age")
+                                            if (sourceAction.action == "Age")
                                             {
                                                 DateTime? dateValue = null;
-                                                foreach (oSurfaceFieldData data2 in framework_business.xData.GetTypedByCriteriaSpecific("recId",
+                                                foreach (oSurfaceFieldData dateData in framework_business.xData.GetTypedByCriteriaSpecific("recId",
                                                     typeof(oSurfaceFieldData), "surfaceId,surfaceItemId,surfaceFieldID",
                                                     surface + "," + itemId + "," + actionSource, "", "pal_"))
                                                 {
-                                                    dateValue = data2.surfaceFieldValueDate;
+                                                    dateValue = dateData.surfaceFieldValueDate;
                                                     break;
                                                 }
 
@@ -2097,7 +2095,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
                         // Code fields (action type 5) take the next code for the current user when
                         // empty. A returned "-1" means no code and is shown blank.
-                        if (actionType == 5 && myText.Text == "")
+                        if (actionType == (int)pNums.WizardActionType.AutoNumber && myText.Text == "")
                         {
                             int userId = 0;
                             if (utils.verifySession("user"))
@@ -2123,14 +2121,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 myText.Text = "";
                         }
 
-                        if (actionType == 8)
+                        if (actionType == (int)constants.SurfaceActionType.SurfaceFieldAggregate)
                         {
                             decimal total = framework_business.xData.GetSurfaceFieldAggregationSum(_surfaceItem.recId, actionValue);
                             myText.Text = utils.returnFormattedDecimal(total.ToString(), false);
                         }
 
                         // Divide, lookup, sum and type 8 results are never editable.
-                        if (actionType == 1 && (action == divide.recId || action == luLookup.recId) || (actionType == 6 && action == aggregateSum.recId) || actionType == 8)
+                        if (actionType == (int)constants.SurfaceActionType.Numerical && (action == divide.recId || action == luLookup.recId) || (actionType == (int)constants.SurfaceActionType.Aggregate && action == aggregateSum.recId) || actionType == (int)constants.SurfaceActionType.SurfaceFieldAggregate)
                             myText.Enabled = false;
                         else
                             myText.Enabled = accessReadOnly;
@@ -2166,7 +2164,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 accessReadOnly = true;
                         }
 
-                        int fields = int.Parse(addrFields["recId"].ToString());
+                        int fieldId = int.Parse(addrFields["recId"].ToString());
                         int parent = int.Parse(addrFields["parentId"].ToString());
                         int surface = int.Parse(addrFields["surfaceId"].ToString());
                         string name = addrFields["surfaceFieldName"].ToString();
@@ -2214,19 +2212,19 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
                         if (!IsClone || (IsClone && isCloneable))
                         {
-                            var findChildRecords = rows2.Where(childRecords => childRecords.Field<int>("surfaceFieldID").Equals(fields) && childRecords.Field<string>("surfaceFieldName").Equals(name));
+                            var findChildRecords = rows2.Where(childRecords => childRecords.Field<int>("surfaceFieldID").Equals(fieldId) && childRecords.Field<string>("surfaceFieldName").Equals(name));
                             if (findChildRecords.Count() > 0)
                             {
                                 foreach (DataRow childRecord in findChildRecords.ToList())
                                 {
-                                    var value2 = childRecord["surfaceFieldValueChar"].ToString();
+                                    var addressValue = childRecord["surfaceFieldValueChar"].ToString();
                                     var subVal = 0;
                                     // Address parts are joined with "~|~". Each part begins with
                                     // three characters whose second character is the part number,
                                     // e.g. "[2]Main St"; Substring(3) gives the text. Parts are
                                     // matched by their position in the string, so an empty part
                                     // keeps the numbering.
-                                    var sq = value2.Split(new string[] { "~|~" }, StringSplitOptions.None);
+                                    var sq = addressValue.Split(new string[] { "~|~" }, StringSplitOptions.None);
                                     for (int x = 0; x < sq.Length; x++)
                                     {
                                         var lit = sq[x];
@@ -2310,7 +2308,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             accessReadOnly = true;
                     }
 
-                    int fields = int.Parse(checkLists["recId"].ToString());
+                    int fieldId = int.Parse(checkLists["recId"].ToString());
                     int parent = int.Parse(checkLists["parentId"].ToString());
                     int surface = int.Parse(checkLists["surfaceId"].ToString());
                     string name = checkLists["surfaceFieldName"].ToString();
@@ -2327,7 +2325,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
                             if (!IsClone || (IsClone && isCloneable))
                             {
-                                var findChildRecords = rows2.Where(childRecord => childRecord.Field<int>("surfaceFieldID") == fields && childRecord.Field<string>("surfaceFieldName") == name);
+                                var findChildRecords = rows2.Where(childRecord => childRecord.Field<int>("surfaceFieldID") == fieldId && childRecord.Field<string>("surfaceFieldName") == name);
                                 if (findChildRecords.Count() > 0)
                                 {
                                     foreach (DataRow childRecord in findChildRecords.ToList())
@@ -2385,7 +2383,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
                             if (!IsClone || (IsClone && isCloneable))
                             {
-                                var findChildRecords = rows2.Where(childRecord => childRecord.Field<int>("surfaceFieldTypeId") == fields && childRecord.Field<string>("surfaceFieldName") == name);
+                                var findChildRecords = rows2.Where(childRecord => childRecord.Field<int>("surfaceFieldTypeId") == fieldId && childRecord.Field<string>("surfaceFieldName") == name);
                                 if (findChildRecords.Count() > 0)
                                 {
                                     foreach (DataRow childRecord in findChildRecords.ToList())
@@ -2447,7 +2445,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 #region Controls
                 // Controls of type 13 that point at a type 28 field, followed by type 28 fields
                 // themselves.
-                var relationalRows = rows.Where(relFlds => relFlds.Field<int>("surfaceFieldTypeId").Equals(13));
+                var relationalRows = rows.Where(relFlds => relFlds.Field<int>("surfaceFieldTypeId").Equals((int)FieldType.relationalDropdown));
 
                 foreach (DataRow relFields in relationalRows.ToList())
                 {
@@ -2456,19 +2454,19 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                     foreach (oSurfaceField relationalField in framework_business.xData.GetTypedByCriteriaSpecific("recId",
                         typeof(oSurfaceField), "recId", relationalFieldIds, "", "pal_"))
                     {
-                        if (relationalField.surfaceFieldTypeId == 28)
+                        if (relationalField.surfaceFieldTypeId == (int)FieldType.Control)
                             SetSurfaceControlState(_surfaceItem, rows2, relFields, relationalField);
                     }
                 }
 
-                foreach (DataRow ctrlFields in rows.Where(ctrlFlds => ctrlFlds.Field<int>("surfaceFieldTypeId").Equals(28)).ToList())
+                foreach (DataRow ctrlFields in rows.Where(ctrlFlds => ctrlFlds.Field<int>("surfaceFieldTypeId").Equals((int)FieldType.Control)).ToList())
                 {
                     SetSurfaceControlState(_surfaceItem, rows2, ctrlFields, null);
                 }
                 #endregion
 
                 #region Buttons
-                var buttonRows = rows.Where(btnFlds => btnFlds.Field<int>("surfaceFieldTypeId").Equals(10));
+                var buttonRows = rows.Where(btnFlds => btnFlds.Field<int>("surfaceFieldTypeId").Equals((int)FieldType.Button));
 
                 foreach (DataRow buttons in buttonRows.ToList())
                 {
@@ -2489,7 +2487,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             accessReadOnly = true;
                     }
 
-                    int fields = int.Parse(buttons["recId"].ToString());
+                    int fieldId = int.Parse(buttons["recId"].ToString());
                     int parent = int.Parse(buttons["parentId"].ToString());
                     string name = buttons["surfaceFieldName"].ToString();
 
@@ -2546,7 +2544,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             accessReadOnly = true;
                     }
 
-                    int fields = int.Parse(imgFields["recId"].ToString());
+                    int fieldId = int.Parse(imgFields["recId"].ToString());
                     int parent = int.Parse(imgFields["parentId"].ToString());
                     int surface = int.Parse(imgFields["surfaceId"].ToString());
                     string name = imgFields["surfaceFieldName"].ToString();
@@ -2558,7 +2556,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
                         if (!IsClone || (IsClone && isCloneable))
                         {
-                            var findChildRecords = rows2.Where(childRecords => childRecords.Field<int>("surfaceFieldTypeId").Equals(fields) && childRecords.Field<string>("surfaceFieldName").Equals(name));
+                            var findChildRecords = rows2.Where(childRecords => childRecords.Field<int>("surfaceFieldTypeId").Equals(fieldId) && childRecords.Field<string>("surfaceFieldName").Equals(name));
                             if (findChildRecords.Count() > 0)
                             {
                                 foreach (DataRow childRecord in findChildRecords.ToList())
@@ -2627,18 +2625,18 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
                     if (childDiv != null)
                     {
-                        DataTable dt2 = new DataTable();
+                        DataTable gridData = new DataTable();
                         int childSurfaceId = 0;
                         oSurface childSurface = new oSurface();
                         bool IsPublished = false;
 
                         // The child surface is found by name; only the first match is used.
-                        foreach (oSurface childSurface2 in framework_business.xData.GetTypedByCriteriaSpecific("recId",
+                        foreach (oSurface surfaceMatch in framework_business.xData.GetTypedByCriteriaSpecific("recId",
                             typeof(oSurface), "name", relSource, "", "pal_"))
                         {
-                            childSurfaceId = (int)childSurface2.recId;
-                            childSurface = childSurface2;
-                            IsPublished = childSurface2.isPublished;
+                            childSurfaceId = surfaceMatch.recId;
+                            childSurface = surfaceMatch;
+                            IsPublished = surfaceMatch.isPublished;
                             break;
                         }
 
@@ -2657,7 +2655,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 param1.paramObject = base.SurfaceAppItemId;
                                 param.Add(param1);
 
-                                dt2 = framework_business.xData.GetTypedTableByProc("recId",
+                                gridData = framework_business.xData.GetTypedTableByProc("recId",
                                     typeof(oSurfaceFieldData), "sp_STUD1_GetDeviceManagerChildData", param, "pal_");
 
                                 if (pnlGrid != null)
@@ -2677,35 +2675,35 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 param2.paramObject = (name.ToUpper().Contains("MENTEE")) ? "2" : "1";
                                 param.Add(param2);
 
-                                dt2 = framework_business.xData.GetTypedTableByProc("recId",
+                                gridData = framework_business.xData.GetTypedTableByProc("recId",
                                     typeof(oSurfaceFieldData), "sp_STUD1_GetMentorshipChildSurfaceData", param, "pal_");
                             }
                             else if (isControlled)
                             {
-                                dt2 = framework_business.xData.GetChildSurfaceQueryDataSummarized((int)childSurfaceId, base.SurfaceAppItemId, userFilterObject);
+                                gridData = framework_business.xData.GetChildSurfaceQueryDataSummarized(childSurfaceId, base.SurfaceAppItemId, userFilterObject);
                             }
                             else
                             {
                                 if (IsPublished)
-                                    dt2 = framework_business.xData.GetChildPublishedSurfaceData((int)childSurfaceId, base.SurfaceAppItemId, u.recId, userFilterObject, "");
+                                    gridData = framework_business.xData.GetChildPublishedSurfaceData(childSurfaceId, base.SurfaceAppItemId, u.recId, userFilterObject, "");
                                 else
-                                    dt2 = framework_business.xData.GetChildSurfaceQueryData((int)childSurfaceId, base.SurfaceAppItemId, userFilterObject);
+                                    gridData = framework_business.xData.GetChildSurfaceQueryData(childSurfaceId, base.SurfaceAppItemId, userFilterObject);
 
                                 // When default-to-current applies and the child grid has no rows,
                                 // the rows are loaded with item 0 and no user filter.
-                                if ((dt2.Rows.Count == 0 && defaultToCurrent) ||
-                             (base.SurfaceAppItemId == 0 && defaultToCurrent && dt2.Rows.Count > 0))
+                                if ((gridData.Rows.Count == 0 && defaultToCurrent) ||
+                             (base.SurfaceAppItemId == 0 && defaultToCurrent && gridData.Rows.Count > 0))
                                 {
-                                    DataTable childData2 = new DataTable();
+                                    DataTable childData = new DataTable();
                                     var childParentFlds = framework_business.xData.GetTypedByCriteriaSpecific("recId",
                                         typeof(oSurfaceField), "surfaceId", childSurfaceId.ToString(), "", "pal_");
 
-                                    if (dt2.Rows.Count == 0)
+                                    if (gridData.Rows.Count == 0)
                                     {
                                         if (IsPublished)
-                                            dt2 = framework_business.xData.GetChildPublishedSurfaceData((int)childSurfaceId, 0, u.recId, 0, "");
+                                            gridData = framework_business.xData.GetChildPublishedSurfaceData(childSurfaceId, 0, u.recId, 0, "");
                                         else
-                                            dt2 = framework_business.xData.GetChildSurfaceQueryData((int)childSurfaceId, 0, 0);
+                                            gridData = framework_business.xData.GetChildSurfaceQueryData(childSurfaceId, 0, 0);
                                     }
                                 }
                             }
@@ -2722,9 +2720,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
                                         // Aggregates are set before binding, so the totals match
                                         // the rows that are bound.
-                                        SetAggregates(dt2, childSurfaceId);
+                                        SetAggregates(gridData, childSurfaceId);
 
-                                        childGridRepeater.DataSource = dt2;
+                                        childGridRepeater.DataSource = gridData;
                                         childGridRepeater.DataBind();
                                         utils.disposeSession("childButtons");
                                     }
@@ -2736,8 +2734,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                     pnlCompare.Visible = true;
                                     pnlGrid.Visible = false;
                                 }
-                                else if (childGridRepeater != null && childGridRepeater.Items.Count > 0 && dt2.Rows.Count > 0 &&
-                                         dt2.Columns["itemId"] != null && !isReadOnly && !isControlled)
+                                else if (childGridRepeater != null && childGridRepeater.Items.Count > 0 && gridData.Rows.Count > 0 &&
+                                         gridData.Columns["itemId"] != null && !isReadOnly && !isControlled)
                                 {
                                     foreach (
                                         oSurfaceGridOptions userGrid in
@@ -2746,11 +2744,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                     {
                                         if (userGrid.allowEdit && userGrid.surfaceGridEditTypeId == (int)pNums.SurfaceGridUserOptions.AnyUser)
                                         {
-                                            int val = Int32.Parse(dt2.Rows[0]["itemId"].ToString());
+                                            int firstItemId = Int32.Parse(gridData.Rows[0]["itemId"].ToString());
 
                                             RepeaterItem repeaterItemToEdit = childGridRepeater.Items[0];
 
-                                            EditChild(val, repeaterItemToEdit);
+                                            EditChild(firstItemId, repeaterItemToEdit);
                                         }
                                         // Only the first grid options record is read.
                                         break;
@@ -2768,7 +2766,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 #endregion
 
                 #region Groups
-                var strangi = "";
+                var expandedGroupIds = "";
 
                 foreach (DataRow groupData in dt.AsEnumerable().Where(groups => groups.Field<int>("surfaceFieldTypeId").Equals((int)FieldType.Group)).ToList())
                 {
@@ -2781,25 +2779,24 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                     // Only controlled groups that hold a filled field are expanded, by toggle id,
                     // e.g. "togA,togB". This relies on every filling block above having run first.
                     if (isControlled && listGroupReadOnlyIds.Contains("|" + id + "|"))
-                        if (strangi == string.Empty)
-                            strangi = "tog" + surfaceGroupName;
+                        if (expandedGroupIds == string.Empty)
+                            expandedGroupIds = "tog" + surfaceGroupName;
                         else
-                            strangi = strangi + "," + "tog" + surfaceGroupName;
+                            expandedGroupIds = expandedGroupIds + "," + "tog" + surfaceGroupName;
                 }
 
-                ViewState["ExpandSurfaceGroupAccordianIds"] = strangi;
+                ViewState["ExpandSurfaceGroupAccordianIds"] = expandedGroupIds;
 
                 #endregion
 
                 if (SurfaceApp.isWizzard)
                 {
-                    // isSeniorProgramAdmin here holds whether the wizard is completed.
                     if (base.SurfaceAppItem != null)
-                        isSeniorProgramAdmin = SurfaceAppItem.isWizardCompleted;
+                        wizardCompleted = SurfaceAppItem.isWizardCompleted;
 
                     // Unfinished wizards for user type 1, or any user on GLOB-1, get the wizard
                     // buttons in place of the save buttons.
-                    if (!isSeniorProgramAdmin && ((u.userType == 1 || u.mimicUserType == 1) || config.code == "GLOB-1"))
+                    if (!wizardCompleted && ((u.userType == 1 || u.mimicUserType == 1) || config.code == "GLOB-1"))
                     {
                         var activeTabs = rows.Where(tabs =>
                             tabs.Field<int>("surfaceFieldTypeId")
@@ -2809,7 +2806,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
                         if (activeTabs.Count() > 0)
                         {
-                            ArrayList list = utils.ConvertDataTableToList((DataTable)activeTabs.CopyToDataTable(),
+                            ArrayList list = utils.ConvertDataTableToList(activeTabs.CopyToDataTable(),
                                 typeof(oSurfaceField));
                             pnlWizzardButtons.Visible = true;
                             pnlFormButtons.Visible = false;
@@ -2824,16 +2821,16 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                     else
                     {
                         //Get Active Tabs
-                        var tabs2 = rows.Where(tabs =>
+                        var activeTabs = rows.Where(tabs =>
                                     tabs.Field<int>("surfaceFieldTypeId")
                                         .Equals((int)FieldType.Tab) &&
                                     tabs.Field<bool>("isActive").Equals(true) &&
                                     tabs.Field<int>("parentId").Equals(0)).OrderBy(tabs => tabs.Field<int>("sequence"));
 
                         ArrayList myTabs = new ArrayList();
-                        if (tabs2.Count() > 0)
+                        if (activeTabs.Count() > 0)
                         {
-                            myTabs = utils.ConvertDataTableToList((DataTable)tabs2.CopyToDataTable(),
+                            myTabs = utils.ConvertDataTableToList(activeTabs.CopyToDataTable(),
                                 typeof(oSurfaceField));
 
                             MaintainActiveTab(myTabs);
@@ -2841,19 +2838,19 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                         }
 
                         if (config.code == "SHOU-1" || config.code == "GLOB-1")
-                            if (u.userType >= 2 && u.userType != 5 || (u.mimicUserType >= 2 && u.userType == 5))
+                            if (u.userType >= (int)pNums.UserType.Staff && u.userType != (int)pNums.UserType.Client || (u.mimicUserType >= (int)pNums.UserType.Staff && u.userType == (int)pNums.UserType.Client))
                                 if (SurfaceApp.isWizzard && SurfaceAppItem != null && SurfaceAppItem.recId != 0)
                                 {
                                     int tabCount = 0;
                                     // Counts the tabs up to and including the first hidden tab the
                                     // user may see. On the first load hfTabIndex opens that tab.
-                                    foreach (oSurfaceField record in myTabs)
+                                    foreach (oSurfaceField tab in myTabs)
                                     {
                                         tabCount++;
-                                        if (record.isHiddenFromWizzard && (User.userType >= record.accessLevel &&
-                                                                           User.userType != 5 ||
-                                                                           (User.mimicUserType >= record.accessLevel &&
-                                                                            User.userType == 5)))
+                                        if (tab.isHiddenFromWizzard && (User.userType >= tab.accessLevel &&
+                                                                           User.userType != (int)pNums.UserType.Client ||
+                                                                           (User.mimicUserType >= tab.accessLevel &&
+                                                                            User.userType == (int)pNums.UserType.Client)))
                                             break;
                                     }
 
@@ -2872,8 +2869,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
                         //Replace Buttons with No Submit
                         if (config.code == "SHOU-1" &&
-                            (u.userType < 2 && u.userType != 5 ||
-                            (u.mimicUserType < 2 && u.userType == 5)))
+                            (u.userType < (int)pNums.UserType.Staff && u.userType != (int)pNums.UserType.Client ||
+                            (u.mimicUserType < (int)pNums.UserType.Staff && u.userType == (int)pNums.UserType.Client)))
                         {
                             pnlFormButtons.Visible = false;
                             pnlFormButtonsSingleItem.Visible = true;
@@ -2915,15 +2912,15 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                     lnkBack.Visible = true;
 
                     //Get Active Tabs
-                    var tabs2 = rows.Where(tabs =>
+                    var activeTabs = rows.Where(tabs =>
                                 tabs.Field<int>("surfaceFieldTypeId")
                                     .Equals((int)FieldType.Tab) &&
                                 tabs.Field<bool>("isActive").Equals(true) &&
                                 tabs.Field<int>("parentId").Equals(0)).OrderBy(tabs => tabs.Field<int>("sequence"));
 
-                    if (tabs2.Count() > 0)
+                    if (activeTabs.Count() > 0)
                     {
-                        ArrayList myTabs = utils.ConvertDataTableToList((DataTable)tabs2.CopyToDataTable(),
+                        ArrayList myTabs = utils.ConvertDataTableToList(activeTabs.CopyToDataTable(),
                             typeof(oSurfaceField));
                         SetTabsVisibleNoWizard(myTabs);
                     }

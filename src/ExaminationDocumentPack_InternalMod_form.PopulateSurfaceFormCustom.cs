@@ -56,7 +56,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 oSurfaceAction formula =new oSurfaceAction();
                                 oSurfaceAction lookup =new oSurfaceAction();
                                 oSurfaceAction sum =new oSurfaceAction();
-                                oSurfaceAction sum2 =new oSurfaceAction();
+                                oSurfaceAction fieldAggregateSum =new oSurfaceAction();
                                 oSurfaceAction diff =new oSurfaceAction();
                                 oSurfaceAction distinctionCount =new oSurfaceAction();
                                 oSurfaceAction failedCount =new oSurfaceAction();
@@ -65,76 +65,76 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 // name. If several rows share a name, the last one wins. An action
                                 // with no matching row keeps what a new oSurfaceAction holds, so
                                 // recId comparisons against it only match that value.
-                                foreach (DataRow s in xData.GetTypedTable("recId",typeof(oSurfaceAction),"","pal_",false).Rows)
+                                foreach (DataRow actionRow in xData.GetTypedTable("recId",typeof(oSurfaceAction),"","pal_",false).Rows)
                                 {
                                     
                                         // int.Parse and bool.Parse throw on a value that is not
                                         // numeric or boolean. The outer catch then logs the error
                                         // and redirects to the error page.
-                                        if(int.Parse(s["actionType"].ToString())==(int) pNums.WizardActionType.Formula)
+                                        if(int.Parse(actionRow["actionType"].ToString())==(int) pNums.WizardActionType.Formula)
                                         {
-                                            if(s["action"].ToString()=="Divide")
+                                            if(actionRow["action"].ToString()=="Divide")
                                             {   
-                                                formula.action =s["action"].ToString();
-                                                formula.actionType=int.Parse(s["actionType"].ToString());
-                                                formula.isActive =bool.Parse(s["isActive"].ToString());
-                                                formula.recId=int.Parse(s["recId"].ToString());
+                                                formula.action =actionRow["action"].ToString();
+                                                formula.actionType=int.Parse(actionRow["actionType"].ToString());
+                                                formula.isActive =bool.Parse(actionRow["isActive"].ToString());
+                                                formula.recId=int.Parse(actionRow["recId"].ToString());
                                             }else
-                                            if(s["action"].ToString()=="Lookup")
+                                            if(actionRow["action"].ToString()=="Lookup")
                                             {   
-                                                lookup.action =s["action"].ToString();
-                                                lookup.actionType=int.Parse(s["actionType"].ToString());
-                                                lookup.isActive =bool.Parse(s["isActive"].ToString());
-                                                lookup.recId=int.Parse(s["recId"].ToString());
+                                                lookup.action =actionRow["action"].ToString();
+                                                lookup.actionType=int.Parse(actionRow["actionType"].ToString());
+                                                lookup.isActive =bool.Parse(actionRow["isActive"].ToString());
+                                                lookup.recId=int.Parse(actionRow["recId"].ToString());
                                             }
                                         }else
-                                        if (int.Parse(s["actionType"].ToString())==(int) pNums.WizardActionType.Aggregation)
+                                        if (int.Parse(actionRow["actionType"].ToString())==(int) pNums.WizardActionType.Aggregation)
                                         {
-                                            if(s["action"].ToString()=="Sum")
+                                            if(actionRow["action"].ToString()=="Sum")
                                             {   
-                                                sum.action =s["action"].ToString();
-                                                sum.actionType=int.Parse(s["actionType"].ToString());
-                                                sum.isActive =bool.Parse(s["isActive"].ToString());
-                                                sum.recId=int.Parse(s["recId"].ToString());
+                                                sum.action =actionRow["action"].ToString();
+                                                sum.actionType=int.Parse(actionRow["actionType"].ToString());
+                                                sum.isActive =bool.Parse(actionRow["isActive"].ToString());
+                                                sum.recId=int.Parse(actionRow["recId"].ToString());
                                             }
                                         }else
-                                        if (int.Parse(s["actionType"].ToString())==(int) pNums.WizardActionType.Calculation)
+                                        if (int.Parse(actionRow["actionType"].ToString())==(int) pNums.WizardActionType.Calculation)
                                         {
 
-                                            if(s["action"].ToString()=="Sum")
+                                            if(actionRow["action"].ToString()=="Sum")
                                             {   
-                                                sum2.action =s["action"].ToString();
-                                                sum2.actionType=int.Parse(s["actionType"].ToString());
-                                                sum2.isActive =bool.Parse(s["isActive"].ToString());
-                                                sum2.recId=int.Parse(s["recId"].ToString());
+                                                fieldAggregateSum.action =actionRow["action"].ToString();
+                                                fieldAggregateSum.actionType=int.Parse(actionRow["actionType"].ToString());
+                                                fieldAggregateSum.isActive =bool.Parse(actionRow["isActive"].ToString());
+                                                fieldAggregateSum.recId=int.Parse(actionRow["recId"].ToString());
                                             }else
-                                            if (s["action"].ToString()=="Difference")
+                                            if (actionRow["action"].ToString()=="Difference")
                                             {   
-                                                diff.action =s["action"].ToString();
-                                                diff.actionType=int.Parse(s["actionType"].ToString());
-                                                diff.isActive =bool.Parse(s["isActive"].ToString());
-                                                diff.recId=int.Parse(s["recId"].ToString());
+                                                diff.action =actionRow["action"].ToString();
+                                                diff.actionType=int.Parse(actionRow["actionType"].ToString());
+                                                diff.isActive =bool.Parse(actionRow["isActive"].ToString());
+                                                diff.recId=int.Parse(actionRow["recId"].ToString());
                                             }else
-                                            if (s["action"].ToString()=="Distinction Count")
+                                            if (actionRow["action"].ToString()=="Distinction Count")
                                             {
-                                                distinctionCount.action=s["action"].ToString();
-                                                distinctionCount.actionType=int.Parse(s["actionType"].ToString());
-                                                distinctionCount.isActive=bool.Parse(s["isActive"].ToString());
-                                                distinctionCount.recId=int.Parse(s["recId"].ToString());
+                                                distinctionCount.action=actionRow["action"].ToString();
+                                                distinctionCount.actionType=int.Parse(actionRow["actionType"].ToString());
+                                                distinctionCount.isActive=bool.Parse(actionRow["isActive"].ToString());
+                                                distinctionCount.recId=int.Parse(actionRow["recId"].ToString());
                                             }else
-                                            if (s["action"].ToString()=="Failed Count")
+                                            if (actionRow["action"].ToString()=="Failed Count")
                                             {
-                                                failedCount.action=s["action"].ToString();
-                                                failedCount.actionType=int.Parse(s["actionType"].ToString());
-                                                failedCount.isActive=bool.Parse(s["isActive"].ToString());
-                                                failedCount.recId=int.Parse(s["recId"].ToString());
+                                                failedCount.action=actionRow["action"].ToString();
+                                                failedCount.actionType=int.Parse(actionRow["actionType"].ToString());
+                                                failedCount.isActive=bool.Parse(actionRow["isActive"].ToString());
+                                                failedCount.recId=int.Parse(actionRow["recId"].ToString());
                                             }else
-                                            if (s["action"].ToString()=="Passed Count")
+                                            if (actionRow["action"].ToString()=="Passed Count")
                                             {
-                                                passedCount.action=s["action"].ToString();
-                                                passedCount.actionType=int.Parse(s["actionType"].ToString());
-                                                passedCount.isActive=bool.Parse(s["isActive"].ToString());
-                                                passedCount.recId=int.Parse(s["recId"].ToString());
+                                                passedCount.action=actionRow["action"].ToString();
+                                                passedCount.actionType=int.Parse(actionRow["actionType"].ToString());
+                                                passedCount.isActive=bool.Parse(actionRow["isActive"].ToString());
+                                                passedCount.recId=int.Parse(actionRow["recId"].ToString());
                                             }
                                         }
                                     
@@ -163,10 +163,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                     int sSurfaceFieldTypeId = int.Parse(grp["surfaceFieldTypeId"].ToString());
 
                                     //get the access level
-                                    int sDefaultToCurrent = 0;
+                                    int accessLevel = 0;
                                     // If the access level does not parse, it stays 0, so any
                                     // userType of 0 or more sees the group.
-                                    int.TryParse(grp["accessLevel"].ToString(), out sDefaultToCurrent);
+                                    int.TryParse(grp["accessLevel"].ToString(), out accessLevel);
 
                                     //---------- get the div control that houses the lable and control ------//
                                     Control divControl = this.pnlSurfaceForm.FindControl("divf" + sSurfaceFieldName) as Control;
@@ -176,7 +176,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                     bool.TryParse(grp["isHidden"].ToString(), out isHidden);
                                     if (divControl != null) { 
                                         if (!isHidden)
-                                            divControl.Visible = currentUser.userType >= sDefaultToCurrent;
+                                            divControl.Visible = currentUser.userType >= accessLevel;
                                     }
                                 }
 
@@ -184,13 +184,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
 
                                 //	Label
-				var ffl =
+				var labelFields =
 					from labels in eFieldList
 					where (labels.Field<int>("surfaceFieldTypeId") == (int)pNums.WizardFieldType.Label)
 					select labels;
 
                                 //populate the labels - this loops thru the fields marked as labels
-				foreach (DataRow field in ffl.ToList()) { 
+				foreach (DataRow field in labelFields.ToList()) { 
 					bool isControlled = false;
 					bool isReadOnly = false;
 					bool.TryParse(field["isControlled"].ToString(), out isControlled);
@@ -335,8 +335,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 											// shows only the year, and anything else shows
 											// day/month/year.
 											string format = "dd/MM/yyyy"; 
-											if (sSurfaceDateTypeId==2) format = "MMMM yyyy";
-											else if (sSurfaceDateTypeId==3) format = "yyyy";
+											if (sSurfaceDateTypeId==pNums.SurfaceDateType.MonthYear) format = "MMMM yyyy";
+											else if (sSurfaceDateTypeId==pNums.SurfaceDateType.Year) format = "yyyy";
 
 											sControlText = sourceFieldData.surfaceFieldValueDate.ToString(format);
 										break;
@@ -355,10 +355,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 										break;
 										case pNums.FieldType.CalculatedField://Calculated Field
 											sControlText = "";
-											// actionType 1 is compared as a literal here, while
-											// the calculated-field loop below uses the
-											// WizardActionType enum.
-											if (sourceField.actionType==1 && sourceField.action==lookup.recId) {  // Formula Lookup 
+											if (sourceField.actionType==(int)pNums.WizardActionType.Formula && sourceField.action==lookup.recId) {  // Formula Lookup 
 												decimal fieldVal = 0;
 												bool isNumber=false;
 												foreach (DataRow sourceFld in eFieldList.ToList().Where(compareField  => compareField.Field<int>("recId") == sourceField.actionSource)) { 
@@ -368,8 +365,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 													int cFieldNumber = 0;
 													decimal cFieldDecimal = 0;
 													foreach (oSurfaceFieldData cfld in xData.GetTypedByCriteriaSpecific("recId",typeof(oSurfaceFieldData),"surfaceId,surfaceItemId,surfaceFieldID",sourceField.surfaceId + "," + sourceFieldData.surfaceItemId + "," + cFieldId,"","pal_",false)) {
-														cFieldNumber = Convert.ToInt32(cfld.surfaceFieldValueNum);
-														cFieldDecimal = Convert.ToDecimal(cfld.surfaceFieldValueDecimal);
+														cFieldNumber = cfld.surfaceFieldValueNum;
+														cFieldDecimal = cfld.surfaceFieldValueDecimal;
 														cFieldValue = cfld.surfaceFieldValueChar;
 														break;
 													}
@@ -386,7 +383,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 													sControlText = CalculateLookup(field,fieldVal);
 												}
 											}else {
-												if ((sourceField.actionType==1 && sourceField.action!=formula.recId) ) { // Formula - with out dependacy on lookup
+												if ((sourceField.actionType==(int)pNums.WizardActionType.Formula && sourceField.action!=formula.recId) ) { // Formula - with out dependacy on lookup
 													sControlText = utils.returnFormattedDecimal(Convert.ToString(sourceFieldData.surfaceFieldValueDecimal),false);
 													foreach (oSurfaceAction fAction in xData.GetTypedByCriteriaSpecific("recId",typeof(oSurfaceAction),"recId",sourceField.action.ToString(),"","pal_",false)) 
 													{
@@ -411,9 +408,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 														}
 													}
 												}else if (actionType == (int)pNums.WizardActionType.Aggregation && action == sum.recId) {  // Aggregation Sum
-													int surfaceId = 0;
-													if (int.TryParse(actionValue, out surfaceId)) 
-														sControlText = utils.returnFormattedDecimal(xData.GetSurfaceAggregationSum(surfaceId, actionSource, _surfaceItem.recId,false).ToString(), false);
+													int aggregationSurfaceId = 0;
+													if (int.TryParse(actionValue, out aggregationSurfaceId)) 
+														sControlText = utils.returnFormattedDecimal(xData.GetSurfaceAggregationSum(aggregationSurfaceId, actionSource, _surfaceItem.recId,false).ToString(), false);
 												}else {
 													sControlText = sourceFieldData.surfaceFieldValueChar;
 												}
@@ -569,8 +566,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 								decimal cFieldDecimal = 0;
 								string cFieldValue = "";
 								foreach (oSurfaceFieldData cfld in xData.GetTypedByCriteriaSpecific("recId",typeof(oSurfaceFieldData),"surfaceId,surfaceItemId,surfaceFieldID",sourceFld["surfaceId"].ToString() + "," + _surfaceItem.recId + "," + cFieldId,"","pal_",false)) {
-									cFieldNumber = Convert.ToInt32(cfld.surfaceFieldValueNum);
-									cFieldDecimal = Convert.ToDecimal(cfld.surfaceFieldValueDecimal);
+									cFieldNumber = cfld.surfaceFieldValueNum;
+									cFieldDecimal = cfld.surfaceFieldValueDecimal;
 									cFieldValue = cfld.surfaceFieldValueChar;
 									break;
 								}
@@ -587,11 +584,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 								txtCalculated.Text = CalculateLookup(field, fieldVal);
 							}
 						}else if (actionType == (int)pNums.WizardActionType.Aggregation && action == sum.recId) {  // Aggregation Sum
-							int surfaceId = 0;
+							int aggregationSurfaceId = 0;
 							// An actionValue that is not a number skips the aggregation and leaves
 							// the field empty.
-							if (int.TryParse(actionValue, out surfaceId)) {
-								decimal aggregationSum = xData.GetSurfaceAggregationSum(surfaceId, _actionSource, _surfaceItem.recId, false);
+							if (int.TryParse(actionValue, out aggregationSurfaceId)) {
+								decimal aggregationSum = xData.GetSurfaceAggregationSum(aggregationSurfaceId, _actionSource, _surfaceItem.recId, false);
 								txtCalculated.Text = utils.returnFormattedDecimal(aggregationSum.ToString(), false);
 							}
 						}
@@ -759,8 +756,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 					// Missing panels stay null and their steps are skipped.
 					int sSurfaceId					= int.Parse(grid["surfaceId"].ToString());
 					string sSurfaceFieldName		= grid["surfaceFieldName"].ToString();
-					string sRelationalFields		= grid["relationalSurface"].ToString(); //options can be static or userid its a string 
-					string sIntegrationWorkspaceId	= grid["relationalValues"].ToString(); //options can be static or userid its a string 
+					string sRelationalSurface		= grid["relationalSurface"].ToString(); //options can be static or userid its a string 
+					string sRelationalValues	= grid["relationalValues"].ToString(); //options can be static or userid its a string 
 					bool sDefaultToCurrent			= false; 
 					bool.TryParse(grid["defaultToCurrent"].ToString(), out sDefaultToCurrent);
 					bool isComparable				= false;
@@ -798,10 +795,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 						bool _lkupIsPublished	= false;
 
 						//get the surface to use to show by data for selected items
-						foreach (oSurface s in xData.GetTypedByCriteriaSpecific("recId",typeof(oSurface), "name", sRelationalFields,"","pal_",false)) {
-							_lkupSurfaceId = s.recId;
-							lkupSrfc = s;
-							_lkupIsPublished = s.isPublished; //determine whether to use live data or pulled data
+						foreach (oSurface surfaceMatch in xData.GetTypedByCriteriaSpecific("recId",typeof(oSurface), "name", sRelationalSurface,"","pal_",false)) {
+							_lkupSurfaceId = surfaceMatch.recId;
+							lkupSrfc = surfaceMatch;
+							_lkupIsPublished = surfaceMatch.isPublished; //determine whether to use live data or pulled data
 							break;
 						}
 
@@ -809,7 +806,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 							/* -------- Data Population to Grid Here ------------------ */		
 
 							int _itemId = 0;
-							int.TryParse(sIntegrationWorkspaceId, out _itemId);
+							int.TryParse(sRelationalValues, out _itemId);
 
 							// Controlled grids show summarised child data. Surfaces whose names
 							// start with IMComplianceFeedback take their rows from examHandler.
@@ -978,24 +975,24 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
 						if (currentUser.userType > (int)pNums.UserAccessLevel.Restricted && this.SurfaceApp.isWizzard && this.SurfaceAppItem != null && this.SurfaceAppItem.recId != 0) {
 							//Locate the Wizard Barn - See if the User is activat
-							int ii = 0;
-							// ii counts tabs up to and including the first hidden-from-wizard tab
-							// that the user can access. If there is none, ii ends at the tab
+							int tabCount = 0;
+							// tabCount counts tabs up to and including the first hidden-from-wizard tab
+							// that the user can access. If there is none, tabCount ends at the tab
 							// count.
 							foreach(oSurfaceField sField in filteredTabs) {
-								ii = ii+1;
+								tabCount = tabCount+1;
 								if (sField.isHiddenFromWizzard && User.userType >= sField.accessLevel) {
 									break;
 								}
 							}
 
 							//Hide the Buttons and set to the upcoming tab
-							if (ii > 0) {
+							if (tabCount > 0) {
 								HiddenField _tabIndex = this.Page.Master.FindControl("hfTabIndex") as HiddenField;
 								if (!this.Page.IsPostBack) {
-									// hfTabIndex is zero-based, so ii-1 selects that tab. It is
+									// hfTabIndex is zero-based, so tabCount-1 selects that tab. It is
 									// set only on the first load and cleared on postbacks.
-									_tabIndex.Value = (ii-1).ToString();
+									_tabIndex.Value = (tabCount-1).ToString();
 								}else {
 									_tabIndex.Value = "";
 								}

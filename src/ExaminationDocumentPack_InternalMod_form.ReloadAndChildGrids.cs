@@ -128,7 +128,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 // Only child-grid fields (surfaceFieldTypeId 11) that point at this child surface
                 // by name are bound. Field<int> throws if surfaceFieldTypeId is DBNull, and the
                 // catch below then sends the user to the error page.
-                foreach (DataRow fieldRow in (table.Where(a => a.Field<int>("surfaceFieldTypeId") == 11 && a.Field<string>("relationalSurface") == childSurface.name).ToList()))//childgrid
+                foreach (DataRow fieldRow in (table.Where(a => a.Field<int>("surfaceFieldTypeId") == (int)pNums.FieldType.Grid && a.Field<string>("relationalSurface") == childSurface.name).ToList()))//childgrid
                 {
                     bool _isControlled = false;
                     bool _isReadOnly = false;
@@ -149,24 +149,24 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
                     // This loop looks up the field's parent row by recId. The break at the end
                     // means only the first match is used, even when several rows share that recId.
-                    foreach (DataRow _fieldRow in (table.Where(a => a.Field<int>("recId") == _parentId).ToList()))
+                    foreach (DataRow _parentRow in (table.Where(a => a.Field<int>("recId") == _parentId).ToList()))
                     {
 
-                        HtmlGenericControl _m = null;
-                        Panel _p = null;
-                        Panel _pcomp = null;
-                        Panel _ppanel = null;
+                        HtmlGenericControl _childDiv = null;
+                        Panel _pnlGrid = null;
+                        Panel _pnlCompare = null;
+                        Panel _pnlForm = null;
                         UpdatePanel _pUpdate = null;
-                        string _fieldName = _fieldRow["surfaceFieldName"].ToString();
+                        string _fieldName = _parentRow["surfaceFieldName"].ToString();
 
                         if (pnlSurfaceForm.FindControl("div" + _name) != null)
-                            _m = (HtmlGenericControl)pnlSurfaceForm.FindControl("div" + _name);
+                            _childDiv = (HtmlGenericControl)pnlSurfaceForm.FindControl("div" + _name);
                         if (pnlSurfaceForm.FindControl("pnlSurfaceGrid_" + this.SurfaceApp.recId.ToString() + "_" + _name) != null)
-                            _p = (Panel)pnlSurfaceForm.FindControl("pnlSurfaceGrid_" + this.SurfaceApp.recId.ToString() + "_" + _name);
+                            _pnlGrid = (Panel)pnlSurfaceForm.FindControl("pnlSurfaceGrid_" + this.SurfaceApp.recId.ToString() + "_" + _name);
                         if (pnlSurfaceForm.FindControl("pnlSurfaceCompare_" + this.SurfaceApp.recId.ToString() + "_" + _name) != null)
-                            _pcomp = (Panel)pnlSurfaceForm.FindControl("pnlSurfaceCompare_" + this.SurfaceApp.recId.ToString() + "_" + _name);
+                            _pnlCompare = (Panel)pnlSurfaceForm.FindControl("pnlSurfaceCompare_" + this.SurfaceApp.recId.ToString() + "_" + _name);
                         if (pnlSurfaceForm.FindControl("pnlSurfaceForm_" + this.SurfaceApp.recId.ToString() + "_" + _name) != null)
-                            _ppanel = (Panel)pnlSurfaceForm.FindControl("pnlSurfaceForm_" + this.SurfaceApp.recId.ToString() + "_" + _name);
+                            _pnlForm = (Panel)pnlSurfaceForm.FindControl("pnlSurfaceForm_" + this.SurfaceApp.recId.ToString() + "_" + _name);
                         if (pnlSurfaceForm.FindControl("up" + _fieldName) != null)
                             _pUpdate = (UpdatePanel)pnlSurfaceForm.FindControl("up" + _fieldName);
 
@@ -174,7 +174,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
                         // A missing "div" + name container ends the parent loop for this field, so
                         // the grid is not bound and no update panel is refreshed.
-                        if (_m == null)
+                        if (_childDiv == null)
                             break;
 
                         DataTable _formData = new DataTable();
@@ -198,8 +198,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             new oDynamicParam(){ paramDisplayName = "itemId", paramObject =  this.SurfaceAppItemId}
                         };
                             _formData = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_STUD1_GetDeviceManagerChildData", _params, "pal_");
-                            if(_p!=null)
-                            _p.Enabled = false;
+                            if(_pnlGrid!=null)
+                            _pnlGrid.Enabled = false;
                         }
                         else if (handler.ReturnSetup().code == "STUD-1"
                             && this.SurfaceApp.name == "ScholarInformation"
@@ -219,7 +219,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                         }
                         else if (childSurface.name.StartsWith("IMComplianceFeedback"))
                         {
-                            _formData = _formData = examHandler.GetCriterionData(childSurface.recId, this.SurfaceAppItemId);
+                            _formData = examHandler.GetCriterionData(childSurface.recId, this.SurfaceAppItemId);
                         }
                         else
                         {
@@ -239,20 +239,20 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
                         }
 
-                        if (_p != null)
+                        if (_pnlGrid != null)
                         {
-                            Repeater _rp = null;
-                            foreach (System.Web.UI.Control c in _p.Controls)
+                            Repeater _rptGrid = null;
+                            foreach (Control c in _pnlGrid.Controls)
                             {
-                                if (c.GetType() == typeof(System.Web.UI.WebControls.Repeater))
+                                if (c.GetType() == typeof(Repeater))
                                 {
-                                    _rp = (Repeater)c;
+                                    _rptGrid = (Repeater)c;
                                     // The totals and averages are reset before the repeater binds,
                                     // so every repeater in the panel starts from zero for this
                                     // data set.
                                     this.SetAggregates(_formData, childSurface.recId);
-                                    _rp.DataSource = _formData;
-                                    _rp.DataBind();
+                                    _rptGrid.DataSource = _formData;
+                                    _rptGrid.DataBind();
                                     // The "childButtons" session entry is cleared after each bind,
                                     // so the buttons are rebuilt against the new rows.
                                     utils.disposeSession("childButtons");
@@ -261,7 +261,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             // Inline edit of the first row only happens when there are rows, an
                             // itemId column exists, and the grid is neither read-only nor
                             // controlled. Controlled children never show buttons.
-                            if (_rp != null && _rp.Items.Count > 0 && _formData.Rows.Count > 0 && _formData.Columns["itemId"] != null  && !_isReadOnly && !_isControlled)//childs are controlled - we do not display buttons
+                            if (_rptGrid != null && _rptGrid.Items.Count > 0 && _formData.Rows.Count > 0 && _formData.Columns["itemId"] != null  && !_isReadOnly && !_isControlled)//childs are controlled - we do not display buttons
                             {
                                 // Only the first grid-options record is checked; the break after
                                 // it skips any others.
@@ -270,10 +270,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
                                     // Edit type 3 with allowEdit opens the first row for editing,
                                     // keyed by the itemId of the first data row.
-                                    if (_gridOptions.allowEdit == true && _gridOptions.surfaceGridEditTypeId == 3)
+                                    if (_gridOptions.allowEdit == true && _gridOptions.surfaceGridEditTypeId == (int)pNums.SurfaceGridEditState.Edit)
                                     {
                                         int _childItemId = int.Parse(_formData.Rows[0]["itemId"].ToString());
-                                        RepeaterItem _firstRow = _rp.Items[0];
+                                        RepeaterItem _firstRow = _rptGrid.Items[0];
                                         this.EditChild(_childItemId, _firstRow, false);
                                     }
 
@@ -285,13 +285,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                         // A relationalValues of "1" means the child form panel is shown. When it
                         // has rows, the update panel switches to the last matching "upv" panel for
                         // a type-2 field.
-                        if (_relationalValues == "1" && _ppanel != null )
+                        if (_relationalValues == "1" && _pnlForm != null )
                         {
-                            _ppanel.Visible = true;
+                            _pnlForm.Visible = true;
 
                             if (_formData.Rows.Count > 0)
                             {
-                                foreach (oSurfaceField childfield in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId", childSurface.recId + "," + 2, "", "pal_"))
+                                foreach (oSurfaceField childfield in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId", childSurface.recId + "," + (int)pNums.FieldType.Group, "", "pal_"))
                                 {
                                     if (pnlSurfaceForm.FindControl("upv" + childSurface.recId.ToString() + childfield.surfaceFieldName) != null)
                                         _pUpdate = (UpdatePanel)pnlSurfaceForm.FindControl("upv" + childSurface.recId.ToString() + childfield.surfaceFieldName);
@@ -331,11 +331,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
             {
                 // Only active child-grid fields of this surface are checked, in sequence order.
                 // The first one tied to the child's name decides the tab.
-                foreach (oSurfaceField _f in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", this.SurfaceApp.recId + ",1," + (int)pNums.FieldType.ChildGrid, "sequence", "pal_"))
+                foreach (oSurfaceField _childGridField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", this.SurfaceApp.recId + ",1," + (int)pNums.FieldType.ChildGrid, "sequence", "pal_"))
                 {
-                    if (_f.relationalSurface == childSurface.name)
+                    if (_childGridField.relationalSurface == childSurface.name)
                     {
-                        foreach(oSurfaceField _fbuttonnav in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "recId", _f.parentId.ToString(), "", "pal_"))
+                        foreach(oSurfaceField _fbuttonnav in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "recId", _childGridField.parentId.ToString(), "", "pal_"))
                         {
 
                             // The path goes child grid, then its parent (the nav button), then
@@ -386,13 +386,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                     pNums.FieldType _fieldType = (pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), _field.surfaceFieldTypeId);
                     if (_fieldType == pNums.FieldType.ContentType)
                     {
-                        Label l = (Label)pnlSurfaceForm.FindControl(_field.surfaceFieldName);
-                        if (l != null)
+                        Label lblContent = (Label)pnlSurfaceForm.FindControl(_field.surfaceFieldName);
+                        if (lblContent != null)
                         {
                             // When several content records match, the last one's HTML ends up in
                             // the label.
                             foreach (oContent _content in xData.GetTypedByCriteriaSpecific("recId", typeof(oContent), "recId", _field.contentId.ToString(), "", "pal_"))
-                                l.Text = _content.contentHTML;
+                                lblContent.Text = _content.contentHTML;
                         }
                     }
                 }

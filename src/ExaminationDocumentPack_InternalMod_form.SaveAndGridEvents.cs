@@ -16,7 +16,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
     /// parent or grid, SaveAndNew clears the form for a fresh entry, SaveNext moves to the next
     /// tab, and any other save either follows a stored redirect or reopens the modal.
     /// </summary>
-    protected void btnSave_Click(object sender, System.EventArgs e)
+    protected void btnSave_Click(object sender, EventArgs e)
     {
         try
         {
@@ -130,9 +130,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 {
                     // The first tab is reactivated only on postback, and the form panel is forced
                     // to post back so the reset controls render.
-                    var extra = "setCurrentTab(" + 0 + ",'fsurfaceTabs" + SurfaceApp.name + "')";
+                    var jsActivateFirstTab = "setCurrentTab(" + 0 + ",'fsurfaceTabs" + SurfaceApp.name + "')";
                     if (Page.IsPostBack)
-                        ScriptManager.RegisterStartupScript(Page, Page.GetType(), "clickResetTrigger", extra, true);
+                        ScriptManager.RegisterStartupScript(Page, Page.GetType(), "clickResetTrigger", jsActivateFirstTab, true);
 
                     ScriptManager.RegisterStartupScript(Page, Page.GetType(), "forceRefresh", "forcePostBack('" + pnlSurfaceForm.ClientID + "');", true);
 
@@ -169,8 +169,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 // save.
                 if (handler.GetRoutedData("canvas-title") == "sales")
                 {
-                    var eh2 = new CommandEventArgs("ReloadContacts", "");
-                    RaiseBubbleEvent(null, eh2);
+                    RaiseBubbleEvent(null, new CommandEventArgs("ReloadContacts", ""));
                 }
             }
 
@@ -188,111 +187,111 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
         }
     }
 
-    protected void rptSurfaceGrid_ItemDataBound(System.Object sender, System.Web.UI.WebControls.RepeaterItemEventArgs e)
+    protected void rptSurfaceGrid_ItemDataBound(object sender, RepeaterItemEventArgs e)
     {
         try
         {
-            oUser oUser = handler.ReturnUser();
+            oUser currentUser = handler.ReturnUser();
 
-            if (((RepeaterItem)e.Item).ItemType == ListItemType.Header)
+            if (e.Item.ItemType == ListItemType.Header)
             {
                 // resetting headers
-                if (((RepeaterItem)(e.Item)).FindControl("thUserLink") != null)
-                    ((HtmlTableCell)((RepeaterItem)e.Item).FindControl("thUserLink")).Visible = SurfaceApp.linkUser && oUser.userType == (int)(oUser.MivelinUserType.sheriff);
+                if (e.Item.FindControl("thUserLink") != null)
+                    ((HtmlTableCell)e.Item.FindControl("thUserLink")).Visible = SurfaceApp.linkUser && currentUser.userType == (int)oUser.MivelinUserType.sheriff;
 
                 // Header cells for access-row fields are shown only to users whose level reaches
                 // the field's accessLevel. A palAdmin is judged by mimicUserType instead of
                 // userType, so an admin sees what the mimicked type would see.
-                var accessRowSelectionHeader = ((DataTable)MainFieldTable).Select("surfaceFieldTypeId=" 
-                    + ((int)(oSurfaceField.FieldType.accessRow)).ToString());
+                var accessRowSelectionHeader = MainFieldTable.Select("surfaceFieldTypeId=" 
+                    + ((int)oSurfaceField.FieldType.accessRow).ToString());
                 foreach (oSurfaceField oField in accessRowSelectionHeader.AsEnumerable().Cast<oSurfaceField>())
                 {
-                    if (((RepeaterItem)(e.Item)).FindControl("th" + oField.surfaceFieldName) != null)
-                        ((HtmlTableCell)((RepeaterItem)e.Item).FindControl("th" + oField.surfaceFieldName)).Visible = 
-                            oUser.userType >= oField.accessLevel && oUser.userType != (int)(oUser.MivelinUserType.palAdmin) || oUser.mimicUserType >= oField.accessLevel && oUser.userType == (int)(oUser.MivelinUserType.palAdmin);
+                    if (e.Item.FindControl("th" + oField.surfaceFieldName) != null)
+                        ((HtmlTableCell)e.Item.FindControl("th" + oField.surfaceFieldName)).Visible = 
+                            currentUser.userType >= oField.accessLevel && currentUser.userType != (int)oUser.MivelinUserType.palAdmin || currentUser.mimicUserType >= oField.accessLevel && currentUser.userType == (int)oUser.MivelinUserType.palAdmin;
                 }
 
-                if (((RepeaterItem)(e.Item)).FindControl("thStatus") != null)
-                    ((HtmlTableCell)((RepeaterItem)e.Item).FindControl("thStatus")).Visible = MainGridOptions.showWizardStatus;
+                if (e.Item.FindControl("thStatus") != null)
+                    ((HtmlTableCell)e.Item.FindControl("thStatus")).Visible = MainGridOptions.showWizardStatus;
 
                 // The same pattern applies to the edit, view, remove and clone columns: the grid
                 // option must allow the action and the user's effective level (mimicUserType for
                 // palAdmin) must be at least the matching access type.
-                if (((RepeaterItem)(e.Item)).FindControl("thEdit") != null)
-                    ((HtmlTableCell)((RepeaterItem)e.Item).FindControl("thEdit")).Visible = MainGridOptions.allowEdit && 
-                        ((oUser.userType >= MainGridOptions.editAccessType && oUser.userType != (int)(oUser.MivelinUserType.palAdmin)) ||
-                         (oUser.mimicUserType >= MainGridOptions.editAccessType && oUser.userType == (int)(oUser.MivelinUserType.palAdmin)));
+                if (e.Item.FindControl("thEdit") != null)
+                    ((HtmlTableCell)e.Item.FindControl("thEdit")).Visible = MainGridOptions.allowEdit && 
+                        ((currentUser.userType >= MainGridOptions.editAccessType && currentUser.userType != (int)oUser.MivelinUserType.palAdmin) ||
+                         (currentUser.mimicUserType >= MainGridOptions.editAccessType && currentUser.userType == (int)oUser.MivelinUserType.palAdmin));
 
-                if (((RepeaterItem)(e.Item)).FindControl("thView") != null)
-                    ((HtmlTableCell)((RepeaterItem)e.Item).FindControl("thView")).Visible = MainGridOptions.allowView && 
-                        ((oUser.userType >= MainGridOptions.viewAccessType && oUser.userType != (int)(oUser.MivelinUserType.palAdmin)) ||
-                         (oUser.mimicUserType >= MainGridOptions.viewAccessType && oUser.userType == (int)(oUser.MivelinUserType.palAdmin)));
+                if (e.Item.FindControl("thView") != null)
+                    ((HtmlTableCell)e.Item.FindControl("thView")).Visible = MainGridOptions.allowView && 
+                        ((currentUser.userType >= MainGridOptions.viewAccessType && currentUser.userType != (int)oUser.MivelinUserType.palAdmin) ||
+                         (currentUser.mimicUserType >= MainGridOptions.viewAccessType && currentUser.userType == (int)oUser.MivelinUserType.palAdmin));
 
-                if (((RepeaterItem)(e.Item)).FindControl("thRemove") != null)
-                    ((HtmlTableCell)((RepeaterItem)e.Item).FindControl("thRemove")).Visible = MainGridOptions.allowRemove && 
-                        ((oUser.userType >= MainGridOptions.removeAccessType && oUser.userType != (int)(oUser.MivelinUserType.palAdmin)) ||
-                         (oUser.mimicUserType >= MainGridOptions.removeAccessType && oUser.userType == (int)(oUser.MivelinUserType.palAdmin)));
+                if (e.Item.FindControl("thRemove") != null)
+                    ((HtmlTableCell)e.Item.FindControl("thRemove")).Visible = MainGridOptions.allowRemove && 
+                        ((currentUser.userType >= MainGridOptions.removeAccessType && currentUser.userType != (int)oUser.MivelinUserType.palAdmin) ||
+                         (currentUser.mimicUserType >= MainGridOptions.removeAccessType && currentUser.userType == (int)oUser.MivelinUserType.palAdmin));
 
-                if (((RepeaterItem)e.Item).FindControl("thClone") != null)
-                    ((HtmlTableCell)((RepeaterItem)e.Item).FindControl("thClone")).Visible = MainGridOptions.allowClone && 
-                        ((oUser.userType >= MainGridOptions.cloneAccessType && oUser.userType != (int)(oUser.MivelinUserType.palAdmin)) ||
-                         (oUser.mimicUserType >= MainGridOptions.cloneAccessType && oUser.userType == (int)(oUser.MivelinUserType.palAdmin)));
+                if (e.Item.FindControl("thClone") != null)
+                    ((HtmlTableCell)e.Item.FindControl("thClone")).Visible = MainGridOptions.allowClone && 
+                        ((currentUser.userType >= MainGridOptions.cloneAccessType && currentUser.userType != (int)oUser.MivelinUserType.palAdmin) ||
+                         (currentUser.mimicUserType >= MainGridOptions.cloneAccessType && currentUser.userType == (int)oUser.MivelinUserType.palAdmin));
             }
 
-            if (((RepeaterItem)e.Item).ItemType == ListItemType.Footer)
+            if (e.Item.ItemType == ListItemType.Footer)
             {
                 // resetting footers
-                if (((RepeaterItem)(e.Item)).FindControl("tfUserLink") != null)
-                    ((HtmlTableCell)((RepeaterItem)e.Item).FindControl("tfUserLink")).Visible = SurfaceApp.linkUser && oUser.userType == (int)(oUser.MivelinUserType.sheriff);
+                if (e.Item.FindControl("tfUserLink") != null)
+                    ((HtmlTableCell)e.Item.FindControl("tfUserLink")).Visible = SurfaceApp.linkUser && currentUser.userType == (int)oUser.MivelinUserType.sheriff;
 
                 // Footer rule matches the header rule above so the columns stay aligned; any
                 // change to one visibility condition must be mirrored in the other block.
-                var accessRowSelectionHeader = ((DataTable)MainFieldTable).Select("surfaceFieldTypeId=" 
-                    + ((int)(oSurfaceField.FieldType.accessRow)).ToString());
+                var accessRowSelectionHeader = MainFieldTable.Select("surfaceFieldTypeId=" 
+                    + ((int)oSurfaceField.FieldType.accessRow).ToString());
                 foreach (oSurfaceField oField in accessRowSelectionHeader.AsEnumerable().Cast<oSurfaceField>())
                 {
-                    if (((RepeaterItem)(e.Item)).FindControl("tf" + oField.surfaceFieldName) != null)
-                        ((HtmlTableCell)((RepeaterItem)e.Item).FindControl("tf" + oField.surfaceFieldName)).Visible = 
-                            oUser.userType >= oField.accessLevel && oUser.userType != (int)(oUser.MivelinUserType.palAdmin) || oUser.mimicUserType >= oField.accessLevel && oUser.userType == (int)(oUser.MivelinUserType.palAdmin);
+                    if (e.Item.FindControl("tf" + oField.surfaceFieldName) != null)
+                        ((HtmlTableCell)e.Item.FindControl("tf" + oField.surfaceFieldName)).Visible = 
+                            currentUser.userType >= oField.accessLevel && currentUser.userType != (int)oUser.MivelinUserType.palAdmin || currentUser.mimicUserType >= oField.accessLevel && currentUser.userType == (int)oUser.MivelinUserType.palAdmin;
                 }
 
-                if (((RepeaterItem)(e.Item)).FindControl("tfStatus") != null)
-                    ((HtmlTableCell)((RepeaterItem)e.Item).FindControl("tfStatus")).Visible = MainGridOptions.showWizardStatus;
+                if (e.Item.FindControl("tfStatus") != null)
+                    ((HtmlTableCell)e.Item.FindControl("tfStatus")).Visible = MainGridOptions.showWizardStatus;
 
-                if (((RepeaterItem)(e.Item)).FindControl("tfEdit") != null)
-                    ((HtmlTableCell)((RepeaterItem)e.Item).FindControl("tfEdit")).Visible = MainGridOptions.allowEdit &&
-                        ((oUser.userType >= MainGridOptions.editAccessType && oUser.userType != (int)(oUser.MivelinUserType.palAdmin)) ||
-                         (oUser.mimicUserType >= MainGridOptions.editAccessType && oUser.userType == (int)(oUser.MivelinUserType.palAdmin)));
+                if (e.Item.FindControl("tfEdit") != null)
+                    ((HtmlTableCell)e.Item.FindControl("tfEdit")).Visible = MainGridOptions.allowEdit &&
+                        ((currentUser.userType >= MainGridOptions.editAccessType && currentUser.userType != (int)oUser.MivelinUserType.palAdmin) ||
+                         (currentUser.mimicUserType >= MainGridOptions.editAccessType && currentUser.userType == (int)oUser.MivelinUserType.palAdmin));
 
-                if (((RepeaterItem)(e.Item)).FindControl("tfView") != null)
-                    ((HtmlTableCell)((RepeaterItem)e.Item).FindControl("tfView")).Visible = MainGridOptions.allowView && 
-                        ((oUser.userType >= MainGridOptions.viewAccessType && oUser.userType != (int)(oUser.MivelinUserType.palAdmin)) ||
-                         (oUser.mimicUserType >= MainGridOptions.viewAccessType && oUser.userType == (int)(oUser.MivelinUserType.palAdmin)));
+                if (e.Item.FindControl("tfView") != null)
+                    ((HtmlTableCell)e.Item.FindControl("tfView")).Visible = MainGridOptions.allowView && 
+                        ((currentUser.userType >= MainGridOptions.viewAccessType && currentUser.userType != (int)oUser.MivelinUserType.palAdmin) ||
+                         (currentUser.mimicUserType >= MainGridOptions.viewAccessType && currentUser.userType == (int)oUser.MivelinUserType.palAdmin));
 
-                if (((RepeaterItem)(e.Item)).FindControl("tfRemove") != null)
-                    ((HtmlTableCell)((RepeaterItem)e.Item).FindControl("tfRemove")).Visible = MainGridOptions.allowRemove && 
-                        ((oUser.userType >= MainGridOptions.removeAccessType && oUser.userType != (int)(oUser.MivelinUserType.palAdmin)) ||
-                         (oUser.mimicUserType >= MainGridOptions.removeAccessType && oUser.userType == (int)(oUser.MivelinUserType.palAdmin)));
+                if (e.Item.FindControl("tfRemove") != null)
+                    ((HtmlTableCell)e.Item.FindControl("tfRemove")).Visible = MainGridOptions.allowRemove && 
+                        ((currentUser.userType >= MainGridOptions.removeAccessType && currentUser.userType != (int)oUser.MivelinUserType.palAdmin) ||
+                         (currentUser.mimicUserType >= MainGridOptions.removeAccessType && currentUser.userType == (int)oUser.MivelinUserType.palAdmin));
 
-                if (((RepeaterItem)e.Item).FindControl("tfClone") != null)
-                    ((HtmlTableCell)((RepeaterItem)e.Item).FindControl("tfClone")).Visible = MainGridOptions.allowClone &&
-                        ((oUser.userType >= MainGridOptions.cloneAccessType && oUser.userType != (int)(oUser.MivelinUserType.palAdmin)) ||
-                         (oUser.mimicUserType >= MainGridOptions.cloneAccessType && oUser.userType == (int)(oUser.MivelinUserType.palAdmin)));
+                if (e.Item.FindControl("tfClone") != null)
+                    ((HtmlTableCell)e.Item.FindControl("tfClone")).Visible = MainGridOptions.allowClone &&
+                        ((currentUser.userType >= MainGridOptions.cloneAccessType && currentUser.userType != (int)oUser.MivelinUserType.palAdmin) ||
+                         (currentUser.mimicUserType >= MainGridOptions.cloneAccessType && currentUser.userType == (int)oUser.MivelinUserType.palAdmin));
             }
 
-            if (((RepeaterItem)(e.Item)).ItemType == ListItemType.Item || ((RepeaterItem)(e.Item)).ItemType == ListItemType.AlternatingItem)
+            if (e.Item.ItemType == ListItemType.Item || e.Item.ItemType == ListItemType.AlternatingItem)
             {
                 // Only rows that render lnkUserLink are touched. tdUserLink is cast without a null
                 // check, so any row template with lnkUserLink must also contain tdUserLink.
-                if (SurfaceApp.linkUser && ((RepeaterItem)(e.Item)).FindControl("lnkUserLink") != null)
+                if (SurfaceApp.linkUser && e.Item.FindControl("lnkUserLink") != null)
                 {
                     // if sheriff, a speciality user - and is configured for user links to other agents - then we should now show the link option
-                    ((HtmlTableCell)((RepeaterItem)(e.Item)).FindControl("tdUserLink")).Visible = oUser.userType == (int)(oUser.MivelinUserType.sheriff);
+                    ((HtmlTableCell)e.Item.FindControl("tdUserLink")).Visible = currentUser.userType == (int)oUser.MivelinUserType.sheriff;
 
                     var userImage = (LinkButton)e.Item.FindControl("lnkUserLink");
                     // The CommandArgument must hold an integer item id or Convert.ToInt32 throws
                     // and the error handler redirects.
-                    var itemId = Convert.ToInt32(userImage.CommandArgument.ToString());
+                    var itemId = Convert.ToInt32(userImage.CommandArgument);
 
                     // this should always happen once only - as it wouldn't be here otherwise
                     foreach (oSurfaceItem oItem in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", itemId.ToString(), "", "pal_"))
@@ -368,7 +367,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 {
                     // In all-rows edit mode the whole repeater is saved; otherwise only the
                     // current item, and only when one is selected.
-                    if (SurfaceAppGridEditTypeId == (int)(oSurfaceApp.GridEditType.allRows))
+                    if (SurfaceAppGridEditTypeId == (int)oSurfaceApp.GridEditType.allRows)
                         SaveSurfaceGrid((Repeater)(item.Parent), SurfaceApp.recId, false);
                     else if(SurfaceAppItem != null)
                     {
@@ -384,7 +383,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
                             xData.SaveSurfaceItemToQueryTable(oItem.surfaceId, oItem.recId);
 
-                            SurfaceAppItem = (oSurfaceItem)oItem;
+                            SurfaceAppItem = oItem;
                             SurfaceAppItemId = oItem.recId;
 
                             // should revert back to non-edit
@@ -450,17 +449,16 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
         foreach (oSurfaceField oField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceFieldName", txt.ID))
         {
             // called fields - refreshable
-            foreach (oSurfaceField refField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "actionSource", ((oSurfaceField)oField).recId.ToString()))
+            foreach (oSurfaceField refField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "actionSource", oField.recId.ToString()))
             {
-                var fieldName = ((oSurfaceField)refField).surfaceFieldName;
-                var actionType = ((oSurfaceField)refField).action;
-                var actionId = actionType.ToString();
+                var fieldName = refField.surfaceFieldName;
+                var actionId = refField.action.ToString();
                 var actionValue = string.Empty;
 
                 // type of refresh
                 foreach (oSurfaceAction oAction in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceAction), "recId", actionId))
                 {
-                    var actionCode = ((oSurfaceAction)oAction).action;
+                    var actionCode = oAction.action;
                     switch (actionCode)
                     {
                         case "VAT":
@@ -481,7 +479,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             // A date field is parsed as a DateTime and passed as the first
                             // argument; any other field type passes the raw text as the second
                             // argument for CalculateAge to interpret.
-                            if (((oSurfaceField)oField).surfaceFieldTypeId == (int)(oSurfaceField.FieldType.date))
+                            if (oField.surfaceFieldTypeId == (int)oSurfaceField.FieldType.date)
                             {
                                 DateTime dob;
                                 if (DateTime.TryParse(txt.Text, out dob))
@@ -489,8 +487,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             }
                             else
                             {
-                                var age = utils.CalculateAge(null, txt.Text);
-                                actionValue = age.ToString();
+                                actionValue = utils.CalculateAge(null, txt.Text).ToString();
                             }
                             break;
                         case "Gender":
@@ -504,8 +501,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 // Every referencing field's text box is written even when no action matched, so an
                 // unknown action code or an empty action list clears that box. FindControl must
                 // return a TextBox here or the cast throws.
-                var tFieldName = ((FindControl(fieldName)));
-                ((TextBox)tFieldName).Text = actionValue;
+                ((TextBox)FindControl(fieldName)).Text = actionValue;
             }
         }
     }

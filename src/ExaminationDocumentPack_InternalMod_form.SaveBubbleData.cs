@@ -94,19 +94,19 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             if (oFieldItem.actionType == (int)pNums.SurfaceActionType.Validation &&
                                        oFieldItem.action == oActionLookupField.recId)
                             {
-                                List<oDynamicParam> odp = new List<oDynamicParam>();
-                                oDynamicParam prodp = new oDynamicParam();
-                                prodp.paramDisplayName = "surfaceFieldId";
-                                prodp.paramObject = oFieldItem.recId;
-                                odp.Add(prodp);
-                                oDynamicParam prodp2 = new oDynamicParam();
-                                prodp2.paramDisplayName = "surfaceItemId";
-                                prodp2.paramObject = surfaceItem.recId;
-                                odp.Add(prodp2);
-                                DataTable odT = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_GetSurfaceActionLookupFieldValue", odp, "pal_", false);
-                                if (odT != null && odT.Rows.Count > 0)
+                                List<oDynamicParam> dynamicParams = new List<oDynamicParam>();
+                                oDynamicParam paramSurfaceField = new oDynamicParam();
+                                paramSurfaceField.paramDisplayName = "surfaceFieldId";
+                                paramSurfaceField.paramObject = oFieldItem.recId;
+                                dynamicParams.Add(paramSurfaceField);
+                                oDynamicParam paramSurfaceItem = new oDynamicParam();
+                                paramSurfaceItem.paramDisplayName = "surfaceItemId";
+                                paramSurfaceItem.paramObject = surfaceItem.recId;
+                                dynamicParams.Add(paramSurfaceItem);
+                                DataTable dataTableLookupFieldValue = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_GetSurfaceActionLookupFieldValue", dynamicParams, "pal_", false);
+                                if (dataTableLookupFieldValue != null && dataTableLookupFieldValue.Rows.Count > 0)
                                 {
-                                    oDisplayText.Text = odT.Rows[0][0].ToString();
+                                    oDisplayText.Text = dataTableLookupFieldValue.Rows[0][0].ToString();
                                     oSFD.surfaceFieldValueChar = oDisplayText.Text;
                                 }
                                 else
@@ -158,16 +158,16 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
                                     decimal dAggregationSum = xData.GetSurfaceAggregationSum(iAggregationSurfaceId, oFieldItem.actionSource, surfaceItem.recId, false);
 
-                                    int iExponent1 = 0;
-                                    decimal decExponent1 = Math.Truncate(dAggregationSum);
+                                    int iTruncatedSum = 0;
+                                    decimal dTruncatedSum = Math.Truncate(dAggregationSum);
 
                                     // Truncate leaves a decimal with no fraction part, but values
                                     // outside the int range fail TryParse and are stored as zero
                                     // instead of throwing; for example, 12.9 stores 12.
-                                    if (!int.TryParse(decExponent1.ToString(), out iExponent1))
-                                        iExponent1 = 0;
+                                    if (!int.TryParse(dTruncatedSum.ToString(), out iTruncatedSum))
+                                        iTruncatedSum = 0;
 
-                                    oSFD.surfaceFieldValueNum = iExponent1;
+                                    oSFD.surfaceFieldValueNum = iTruncatedSum;
                                 }
                                 else
                                 {
@@ -178,10 +178,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                             return false;
                                     }
 
-                                    int iExponent2 = 0;
+                                    int iEnteredNumber = 0;
 
-                                    int.TryParse(oDisplayInt.Text, out iExponent2);
-                                    oSFD.surfaceFieldValueNum = iExponent2;
+                                    int.TryParse(oDisplayInt.Text, out iEnteredNumber);
+                                    oSFD.surfaceFieldValueNum = iEnteredNumber;
 
                                     // Convert.ToInt32 throws when controlledValue is empty or not
                                     // numeric, while the TryParse below would have tolerated it.
@@ -189,7 +189,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                     // stored control value grows by one, not up to the entered
                                     // number; for example, a control value of 5 and an entry of 9
                                     // give 6.
-                                    if (oFieldItem.isControlled && iExponent2 > Convert.ToInt32(oFieldItem.controlledValue))
+                                    if (oFieldItem.isControlled && iEnteredNumber > Convert.ToInt32(oFieldItem.controlledValue))
                                     {
                                         int iConatroledNumAmendment = 0;
                                         int.TryParse(oFieldItem.controlledValue, out iConatroledNumAmendment);
@@ -200,7 +200,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                     }
 
                                     if (oFieldItem.surfaceFieldName == "PatientInformation_PatientDetails_PatientNumber")
-                                        sNumber = iExponent2.ToString();
+                                        sNumber = iEnteredNumber.ToString();
                                 }
                             }
                             else
@@ -533,10 +533,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             }
                             else
                             {
-                                decimal m;
+                                decimal dValue;
 
-                                if (decimal.TryParse(oLookup.Text, out m))
-                                    oSFD.surfaceFieldValueDecimal = m;
+                                if (decimal.TryParse(oLookup.Text, out dValue))
+                                    oSFD.surfaceFieldValueDecimal = dValue;
                                 else
                                     oSFD.surfaceFieldValueChar = oLookup.Text;
                             }
@@ -684,12 +684,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
         if (utils.verifySession("user"))
         {
-            oUser CollectionProcessor = (oUser)Session["user"];
+            oUser currentUser = (oUser)Session["user"];
 
             // The registration email goes out only for an administrator session and only when the
             // stored email flag was not already checked; the send result replaces mailSent, so a
             // failed send leaves it false.
-            if (CollectionProcessor.userType == (int)pNums.UserGroupType.Administrator && mailSent == false)
+            if (currentUser.userType == (int)pNums.UserGroupType.Administrator && mailSent == false)
                 mailSent = SendRegistrationEmail(sNames, sSurname, sEmail, sNumber, sMobile, sDate);
         }
 
@@ -699,8 +699,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
             oEmailSentBox.Checked = mailSent;
 
         // Each record is stamped again with the item id before the batch save.
-        foreach (oSurfaceFieldData oFlag in oSFDGroup)
-            oFlag.surfaceItemId = surfaceItem.recId;
+        foreach (oSurfaceFieldData oFieldData in oSFDGroup)
+            oFieldData.surfaceItemId = surfaceItem.recId;
 
         // The query table is refreshed after the field values are saved, so it reflects the new
         // data.

@@ -194,10 +194,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 {
                                     if (field.actionType == (int)pNums.SurfaceActionType.Aggregate && field.action == actionSum.recId)
                                     {
-                                        int surfaceFieldTypeId = 0;
-                                        if (int.TryParse(field.actionValue, out surfaceFieldTypeId))
+                                        int aggregationSurfaceId = 0;
+                                        if (int.TryParse(field.actionValue, out aggregationSurfaceId))
                                         {
-                                            decimal retSum = xData.GetSurfaceAggregationSum(surfaceFieldTypeId, field.actionSource, _surfaceItem.recId);
+                                            decimal retSum = xData.GetSurfaceAggregationSum(aggregationSurfaceId, field.actionSource, _surfaceItem.recId);
 
                                             int valInt = 0;
                                             // The aggregate is truncated towards zero before being
@@ -275,7 +275,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                             newSurfaceItem.isActive = false;
                                             newSurfaceItem.isDeleted = false;
                                             newSurfaceItem.surfaceId = this.ParentSurfaceId;
-                                            newSurfaceItem.recId = (int)xData.SaveTyped("recId", typeof(oSurfaceItem) , newSurfaceItem);
+                                            newSurfaceItem.recId = xData.SaveTyped("recId", typeof(oSurfaceItem) , newSurfaceItem);
 
                                             parentSurfaceItemId = newSurfaceItem.recId;
                                             // The new parent id is written back to
@@ -338,9 +338,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 }
                                 else if (field.actionType == (int)pNums.SurfaceActionType.Aggregate && field.action == actionSum.recId)
                                 {
-                                    int actionTypeId = 0;
-                                    if (int.TryParse(field.actionValue, out actionTypeId))
-                                        sfd.surfaceFieldValueDecimal = xData.GetSurfaceAggregationSum(actionTypeId, field.actionSource, _surfaceItem.recId);
+                                    int aggregationSurfaceId = 0;
+                                    if (int.TryParse(field.actionValue, out aggregationSurfaceId))
+                                        sfd.surfaceFieldValueDecimal = xData.GetSurfaceAggregationSum(aggregationSurfaceId, field.actionSource, _surfaceItem.recId);
                                 }
                                 else if (field.actionType == (int)pNums.SurfaceActionType.Calculate && field.action == actionDivide.recId)
                                 {
@@ -519,7 +519,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 // An empty date box leaves the loaded date untouched, so clearing
                                 // the box does not clear the stored date.
                                 if (txtDateField.Text != string.Empty)
-                                    if (field.surfaceDateTypeId == 3) sfd.surfaceFieldValueDate = utils.formatStringToDate((txtDateField.Text + "/01/01"));
+                                    if (field.surfaceDateTypeId == pNums.SurfaceDateType.Year) sfd.surfaceFieldValueDate = utils.formatStringToDate((txtDateField.Text + "/01/01"));
                                     else sfd.surfaceFieldValueDate = utils.formatStringToDate(txtDateField.Text);
                                 if (field.surfaceFieldName == "PatientInformation_PatientDetails_RegistrationDate") registrationDate = txtDateField.Text;
                             }
@@ -639,7 +639,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                     {
                                         if (isDecimal)
                                             sfd.surfaceFieldValueChar = utils.returnFormattedDecimal((firstNum / secondNum).ToString(), false);
-                                        else sfd.surfaceFieldValueChar = Math.Round((decimal)(firstNum.Value / secondNum.Value), 0).ToString();
+                                        else sfd.surfaceFieldValueChar = Math.Round(firstNum.Value / secondNum.Value, 0).ToString();
                                         ddlControlFieldAutoComplete.Text = sfd.surfaceFieldValueChar;
                                     }
                                     else
@@ -651,8 +651,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 }
                                 else if (field.actionType == (int)pNums.SurfaceActionType.Calculate && field.action == actionLookup.recId)
                                 {
-                                    decimal txtSearchDisplay = 0;
-                                    bool tryParse = false;
+                                    decimal lookupSourceValue = 0;
+                                    bool hasLookupSourceValue = false;
                                     foreach (oSurfaceField otherField in surfaceFields)
                                     {
                                         if (otherField.recId == field.actionSource)
@@ -660,25 +660,25 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                             TextBox txtOtherField = (TextBox)pnlSurfaceForm.FindControl(otherField.surfaceFieldName);
                                             // Both break statements end the search at the first
                                             // field matching actionSource. A missing source
-                                            // control leaves tryParse false, so the lookup is
+                                            // control leaves hasLookupSourceValue false, so the lookup is
                                             // skipped and the control is not changed.
                                             if(txtOtherField == null) break;
-                                            tryParse = decimal.TryParse(txtOtherField.Text, out txtSearchDisplay);
+                                            hasLookupSourceValue = decimal.TryParse(txtOtherField.Text, out lookupSourceValue);
                                             break;
                                         }
                                     }
 
-                                    if (tryParse)
+                                    if (hasLookupSourceValue)
                                     {
-                                        sfd.surfaceFieldValueChar = CalculateLookup(field, txtSearchDisplay);
+                                        sfd.surfaceFieldValueChar = CalculateLookup(field, lookupSourceValue);
                                         ddlControlFieldAutoComplete.Text = sfd.surfaceFieldValueChar;
                                     }
                                 }
                                 else if (field.actionType == (int)pNums.SurfaceActionType.Aggregate && field.action == actionSum.recId)
                                 {
-                                    int actionTypeId = 0;
-                                    if (int.TryParse(field.actionValue, out actionTypeId))
-                                        sfd.surfaceFieldValueDecimal = xData.GetSurfaceAggregationSum(actionTypeId, field.actionSource, _surfaceItem.recId);
+                                    int aggregationSurfaceId = 0;
+                                    if (int.TryParse(field.actionValue, out aggregationSurfaceId))
+                                        sfd.surfaceFieldValueDecimal = xData.GetSurfaceAggregationSum(aggregationSurfaceId, field.actionSource, _surfaceItem.recId);
                                
                                 }
                                 else

@@ -217,7 +217,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
             // The item is linked to the user only when linking is switched on and the user's
             // userType is 1. This runs after the pack has been saved, so it affects only the
             // _surfaceItem that the caller receives by ref.
-            if (SurfaceApp.linkUser && _user.userType == 1) { _surfaceItem.userLink = _user.recId; }
+            if (SurfaceApp.linkUser && _user.userType == (int)pNums.UserType.Student) { _surfaceItem.userLink = _user.recId; }
         }
         catch (Exception ex)
         {

@@ -80,24 +80,24 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
             oSurfaceAction surfaceSumAction = new oSurfaceAction(); //store sum action
 
             //Get the surface actions
-            foreach (oSurfaceAction o in xData.GetTypedCollection("recId", typeof(oSurfaceAction), string.Empty))
+            foreach (oSurfaceAction action in xData.GetTypedCollection("recId", typeof(oSurfaceAction), string.Empty))
             {
                 // Only type 1 (Divide, Lookup, Lookup Field) and type 6 (Sum) actions are kept.
                 // When several actions share a name, the last one seen wins, unless the loop has
                 // already stopped.
-                if (o.actionType == 1)
+                if (action.actionType == (int)pNums.ActionType.Lookup_Action)
                 {
-                    if (o.action == "Divide")
-                        surfaceDivideAction = o;
-                    else if (o.action == "Lookup")
-                        surfaceLookupAction = o;
-                    else if (o.action == "Lookup Field")
-                        surfaceLookupFieldAction = o;
+                    if (action.action == "Divide")
+                        surfaceDivideAction = action;
+                    else if (action.action == "Lookup")
+                        surfaceLookupAction = action;
+                    else if (action.action == "Lookup Field")
+                        surfaceLookupFieldAction = action;
                 }
-                else if(o.actionType == 6)
+                else if(action.actionType == (int)pNums.ActionType.Action_Agregation)
                 {
-                    if (o.action == "Sum")
-                        surfaceSumAction = o;
+                    if (action.action == "Sum")
+                        surfaceSumAction = action;
                 }
 
                 //If all actions are assigned
@@ -225,13 +225,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                         int SurFieldTypeId = int.Parse(row["surfaceFieldTypeId"].ToString());
                         valid._recId = int.Parse(row["recId"].ToString());
 
-                        int inifindateType = 0;
+                        int dateTypeId = 0;
                         // Missing date type, action, action type or source parse to 0, which
                         // matches no action.
-                        int.TryParse(row["surfaceDateTypeId"].ToString(), out inifindateType);
+                        int.TryParse(row["surfaceDateTypeId"].ToString(), out dateTypeId);
 
                         String controlId = row["surfaceFieldName"].ToString();
-                        String fielName = row["surfaceFieldDisplay"].ToString();
+                        String fieldDisplay = row["surfaceFieldDisplay"].ToString();
 
                         int iActionType = 0;
                         int.TryParse(row["actionType"].ToString(), out iActionType);
@@ -284,37 +284,37 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                         data.surfaceItemId = valid.item.itemId;
                                         data.surfaceId = surfaceId;
 
-                                        var dtTemp2 = DateTime.Now;
+                                        var storedDateTime = DateTime.Now;
 
                                         // A failed TryParse sets the output to DateTime.MinValue,
                                         // not the DateTime.Now it was set to before the call. So
                                         // an empty stored date or time becomes MinValue.
-                                        DateTime.TryParse(theRow["surfaceFieldValueDate"].ToString(), out dtTemp2);
-                                        data.surfaceFieldValueDate = dtTemp2;
+                                        DateTime.TryParse(theRow["surfaceFieldValueDate"].ToString(), out storedDateTime);
+                                        data.surfaceFieldValueDate = storedDateTime;
 
-                                        DateTime.TryParse(theRow["surfaceFieldValueTime"].ToString(), out dtTemp2);
-                                        data.surfaceFieldValueTime = dtTemp2;
+                                        DateTime.TryParse(theRow["surfaceFieldValueTime"].ToString(), out storedDateTime);
+                                        data.surfaceFieldValueTime = storedDateTime;
 
                                         data.surfaceFieldValueChar = theRow["surfaceFieldValueChar"].ToString();
 
                                         // Stored values are copied over first, so field types that
                                         // do not set a column keep what was stored.
-                                        Decimal junk = default(Decimal);
-                                        Decimal.TryParse(theRow["surfaceFieldValueDecimal"].ToString(), out junk);
-                                        data.surfaceFieldValueDecimal = junk;
+                                        Decimal storedDecimal = default(Decimal);
+                                        Decimal.TryParse(theRow["surfaceFieldValueDecimal"].ToString(), out storedDecimal);
+                                        data.surfaceFieldValueDecimal = storedDecimal;
 
-                                        int junkInt = default(int);
-                                        int.TryParse(theRow["surfaceFieldValueNum"].ToString(), out junkInt);
-                                        data.surfaceFieldValueNum = junkInt;
+                                        int storedNum = default(int);
+                                        int.TryParse(theRow["surfaceFieldValueNum"].ToString(), out storedNum);
+                                        data.surfaceFieldValueNum = storedNum;
 
-                                        int External_ID = 0;
-                                        int.TryParse(theRow["surfaceFieldLookupID"].ToString(), out External_ID);
-                                        data.surfaceFieldLookupID = External_ID;
+                                        int storedLookupId = 0;
+                                        int.TryParse(theRow["surfaceFieldLookupID"].ToString(), out storedLookupId);
+                                        data.surfaceFieldLookupID = storedLookupId;
 
-                                        Boolean isValidTemp2 = false;
+                                        Boolean storedBool = false;
 
-                                        Boolean.TryParse(theRow["surfaceFieldValueBool"].ToString(), out isValidTemp2);
-                                        data.surfaceFieldValueBool = isValidTemp2;
+                                        Boolean.TryParse(theRow["surfaceFieldValueBool"].ToString(), out storedBool);
+                                        data.surfaceFieldValueBool = storedBool;
                                     }
                                 }
                             }
@@ -326,14 +326,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
                         // An unknown type id still casts to the enum. It then matches no case, and
                         // the stored data is saved unchanged.
-                        pNums.FieldType cc = (pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), SurFieldTypeId);
+                        pNums.FieldType fieldType = (pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), SurFieldTypeId);
 
                         // The code below writes to lblNormal and lbl without a null check. A row
                         // that has the input control but lacks either label would throw.
                         if (lblNormal != null)
                             lblNormal.RemoveCssClass("noShow");
 
-                        switch (cc)
+                        switch (fieldType)
                         {
                             case pNums.FieldType.TextBox:
                                 var ctrTxt = (TextBox)item.FindControl(controlId);
@@ -379,7 +379,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                                 {
                                                     // The income type is matched by its display name, so
                                                     // a renamed field stops the Post Interview lookup.
-                                                    if(fielName == "Type of Income")
+                                                    if(fieldDisplay == "Type of Income")
                                                         AmtTypeOfIncome = data.surfaceFieldValueChar;
                                                 }
                                     }
@@ -405,10 +405,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                     {
                                         ctrNumer.AddCssClass("noShow");
 
-                                        int junk = default(int);
+                                        int enteredNumber = default(int);
                                         // Non-numeric input is stored as 0.
-                                        int.TryParse(ctrNumer.Text, out junk);
-                                        data.surfaceFieldValueNum = junk;
+                                        int.TryParse(ctrNumer.Text, out enteredNumber);
+                                        data.surfaceFieldValueNum = enteredNumber;
 
                                         lblNormal.Text = data.surfaceFieldValueNum.ToString();
                                         lbl.Text = data.surfaceFieldValueNum.ToString();
@@ -426,7 +426,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 {
                                     //Calculates the post interview salary from the income totals
                                     if (handler.ReturnSetup().code == "STUD-1" && isChildSurface && SurfaceApp != null
-                                        && SurfaceApp.name.Contains("PrimaryCaregivers") && parentSurfaceItemId != 0 && fielName.Contains("Post Interview"))
+                                        && SurfaceApp.name.Contains("PrimaryCaregivers") && parentSurfaceItemId != 0 && fieldDisplay.Contains("Post Interview"))
                                     {
                                         // A Post Interview amount is taken from the income totals
                                         // column named after this row's income type. If there is
@@ -460,7 +460,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                     if (handler.ReturnSetup().code == "STUD-1" && isChildSurface)
                                         if(SurfaceApp != null)
                                             if (SurfaceApp.name.Contains("PrimaryCaregivers") && parentSurfaceItemId != 0)
-                                                if(fielName.Contains("Pre-Interview"))
+                                                if(fieldDisplay.Contains("Pre-Interview"))
                                                     AmtPreInterview = data.surfaceFieldValueDecimal;
                                 }
                                 else
@@ -473,12 +473,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 if (ctrDrop != null)
                                 {
                                     ctrDrop.AddCssClass("noShow");
-                                    int junk = default(int);
-                                    Int32.TryParse(ctrDrop.SelectedValue, out junk);
+                                    int selectedLookupId = default(int);
+                                    Int32.TryParse(ctrDrop.SelectedValue, out selectedLookupId);
                                     // A selection of 0 or a non-number leaves the lookup id
                                     // unchanged, so the previously stored choice is kept.
-                                    if (junk > 0)
-                                        data.surfaceFieldLookupID = junk;
+                                    if (selectedLookupId > 0)
+                                        data.surfaceFieldLookupID = selectedLookupId;
 
                                     // SelectedItem is null for an empty list, which would throw
                                     // here.
@@ -540,7 +540,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                     {
                                         // A year-only entry gets January 1 appended, so "2020"
                                         // becomes "2020/01/01" before parsing.
-                                        if (inifindateType == (int)pNums.DateType.YearOnly)
+                                        if (dateTypeId == (int)pNums.DateType.YearOnly)
                                             data.surfaceFieldValueDate = utils.formatStringToDate(ctrDate.Text + "/01/01");
                                         else
                                             data.surfaceFieldValueDate = utils.formatStringToDate(ctrDate.Text);
@@ -561,14 +561,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 if (item.FindControl(controlId).GetType().Name == "CheckBox")
                                 {
                                     var ctrChBoList = (CheckBox)item.FindControl(controlId);
-                                    var lbl2 = (CheckBox)item.FindControl("lblchk" + controlId);
+                                    var lblChk = (CheckBox)item.FindControl("lblchk" + controlId);
                                     if (ctrChBoList != null)
-                                        if (lbl2 != null)
+                                        if (lblChk != null)
                                         {
                                             ctrChBoList.AddCssClass("noShow");
-                                            lbl2.RemoveCssClass("noShow");
+                                            lblChk.RemoveCssClass("noShow");
                                             data.surfaceFieldValueBool = ctrChBoList.Checked;
-                                            lbl2.Checked = ctrChBoList.Checked;
+                                            lblChk.Checked = ctrChBoList.Checked;
                                             if (data.surfaceFieldValueBool == true)
                                                 lbl.Text = "Yes";
                                             else
@@ -578,18 +578,18 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 else if (item.FindControl(controlId).GetType().Name == "HtmlInputCheckBox")
                                 {
                                     var ctrChBoList = (HtmlInputCheckBox)item.FindControl(controlId);
-                                    var lbl2 = (HtmlInputCheckBox)item.FindControl("lblchk" + controlId);
+                                    var lblChk = (HtmlInputCheckBox)item.FindControl("lblchk" + controlId);
 
                                     if (ctrChBoList != null)
-                                        if (lbl2 != null)
+                                        if (lblChk != null)
                                         {
                                             // Adding "class" on an HtmlInputCheckBox replaces any
                                             // classes it had. The display twin loses its class
                                             // entirely, which makes it visible.
                                             ctrChBoList.Attributes.Add("class", "noShow");
-                                            lbl2.Attributes.Remove("class");
+                                            lblChk.Attributes.Remove("class");
                                             data.surfaceFieldValueBool = ctrChBoList.Checked;
-                                            lbl2.Checked = ctrChBoList.Checked;
+                                            lblChk.Checked = ctrChBoList.Checked;
                                             if (data.surfaceFieldValueBool == true)
                                                 lbl.Text = "Yes";
                                             else
@@ -627,9 +627,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                         var helpValidDivide = new LookupCalculationContext();
                                         helpValidDivide.itemFilter = valid;
 
-                                        decimal? _src1 = null;
-                                        decimal? _src2 = null;
-                                        bool _int = false;
+                                        decimal? dividend = null;
+                                        decimal? divisor = null;
+                                        bool isMoney = false;
 
                                         helpValidDivide.src2FieldId = 0;
                                         // actionValue holds the id of the divisor field, and
@@ -651,26 +651,26 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                                 switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), controlType))
                                                 {
                                                     case pNums.FieldType.TextBox:
-                                                        var unitText_src1 = (TextBox)item.FindControl(controlName);
+                                                        var dividendText = (TextBox)item.FindControl(controlName);
 
-                                                        if (unitText_src1 != null && decimal.TryParse(unitText_src1.Text, out dResult))
-                                                            _src1 = dResult;
+                                                        if (dividendText != null && decimal.TryParse(dividendText.Text, out dResult))
+                                                            dividend = dResult;
                                                         else
                                                         { }
                                                         break;
                                                     case pNums.FieldType.Number:
                                                     case pNums.FieldType.Money:
-                                                        var unitNumText_src1 = (TextBox)item.FindControl(controlName);
+                                                        var dividendNumText = (TextBox)item.FindControl(controlName);
 
-                                                        if (unitNumText_src1 != null && decimal.TryParse(unitNumText_src1.Text, out dResult))
-                                                            _src1 = dResult;
+                                                        if (dividendNumText != null && decimal.TryParse(dividendNumText.Text, out dResult))
+                                                            dividend = dResult;
                                                         break;
                                                 }
 
                                                 // A Money dividend marks the result for money
                                                 // formatting, whether or not its text parsed.
                                                 if (controlType == (int)pNums.FieldType.Money)
-                                                    _int = true;
+                                                    isMoney = true;
                                             }
                                             else if (src1Id == helpValidDivide.src2FieldId)
                                             {
@@ -678,15 +678,15 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                                 {
                                                     case pNums.FieldType.TextBox:
 
-                                                        var unitText_src2 = (TextBox)item.FindControl(controlName);
-                                                        if (unitText_src2 != null && decimal.TryParse(unitText_src2.Text, out dResult))
-                                                            _src2 = dResult;
+                                                        var divisorText = (TextBox)item.FindControl(controlName);
+                                                        if (divisorText != null && decimal.TryParse(divisorText.Text, out dResult))
+                                                            divisor = dResult;
                                                         break;
                                                     case pNums.FieldType.Number:
                                                     case pNums.FieldType.Money:
-                                                        var unitNumText_src2 = (TextBox)item.FindControl(controlName);
-                                                        if (unitNumText_src2 != null && decimal.TryParse(unitNumText_src2.Text, out dResult))
-                                                            _src2 = dResult;
+                                                        var divisorNumText = (TextBox)item.FindControl(controlName);
+                                                        if (divisorNumText != null && decimal.TryParse(divisorNumText.Text, out dResult))
+                                                            divisor = dResult;
                                                         break;
                                                 }
                                             }
@@ -697,12 +697,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                         // is formatted, and any other result is rounded to a whole
                                         // number with banker's rounding. For example, 7/2 = 3.5
                                         // gives "4", and 5/2 = 2.5 gives "2".
-                                        if (_src1.HasValue && _src2.HasValue && _src2 != default(decimal))
+                                        if (dividend.HasValue && divisor.HasValue && divisor != default(decimal))
                                         {
-                                            if (_int)
-                                                data.surfaceFieldValueChar = utils.returnFormattedDecimal((_src1 / _src2).ToString(), false);
+                                            if (isMoney)
+                                                data.surfaceFieldValueChar = utils.returnFormattedDecimal((dividend / divisor).ToString(), false);
                                             else
-                                                data.surfaceFieldValueChar = (decimal.Round(_src1.Value / _src2.Value, 0)).ToString();
+                                                data.surfaceFieldValueChar = (decimal.Round(dividend.Value / divisor.Value, 0)).ToString();
                                         }
                                         else
                                             data.surfaceFieldValueChar = string.Empty;
@@ -732,25 +732,25 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                     }
                                     else if (iActionType == (int)pNums.ActionType.Action_Agregation && iActionId == surfaceSumAction.recId)
                                     {
-                                        var fieldInformation = 0;
+                                        var aggregationSurfaceId = 0;
 
                                         // The Sum action stores a decimal total over the field
                                         // given in actionValue, for this item and source. A
                                         // non-numeric actionValue stores nothing.
-                                        if(int.TryParse(strActionValue, out fieldInformation))
-                                            data.surfaceFieldValueDecimal = xData.GetSurfaceAggregationSum(fieldInformation, valid._actionSource, valid.item.itemId);
+                                        if(int.TryParse(strActionValue, out aggregationSurfaceId))
+                                            data.surfaceFieldValueDecimal = xData.GetSurfaceAggregationSum(aggregationSurfaceId, valid._actionSource, valid.item.itemId);
 
                                         //FINISH Sum Action
                                     }
                                     else
                                     {
-                                        var Money = new decimal();
+                                        var calculatedValue = new decimal();
 
                                         // A plain calculation is stored as a decimal when it
                                         // parses and as text otherwise. It is never stored as
                                         // both.
-                                        if (decimal.TryParse(ctrCalc.Text, out Money))
-                                            data.surfaceFieldValueDecimal = Money;
+                                        if (decimal.TryParse(ctrCalc.Text, out calculatedValue))
+                                            data.surfaceFieldValueDecimal = calculatedValue;
                                         else
                                             data.surfaceFieldValueChar = ctrCalc.Text;
 
@@ -768,10 +768,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 if (ctrRadio != null && tableForRadio != null)
                                 {
                                     tableForRadio.Attributes.Add("class", "noShow");
-                                    int junk = default(int);
-                                    Int32.TryParse(ctrRadio.SelectedValue, out junk);
-                                    if (junk > 0)
-                                        data.surfaceFieldLookupID = junk;
+                                    int selectedLookupId = default(int);
+                                    Int32.TryParse(ctrRadio.SelectedValue, out selectedLookupId);
+                                    if (selectedLookupId > 0)
+                                        data.surfaceFieldLookupID = selectedLookupId;
 
                                     // An enabled reason box takes priority: its text is both shown
                                     // and stored. Otherwise the stored text is cleared and the

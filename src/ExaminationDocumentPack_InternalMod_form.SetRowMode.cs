@@ -53,18 +53,18 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
             // Header cells sit in the repeater's first child (the header template), not in the
             // item, so they are looked up from the parent; either may be absent, hence the null
             // checks.
-            HtmlTableCell hasEdit = ((HtmlTableCell)repeaterItem.Parent.Controls[0].Controls[0].FindControl("thEdit"));
-            HtmlTableCell hasDelete = ((HtmlTableCell)repeaterItem.Parent.Controls[0].Controls[0].FindControl("thDelete"));
+            HtmlTableCell thEdit = ((HtmlTableCell)repeaterItem.Parent.Controls[0].Controls[0].FindControl("thEdit"));
+            HtmlTableCell thDelete = ((HtmlTableCell)repeaterItem.Parent.Controls[0].Controls[0].FindControl("thDelete"));
 
             if (editMode)
             {
-                if (hasEdit != null)
+                if (thEdit != null)
                 {
-                    hasEdit.InnerText = "Save";
+                    thEdit.InnerText = "Save";
                 }
-                if (hasDelete != null)
+                if (thDelete != null)
                 {
-                    hasDelete.InnerText = "Cancel";
+                    thDelete.InnerText = "Cancel";
                 }
                 if (lblValue != null)
                 {
@@ -102,13 +102,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
             }
             else
             {
-                if (hasEdit != null)
+                if (thEdit != null)
                 {
-                    hasEdit.InnerText = "Edit";
+                    thEdit.InnerText = "Edit";
                 }
-                if (hasDelete != null)
+                if (thDelete != null)
                 {
-                    hasDelete.InnerText = "Delete";
+                    thDelete.InnerText = "Delete";
                 }
                 if (lblValue != null)
                 {
@@ -151,10 +151,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 {
                     LinkButton otherlnkEdit = null;
                     LinkButton otherlnkDelete = null;
-                    LinkButton otherwithSelectedGrade = null;
+                    LinkButton otherlnkView = null;
                     otherlnkEdit = ((LinkButton)ri.FindControl("lnkEdit"));
                     otherlnkDelete = ((LinkButton)ri.FindControl("lnkRemove"));
-                    otherwithSelectedGrade = ((LinkButton)ri.FindControl("lnkView"));
+                    otherlnkView = ((LinkButton)ri.FindControl("lnkView"));
                     if (editMode)
                     {
                         if (otherlnkEdit != null)
@@ -166,9 +166,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                         {
                             otherlnkDelete.AddCssClass("noShow");
                         }
-                        if (otherwithSelectedGrade != null)
+                        if (otherlnkView != null)
                         {
-                            otherwithSelectedGrade.AddCssClass("noShow");
+                            otherlnkView.AddCssClass("noShow");
                         }
 
                     }
@@ -184,9 +184,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             otherlnkDelete.RemoveCssClass("noShow");
                         }
 
-                        if (otherwithSelectedGrade != null)
+                        if (otherlnkView != null)
                         {
-                            otherwithSelectedGrade.RemoveCssClass("noShow");
+                            otherlnkView.RemoveCssClass("noShow");
                         }
                     }
                 }
@@ -234,7 +234,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                        field.surfaceFieldTypeId != pNums.FieldType.unlockLink.GetHashCode() && field.surfaceFieldTypeId != pNums.FieldType.group.GetHashCode() && field.surfaceFieldTypeId != pNums.FieldType.showConfirm.GetHashCode() && field.surfaceFieldTypeId != pNums.FieldType.surveyGroup.GetHashCode() && field.surfaceFieldTypeId != pNums.FieldType.autocompleteCheck.GetHashCode() && field.surfaceFieldTypeId != pNums.FieldType.amendLink.GetHashCode() && field.surfaceFieldTypeId != pNums.FieldType.viewLink.GetHashCode()) || field.surfaceFieldName == "ParentSurfaceItemId")
                     {
                         Label lblToSort = ((Label)repeaterItem.FindControl("lblToSort" + field.surfaceFieldName));
-                        Label lblValue2 = ((Label)repeaterItem.FindControl("lbl" + field.surfaceFieldName));
+                        Label lblFieldValue = ((Label)repeaterItem.FindControl("lbl" + field.surfaceFieldName));
 
                         //if we need to switch this to a text label do it 
                         switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), field.surfaceFieldTypeId))
@@ -245,12 +245,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             //don't care (not in grid)
                                 break;
                             case pNums.FieldType.textbox:
-                                TextBox t = ((TextBox)repeaterItem.FindControl(field.surfaceFieldName));
-                                if (t != null)
+                                TextBox txt = ((TextBox)repeaterItem.FindControl(field.surfaceFieldName));
+                                if (txt != null)
                                 {
                                     if (editMode)
                                     {
-                                        t.RemoveCssClass("noShow");
+                                        txt.RemoveCssClass("noShow");
                                         string val = string.Empty;
                                         string fvalue = string.Empty;
                                         if (MyTable.Rows.Count > 0)
@@ -262,69 +262,69 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                         List<string> vals = val.Split(',').Reverse().Distinct().ToList<string>(); // in case of orphans
                                         if (vals.Count > 0)
                                             fvalue = vals[0].Replace(",,,,", "").Replace(",,,,,","");
-                                        t.Text = fvalue; //bind values
-                                        lblValue2.Text = HttpUtility.HtmlEncode(fvalue);
+                                        txt.Text = fvalue; //bind values
+                                        lblFieldValue.Text = HttpUtility.HtmlEncode(fvalue);
                                         lblToSort.Text = HttpUtility.HtmlEncode(fvalue);
 
                                     }
                                     else
                                     {
-                                        t.AddCssClass("noShow");
+                                        txt.AddCssClass("noShow");
                                         // Reads back the entered text with the same rule: the last
                                         // comma segment is stored, e.g. "x,y" is saved as "y".
-                                        List<string> vals = t.Text.Split(',').Reverse().Distinct().ToList<string>(); // in case of orphans
+                                        List<string> vals = txt.Text.Split(',').Reverse().Distinct().ToList<string>(); // in case of orphans
                                         if (vals.Count > 0)
                                             data.surfaceFieldValueChar = vals[0].Replace(",,,,", "").Replace(",,,,,", "");
                                         else
                                             data.surfaceFieldValueChar = string.Empty;
-                                        lblValue2.Text = HttpUtility.HtmlEncode(data.surfaceFieldValueChar);
+                                        lblFieldValue.Text = HttpUtility.HtmlEncode(data.surfaceFieldValueChar);
                                         lblToSort.Text = HttpUtility.HtmlEncode(data.surfaceFieldValueChar);
                                     }
 
                                 }
                                 break;
                             case pNums.FieldType.numerictextbox:
-                                TextBox nt = ((TextBox)repeaterItem.FindControl(field.surfaceFieldName));
+                                TextBox numberBox = ((TextBox)repeaterItem.FindControl(field.surfaceFieldName));
 
-                                if (nt != null)
+                                if (numberBox != null)
                                 {
                                     if (editMode)
                                     {
-                                        nt.RemoveCssClass("noShow");
+                                        numberBox.RemoveCssClass("noShow");
 
                                         string val = string.Empty;
                                         if (MyTable.Rows.Count > 0)
                                             val = MyTable.Rows[0]["surfaceFieldValueNum"].ToString();
-                                        nt.Text = val; //bind values
-                                        lblValue2.Text = val;
+                                        numberBox.Text = val; //bind values
+                                        lblFieldValue.Text = val;
                                         lblToSort.Text = val;
                                     }
                                     else
                                     {
-                                        nt.AddCssClass("noShow");
+                                        numberBox.AddCssClass("noShow");
                                         // A value that does not parse as an int is stored as 0.
-                                        int i = 0;
-                                        List<string> vals = nt.Text.Split(',').Reverse().Distinct().ToList<string>();// in case of orphans
+                                        int number = 0;
+                                        List<string> vals = numberBox.Text.Split(',').Reverse().Distinct().ToList<string>();// in case of orphans
                                         if(vals.Count > 0)
-                                        int.TryParse(vals[0].Replace(",,,,","").Replace(",,,,,",""), out i);
-                                        data.surfaceFieldValueNum = i;
-                                        lblValue2.Text = data.surfaceFieldValueNum.ToString();
+                                        int.TryParse(vals[0].Replace(",,,,","").Replace(",,,,,",""), out number);
+                                        data.surfaceFieldValueNum = number;
+                                        lblFieldValue.Text = data.surfaceFieldValueNum.ToString();
                                         lblToSort.Text = data.surfaceFieldValueNum.ToString();
                                     }
                                 }
                                 break;
                             case pNums.FieldType.currency:
-                                TextBox c = ((TextBox)repeaterItem.FindControl(field.surfaceFieldName));
-                                if (c != null)
+                                TextBox currencyBox = ((TextBox)repeaterItem.FindControl(field.surfaceFieldName));
+                                if (currencyBox != null)
                                 {
                                     // Currency inputs wrapped in an HtmlGenericControl have the
                                     // whole class attribute of the wrapper and of the label's
                                     // parent replaced, so "input-group" and "noShow" are toggled
                                     // together on the wrapper rather than on the input.
-                                    if (field.isCurrency && (c.Parent.GetType() == typeof(System.Web.UI.HtmlControls.HtmlGenericControl)))
+                                    if (field.isCurrency && (currencyBox.Parent.GetType() == typeof(HtmlGenericControl)))
                                     {
-                                        HtmlGenericControl cparent = (HtmlGenericControl)c.Parent;
-                                        HtmlGenericControl cparentLabel = (HtmlGenericControl)lblValue2.Parent;
+                                        HtmlGenericControl cparent = (HtmlGenericControl)currencyBox.Parent;
+                                        HtmlGenericControl cparentLabel = (HtmlGenericControl)lblFieldValue.Parent;
 
                                         if (cparent != null && cparentLabel != null)
                                         {
@@ -342,8 +342,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                                 if (vals.Count > 0)
                                                     fval = vals[0].Replace(",,,,","").Replace(",,,,,","");
                                                 string tofval = fval;
-                                                c.Text = tofval; //bind values
-                                                lblValue2.Text = tofval;
+                                                currencyBox.Text = tofval; //bind values
+                                                lblFieldValue.Text = tofval;
                                                 lblToSort.Text = tofval;
                                             }
                                             else
@@ -353,7 +353,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                                 cparentLabel.Attributes.Remove("class");
                                                 cparentLabel.Attributes.Add("class", "input-group");
                                                 string val = string.Empty;
-                                                List<string> vals = c.Text.Split(',').Reverse().Distinct().ToList<string>(); // in case of orphans
+                                                List<string> vals = currencyBox.Text.Split(',').Reverse().Distinct().ToList<string>(); // in case of orphans
                                                 if (vals.Count > 0)
                                                     val = vals[0].Replace(",,,,", "").Replace(",,,,,", "");
                                                 else
@@ -361,9 +361,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                                 // An unparseable amount is stored as 0 and then
                                                 // shown through returnFormattedDecimal.
                                                 decimal cparsedValue = default(decimal);
-                                                decimal.TryParse(c.Text, NumberStyles.Number, CultureInfo.CurrentCulture, out cparsedValue);
+                                                decimal.TryParse(currencyBox.Text, NumberStyles.Number, CultureInfo.CurrentCulture, out cparsedValue);
                                                 data.surfaceFieldValueDecimal = cparsedValue;
-                                                lblValue2.Text = framework_library.utils.returnFormattedDecimal(Convert.ToString(data.surfaceFieldValueDecimal),false);
+                                                lblFieldValue.Text = framework_library.utils.returnFormattedDecimal(Convert.ToString(data.surfaceFieldValueDecimal),false);
                                                 lblToSort.Text = framework_library.utils.returnFormattedDecimal(Convert.ToString(data.surfaceFieldValueDecimal), false);
                                             }
                                         }
@@ -373,26 +373,26 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
                                         if (editMode)
                                         {
-                                            c.RemoveCssClass("noShow");
+                                            currencyBox.RemoveCssClass("noShow");
 
                                             string val = string.Empty;
                                             if (MyTable.Rows.Count > 0)
                                                 val = MyTable.Rows[0]["surfaceFieldValueDecimal"].ToString();
-                                            c.Text = val; //bind values
-                                            lblValue2.Text = val;
+                                            currencyBox.Text = val; //bind values
+                                            lblFieldValue.Text = val;
                                             lblToSort.Text = val;
                                         }
                                         else
                                         {
-                                            c.AddCssClass("noShow");
+                                            currencyBox.AddCssClass("noShow");
                                             // Without a wrapper the raw text is parsed directly,
                                             // so a comma-joined value will not parse and is stored
                                             // as 0.
-                                            decimal i = 0;
-                                            decimal.TryParse(c.Text, out i);
-                                            data.surfaceFieldValueDecimal = i;
+                                            decimal amount = 0;
+                                            decimal.TryParse(currencyBox.Text, out amount);
+                                            data.surfaceFieldValueDecimal = amount;
 
-                                            lblValue2.Text = framework_library.utils.returnFormattedDecimal(Convert.ToString(data.surfaceFieldValueDecimal), false);
+                                            lblFieldValue.Text = framework_library.utils.returnFormattedDecimal(Convert.ToString(data.surfaceFieldValueDecimal), false);
                                             lblToSort.Text = framework_library.utils.returnFormattedDecimal(Convert.ToString(data.surfaceFieldValueDecimal), false);
                                         }
                                     }
@@ -481,12 +481,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                                     data.surfaceFieldValueChar = vals[0].Replace(",,,,", "").Replace(",,,,,", "");
                                                 else
                                                     data.surfaceFieldValueChar = string.Empty;
-                                                lblValue2.Text = HttpUtility.HtmlEncode(cldloadlisttextboxexisting.Text);
+                                                lblFieldValue.Text = HttpUtility.HtmlEncode(cldloadlisttextboxexisting.Text);
                                                 lblToSort.Text = HttpUtility.HtmlEncode(cldloadlisttextboxexisting.Text);
                                             }
                                             else
                                             {
-                                                lblValue2.Text = cldlistexisting.Items.FindByValue(lcdlistvalue.ToString()) != null ? HttpUtility.HtmlEncode(cldlistexisting.Items.FindByValue(lcdlistvalue.ToString()).Text) : string.Empty;
+                                                lblFieldValue.Text = cldlistexisting.Items.FindByValue(lcdlistvalue.ToString()) != null ? HttpUtility.HtmlEncode(cldlistexisting.Items.FindByValue(lcdlistvalue.ToString()).Text) : string.Empty;
                                                 lblToSort.Text = cldlistexisting.Items.FindByValue(lcdlistvalue.ToString()) != null ? HttpUtility.HtmlEncode(cldlistexisting.Items.FindByValue(lcdlistvalue.ToString()).Text) : string.Empty;
                                                 data.surfaceFieldValueChar = string.Empty;
                                             }
@@ -496,7 +496,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                             // No usable selection clears the lookup, the text and
                                             // both labels.
                                             data.surfaceFieldLookupID = 0;
-                                            lblValue2.Text = string.Empty;
+                                            lblFieldValue.Text = string.Empty;
                                             lblToSort.Text = string.Empty;
                                             data.surfaceFieldValueChar = string.Empty;
                                         }
@@ -577,12 +577,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                                     data.surfaceFieldValueChar = vals[0].Replace(",,,,", "").Replace(",,,,,", "");
                                                 else
                                                     data.surfaceFieldValueChar = string.Empty;
-                                                lblValue2.Text = HttpUtility.HtmlEncode(data.surfaceFieldValueChar);
+                                                lblFieldValue.Text = HttpUtility.HtmlEncode(data.surfaceFieldValueChar);
                                                 lblToSort.Text = HttpUtility.HtmlEncode(data.surfaceFieldValueChar);
                                             }
                                             else
                                             {
-                                                lblValue2.Text = cblistexisting.Items.FindByValue(cblistvalue.ToString()) != null ? HttpUtility.HtmlEncode(cblistexisting.Items.FindByValue(cblistvalue.ToString()).Text) : string.Empty;
+                                                lblFieldValue.Text = cblistexisting.Items.FindByValue(cblistvalue.ToString()) != null ? HttpUtility.HtmlEncode(cblistexisting.Items.FindByValue(cblistvalue.ToString()).Text) : string.Empty;
                                                 lblToSort.Text = cblistexisting.Items.FindByValue(cblistvalue.ToString()) != null ? HttpUtility.HtmlEncode(cblistexisting.Items.FindByValue(cblistvalue.ToString()).Text) : string.Empty;
                                                 data.surfaceFieldValueChar = string.Empty;
                                             }
@@ -590,7 +590,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                         else
                                         {
                                             data.surfaceFieldLookupID = 0;
-                                            lblValue2.Text = string.Empty;
+                                            lblFieldValue.Text = string.Empty;
                                             lblToSort.Text = string.Empty;
                                             data.surfaceFieldValueChar = string.Empty;
                                         }
@@ -598,19 +598,19 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 }
                                 break;
                             case pNums.FieldType.listbox:
-                                ListBox l = ((ListBox)repeaterItem.FindControl(field.surfaceFieldName));
-                                if (l != null)
+                                ListBox listBox = ((ListBox)repeaterItem.FindControl(field.surfaceFieldName));
+                                if (listBox != null)
                                 {
                                     if (editMode)
                                     {
                                         // Selection is restored from the label's display text,
                                         // split on ';' and matched on trimmed item text, so items
                                         // whose text changed since saving are not reselected.
-                                        string localLblValue2Text = lblValue2.Text;
-                                        l.ClearSelection();
-                                        foreach (string item in localLblValue2Text.Split(';')) //for each of our selected items
+                                        string lblFieldValueText = lblFieldValue.Text;
+                                        listBox.ClearSelection();
+                                        foreach (string item in lblFieldValueText.Split(';')) //for each of our selected items
                                         {
-                                            foreach (ListItem li in l.Items) //for each of the items in our list
+                                            foreach (ListItem li in listBox.Items) //for each of the items in our list
                                             {
                                                 if (li.Text.Trim() == item.Trim()) //if they should be selected then select them
                                                     li.Selected = true;
@@ -618,16 +618,16 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                         }
                                         // Visible=false stops the list from rendering at all,
                                         // unlike the "noShow" class used for the other inputs.
-                                        l.Visible = true;
+                                        listBox.Visible = true;
                                     }
                                     else
                                     {
-                                        l.Visible = false;
+                                        listBox.Visible = false;
                                         // Selected values are stored joined with "," and their
                                         // texts shown joined with "; ", which edit mode reads back.
                                         List<string> selectedValues = new List<string>();
                                         List<string> selectedTexts = new List<string>();
-                                        foreach (ListItem li in l.Items)
+                                        foreach (ListItem li in listBox.Items)
                                         {
                                             if (li.Selected)
                                             {
@@ -636,8 +636,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                             }
                                         }
                                         data.surfaceFieldValueChar = string.Join(",", selectedValues);
-                                        lblValue2.Text = string.Join("; ", selectedTexts);
-                                        lblToSort.Text = lblValue2.Text;
+                                        lblFieldValue.Text = string.Join("; ", selectedTexts);
+                                        lblToSort.Text = lblFieldValue.Text;
                                     }
                                 }
                                 break;
@@ -646,18 +646,18 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 //y = '2012-01-01'
                                 //m = '2012-12-01'
                                 //d = '2012-12-20'
-                                HtmlGenericControl dt = (HtmlGenericControl)repeaterItem.FindControl("dvdt" + field.surfaceFieldName);
-                                TextBox d = ((TextBox)repeaterItem.FindControl(field.surfaceFieldName));
+                                HtmlGenericControl dateGroup = (HtmlGenericControl)repeaterItem.FindControl("dvdt" + field.surfaceFieldName);
+                                TextBox dateBox = ((TextBox)repeaterItem.FindControl(field.surfaceFieldName));
 
-                                if (d != null)
+                                if (dateBox != null)
                                 {
                                     //decide if is year/month/date
                                     string displayFormat = "";
                                     // The field's date type sets the display format; any type
                                     // other than year or month falls back to day/month/year.
-                                    if (field.surfaceDateTypeId == pNums.SurfaceDateType.year.GetHashCode())
+                                    if (field.surfaceDateTypeId == pNums.SurfaceDateType.year)
                                         displayFormat = "yyyy";
-                                    else if (field.surfaceDateTypeId == pNums.SurfaceDateType.month.GetHashCode())
+                                    else if (field.surfaceDateTypeId == pNums.SurfaceDateType.month)
                                         displayFormat = "MMMM yyyy";
                                     else
                                         displayFormat = "dd/MM/yyyy";
@@ -665,9 +665,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                     if (editMode)
                                     {
 
-                                        dt.Attributes.Remove("class");
-                                        dt.Attributes.Add("class", "input-group date ");
-                                        d.RemoveCssClass("noShow");
+                                        dateGroup.Attributes.Remove("class");
+                                        dateGroup.Attributes.Add("class", "input-group date ");
+                                        dateBox.RemoveCssClass("noShow");
                                         // The fixed script key registers SetDatePicker() once per
                                         // response, however many date fields are in the row.
                                         ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "myGridDatePicker", "SetDatePicker();", true);
@@ -685,27 +685,27 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
                                         if (MyTable.Rows.Count > 0 && MyTable.Rows[0]["surfaceFieldValueDate"].ToString() != string.Empty)
                                             dvalue = Convert.ToDateTime(MyTable.Rows[0]["surfaceFieldValueDate"].ToString()).ToString(displayFormat);
-                                        d.Text = dvalue; //bind value into label - formats however is needed on HtmlControls
-                                        lblValue2.Text = HttpUtility.HtmlEncode(dvalue);
+                                        dateBox.Text = dvalue; //bind value into label - formats however is needed on HtmlControls
+                                        lblFieldValue.Text = HttpUtility.HtmlEncode(dvalue);
                                         lblToSort.Text = HttpUtility.HtmlEncode(dvalue);
                                     }
                                     else
                                     {
-                                        dt.Attributes.Remove("class");
-                                        dt.Attributes.Add("class", "input-group date noShow");
-                                        d.AddCssClass("noShow");
+                                        dateGroup.Attributes.Remove("class");
+                                        dateGroup.Attributes.Add("class", "input-group date noShow");
+                                        dateBox.AddCssClass("noShow");
                                         // An empty date box leaves the record's date and the
                                         // labels untouched.
-                                        if (d.Text != string.Empty)
+                                        if (dateBox.Text != string.Empty)
                                         {
-                                            List<string> vals = d.Text.Split(',').Reverse().Distinct().ToList<string>();// in case of orphans
+                                            List<string> vals = dateBox.Text.Split(',').Reverse().Distinct().ToList<string>();// in case of orphans
                                             if (vals.Count > 0)
                                                 //set the date const
-                                                if (field.surfaceDateTypeId == pNums.SurfaceDateType.year.GetHashCode())
+                                                if (field.surfaceDateTypeId == pNums.SurfaceDateType.year)
                                                     data.surfaceFieldValueDate = framework_library.utils.formatStringToDate(vals[0].Replace(",,,,", "").Replace(",,,,,", "") + "/01/01");
                                                 else
                                                     data.surfaceFieldValueDate = framework_library.utils.formatStringToDate(vals[0].Replace(",,,,", "").Replace(",,,,,", "")); //convert their string to a date
-                                            lblValue2.Text = data.surfaceFieldValueDate.ToString(displayFormat); //bind value into label - put back in their original format so they are back to where they started
+                                            lblFieldValue.Text = data.surfaceFieldValueDate.ToString(displayFormat); //bind value into label - put back in their original format so they are back to where they started
                                             lblToSort.Text = data.surfaceFieldValueDate.ToString(displayFormat); //bind value into label - put back in their original format so they are back to where they started
                                         }
                                     }
@@ -798,35 +798,35 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 break;
                             case pNums.FieldType.encryptedText:
                                 {
-                                    TextBox e = ((TextBox)repeaterItem.FindControl(field.surfaceFieldName));
-                                    if (e != null)
+                                    TextBox encryptedBox = ((TextBox)repeaterItem.FindControl(field.surfaceFieldName));
+                                    if (encryptedBox != null)
                                     {
                                         if (editMode)
                                         {
-                                            e.RemoveCssClass("noShow");
+                                            encryptedBox.RemoveCssClass("noShow");
                                             // A read-only field is shown but disabled while
                                             // editing.
-                                            e.Enabled = !field.isReadOnly;
+                                            encryptedBox.Enabled = !field.isReadOnly;
                                             string encrypted = string.Empty;
-                                            string jendecoded = string.Empty;
+                                            string decodedValue = string.Empty;
                                             if (MyTable.Rows.Count > 0)
                                                 encrypted = MyTable.Rows[0]["surfaceFieldValueChar"].ToString();
                                             List<string> encrypts = encrypted.Split(',').Reverse().Distinct().ToList<string>(); // in case of orphans
                                             if(encrypts.Count > 0)
-                                            jendecoded = encrypts[0].Replace(",,,,", "").Replace(",,,,,","");
-                                            e.Text = jendecoded; //bind values
-                                            lblValue2.Text = HttpUtility.HtmlEncode(jendecoded);
-                                            lblToSort.Text = HttpUtility.HtmlEncode(jendecoded);
+                                            decodedValue = encrypts[0].Replace(",,,,", "").Replace(",,,,,","");
+                                            encryptedBox.Text = decodedValue; //bind values
+                                            lblFieldValue.Text = HttpUtility.HtmlEncode(decodedValue);
+                                            lblToSort.Text = HttpUtility.HtmlEncode(decodedValue);
                                         }
                                         else
                                         {
-                                            e.AddCssClass("noShow");
-                                            List<string> jen = e.Text.Split(',').Reverse().Distinct().ToList<string>();// in case of orphans
-                                            if (jen.Count > 0)
-                                                data.surfaceFieldValueChar = jen[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                            encryptedBox.AddCssClass("noShow");
+                                            List<string> encrypts = encryptedBox.Text.Split(',').Reverse().Distinct().ToList<string>();// in case of orphans
+                                            if (encrypts.Count > 0)
+                                                data.surfaceFieldValueChar = encrypts[0].Replace(",,,,", "").Replace(",,,,,", "");
                                             else
                                                 data.surfaceFieldValueChar = string.Empty;
-                                            lblValue2.Text = HttpUtility.HtmlEncode(data.surfaceFieldValueChar);
+                                            lblFieldValue.Text = HttpUtility.HtmlEncode(data.surfaceFieldValueChar);
                                             lblToSort.Text = HttpUtility.HtmlEncode(data.surfaceFieldValueChar);
                                         }
                                     }

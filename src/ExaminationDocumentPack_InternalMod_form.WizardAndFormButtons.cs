@@ -121,10 +121,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             }
                             break;
                         case pNums.FieldType.IDNumberField:
-                            TextBox txt = (TextBox)(pnlSurfaceForm.FindControl(controlSource + "1"));
-                            TextBox txtId = (TextBox)(pnlSurfaceForm.FindControl(control + "1"));
-                            if (txtId != null && txt != null)
-                                txtId.Text = txt.Text;
+                            TextBox txtSource1 = (TextBox)(pnlSurfaceForm.FindControl(controlSource + "1"));
+                            TextBox txt1 = (TextBox)(pnlSurfaceForm.FindControl(control + "1"));
+                            if (txt1 != null && txtSource1 != null)
+                                txt1.Text = txtSource1.Text;
                             if (handler.ReturnSetup(false).code == "STUD-1")
                             {
                                 DropDownList ddlIDCountrySource = (DropDownList)(pnlSurfaceForm.FindControl(controlSource + "2dd"));
@@ -136,10 +136,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                             }
                             else
                             {
-                                TextBox txt2 = (TextBox)(pnlSurfaceForm.FindControl(controlSource + "2"));
-                                TextBox txtId2 = (TextBox)(pnlSurfaceForm.FindControl(control + "2"));
-                                if (txtId2 != null && txt2 != null)
-                                    txtId2.Text = txt2.Text;
+                                TextBox txtSource2 = (TextBox)(pnlSurfaceForm.FindControl(controlSource + "2"));
+                                TextBox txt2 = (TextBox)(pnlSurfaceForm.FindControl(control + "2"));
+                                if (txt2 != null && txtSource2 != null)
+                                    txt2.Text = txtSource2.Text;
                             }
                             // Parts three to six are always copied box to box whatever the setup;
                             // boxes missing on either side are skipped.
@@ -180,11 +180,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 xData.UpdateTyped("recId", base.SurfaceAppItem.recId.ToString(), typeof(oSurfaceItem), base.SurfaceAppItem, "pal_", false);
                 if (utils.verifySession("user"))
                 {
-                    oUser xUser = (oUser)Session["user"];
+                    oUser currentUser = (oUser)Session["user"];
                     oSetup setup = handler.ReturnSetup(false);
                     // Users of type 2 or above, or any user on the "GLOB-1" setup, return to the
                     // list or parent form, except type 5, which never takes this path.
-                    if ((xUser.userType >= 2 || handler.ReturnSetup(false).code == "GLOB-1") && xUser.userType != 5)
+                    if ((currentUser.userType >= 2 || handler.ReturnSetup(false).code == "GLOB-1") && currentUser.userType != 5)
                         {
                             // Clears the current item and tab state before redirecting so the next
                             // page does not reopen the item that was just finished.
@@ -254,7 +254,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 Response.Redirect(Request.Url.AbsoluteUri.Split(new char[] { '?' })[0], false);
                             }
                         }
-                        else if (xUser.userType == 1 && setup.code != "SHOU-1")
+                        else if (currentUser.userType == 1 && setup.code != "SHOU-1")
                         {
                             if (IsChildSurface)
                             {
@@ -337,7 +337,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
             SetPatientType("PatientType_PatientType_PatientType");
             // Loads the active, editable, top-level fields of type 1 in sequence order; these
             // drive which tab comes next.
-            ArrayList SurfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,isReadonly,parentId,surfaceFieldTypeId", SurfaceApp.recId + ",1,0,0," + 1, "sequence", "pal_", false);
+            ArrayList SurfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,isReadonly,parentId,surfaceFieldTypeId", SurfaceApp.recId + ",1,0,0," + (int)pNums.FieldType.Tab, "sequence", "pal_", false);
             // The wizard moves forward only if the save succeeds; on failure the current tab is
             // kept so validation messages stay visible.
             if (PerformSave(false, false, false, false, "")) { SetNextTab(SurfaceFields); SetCustomVisible(); if (SurfaceApp.isModal) ScriptManager.RegisterStartupScript(Page, this.Page.GetType(), "showSurfaceFormModal", "$('#modSurfaceForm" + SurfaceApp.name + "').modal();", true); }
@@ -356,7 +356,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
         {
             // Unlike Next, this query does not filter on read-only, so going back can reach tabs
             // that hold only read-only fields. Nothing is saved when moving back.
-            ArrayList SurfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", SurfaceApp.recId + ",1,0," + 1, "sequence", "pal_", false);
+            ArrayList SurfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", SurfaceApp.recId + ",1,0," + (int)pNums.FieldType.Tab, "sequence", "pal_", false);
             SetPreviousTab(SurfaceFields);
             upSurface.Update();
             if (SurfaceApp.isModal)
@@ -451,9 +451,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
             // CommandArgument must hold the record id as an integer; an empty or non-numeric value
             // throws, since this handler has no guard.
             int actionDataitemId = int.Parse(((LinkButton)(sender)).CommandArgument);
-            oUser xUser = new oUser();
+            oUser currentUser = new oUser();
             if (utils.verifySession("user"))
-                xUser = (oUser)Session["user"];
+                currentUser = (oUser)Session["user"];
             int noteSurfaceFieldId = 0;
             // Only the first active note field of the surface is used; zero is stored when the
             // surface has none.
@@ -463,7 +463,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 break;
             }
             Session["noteSurfaceFieldName"] = noteSurfaceFieldId;
-            Session["account"] = xDebtors.SetAccountItem(actionDataitemId, SurfaceApp.recId, xUser);
+            Session["account"] = xDebtors.SetAccountItem(actionDataitemId, SurfaceApp.recId, currentUser);
             Session["loadType"] = "Redirected";
             Response.Redirect("/pages/enquiry", false);
         }
@@ -616,13 +616,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
         // Keeps the current item so the compare view opens on the same record.
         Response.Redirect(Request.Url.AbsoluteUri.Split(new char[] { '?' })[0] + "?mode=view", false);
     }
-    protected void CheckBox_FixAutoPostBack_OnPreRender(object sender, System.EventArgs e)
+    protected void CheckBox_FixAutoPostBack_OnPreRender(object sender, EventArgs e)
     {
         // Posts back from the checkbox's parent panel on click; setTimeout with zero delay defers
         // the postback until the click has finished. The parent must be a Panel or the cast
         // throws.
         CheckBox oCheckbox = (CheckBox)sender;
-        ((System.Web.UI.WebControls.Panel)(oCheckbox.Parent)).Attributes.Add("onclick", "javascript:setTimeout('__doPostBack(\\'" + oCheckbox.UniqueID + "\\',\\'" + "" + "\\')', 0)");
+        ((Panel)(oCheckbox.Parent)).Attributes.Add("onclick", "javascript:setTimeout('__doPostBack(\\'" + oCheckbox.UniqueID + "\\',\\'" + "" + "\\')', 0)");
     }
     protected void lnkRefresh_Click(object sender, EventArgs e)
     {

@@ -50,8 +50,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
             // Criteria are paired by position with the comma-joined values, so the value list must
             // keep the same order as the column list: surface, action type, action id, source
             // field.
-            ArrayList arrSurfaceFields2 = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,actionType,action,actionSource", SurfaceApp.recId + "," + (int)pNums.ActionType.ToggleView + "," + displayDivActionId + "," + surfaceActionField.recId, "", "pal_", false);
-            foreach (oSurfaceField surfaceField in arrSurfaceFields2)
+            ArrayList toggledFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,actionType,action,actionSource", SurfaceApp.recId + "," + (int)pNums.ActionType.ToggleView + "," + displayDivActionId + "," + surfaceActionField.recId, "", "pal_", false);
+            foreach (oSurfaceField surfaceField in toggledFields)
             {
                 if (chkBox.Text == surfaceField.actionValue)
                 {
@@ -134,17 +134,17 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                     // cast.
                                     var container = (Panel)pnlSurfaceForm.FindControl(surfaceField.surfaceFieldName);
                                     if (container != null)
-                                        foreach (Control c2 in container.Controls)
-                                            if (c2.GetType() == typeof(CheckBox))
+                                        foreach (Control child in container.Controls)
+                                            if (child.GetType() == typeof(CheckBox))
                                             {
-                                                var chkList = (CheckBox)c2;
-                                                chkList.Checked = false;
+                                                var cb = (CheckBox)child;
+                                                cb.Checked = false;
 
                                                 // The companion text box is named after the checkbox
                                                 // ID plus "Text". It is emptied and disabled, which
                                                 // suggests it is meant to be used only while its
                                                 // checkbox is ticked.
-                                                var txtBox = (TextBox)c2.Parent.FindControl(chkList.ID + "Text");
+                                                var txtBox = (TextBox)child.Parent.FindControl(cb.ID + "Text");
                                                 if (txtBox != null)
                                                 {
                                                     txtBox.Text = "";
@@ -185,8 +185,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
             // Same positional criteria as the checkbox version: the value order must match the
             // column order.
-            ArrayList arrSurfaceFields2 = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,actionType,action,actionSource", SurfaceApp.recId + "," + (int)pNums.ActionType.ToggleView + "," + displayDivActionId + "," + surfaceActionField.recId, "", "pal_", false);
-            foreach (oSurfaceField surfaceField in arrSurfaceFields2)
+            ArrayList toggledFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,actionType,action,actionSource", SurfaceApp.recId + "," + (int)pNums.ActionType.ToggleView + "," + displayDivActionId + "," + surfaceActionField.recId, "", "pal_", false);
+            foreach (oSurfaceField surfaceField in toggledFields)
             {
                 Control c = pnlSurfaceForm.FindControl("divToggleView" + surfaceField.surfaceFieldName);
                 // Unlike the checkbox version, a field whose wrapper div is missing is neither
@@ -263,13 +263,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                 {
                                     var container = (Panel)pnlSurfaceForm.FindControl(surfaceField.surfaceFieldName);
                                     if (container != null)
-                                        foreach (Control c2 in container.Controls)
-                                            if (c2.GetType() == typeof(CheckBox))
+                                        foreach (Control child in container.Controls)
+                                            if (child.GetType() == typeof(CheckBox))
                                             {
-                                                var chkList = (CheckBox)c2;
-                                                chkList.Checked = false;
+                                                var cb = (CheckBox)child;
+                                                cb.Checked = false;
 
-                                                var txtBox = (TextBox)c2.Parent.FindControl(chkList.ID + "Text");
+                                                var txtBox = (TextBox)child.Parent.FindControl(cb.ID + "Text");
                                                 if (txtBox != null)
                                                 {
                                                     txtBox.Text = "";
