@@ -47,8 +47,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
             {
 
                 // Section and form headers hold no value, so they produce no record at all.
-                if (bulkField.surfaceFieldTypeId != FieldType.SectionHeader.GetHashCode() &&
-                    bulkField.surfaceFieldTypeId != FieldType.FormHeader.GetHashCode())
+                if (bulkField.surfaceFieldTypeId != (int)FieldType.SectionHeader &&
+                    bulkField.surfaceFieldTypeId != (int)FieldType.FormHeader)
                 {
                     oSurfaceFieldData sfd = new oSurfaceFieldData();
                     // CopyToDataTable appends to the target table, so it must be emptied first.
@@ -83,18 +83,18 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                     switch (EnumValue)
                     {
                         case FieldType.Integer:
-                            System.Web.UI.WebControls.TextBox intege = (System.Web.UI.WebControls.TextBox)pnlBulkUpdate.FindControl("bulk_" + bulkField.surfaceFieldName);
-                            if (intege != null)
+                            System.Web.UI.WebControls.TextBox txtInteger = (System.Web.UI.WebControls.TextBox)pnlBulkUpdate.FindControl("bulk_" + bulkField.surfaceFieldName);
+                            if (txtInteger != null)
                             {
                                 // ParentSurfaceItemId is never taken from the bulk panel, so its
                                 // stored numeric value is kept.
                                 if (bulkField.surfaceFieldName != "ParentSurfaceItemId")
                                 {
-                                    int num = 0;
+                                    int number = 0;
                                     // A failed parse leaves 0. A blank or non-numeric box
                                     // therefore saves 0; for example "12a" becomes 0.
-                                    int.TryParse(intege.Text, out num);
-                                    sfd.surfaceFieldValueNum = num;
+                                    int.TryParse(txtInteger.Text, out number);
+                                    sfd.surfaceFieldValueNum = number;
                                 }
                             }
                             break;
@@ -129,9 +129,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                 {
                                     // A non-numeric selected value, including an empty one, is
                                     // saved as lookup id 0.
-                                    int num2 = 0;
-                                    int.TryParse(dllUpdate.SelectedValue, out num2);
-                                    sfd.surfaceFieldLookupID = num2;
+                                    int lookupId = 0;
+                                    int.TryParse(dllUpdate.SelectedValue, out lookupId);
+                                    sfd.surfaceFieldLookupID = lookupId;
                                 }
                             }
                             break;
@@ -375,23 +375,23 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                     // included, whatever its flags or type.
                     if ((field.isGrid &&
                             field.isActive &&
-                            field.surfaceFieldTypeId != FieldType.SectionHeader.GetHashCode() &&
-                            field.surfaceFieldTypeId != FieldType.FormHeader.GetHashCode() &&
-                            field.surfaceFieldTypeId != FieldType.HiddenValue.GetHashCode() &&
-                            field.surfaceFieldTypeId != FieldType.FileUpload.GetHashCode() &&
-                            field.surfaceFieldTypeId != FieldType.Label.GetHashCode() &&
-                            field.surfaceFieldTypeId != FieldType.LookupField.GetHashCode() &&
-                            field.surfaceFieldTypeId != FieldType.Signature.GetHashCode() &&
-                            field.surfaceFieldTypeId != FieldType.TimeField.GetHashCode() &&
-                            field.surfaceFieldTypeId != FieldType.Department.GetHashCode() &&
-                            field.surfaceFieldTypeId != FieldType.FileAttach.GetHashCode() &&
-                            field.surfaceFieldTypeId != FieldType.LineBreak.GetHashCode() &&
-                            field.surfaceFieldTypeId != FieldType.MultiSelect.GetHashCode() &&
-                            field.surfaceFieldTypeId != FieldType.MemberAttendance.GetHashCode() &&
-                            field.surfaceFieldTypeId != FieldType.EmailField.GetHashCode() &&
-                            field.surfaceFieldTypeId != FieldType.Spacer.GetHashCode() &&
-                            field.surfaceFieldTypeId != FieldType.CheckBoxList.GetHashCode() &&
-                            field.surfaceFieldTypeId != FieldType.RadioButton.GetHashCode()) ||
+                            field.surfaceFieldTypeId != (int)FieldType.SectionHeader &&
+                            field.surfaceFieldTypeId != (int)FieldType.FormHeader &&
+                            field.surfaceFieldTypeId != (int)FieldType.HiddenValue &&
+                            field.surfaceFieldTypeId != (int)FieldType.FileUpload &&
+                            field.surfaceFieldTypeId != (int)FieldType.Label &&
+                            field.surfaceFieldTypeId != (int)FieldType.LookupField &&
+                            field.surfaceFieldTypeId != (int)FieldType.Signature &&
+                            field.surfaceFieldTypeId != (int)FieldType.TimeField &&
+                            field.surfaceFieldTypeId != (int)FieldType.Department &&
+                            field.surfaceFieldTypeId != (int)FieldType.FileAttach &&
+                            field.surfaceFieldTypeId != (int)FieldType.LineBreak &&
+                            field.surfaceFieldTypeId != (int)FieldType.MultiSelect &&
+                            field.surfaceFieldTypeId != (int)FieldType.MemberAttendance &&
+                            field.surfaceFieldTypeId != (int)FieldType.EmailField &&
+                            field.surfaceFieldTypeId != (int)FieldType.Spacer &&
+                            field.surfaceFieldTypeId != (int)FieldType.CheckBoxList &&
+                            field.surfaceFieldTypeId != (int)FieldType.RadioButton) ||
                        field.surfaceFieldName == "ParentSurfaceItemId")
                     {
 
@@ -487,18 +487,18 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                 }
                                 break;
                             case FieldType.Integer:
-                                System.Web.UI.WebControls.TextBox intege = (System.Web.UI.WebControls.TextBox)item.FindControl(field.surfaceFieldName);
-                                if (intege != null)
+                                System.Web.UI.WebControls.TextBox txtInteger = (System.Web.UI.WebControls.TextBox)item.FindControl(field.surfaceFieldName);
+                                if (txtInteger != null)
                                 {
                                     if (editMode == true)
                                     {
                                         if (!field.isReadOnly)
-                                            intege.RemoveCssClass("noShow");
+                                            txtInteger.RemoveCssClass("noShow");
                                         else
-                                            intege.AddCssClass("noShow");
+                                            txtInteger.AddCssClass("noShow");
                                     }
                                     else
-                                        intege.AddCssClass("noShow");
+                                        txtInteger.AddCssClass("noShow");
                                 }
                                 break;
                             case FieldType.Decimal:

@@ -26,7 +26,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : fram
                     //*********************************
                     //get child surfaces that are grids
                     //*********************************
-                    foreach (framework_business.oSurfaceField surfacefield in framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(framework_business.oSurfaceField), "surfaceId,surfaceFieldTypeId", this.SurfaceApp.recId.ToString() + "," + ((int)framework_library.oSurfaceFieldTypeEnum.Surface).ToString(), "", "pal_", false))
+                    foreach (framework_business.oSurfaceField surfacefield in framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(framework_business.oSurfaceField), "surfaceId,surfaceFieldTypeId", this.SurfaceApp.recId.ToString() + "," + (framework_library.oSurfaceFieldTypeEnum.Surface).ToString(), "", "pal_", false))
                     {
 
                         // Starts as an empty surface so that, when no surface matches the
@@ -45,7 +45,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : fram
                         {
                             foreach (framework_business.oSurfaceGridOptions gridOptions in framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(framework_business.oSurfaceGridOptions), "surfaceId", subSurface.recId.ToString(), "", "pal_", false))
                             {
-                                if (gridOptions.allowEdit && gridOptions.surfaceGridEditTypeId == (int)framework_library.oSurfaceGridEditTypeEnum.Batch)
+                                if (gridOptions.allowEdit && gridOptions.surfaceGridEditTypeId == framework_library.oSurfaceGridEditTypeEnum.Batch)
                                 {
 
                                     Panel pnlSurfaceGridParent = null;

@@ -181,7 +181,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
             }
             // Embedded control fields are handled in sequence order, and only the active ones that
             // belong to this surface.
-            foreach(oSurfaceField _item in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,isActive", _surfaceItem.surfaceId + "," + (int)surfaceFieldType.control + ",1", "sequence", "pal_", false))
+            foreach(oSurfaceField _item in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,isActive", _surfaceItem.surfaceId + "," + surfaceFieldType.control + ",1", "sequence", "pal_", false))
             {
                 oSurfaceFieldData _controlData = new oSurfaceFieldData();
                 _controlData.surfaceFieldID = _item.recId;

@@ -28,8 +28,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
         {
             foreach (oSurfaceField field in bulkFields)
             {
-                if (field.surfaceFieldTypeId == pNums.FieldType.Label.GetHashCode()) continue;
-                if (field.surfaceFieldTypeId == pNums.FieldType.HR.GetHashCode()) continue;
+                if (field.surfaceFieldTypeId == (int)pNums.FieldType.Label) continue;
+                if (field.surfaceFieldTypeId == (int)pNums.FieldType.HR) continue;
 
                 switch (((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), field.surfaceFieldTypeId)))
                 {
@@ -357,7 +357,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
             // The repeater id is "rpt" followed by the field id; any other id makes the parse
             // throw.
             int fieldId = int.Parse(repeater.ID.Replace("rpt", ""));
-            ArrayList tabs = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", base.SurfaceApp.recId + ",1,0," + pNums.FieldType.Container.GetHashCode(), "sequence");
+            ArrayList tabs = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", base.SurfaceApp.recId + ",1,0," + (int)pNums.FieldType.Container, "sequence");
 
             int counter = 0;
             foreach (oSurfaceField sf in tabs)
@@ -382,7 +382,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
     /// </summary>
     private void BuildControl(oSurface surface)
     {
-        foreach (oModule module in xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", pNums.Module.Surface_Form.GetHashCode().ToString())) surfaceHandler.BuildSurfaceAppTemplate(surface, controlPath + module.control, surfacePath, true);
+        foreach (oModule module in xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", ((int)pNums.Module.Surface_Form).ToString())) surfaceHandler.BuildSurfaceAppTemplate(surface, controlPath + module.control, surfacePath, true);
     }
 
     private void NewItem()
@@ -403,7 +403,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
         // surfaces that have an active header field with the ItemCap action.
         if (handler.ReturnSetup().code == "STUD-1")
         {
-            foreach (oSurfaceField field in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId,actionType", item.surfaceId + ",1," + pNums.FieldType.Header.GetHashCode().ToString() + "," + pNums.SurfaceActionType.ItemCap.GetHashCode().ToString()))
+            foreach (oSurfaceField field in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId,actionType", item.surfaceId + ",1," + ((int)pNums.FieldType.Header).ToString() + "," + ((int)pNums.SurfaceActionType.ItemCap).ToString()))
             {
                 int userId = 0;
                 if (utils.verifySession("user")) userId = ((oUser)Session["user"]).recId;
@@ -608,7 +608,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                         dv = dtSource.DefaultView;
                         dv.Sort = field.surfaceFieldName + " DESC";
 
-                        if (field.surfaceFieldTypeId == pNums.FieldType.DateField.GetHashCode())
+                        if (field.surfaceFieldTypeId == (int)pNums.FieldType.DateField)
                         {
                             // A computed DateTime column is added so the list can format the text
                             // as a date.
@@ -631,7 +631,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
 
                                 ddlList.DataValueField = "itemID";
                                 ddlList.DataTextField = field.surfaceFieldName;
-                                if (field.surfaceFieldTypeId == pNums.FieldType.DateField.GetHashCode())
+                                if (field.surfaceFieldTypeId == (int)pNums.FieldType.DateField)
                                 {
                                     dtSource.Columns.Add("dateField", typeof(System.DateTime), field.surfaceFieldName);
                                     ddlList.DataTextField = "dateField";
@@ -724,7 +724,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                     // User type 5 is judged by mimicUserType instead of userType; every other type
                     // by its own userType. The same test is repeated below and all copies must
                     // agree, or the step total and the step numbers will not match.
-                    if (this.User.userType >= field.accessLevel && this.User.userType != 5 || (this.User.mimicUserType >= field.accessLevel && this.User.userType == 5)) stageCount++;
+                    if (this.User.userType >= field.accessLevel && this.User.userType != (int)enumUserSecurityLevel.CANDIDATE || (this.User.mimicUserType >= field.accessLevel && this.User.userType == (int)enumUserSecurityLevel.CANDIDATE)) stageCount++;
                 }
             }
 
@@ -734,7 +734,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
 
                 if (!field.isHiddenFromWizzard)
                 {
-                    if (this.User.userType >= field.accessLevel && this.User.userType != 5 || (this.User.mimicUserType >= field.accessLevel && this.User.userType == 5))
+                    if (this.User.userType >= field.accessLevel && this.User.userType != (int)enumUserSecurityLevel.CANDIDATE || (this.User.mimicUserType >= field.accessLevel && this.User.userType == (int)enumUserSecurityLevel.CANDIDATE))
                     {
                         // tabCount ends as the 1-based position of the last tab this user may see,
                         // counted over all tabs, hidden ones included, so it can be compared with
@@ -754,7 +754,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
 
                 if (!field.isHiddenFromWizzard)
                 {
-                    if (this.User.userType >= field.accessLevel && this.User.userType != 5 || (this.User.mimicUserType >= field.accessLevel && this.User.userType == 5))
+                    if (this.User.userType >= field.accessLevel && this.User.userType != (int)enumUserSecurityLevel.CANDIDATE || (this.User.mimicUserType >= field.accessLevel && this.User.userType == (int)enumUserSecurityLevel.CANDIDATE))
                     {
                         visibleTabCount++;
 

@@ -234,7 +234,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                         // The criteria names and the values are matched by position.
                         // "actionType,action,actionSource" pairs with "<PrepopulateField>,19,<this
                         // field's recId>".
-                        foreach (oSurfaceField entry in (List<oSurfaceField>)xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "actionType,action,actionSource", ((int)pNums.ActionType.PrepopulateField).GetHashCode().ToString() + ",19," + fld.recId.ToString(), "", "pal_", false))
+                        foreach (oSurfaceField entry in (List<oSurfaceField>)xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "actionType,action,actionSource", ((int)pNums.ActionType.PrepopulateField).ToString() + ",19," + fld.recId.ToString(), "", "pal_", false))
                         {
                             List<oDynamicParam> paramList = new List<oDynamicParam>();
                             paramList.Add(new oDynamicParam() { paramDisplayName = "surfaceFieldId", paramObject = entry.recId });
@@ -251,7 +251,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                 // The target is looked up by its field name. Fields not rendered
                                 // on this form are skipped.
                                 TextBox txt = (TextBox)pnlSurfaceForm.FindControl(entry.surfaceFieldName);
-                                if ((Control)txt != null) txt.Text = value;
+                                if (txt != null) txt.Text = value;
                             }
                         }
                     }

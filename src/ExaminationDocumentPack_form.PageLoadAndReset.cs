@@ -28,7 +28,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
             EnumerableRowCollection<DataRow> fields = MainFieldTable.AsEnumerable();
 
             // labels
-            foreach (DataRow label in fields.Where(labels => labels.Field<int>("surfaceFieldTypeId").Equals(29)).ToList())
+            foreach (DataRow label in fields.Where(labels => labels.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Label)).ToList())
             {
                 string name = label["surfaceFieldName"].ToString();
                 // Label controls are named "lbl" + field name + "Value", so a field called Surname
@@ -37,14 +37,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                 if (lbl != null) lbl.Text = string.Empty;
             }
             // textboxes
-            foreach (DataRow textbox in fields.Where(textboxes => textboxes.Field<int>("surfaceFieldTypeId").Equals(3)).ToList())
+            foreach (DataRow textbox in fields.Where(textboxes => textboxes.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Text)).ToList())
             {
                 string name = textbox["surfaceFieldName"].ToString(); // get the field name
                 TextBox txt = (TextBox)pnlSurfaceForm.FindControl(name); // find the surface textbox control in the surface control
                 if (txt != null) txt.Text = "";
             }
             // numboxes
-            foreach (DataRow numbox in fields.Where(numboxes => numboxes.Field<int>("surfaceFieldTypeId").Equals(4)).ToList())
+            foreach (DataRow numbox in fields.Where(numboxes => numboxes.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Number)).ToList())
             {
                 bool isControlled = false;
                 // When isControlled cannot be parsed it stays false, and the box is simply cleared
@@ -69,14 +69,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                         txt.Text = "";
             }
             // decboxes
-            foreach (DataRow decbox in fields.Where(decboxes => decboxes.Field<int>("surfaceFieldTypeId").Equals(5)).ToList())
+            foreach (DataRow decbox in fields.Where(decboxes => decboxes.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Decimal)).ToList())
             {
                 string name = decbox["surfaceFieldName"].ToString(); // get the field name
                 TextBox txt = (TextBox)pnlSurfaceForm.FindControl(name); // find the surface textbox control in the surface control
                 if (txt != null) txt.Text = "";
             }
             // piclists
-            foreach (DataRow piclist in fields.Where(piclists => piclists.Field<int>("surfaceFieldTypeId").Equals(6)).ToList())
+            foreach (DataRow piclist in fields.Where(piclists => piclists.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.PickList)).ToList())
             {
                 bool isCustomSource = false;
                 bool.TryParse(piclist["isCustomSource"].ToString(), out isCustomSource);
@@ -101,14 +101,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                 }
             }
             // mpiclists
-            foreach (DataRow mpiclist in fields.Where(mpiclists => mpiclists.Field<int>("surfaceFieldTypeId").Equals(30)).ToList())
+            foreach (DataRow mpiclist in fields.Where(mpiclists => mpiclists.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.ListBox)).ToList())
             {
                 string name = mpiclist["surfaceFieldName"].ToString(); // get the field name
                 ListBox lb = (ListBox)pnlSurfaceForm.FindControl(name);
                 if (lb != null) lb.ClearSelection();
             }
             // dates
-            foreach (DataRow date in fields.Where(dates => dates.Field<int>("surfaceFieldTypeId").Equals(7)).ToList())
+            foreach (DataRow date in fields.Where(dates => dates.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Date)).ToList())
             {
                 string name = date["surfaceFieldName"].ToString(); // get the field name
                 // bool.Parse throws on an empty or null defaultToCurrent, unlike the TryParse
@@ -123,9 +123,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                     // Date type 2 gives "MMMM yyyy", for example "March 2024"; type 3 gives only
                     // the year; every other value falls back to day/month/year.
                     string formatType = "dd/MM/yyyy";
-                    if (surfaceDateType == 2)
+                    if (surfaceDateType == pNums.SurfaceDateType.MonthYear)
                         formatType = "MMMM yyyy"; // Month Year format
-                    else if (surfaceDateType == 3)
+                    else if (surfaceDateType == pNums.SurfaceDateType.Year)
                         formatType = "yyyy"; // Year format
 
                     // Using the current date takes precedence over a stored default value. The
@@ -145,14 +145,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                 }
             }
             // checkboxes
-            foreach (DataRow checkbox in fields.Where(boxes => boxes.Field<int>("surfaceFieldTypeId").Equals(8)).ToList())
+            foreach (DataRow checkbox in fields.Where(boxes => boxes.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.CheckBox)).ToList())
             {
                 string name = checkbox["surfaceFieldName"].ToString(); // get the field name
                 CheckBox cb = (CheckBox)pnlSurfaceForm.FindControl(name); // find the surface checkbox control in the surface control
                 if (cb != null) cb.Checked = false;
             }
             // radiolists
-            foreach (DataRow radiolist in fields.Where(radios => radios.Field<int>("surfaceFieldTypeId").Equals(9)).ToList())
+            foreach (DataRow radiolist in fields.Where(radios => radios.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.RadioButtonList)).ToList())
             {
                 // whilst the list is bound the radio button comes out as selected since it has a default value
                 string name = radiolist["surfaceFieldName"].ToString(); // get the list name
@@ -181,7 +181,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                 if (cap != null) cap.Text = "";
             }
             // addresses
-            foreach (DataRow address in fields.Where(addrFlds => addrFlds.Field<int>("surfaceFieldTypeId").Equals(25)).ToList())
+            foreach (DataRow address in fields.Where(addrFlds => addrFlds.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Address)).ToList())
             {
                 string name = address["surfaceFieldName"].ToString(); // get the field name
                 bool more = false;
@@ -204,7 +204,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
 
 
             // checkboxlists
-            foreach (DataRow checkblst in fields.Where(checkblsts => checkblsts.Field<int>("surfaceFieldTypeId").Equals(26)).ToList())
+            foreach (DataRow checkblst in fields.Where(checkblsts => checkblsts.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.CheckBoxList)).ToList())
             {
                 string name = checkblst["surfaceFieldName"].ToString(); // get the field name
                 Panel pnl = (Panel)pnlSurfaceForm.FindControl(name);
@@ -235,7 +235,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                         }
             }
             // image
-            foreach (DataRow image in fields.Where(imgFlds => imgFlds.Field<int>("surfaceFieldTypeId").Equals(17)).ToList())
+            foreach (DataRow image in fields.Where(imgFlds => imgFlds.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Image)).ToList())
             {
                 string name = image["surfaceFieldName"].ToString();
 
@@ -267,7 +267,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
         try
         {
             EnumerableRowCollection<DataRow> fields = MainFieldTable.AsEnumerable();
-            foreach (DataRow fld in fields.Where(ctrlFlds => ctrlFlds.Field<int>("surfaceFieldTypeId").Equals(28)).ToList())
+            foreach (DataRow fld in fields.Where(ctrlFlds => ctrlFlds.Field<int>("surfaceFieldTypeId").Equals((int)enumSurfaceFieldType.MODELDROPDOWN)).ToList())
             {
                 // apply conditional rules by cascading through to the follow on controls
                 SetSurfaceControlState(_item, fld, null);
@@ -502,8 +502,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                     }
 
                     // only show the inline options if the user has admin previlages
-                    if ((usr.userType > 2 && usr.userType != 5) ||
-                        (usr.mimicUserType > 2 && usr.userType == 5))
+                    if ((usr.userType > 2 && usr.userType != (int)enumUserSecurityLevel.CANDIDATE) ||
+                        (usr.mimicUserType > 2 && usr.userType == (int)enumUserSecurityLevel.CANDIDATE))
                     {
                         CheckBox chkInLine = (CheckBox)pnlSurfaceForm.FindControl("chkToggleLayout");
                         if (chkInLine != null)

@@ -235,9 +235,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
 
                                 //find the form grid
                                 oSurface _childSurface = new oSurface();
-                                foreach (oSurface _f1 in engine.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "name", _child.relationalSurface, "", "pal_", false))
+                                foreach (oSurface _foundSurface in engine.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "name", _child.relationalSurface, "", "pal_", false))
                                 {
-                                    _childSurface = _f1;
+                                    _childSurface = _foundSurface;
                                     break;
                                 }
 
@@ -509,11 +509,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                 string _fileMove = string.Empty;
                                 string _imgName = string.Empty;
                                 string _fieldId = string.Empty;
-                                foreach (string _data2 in Session["SurfaceItemImagesNotLinked"].ToString().Split(';'))
+                                foreach (string _imageEntry in Session["SurfaceItemImagesNotLinked"].ToString().Split(';'))
                                 {
-                                    _imgPath = _data2.Split('|')[0];
-                                    _imgName = _data2.Split('|')[1];
-                                    _fieldId = _data2.Split('|')[2];
+                                    _imgPath = _imageEntry.Split('|')[0];
+                                    _imgName = _imageEntry.Split('|')[1];
+                                    _fieldId = _imageEntry.Split('|')[2];
 
                                     // The destination folder is built from the upload path plus
                                     // the new item id. It is created before the move, because
@@ -546,7 +546,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                 foreach (oMedicalPatientDiagnosis _diagnosis in (ArrayList)Session["PatientDiagnosisItemsNotLinked"])
                                 {
                                     _diagnosis.surfaceItemId = _item.recId;
-                                    engine.UpdateTyped("recId", _diagnosis.recId.ToString(), typeof(oMedicalPatientDiagnosis), (object)_diagnosis, "pal_", false);
+                                    engine.UpdateTyped("recId", _diagnosis.recId.ToString(), typeof(oMedicalPatientDiagnosis), _diagnosis, "pal_", false);
                                 }
                             }
 
@@ -556,7 +556,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                 foreach (oMedicalPatientProcedureBooking _booking in (ArrayList)Session["PatientBookingItemsNotLinked"])
                                 {
                                     _booking.surfaceItemId = _item.recId;
-                                    engine.UpdateTyped("recId", _booking.recId.ToString(), typeof(oMedicalPatientProcedureBooking), (object)_booking, "pal_", false);
+                                    engine.UpdateTyped("recId", _booking.recId.ToString(), typeof(oMedicalPatientProcedureBooking), _booking, "pal_", false);
                                 }
                             }
 
@@ -620,7 +620,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                     foreach (oMedicalPatientComplaints _complaint in (ArrayList)Session["PatientComplaintItemsNotLinked"])
                     {
                         _complaint.surfaceItemId = _item.recId;
-                        engine.UpdateTyped("recId", _complaint.recId.ToString(), typeof(oMedicalPatientComplaints), (object)_complaint, "pal_", false);
+                        engine.UpdateTyped("recId", _complaint.recId.ToString(), typeof(oMedicalPatientComplaints), _complaint, "pal_", false);
                     }
                 }
                 xUtils.disposeSession("PatientComplaintItemsNotLinked");
@@ -653,7 +653,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                         // lastUsed is therefore replaced by 0 in that case.
                         int.TryParse(Session["surfaceCodeUsed"].ToString().Substring(1), out _lastCode);
                         _code.lastUsed = _lastCode;
-                        engine.UpdateTyped("recId", _code.recId.ToString(), typeof(oSurfaceItemCode), (object)_code, "pal_", false);
+                        engine.UpdateTyped("recId", _code.recId.ToString(), typeof(oSurfaceItemCode), _code, "pal_", false);
                     }
                 }
 

@@ -375,9 +375,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                             // Date labels follow the field's date type:
                                             // day/month/year, month name and year, or year only.
                                             string _df = "dd/MM/yyyy";
-                                            if (_surfaceDateTypeId == (int)pNums.SurfaceDateType.MonthYear)
+                                            if (_surfaceDateTypeId == pNums.SurfaceDateType.MonthYear)
                                                 _df = "MMMM yyyy";
-                                            else if (_surfaceDateTypeId == (int)pNums.SurfaceDateType.Year)
+                                            else if (_surfaceDateTypeId == pNums.SurfaceDateType.Year)
                                                 _df = "yyyy";
                                             _labelValue = _surfFieldData.surfaceFieldValueDate.ToString(_df);
                                             break;
@@ -845,13 +845,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                 }
                                 else if (_actionType == (int)pNums.SurfaceActionType.Other && _action == _failedAction.recId)
                                 {
-                                    decimal _dist = xData.GetSurfaceFieldAggregationFailed(_surfaceItem.recId, _actionValue);
-                                    _textbox.Text = Math.Floor(_dist).ToString();
+                                    decimal _failed = xData.GetSurfaceFieldAggregationFailed(_surfaceItem.recId, _actionValue);
+                                    _textbox.Text = Math.Floor(_failed).ToString();
                                 }
                                 else if (_actionType == (int)pNums.SurfaceActionType.Other && _action == _passedAction.recId)
                                 {
-                                    decimal _dist = xData.GetSurfaceFieldAggregationPassed(_surfaceItem.recId, _actionValue);
-                                    _textbox.Text = Math.Floor(_dist).ToString();
+                                    decimal _passed = xData.GetSurfaceFieldAggregationPassed(_surfaceItem.recId, _actionValue);
+                                    _textbox.Text = Math.Floor(_passed).ToString();
                                 }
                                 else
                                 {
@@ -1462,9 +1462,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                     if (_textbox != null)
                     {
                         string _df = "dd/MM/yyyy";
-                        if (_surfaceDateTypeId == (int)pNums.SurfaceDateType.MonthYear)
+                        if (_surfaceDateTypeId == pNums.SurfaceDateType.MonthYear)
                             _df = "MMMM yyyy";
-                        else if (_surfaceDateTypeId == (int)pNums.SurfaceDateType.Year)
+                        else if (_surfaceDateTypeId == pNums.SurfaceDateType.Year)
                             _df = "yyyy";
 
                         // Starting value order: today, then the configured default, then empty.
@@ -2164,10 +2164,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                 // number, and the value starts at index 3. A part is written only
                                 // when that digit equals its position, so only positions 1 to 9
                                 // can ever match.
-                                string[] _fields = _value.Split(new string[] { "~|~" }, StringSplitOptions.None);
-                                for (var f = 0; f < _fields.Length; f++)
+                                string[] _parts = _value.Split(new string[] { "~|~" }, StringSplitOptions.None);
+                                for (var f = 0; f < _parts.Length; f++)
                                 {
-                                    var _field2 = _fields[f];
+                                    var _part = _parts[f];
                                     _i = _i + 1;
 
                                     // for STUD1
@@ -2194,9 +2194,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                             // The suburb dropdown is matched on the part's value
                                             // after the three-character prefix. A value not in
                                             // SuburbTable leaves the "Select" entry chosen.
-                                            if (_field2 != string.Empty)
-                                                if (_tempD.Items.FindByValue(_field2.Substring(3)) != null)
-                                                    _tempD.SelectedValue = _field2.Substring(3);
+                                            if (_part != string.Empty)
+                                                if (_tempD.Items.FindByValue(_part.Substring(3)) != null)
+                                                    _tempD.SelectedValue = _part.Substring(3);
                                         }
                                     }
                                     else
@@ -2205,13 +2205,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
 
                                         if (_tempT != null)
                                         {
-                                            if (_field2 != string.Empty)
+                                            if (_part != string.Empty)
                                             {
-                                                if (_field2.Substring(1, 1) == _i.ToString())
+                                                if (_part.Substring(1, 1) == _i.ToString())
                                                 {
                                                     _tempT.Enabled = _enabled;
 
-                                                    _tempT.Text = _field2.Substring(3);
+                                                    _tempT.Text = _part.Substring(3);
 
                                                     // for STUD1
                                                     if (_i == 4 && o_setup.code == "STUD-1")

@@ -346,7 +346,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                         {
                                             // The value is formatted by the source field's type.
                                             // Types not listed leave labelValue as it was.
-                                            switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), (int)sourceField.surfaceFieldTypeId))
+                                            switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), sourceField.surfaceFieldTypeId))
                                             {
                                                 // process this later for all their respective actions
                                                 case pNums.FieldType.Math:
@@ -370,9 +370,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                                     // Date type 2 shows month and year, type 3 shows
                                                     // year only, and anything else shows the day.
                                                     string format = "dd/MM/yyyy";
-                                                    if (surfaceDateTypeId == 2)
+                                                    if (surfaceDateTypeId == pNums.SurfaceDateType.MonthYear)
                                                         format = "MMMM yyyy";
-                                                    else if (surfaceDateTypeId == 3)
+                                                    else if (surfaceDateTypeId == pNums.SurfaceDateType.Year)
                                                         format = "yyyy";
                                                     labelValue = sfd.surfaceFieldValueDate.ToString(format);
                                                     break;
@@ -1129,12 +1129,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                         // Do the tabs... This will also take into account pnlWizzardNavigation.Visble... 
                         // Find the tabs. Sorted... then hide them all... based on the isActive...
 
-                        var orderedTabs = from myRows1 in MainFieldView
-                                          where myRows1.Field<Int32>("surfaceFieldTypeId").Equals((int)pNums.FieldType.tab) &&
-                                          myRows1.Field<Boolean>("isActive").Equals(true) &&
-                                          myRows1.Field<Int32>("parentId").Equals(0)
-                                          orderby myRows1.Field<Int32>("sequence")
-                                          select myRows1;   // Execute the query
+                        var orderedTabs = from tabRow in MainFieldView
+                                          where tabRow.Field<Int32>("surfaceFieldTypeId").Equals((int)pNums.FieldType.tab) &&
+                                          tabRow.Field<Boolean>("isActive").Equals(true) &&
+                                          tabRow.Field<Int32>("parentId").Equals(0)
+                                          orderby tabRow.Field<Int32>("sequence")
+                                          select tabRow;   // Execute the query
 
 
                         // With no tabs, CopyToDataTable would throw, and the button panels are
@@ -1157,12 +1157,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                     {
                         // Do the tabs... This will also take into account pnlWizzardNavigation.Visble... 
                         // Find the tabs. Sorted... then hide them all... based on the isActive...
-                        var orderedTabs = from myRows1 in MainFieldView
-                                          where myRows1.Field<Int32>("surfaceFieldTypeId").Equals((int)pNums.FieldType.tab) &&
-                                          myRows1.Field<Boolean>("isActive").Equals(true) &&
-                                          myRows1.Field<Int32>("parentId").Equals(0)
-                                          orderby myRows1.Field<Int32>("sequence")
-                                          select myRows1;   // Execute the query
+                        var orderedTabs = from tabRow in MainFieldView
+                                          where tabRow.Field<Int32>("surfaceFieldTypeId").Equals((int)pNums.FieldType.tab) &&
+                                          tabRow.Field<Boolean>("isActive").Equals(true) &&
+                                          tabRow.Field<Int32>("parentId").Equals(0)
+                                          orderby tabRow.Field<Int32>("sequence")
+                                          select tabRow;   // Execute the query
 
                         ArrayList objFields = new ArrayList();
                         if (orderedTabs.AsEnumerable().Count() > 0)
@@ -1232,12 +1232,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                     lnkSave.Visible = true;
                     lnkRefresh.Visible = true;
                     lnkBack.Visible = true;
-                    var orderedTabs = from myRows1 in MainFieldView
-                                      where myRows1.Field<Int32>("surfaceFieldTypeId").Equals((int)pNums.FieldType.tab) &&
-                                      myRows1.Field<Boolean>("isActive").Equals(true) &&
-                                      myRows1.Field<Int32>("parentId").Equals(0)
-                                      orderby myRows1.Field<Int32>("sequence")
-                                      select myRows1;   // Execute the query
+                    var orderedTabs = from tabRow in MainFieldView
+                                      where tabRow.Field<Int32>("surfaceFieldTypeId").Equals((int)pNums.FieldType.tab) &&
+                                      tabRow.Field<Boolean>("isActive").Equals(true) &&
+                                      tabRow.Field<Int32>("parentId").Equals(0)
+                                      orderby tabRow.Field<Int32>("sequence")
+                                      select tabRow;   // Execute the query
 
                     if (orderedTabs.AsEnumerable().Count() > 0)
                     {

@@ -26,7 +26,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
         {
             // Type 5 users are judged by mimicUserType instead of userType; only types above 3 get
             // the layout toggle.
-            if ((user.userType > 3 && user.userType != 5) || (user.mimicUserType > 3 && user.userType == 5))
+            if ((user.userType > 3 && user.userType != (int)enumUserSecurityLevel.CANDIDATE) || (user.mimicUserType > 3 && user.userType == (int)enumUserSecurityLevel.CANDIDATE))
                 chkToggleLayout.Visible = true;
             else
             {

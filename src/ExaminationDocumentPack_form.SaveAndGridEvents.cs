@@ -435,7 +435,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                 // data fields
                 foreach (oSurfaceField field in MainFieldTable.Select("surfaceFieldTypeId=" + (int)SurfaceFieldType.Data).AsEnumerable().Cast<oSurfaceField>())
                     if (e.Item.FindControl("th" + field.surfaceFieldName) != null)
-                        ((HtmlTableCell)e.Item.FindControl("th" + field.surfaceFieldName)).Visible = (activeUser.userType >= field.accessLevel && activeUser.userType != 5) || (activeUser.mimicUserType >= field.accessLevel && activeUser.userType == 5);
+                        ((HtmlTableCell)e.Item.FindControl("th" + field.surfaceFieldName)).Visible = (activeUser.userType >= field.accessLevel && activeUser.userType != (int)enumUserSecurityLevel.CANDIDATE) || (activeUser.mimicUserType >= field.accessLevel && activeUser.userType == (int)enumUserSecurityLevel.CANDIDATE);
 
                 // tools
                 if (e.Item.FindControl("thStatus") != null)
@@ -443,13 +443,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                 // Each tool column needs both its grid option enabled and the same access
                 // comparison, made against that tool's own access type.
                 if (e.Item.FindControl("thEdit") != null)
-                    ((HtmlTableCell)e.Item.FindControl("thEdit")).Visible = MainGridOptions.allowEdit && ((activeUser.userType >= MainGridOptions.editAccessType && activeUser.userType != 5) || (activeUser.mimicUserType >= MainGridOptions.editAccessType && activeUser.userType == 5));
+                    ((HtmlTableCell)e.Item.FindControl("thEdit")).Visible = MainGridOptions.allowEdit && ((activeUser.userType >= MainGridOptions.editAccessType && activeUser.userType != (int)enumUserSecurityLevel.CANDIDATE) || (activeUser.mimicUserType >= MainGridOptions.editAccessType && activeUser.userType == (int)enumUserSecurityLevel.CANDIDATE));
                 if (e.Item.FindControl("thView") != null)
-                    ((HtmlTableCell)e.Item.FindControl("thView")).Visible = MainGridOptions.allowView && ((activeUser.userType >= MainGridOptions.viewAccessType && activeUser.userType != 5) || (activeUser.mimicUserType >= MainGridOptions.viewAccessType && activeUser.userType == 5));
+                    ((HtmlTableCell)e.Item.FindControl("thView")).Visible = MainGridOptions.allowView && ((activeUser.userType >= MainGridOptions.viewAccessType && activeUser.userType != (int)enumUserSecurityLevel.CANDIDATE) || (activeUser.mimicUserType >= MainGridOptions.viewAccessType && activeUser.userType == (int)enumUserSecurityLevel.CANDIDATE));
                 if (e.Item.FindControl("thRemove") != null)
-                    ((HtmlTableCell)e.Item.FindControl("thRemove")).Visible = MainGridOptions.allowRemove && ((activeUser.userType >= MainGridOptions.removeAccessType && activeUser.userType != 5) || (activeUser.mimicUserType >= MainGridOptions.removeAccessType && activeUser.userType == 5));
+                    ((HtmlTableCell)e.Item.FindControl("thRemove")).Visible = MainGridOptions.allowRemove && ((activeUser.userType >= MainGridOptions.removeAccessType && activeUser.userType != (int)enumUserSecurityLevel.CANDIDATE) || (activeUser.mimicUserType >= MainGridOptions.removeAccessType && activeUser.userType == (int)enumUserSecurityLevel.CANDIDATE));
                 if (e.Item.FindControl("thClone") != null)
-                    ((HtmlTableCell)e.Item.FindControl("thClone")).Visible = MainGridOptions.allowClone && ((activeUser.userType >= MainGridOptions.cloneAccessType && activeUser.userType != 5) || (activeUser.mimicUserType >= MainGridOptions.cloneAccessType && activeUser.userType == 5));
+                    ((HtmlTableCell)e.Item.FindControl("thClone")).Visible = MainGridOptions.allowClone && ((activeUser.userType >= MainGridOptions.cloneAccessType && activeUser.userType != (int)enumUserSecurityLevel.CANDIDATE) || (activeUser.mimicUserType >= MainGridOptions.cloneAccessType && activeUser.userType == (int)enumUserSecurityLevel.CANDIDATE));
                 
             }
 
@@ -464,19 +464,19 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                 // data fields
                 foreach (oSurfaceField field in MainFieldTable.Select("surfaceFieldTypeId=" + (int)SurfaceFieldType.Data).AsEnumerable().Cast<oSurfaceField>())
                     if (e.Item.FindControl("tf" + field.surfaceFieldName) != null)
-                        ((HtmlTableCell)e.Item.FindControl("tf" + field.surfaceFieldName)).Visible = (activeUser.userType >= field.accessLevel && activeUser.userType != 5) || (activeUser.mimicUserType >= field.accessLevel && activeUser.userType == 5);
+                        ((HtmlTableCell)e.Item.FindControl("tf" + field.surfaceFieldName)).Visible = (activeUser.userType >= field.accessLevel && activeUser.userType != (int)enumUserSecurityLevel.CANDIDATE) || (activeUser.mimicUserType >= field.accessLevel && activeUser.userType == (int)enumUserSecurityLevel.CANDIDATE);
 
                 // tools
                 if (e.Item.FindControl("tfStatus") != null)
                     ((HtmlTableCell)e.Item.FindControl("tfStatus")).Visible = MainGridOptions.showWizardStatus;
                 if (e.Item.FindControl("tfEdit") != null)
-                    ((HtmlTableCell)e.Item.FindControl("tfEdit")).Visible = MainGridOptions.allowEdit && ((activeUser.userType >= MainGridOptions.editAccessType && activeUser.userType != 5) || (activeUser.mimicUserType >= MainGridOptions.editAccessType && activeUser.userType == 5));
+                    ((HtmlTableCell)e.Item.FindControl("tfEdit")).Visible = MainGridOptions.allowEdit && ((activeUser.userType >= MainGridOptions.editAccessType && activeUser.userType != (int)enumUserSecurityLevel.CANDIDATE) || (activeUser.mimicUserType >= MainGridOptions.editAccessType && activeUser.userType == (int)enumUserSecurityLevel.CANDIDATE));
                 if (e.Item.FindControl("tfView") != null)
-                    ((HtmlTableCell)e.Item.FindControl("tfView")).Visible = MainGridOptions.allowView && ((activeUser.userType >= MainGridOptions.viewAccessType && activeUser.userType != 5) || (activeUser.mimicUserType >= MainGridOptions.viewAccessType && activeUser.userType == 5));
+                    ((HtmlTableCell)e.Item.FindControl("tfView")).Visible = MainGridOptions.allowView && ((activeUser.userType >= MainGridOptions.viewAccessType && activeUser.userType != (int)enumUserSecurityLevel.CANDIDATE) || (activeUser.mimicUserType >= MainGridOptions.viewAccessType && activeUser.userType == (int)enumUserSecurityLevel.CANDIDATE));
                 if (e.Item.FindControl("tfRemove") != null)
-                    ((HtmlTableCell)e.Item.FindControl("tfRemove")).Visible = MainGridOptions.allowRemove && ((activeUser.userType >= MainGridOptions.removeAccessType && activeUser.userType != 5) || (activeUser.mimicUserType >= MainGridOptions.removeAccessType && activeUser.userType == 5));
+                    ((HtmlTableCell)e.Item.FindControl("tfRemove")).Visible = MainGridOptions.allowRemove && ((activeUser.userType >= MainGridOptions.removeAccessType && activeUser.userType != (int)enumUserSecurityLevel.CANDIDATE) || (activeUser.mimicUserType >= MainGridOptions.removeAccessType && activeUser.userType == (int)enumUserSecurityLevel.CANDIDATE));
                 if (e.Item.FindControl("tfClone") != null)
-                    ((HtmlTableCell)e.Item.FindControl("tfClone")).Visible = MainGridOptions.allowClone && ((activeUser.userType >= MainGridOptions.cloneAccessType && activeUser.userType != 5) || (activeUser.mimicUserType >= MainGridOptions.cloneAccessType && activeUser.userType == 5));
+                    ((HtmlTableCell)e.Item.FindControl("tfClone")).Visible = MainGridOptions.allowClone && ((activeUser.userType >= MainGridOptions.cloneAccessType && activeUser.userType != (int)enumUserSecurityLevel.CANDIDATE) || (activeUser.mimicUserType >= MainGridOptions.cloneAccessType && activeUser.userType == (int)enumUserSecurityLevel.CANDIDATE));
 
             }
 

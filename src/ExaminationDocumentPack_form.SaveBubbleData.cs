@@ -245,11 +245,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                         else
                             if (field.actionType == (int)pNums.SurfaceActionType.Overkill && field.action == divideAction.recId)
                             {
-                                // Divide computes a / b. a is the value of the field whose recId
-                                // equals actionSource. b is the value of the field whose recId
+                                // Divide computes dividend / divisor. dividend is the value of the field whose recId
+                                // equals actionSource. divisor is the value of the field whose recId
                                 // equals the number in actionValue. For example, 150 / 3 = 50.
-                                decimal? a = null;
-                                decimal? b = null;
+                                decimal? dividend = null;
+                                decimal? divisor = null;
                                 foreach (oSurfaceField sField in surfaceFields)
                                 {
                                     int fieldId = 0;
@@ -258,7 +258,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                     decimal dVal = 0;
 
                                     // The numerator check runs first, so a field that is both
-                                    // source and divisor only ever supplies a.
+                                    // source and divisor only ever supplies dividend.
                                     if (sField.recId == field.actionSource)
                                     {
                                         switch ((pNums.FieldType)(Enum.ToObject(typeof(pNums.FieldType), sField.surfaceFieldTypeId)))
@@ -269,7 +269,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
 
                                                 if (decimal.TryParse(syncTextBox.Text, out dVal))
                                                 {
-                                                    a = dVal;
+                                                    dividend = dVal;
                                                     // continue moves on to the next field. The break
                                                     // below only leaves the switch when the text does
                                                     // not parse.
@@ -285,7 +285,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
 
                                                 if (decimal.TryParse(syncTextBoxNumber.Text, out dVal))
                                                 {
-                                                    a = dVal;
+                                                    dividend = dVal;
                                                     continue;
                                                 }
                                                 break;
@@ -299,7 +299,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
 
 
                                     // A divisor id of zero or less, or one that does not parse,
-                                    // means b stays null.
+                                    // means divisor stays null.
                                     if (fieldId <= 0 || sField.recId != fieldId) continue;
 
                                     switch ((pNums.FieldType)(Enum.ToObject(typeof(pNums.FieldType), sField.surfaceFieldTypeId)))
@@ -310,7 +310,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
 
                                             if (decimal.TryParse(syncTextBox.Text, out dVal))
                                             {
-                                                b = dVal;
+                                                divisor = dVal;
                                                 continue;
                                             }
                                             break;
@@ -324,7 +324,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
 
                                             if (decimal.TryParse(syncTextBoxNumber.Text, out dVal))
                                             {
-                                                b = dVal;
+                                                divisor = dVal;
                                                 continue;
                                             }
                                             break;
@@ -336,9 +336,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
 
                                 // If either value is missing or the divisor is zero, the division
                                 // is not performed and 0 is stored.
-                                if (a != null && b != null && b != 0)
+                                if (dividend != null && divisor != null && divisor != 0)
                                 {
-                                    surfaceFieldData.surfaceFieldValueDecimal = (decimal)a / (decimal)b;
+                                    surfaceFieldData.surfaceFieldValueDecimal = (decimal)dividend / (decimal)divisor;
                                 }
                                 else
                                 {
@@ -476,8 +476,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                         // stored as the field's decimal value.
                         if (field.actionType == (int)pNums.SurfaceActionType.Overkill && field.action == divideAction.recId)
                         {
-                            decimal? a = null;
-                            decimal? b = null;
+                            decimal? dividend = null;
+                            decimal? divisor = null;
                             foreach (oSurfaceField sField in surfaceFields)
                             {
                                 int fieldId = 0;
@@ -495,7 +495,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
 
                                             if (decimal.TryParse(syncTextBox.Text, out dVal))
                                             {
-                                                a = dVal;
+                                                dividend = dVal;
                                                 continue;
                                             }
                                             break;
@@ -508,7 +508,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
 
                                             if (decimal.TryParse(syncTextBoxNumber.Text, out dVal))
                                             {
-                                                a = dVal;
+                                                dividend = dVal;
                                                 continue;
                                             }
                                             break;
@@ -531,7 +531,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
 
                                         if (decimal.TryParse(syncTextBox.Text, out dVal))
                                         {
-                                            b = dVal;
+                                            divisor = dVal;
                                             continue;
                                         }
                                         break;
@@ -545,7 +545,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
 
                                         if (decimal.TryParse(syncTextBoxNumber.Text, out dVal))
                                         {
-                                            b = dVal;
+                                            divisor = dVal;
                                             continue;
                                         }
                                         break;
@@ -557,10 +557,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
 
                             // If either operand is missing or the divisor is zero, the box is
                             // cleared.
-                            if (a != null && b != null && b != 0)
+                            if (dividend != null && divisor != null && divisor != 0)
                             {
-                                ltTextBox.Text = utils.returnFormattedDecimal((a / b).ToString(), false);
-                                surfaceFieldData.surfaceFieldValueDecimal = (decimal)a / (decimal)b;
+                                ltTextBox.Text = utils.returnFormattedDecimal((dividend / divisor).ToString(), false);
+                                surfaceFieldData.surfaceFieldValueDecimal = (decimal)dividend / (decimal)divisor;
                             }
                             else
                             {

@@ -266,7 +266,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form :ISurf
                                         newParentSurfaceItem.isActive = false;
                                         newParentSurfaceItem.isDeleted = false;
                                         newParentSurfaceItem.surfaceId = base.ParentSurfaceId;
-                                        newParentSurfaceItem.recId = xData.SaveTyped("recId", typeof(oSurfaceItem), (object)newParentSurfaceItem, "pal_", false);
+                                        newParentSurfaceItem.recId = xData.SaveTyped("recId", typeof(oSurfaceItem), newParentSurfaceItem, "pal_", false);
 
                                         parentItemId = newParentSurfaceItem.recId;
 
@@ -328,8 +328,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form :ISurf
                             else if (field.actionType == (int)pNums.FormActionType.SaveAction && field.action == _splitAction.recId)
                             {
 
-                                decimal oneValue = 0;
-                                decimal twoValue = 0;
+                                decimal dividend = 0;
+                                decimal divisor = 0;
 
                                 foreach (oSurfaceField surfaceField in surfaceFields)
                                 {
@@ -345,17 +345,17 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form :ISurf
                                         switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), surfaceField.surfaceFieldTypeId))
                                         {
                                             case pNums.FieldType.NumberInputBox:
-                                                TextBox txtOne = (TextBox)pnlSurfaceForm.FindControl(surfaceField.surfaceFieldName);
-                                                if (txtOne != null && decimal.TryParse(txtOne.Text, out fieldValue))
-                                                    oneValue = fieldValue;
+                                                TextBox sourceTxt = (TextBox)pnlSurfaceForm.FindControl(surfaceField.surfaceFieldName);
+                                                if (sourceTxt != null && decimal.TryParse(sourceTxt.Text, out fieldValue))
+                                                    dividend = fieldValue;
                                                 else
                                                     continue;
                                                 break;
                                             case pNums.FieldType.IntegerInputField:
                                             case pNums.FieldType.DecimalInputField:
-                                                TextBox txtType1 = (TextBox)pnlSurfaceForm.FindControl(surfaceField.surfaceFieldName);
-                                                if (txtType1 != null && decimal.TryParse(txtType1.Text, out fieldValue))
-                                                    oneValue = fieldValue;
+                                                TextBox sourceTxtInt = (TextBox)pnlSurfaceForm.FindControl(surfaceField.surfaceFieldName);
+                                                if (sourceTxtInt != null && decimal.TryParse(sourceTxtInt.Text, out fieldValue))
+                                                    dividend = fieldValue;
                                                 else
                                                     continue;
                                     		    break;
@@ -368,17 +368,17 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form :ISurf
                                         switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), surfaceField.surfaceFieldTypeId))
                                         {
                                             case pNums.FieldType.NumberInputBox:
-                                                TextBox txtTwo = (TextBox)pnlSurfaceForm.FindControl(surfaceField.surfaceFieldName);
-                                                if (txtTwo != null && decimal.TryParse(txtTwo.Text, out fieldValue))
-                                                    twoValue = fieldValue;
+                                                TextBox divisorTxt = (TextBox)pnlSurfaceForm.FindControl(surfaceField.surfaceFieldName);
+                                                if (divisorTxt != null && decimal.TryParse(divisorTxt.Text, out fieldValue))
+                                                    divisor = fieldValue;
                                                 else
                                                     continue;
                                                 break;
                                             case pNums.FieldType.IntegerInputField:
                                             case pNums.FieldType.DecimalInputField:
-                                                TextBox txtType2 = (TextBox)pnlSurfaceForm.FindControl(surfaceField.surfaceFieldName);
-                                                if (txtType2 != null && decimal.TryParse(txtType2.Text, out fieldValue))
-                                                    twoValue = fieldValue;
+                                                TextBox divisorTxtInt = (TextBox)pnlSurfaceForm.FindControl(surfaceField.surfaceFieldName);
+                                                if (divisorTxtInt != null && decimal.TryParse(divisorTxtInt.Text, out fieldValue))
+                                                    divisor = fieldValue;
                                                 break;
                                         }
                                     }
@@ -386,9 +386,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form :ISurf
 
                                 }
                                 //3. Divide source field by destination field (ONLY type, IF 2nd value = 0, then value = 0, ELSE utility divide)
-                                if ((decimal?)oneValue != null && (decimal?)twoValue != null && (twoValue != null && twoValue != 0))
+                                if ((decimal?)dividend != null && (decimal?)divisor != null && (divisor != null && divisor != 0))
                                 {
-                                    surfaceFieldData.surfaceFieldValueDecimal = oneValue / twoValue;
+                                    surfaceFieldData.surfaceFieldValueDecimal = dividend / divisor;
                                 }
                                 else
                                 {
@@ -480,7 +480,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form :ISurf
                             if (dateTxt != null) {
                                 // An empty date box leaves the stored date as it was.
                                 if(dateTxt.Text != string.Empty)
-                                    if(field.surfaceDateTypeId == 3)
+                                    if(field.surfaceDateTypeId == pNums.SurfaceDateType.Year)
                                         surfaceFieldData.surfaceFieldValueDate = utils.formatStringToDate(dateTxt.Text + "/01/01");
                                     else
                                         surfaceFieldData.surfaceFieldValueDate = utils.formatStringToDate(dateTxt.Text);

@@ -320,19 +320,19 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                         && action == lookupFieldAction.recId)
                                     {
                                         //Lookup and populate from another surface:
-                                        List<oDynamicParam> listParams2 = new List<oDynamicParam>();
-                                        oDynamicParam param21 = new oDynamicParam();
-                                        param21.paramDisplayName = "surfaceFieldId";
-                                        param21.paramObject = gItem._recId;
-                                        listParams2.Add(param21);
+                                        List<oDynamicParam> lookupParams = new List<oDynamicParam>();
+                                        oDynamicParam fieldIdParam = new oDynamicParam();
+                                        fieldIdParam.paramDisplayName = "surfaceFieldId";
+                                        fieldIdParam.paramObject = gItem._recId;
+                                        lookupParams.Add(fieldIdParam);
 
-                                        oDynamicParam param22 = new oDynamicParam();
-                                        param22.paramDisplayName = "surfaceItemId";
-                                        param22.paramObject = gItem.aou.itemId;
-                                        listParams2.Add(param22);
+                                        oDynamicParam itemIdParam = new oDynamicParam();
+                                        itemIdParam.paramDisplayName = "surfaceItemId";
+                                        itemIdParam.paramObject = gItem.aou.itemId;
+                                        lookupParams.Add(itemIdParam);
 
                                         DataTable lookupTable = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), 
-                                            "sp_GetSurfaceActionLookupFieldValue", listParams2, "pal_", false);
+                                            "sp_GetSurfaceActionLookupFieldValue", lookupParams, "pal_", false);
 
                                         if (lookupTable != null && lookupTable.Rows.Count > 0)
                                         {
@@ -490,7 +490,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                     {
                                         // Date type 3 holds only a year, so "/01/01" is appended
                                         // to make it parse as the first day of that year.
-                                        if (surfaceDateTypeId == 3)
+                                        if (surfaceDateTypeId == pNums.SurfaceDateType.Year)
                                             surfaceValue.surfaceFieldValueDate = utils.formatStringToDate(txtDate.Text + "/01/01");
                                         else
                                             surfaceValue.surfaceFieldValueDate = utils.formatStringToDate(txtDate.Text);
@@ -545,11 +545,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
 
                                 break;
                             case pNums.FieldType.ajaxLookupVersion2:
-                                TextBox ajx20 = (TextBox)eItem.FindControl(surfaceFieldName);
-                                if (ajx20 != null)
+                                TextBox ajaxLookup = (TextBox)eItem.FindControl(surfaceFieldName);
+                                if (ajaxLookup != null)
                                 {
-                                    ajx20.AddCssClass("noShow");
-                                    surfaceValue.surfaceFieldValueChar = ajx20.Text;
+                                    ajaxLookup.AddCssClass("noShow");
+                                    surfaceValue.surfaceFieldValueChar = ajaxLookup.Text;
                                     lbl.Text = Server.HtmlEncode(surfaceValue.surfaceFieldValueChar);
                                     lblToSort.Text = Server.HtmlEncode(surfaceValue.surfaceFieldValueChar);
                                 }
@@ -568,16 +568,16 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                         ActionCalculationBinding calcObject = new ActionCalculationBinding();
                                         calcObject.aox = gItem;
                                         
-                                        decimal? val1 = null;
-                                        decimal? val2 = null;
-                                        bool isMonth = false;
+                                        decimal? dividend = null;
+                                        decimal? divisor = null;
+                                        bool isCurrency = false;
 
                                         calcObject.src2FieldId = 0;
                                         // actionValue holds the id of the second source field. If
                                         // it does not parse, it stays 0.
                                         Int32.TryParse(actionValue, out calcObject.src2FieldId);
-                                        decimal doubleVal;
-                                        doubleVal = 0;
+                                        decimal fieldValue;
+                                        fieldValue = 0;
                                         // Both the first source (actionSource) and the second
                                         // source (src2FieldId) are looked up among the structure
                                         // rows. Their values are read from this row's textboxes,
@@ -595,20 +595,20 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                                     case pNums.FieldType.textBox:
                                                         TextBox tbxField = (TextBox)eItem.FindControl(textControlName);
                                                         if (tbxField != null
-                                                            && decimal.TryParse(tbxField.Text, out doubleVal))
-                                                            val1 = doubleVal;
+                                                            && decimal.TryParse(tbxField.Text, out fieldValue))
+                                                            dividend = fieldValue;
                                                         break;
                                                     case pNums.FieldType.integer:
                                                     case pNums.FieldType.currency:
-                                                        TextBox int1 = (TextBox)eItem.FindControl(textControlName);
-                                                        if (int1 != null
-                                                            && decimal.TryParse(int1.Text, out doubleVal))
-                                                            val1 = doubleVal;
+                                                        TextBox sourceTxtInt = (TextBox)eItem.FindControl(textControlName);
+                                                        if (sourceTxtInt != null
+                                                            && decimal.TryParse(sourceTxtInt.Text, out fieldValue))
+                                                            dividend = fieldValue;
                                                         break;
                                                 }
                                                 // A currency first source switches the result to the
                                                 // decimal format instead of a whole number.
-                                                if (calcFieldTypeId == (int)pNums.FieldType.currency) isMonth = true;
+                                                if (calcFieldTypeId == (int)pNums.FieldType.currency) isCurrency = true;
                                             }
 
                                             else if (calcFieldId == calcObject.src2FieldId)
@@ -621,22 +621,22 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                                         TextBox tbxField =
                                                             (TextBox) eItem.FindControl(textControlName);
                                                         if (tbxField == null
-                                                            || !decimal.TryParse(tbxField.Text, out doubleVal))
+                                                            || !decimal.TryParse(tbxField.Text, out fieldValue))
                                                         {                                                          
                                                             // Inside the switch, continue moves on to the next
                                                             // calc field. A second source that is missing or not
-                                                            // numeric leaves val2 null, so the division result
+                                                            // numeric leaves divisor null, so the division result
                                                             // is cleared.
                                                             continue;
                                                         }
-                                                        val2 = doubleVal;                                                        
+                                                        divisor = fieldValue;                                                        
                                                         break;
                                                     case pNums.FieldType.integer:
                                                     case pNums.FieldType.currency:
-                                                        TextBox int1 = (TextBox) eItem.FindControl(textControlName);
-                                                        if (int1 != null
-                                                            && decimal.TryParse(int1.Text, out doubleVal))
-                                                            val2 = doubleVal;
+                                                        TextBox divisorTxtInt = (TextBox) eItem.FindControl(textControlName);
+                                                        if (divisorTxtInt != null
+                                                            && decimal.TryParse(divisorTxtInt.Text, out fieldValue))
+                                                            divisor = fieldValue;
                                                         break;
                                                         default:
                                                         continue;
@@ -652,15 +652,15 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                         // shared formatter. Any other source is rounded to a whole
                                         // number with banker's rounding: 7 / 2 = 3.5 gives 4,
                                         // while 5 / 2 = 2.5 gives 2.
-                                        if (val1 != null && val2 != null && val2 != 0)
+                                        if (dividend != null && divisor != null && divisor != 0)
                                         {
-                                            if (isMonth)
+                                            if (isCurrency)
                                             {
-                                                surfaceValue.surfaceFieldValueChar = utils.returnFormattedDecimal((val1 / val2).ToString(), false);
+                                                surfaceValue.surfaceFieldValueChar = utils.returnFormattedDecimal((dividend / divisor).ToString(), false);
                                             }
                                             else
                                             {
-                                                surfaceValue.surfaceFieldValueChar= Math.Round(val1.Value / val2.Value, 0).ToString();
+                                                surfaceValue.surfaceFieldValueChar= Math.Round(dividend.Value / divisor.Value, 0).ToString();
                                             }
                                             
                                         }

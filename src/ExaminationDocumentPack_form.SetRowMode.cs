@@ -144,7 +144,7 @@ private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, Boo
                     if (lbl != null) lbl.RemoveCssClass("noShow");
                 }
 
-				//#49344: Row wasn't being saved if the field wasn't being shown in the grid 
+				//Row wasn't being saved if the field wasn't being shown in the grid 
 				if ((surfaceField.isGrid == true && surfaceField.isActive == true &&
 				     surfaceField.surfaceFieldTypeId != (int) pNums.FieldType.CustomField && 
 				     surfaceField.surfaceFieldTypeId != (int) pNums.FieldType.RangeMinimumDecimal && 
@@ -167,7 +167,7 @@ private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, Boo
                     // Both labels are used without null checks in most branches. Every grid field
                     // is expected to have "lbl" and "lblToSort" controls in the row.
                     Label lblToSort = (Label)repeaterItem.FindControl("lblToSort" + surfaceField.surfaceFieldName);
-                    Label label1 = (Label)repeaterItem.FindControl("lbl" + surfaceField.surfaceFieldName);
+                    Label fieldLabel = (Label)repeaterItem.FindControl("lbl" + surfaceField.surfaceFieldName);
                     // The stored type id is cast to the enum. Ids with no matching case fall
                     // through without touching the row, but the record is still added.
                     switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), surfaceField.surfaceFieldTypeId)) {
@@ -186,7 +186,7 @@ private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, Boo
                                 List<string> parts = valueChar.Split(separator.ToArray()).Reverse().Distinct().ToList();
                                 if (parts.Count > 0) comment = parts[0].Replace(",,,,", "").Replace(",,,,,", "");
                                 txt.Text = comment;
-                                label1.Text = HttpUtility.HtmlEncode(comment);
+                                fieldLabel.Text = HttpUtility.HtmlEncode(comment);
                                 lblToSort.Text = HttpUtility.HtmlEncode(comment);
                             }
                             else {
@@ -195,7 +195,7 @@ private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, Boo
                                 List<string> parts = txt.Text.Split(separator.ToArray()).Reverse().Distinct().ToList();
                                 if (parts.Count > 0) row.surfaceFieldValueChar = parts[0].Replace(",,,,", "").Replace(",,,,,", "");
                                 else row.surfaceFieldValueChar = string.Empty;
-                                label1.Text = HttpUtility.HtmlEncode(row.surfaceFieldValueChar);
+                                fieldLabel.Text = HttpUtility.HtmlEncode(row.surfaceFieldValueChar);
                                 lblToSort.Text = HttpUtility.HtmlEncode(row.surfaceFieldValueChar);
                             }
                             break;
@@ -208,7 +208,7 @@ private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, Boo
                                 string valueNum = string.Empty;
                                 if (FilteredFieldData.Rows.Count > 0) valueNum = FilteredFieldData.Rows[0]["surfaceFieldValueNum"].ToString();
                                 txt.Text = valueNum;
-                                label1.Text = valueNum;
+                                fieldLabel.Text = valueNum;
                                 lblToSort.Text = valueNum;
                             }
                             else {
@@ -220,7 +220,7 @@ private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, Boo
                                 // 0 on failure.
                                 if (parts.Count > 0) int.TryParse(parts[0].Replace(",,,,", "").Replace(",,,,,", ""), out valueNum);
                                 row.surfaceFieldValueNum = valueNum;
-                                label1.Text = row.surfaceFieldValueNum.ToString();
+                                fieldLabel.Text = row.surfaceFieldValueNum.ToString();
                                 lblToSort.Text = row.surfaceFieldValueNum.ToString();
                             }
                             break;
@@ -233,7 +233,7 @@ private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, Boo
                             // is toggled the opposite way.
                             if (surfaceField.isCurrency == true && txt.Parent.GetType() == typeof(HtmlGenericControl)) {
                                 HtmlGenericControl divtxt = (HtmlGenericControl)txt.Parent;
-                                HtmlGenericControl divlbl = (HtmlGenericControl)label1.Parent;
+                                HtmlGenericControl divlbl = (HtmlGenericControl)fieldLabel.Parent;
                                 if (divtxt != null && divlbl != null) {
                                     if (editMode) {
                                         divtxt.Attributes.Remove("class");
@@ -247,7 +247,7 @@ private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, Boo
                                         if (parts.Count > 0) comment = parts[0].Replace(",,,,", "").Replace(",,,,,", "");
                                         string s = comment;
                                         txt.Text = s;
-                                        label1.Text = s;
+                                        fieldLabel.Text = s;
                                         lblToSort.Text = s;
                                     }
                                     else {
@@ -267,7 +267,7 @@ private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, Boo
                                         // the raw text.
                                         Decimal.TryParse(txt.Text, NumberStyles.Number, CultureInfo.CurrentCulture, out decVal);
                                         row.surfaceFieldValueDecimal = decVal;
-                                        label1.Text = utils.returnFormattedDecimal(Convert.ToString(row.surfaceFieldValueDecimal), false);
+                                        fieldLabel.Text = utils.returnFormattedDecimal(Convert.ToString(row.surfaceFieldValueDecimal), false);
                                         lblToSort.Text = utils.returnFormattedDecimal(Convert.ToString(row.surfaceFieldValueDecimal), false);
                                     }
                                 }
@@ -279,7 +279,7 @@ private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, Boo
                                     string valueNum = string.Empty;
                                     if (FilteredFieldData.Rows.Count > 0) valueNum = FilteredFieldData.Rows[0]["surfaceFieldValueDecimal"].ToString();
                                     txt.Text = (valueNum);
-                                    label1.Text = valueNum;
+                                    fieldLabel.Text = valueNum;
                                     lblToSort.Text = valueNum;
                                 }
                                 else {
@@ -288,7 +288,7 @@ private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, Boo
                                     Decimal decVal = 0;
                                     Decimal.TryParse(txt.Text, out decVal);
                                     row.surfaceFieldValueDecimal = decVal;
-                                    label1.Text = utils.returnFormattedDecimal(Convert.ToString(row.surfaceFieldValueDecimal), false);
+                                    fieldLabel.Text = utils.returnFormattedDecimal(Convert.ToString(row.surfaceFieldValueDecimal), false);
                                     lblToSort.Text = utils.returnFormattedDecimal(Convert.ToString(row.surfaceFieldValueDecimal), false);
                                 }
                                 break;
@@ -365,18 +365,18 @@ private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, Boo
                                         List<string> parts3 = txt.Text.Split(separator2.ToArray()).Reverse().Distinct().ToList();
                                         if (parts3.Count > 0) row.surfaceFieldValueChar = parts3[0].Replace(",,,,", "").Replace(",,,,,", "");
                                         else row.surfaceFieldValueChar = string.Empty;
-                                        label1.Text = HttpUtility.HtmlEncode(txt.Text);
+                                        fieldLabel.Text = HttpUtility.HtmlEncode(txt.Text);
                                         lblToSort.Text = HttpUtility.HtmlEncode(txt.Text);
                                     }
                                     else {
-                                        label1.Text = ddl.Items.FindByValue(value.ToString()) != null ? HttpUtility.HtmlEncode(ddl.Items.FindByValue(value.ToString()).Text) : string.Empty;
+                                        fieldLabel.Text = ddl.Items.FindByValue(value.ToString()) != null ? HttpUtility.HtmlEncode(ddl.Items.FindByValue(value.ToString()).Text) : string.Empty;
                                         lblToSort.Text = ddl.Items.FindByValue(value.ToString()) != null ? HttpUtility.HtmlEncode(ddl.Items.FindByValue(value.ToString()).Text) : string.Empty;
                                         row.surfaceFieldValueChar = string.Empty;
                                     }
                                 }
                                 else {
                                     row.surfaceFieldLookupID = 0;
-                                    label1.Text = string.Empty;
+                                    fieldLabel.Text = string.Empty;
                                     lblToSort.Text = string.Empty;
                                     row.surfaceFieldValueChar = string.Empty;
                                 }
@@ -441,18 +441,18 @@ private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, Boo
                                         List<string> reasonParts = txt.Text.Split(',').Reverse().Distinct().ToList();
                                         if (reasonParts.Count > 0) row.surfaceFieldValueChar = reasonParts[0].Replace(",,,,", "").Replace(",,,,,", "");
                                         else row.surfaceFieldValueChar = string.Empty;
-                                        label1.Text = HttpUtility.HtmlEncode(row.surfaceFieldValueChar);
+                                        fieldLabel.Text = HttpUtility.HtmlEncode(row.surfaceFieldValueChar);
                                         lblToSort.Text = HttpUtility.HtmlEncode(row.surfaceFieldValueChar);
                                     }
                                     else {
-                                        label1.Text = ddl.Items.FindByValue(value.ToString()) != null ? HttpUtility.HtmlEncode(ddl.Items.FindByValue(value.ToString()).Text) : string.Empty;
+                                        fieldLabel.Text = ddl.Items.FindByValue(value.ToString()) != null ? HttpUtility.HtmlEncode(ddl.Items.FindByValue(value.ToString()).Text) : string.Empty;
                                         lblToSort.Text = ddl.Items.FindByValue(value.ToString()) != null ? HttpUtility.HtmlEncode(ddl.Items.FindByValue(value.ToString()).Text) : string.Empty;
                                         row.surfaceFieldValueChar = string.Empty;
                                     }
                                 }
                                 else {
                                     row.surfaceFieldLookupID = 0;
-                                    label1.Text = string.Empty;
+                                    fieldLabel.Text = string.Empty;
                                     lblToSort.Text = string.Empty;
                                     row.surfaceFieldValueChar = string.Empty;
                                 }
@@ -467,7 +467,7 @@ private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, Boo
                                 // The selection is rebuilt from the label text, split on ';' and
                                 // matched to item text after trimming both sides. View mode only
                                 // hides the list and writes nothing to the record.
-                                string str = label1.Text;
+                                string str = fieldLabel.Text;
                                 lst.ClearSelection();
 
                                 foreach (string res in str.Split(';')) {
@@ -492,8 +492,8 @@ private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, Boo
                                     }
                                 }
                                 row.surfaceFieldValueChar = string.Join(",", selectedValues);
-                                label1.Text = string.Join("; ", selectedTexts);
-                                lblToSort.Text = label1.Text;
+                                fieldLabel.Text = string.Join("; ", selectedTexts);
+                                lblToSort.Text = fieldLabel.Text;
                             }
 
                             break;
@@ -509,9 +509,9 @@ private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, Boo
                             // The mask controls both how dates are shown and the text put back
                             // into the box. Anything other than Year or MonthAndYear uses
                             // day/month/year.
-                            if ((surfaceField.surfaceDateTypeId == (int)pNums.SurfaceDateType.Year))
+                            if ((surfaceField.surfaceDateTypeId == pNums.SurfaceDateType.Year))
                                 mask = "yyyy";
-                            else if (surfaceField.surfaceDateTypeId == (int)pNums.SurfaceDateType.MonthAndYear)
+                            else if (surfaceField.surfaceDateTypeId == pNums.SurfaceDateType.MonthAndYear)
                                 mask = "MMMM yyyy";
                             else
                                 mask = "dd/MM/yyyy";
@@ -537,7 +537,7 @@ private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, Boo
 
 
                                 Date.Text = dateString;
-                                label1.Text = HttpUtility.HtmlEncode(dateString);
+                                fieldLabel.Text = HttpUtility.HtmlEncode(dateString);
                                 lblToSort.Text = HttpUtility.HtmlEncode(dateString);
                             }
                             else {
@@ -551,11 +551,11 @@ private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, Boo
                                     List<char> separator = new List<char> { ',' };
                                     List<string> parts = Date.Text.Split(separator.ToArray()).Reverse().Distinct().ToList();
                                     if (parts.Count > 0)
-                                        if ((surfaceField.surfaceDateTypeId == (int)pNums.SurfaceDateType.Year))
+                                        if ((surfaceField.surfaceDateTypeId == pNums.SurfaceDateType.Year))
                                             row.surfaceFieldValueDate = utils.formatStringToDate(parts[0].Replace(",,,,", "").Replace(",,,,,", "") + "/01/01");
                                         else
                                             row.surfaceFieldValueDate = utils.formatStringToDate(parts[0].Replace(",,,,", "").Replace(",,,,,", ""));
-                                    label1.Text = row.surfaceFieldValueDate.ToString(mask);
+                                    fieldLabel.Text = row.surfaceFieldValueDate.ToString(mask);
                                     lblToSort.Text = row.surfaceFieldValueDate.ToString(mask);
                                 }
                             }
@@ -660,7 +660,7 @@ private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, Boo
                                 List<string> parts = valueCharProgress.Split(separator.ToArray()).Reverse().Distinct().ToList();
                                 if (parts.Count > 0) commentProgress = parts[0].Replace(",,,,", "").Replace(",,,,,", "");
                                 txt.Text = commentProgress;
-                                label1.Text = HttpUtility.HtmlEncode(commentProgress);
+                                fieldLabel.Text = HttpUtility.HtmlEncode(commentProgress);
                                 lblToSort.Text = HttpUtility.HtmlEncode(commentProgress);
                             }
                             else {
@@ -669,7 +669,7 @@ private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, Boo
                                 List<string> parts = txt.Text.Split(separator.ToArray()).Reverse().Distinct().ToList();
                                 if (parts.Count > 0) row.surfaceFieldValueChar = parts[0].Replace(",,,,", "").Replace(",,,,,", "");
                                 else row.surfaceFieldValueChar = string.Empty;
-                                label1.Text = HttpUtility.HtmlEncode(row.surfaceFieldValueChar);
+                                fieldLabel.Text = HttpUtility.HtmlEncode(row.surfaceFieldValueChar);
                                 lblToSort.Text = HttpUtility.HtmlEncode(row.surfaceFieldValueChar);
                             }
                             break;

@@ -22,22 +22,22 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
 
         // Every surface field that shares this name is processed, so one click can fill several
         // destinations. An empty result does nothing.
-        ArrayList srcApar = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceFieldName", controlName, "", "pal_", false);
-        foreach (oSurfaceField apar in srcApar)
+        ArrayList destFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceFieldName", controlName, "", "pal_", false);
+        foreach (oSurfaceField destField in destFields)
         {
             // Only fields whose linked action is "Copy" are handled. The [0] index throws when the
             // action id has no matching row, and the catch-free handler lets that escape the page.
-            if (((oSurfaceAction)xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceAction), "recId", apar.action.ToString(), "", "pal_", false)[0]).action == "Copy".ToString())
+            if (((oSurfaceAction)xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceAction), "recId", destField.action.ToString(), "", "pal_", false)[0]).action == "Copy")
             {
-                String destControlName = apar.surfaceFieldName;
-                pNums.FieldType destType = (pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), apar.surfaceFieldTypeId);
+                String destControlName = destField.surfaceFieldName;
+                pNums.FieldType destType = (pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), destField.surfaceFieldTypeId);
 
                 //SET DESTINATION SURFACE ITEM DATA
-                oSurfaceField srcField = (oSurfaceField)xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "recId", apar.actionSource.ToString(), "", "pal_", false)[0];
+                oSurfaceField srcField = (oSurfaceField)xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "recId", destField.actionSource.ToString(), "", "pal_", false)[0];
                 // The source lives on another surface only when this form is a child. Its value is
                 // then read from the stored data of the parent item, not from a control on this
                 // page.
-                if (srcField.surfaceId != apar.surfaceId && IsChildSurface == true)
+                if (srcField.surfaceId != destField.surfaceId && IsChildSurface == true)
                 {
                     // The criteria pair "surfaceItemId,surfaceFieldId" is matched with a
                     // comma-joined value string, e.g. parent item 42 and field 7 give "42,7". The
@@ -117,7 +117,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                 {
                     // When source and destination are on the same surface, the value is copied
                     // control to control, by the source field's name.
-                    String copyField = ((oSurfaceField)xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "recId", apar.actionSource.ToString(), "", "pal_", false)[0]).surfaceFieldName;
+                    String copyField = ((oSurfaceField)xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "recId", destField.actionSource.ToString(), "", "pal_", false)[0]).surfaceFieldName;
 
                     switch (destType)
                     {
@@ -205,7 +205,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                     oSetup setup = handler.ReturnSetup(false);
 
                     //GO BACK TO MAIN SCREEN
-                    if ((loggedInUser.userType >= 2 || handler.ReturnSetup(false).code == "GLOB-1") && loggedInUser.userType != 5)
+                    if ((loggedInUser.userType >= 2 || handler.ReturnSetup(false).code == "GLOB-1") && loggedInUser.userType != (int)enumUserSecurityLevel.CANDIDATE)
                     {
                         //RESET SESSION
                         SurfaceAppItem = null;
@@ -544,8 +544,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
             String controlName = ((LinkButton)sender).ID;
             string canvasName = string.Empty;
 
-            foreach (oSurfaceField srcApar in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceFieldName", controlName, "", "pal_", false))
-                foreach (oCanvas srcCanvas in xData.GetTypedByCriteriaSpecific("recId", typeof(oCanvas), "recId", srcApar.contentId.ToString(), "", "pal_", false))
+            foreach (oSurfaceField field in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceFieldName", controlName, "", "pal_", false))
+                foreach (oCanvas srcCanvas in xData.GetTypedByCriteriaSpecific("recId", typeof(oCanvas), "recId", field.contentId.ToString(), "", "pal_", false))
                     canvasName = srcCanvas.name;
 
             Session["surfaceItemId"] = surfaceItemId;

@@ -11,9 +11,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
 {
     private void MaintainActiveTab(ArrayList fieldTabs, bool isView = false)
     {
-        int num = 0;
-        bool flag = false;
-        string str = isView ? "v" : "f";
+        int tabPosition = 0;
+        bool defaultTabChosen = false;
+        string prefix = isView ? "v" : "f";
         oUser user = new oUser();
         if (utils.verifySession("user"))
         {
@@ -21,15 +21,15 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
         }
         foreach (oSurfaceField field in fieldTabs)
         {
-            // num is the 1-based position among all tabs in the list, including hidden ones, so
-            // num - 1 is the tab index passed to the client script.
-            num++;
-            HtmlGenericControl control = (HtmlGenericControl) this.pnlSurfaceForm.FindControl("li_" + str + field.surfaceFieldName);
+            // tabPosition is the 1-based position among all tabs in the list, including hidden ones, so
+            // tabPosition - 1 is the tab index passed to the client script.
+            tabPosition++;
+            HtmlGenericControl control = (HtmlGenericControl) this.pnlSurfaceForm.FindControl("li_" + prefix + field.surfaceFieldName);
             if (control != null)
             {
                 // Accounts with userType 5 are checked by their mimicUserType; every other account
                 // is checked by its own userType. The same test recurs throughout this class.
-                if (((user.userType >= field.accessLevel) && (user.userType != 5)) || ((user.mimicUserType >= field.accessLevel) && (user.userType == 5)))
+                if (((user.userType >= field.accessLevel) && (user.userType != (int)enumUserSecurityLevel.CANDIDATE)) || ((user.mimicUserType >= field.accessLevel) && (user.userType == (int)enumUserSecurityLevel.CANDIDATE)))
                 {
                     if (base.SurfaceApp.isWizzard && !field.isHiddenFromWizzard)
                     {
@@ -37,13 +37,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                         {
                             // The flag means that, when no tab is active yet, only the first
                             // eligible tab is selected and the wizard is opened on it.
-                            if (string.IsNullOrEmpty(base.ActiveTabPanel) && !flag)
+                            if (string.IsNullOrEmpty(base.ActiveTabPanel) && !defaultTabChosen)
                             {
-                                flag = true;
+                                defaultTabChosen = true;
                                 control.Attributes.Remove("style");
-                                // With num = 3, this passes tab index 2 and the tab strip id
+                                // With tabPosition = 3, this passes tab index 2 and the tab strip id
                                 // "fsurfaceTabs" followed by the app name.
-                                string script = "setCurrentTab(" + (num - 1) + ",'fsurfaceTabs" + base.SurfaceApp.name + "')";
+                                string script = "setCurrentTab(" + (tabPosition - 1) + ",'fsurfaceTabs" + base.SurfaceApp.name + "')";
                                 // The startup script is registered only on postback. On the first
                                 // load the tab is not selected through this script.
                                 if (this.Page.IsPostBack)
@@ -63,53 +63,53 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                 control.Attributes.Remove("style");
                                 control.Attributes.Remove("class");
                                 control.Attributes.Add("class", "tb-item");
-                                string str3 = "setCurrentTab(" + (num - 1) + ",'fsurfaceTabs" + base.SurfaceApp.name + "');";
+                                string script = "setCurrentTab(" + (tabPosition - 1) + ",'fsurfaceTabs" + base.SurfaceApp.name + "');";
                                 if (this.Page.IsPostBack)
                                 {
-                                    ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "setCurrentTab1", str3, true);
+                                    ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "setCurrentTab1", script, true);
                                 }
                             }
                         }
                     }
                     else if (!base.SurfaceApp.isWizzard || ((base.SurfaceAppItem != null) && base.SurfaceAppItem.isWizardCompleted))
                     {
-                        if ((string.IsNullOrEmpty(base.ActiveTabPanel) && (!field.isHiddenFromForm || (isView && !field.isHiddenFromView))) && !flag)
+                        if ((string.IsNullOrEmpty(base.ActiveTabPanel) && (!field.isHiddenFromForm || (isView && !field.isHiddenFromView))) && !defaultTabChosen)
                         {
-                            flag = true;
+                            defaultTabChosen = true;
                             control.Attributes.Remove("style");
-                            string str4 = "$('#" + str + "surfaceTabs li:eq(" + (num - 1) + ") a').tab('show');";
+                            string script = "$('#" + prefix + "surfaceTabs li:eq(" + (tabPosition - 1) + ") a').tab('show');";
                             if (this.Page.IsPostBack)
                             {
-                                ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "clickDefaultTrigger", str4, true);
+                                ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "clickDefaultTrigger", script, true);
                             }
                             // On the first load the tab index travels in the master page's hidden
                             // field. On postback the field is emptied so the registered script
                             // alone picks the tab.
-                            HiddenField field2 = this.Page.Master.FindControl("hfTabIndex") as HiddenField;
+                            HiddenField tabIndexField = this.Page.Master.FindControl("hfTabIndex") as HiddenField;
                             if (!this.Page.IsPostBack)
                             {
-                                field2.Value = (num - 1).ToString();
+                                tabIndexField.Value = (tabPosition - 1).ToString();
                             }
                             else
                             {
-                                field2.Value = "";
+                                tabIndexField.Value = "";
                             }
                         }
                         else if (control.ClientID == base.ActiveTabPanel)
                         {
-                            string str5 = "$('#" + str + "surfaceTabs li:eq(" + (num - 1) + ") a').tab('show');";
+                            string script = "$('#" + prefix + "surfaceTabs li:eq(" + (tabPosition - 1) + ") a').tab('show');";
                             if (this.Page.IsPostBack)
                             {
-                                ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "clickActiveTab", str5, true);
+                                ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "clickActiveTab", script, true);
                             }
-                            HiddenField field3 = this.Page.Master.FindControl("hfTabIndex") as HiddenField;
+                            HiddenField tabIndexField = this.Page.Master.FindControl("hfTabIndex") as HiddenField;
                             if (!this.Page.IsPostBack)
                             {
-                                field3.Value = (num - 1).ToString();
+                                tabIndexField.Value = (tabPosition - 1).ToString();
                             }
                             else
                             {
-                                field3.Value = "";
+                                tabIndexField.Value = "";
                             }
                         }
                     }
@@ -138,54 +138,54 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
     {
         try
         {
-            int num = 0;
-            int num2 = 0;
-            bool flag = false;
-            // After this loop, num is the 1-based position of the last wizard tab the user can
+            int lastReachablePosition = 0;
+            int tabPosition = 0;
+            bool passedActive = false;
+            // After this loop, lastReachablePosition is the 1-based position of the last wizard tab the user can
             // reach. It stays 0 if there is none, and then Finish is never offered.
             for (int i = 0; i < fieldTabs.Count; i++)
             {
                 oSurfaceField field = (oSurfaceField) fieldTabs[i];
-                if (!field.isHiddenFromWizzard && (((this.User.userType >= field.accessLevel) && (this.User.userType != 5)) || ((this.User.mimicUserType >= field.accessLevel) && (this.User.userType == 5))))
+                if (!field.isHiddenFromWizzard && (((this.User.userType >= field.accessLevel) && (this.User.userType != (int)enumUserSecurityLevel.CANDIDATE)) || ((this.User.mimicUserType >= field.accessLevel) && (this.User.userType == (int)enumUserSecurityLevel.CANDIDATE))))
                 {
-                    num = i + 1;
+                    lastReachablePosition = i + 1;
                 }
             }
-            int num4 = 0;
-            int num5 = 0;
-            // num5 is the total number of reachable wizard tabs and is used as the "of" figure in
+            int stepNumber = 0;
+            int stepCount = 0;
+            // stepCount is the total number of reachable wizard tabs and is used as the "of" figure in
             // the step label.
-            foreach (oSurfaceField field2 in fieldTabs)
+            foreach (oSurfaceField field in fieldTabs)
             {
-                if (!field2.isHiddenFromWizzard && (((this.User.userType >= field2.accessLevel) && (this.User.userType != 5)) || ((this.User.mimicUserType >= field2.accessLevel) && (this.User.userType == 5))))
+                if (!field.isHiddenFromWizzard && (((this.User.userType >= field.accessLevel) && (this.User.userType != (int)enumUserSecurityLevel.CANDIDATE)) || ((this.User.mimicUserType >= field.accessLevel) && (this.User.userType == (int)enumUserSecurityLevel.CANDIDATE))))
                 {
-                    num5++;
+                    stepCount++;
                 }
             }
-            foreach (oSurfaceField field3 in fieldTabs)
+            foreach (oSurfaceField field in fieldTabs)
             {
-                num2++;
-                HtmlGenericControl control = (HtmlGenericControl) this.pnlSurfaceForm.FindControl("li_f" + field3.surfaceFieldName);
+                tabPosition++;
+                HtmlGenericControl control = (HtmlGenericControl) this.pnlSurfaceForm.FindControl("li_f" + field.surfaceFieldName);
                 // Tabs that are hidden from the wizard, beyond the user's level or missing a list
-                // item are skipped entirely. They count toward num2 but not toward num4.
-                if (!(field3.isHiddenFromWizzard || ((((this.User.userType < field3.accessLevel) || (this.User.userType == 5)) && ((this.User.mimicUserType < field3.accessLevel) || (this.User.userType != 5))) || (control == null))))
+                // item are skipped entirely. They count toward tabPosition but not toward stepNumber.
+                if (!(field.isHiddenFromWizzard || ((((this.User.userType < field.accessLevel) || (this.User.userType == (int)enumUserSecurityLevel.CANDIDATE)) && ((this.User.mimicUserType < field.accessLevel) || (this.User.userType != (int)enumUserSecurityLevel.CANDIDATE))) || (control == null))))
                 {
-                    num4++;
+                    stepNumber++;
                     // The flag is set once the current tab has been passed. The next reachable tab
                     // becomes active, and the loop stops after it.
-                    if (flag)
+                    if (passedActive)
                     {
                         this.btnPrevious.Visible = true;
                         this.btnCancelWizzard.Visible = false;
                         control.Attributes.Remove("style");
                         base.ActiveTabPanel = control.ClientID;
-                        string script = "setCurrentTab(" + (num2 - 1) + ",'fsurfaceTabs" + base.SurfaceApp.name + "')";
+                        string script = "setCurrentTab(" + (tabPosition - 1) + ",'fsurfaceTabs" + base.SurfaceApp.name + "')";
                         if (this.Page.IsPostBack)
                         {
                             ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "clickNextTabTrigger", script, true);
                         }
                         // The last reachable tab shows Finish in place of Next.
-                        if (num2 == num)
+                        if (tabPosition == lastReachablePosition)
                         {
                             this.btnFinish.Visible = true;
                             // An existing record on an app with required checks disabled gets the
@@ -215,21 +215,20 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                 this.btnNext.ValidationGroup = control.ID.Replace("li_", "");
                             }
                         }
-                        if (this.pnlSurfaceForm.FindControl("lbl_f" + field3.surfaceFieldName) != null)
+                        if (this.pnlSurfaceForm.FindControl("lbl_f" + field.surfaceFieldName) != null)
                         {
-                            Label label = (Label) this.pnlSurfaceForm.FindControl("lbl_f" + field3.surfaceFieldName);
+                            Label label = (Label) this.pnlSurfaceForm.FindControl("lbl_f" + field.surfaceFieldName);
                             // The label persists across postbacks, so the step suffix is added
                             // only once. Later moves do not update its numbers.
                             if (!label.Text.Contains("(Step "))
                             {
-                                label.Text = label.Text + " (Step " + num4 + " of " + num5 + ")";
+                                label.Text = label.Text + " (Step " + stepNumber + " of " + stepCount + ")";
                             }
                         }
-                        string str2 = "pal_";
                         // The tab just reached is saved as the last completed one. The item is
                         // written back at once, so the saved progress follows every Next.
-                        base.SurfaceAppItem.lastTabCompleted = field3.recId;
-                        xData.UpdateTyped("recId", base.SurfaceAppItem.recId.ToString(), typeof(oSurfaceItem), base.SurfaceAppItem, str2, false);
+                        base.SurfaceAppItem.lastTabCompleted = field.recId;
+                        xData.UpdateTyped("recId", base.SurfaceAppItem.recId.ToString(), typeof(oSurfaceItem), base.SurfaceAppItem, "pal_", false);
                         break;
                     }
                     else if (base.ActiveTabPanel == control.ClientID)
@@ -238,7 +237,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                         control.Attributes.Remove("class");
                         control.Attributes.Add("class", "tb-item");
                         control.Attributes.Add("style", "display: none");
-                        flag = true;
+                        passedActive = true;
                     }
                 }
             }
@@ -255,52 +254,52 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
     {
         try
         {
-            int count = fieldTabs.Count;
-            // Scanning backwards leaves count at the lowest index of a reachable tab. It stays
+            int firstReachableIndex = fieldTabs.Count;
+            // Scanning backwards leaves firstReachableIndex at the lowest index of a reachable tab. It stays
             // fieldTabs.Count if none is reachable.
             for (int i = fieldTabs.Count - 1; i >= 0; i--)
             {
                 oSurfaceField field = (oSurfaceField) fieldTabs[i];
-                if (!field.isHiddenFromWizzard && (((this.User.userType >= field.accessLevel) && (this.User.userType != 5)) || ((this.User.mimicUserType >= field.accessLevel) && (this.User.userType == 5))))
+                if (!field.isHiddenFromWizzard && (((this.User.userType >= field.accessLevel) && (this.User.userType != (int)enumUserSecurityLevel.CANDIDATE)) || ((this.User.mimicUserType >= field.accessLevel) && (this.User.userType == (int)enumUserSecurityLevel.CANDIDATE))))
                 {
-                    count = i;
+                    firstReachableIndex = i;
                 }
             }
-            int num3 = 0;
-            int num4 = 0;
-            foreach (oSurfaceField field2 in fieldTabs)
+            int stepNumber = 0;
+            int stepCount = 0;
+            foreach (oSurfaceField field in fieldTabs)
             {
-                if (!field2.isHiddenFromWizzard && (((this.User.userType >= field2.accessLevel) && (this.User.userType != 5)) || ((this.User.mimicUserType >= field2.accessLevel) && (this.User.userType == 5))))
+                if (!field.isHiddenFromWizzard && (((this.User.userType >= field.accessLevel) && (this.User.userType != (int)enumUserSecurityLevel.CANDIDATE)) || ((this.User.mimicUserType >= field.accessLevel) && (this.User.userType == (int)enumUserSecurityLevel.CANDIDATE))))
                 {
-                    num4++;
+                    stepCount++;
                 }
             }
-            // num3 starts one above the total and drops by one for each reachable tab met in
+            // stepNumber starts one above the total and drops by one for each reachable tab met in
             // reverse order, giving that tab's step number. For example, with 4 tabs the last one
             // gets 4.
-            num3 = num4 + 1;
-            int num5 = fieldTabs.Count;
-            bool flag = false;
+            stepNumber = stepCount + 1;
+            int tabIndex = fieldTabs.Count;
+            bool passedActive = false;
             // This reverses the caller's list in place. Any later use of the same list sees it in
             // reverse order.
             fieldTabs.Reverse();
-            foreach (oSurfaceField field3 in fieldTabs)
+            foreach (oSurfaceField field in fieldTabs)
             {
-                // num5 counts down from the end, so it stays the tab's index in the original
+                // tabIndex counts down from the end, so it stays the tab's index in the original
                 // order.
-                num5--;
-                if (field3.isHiddenFromWizzard || ((this.User.userType < field3.accessLevel) || (this.User.userType == 5)) && ((this.User.mimicUserType < field3.accessLevel) || (this.User.userType != 5)))
+                tabIndex--;
+                if (field.isHiddenFromWizzard || ((this.User.userType < field.accessLevel) || (this.User.userType == (int)enumUserSecurityLevel.CANDIDATE)) && ((this.User.mimicUserType < field.accessLevel) || (this.User.userType != (int)enumUserSecurityLevel.CANDIDATE)))
                 {
                     continue;
                 }
-                HtmlGenericControl control = (HtmlGenericControl) this.pnlSurfaceForm.FindControl("li_f" + field3.surfaceFieldName);
+                HtmlGenericControl control = (HtmlGenericControl) this.pnlSurfaceForm.FindControl("li_f" + field.surfaceFieldName);
                 if (control != null)
                 {
-                    num3--;
-                    if (flag)
+                    stepNumber--;
+                    if (passedActive)
                     {
                         control.Attributes.Remove("style");
-                        string script = "setCurrentTab(" + num5 + ",'fsurfaceTabs" + base.SurfaceApp.name + "')";
+                        string script = "setCurrentTab(" + tabIndex + ",'fsurfaceTabs" + base.SurfaceApp.name + "')";
                         if (this.Page.IsPostBack)
                         {
                             ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "clickPreviousTabTrigger", script, true);
@@ -310,7 +309,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                         base.ActiveTabPanel = control.ClientID;
                         // Stepping back onto the first reachable tab shows Cancel instead of
                         // Previous.
-                        if (num5 == count)
+                        if (tabIndex == firstReachableIndex)
                         {
                             this.btnCancelWizzard.Visible = true;
                             this.btnPrevious.Visible = false;
@@ -323,16 +322,16 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                         // Going back always sets the Next group from the tab id and ignores
                         // isDisableRequired.
                         this.btnNext.ValidationGroup = control.ID.Replace("li_", "");
-                        if (this.pnlSurfaceForm.FindControl("lbl_f" + field3.surfaceFieldName) == null)
+                        if (this.pnlSurfaceForm.FindControl("lbl_f" + field.surfaceFieldName) == null)
                         {
                             break;
                         }
-                        Label label = (Label) this.pnlSurfaceForm.FindControl("lbl_f" + field3.surfaceFieldName);
+                        Label label = (Label) this.pnlSurfaceForm.FindControl("lbl_f" + field.surfaceFieldName);
                         if (label.Text.Contains("(Step "))
                         {
                             break;
                         }
-                        label.Text = label.Text + " (Step " + num3 + " of " + num4 + ")";
+                        label.Text = label.Text + " (Step " + stepNumber + " of " + stepCount + ")";
                         break;
                     }
                     if (base.ActiveTabPanel == control.ClientID)
@@ -341,7 +340,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                         control.Attributes.Remove("class");
                         control.Attributes.Add("class", "tb-item");
                         control.Attributes.Add("style", "display: none");
-                        flag = true;
+                        passedActive = true;
                     }
                 }
             }
@@ -363,19 +362,19 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                 user = (oUser)base.Session["user"];
             }
             oSetup setup = handler.ReturnSetup(false);
-            string str = isView ? "v" : "f";
-            int num = 0;
-            int num2 = 0;
-            foreach (object obj2 in fieldTabs)
+            string prefix = isView ? "v" : "f";
+            int visibleTabCount = 0;
+            int wizardTabCount = 0;
+            foreach (oSurfaceField field in fieldTabs)
             {
-                if (!((oSurfaceField)obj2).isHiddenFromWizzard)
+                if (!field.isHiddenFromWizzard)
                 {
-                    num2++;
+                    wizardTabCount++;
                 }
             }
             foreach (oSurfaceField field in fieldTabs)
             {
-                HtmlGenericControl control = (HtmlGenericControl) this.pnlSurfaceForm.FindControl("li_" + str + field.surfaceFieldName);
+                HtmlGenericControl control = (HtmlGenericControl) this.pnlSurfaceForm.FindControl("li_" + prefix + field.surfaceFieldName);
                 if (control != null)
                 {
                     // For these two setup codes, tabs hidden from the wizard are still shown to
@@ -384,7 +383,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                     {
                         if (field.isHiddenFromWizzard)
                         {
-                            if (((user.userType >= 2) && (user.userType != 5)) || ((user.mimicUserType >= 2) && (user.userType == 5)))
+                            if (((user.userType >= 2) && (user.userType != (int)enumUserSecurityLevel.CANDIDATE)) || ((user.mimicUserType >= 2) && (user.userType == (int)enumUserSecurityLevel.CANDIDATE)))
                             {
                                 control.Attributes.Remove("style");
                             }
@@ -395,10 +394,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                         }
                         else
                         {
-                            if ((!field.isHiddenFromForm || (isView && !field.isHiddenFromView)) && (((user.userType >= field.accessLevel) && (user.userType != 5)) || ((user.mimicUserType >= field.accessLevel) && (user.userType == 5))))
+                            if ((!field.isHiddenFromForm || (isView && !field.isHiddenFromView)) && (((user.userType >= field.accessLevel) && (user.userType != (int)enumUserSecurityLevel.CANDIDATE)) || ((user.mimicUserType >= field.accessLevel) && (user.userType == (int)enumUserSecurityLevel.CANDIDATE))))
                             {
                                 control.Attributes.Remove("style");
-                                num++;
+                                visibleTabCount++;
                             }
                             else if (!control.Attributes.ToString().Contains("style"))
                             {
@@ -408,7 +407,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                     }
                     else
                     {
-                        if ((!field.isHiddenFromForm || (isView && !field.isHiddenFromView)) && (((user.userType >= field.accessLevel) && (user.userType != 5)) || ((user.mimicUserType >= field.accessLevel) && (user.userType == 5))))
+                        if ((!field.isHiddenFromForm || (isView && !field.isHiddenFromView)) && (((user.userType >= field.accessLevel) && (user.userType != (int)enumUserSecurityLevel.CANDIDATE)) || ((user.mimicUserType >= field.accessLevel) && (user.userType == (int)enumUserSecurityLevel.CANDIDATE))))
                         {
                             control.Attributes.Remove("style");
                         }
@@ -431,37 +430,37 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
     {
         try
         {
-            string str = "f";
-            string str2 = "";
+            string prefix = "f";
+            string firstTabSelector = "";
             oUser user = new oUser();
             if (utils.verifySession("user"))
             {
                 user = (oUser)base.Session["user"];
             }
-            // num starts at -1 and ends as the zero-based index of the last tab the user can
+            // lastTabIndex starts at -1 and ends as the zero-based index of the last tab the user can
             // reach.
-            int num = -1;
+            int lastTabIndex = -1;
             foreach (oSurfaceField field in fieldTabs)
             {
-                if (((user.userType >= field.accessLevel) && (user.userType != 5)) || ((user.mimicUserType >= field.accessLevel) && (user.userType == 5)))
+                if (((user.userType >= field.accessLevel) && (user.userType != (int)enumUserSecurityLevel.CANDIDATE)) || ((user.mimicUserType >= field.accessLevel) && (user.userType == (int)enumUserSecurityLevel.CANDIDATE)))
                 {
-                    num++;
+                    lastTabIndex++;
                 }
             }
-            int num2 = -1;
-            int num3 = -1;
-            foreach (oSurfaceField field2 in fieldTabs)
+            int tabNumber = -1;
+            int tabIndex = -1;
+            foreach (oSurfaceField field in fieldTabs)
             {
-                num3++;
-                HtmlGenericControl control = (HtmlGenericControl) this.pnlSurfaceForm.FindControl("li_" + str + field2.surfaceFieldName);
-                HtmlGenericControl control2 = (HtmlGenericControl) this.pnlSurfaceForm.FindControl(str + field2.surfaceFieldName + "Hidden" + field2.recId);
-                HtmlAnchor anchor = (HtmlAnchor) this.pnlSurfaceForm.FindControl("btn" + field2.surfaceFieldName + "Left");
-                HtmlAnchor anchor2 = (HtmlAnchor) this.pnlSurfaceForm.FindControl("btn" + field2.surfaceFieldName + "Right");
+                tabIndex++;
+                HtmlGenericControl control = (HtmlGenericControl) this.pnlSurfaceForm.FindControl("li_" + prefix + field.surfaceFieldName);
+                HtmlGenericControl numberHolder = (HtmlGenericControl) this.pnlSurfaceForm.FindControl(prefix + field.surfaceFieldName + "Hidden" + field.recId);
+                HtmlAnchor leftArrow = (HtmlAnchor) this.pnlSurfaceForm.FindControl("btn" + field.surfaceFieldName + "Left");
+                HtmlAnchor rightArrow = (HtmlAnchor) this.pnlSurfaceForm.FindControl("btn" + field.surfaceFieldName + "Right");
                 // A tab is handled only when its list item, number holder and both arrow anchors
                 // are all present. Otherwise it is left unchanged.
-                if (((control != null) && (control2 != null)) && ((anchor != null) && (anchor2 != null)))
+                if (((control != null) && (numberHolder != null)) && ((leftArrow != null) && (rightArrow != null)))
                 {
-                    if (((user.userType >= field2.accessLevel) && (user.userType != 5)) || ((user.mimicUserType >= field2.accessLevel) && (user.userType == 5)))
+                    if (((user.userType >= field.accessLevel) && (user.userType != (int)enumUserSecurityLevel.CANDIDATE)) || ((user.mimicUserType >= field.accessLevel) && (user.userType == (int)enumUserSecurityLevel.CANDIDATE)))
                     {
                         control.Visible = true;
                     }
@@ -471,32 +470,32 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                         control.Visible = false;
                         continue;
                     }
-                    if ((str2 == "") && !isPageLoad)
+                    if ((firstTabSelector == "") && !isPageLoad)
                     {
-                        str2 = "." + str + field2.surfaceFieldName + "Hidden" + field2.recId;
+                        firstTabSelector = "." + prefix + field.surfaceFieldName + "Hidden" + field.recId;
                     }
                     control.Attributes["class"].Contains("active");
-                    num2++;
+                    tabNumber++;
                     // The number holder shows the zero-based position among reachable tabs, so the
                     // first one reads "0".
-                    control2.InnerText = num2.ToString();
+                    numberHolder.InnerText = tabNumber.ToString();
                     // The first tab hides its left arrow and the last hides its right arrow. With
-                    // one reachable tab num is 0, so this first branch applies and the right arrow
+                    // one reachable tab lastTabIndex is 0, so this first branch applies and the right arrow
                     // stays visible.
-                    if (num2 == 0)
+                    if (tabNumber == 0)
                     {
-                        anchor.Visible = false;
-                        anchor2.Visible = true;
+                        leftArrow.Visible = false;
+                        rightArrow.Visible = true;
                     }
-                    else if (num2 == num)
+                    else if (tabNumber == lastTabIndex)
                     {
-                        anchor.Visible = true;
-                        anchor2.Visible = false;
+                        leftArrow.Visible = true;
+                        rightArrow.Visible = false;
                     }
                     else
                     {
-                        anchor.Visible = true;
-                        anchor2.Visible = true;
+                        leftArrow.Visible = true;
+                        rightArrow.Visible = true;
                     }
                 }
             }
@@ -525,26 +524,25 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
         ArrayList list = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceFieldName", id, "", "pal_", false);
         if ((list != null) && (list.Count > 0))
         {
-            oSurfaceField field = (oSurfaceField)list[0];
-            string str2 = "";
-            // After this loop, str2 holds the recId of the last "Visible" action returned. It
+            oSurfaceField sourceField = (oSurfaceField)list[0];
+            string visibleActionId = "";
+            // After this loop, visibleActionId holds the recId of the last "Visible" action returned. It
             // stays empty when no such action exists.
             foreach (oSurfaceAction action in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceAction), "actionType,action", "3,Visible", "", "pal_", false))
             {
-                int recId = action.recId;
-                str2 = recId.ToString();
+                visibleActionId = action.recId.ToString();
             }
             // These are the fields on this app whose visibility depends on the source field
             // through that action.
-            foreach (oSurfaceField field2 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,actionType,action,actionSource", base.SurfaceApp.recId + "," + 3 + "," + str2 + "," + field.recId, "", "pal_", false))
+            foreach (oSurfaceField dependentField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,actionType,action,actionSource", base.SurfaceApp.recId + "," + 3 + "," + visibleActionId + "," + sourceField.recId, "", "pal_", false))
             {
                 // Only dependents whose trigger value equals this checkbox's text react. Other
                 // options in the list do not change them.
-                if (chkBox.Text != field2.actionValue)
+                if (chkBox.Text != dependentField.actionValue)
                 {
                     continue;
                 }
-                Control control = this.pnlSurfaceForm.FindControl("divToggleView" + field2.surfaceFieldName);
+                Control control = this.pnlSurfaceForm.FindControl("divToggleView" + dependentField.surfaceFieldName);
                 if (control != null)
                 {
                     control.Visible = chkBox.Checked;
@@ -555,7 +553,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                 {
                     continue;
                 }
-                this.ClearToggledField(field2);
+                this.ClearToggledField(dependentField);
             }
             // The update panel is refreshed so the partial postback renders the changed
             // visibility.
@@ -568,70 +566,69 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
         ArrayList list = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceFieldName", rbl.ID, "", "pal_", false);
         if ((list != null) && (list.Count > 0))
         {
-            oSurfaceField field = (oSurfaceField)list[0];
-            string str2 = "";
+            oSurfaceField sourceField = (oSurfaceField)list[0];
+            string visibleActionId = "";
             foreach (oSurfaceAction action in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceAction), "actionType,action", "3,Visible", "", "pal_", false))
             {
-                int recId = action.recId;
-                str2 = recId.ToString();
+                visibleActionId = action.recId.ToString();
             }
-            foreach (oSurfaceField field2 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,actionType,action,actionSource", base.SurfaceApp.recId + "," + 3 + "," + str2 + "," + field.recId, "", "pal_", false))
+            foreach (oSurfaceField dependentField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,actionType,action,actionSource", base.SurfaceApp.recId + "," + 3 + "," + visibleActionId + "," + sourceField.recId, "", "pal_", false))
             {
-                Control control = this.pnlSurfaceForm.FindControl("divToggleView" + field2.surfaceFieldName);
+                Control control = this.pnlSurfaceForm.FindControl("divToggleView" + dependentField.surfaceFieldName);
                 // A dependent field without a toggle wrapper is neither hidden nor cleared.
                 if (control != null)
                 {
                     // Non-breaking-space entities in the item text are removed before comparing
                     // with actionValue. With no selection, every dependent field is hidden and
                     // cleared.
-                    if ((rbl.SelectedItem != null) && (rbl.SelectedItem.Text.Replace("&nbsp;", "").Replace("&nbsp", "") == field2.actionValue))
+                    if ((rbl.SelectedItem != null) && (rbl.SelectedItem.Text.Replace("&nbsp;", "").Replace("&nbsp", "") == dependentField.actionValue))
                     {
                         control.Visible = true;
                         continue;
                     }
                     control.Visible = false;
-                    this.ClearToggledField(field2);
+                    this.ClearToggledField(dependentField);
                 }
             }
             this.upSurface.Update();
         }
     }
 
-    private void ClearToggledField(oSurfaceField field2)
+    private void ClearToggledField(oSurfaceField field)
     {
         // The stored type id is mapped onto FieldType. Types not listed here keep their values.
-        switch ((pNums.FieldType) Enum.ToObject(typeof(pNums.FieldType), field2.surfaceFieldTypeId))
+        switch ((pNums.FieldType) Enum.ToObject(typeof(pNums.FieldType), field.surfaceFieldTypeId))
         {
             case pNums.FieldType.TextBox:
             case pNums.FieldType.TextArea:
             case pNums.FieldType.Email:
             case pNums.FieldType.Url:
             case pNums.FieldType.RichTextArea:
-                ((TextBox)this.pnlSurfaceForm.FindControl(field2.surfaceFieldName)).Text = "";
+                ((TextBox)this.pnlSurfaceForm.FindControl(field.surfaceFieldName)).Text = "";
                 break;
 
             case pNums.FieldType.DropDownList:
-                ((DropDownList)this.pnlSurfaceForm.FindControl(field2.surfaceFieldName)).ClearSelection();
+                ((DropDownList)this.pnlSurfaceForm.FindControl(field.surfaceFieldName)).ClearSelection();
                 break;
 
             case pNums.FieldType.CheckBox:
-                ((CheckBox)this.pnlSurfaceForm.FindControl(field2.surfaceFieldName)).Checked = false;
+                ((CheckBox)this.pnlSurfaceForm.FindControl(field.surfaceFieldName)).Checked = false;
                 break;
 
             case pNums.FieldType.RadioButtonList:
-                ((RadioButtonList)this.pnlSurfaceForm.FindControl(field2.surfaceFieldName)).ClearSelection();
+                ((RadioButtonList)this.pnlSurfaceForm.FindControl(field.surfaceFieldName)).ClearSelection();
                 break;
 
             case pNums.FieldType.ListBox:
-                ((ListBox)this.pnlSurfaceForm.FindControl(field2.surfaceFieldName)).ClearSelection();
+                ((ListBox)this.pnlSurfaceForm.FindControl(field.surfaceFieldName)).ClearSelection();
                 break;
 
             case pNums.FieldType.CheckBoxList:
                 // In the normal view, the options are separate CheckBoxes inside a Panel. Each may
                 // have a companion "<id>Text" box, which is emptied and disabled with it.
-                if (!field2.alternateView)
+                if (!field.alternateView)
                 {
-                    System.Web.UI.WebControls.Panel panel = (System.Web.UI.WebControls.Panel)this.pnlSurfaceForm.FindControl(field2.surfaceFieldName);
+                    System.Web.UI.WebControls.Panel panel = (System.Web.UI.WebControls.Panel)this.pnlSurfaceForm.FindControl(field.surfaceFieldName);
                     if (panel != null)
                     {
                         foreach (Control child in panel.Controls)
@@ -651,7 +648,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                     }
                     break;
                 }
-                CheckBoxList checkBoxList = (CheckBoxList)this.pnlSurfaceForm.FindControl(field2.surfaceFieldName);
+                CheckBoxList checkBoxList = (CheckBoxList)this.pnlSurfaceForm.FindControl(field.surfaceFieldName);
                 if (checkBoxList != null)
                 {
                     // A SelectedIndex of -1 unchecks every item.
@@ -661,22 +658,22 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
 
             case pNums.FieldType.MultipleTextBoxes:
             {
-                int num = 0;
+                int boxNumber = 0;
                 bool found;
                 // The boxes are numbered from 1. Clearing stops at the first missing number or
                 // after box 50.
                 do
                 {
                     found = false;
-                    num++;
-                    TextBox box2 = (TextBox)this.pnlSurfaceForm.FindControl(field2.surfaceFieldName + num);
-                    if (box2 != null)
+                    boxNumber++;
+                    TextBox box = (TextBox)this.pnlSurfaceForm.FindControl(field.surfaceFieldName + boxNumber);
+                    if (box != null)
                     {
-                        box2.Text = "";
+                        box.Text = "";
                         found = true;
                     }
                 }
-                while (found && (num < 50));
+                while (found && (boxNumber < 50));
                 break;
             }
         }

@@ -37,8 +37,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
                 ddSurfaceEntries.SelectedValue = MainGridOptions.pagingCount.ToString();
         }
 
-        if ((tempUser.userType < this.MainGridOptions.addAccessType || tempUser.userType == 5)
-            && (tempUser.mimicUserType < this.MainGridOptions.addAccessType || tempUser.userType != 5))
+        if ((tempUser.userType < this.MainGridOptions.addAccessType || tempUser.userType == (int)enumUserSecurityLevel.CANDIDATE)
+            && (tempUser.mimicUserType < this.MainGridOptions.addAccessType || tempUser.userType != (int)enumUserSecurityLevel.CANDIDATE))
             btnNew.Visible = false;
         else
             btnNew.Visible = true;
@@ -293,7 +293,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
                 if (lbFilter != null) {
                     bool isNumeric = false;
 
-                    if (tempField.surfaceFieldTypeId == 4 || tempField.surfaceFieldTypeId == 5)//int/decimal
+                    if (tempField.surfaceFieldTypeId == (int)pNums.FieldType.Number || tempField.surfaceFieldTypeId == (int)pNums.FieldType.Decimal)//int/decimal
                         isNumeric = true;
 
                     int[] indexArray = lbFilter.GetSelectedIndices();
@@ -429,8 +429,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
                     lbFilter.ClearSelection();
                     lbFilter.Items.Clear();
                     foreach (DataRow tempColRow in tempColumns.Rows) {
-                        if (tempField.surfaceFieldTypeId == 7) {//date objects
-                            if (tempField.surfaceDateTypeId == 3) {//year only
+                        if (tempField.surfaceFieldTypeId == (int)pNums.FieldType.Date) {//date objects
+                            if (tempField.surfaceDateTypeId == pNums.SurfaceDateType.Year) {//year only
                                 DateTime tempValue = new DateTime();
                                 if (DateTime.TryParse(tempColRow[0].ToString(), out tempValue))
                                     tempColRow[0] = tempValue.Year.ToString();

@@ -26,7 +26,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
             surfaceFieldDataRows = surfaceDataTable.Clone();
             foreach (oSurfaceField bulkField in bulkFields)
             {
-                if (bulkField.surfaceFieldTypeId != pNums.FieldType.Grid.GetHashCode() && bulkField.surfaceFieldTypeId != pNums.FieldType.Label.GetHashCode())
+                if (bulkField.surfaceFieldTypeId != (int)pNums.FieldType.Grid && bulkField.surfaceFieldTypeId != (int)pNums.FieldType.Label)
                 {
                     oSurfaceFieldData surfaceFieldData = new oSurfaceFieldData();
                     // The same table is reused for every field, so it is cleared first to avoid
@@ -301,7 +301,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
             // The repeater ID is expected to be "rpt" followed by the grid field's recId. Any
             // other form makes int.Parse throw.
             int newTab = int.Parse(repeater.ID.Replace("rpt", ""));
-            ArrayList surfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", SurfaceApp.recId + ",1,0," + pNums.FieldType.Grid.GetHashCode(), "sequence", "pal_", false);
+            ArrayList surfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", SurfaceApp.recId + ",1,0," + (int)pNums.FieldType.Grid, "sequence", "pal_", false);
             int i = 0;
             foreach (oSurfaceField surfaceField in surfaceFields)
             {
@@ -322,8 +322,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
     {
         // Loads the module with recId 10 and builds the surface template from that module's
         // control.
-        foreach (oModule dashOB in xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", (10).ToString(), "", "pal_", false))
-            surfaceHandler.BuildSurfaceAppTemplate(surface, controlPath + dashOB.control, surfacePath, true);
+        foreach (oModule module in xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", (10).ToString(), "", "pal_", false))
+            surfaceHandler.BuildSurfaceAppTemplate(surface, controlPath + module.control, surfacePath, true);
     }
 
     private void BindCompareDropdowns(oSurface surface, string parentSurface = "")
@@ -378,7 +378,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
                         ddlCompare.DataSource = dt;
                         ddlCompare.DataValueField = "itemID";
                         ddlCompare.DataTextField = surfaceFilterField.surfaceFieldName;
-                        if (surfaceFilterField.surfaceFieldTypeId == pNums.FieldType.Date.GetHashCode())
+                        if (surfaceFilterField.surfaceFieldTypeId == (int)pNums.FieldType.Date)
                         {
                             // An expression column gives the date a DateTime type so the
                             // dd/MM/yyyy format can be applied to it.
@@ -409,7 +409,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
                             ddlCompare.DataSource = dt;
                             ddlCompare.DataValueField = "itemID";
                             ddlCompare.DataTextField = surfaceFilterField.surfaceFieldName;
-                            if (surfaceFilterField.surfaceFieldTypeId == pNums.FieldType.Date.GetHashCode())
+                            if (surfaceFilterField.surfaceFieldTypeId == (int)pNums.FieldType.Date)
                             {
                                 dt.Columns.Add("dateField", typeof(DateTime), surfaceFilterField.surfaceFieldName);
                                 ddlCompare.DataTextField = "dateField";

@@ -31,23 +31,23 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
             ArrayList surField = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId", surfaceId.ToString(), "sequence", "pal_", false);
 
             //toggle headers
-            HtmlTableCell td = (HtmlTableCell)rptEdit.Controls[0].Controls[0].FindControl("thEdit");
+            HtmlTableCell th = (HtmlTableCell)rptEdit.Controls[0].Controls[0].FindControl("thEdit");
             // Controls[0].Controls[0] is the repeater's header item and the literal table row that
             // holds the header cells. This throws if the repeater has no header template, and the
             // catch then redirects.
-            HtmlTableCell cx = (HtmlTableCell)rptEdit.Controls[0].Controls[0].FindControl("thRemove");
+            HtmlTableCell thr = (HtmlTableCell)rptEdit.Controls[0].Controls[0].FindControl("thRemove");
 
             // The header captions follow the row buttons: in edit mode the Edit and Delete columns
             // act as Save and Cancel.
             if (editMode)
             {
-                if (td != null) td.InnerText = "Save";
-                if (cx != null) cx.InnerText = "Cancel";
+                if (th != null) th.InnerText = "Save";
+                if (thr != null) thr.InnerText = "Cancel";
             }
             else
             {
-                if (td != null) td.InnerText = "Edit";
-                if (cx != null) cx.InnerText = "Delete";
+                if (th != null) th.InnerText = "Edit";
+                if (thr != null) thr.InnerText = "Delete";
             }
 
             // Items holds only data items, so an empty repeater leaves just the headers toggled.

@@ -60,7 +60,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
                 oSurfaceGridOptions oSurfaceGridOptions = new oSurfaceGridOptions();
 
                 foreach (oSurfaceGridOptions oItem in xData.GetTypedByCriteriaSpecific("redId", typeof(oSurfaceGridOptions), "surfaceId", SurfaceApp.recId.ToString(), "", "pal_", false))
-                    oSurfaceGridOptions = (oSurfaceGridOptions)oItem;
+                    oSurfaceGridOptions = oItem;
             
 
                 return oSurfaceGridOptions;
@@ -190,7 +190,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
                 oNote.isActive = true;
                 oNote.moduleId = 10;
                 oNote.title = oUser.name + " (" + utils.fixDate(DateTime.Now) + ")";
-                oNote.typeId = 1;
+                oNote.typeId = (int)pNums.NoteType.UserGenerated;
                 oNote.userIdSaved = oUser.recId;
                 if (ddNoteCustom.SelectedItem != null)
                     oNote.customValue = ddNoteCustom.SelectedItem.Text;
@@ -307,7 +307,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
                 oNote.moduleId = 10;
                 oNote.title = oUser.name + " (" + utils.fixDate(DateTime.Now) + ")";
                 oNote.fieldName = hfFieldNameNote.Value;
-                oNote.typeId = 1;
+                oNote.typeId = (int)pNums.NoteType.UserGenerated;
                 oNote.userIdSaved = oUser.recId;
 
                 oNote.recId = xData.SaveTyped("recId", typeof(oNote), oNote, "pal_", false);

@@ -208,7 +208,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
                         } 
                     }
 
-                    btnNew.Visible = (user.userType >= MainGridOptions.addAccessType && user.userType != 5) || (user.mimicUserType >=  MainGridOptions.addAccessType && user.userType == 5) ? true : false;
+                    btnNew.Visible = (user.userType >= MainGridOptions.addAccessType && user.userType != (int)enumUserSecurityLevel.CANDIDATE) || (user.mimicUserType >=  MainGridOptions.addAccessType && user.userType == (int)enumUserSecurityLevel.CANDIDATE) ? true : false;
 
                     BindSurfaceGridColumnFilters(false);
                    
@@ -241,7 +241,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
 
                     if (currentSurface.isDefaultToForm) {
                         oSurfaceItem defaultItem = new oSurfaceItem();
-                        defaultItem.surfaceId = (int)currentSurface.recId;
+                        defaultItem.surfaceId = currentSurface.recId;
 
                         bool userNotSuper = false;
 

@@ -95,14 +95,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
 					// compared against that default.
 					ArrayList actions = xData.GetTypedCollection( "recId" , typeof ( oSurfaceAction ) , "" , "pal_" , false );
 					foreach ( oSurfaceAction action in actions )
-						if ( action.actionType == pNums.ActionType.Calculation.GetHashCode ( ) )
+						if ( action.actionType == ( int )pNums.ActionType.Calculation )
 							switch ( action.action )
 							{
 								case "Divide": divideAction = action; break;
 								case "Lookup": lookupAction = action; break;
 								default: break;
 							}
-						else if ( action.actionType == pNums.ActionType.Aggregation.GetHashCode ( ) && action.action == "Sum" )
+						else if ( action.actionType == ( int )pNums.ActionType.Aggregation && action.action == "Sum" )
 							sumAction = action;
 
 					ArrayList _saveList = new ArrayList ( );
@@ -110,7 +110,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
 					// Field types with no single editable value are left out. ParentSurfaceItemId
 					// is always kept, whatever its type or grid flags.
 					foreach ( oSurfaceField f in surfaceFields )
-						if ( ( f.isGrid && f.isActive && f.surfaceFieldTypeId != pNums.FieldType.File.GetHashCode ( ) && f.surfaceFieldTypeId != pNums.FieldType.Attachment.GetHashCode ( ) && f.surfaceFieldTypeId != pNums.FieldType.Button.GetHashCode ( ) && f.surfaceFieldTypeId != pNums.FieldType.Carousel.GetHashCode ( ) && f.surfaceFieldTypeId != pNums.FieldType.Chart.GetHashCode ( ) && f.surfaceFieldTypeId != pNums.FieldType.ChecklistSelect.GetHashCode ( ) && f.surfaceFieldTypeId != pNums.FieldType.CodeBuilder.GetHashCode ( ) && f.surfaceFieldTypeId != pNums.FieldType.Document.GetHashCode ( ) && f.surfaceFieldTypeId != pNums.FieldType.LableEditable.GetHashCode ( ) && f.surfaceFieldTypeId != pNums.FieldType.Map.GetHashCode ( ) && f.surfaceFieldTypeId != pNums.FieldType.MapCondition.GetHashCode ( ) && f.surfaceFieldTypeId != pNums.FieldType.Sketcher.GetHashCode ( ) && f.surfaceFieldTypeId != pNums.FieldType.SurfaceLink.GetHashCode ( ) && f.surfaceFieldTypeId != pNums.FieldType.Workflow.GetHashCode ( ) && f.surfaceFieldTypeId != pNums.FieldType.DocumentSelect.GetHashCode ( ) && f.surfaceFieldTypeId != pNums.FieldType.ChartData.GetHashCode ( ) ) || f.surfaceFieldName == "ParentSurfaceItemId" )
+						if ( ( f.isGrid && f.isActive && f.surfaceFieldTypeId != ( int )pNums.FieldType.File && f.surfaceFieldTypeId != ( int )pNums.FieldType.Attachment && f.surfaceFieldTypeId != ( int )pNums.FieldType.Button && f.surfaceFieldTypeId != ( int )pNums.FieldType.Carousel && f.surfaceFieldTypeId != ( int )pNums.FieldType.Chart && f.surfaceFieldTypeId != ( int )pNums.FieldType.ChecklistSelect && f.surfaceFieldTypeId != ( int )pNums.FieldType.CodeBuilder && f.surfaceFieldTypeId != ( int )pNums.FieldType.Document && f.surfaceFieldTypeId != ( int )pNums.FieldType.LableEditable && f.surfaceFieldTypeId != ( int )pNums.FieldType.Map && f.surfaceFieldTypeId != ( int )pNums.FieldType.MapCondition && f.surfaceFieldTypeId != ( int )pNums.FieldType.Sketcher && f.surfaceFieldTypeId != ( int )pNums.FieldType.SurfaceLink && f.surfaceFieldTypeId != ( int )pNums.FieldType.Workflow && f.surfaceFieldTypeId != ( int )pNums.FieldType.DocumentSelect && f.surfaceFieldTypeId != ( int )pNums.FieldType.ChartData ) || f.surfaceFieldName == "ParentSurfaceItemId" )
 						{
 							oSurfaceFieldData _data = null;
 							if ( newParentSurfaceItemId == 0 && IsChildSurface )
@@ -165,10 +165,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
 										if ( txtNumber != null )
 										{
 											txtNumber.AddCssClass( "noShow" );
-											int num = 0;
+											int number = 0;
 											// Text that cannot be parsed is saved as 0.
-											int.TryParse ( txtNumber.Text , out num );
-											_data.surfaceFieldValueNum = num;
+											int.TryParse ( txtNumber.Text , out number );
+											_data.surfaceFieldValueNum = number;
 											lbl.Text = _data.surfaceFieldValueNum.ToString ( );
 											lblToSort.Text = _data.surfaceFieldValueNum.ToString ( );
 										}
@@ -191,9 +191,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
 									if ( ddlLookup != null )
 									{
 										ddlLookup.AddCssClass( "noShow" );
-										int itemID = 0;
-										int.TryParse ( ddlLookup.SelectedValue , out itemID );
-										_data.surfaceFieldLookupID = itemID;
+										int lookupId = 0;
+										int.TryParse ( ddlLookup.SelectedValue , out lookupId );
+										_data.surfaceFieldLookupID = lookupId;
 										lbl.Text = ddlLookup.SelectedItem.Text;
 										lblToSort.Text = ddlLookup.SelectedItem.Text;
 									}
@@ -236,7 +236,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
 										{
 											// When surfaceDateTypeId is 3, "/01/01" is appended
 											// before parsing, so "2020" is parsed as "2020/01/01".
-											if ( f.surfaceDateTypeId == 3 )
+											if ( f.surfaceDateTypeId == pNums.SurfaceDateType.Year )
 												_data.surfaceFieldValueDate = utils.formatStringToDate ( txtDate.Text + "/01/01" );
 											else
 												_data.surfaceFieldValueDate = utils.formatStringToDate ( txtDate.Text );
@@ -299,16 +299,15 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
 									_data.surfaceFieldValueChar = "";
 									TextBox txt = ( TextBox )_item.FindControl ( f.surfaceFieldName );
 									if ( txt != null )
-										if ( f.actionType == pNums.ActionType.Calculation.GetHashCode ( ) && f.action == divideAction.recId )
+										if ( f.actionType == ( int )pNums.ActionType.Calculation && f.action == divideAction.recId )
 										{
-											decimal? denominator = null;
-											decimal? calc = null;
+											decimal? dividend = null;
+											decimal? divisor = null;
 											bool isCurrency = false;
 											// The field whose id is actionSource supplies the
-											// dividend, which is held in "denominator". The field
-											// whose id is parsed from actionValue supplies the
-											// divisor, held in "calc". The result is denominator /
-											// calc.
+											// dividend. The field whose id is parsed from
+											// actionValue supplies the divisor. The result is
+											// dividend / divisor.
 											foreach ( oSurfaceField of in surfaceFields )
 											{
 												int ofIdForActionValue = 0;
@@ -322,19 +321,19 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
 													{
 														case pNums.FieldType.Decimal:
 															TextBox txtFirstDecimal = ( TextBox )_item.FindControl ( of.surfaceFieldName );
-															decimal dec2 = 0;
-															if ( txtFirstDecimal != null && decimal.TryParse ( txtFirstDecimal.Text , out dec2 ) )
-																denominator = dec2;
+															decimal firstDecimal = 0;
+															if ( txtFirstDecimal != null && decimal.TryParse ( txtFirstDecimal.Text , out firstDecimal ) )
+																dividend = firstDecimal;
 															break;
 														case pNums.FieldType.Integer:
 														case pNums.FieldType.Currency:
 															TextBox txtFirst = ( TextBox )_item.FindControl ( of.surfaceFieldName );
-															decimal dec = 0;
-															if ( txtFirst != null && decimal.TryParse ( txtFirst.Text , out dec ) )
-																denominator = dec;
+															decimal first = 0;
+															if ( txtFirst != null && decimal.TryParse ( txtFirst.Text , out first ) )
+																dividend = first;
 															break;
 													}
-													if ( of.surfaceFieldTypeId == pNums.FieldType.Currency.GetHashCode ( ) )
+													if ( of.surfaceFieldTypeId == ( int )pNums.FieldType.Currency )
 														isCurrency = true;
 												}
 												else if ( ofIdForActionValue > 0 )
@@ -345,16 +344,16 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
 														{
 															case pNums.FieldType.Decimal:
 																TextBox txtSecondDecimal = ( TextBox )_item.FindControl ( of.surfaceFieldName );
-																decimal dec1 = 0;
-																if ( txtSecondDecimal != null && decimal.TryParse ( txtSecondDecimal.Text , out dec1 ) )
-																	calc = dec1;
+																decimal secondDecimal = 0;
+																if ( txtSecondDecimal != null && decimal.TryParse ( txtSecondDecimal.Text , out secondDecimal ) )
+																	divisor = secondDecimal;
 																break;
 															case pNums.FieldType.Integer:
 															case pNums.FieldType.Currency:
 																TextBox txtSecond = ( TextBox )_item.FindControl ( of.surfaceFieldName );
-																decimal dec3 = 0;
-																if ( txtSecond != null && decimal.TryParse ( txtSecond.Text , out dec3 ) )
-																	calc = dec3;
+																decimal second = 0;
+																if ( txtSecond != null && decimal.TryParse ( txtSecond.Text , out second ) )
+																	divisor = second;
 																break;
 														}
 													}
@@ -363,25 +362,25 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
 											// A missing operand or a zero divisor falls through to
 											// an empty result. The break inside the success branch
 											// leaves the switch before that reset.
-											if ( denominator.HasValue && calc.HasValue )
-												if ( calc != 0 )
+											if ( dividend.HasValue && divisor.HasValue )
+												if ( divisor != 0 )
 												{
 													// A currency source gives a formatted decimal. Any
 													// other source is rounded with decimal.Round's
 													// default to-even rule, so 10 / 4 = 2.5 is stored as
 													// "2" and 14 / 4 = 3.5 as "4".
 													if ( isCurrency )
-														_data.surfaceFieldValueChar = utils.returnFormattedDecimal ( ( denominator / calc ).ToString ( ) , false );
+														_data.surfaceFieldValueChar = utils.returnFormattedDecimal ( ( dividend / divisor ).ToString ( ) , false );
 													else
-														_data.surfaceFieldValueChar = decimal.Round ( ( decimal )denominator / ( decimal )calc , 0 ).ToString ( );
+														_data.surfaceFieldValueChar = decimal.Round ( ( decimal )dividend / ( decimal )divisor , 0 ).ToString ( );
 													break;
 												}
 											_data.surfaceFieldValueChar = "";
 										}
-										else if ( f.actionType == pNums.ActionType.Calculation.GetHashCode ( ) && f.action == lookupAction.recId )
+										else if ( f.actionType == ( int )pNums.ActionType.Calculation && f.action == lookupAction.recId )
 										{
 											decimal lookupVal = 0;
-											bool boolTryParse = false;
+											bool calcLookup = false;
 											foreach ( oSurfaceField of in surfaceFields )
 											{
 												if ( of.recId == f.actionSource )
@@ -391,14 +390,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
 														break;
 													// The lookup runs only if the source text parses as
 													// a decimal. Otherwise the value stays empty.
-													boolTryParse = decimal.TryParse ( txtSecond.Text , out lookupVal );
+													calcLookup = decimal.TryParse ( txtSecond.Text , out lookupVal );
 													break;
 												}
 											}
-											if ( boolTryParse )
+											if ( calcLookup )
 												_data.surfaceFieldValueChar = CalculateLookup ( f , lookupVal );
 										}
-										else if ( f.actionType == pNums.ActionType.Aggregation.GetHashCode ( ) && f.action == sumAction.recId )
+										else if ( f.actionType == ( int )pNums.ActionType.Aggregation && f.action == sumAction.recId )
 										{
 											int parentArchId = 0;
 											// actionValue holds the parent id used for the sum. If
@@ -418,7 +417,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
 												_data.surfaceFieldValueChar = txt.Text;
 											// The text of a generated-code field is kept in
 											// session under "surfaceCodeUsed".
-											if ( f.actionType == pNums.ActionType.GenerateCode.GetHashCode ( ) )
+											if ( f.actionType == ( int )pNums.ActionType.GenerateCode )
 												Session[ "surfaceCodeUsed" ] = txt.Text;
 										}
 									break;
@@ -464,10 +463,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
 		try
 		{
 			ArrayList dataItems = xData.GetTypedByCriteriaSpecific( "rcId" , typeof ( oSurfaceItem ) , "recId" , itemId.ToString ( ) , "" , "pal_" , false );
-			IEnumerator item = dataItems.GetEnumerator( );
-			while ( item.MoveNext( ) )
+			IEnumerator enumerator = dataItems.GetEnumerator( );
+			while ( enumerator.MoveNext( ) )
 			{
-				oSurfaceItem data = ( oSurfaceItem )( item.Current );
+				oSurfaceItem data = ( oSurfaceItem )( enumerator.Current );
 				SurfaceAppItem = data;
 				SurfaceAppItemId = data.recId;
 				ActiveTabPanel = string.Empty;
@@ -575,14 +574,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
 					string fieldName = "";
 					// The note records the name of the first active SurfaceLink field, or an empty
 					// name if there is none.
-					foreach ( oSurfaceField c in xData.GetTypedByCriteriaSpecific( "recId" , typeof ( oSurfaceField ) , "surfaceId,surfaceFieldTypeId,isActive" , SurfaceApp.recId + "," + pNums.FieldType.SurfaceLink.GetHashCode ( ) + ",1" , "" , "pal_" , false ) )
+					foreach ( oSurfaceField c in xData.GetTypedByCriteriaSpecific( "recId" , typeof ( oSurfaceField ) , "surfaceId,surfaceFieldTypeId,isActive" , SurfaceApp.recId + "," + ( int )pNums.FieldType.SurfaceLink + ",1" , "" , "pal_" , false ) )
 					{
 						fieldName = c.surfaceFieldName;
 						break;
 					}
 					oNote note = new oNote ( );
-					note.moduleId = pNums.Module.Capture.GetHashCode ( );
-					note.typeId = pNums.NoteType.UserGenerated.GetHashCode ( );
+					note.moduleId = ( int )pNums.Module.Capture;
+					note.typeId = ( int )pNums.NoteType.UserGenerated;
 					note.entityId = item.recId;
 					note.title = "Surface Item Details Edited";
 					note.caption = "The surface item details were edited.";
@@ -608,8 +607,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
 			// File and attachment fields are skipped. Other types not listed below are left
 			// unchanged.
 			foreach ( oSurfaceField field in bulkFields )
-				if ( field.surfaceFieldTypeId != pNums.FieldType.File.GetHashCode ( ) )
-					if ( field.surfaceFieldTypeId != pNums.FieldType.Attachment.GetHashCode ( ) )
+				if ( field.surfaceFieldTypeId != ( int )pNums.FieldType.File )
+					if ( field.surfaceFieldTypeId != ( int )pNums.FieldType.Attachment )
 					{
 						TextBox txt = null;
 						switch ( ( pNums.FieldType )Enum.ToObject ( typeof ( pNums.FieldType ) , field.surfaceFieldTypeId ) )

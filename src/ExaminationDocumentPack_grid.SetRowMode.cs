@@ -395,13 +395,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : fram
                                         else
                                         {
                                             textbox.AddCssClass("noShow");
-                                            decimal i2 = 0;
+                                            decimal decimalValue = 0;
                                             // Without the currency wrapper, the whole textbox text
                                             // is parsed with no comma handling. So "1,5" is parsed
                                             // as one string, and the result depends on the server
                                             // culture.
-                                            decimal.TryParse(textbox.Text, out i2);
-                                            fieldData.surfaceFieldValueDecimal = i2;
+                                            decimal.TryParse(textbox.Text, out decimalValue);
+                                            fieldData.surfaceFieldValueDecimal = decimalValue;
                                             lblOtherValue.Text = utils.returnFormattedDecimal(Convert.ToString(fieldData.surfaceFieldValueDecimal), false);
                                             lblSort.Text = utils.returnFormattedDecimal(Convert.ToString(fieldData.surfaceFieldValueDecimal), false);
                                         }
@@ -575,9 +575,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : fram
                                     // Year fields show "yyyy", month fields show "MMMM yyyy", and
                                     // all other date fields show "dd/MM/yyyy". The same format is
                                     // used for both the input and the labels.
-                                    if (field.surfaceDateTypeId == (int)pNums.SurfaceDateType.EpiDateYEAR)
+                                    if (field.surfaceDateTypeId == pNums.SurfaceDateType.EpiDateYEAR)
                                         fmt = "yyyy";
-                                    else if (field.surfaceDateTypeId == (int)pNums.SurfaceDateType._EpiDateMONTH)
+                                    else if (field.surfaceDateTypeId == pNums.SurfaceDateType._EpiDateMONTH)
                                         fmt = "MMMM yyyy";
                                     else
                                         fmt = "dd/MM/yyyy";
@@ -626,7 +626,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : fram
                                         {
                                             List<string> dateValues = dateTextbox.Text.Split(',').Reverse().Distinct().ToList();
                                             if (dateValues.Count > 0)
-                                                if (field.surfaceDateTypeId == (int)pNums.SurfaceDateType.EpiDateYEAR)
+                                                if (field.surfaceDateTypeId == pNums.SurfaceDateType.EpiDateYEAR)
                                                     fieldData.surfaceFieldValueDate = utils.formatStringToDate(dateValues[0].Replace(",,,,", "").Replace(",,,,,", "") + "/01/01");
                                                 else
                                                     fieldData.surfaceFieldValueDate = utils.formatStringToDate(dateValues[0].Replace(",,,,", "").Replace(",,,,,", ""));

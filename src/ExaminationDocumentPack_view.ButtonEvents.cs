@@ -183,7 +183,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                         foreach (oSurfaceItem su in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", sfd.surfaceItemId.ToString(), "", "pal_", false))
                         {
                             su.isDeleted = true;
-                            xData.UpdateTyped("recId", su.recId.ToString(), typeof(oSurfaceItem), (object)su, "pal_", false);
+                            xData.UpdateTyped("recId", su.recId.ToString(), typeof(oSurfaceItem), su, "pal_", false);
                         }
                     }
                 }
@@ -191,7 +191,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                 foreach (oSurfaceItem si in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", recId.ToString(), "", "pal_", false))
                 {
                     si.isDeleted = true;
-                    xData.UpdateTyped("recId", si.recId.ToString(), typeof(oSurfaceItem), (object)si, "pal_", false);
+                    xData.UpdateTyped("recId", si.recId.ToString(), typeof(oSurfaceItem), si, "pal_", false);
                 }
             }
         }
@@ -309,7 +309,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
 
                             // Field values are written only after the item update succeeds, so a
                             // failed item update leaves the field data untouched.
-                            if (xData.UpdateTyped("recId", surfaceItem.recId.ToString(), typeof(oSurfaceItem), (object)surfaceItem, "pal_", false))
+                            if (xData.UpdateTyped("recId", surfaceItem.recId.ToString(), typeof(oSurfaceItem), surfaceItem, "pal_", false))
                             {
                                 xData.UpdateTypedCollection("recId", typeof(oSurfaceFieldData), valueArray, "pal_", false);
 
@@ -656,7 +656,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                 oMedicalPatientVisitLog visitLog = new oMedicalPatientVisitLog();
                 visitLog.signInDate = DateTime.Now;
                 visitLog.surfaceItemId = this.SurfaceAppItemId;
-                xData.SaveTyped("recId", typeof(oMedicalPatientVisitLog), (object)visitLog, "pal_", false);
+                xData.SaveTyped("recId", typeof(oMedicalPatientVisitLog), visitLog, "pal_", false);
 
                 button.AddCssClass("btn-success");
                 button.RemoveCssClass("btn-warning");
@@ -672,7 +672,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                     "surfaceItemId", this.SurfaceAppItemId.ToString(), "signInDate DESC", "pal_", false))
                 {
                     visitLog.signOutDate = DateTime.Now;
-                    xData.UpdateTyped("recId", visitLog.recId.ToString(), typeof(oMedicalPatientVisitLog), (object)visitLog, "pal_", false);
+                    xData.UpdateTyped("recId", visitLog.recId.ToString(), typeof(oMedicalPatientVisitLog), visitLog, "pal_", false);
                     break;
                 }
 

@@ -34,82 +34,82 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
 
                 // Each lookup is null-checked because not every generated form contains every
                 // field.
-                Control ctrl = (Control)FindControl("srtPatientInformation_PatientDetails_IDPassportNumber");
+                Control ctrl = FindControl("srtPatientInformation_PatientDetails_IDPassportNumber");
                 if (ctrl != null)
                     ctrl.Visible = com;
-                ctrl = (Control)FindControl("srtPatientInformation_PatientDetails_TelephoneH");
+                ctrl = FindControl("srtPatientInformation_PatientDetails_TelephoneH");
                 if (ctrl != null)
                     ctrl.Visible = com;
-                ctrl = (Control)FindControl("srtPatientInformation_PatientDetails_TelephoneW");
+                ctrl = FindControl("srtPatientInformation_PatientDetails_TelephoneW");
                 if (ctrl != null)
                     ctrl.Visible = com;
-                ctrl = (Control)FindControl("srtPatientInformation_PatientDetails_EmailAddress");
+                ctrl = FindControl("srtPatientInformation_PatientDetails_EmailAddress");
                 if (ctrl != null)
                     ctrl.Visible = com;
-                ctrl = (Control)FindControl("srtPatientInformation_PatientDetails_NumberofChildren");
+                ctrl = FindControl("srtPatientInformation_PatientDetails_NumberofChildren");
                 if (ctrl != null)
                     ctrl.Visible = com;
-                ctrl = (Control)FindControl("srtPatientInformation_PatientDetails_AgesofChildren");
+                ctrl = FindControl("srtPatientInformation_PatientDetails_AgesofChildren");
                 if (ctrl != null)
                     ctrl.Visible = com;
-                ctrl = (Control)FindControl("srtPatientInformation_PatientDetails_EmployerName");
+                ctrl = FindControl("srtPatientInformation_PatientDetails_EmployerName");
                 if (ctrl != null)
                     ctrl.Visible = com;
-                ctrl = (Control)FindControl("srtPatientInformation_PatientDetails_Occupation");
+                ctrl = FindControl("srtPatientInformation_PatientDetails_Occupation");
                 if (ctrl != null)
                     ctrl.Visible = com;
 
-                ctrl = (Control)FindControl("srtPatientInformation_PatientDetails_Age");
+                ctrl = FindControl("srtPatientInformation_PatientDetails_Age");
                 if (ctrl != null)
                     ctrl.Visible = peds;
-                ctrl = (Control)FindControl("srtPatientInformation_PatientDetails_BirthHeightcm");
+                ctrl = FindControl("srtPatientInformation_PatientDetails_BirthHeightcm");
                 if (ctrl != null)
                     ctrl.Visible = peds;
-                ctrl = (Control)FindControl("srtPatientInformation_PatientDetails_BirthWeightkg");
+                ctrl = FindControl("srtPatientInformation_PatientDetails_BirthWeightkg");
                 if (ctrl != null)
                     ctrl.Visible = peds;
-                ctrl = (Control)FindControl("srtPatientInformation_PatientDetails_CurrentHeightcm");
+                ctrl = FindControl("srtPatientInformation_PatientDetails_CurrentHeightcm");
                 if (ctrl != null)
                     ctrl.Visible = peds;
-                ctrl = (Control)FindControl("srtPatientInformation_PatientDetails_CurrentWeightkg");
+                ctrl = FindControl("srtPatientInformation_PatientDetails_CurrentWeightkg");
                 if (ctrl != null)
                     ctrl.Visible = peds;
-                ctrl = (Control)FindControl("srtPatientInformation_PatientDetails_Placeholder");
+                ctrl = FindControl("srtPatientInformation_PatientDetails_Placeholder");
                 if (ctrl != null)
                     ctrl.Visible = peds;
 
-                ctrl = (Control)FindControl("divfPatientInformation_MotherDetails");
+                ctrl = FindControl("divfPatientInformation_MotherDetails");
                 if (ctrl != null)
                     ctrl.Visible = peds;
-                ctrl = (Control)FindControl("divfPatientInformation_FatherDetails");
+                ctrl = FindControl("divfPatientInformation_FatherDetails");
                 if (ctrl != null)
                     ctrl.Visible = peds;
                 // Spouse details belong to Com patients, while mother and father details belong to
                 // Peds patients.
-                ctrl = (Control)FindControl("divfPatientInformation_SpouseDetailsifapplicable");
+                ctrl = FindControl("divfPatientInformation_SpouseDetailsifapplicable");
                 if (ctrl != null)
                     ctrl.Visible = com;
 
-                ctrl = (Control)FindControl("srtPatientInformation_PersonResponsibleforAccountPayment_CopyFromPatient");
+                ctrl = FindControl("srtPatientInformation_PersonResponsibleforAccountPayment_CopyFromPatient");
                 if (ctrl != null)
                     ctrl.Visible = com;
-                ctrl = (Control)FindControl("srtPatientInformation_PersonResponsibleforAccountPayment_CopyFromSpouse");
+                ctrl = FindControl("srtPatientInformation_PersonResponsibleforAccountPayment_CopyFromSpouse");
                 if (ctrl != null)
                     ctrl.Visible = com;
-                ctrl = (Control)FindControl("srtPatientInformation_PersonResponsibleforAccountPayment_CopyFromMother");
+                ctrl = FindControl("srtPatientInformation_PersonResponsibleforAccountPayment_CopyFromMother");
                 if (ctrl != null)
                     ctrl.Visible = peds;
-                ctrl = (Control)FindControl("srtPatientInformation_PersonResponsibleforAccountPayment_CopyFromFather");
+                ctrl = FindControl("srtPatientInformation_PersonResponsibleforAccountPayment_CopyFromFather");
                 if (ctrl != null)
                     ctrl.Visible = peds;
 
-                ctrl = (Control)FindControl("srtPatientInformation_EmergencyContact_CopyFromSpouse");
+                ctrl = FindControl("srtPatientInformation_EmergencyContact_CopyFromSpouse");
                 if (ctrl != null)
                     ctrl.Visible = com;
-                ctrl = (Control)FindControl("srtPatientInformation_EmergencyContact_CopyFromMother");
+                ctrl = FindControl("srtPatientInformation_EmergencyContact_CopyFromMother");
                 if (ctrl != null)
                     ctrl.Visible = peds;
-                ctrl = (Control)FindControl("srtPatientInformation_EmergencyContact_CopyFromFather");
+                ctrl = FindControl("srtPatientInformation_EmergencyContact_CopyFromFather");
                 if (ctrl != null)
                     ctrl.Visible = peds;
 

@@ -57,7 +57,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                 int.TryParse(dr["accessLevel"].ToString(), out accessLevel);
 
 
-                var tgboxes = (Control)pnlSurfaceView.FindControl("divv" + sfx + fName);
+                var groupBox = pnlSurfaceView.FindControl("divv" + sfx + fName);
 
                 var isHidden = false;
                 // A missing or unparsable isHidden counts as false, so the group stays under
@@ -66,7 +66,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                 // A group box is only changed when it exists and is not flagged hidden. A hidden
                 // group keeps the visibility it already had rather than being driven by access
                 // level.
-                if (tgboxes != null & !isHidden) tgboxes.Visible = (user.userType >= accessLevel);
+                if (groupBox != null & !isHidden) groupBox.Visible = (user.userType >= accessLevel);
 
             }
             #region additions
@@ -105,9 +105,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
             // text.
             if (exDocPack.ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EMCRITERION11Compliance.ToString() != string.Empty)
             {
-                foreach (var p22 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EMCRITERION11Compliance.ToString(), "", "pal_"))
+                foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EMCRITERION11Compliance.ToString(), "", "pal_"))
                 {
-                    lblvExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EMCRITERION11Compliance.Text = ((oSurfaceLookup)p22).display;
+                    lblvExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EMCRITERION11Compliance.Text = lookup.display;
                     break;
                 }
 
@@ -115,18 +115,18 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
 
             if (exDocPack.ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION8Compliance.ToString() != string.Empty)
             {
-                foreach (var p22 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION8Compliance.ToString(), "", "pal_"))
+                foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION8Compliance.ToString(), "", "pal_"))
                 {
-                    lblvExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION8Compliance.Text = ((oSurfaceLookup)p22).display;
+                    lblvExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION8Compliance.Text = lookup.display;
                     break;
                 }
 
             }
             if (exDocPack.ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION1Compliance.ToString() != string.Empty)
             {
-                foreach (var p22 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION1Compliance.ToString(), "", "pal_"))
+                foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION1Compliance.ToString(), "", "pal_"))
                 {
-                    lblvExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION1Compliance.Text = ((oSurfaceLookup)p22).display;
+                    lblvExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION1Compliance.Text = lookup.display;
                     break;
                 }
 
@@ -137,27 +137,27 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
 
             if (exDocPack.InternalModeration_IMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_IMCRITERION11Compliance.ToString() != string.Empty)
             {
-                foreach (var p22 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.InternalModeration_IMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_IMCRITERION11Compliance.ToString(), "", "pal_"))
+                foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.InternalModeration_IMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_IMCRITERION11Compliance.ToString(), "", "pal_"))
                 {
-                    lblvInternalModeration_IMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_IMCRITERION11Compliance.Text = ((oSurfaceLookup)p22).display;
+                    lblvInternalModeration_IMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_IMCRITERION11Compliance.Text = lookup.display;
                     break;
                 }
 
             }
             if (exDocPack.InternalModeration_IMPARTBMODERATIONOFMARKINGGUIDELINE_IMCRITERION8Compliance.ToString() != string.Empty)
             {
-                foreach (var p22 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.InternalModeration_IMPARTBMODERATIONOFMARKINGGUIDELINE_IMCRITERION8Compliance.ToString(), "", "pal_"))
+                foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.InternalModeration_IMPARTBMODERATIONOFMARKINGGUIDELINE_IMCRITERION8Compliance.ToString(), "", "pal_"))
                 {
-                    lblvInternalModeration_IMPARTBMODERATIONOFMARKINGGUIDELINE_IMCRITERION8Compliance.Text = ((oSurfaceLookup)p22).display;
+                    lblvInternalModeration_IMPARTBMODERATIONOFMARKINGGUIDELINE_IMCRITERION8Compliance.Text = lookup.display;
                     break;
                 }
 
             }
             if (exDocPack.InternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION1Compliance.ToString() != string.Empty)
             {
-                foreach (var p22 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.InternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION1Compliance.ToString(), "", "pal_"))
+                foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.InternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION1Compliance.ToString(), "", "pal_"))
                 {
-                    lblvInternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION1Compliance.Text = ((oSurfaceLookup)p22).display;
+                    lblvInternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION1Compliance.Text = lookup.display;
                     break;
                 }
 
@@ -177,18 +177,18 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
             // the same source field.
             if (exDocPack.InternalModeration_IMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_IM12ComplianceSummary.ToString() != string.Empty)
             {
-                foreach (var p22 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.InternalModeration_IMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_IM12ComplianceSummary.ToString(), "", "pal_"))
+                foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.InternalModeration_IMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_IM12ComplianceSummary.ToString(), "", "pal_"))
                 {
-                    lblvDocumentPackInformation_InternalModerationStatusValue.Text = ((oSurfaceLookup)p22).display;
+                    lblvDocumentPackInformation_InternalModerationStatusValue.Text = lookup.display;
                     break;
                 }
             }
 
             if (exDocPack.ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EM12ComplianceSummary.ToString() != string.Empty)
             {
-                foreach (var p22 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EM12ComplianceSummary.ToString(), "", "pal_"))
+                foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EM12ComplianceSummary.ToString(), "", "pal_"))
                 {
-                    lblvDocumentPackInformation_ExternalModerationStatusValue.Text = ((oSurfaceLookup)p22).display;
+                    lblvDocumentPackInformation_ExternalModerationStatusValue.Text = lookup.display;
                     break;
                 }
             }
@@ -196,18 +196,18 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
 
             if (exDocPack.InternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION2Compliance.ToString() != string.Empty)
             {
-                foreach (var p22 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.InternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION2Compliance.ToString(), "", "pal_"))
+                foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.InternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION2Compliance.ToString(), "", "pal_"))
                 {
-                    lblvInternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION2Compliance.Text = ((oSurfaceLookup)p22).display;
+                    lblvInternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION2Compliance.Text = lookup.display;
                     break;
                 }
             }
 
             if (exDocPack.InternalModeration_IMPARTBMODERATIONOFMARKINGGUIDELINE_IMCRITERION9Compliance.ToString() != string.Empty)
             {
-                foreach (var p22 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.InternalModeration_IMPARTBMODERATIONOFMARKINGGUIDELINE_IMCRITERION9Compliance.ToString(), "", "pal_"))
+                foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.InternalModeration_IMPARTBMODERATIONOFMARKINGGUIDELINE_IMCRITERION9Compliance.ToString(), "", "pal_"))
                 {
-                    lblvInternalModeration_IMPARTBMODERATIONOFMARKINGGUIDELINE_IMCRITERION9Compliance.Text = ((oSurfaceLookup)p22).display;
+                    lblvInternalModeration_IMPARTBMODERATIONOFMARKINGGUIDELINE_IMCRITERION9Compliance.Text = lookup.display;
                     break;
                 }
             }
@@ -222,18 +222,18 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
 
             if (exDocPack.ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION2Compliance.ToString() != string.Empty)
             {
-                foreach (var p22 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION2Compliance.ToString(), "", "pal_"))
+                foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION2Compliance.ToString(), "", "pal_"))
                 {
-                    lblvExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION2Compliance.Text = ((oSurfaceLookup)p22).display;
+                    lblvExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION2Compliance.Text = lookup.display;
                     break;
                 }
             }
 
             if (exDocPack.ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION9Compliance.ToString() != string.Empty)
             {
-                foreach (var p22 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION9Compliance.ToString(), "", "pal_"))
+                foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION9Compliance.ToString(), "", "pal_"))
                 {
-                    lblvExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION9Compliance.Text = ((oSurfaceLookup)p22).display;
+                    lblvExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION9Compliance.Text = lookup.display;
                     break;
                 }
             }
@@ -246,17 +246,17 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
 
             if (exDocPack.ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EM12ComplianceSummary.ToString() != string.Empty)
             {
-                foreach (var p22 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EM12ComplianceSummary.ToString(), "", "pal_"))
+                foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.ExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EM12ComplianceSummary.ToString(), "", "pal_"))
                 {
-                    lblvExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EM12ComplianceSummary.Text = ((oSurfaceLookup)p22).display;
+                    lblvExternalModeration_EMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_EM12ComplianceSummary.Text = lookup.display;
                     break;
                 }
             }
             if (exDocPack.InternalModeration_IMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_IM12ComplianceSummary.ToString() != string.Empty)
             {
-                foreach (var p22 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.InternalModeration_IMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_IM12ComplianceSummary.ToString(), "", "pal_"))
+                foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.InternalModeration_IMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_IM12ComplianceSummary.ToString(), "", "pal_"))
                 {
-                    lblvInternalModeration_IMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_IM12ComplianceSummary.Text = ((oSurfaceLookup)p22).display;
+                    lblvInternalModeration_IMPARTCOVERALLIMPRESSIONANDGENERALREMARKS_IM12ComplianceSummary.Text = lookup.display;
                     break;
                 }
             }
@@ -278,98 +278,98 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
 
             if (exDocPack.ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION10Compliance.ToString() != string.Empty)
             {
-                foreach (var p22 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION10Compliance.ToString(), "", "pal_"))
+                foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.ExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION10Compliance.ToString(), "", "pal_"))
                 {
-                    lblvExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION10Compliance.Text = ((oSurfaceLookup)p22).display;
+                    lblvExternalModeration_EMPARTBMODERATIONOFMARKINGGUIDELINE_EMCRITERION10Compliance.Text = lookup.display;
                     break;
                 }
             }
             if (exDocPack.ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION3Compliance.ToString() != string.Empty)
             {
-                foreach (var p22 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION3Compliance.ToString(), "", "pal_"))
+                foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION3Compliance.ToString(), "", "pal_"))
                 {
-                    lblvExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION3Compliance.Text = ((oSurfaceLookup)p22).display;
+                    lblvExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION3Compliance.Text = lookup.display;
                     break;
                 }
             }
             if (exDocPack.InternalModeration_IMPARTBMODERATIONOFMARKINGGUIDELINE_IMCRITERION10Compliance.ToString() != string.Empty)
             {
-                foreach (var p22 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.InternalModeration_IMPARTBMODERATIONOFMARKINGGUIDELINE_IMCRITERION10Compliance.ToString(), "", "pal_"))
+                foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.InternalModeration_IMPARTBMODERATIONOFMARKINGGUIDELINE_IMCRITERION10Compliance.ToString(), "", "pal_"))
                 {
-                    lblvInternalModeration_IMPARTBMODERATIONOFMARKINGGUIDELINE_IMCRITERION10Compliance.Text = ((oSurfaceLookup)p22).display;
+                    lblvInternalModeration_IMPARTBMODERATIONOFMARKINGGUIDELINE_IMCRITERION10Compliance.Text = lookup.display;
                     break;
                 }
             }
             if (exDocPack.InternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION3Compliance.ToString() != string.Empty)
             {
-                foreach (var p22 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.InternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION3Compliance.ToString(), "", "pal_"))
+                foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.InternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION3Compliance.ToString(), "", "pal_"))
                 {
-                    lblvInternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION3Compliance.Text = ((oSurfaceLookup)p22).display;
+                    lblvInternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION3Compliance.Text = lookup.display;
                     break;
                 }
             }
             if (exDocPack.InternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION4Compliance.ToString() != string.Empty)
             {
-                foreach (var p22 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.InternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION4Compliance.ToString(), "", "pal_"))
+                foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.InternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION4Compliance.ToString(), "", "pal_"))
                 {
-                    lblvInternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION4Compliance.Text = ((oSurfaceLookup)p22).display;
+                    lblvInternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION4Compliance.Text = lookup.display;
                     break;
                 }
             }
             if (exDocPack.ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION4Compliance.ToString() != string.Empty)
             {
-                foreach (var p22 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION4Compliance.ToString(), "", "pal_"))
+                foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION4Compliance.ToString(), "", "pal_"))
                 {
-                    lblvExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION4Compliance.Text = ((oSurfaceLookup)p22).display;
+                    lblvExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION4Compliance.Text = lookup.display;
                     break;
                 }
             }
 
             if (exDocPack.ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION5Compliance.ToString() != string.Empty)
             {
-                foreach (var p22 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION5Compliance.ToString(), "", "pal_"))
+                foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION5Compliance.ToString(), "", "pal_"))
                 {
-                    lblvExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION5Compliance.Text = ((oSurfaceLookup)p22).display;
+                    lblvExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION5Compliance.Text = lookup.display;
                     break;
                 }
             }
             if (exDocPack.InternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION5Compliance.ToString() != string.Empty)
             {
-                foreach (var p22 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.InternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION5Compliance.ToString(), "", "pal_"))
+                foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.InternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION5Compliance.ToString(), "", "pal_"))
                 {
-                    lblvInternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION5Compliance.Text = ((oSurfaceLookup)p22).display;
+                    lblvInternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION5Compliance.Text = lookup.display;
                     break;
                 }
             }
             if (exDocPack.InternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION6Compliance.ToString() != string.Empty)
             {
-                foreach (var p22 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.InternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION6Compliance.ToString(), "", "pal_"))
+                foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.InternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION6Compliance.ToString(), "", "pal_"))
                 {
-                    lblvInternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION6Compliance.Text = ((oSurfaceLookup)p22).display;
+                    lblvInternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION6Compliance.Text = lookup.display;
                     break;
                 }
             }
             if (exDocPack.ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION6Compliance.ToString() != string.Empty)
             {
-                foreach (var p22 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION6Compliance.ToString(), "", "pal_"))
+                foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION6Compliance.ToString(), "", "pal_"))
                 {
-                    lblvExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION6Compliance.Text = ((oSurfaceLookup)p22).display;
+                    lblvExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION6Compliance.Text = lookup.display;
                     break;
                 }
             }
             if (exDocPack.ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION7Compliance.ToString() != string.Empty)
             {
-                foreach (var p22 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION7Compliance.ToString(), "", "pal_"))
+                foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.ExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION7Compliance.ToString(), "", "pal_"))
                 {
-                    lblvExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION7Compliance.Text = ((oSurfaceLookup)p22).display;
+                    lblvExternalModeration_EMPARTAMODERATIONOFQUESTIONPAPER_EMCRITERION7Compliance.Text = lookup.display;
                     break;
                 }
             }
             if (exDocPack.InternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION7Compliance.ToString() != string.Empty)
             {
-                foreach (var p22 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.InternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION7Compliance.ToString(), "", "pal_"))
+                foreach (oSurfaceLookup lookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", exDocPack.InternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION7Compliance.ToString(), "", "pal_"))
                 {
-                    lblvInternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION7Compliance.Text = ((oSurfaceLookup)p22).display;
+                    lblvInternalModeration_IMPARTAMODERATIONOFQUESTIONPAPER_IMCRITERION7Compliance.Text = lookup.display;
                     break;
                 }
             }
@@ -385,8 +385,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                                     select relFlds1).ToList<DataRow>())
             {
                 var relFlds = dr["relationalFields"].ToString();
-                foreach (var p22 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "recId", relFlds, "", "pal_"))
-                    if (((oSurfaceField)p22).surfaceFieldTypeId == (int)enumSurfaceFieldType.MODELDROPDOWN) this.SetSurfaceControlState(_surfaceItem, dr, (oSurfaceField)p22);
+                foreach (oSurfaceField relField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "recId", relFlds, "", "pal_"))
+                    if (relField.surfaceFieldTypeId == (int)enumSurfaceFieldType.MODELDROPDOWN) this.SetSurfaceControlState(_surfaceItem, dr, relField);
             }
             // Model dropdowns are handled again on their own, after their data-select links, so
             // each dropdown's state is set from its own row as well.
@@ -432,18 +432,18 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                 
                 if (div != null)
                 {
-                    var tdT = new DataTable();
+                    var childData = new DataTable();
                     var dtSid = 0;
                     var oSurf = new oSurface();
                     var isPub = false;
 
                     // Only the first surface matching the name is used, so duplicate names resolve
                     // to whichever row the lookup returns first.
-                    foreach (var p1 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "name", relationalSurface, "", "pal_"))
+                    foreach (oSurface surface in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "name", relationalSurface, "", "pal_"))
                     {
-                        dtSid = ((oSurface)p1).recId;
-                        oSurf = (oSurface)p1;
-                        isPub = ((oSurface)p1).isPublished;
+                        dtSid = surface.recId;
+                        oSurf = surface;
+                        isPub = surface.isPublished;
                         break;
                     }
 
@@ -462,18 +462,18 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                         // and default-to-current paths. The published flag and the fallback only
                         // apply to uncontrolled grids.
                         if (isControlled)
-                            tdT = xData.GetChildSurfaceQueryDataSummarized(dtSid, base.SurfaceAppItemId, dtVid);
+                            childData = xData.GetChildSurfaceQueryDataSummarized(dtSid, base.SurfaceAppItemId, dtVid);
                         else
                         {
-                            if (isPub) tdT = xData.GetChildPublishedSurfaceData(dtSid, base.SurfaceAppItemId, user.recId, dtVid);
-                            else tdT = xData.GetChildSurfaceQueryData(dtSid, base.SurfaceAppItemId, dtVid);
+                            if (isPub) childData = xData.GetChildPublishedSurfaceData(dtSid, base.SurfaceAppItemId, user.recId, dtVid);
+                            else childData = xData.GetChildSurfaceQueryData(dtSid, base.SurfaceAppItemId, dtVid);
 
                             // The fallback runs only when defaultToCurrent is set. It runs either
                             // when nothing came back for this item, or when this is a new item
                             // (SurfaceAppItemId 0) that still returned rows. In the second case
                             // the rows already loaded are kept, because the inner refetch below
                             // only fires on an empty table.
-                            if ((tdT.Rows.Count == 0 & assignParent) || (base.SurfaceAppItemId == 0 && assignParent && tdT.Rows.Count > 0))
+                            if ((childData.Rows.Count == 0 & assignParent) || (base.SurfaceAppItemId == 0 && assignParent && childData.Rows.Count > 0))
                             {
                                 var dtf = new DataTable();
                                 if (utils.verifySession("user")) { _ = ((oUser)Session["user"]).recId; }
@@ -482,10 +482,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                                 // An empty result is fetched again with item id 0 and value 0.
                                 // This lets a grid that defaults to current show the unfiltered
                                 // child data instead of nothing.
-                                if (tdT.Rows.Count == 0)
+                                if (childData.Rows.Count == 0)
                                 {
-                                    if (isPub) tdT = xData.GetChildPublishedSurfaceData(dtSid, 0, user.recId, 0);
-                                    else tdT = xData.GetChildSurfaceQueryData(dtSid, 0, 0);
+                                    if (isPub) childData = xData.GetChildPublishedSurfaceData(dtSid, 0, user.recId, 0);
+                                    else childData = xData.GetChildSurfaceQueryData(dtSid, 0, 0);
                                 }
                             }
                         }
@@ -493,17 +493,17 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                         {
 
                             Repeater rptr = null;
-                            foreach (var pSFc in pnlSurfaceGrid.Controls)
-                                if (pSFc.GetType() == typeof(Repeater))
+                            foreach (var child in pnlSurfaceGrid.Controls)
+                                if (child.GetType() == typeof(Repeater))
                                 {
-                                    rptr = (Repeater)pSFc;
+                                    rptr = (Repeater)child;
 
-                                    // Aggregates are set on tdT before it becomes the DataSource,
+                                    // Aggregates are set on childData before it becomes the DataSource,
                                     // so the bound repeater shows the table after SetAggregates
                                     // has run.
-                                    SetAggregates(tdT, dtSid);
+                                    SetAggregates(childData, dtSid);
 
-                                    rptr.DataSource = tdT;
+                                    rptr.DataSource = childData;
                                     rptr.DataBind();
 
                                     // The childButtons session entry is cleared after every
@@ -525,22 +525,22 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                             }
 
 
-                            else if (rptr != null && rptr.Items.Count > 0 && tdT.Rows.Count > 0 && tdT.Columns["itemId"] != null)
+                            else if (rptr != null && rptr.Items.Count > 0 && childData.Rows.Count > 0 && childData.Columns["itemId"] != null)
                             {
                                 
                                 // Inline editing of the first row happens only for grids that are
                                 // neither read-only nor controlled. The child surface's first grid
                                 // options record must also allow edit with edit type 3.
                                 if (!isReadOnly && !isControlled)
-                                    foreach (var p0 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridOptions), "surfaceId", oSurf.recId.ToString(), "", "pal_"))
+                                    foreach (oSurfaceGridOptions gridOptions in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridOptions), "surfaceId", oSurf.recId.ToString(), "", "pal_"))
                                     {
-                                        if (((oSurfaceGridOptions)p0).allowEdit && ((oSurfaceGridOptions)p0).surfaceGridEditTypeId == 3)
+                                        if (gridOptions.allowEdit && gridOptions.surfaceGridEditTypeId == 3)
                                         {
                                             // Only row 0 is opened for editing. The outer check
                                             // guarantees at least one data row, one repeater item
                                             // and an itemId column, so the index and parse here
                                             // have something to read.
-                                            var itemId = int.Parse(tdT.Rows[0]["itemId"].ToString());
+                                            var itemId = int.Parse(childData.Rows[0]["itemId"].ToString());
                                             var ri = rptr.Items[0];
                                             this.EditChild(itemId, ri, false);
                                         }

@@ -28,12 +28,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
             string divNamePrefix = ""; if (isChild) divNamePrefix = _surfaceItem.surfaceId.ToString();
             // Only active fields are read, ordered by sequence, so a Group or Section is handled
             // before the fields that follow it in that order.
-            DataTable dt1 = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceField), "surfaceId,isActive", _surfaceItem.surfaceId + ",1", "sequence", "pal_");
+            DataTable fieldTable = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceField), "surfaceId,isActive", _surfaceItem.surfaceId + ",1", "sequence", "pal_");
             // Holds every stored value for this record, one row per field. Each case below takes
             // the first row whose surfaceFieldID matches the field's recId. When no row matches,
             // the label keeps the empty default set just before the search.
-            ArrayList ar1 = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId", _surfaceItem.surfaceId + "," + _surfaceItem.recId, "recId");
-            ArrayList fieldlist = utils.ConvertDataTableToListParallel(dt1, typeof(oSurfaceField));
+            ArrayList arrSurfaceFieldData = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId", _surfaceItem.surfaceId + "," + _surfaceItem.recId, "recId");
+            ArrayList fieldlist = utils.ConvertDataTableToListParallel(fieldTable, typeof(oSurfaceField));
             btnEdit.CommandArgument = _surfaceItem.recId.ToString();
 
             oUser currentUser = new oUser();
@@ -41,7 +41,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
             // User type 5 is judged by its mimicked user type instead of its own. Every other type
             // is judged by its own user type. The same rule is reused for the section visibility
             // below.
-            btnEdit.Visible = (currentUser.userType >= MainGridOptions.editAccessType && currentUser.userType != 5) || (currentUser.mimicUserType >= MainGridOptions.editAccessType && currentUser.userType == 5);
+            btnEdit.Visible = (currentUser.userType >= MainGridOptions.editAccessType && currentUser.userType != (int)enumUserSecurityLevel.CANDIDATE) || (currentUser.mimicUserType >= MainGridOptions.editAccessType && currentUser.userType == (int)enumUserSecurityLevel.CANDIDATE);
 
             // Start as new, unsaved actions, so when no action of a kind is configured, its recId
             // stays at the type's default. Only a field whose action equals that same value will
@@ -51,12 +51,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
             // are matched only under action type 1, and Sum only under action type 6.
             foreach (oSurfaceAction action in xData.GetTypedCollection("recId", typeof(oSurfaceAction), "", "pal_"))
             {
-                if (action.actionType == 1)
+                if (action.actionType == (int)pNums.ActionType.Calculation)
                 {
                     if (action.action == "Divide") divideAction = action;
                     else if (action.action == "Lookup") lookupAction = action;
                 }
-                else if (action.actionType == 6)
+                else if (action.actionType == (int)pNums.ActionType.Aggregation)
                 {
                     if (action.action == "Sum") sumAction = action;
                 }
@@ -69,9 +69,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                     // A group or section whose container is missing from the markup is skipped
                     // silently. Otherwise it is shown or hidden using the same access rule as the
                     // edit button.
-                    Control plc = (Control)pnlSurfaceView.FindControl("divv" + divNamePrefix + field.surfaceFieldName);
+                    Control plc = pnlSurfaceView.FindControl("divv" + divNamePrefix + field.surfaceFieldName);
                     if (plc != null)
-                        plc.Visible = ((currentUser.userType >= field.accessLevel && currentUser.userType != 5) || (currentUser.mimicUserType >= field.accessLevel && currentUser.userType == 5));
+                        plc.Visible = ((currentUser.userType >= field.accessLevel && currentUser.userType != (int)enumUserSecurityLevel.CANDIDATE) || (currentUser.mimicUserType >= field.accessLevel && currentUser.userType == (int)enumUserSecurityLevel.CANDIDATE));
                 }
 
                 if (field.surfaceFieldTypeId != (int)pNums.FieldType.Group || field.surfaceFieldTypeId != (int)pNums.FieldType.Section)
@@ -166,7 +166,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                             {
                                 lblText.Text = "";
 
-                                foreach (oSurfaceFieldData data in ar1)
+                                foreach (oSurfaceFieldData data in arrSurfaceFieldData)
                                 {
                                     if (field.recId == data.surfaceFieldID)
                                     {
@@ -199,7 +199,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                                 else
                                 {
 
-                                    foreach (oSurfaceFieldData data in ar1)
+                                    foreach (oSurfaceFieldData data in arrSurfaceFieldData)
                                     {
                                         if (field.recId == data.surfaceFieldID)
                                         {
@@ -229,7 +229,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                                 }
                                 else
                                 {
-                                    foreach (oSurfaceFieldData data in ar1)
+                                    foreach (oSurfaceFieldData data in arrSurfaceFieldData)
                                     {
                                         if (field.recId == data.surfaceFieldID)
                                         {
@@ -246,7 +246,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                             if (lblLookupTableDropdown != null)
                             {
                                 lblLookupTableDropdown.Text = "";
-                                foreach (oSurfaceFieldData data in ar1)
+                                foreach (oSurfaceFieldData data in arrSurfaceFieldData)
                                 {
                                     if (field.recId == data.surfaceFieldID)
                                     {
@@ -269,7 +269,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                             if (lblLookupTableRadioButtons != null)
                             {
                                 lblLookupTableRadioButtons.Text = "";
-                                foreach (oSurfaceFieldData data in ar1)
+                                foreach (oSurfaceFieldData data in arrSurfaceFieldData)
                                 {
                                     if (field.recId == data.surfaceFieldID)
                                     {
@@ -302,7 +302,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                             if (lblDate != null)
                             {
                                 lblDate.Text = "";
-                                foreach (oSurfaceFieldData data in ar1)
+                                foreach (oSurfaceFieldData data in arrSurfaceFieldData)
                                 {
                                     if (field.recId == data.surfaceFieldID)
                                     {
@@ -310,8 +310,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                                         // the year only. Any other value shows the full
                                         // day/month/year.
                                         string format = "dd/MM/yyyy";
-                                        if (field.surfaceDateTypeId == 2) format = "MMMM yyyy";
-                                        else if (field.surfaceDateTypeId == 3) format = "yyyy";
+                                        if (field.surfaceDateTypeId == pNums.SurfaceDateType.MonthYear) format = "MMMM yyyy";
+                                        else if (field.surfaceDateTypeId == pNums.SurfaceDateType.Year) format = "yyyy";
 
                                         // Fallback text used when the stored date has a year of
                                         // 1901 or earlier. It applies only when a data row for the
@@ -336,7 +336,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                                 // With no stored row, or with a false value, the checkbox shows
                                 // "No".
                                 lblCheckBox.Text = "No";
-                                foreach (oSurfaceFieldData data in ar1)
+                                foreach (oSurfaceFieldData data in arrSurfaceFieldData)
                                 {
                                     if (field.recId == data.surfaceFieldID)
                                     {
@@ -348,9 +348,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                             break;
 
                         case pNums.FieldType.Repeater:
-                            HtmlGenericControl pnrpt = (HtmlGenericControl)pnlSurfaceView.FindControl("divv" + divNamePrefix + field.surfaceFieldName);
+                            HtmlGenericControl repeaterDiv = (HtmlGenericControl)pnlSurfaceView.FindControl("divv" + divNamePrefix + field.surfaceFieldName);
                             Panel subview = (Panel)pnlSurfaceView.FindControl("pnlSurfaceGrid_v0_" + field.surfaceFieldName);
-                            if (pnrpt != null && subview != null)
+                            if (repeaterDiv != null && subview != null)
                             {
                                 DataTable dtRepeater = new DataTable();
                                 int tSurfaceId = 0; bool isPublishedSurface = false;
@@ -419,11 +419,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                                     // Every Repeater placed directly in the sub-panel is bound to
                                     // the same table. Aggregates are set before each bind so the
                                     // bound output can read them.
-                                    foreach (Control ct1 in subview.Controls)
+                                    foreach (Control child in subview.Controls)
                                     {
-                                        if (ct1.GetType() == typeof(Repeater))
+                                        if (child.GetType() == typeof(Repeater))
                                         {
-                                            Repeater rpt = (Repeater)ct1;
+                                            Repeater rpt = (Repeater)child;
                                             SetAggregates(dtRepeater, tSurfaceId);
                                             rpt.DataSource = dtRepeater;
                                             rpt.DataBind();
@@ -438,7 +438,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                             if (lblDropDown != null)
                             {
                                 lblDropDown.Text = "";
-                                foreach (oSurfaceFieldData data in ar1)
+                                foreach (oSurfaceFieldData data in arrSurfaceFieldData)
                                 {
                                     if (field.recId == data.surfaceFieldID)
                                     {
@@ -457,7 +457,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                             if (lblTextArea != null)
                             {
                                 lblTextArea.Value = "";
-                                foreach (oSurfaceFieldData data in ar1)
+                                foreach (oSurfaceFieldData data in arrSurfaceFieldData)
                                 {
                                     if (field.recId == data.surfaceFieldID)
                                     {
@@ -482,29 +482,29 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                                 // label stays empty.
                                 if (field.actionType == (int)pNums.ActionType.MathmaticalSymbol && field.action == lookupAction.recId)
                                 {
-                                    decimal divideResult; divideResult = 0; bool numericResult = false;
+                                    decimal lookupVal; lookupVal = 0; bool numericResult = false;
                                     foreach (oSurfaceField tField in fieldlist)
                                     {
                                         if (tField.recId == field.actionSource)
                                         {
-                                            foreach (oSurfaceFieldData data in ar1)
+                                            foreach (oSurfaceFieldData data in arrSurfaceFieldData)
                                             {
                                                 if (tField.recId == data.surfaceFieldID)
                                                 {
                                                     if (tField.surfaceFieldTypeId == (int)pNums.FieldType.Number)
                                                     {
-                                                        numericResult = decimal.TryParse(data.surfaceFieldValueNum.ToString(), out divideResult);
+                                                        numericResult = decimal.TryParse(data.surfaceFieldValueNum.ToString(), out lookupVal);
                                                         break;
                                                     }
                                                     else if (tField.surfaceFieldTypeId == (int)pNums.FieldType.Decimal)
                                                     {
                                                         numericResult = true;
-                                                        divideResult = data.surfaceFieldValueDecimal;
+                                                        lookupVal = data.surfaceFieldValueDecimal;
                                                         break;
                                                     }
                                                     else
                                                     {
-                                                        numericResult = decimal.TryParse(data.surfaceFieldValueChar, out divideResult);
+                                                        numericResult = decimal.TryParse(data.surfaceFieldValueChar, out lookupVal);
                                                         break;
                                                     }
                                                 }
@@ -516,7 +516,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                                     }
 
                                     if (numericResult)
-                                        lblReadOnlyText.Text = CalculateLookup(field, divideResult);
+                                        lblReadOnlyText.Text = CalculateLookup(field, lookupVal);
                                 }
                                 else if (field.actionType == (int)pNums.ActionType.Aggregation && field.action == sumAction.recId)
                                 {
@@ -529,7 +529,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                                 }
                                 else
                                 {
-                                    foreach (oSurfaceFieldData data in ar1)
+                                    foreach (oSurfaceFieldData data in arrSurfaceFieldData)
                                     {
                                         if (field.recId == data.surfaceFieldID)
                                         {
@@ -551,7 +551,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                             if (lblTextGrid != null)
                             {
                                 lblTextGrid.Text = "";
-                                foreach (oSurfaceFieldData data in ar1)
+                                foreach (oSurfaceFieldData data in arrSurfaceFieldData)
                                 {
                                     // Rows with empty text are skipped, so the label keeps its
                                     // empty default.
@@ -591,7 +591,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                                 // or when its stored file name is empty.
                                 string imagePath = "/images/placeholder.png";
 
-                                foreach (oSurfaceFieldData data in ar1)
+                                foreach (oSurfaceFieldData data in arrSurfaceFieldData)
                                 {
                                     if (field.recId == data.surfaceFieldID)
                                     {
@@ -620,31 +620,31 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                                 thecontrol = mod.objectName + field.surfaceFieldName;
                             }
 
-                            oSurfaceFieldData bManf = new oSurfaceFieldData();
+                            oSurfaceFieldData bodyMapData = new oSurfaceFieldData();
 
-                            if (ar1 != null && ar1.Count > 0)
+                            if (arrSurfaceFieldData != null && arrSurfaceFieldData.Count > 0)
                             {
                                 // When several rows match the field, the last one wins.
-                                foreach (oSurfaceFieldData tField in new ArrayList(ar1.Cast<oSurfaceFieldData>().Where(x => x.surfaceFieldID == field.recId).ToList()))
-                                    if (field.recId == tField.surfaceFieldID)
-                                        bManf = tField;
+                                foreach (oSurfaceFieldData data in new ArrayList(arrSurfaceFieldData.Cast<oSurfaceFieldData>().Where(x => x.surfaceFieldID == field.recId).ToList()))
+                                    if (field.recId == data.surfaceFieldID)
+                                        bodyMapData = data;
                             }
 
 
                             // When no value is stored yet, a new row is keyed to this field, item
                             // and surface, so the control receives a record that points at the
                             // right place.
-                            if (bManf.surfaceFieldID == 0)
+                            if (bodyMapData.surfaceFieldID == 0)
                             {
-                                bManf.surfaceFieldID = field.recId;
-                                bManf.surfaceItemId = _surfaceItem.recId;
-                                bManf.surfaceId = _surfaceItem.surfaceId;
+                                bodyMapData.surfaceFieldID = field.recId;
+                                bodyMapData.surfaceItemId = _surfaceItem.recId;
+                                bodyMapData.surfaceId = _surfaceItem.surfaceId;
                             }
 
 
                             if (controlType == "BodyMap")
                             {
-                                string filename = bManf.surfaceFieldValueChar;
+                                string filename = bodyMapData.surfaceFieldValueChar;
                                 // The script key is fixed, so only one registration with this key
                                 // is kept per page request. Only the stored file name is passed,
                                 // encoded for use inside a JavaScript string.
@@ -663,7 +663,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                                 dynamic cntrl = this.FindControl(thecontrol + "View");
                                 if (cntrl != null)
                                 {
-                                    cntrl.ReloadControl(bManf, field.alternateView, true);
+                                    cntrl.ReloadControl(bodyMapData, field.alternateView, true);
                                 }
                             }
                             break;
@@ -677,9 +677,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                                     // Visit logs are read for SurfaceAppItemId, not for this
                                     // record's id. Because of the break, only the latest log by
                                     // sign-in date decides the button text.
-                                    foreach (oMedicalPatientVisitLog vlogs in xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientVisitLog), "surfaceItemId", SurfaceAppItemId.ToString(), "signInDate DESC"))
+                                    foreach (oMedicalPatientVisitLog visitLog in xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientVisitLog), "surfaceItemId", SurfaceAppItemId.ToString(), "signInDate DESC"))
                                     {
-                                        if (vlogs.signOutDate.Year <= 1900)
+                                        if (visitLog.signOutDate.Year <= 1900)
                                         {
                                             tcButton.Text = "Status: In Progress";
                                             webControlsExtensions.AddCssClass(tcButton, "btn-success");

@@ -240,8 +240,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : ISur
                                         {
                                             //I know itemId immediately so let's go straight to children.
                                             int SurfaceItemIdInRepeater = int.Parse(childSurfaceItemIds.Rows[0]["itemId"].ToString());
-                                            RepeaterItem ri1 = repeater.Items[0];
-                                            EditChild(SurfaceItemIdInRepeater, ri1, false);
+                                            EditChild(SurfaceItemIdInRepeater, repeater.Items[0], false);
                                         }
                                         break;
                                     }

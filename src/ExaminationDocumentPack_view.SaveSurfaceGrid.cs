@@ -316,7 +316,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : fram
                                             // For date type 3 the box holds only a year, so
                                             // "/01/01" is appended. For example, "2021" is parsed
                                             // as "2021/01/01".
-                                            if (surfacefield.surfaceDateTypeId == 3)
+                                            if (surfacefield.surfaceDateTypeId == pNums.SurfaceDateType.Year)
                                                 fieldData.surfaceFieldValueDate = utils.formatStringToDate(_calbox.Text + "/01/01");
                                             else
                                                 fieldData.surfaceFieldValueDate = utils.formatStringToDate(_calbox.Text);

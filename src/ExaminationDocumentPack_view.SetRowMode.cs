@@ -299,11 +299,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_view : fram
                                     else
                                     {
                                         drpField.AddCssClass("noShow");
-                                        int iftemp = 0;
+                                        int lookupId = 0;
                                         // An empty or non-numeric selected value becomes a lookup
                                         // id of 0.
-                                        Int32.TryParse(drpField.SelectedValue, out iftemp);
-                                        surfaceFieldData.surfaceFieldLookupID = iftemp;
+                                        Int32.TryParse(drpField.SelectedValue, out lookupId);
+                                        surfaceFieldData.surfaceFieldLookupID = lookupId;
                                         lblField.Text = HttpUtility.HtmlEncode(drpField.SelectedItem.Text);
                                         lblToSort.Text = HttpUtility.HtmlEncode(drpField.SelectedItem.Text);
                                     }
