@@ -35,10 +35,10 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                 {
                     // The stored id is cast to the enum. Any value other than ElementEdit leaves
                     // the item to other edit paths.
-                    var at = (framework_business.pNums.SurfaceGridEditType)
+                    var editType = (framework_business.pNums.SurfaceGridEditType)
                                             Enum.ToObject(typeof(framework_business.pNums.SurfaceGridEditType), options.surfaceGridEditTypeId);
 
-                    if (at == pNums.SurfaceGridEditType.ElementEdit)
+                    if (editType == pNums.SurfaceGridEditType.ElementEdit)
                     {
                         foreach (oSurface s in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "recId",
                                                                                 item.surfaceId.ToString(), "", "pal_",
@@ -49,52 +49,52 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
                             // The file check above must come first, since LoadControl needs the
                             // .ascx to exist.
-                            var ps = (ISurfaceBase)LoadControl(surfacePath + s.name + ".ascx");
+                            var childBubble = (ISurfaceBase)LoadControl(surfacePath + s.name + ".ascx");
                             // The record id is part of the ID, so controls for different items get
                             // distinct IDs.
-                            ps.ID = s.name + item.recId;
-                            ps.SurfaceApp = s;
-                            ps.ParentSurfaceItemId = SurfaceAppItemId;
-                            ps.ParentSurfaceId = SurfaceApp.recId;
-                            ps.SurfaceAppItem = item;
-                            ps.SurfaceAppItemId = item.recId;
-                            ps.IsChildSurface = true;
+                            childBubble.ID = s.name + item.recId;
+                            childBubble.SurfaceApp = s;
+                            childBubble.ParentSurfaceItemId = SurfaceAppItemId;
+                            childBubble.ParentSurfaceId = SurfaceApp.recId;
+                            childBubble.SurfaceAppItem = item;
+                            childBubble.SurfaceAppItemId = item.recId;
+                            childBubble.IsChildSurface = true;
 
-                            var str = (Panel)ps.FindControl("pnlSurfaceFieldModal");
+                            var modalPanel = (Panel)childBubble.FindControl("pnlSurfaceFieldModal");
                             // The child's own field modal is hidden so only the child app modal
                             // shows.
-                            if (str != null) str.Visible = false;
+                            if (modalPanel != null) modalPanel.Visible = false;
 
-                            string chId = string.Empty;
+                            string subName = string.Empty;
                             // A surface that is already a child fills the "Sub" controls and
                             // modal, so it opens a second-level pop-up rather than replacing the
                             // one that hosts it.
                             if (IsChildSurface)
                             {
-                                chId = "Sub";
-                                ps.IsSubChildSurface = true;
+                                subName = "Sub";
+                                childBubble.IsSubChildSurface = true;
                             }
 
-                            var cp = this.Parent.FindControl("plcChildApp" + chId) as PlaceHolder;
-                            var cl = this.Parent.FindControl("lblChildAppTitle" + chId) as Label;
-                            var cu = this.Parent.FindControl("upChildApp" + chId) as UpdatePanel;
-                            if (cp != null)
+                            var childPlaceholder = this.Parent.FindControl("plcChildApp" + subName) as PlaceHolder;
+                            var childTitle = this.Parent.FindControl("lblChildAppTitle" + subName) as Label;
+                            var childUpdatePanel = this.Parent.FindControl("upChildApp" + subName) as UpdatePanel;
+                            if (childPlaceholder != null)
                             {
                                 // Clearing first leaves exactly one child surface in the
                                 // placeholder.
-                                cp.Controls.Clear();
-                                cp.Controls.Add(ps);
-                                cl.Text = s.surface;
+                                childPlaceholder.Controls.Clear();
+                                childPlaceholder.Controls.Add(childBubble);
+                                childTitle.Text = s.surface;
 
                                 ChildAppItem = item;
                                 ChildIsView = false;
                                 ChildIsNew = false;
-                                ps.ReloadControl(ChildAppItem, ChildIsView, ChildIsNew, false);
-                                cu.Update();
+                                childBubble.ReloadControl(ChildAppItem, ChildIsView, ChildIsNew, false);
+                                childUpdatePanel.Update();
                             }
 
                             ScriptManager.RegisterStartupScript(Page, Page.GetType(), "myChildAppEdit",
-                                                                     "$('#modChildApp" + chId + "').modal();", true);
+                                                                     "$('#modChildApp" + subName + "').modal();", true);
 
                         }
                     }

@@ -58,10 +58,10 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
                                         pnlChildGridArea = (Panel)pnlSurfaceForm.FindControl("pnlSurfaceGrid_" + s.surfaceId.ToString() + "_" + s.surfaceFieldName);
 
-                                        int errorRow;
-                                        // A non-numeric or empty relationalValues leaves errorRow
+                                        int rowLimit;
+                                        // A non-numeric or empty relationalValues leaves rowLimit
                                         // at 0, which is then passed to the child query.
-                                        int.TryParse(s.relationalValues, out errorRow);
+                                        int.TryParse(s.relationalValues, out rowLimit);
 
                                         DataTable dt = new DataTable();
                                         // ReturnSetup is evaluated again for each branch test; the
@@ -70,10 +70,10 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                         if (handler.ReturnSetup(false).code == "STUD-1" && SurfaceApp.name == "Profiles" && linkedChildSurface.name.EndsWith("DeviceManagement"))
                                         {
                                             List<oDynamicParam> lstDynParams = new List<oDynamicParam>();
-                                            oDynamicParam dp2 = new oDynamicParam();
-                                            dp2.paramDisplayName = "itemId";
-                                            dp2.paramObject = SurfaceAppItemId;
-                                            lstDynParams.Add(dp2);
+                                            oDynamicParam dpItemId = new oDynamicParam();
+                                            dpItemId.paramDisplayName = "itemId";
+                                            dpItemId.paramObject = SurfaceAppItemId;
+                                            lstDynParams.Add(dpItemId);
                                             dt = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_STUD1_GetDeviceManagerChildData", lstDynParams, "pal_", false);
                                             if (pnlChildGridArea != null)
                                                 pnlChildGridArea.Enabled = false;
@@ -100,9 +100,9 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                         //The controlled scenario is going to be ok because we already have the principal item needed for system operations
                                         //If we are not controlled, we need the principal item in order to maintain relational integrity with the DB
                                         else if (s.isControlled)
-                                            dt = xData.GetChildSurfaceQueryDataSummarized(linkedChildSurface.recId, SurfaceAppItemId, errorRow, false);
+                                            dt = xData.GetChildSurfaceQueryDataSummarized(linkedChildSurface.recId, SurfaceAppItemId, rowLimit, false);
                                         else //there must be a primary item bec. you are in form, but it won't be cached as such if it's new, hence the SurfaceAppItemId test
-                                            dt = xData.GetChildSurfaceQueryData(linkedChildSurface.recId, SurfaceAppItem.recId, errorRow, false);
+                                            dt = xData.GetChildSurfaceQueryData(linkedChildSurface.recId, SurfaceAppItem.recId, rowLimit, false);
 
                                         //get the repeater from the template and bind the grid
                                         Repeater rpChildSurface = null;

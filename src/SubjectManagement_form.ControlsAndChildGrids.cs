@@ -185,9 +185,9 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
             {
                 if (gridOption.showAggregate)
                 {
-                    foreach (oSurfaceGridAggregate dimFact in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridAggregate), "surfaceId", surfaceId.ToString(), "", "pal_"))
+                    foreach (oSurfaceGridAggregate gridAggregate in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridAggregate), "surfaceId", surfaceId.ToString(), "", "pal_"))
                     {
-                        foreach (oSurfaceField gridField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "recId", dimFact.surfaceFieldId.ToString(), "", "pal_"))
+                        foreach (oSurfaceField gridField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "recId", gridAggregate.surfaceFieldId.ToString(), "", "pal_"))
                         {
                             if (aggregatedFields.ContainsKey(gridField.surfaceFieldName))
                             {
@@ -227,20 +227,20 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
             foreach (oSurface surf in MainSurface)
             {
                 // get child surface fields and identify those that display a grid / relational surface
-                IEnumerable<DataRow> res = from fields in MainFieldTable.AsEnumerable() where fields.Field<int>("surfaceFieldTypeId") == 11 && fields.Field<string>("relationalSurface") == childSurface.name select fields;
+                IEnumerable<DataRow> res = from fields in MainFieldTable.AsEnumerable() where fields.Field<int>("surfaceFieldTypeId") == (int)pNums.FieldType.SurfaceGrid && fields.Field<string>("relationalSurface") == childSurface.name select fields;
                 foreach (DataRow resRow in res.ToList())
                 {
-                    bool isView = false;
+                    bool isControlled = false;
                     bool isReadonly = false;
-                    bool.TryParse(resRow["isControlled"].ToString(), out isView);
+                    bool.TryParse(resRow["isControlled"].ToString(), out isControlled);
                     bool.TryParse(resRow["isReadOnly"].ToString(), out isReadonly);
                     int oSurfaceId = Int32.Parse(resRow["surfaceId"].ToString());
                     int oFieldParentId = Int32.Parse(resRow["parentId"].ToString());
                     string oFieldName = resRow["surfaceFieldName"].ToString();
                     string oFieldRelationalSurface = resRow["relationalSurface"].ToString();
                     string oFieldRelationalValues = resRow["relationalValues"].ToString();
-                    bool clone = false;
-                    bool.TryParse(resRow["defaultToCurrent"].ToString(), out clone);
+                    bool defaultToCurrent = false;
+                    bool.TryParse(resRow["defaultToCurrent"].ToString(), out defaultToCurrent);
                     // make surfaces comparable
                     bool isComparable = false;
                     bool.TryParse(resRow["isComparable"].ToString(), out isComparable);
@@ -266,8 +266,8 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
                                 DataTable loadData = new DataTable();
                                 int oChildId = childSurface.recId;
                                 if (oChildId <= 0) { break; }
-                                int childValue = 0;
-                                Int32.TryParse(oFieldRelationalValues, out childValue);
+                                int rowLimit = 0;
+                                Int32.TryParse(oFieldRelationalValues, out rowLimit);
 
                                 #region SubjectManagement Custom Summaries
                                 if (handler.ReturnSetup(false).code == "STUD-1" && SurfaceApp.name == "Profiles" && childSurface.name.EndsWith("DeviceManagement"))
@@ -293,22 +293,22 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
                                     mentorshipParams.Add(optionParam);
                                     loadData = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_STUD1_GetMentorshipChildSurfaceData", mentorshipParams, "pal_", false);
                                 }
-                                else if (isView)
+                                else if (isControlled)
                                 {
-                                    loadData = xData.GetChildSurfaceQueryDataSummarized(oChildId, SurfaceAppItemId, childValue, false);
+                                    loadData = xData.GetChildSurfaceQueryDataSummarized(oChildId, SurfaceAppItemId, rowLimit, false);
                                 }
                                 else
                                 {
                                     if (childSurface.isPublished)
                                     {
-                                        loadData = xData.GetChildPublishedSurfaceData(oChildId, SurfaceAppItemId, handler.ReturnUser().recId, childValue, "", false);
+                                        loadData = xData.GetChildPublishedSurfaceData(oChildId, SurfaceAppItemId, handler.ReturnUser().recId, rowLimit, "", false);
                                     }
                                     else
                                     {
-                                        loadData = xData.GetChildSurfaceQueryData(oChildId, SurfaceAppItemId, childValue, false);
+                                        loadData = xData.GetChildSurfaceQueryData(oChildId, SurfaceAppItemId, rowLimit, false);
                                     }
                                     // fall back to the default rows when nothing is saved yet
-                                    if (loadData.Rows.Count == 0 & clone)
+                                    if (loadData.Rows.Count == 0 & defaultToCurrent)
                                     {
                                         loadData = xData.GetChildSurfaceQueryData(oChildId, 0, 0, false);
                                     }
@@ -335,7 +335,7 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
                                     // Custom portion for binding to child grid
                                     if (gridView != null && gridView.Items.Count > 0)
                                     {
-                                        if (loadData.Rows.Count > 0 && loadData.Columns["itemId"] != null && !isReadonly && !isView)
+                                        if (loadData.Rows.Count > 0 && loadData.Columns["itemId"] != null && !isReadonly && !isControlled)
                                         {
                                             foreach (oSurfaceGridOptions grd in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridOptions), "surfaceId", childSurface.recId.ToString(), "", "pal_"))
                                             {
@@ -361,7 +361,7 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
                                     if (loadData.Rows.Count > 0)
                                     {
                                         int oItemId = loadData.Rows[0].Field<int>("itemID");
-                                        foreach (oSurfaceField childSurfaceField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId", childSurface.recId.ToString() + "," + 2.ToString(), "", "pal_"))
+                                        foreach (oSurfaceField childSurfaceField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId", childSurface.recId.ToString() + "," + ((int)pNums.FieldType.Group).ToString(), "", "pal_"))
                                         {
                                             if (this.pnlSurfaceForm.FindControl("upv" + childSurface.recId.ToString() + childSurfaceField.surfaceFieldName) != null)
                                             {

@@ -66,7 +66,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
             #region File upload controls
 
             // grab all file upload type fields for the surface
-            List<oSurfaceField> _fields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,isActive", String.Concat(_surfaceItem.surfaceId, ",", 28, ",1"), "sequence", "pal_", false).Cast<oSurfaceField>().ToList();
+            List<oSurfaceField> _fields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,isActive", _surfaceItem.surfaceId + "," + (int)pNums.FieldType.Control + ",1", "sequence", "pal_", false).Cast<oSurfaceField>().ToList();
             // Only active fields of surface field type 28 are returned, ordered by sequence.
             foreach (oSurfaceField _field in _fields)
             {
@@ -91,9 +91,9 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                 // field ids to formSaveClick.
                 if(moduleObj == "BodyMap")
                 {
-                    string surfaceId = _fieldData.surfaceItemId.ToString();
-                    string surfaceField = _fieldData.surfaceFieldID.ToString();
-                    ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "formSaveClick" + surfaceField, "formSaveClick(" + surfaceId + "," + surfaceField + ");", true);
+                    string surfaceItemId = _fieldData.surfaceItemId.ToString();
+                    string surfaceFieldId = _fieldData.surfaceFieldID.ToString();
+                    ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "formSaveClick" + surfaceFieldId, "formSaveClick(" + surfaceItemId + "," + surfaceFieldId + ");", true);
                 }
                 else
                 {
@@ -180,14 +180,14 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
         {
             // Each row describes one form field. Field<int> throws if surfaceFieldTypeId is null,
             // and the catch then redirects.
-            var x = MainFieldTable.AsEnumerable();
+            var fieldRows = MainFieldTable.AsEnumerable();
 
             #region Label
 
             // Label values render in a control named "lbl" + name + "Value", not in a control
             // named after the field itself.
-            List<DataRow> _ctrl = x.Where(row => row.Field<int>("surfaceFieldTypeId").Equals(29)).ToList();
-            foreach (DataRow item in _ctrl)
+            List<DataRow> _typeRows = fieldRows.Where(row => row.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Label)).ToList();
+            foreach (DataRow item in _typeRows)
             {
                 string ID = item["surfaceFieldName"].ToString();
 
@@ -199,8 +199,8 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
             #region TextBox
 
-            _ctrl = x.Where(row => row.Field<int>("surfaceFieldTypeId").Equals(3)).ToList();
-            foreach (DataRow item in _ctrl)
+            _typeRows = fieldRows.Where(row => row.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Textbox)).ToList();
+            foreach (DataRow item in _typeRows)
             {
                 string ID = item["surfaceFieldName"].ToString();
 
@@ -213,8 +213,8 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
             #region NumBox
 
-            _ctrl = x.Where(row => row.Field<int>("surfaceFieldTypeId").Equals(4)).ToList();
-            foreach (DataRow item in _ctrl)
+            _typeRows = fieldRows.Where(row => row.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Number)).ToList();
+            foreach (DataRow item in _typeRows)
             {
                 // A controlled number box acts as a running counter instead of being cleared. For
                 // example, "7" becomes "8", and empty or non-numeric text becomes "1". The box is
@@ -242,8 +242,8 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
             #region DecBox
 
-            _ctrl = x.Where(row => row.Field<int>("surfaceFieldTypeId").Equals(5)).ToList();
-            foreach (DataRow item in _ctrl)
+            _typeRows = fieldRows.Where(row => row.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Decimal)).ToList();
+            foreach (DataRow item in _typeRows)
             {
                 string ID = item["surfaceFieldName"].ToString();
 
@@ -256,8 +256,8 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
             #region PicList
 
-            _ctrl = x.Where(row => row.Field<int>("surfaceFieldTypeId").Equals(6)).ToList();
-            foreach (DataRow item in _ctrl)
+            _typeRows = fieldRows.Where(row => row.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Dropdown)).ToList();
+            foreach (DataRow item in _typeRows)
             {
                 bool _isCustomSource = false; bool.TryParse(item["isCustomSource"].ToString(), out _isCustomSource);
 
@@ -285,8 +285,8 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
             #region MPicList
 
-            _ctrl = x.Where(row => row.Field<int>("surfaceFieldTypeId").Equals(30)).ToList();
-            foreach (DataRow item in _ctrl)
+            _typeRows = fieldRows.Where(row => row.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.ListBox)).ToList();
+            foreach (DataRow item in _typeRows)
             {
                 string ID = item["surfaceFieldName"].ToString();
 
@@ -299,8 +299,8 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
             #region Date
 
-            _ctrl = x.Where(row => row.Field<int>("surfaceFieldTypeId").Equals(7)).ToList();
-            foreach (DataRow item in _ctrl)
+            _typeRows = fieldRows.Where(row => row.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Date)).ToList();
+            foreach (DataRow item in _typeRows)
             {
                 String ID = item["surfaceFieldName"].ToString();
                 // bool.Parse throws unless defaultToCurrent reads as true or false, so a null
@@ -317,8 +317,8 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                     string dateFormat = "dd/MM/yyyy";
                     // Type 2 shows month and year, as in "March 2024". Type 3 shows the year only.
                     // Any other type uses day/month/year.
-                    if (_dateType == 2) { dateFormat = "MMMM yyyy"; }
-                    else if (_dateType == 3) { dateFormat = "yyyy"; }
+                    if (_dateType == pNums.SurfaceDateType.MonthYear) { dateFormat = "MMMM yyyy"; }
+                    else if (_dateType == pNums.SurfaceDateType.Year) { dateFormat = "yyyy"; }
 
                     // The current date takes priority over a stored default. The stored default is
                     // copied as is, without reformatting.
@@ -337,8 +337,8 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
             #region Checkbox
 
-            _ctrl = x.Where(row => row.Field<int>("surfaceFieldTypeId").Equals(8)).ToList();
-            foreach (DataRow item in _ctrl)
+            _typeRows = fieldRows.Where(row => row.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Checkbox)).ToList();
+            foreach (DataRow item in _typeRows)
             {
                 string ID = item["surfaceFieldName"].ToString();
 
@@ -351,8 +351,8 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
             #region RadioList
 
-            _ctrl = x.Where(row => row.Field<int>("surfaceFieldTypeId").Equals(9)).ToList();
-            foreach (DataRow item in _ctrl)
+            _typeRows = fieldRows.Where(row => row.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.RadioButton)).ToList();
+            foreach (DataRow item in _typeRows)
             {
                 string ID = item["surfaceFieldName"].ToString();
 
@@ -380,8 +380,8 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
             #region isCaption
 
-            _ctrl = x.Where(row => row.Field<int>("surfaceFieldTypeId").Equals(20)).ToList();
-            foreach (DataRow item in _ctrl)
+            _typeRows = fieldRows.Where(row => row.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.CapsText)).ToList();
+            foreach (DataRow item in _typeRows)
             {
                 string ID = item["surfaceFieldName"].ToString();
 
@@ -394,8 +394,8 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
             #region AddressField
 
-            _ctrl = x.Where(row => row.Field<int>("surfaceFieldTypeId").Equals(25)).ToList();
-            foreach (DataRow item in _ctrl)
+            _typeRows = fieldRows.Where(row => row.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Address)).ToList();
+            foreach (DataRow item in _typeRows)
             {
                 string ID = item["surfaceFieldName"].ToString();
 
@@ -425,8 +425,8 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
             #region CheckBoxList
 
-            _ctrl = x.Where(row => row.Field<int>("surfaceFieldTypeId").Equals(26)).ToList();
-            foreach (DataRow item in _ctrl)
+            _typeRows = fieldRows.Where(row => row.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.CheckboxList)).ToList();
+            foreach (DataRow item in _typeRows)
             {
                 string ID = item["surfaceFieldName"].ToString();
 
@@ -468,8 +468,8 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
             #region ImgFields
 
-            _ctrl = x.Where(row => row.Field<int>("surfaceFieldTypeId").Equals(17)).ToList();
-            foreach (DataRow item in _ctrl)
+            _typeRows = fieldRows.Where(row => row.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Image)).ToList();
+            foreach (DataRow item in _typeRows)
             {
                 string ID = item["surfaceFieldName"].ToString();
 
@@ -500,15 +500,15 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
         {
 
          
-            var x = MainFieldTable.AsEnumerable();
+            var fieldRows = MainFieldTable.AsEnumerable();
 
             #region file upload
 
             // Only file-upload fields (type 28) are refreshed, each with the given item and a null
             // third argument.
-            List<DataRow> _ctrl = x.Where(row => row.Field<int>("surfaceFieldTypeId").Equals(28)).ToList();
+            List<DataRow> _typeRows = fieldRows.Where(row => row.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Control)).ToList();
 
-            foreach (DataRow item in _ctrl)
+            foreach (DataRow item in _typeRows)
                 SetSurfaceControlState(_item, item, null);
 
             #endregion

@@ -229,23 +229,21 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
     {
         try
         {
-            // GetHashCode on an enum returns its underlying integer, so the criterion compares
-            // against the numeric action type.
-            foreach (oSurfaceField surfaceFieldAction in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,isGrid,actionType", _surfaceItem.surfaceId + ",1,1," + pNums.ActionType.aggregation.GetHashCode(), "", "pal_", false))                
+            foreach (oSurfaceField surfaceFieldAction in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,isGrid,actionType", _surfaceItem.surfaceId + ",1,1," + (int)pNums.ActionType.aggregation, "", "pal_", false))                
             {
                 foreach (oSurfaceFieldData surfaceFieldData in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceFieldID,surfaceItemId", _surfaceItem.surfaceId + ","+ surfaceFieldAction.recId + "," + _surfaceItem.recId, "", "pal_", false))            
                 {
                     switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), surfaceFieldAction.surfaceFieldTypeId))
                     {
                         case pNums.FieldType.number:
-                            int sourceFieldNum = 0;
+                            int numberSourceSurfaceId = 0;
 
-                            // actionValue holds the id of the source field being summed. A
-                            // non-numeric value skips the sum and leaves the stored value
-                            // unchanged.
-                            if (int.TryParse(surfaceFieldAction.actionValue, out sourceFieldNum))
+                            // actionValue holds the id of the child surface whose actionSource
+                            // field is summed. A non-numeric value skips the sum and leaves the
+                            // stored value unchanged.
+                            if (int.TryParse(surfaceFieldAction.actionValue, out numberSourceSurfaceId))
                             {
-                                decimal itemsSum = xData.GetSurfaceAggregationSum(sourceFieldNum, surfaceFieldAction.actionSource, _surfaceItem.recId, false);
+                                decimal itemsSum = xData.GetSurfaceAggregationSum(numberSourceSurfaceId, surfaceFieldAction.actionSource, _surfaceItem.recId, false);
 
                                 int itemsSumInt = 0;
 
@@ -268,11 +266,11 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                             break;
                         case pNums.FieldType.currency:
                         case pNums.FieldType.currencyConvert:
-                            int sourceFieldCurr = 0;
-                            if (int.TryParse(surfaceFieldAction.actionValue, out sourceFieldCurr))
+                            int currencySourceSurfaceId = 0;
+                            if (int.TryParse(surfaceFieldAction.actionValue, out currencySourceSurfaceId))
                             {
                                 // Currency fields keep the full decimal sum with no truncation.
-                                surfaceFieldData.surfaceFieldValueDecimal = xData.GetSurfaceAggregationSum(sourceFieldCurr, surfaceFieldAction.actionSource, _surfaceItem.recId, false);
+                                surfaceFieldData.surfaceFieldValueDecimal = xData.GetSurfaceAggregationSum(currencySourceSurfaceId, surfaceFieldAction.actionSource, _surfaceItem.recId, false);
 
                                 TextBox txtSummary = (TextBox)pnlSurfaceForm.FindControl(surfaceFieldAction.surfaceFieldName);
 

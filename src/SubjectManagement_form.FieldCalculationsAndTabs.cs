@@ -310,9 +310,9 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
         // The check is case-sensitive and runs on the display text, not the value. Any other
         // option counts as non-adult.
         if (patientTypeSource.SelectedItem.Text.Contains("Adult"))
-          Session["PatientType"] = 1;
+          Session["PatientType"] = (int)pNums.PatientTypes.Adult;
         else
-          Session["PatientType"] = 2;
+          Session["PatientType"] = (int)pNums.PatientTypes.Child;
 
       SetCustomVisible();
       }
@@ -411,8 +411,8 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
           {
             // The jQuery :eq index is zero-based, hence i - 1. Example: the third tab in sequence
             // gives eq(2).
-            string astr = "$('#gSurfaceTabs li:eq(" + (i - 1) + ") a').tab('show');";
-            ScriptManager.RegisterStartupScript(Page, Page.GetType(), "ClickGridTab", astr, true);
+            string script = "$('#gSurfaceTabs li:eq(" + (i - 1) + ") a').tab('show');";
+            ScriptManager.RegisterStartupScript(Page, Page.GetType(), "ClickGridTab", script, true);
             break;
           }
         }
@@ -447,7 +447,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
     oSurfaceItem newItem = new oSurfaceItem();
 
     newItem.surfaceId = surfaceApp.recId;
-    bool newItemCreated = false;
+    bool examNumbersUsedUp = false;
 
     // Exam number allocation is checked only when the setup code is "STUD-1".
     if (handler.ReturnSetup(false).code == "STUD-1")
@@ -478,14 +478,14 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
             msg.AppendLine("Please note that there are no more Exam Numbers available to your user profile. Please contact Alex or Sam to re-issue Exam Numbers to your profile.");
             litBody.Text = msg.ToString();
           }
-          // This flag marks that the form must not open. It does not mean an item was created.
-          newItemCreated = true;
+          // This flag marks that the form must not open.
+          examNumbersUsedUp = true;
           ScriptManager.RegisterStartupScript(Page, Page.GetType(), "showModClean", "$('#modClean" + SurfaceApp.name + "').modal();", true);
         }
       }       
     }
 
-    if (!newItemCreated)
+    if (!examNumbersUsedUp)
     {
       // Published surfaces use the custom form builder and the others use the generic one.
       if (SurfaceApp.isPublished)
@@ -723,10 +723,8 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
           {
             // Top-level surfaces read the raw stored values of the label field for every item.
             string itemSelect = "surfaceId," + "surfaceFieldID";
-            int expand = surface.recId;
-            int fieldexpand = displayLabel.recId;
 
-            repDataView = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceFieldData), itemSelect, expand.ToString() + "," + fieldexpand.ToString(), "", "pal_", false).DefaultView;
+            repDataView = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceFieldData), itemSelect, surface.recId.ToString() + "," + displayLabel.recId.ToString(), "", "pal_", false).DefaultView;
 
             ddlFieldName.DataValueField = "surfaceItemId";
             // Only textbox and date label fields set a text field and sort order.
@@ -790,7 +788,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
   {
     // Restores the wizard to the item's last completed step and sets the step label and the Next
     // or Finish buttons.
-    int panelCount = 0;
+    int lastTabCompleted = 0;
     try
     {
       int wizzardIndex = 0;
@@ -820,7 +818,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
       //Get the users last tab
       if (SurfaceAppItem != null)
-        panelCount = SurfaceAppItem.lastTabCompleted;
+        lastTabCompleted = SurfaceAppItem.lastTabCompleted;
 
       //show only the tabs the user has privileges for
       int wizzardCount = 0;
@@ -831,18 +829,18 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
           if ((User.userType >= fieldTab.accessLevel && User.userType != (int)pNums.UserType.Mimic) || (User.mimicUserType >= fieldTab.accessLevel && User.userType == (int)pNums.UserType.Mimic))
           {
             wizzardIndex++;
-            if (panelCount > 0)
+            if (lastTabCompleted > 0)
             {
               HtmlGenericControl litem = (HtmlGenericControl)this.pnlSurfaceForm.FindControl("li_f" + fieldTab.surfaceFieldName);
               //last completed tab is not first
-              if (wizzardCount == 1 && fieldTab.recId != panelCount)
+              if (wizzardCount == 1 && fieldTab.recId != lastTabCompleted)
               { // hide panels prior to last completed step
                 litem.Attributes.Add("style", "display: none");
                 continue;
               }
               else
               {
-                if (fieldTab.recId == panelCount)
+                if (fieldTab.recId == lastTabCompleted)
                 {
                   btnPrevious.Visible = true;
                   btnCancelWizzard.Visible = false;

@@ -230,7 +230,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                 //update the toggle view actions
                 //container panels
 
-                SetToggleViewActionVisibilityPicklist((DropDownList)surfaceDDLField);
+                SetToggleViewActionVisibilityPicklist(surfaceDDLField);
 
                 // Auto-population is skipped for the 0 option or an empty text. The text, not the
                 // value, is what gets matched in the lookup procedure.
@@ -245,7 +245,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                     {
                         // The lookup fields found are those whose actionSource is this dropdown's
                         // field record, with the Lookup action type and action 19.
-                        foreach (oSurfaceField sfLookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "actionType,action,actionSource", ((int)pNums.ActionType.Lookup).GetHashCode() + ",19," + welmedex.recId, "", "pal_", false))
+                        foreach (oSurfaceField sfLookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "actionType,action,actionSource", (int)pNums.ActionType.Lookup + ",19," + welmedex.recId, "", "pal_", false))
                         {
                             List<oDynamicParam> paramsList = new List<oDynamicParam>();
 
@@ -306,7 +306,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                 // This handler uses the "divv" prefixed container, while the radio button handler
                 // uses "divf". Each one only toggles the container whose ID it names.
                 if (pnlSurfaceForm.FindControl("divvPatientInformation_EmployerDetailsInjuryonDuty") != null)
-                    ((Control)pnlSurfaceForm.FindControl("divvPatientInformation_EmployerDetailsInjuryonDuty")).Visible = surfaceCheckbox.Checked;
+                    pnlSurfaceForm.FindControl("divvPatientInformation_EmployerDetailsInjuryonDuty").Visible = surfaceCheckbox.Checked;
             }
         }
         catch (Exception ex)
@@ -390,7 +390,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                 if (surfaceRBLFieldName.ToLower() == "patientinformation_personresponsibleforaccountpaymentmainmemberofmedicalaid_injuryonduty")
                 {
                     if (pnlSurfaceForm.FindControl("divfPatientInformation_EmployerDetailsInjuryonDuty") != null)
-                        ((Control)pnlSurfaceForm.FindControl("divfPatientInformation_EmployerDetailsInjuryonDuty")).Visible = (selectedText == "Yes");
+                        pnlSurfaceForm.FindControl("divfPatientInformation_EmployerDetailsInjuryonDuty").Visible = (selectedText == "Yes");
 
                     // The panels are refreshed explicitly so that the visibility changes reach the
                     // page in a partial postback.
@@ -410,7 +410,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                     // opposite cases: "Yes" shows employer details, "No" shows medical aid. Any
                     // other text hides both.
                     if (pnlSurfaceForm.FindControl("divfPatientInformation_MedicalAidIfapplicable") != null)
-                        ((Control)pnlSurfaceForm.FindControl("divfPatientInformation_MedicalAidIfapplicable")).Visible = (selectedText == "No");
+                        pnlSurfaceForm.FindControl("divfPatientInformation_MedicalAidIfapplicable").Visible = (selectedText == "No");
 
                     if (pnlSurfaceForm.FindControl("upPatientInformation_MedicalAidIfapplicable") != null)
                         ((UpdatePanel)pnlSurfaceForm.FindControl("upPatientInformation_MedicalAidIfapplicable")).Update();
@@ -419,7 +419,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
             //update the toggle view actions
 
-            SetToggleViewActionVisibilityRadioButtonList((RadioButtonList)surfaceRBLField);
+            SetToggleViewActionVisibilityRadioButtonList(surfaceRBLField);
         }
         catch (Exception ex)
         {

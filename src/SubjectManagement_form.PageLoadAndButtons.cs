@@ -301,7 +301,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
                     // Inline layout is offered to user types above 3 except type 5. Type 5
                     // qualifies only when its mimicked type is above 3.
-                    if ((_oUser.userType > 3 && _oUser.userType != 5) || (_oUser.mimicUserType > 3 && _oUser.userType == 5))
+                    if ((_oUser.userType > (int)pNums.UserType.Proxy && _oUser.userType != (int)pNums.UserType.Mimic) || (_oUser.mimicUserType > (int)pNums.UserType.Proxy && _oUser.userType == (int)pNums.UserType.Mimic))
                     {
                         CheckBox chkToggle = (CheckBox)pnlSurfaceForm.FindControl("chkToggleLayout");
                         if (chkToggle != null) chkToggle.Visible = true;
@@ -314,7 +314,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                             surfaceItem.surfaceId = surfaceApp.recId;
 
                             // The loop breaks at once and the item it fetches is not used.
-                            foreach (oSurfaceItem surface in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", Session["Inline"].ToString(), "", defaults.cacheKey, false))
+                            foreach (oSurfaceItem inlineItem in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", Session["Inline"].ToString(), "", defaults.cacheKey, false))
                             {
                                 break;
                             }

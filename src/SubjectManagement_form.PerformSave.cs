@@ -56,7 +56,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
             if (SurfaceApp != null)
             {
                 //\\//get child grids
-                foreach (oSurfaceField fld in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", SurfaceApp.recId + ",1," + ((int)pNums.FieldType.Childsurface).GetHashCode(), "", "pal_", false))
+                foreach (oSurfaceField fld in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", SurfaceApp.recId + ",1," + (int)pNums.FieldType.Childsurface, "", "pal_", false))
                 {
                     Panel pnlSurfaceGrid = (Panel)pnlSurfaceForm.FindControl("pnlSurfaceGrid_" + SurfaceApp.recId + "_" + fld.surfaceFieldName);
                     if (pnlSurfaceGrid != null)
@@ -78,14 +78,14 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                             //\\//get child surface fields
                             if (fld.isReadOnly)
                             {
-                                ArrayList srfFld2 = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", srf.recId + ",1,0," + ((int)pNums.FieldType.Tab).GetHashCode(), "sequence", "pal_", false);
+                                ArrayList childTabs = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", srf.recId + ",1,0," + (int)pNums.FieldType.Tab, "sequence", "pal_", false);
 
                                 // With more than one top-level tab on a tabbed grid there is one
                                 // repeater per tab, named with the tab's recId. Otherwise there is
                                 // a single repeater named with 0.
-                                if (srfFld2.Count > 1 && opts.isTabbed)
+                                if (childTabs.Count > 1 && opts.isTabbed)
                                 {
-                                    foreach (oSurfaceField sf in srfFld2)
+                                    foreach (oSurfaceField sf in childTabs)
                                     {
                                         Repeater rptTab = (Repeater)pnlSurfaceGrid.FindControl("rpt" + srf.name + "Child" + sf.recId + fld.surfaceFieldName);
                                         if (rptTab != null && rptTab.Controls.Count > 0)
@@ -135,14 +135,14 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                             else
                             {
                                 //\\//editable
-                                if (opts.surfaceGridEditTypeId == ((int)pNums.SurfaceGridEditType.Inline).GetHashCode())
+                                if (opts.surfaceGridEditTypeId == (int)pNums.SurfaceGridEditType.Inline)
                                 {
                                     //\\//get child surface fields
-                                    ArrayList srfFld2 = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", srf.recId + ",1,0," + ((int)pNums.FieldType.Tab).GetHashCode(), "sequence", "pal_", false);
-                                    if (srfFld2.Count > 1 && opts.isTabbed)
+                                    ArrayList childTabs = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", srf.recId + ",1,0," + (int)pNums.FieldType.Tab, "sequence", "pal_", false);
+                                    if (childTabs.Count > 1 && opts.isTabbed)
                                     {
                                         //\\//loop through tabs
-                                        foreach (oSurfaceField sf in srfFld2)
+                                        foreach (oSurfaceField sf in childTabs)
                                         {
                                             //\\//default save to array
                                             Repeater rptTab = (Repeater)pnlSurfaceGrid.FindControl("rpt" + srf.name + "Child" + sf.recId + fld.surfaceFieldName);
@@ -192,13 +192,13 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
             if (SurfaceApp != null)
             {
                 //\\//get child grids in tabs
-                foreach (oSurfaceField tab in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,surfaceFieldName", SurfaceApp.recId + "," + ((int)pNums.FieldType.Tab).GetHashCode() + "," + tabName, "", "pal_", false))
+                foreach (oSurfaceField tab in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,surfaceFieldName", SurfaceApp.recId + "," + (int)pNums.FieldType.Tab + "," + tabName, "", "pal_", false))
                 {
                     // The chain goes from tab to its templates to the active child-grid fields
                     // whose parent is that template.
-                    foreach (oSurfaceField template in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,parentId", SurfaceApp.recId + "," + ((int)pNums.FieldType.Template).GetHashCode() + "," + tab.recId, "", "pal_", false))
+                    foreach (oSurfaceField template in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,parentId", SurfaceApp.recId + "," + (int)pNums.FieldType.Template + "," + tab.recId, "", "pal_", false))
                     {
-                        foreach (oSurfaceField fld in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId,parentId", SurfaceApp.recId + ",1," + ((int)pNums.FieldType.Childsurface).GetHashCode() + "," + template.recId, "", "pal_", false))
+                        foreach (oSurfaceField fld in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId,parentId", SurfaceApp.recId + ",1," + (int)pNums.FieldType.Childsurface + "," + template.recId, "", "pal_", false))
                         {
                             Panel pnlSurfaceGrid = (Panel)pnlSurfaceForm.FindControl("pnlSurfaceGrid_" + SurfaceApp.recId + "_" + fld.surfaceFieldName);
                             if (pnlSurfaceGrid != null)
@@ -216,11 +216,11 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                     //\\//get child surface fields
                                     if (fld.isReadOnly)
                                     {
-                                        ArrayList srfFld2 = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", srf.recId + ",1,0," + ((int)pNums.FieldType.Tab).GetHashCode(), "sequence", "pal_", false);
+                                        ArrayList childTabs = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", srf.recId + ",1,0," + (int)pNums.FieldType.Tab, "sequence", "pal_", false);
 
-                                        if (srfFld2.Count > 1 && opts.isTabbed)
+                                        if (childTabs.Count > 1 && opts.isTabbed)
                                         {
-                                            foreach (oSurfaceField sf in srfFld2)
+                                            foreach (oSurfaceField sf in childTabs)
                                             {
                                                 Repeater rptTab = (Repeater)pnlSurfaceGrid.FindControl("rpt" + srf.name + "Child" + sf.recId + fld.surfaceFieldName);
                                                 if (rptTab != null && rptTab.Controls.Count > 0)
@@ -265,14 +265,14 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                     else
                                     {
                                         //\\//editable
-                                        if (opts.surfaceGridEditTypeId == ((int)pNums.SurfaceGridEditType.Inline).GetHashCode())
+                                        if (opts.surfaceGridEditTypeId == (int)pNums.SurfaceGridEditType.Inline)
                                         {
                                             //\\//get child surface fields
-                                            ArrayList srfFld2 = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", srf.recId + ",1,0," + ((int)pNums.FieldType.Tab).GetHashCode(), "sequence", "pal_", false);
-                                            if (srfFld2.Count > 1 && opts.isTabbed)
+                                            ArrayList childTabs = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", srf.recId + ",1,0," + (int)pNums.FieldType.Tab, "sequence", "pal_", false);
+                                            if (childTabs.Count > 1 && opts.isTabbed)
                                             {
                                                 //\\//loop through tabs
-                                                foreach (oSurfaceField sf in srfFld2)
+                                                foreach (oSurfaceField sf in childTabs)
                                                 {
                                                     //\\//default save to array
                                                     Repeater rptTab = (Repeater)pnlSurfaceGrid.FindControl("rpt" + srf.name + "Child" + sf.recId + fld.surfaceFieldName);
@@ -323,7 +323,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
         oSurfaceItem item = new oSurfaceItem();
         oUser user = new oUser();
 
-        ArrayList scs = new ArrayList();
+        ArrayList surfaceData = new ArrayList();
 
         try
         {
@@ -348,18 +348,16 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                     bool success = false;
 
                     // Published surfaces save through the custom path, which does not collect
-                    // field data into scs.
+                    // field data into surfaceData.
                     if (SurfaceApp.isPublished) success = SaveSurfaceFormCustom(ref item, ref parentSaved);
-                    else success = SaveSurfaceForm(ref item, ref scs, ref parentSaved);
+                    else success = SaveSurfaceForm(ref item, ref surfaceData, ref parentSaved);
 
                     if (success)
                     {
-                        string recId;
-                        // The recId string is captured inline for the update key.
-                        if (xData.UpdateTyped("recId", (recId = item.recId.ToString()), typeof(oSurfaceItem), item, "pal_", false))
+                        if (xData.UpdateTyped("recId", item.recId.ToString(), typeof(oSurfaceItem), item, "pal_", false))
                         {
                             // Field data is updated only when the form collected any.
-                            if (scs.Count > 0) xData.UpdateTypedCollection("recId", typeof(oSurfaceFieldData), scs, "pal_", false);
+                            if (surfaceData.Count > 0) xData.UpdateTypedCollection("recId", typeof(oSurfaceFieldData), surfaceData, "pal_", false);
 
                             SurfaceAppItem = item;
                             SurfaceAppItemId = item.recId;
@@ -378,19 +376,19 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                     string fieldName = "";
                                     // The note records the first active file-handler field's name,
                                     // or an empty string when the surface has none.
-                                    foreach (oSurfaceField fld in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,isActive", SurfaceApp.recId + "," + ((int)pNums.FieldType.Filehandler).GetHashCode() + ",1", "", "pal_", false)) { fieldName = fld.surfaceFieldName; break; }
+                                    foreach (oSurfaceField fld in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,isActive", SurfaceApp.recId + "," + (int)pNums.FieldType.Filehandler + ",1", "", "pal_", false)) { fieldName = fld.surfaceFieldName; break; }
                                     //\\//save note
-                                    oNote nt1 = new oNote();
-                                    nt1.moduleId = ((int)pNums.Module.Entity).GetHashCode();
-                                    nt1.typeId = ((int)pNums.NoteType.SurfaceEdited).GetHashCode();
-                                    nt1.entityId = SurfaceAppItemId;
-                                    nt1.title = "Surface Item Details Edited";
-                                    nt1.caption = "The surface item details were edited.";
-                                    nt1.dateSaved = DateTime.Now;
-                                    nt1.userIdSaved = user.recId;
-                                    nt1.isActive = true;
-                                    nt1.fieldName = fieldName;
-                                    nt1.recId = xData.SaveTyped("recId", typeof(oNote), nt1, "pal_", false);
+                                    oNote note = new oNote();
+                                    note.moduleId = (int)pNums.Module.Entity;
+                                    note.typeId = (int)pNums.NoteType.SurfaceEdited;
+                                    note.entityId = SurfaceAppItemId;
+                                    note.title = "Surface Item Details Edited";
+                                    note.caption = "The surface item details were edited.";
+                                    note.dateSaved = DateTime.Now;
+                                    note.userIdSaved = user.recId;
+                                    note.isActive = true;
+                                    note.fieldName = fieldName;
+                                    note.recId = xData.SaveTyped("recId", typeof(oNote), note, "pal_", false);
                                 }
                                 else
                                     utils.disposeSession("newItem");
@@ -420,7 +418,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                         success = SaveSurfaceFormCustom(ref item, ref parentSaved);
                     }
                     else
-                        success = SaveSurfaceForm(ref item, ref scs, ref parentSaved);
+                        success = SaveSurfaceForm(ref item, ref surfaceData, ref parentSaved);
 
                     if (success)
                     {
@@ -432,15 +430,15 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                             if (!SurfaceApp.isPublished)
                                 RefreshControls(item);
 
-                            if (scs.Count > 0)
+                            if (surfaceData.Count > 0)
                             {
                                 // New field data is collected before the item exists. Each entry
                                 // gets the new recId before the collection is inserted.
-                                foreach (oSurfaceFieldData i in scs)
+                                foreach (oSurfaceFieldData fieldData in surfaceData)
                                 {
-                                    i.surfaceItemId = item.recId;
+                                    fieldData.surfaceItemId = item.recId;
                                 }
-                                xData.SaveTypedCollection("recId", typeof(oSurfaceFieldData), scs, "pal_", false);
+                                xData.SaveTypedCollection("recId", typeof(oSurfaceFieldData), surfaceData, "pal_", false);
                             }
 
                             retVal = true;
@@ -454,18 +452,18 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                             {
                                 string filePathOld = string.Empty;
                                 string filePathNew = string.Empty;
-                                string filepath = string.Empty;
+                                string fieldId = string.Empty;
                                 string fileName = string.Empty;
 
                                 // Each entry has the form "oldFolder|fileName|fieldId", and
                                 // entries are separated by ';'. An entry with fewer than three '|'
                                 // parts throws, and the outer catch redirects to the error page
                                 // after the item row is already saved.
-                                foreach (string filePath in Session["SurfaceItemImagesNotLinked"].ToString().Split(';'))
+                                foreach (string imageEntry in Session["SurfaceItemImagesNotLinked"].ToString().Split(';'))
                                 {
-                                    filePathOld = filePath.Split('|')[0];
-                                    fileName = filePath.Split('|')[1];
-                                    filepath = filePath.Split('|')[2];
+                                    filePathOld = imageEntry.Split('|')[0];
+                                    fileName = imageEntry.Split('|')[1];
+                                    fieldId = imageEntry.Split('|')[2];
 
                                     // Rebuilds the folder by cutting at the last backslash and
                                     // also dropping the one character before it. It expects the
@@ -479,7 +477,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                     File.Move(filePathOld + fileName, filePathNew + fileName);
 
                                     //\\//update references
-                                    foreach (oSurfaceFieldData sfd in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceItemId,surfaceFieldID", item.recId + "," + filepath, "", "pal_", false))
+                                    foreach (oSurfaceFieldData sfd in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceItemId,surfaceFieldID", item.recId + "," + fieldId, "", "pal_", false))
                                     {
                                         // The stored value becomes a path relative to the item's
                                         // folder, such as "123/photo.jpg", not the full disk path.
@@ -510,19 +508,19 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                             }
 
                             string fieldName = "";
-                            foreach (oSurfaceField fld in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,isActive", SurfaceApp.recId + "," + ((int)pNums.FieldType.Filehandler).GetHashCode() + ",1", "", "pal_", false)) { fieldName = fld.surfaceFieldName; break; }
+                            foreach (oSurfaceField fld in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,isActive", SurfaceApp.recId + "," + (int)pNums.FieldType.Filehandler + ",1", "", "pal_", false)) { fieldName = fld.surfaceFieldName; break; }
                             //\\//save note
-                            oNote nt1 = new oNote();
-                            nt1.moduleId = ((int)pNums.Module.Entity).GetHashCode();
-                            nt1.typeId = ((int)pNums.NoteType.SurfaceCreated).GetHashCode();
-                            nt1.entityId = SurfaceAppItemId;
-                            nt1.title = "Surface Item Created";
-                            nt1.caption = "A new surface item was created.";
-                            nt1.dateSaved = DateTime.Now;
-                            nt1.userIdSaved = user.recId;
-                            nt1.isActive = true;
-                            nt1.fieldName = fieldName;
-                            nt1.recId = xData.SaveTyped("recId", typeof(oNote), nt1, "pal_", false);
+                            oNote note = new oNote();
+                            note.moduleId = (int)pNums.Module.Entity;
+                            note.typeId = (int)pNums.NoteType.SurfaceCreated;
+                            note.entityId = SurfaceAppItemId;
+                            note.title = "Surface Item Created";
+                            note.caption = "A new surface item was created.";
+                            note.dateSaved = DateTime.Now;
+                            note.userIdSaved = user.recId;
+                            note.isActive = true;
+                            note.fieldName = fieldName;
+                            note.recId = xData.SaveTyped("recId", typeof(oNote), note, "pal_", false);
 
                             Session["newItem"] = "saved";
 
@@ -590,16 +588,16 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                 if (utils.verifySession("surfaceCodeUsed"))
                 {
                     // Every active code row for this user gets the same lastUsed value.
-                    foreach (oSurfaceItemCode v in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItemCode), "userId,status", user.recId + ",Active", "", "pal_", false))
+                    foreach (oSurfaceItemCode itemCode in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItemCode), "userId,status", user.recId + ",Active", "", "pal_", false))
                     {
-                        int tempVal = v.lastUsed;
+                        int tempVal = itemCode.lastUsed;
                         // Drops the first character of the session code before parsing, so "A42"
                         // gives 42. On a failed parse, TryParse sets tempVal to 0, which overrides
                         // the lastUsed value copied into it just before.
                         int.TryParse(Session["surfaceCodeUsed"].ToString().Substring(1), out tempVal);
-                        v.lastUsed = tempVal;
+                        itemCode.lastUsed = tempVal;
 
-                        xData.UpdateTyped("recId", v.recId.ToString(), typeof(oSurfaceItemCode), v, "pal_", false);
+                        xData.UpdateTyped("recId", itemCode.recId.ToString(), typeof(oSurfaceItemCode), itemCode, "pal_", false);
                     }
                 }
 
@@ -662,14 +660,14 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
             item.isActive = true;
             item.isDeleted = false;
 
-            ArrayList scs = new ArrayList();
+            ArrayList surfaceData = new ArrayList();
 
-            if (SaveBulkUpdate(item, bulkFields, ref scs))
+            if (SaveBulkUpdate(item, bulkFields, ref surfaceData))
             {
                 if (xData.UpdateTyped("recId", item.recId.ToString(), typeof(oSurfaceItem), item, "pal_", false))
                 {
                     // The field data is written only after the item update succeeds.
-                    xData.UpdateTypedCollection("recId", typeof(oSurfaceFieldData), scs, "pal_", false);
+                    xData.UpdateTypedCollection("recId", typeof(oSurfaceFieldData), surfaceData, "pal_", false);
 
                     // Refreshes the query table once, with false, unlike the two-step refresh in
                     // PerformSave.
@@ -678,19 +676,19 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                     retVal = true;
 
                     string fieldName = "";
-                    foreach (oSurfaceField fld in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,isActive", SurfaceApp.recId + "," + ((int)pNums.FieldType.Filehandler).GetHashCode() + ",1", "", "pal_", false)) { fieldName = fld.surfaceFieldName; break; }
+                    foreach (oSurfaceField fld in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,isActive", SurfaceApp.recId + "," + (int)pNums.FieldType.Filehandler + ",1", "", "pal_", false)) { fieldName = fld.surfaceFieldName; break; }
                     //\\//save note
-                    oNote nt1 = new oNote();
-                    nt1.moduleId = ((int)pNums.Module.Entity).GetHashCode();
-                    nt1.typeId = ((int)pNums.NoteType.SurfaceEdited).GetHashCode();
-                    nt1.entityId = item.recId;
-                    nt1.title = "Surface Item Details Edited";
-                    nt1.caption = "The surface item details were edited.";
-                    nt1.dateSaved = DateTime.Now;
-                    nt1.userIdSaved = user.recId;
-                    nt1.isActive = true;
-                    nt1.fieldName = fieldName;
-                    nt1.recId = xData.SaveTyped("recId", typeof(oNote), nt1, "pal_", false);
+                    oNote note = new oNote();
+                    note.moduleId = (int)pNums.Module.Entity;
+                    note.typeId = (int)pNums.NoteType.SurfaceEdited;
+                    note.entityId = item.recId;
+                    note.title = "Surface Item Details Edited";
+                    note.caption = "The surface item details were edited.";
+                    note.dateSaved = DateTime.Now;
+                    note.userIdSaved = user.recId;
+                    note.isActive = true;
+                    note.fieldName = fieldName;
+                    note.recId = xData.SaveTyped("recId", typeof(oNote), note, "pal_", false);
 
                 }
             }

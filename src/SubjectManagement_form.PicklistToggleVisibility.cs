@@ -18,21 +18,22 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
     /// </summary>
     private void SetToggleViewActionVisibilityPicklist(DropDownList ddl)
     {
-        ArrayList aal = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceFieldName", ddl.ID);
+        ArrayList fields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceFieldName", ddl.ID);
 
         // With no field record for this picklist, nothing is toggled and the update panel is not
         // refreshed.
-        if (aal != null && aal.Count > 0)
+        if (fields != null && fields.Count > 0)
         {
-            oSurfaceField osf = (oSurfaceField)aal[0];
-            string val = "";
+            oSurfaceField osf = (oSurfaceField)fields[0];
+            string filterAction = "";
 
-            // If several Visible toggle actions match, val keeps the recId of the last one
-            // returned. If none match, val stays empty and is still sent as the action criterion.
+            // If several Visible toggle actions match, filterAction keeps the recId of the last
+            // one returned. If none match, filterAction stays empty and is still sent as the
+            // action criterion.
             foreach (oSurfaceAction osa in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceAction), "actionType,action", ((int)pNums.SurfaceAction.ToggleViewAction).ToString() + ",Visible"))
-                val = osa.recId.ToString();
+                filterAction = osa.recId.ToString();
 
-            foreach (oSurfaceField osfactions in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,actionType,action,actionSource", base.SurfaceApp.recId + "," + ((int)pNums.SurfaceAction.ToggleViewAction).ToString() + "," + val + "," + osf.recId))
+            foreach (oSurfaceField osfactions in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,actionType,action,actionSource", base.SurfaceApp.recId + "," + ((int)pNums.SurfaceAction.ToggleViewAction).ToString() + "," + filterAction + "," + osf.recId))
             {
                 // A field with no matching section in the form is skipped, and its values are left
                 // as they are.

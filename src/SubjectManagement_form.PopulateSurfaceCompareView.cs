@@ -25,8 +25,8 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
             // Only active fields are read, in sequence order, and only data rows saved for this
             // item are loaded. Every case below scans _surveyFieldData for the row whose
             // surfaceFieldID equals the field's recId.
-            ArrayList _surveyFields = (ArrayList)xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive", _surfaceItem.surfaceId + ",1", "sequence");
-            ArrayList _surveyFieldData = (ArrayList)xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId", _surfaceItem.surfaceId + "," + _surfaceItem.recId, "recId");
+            ArrayList _surveyFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive", _surfaceItem.surfaceId + ",1", "sequence");
+            ArrayList _surveyFieldData = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId", _surfaceItem.surfaceId + "," + _surfaceItem.recId, "recId");
 
             // Empty action objects stand in when no action of that kind is configured, so the
             // recId comparisons below never dereference null.
@@ -36,7 +36,7 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
             oSurfaceAction _surfaceSumAction = new oSurfaceAction();
             // All actions are scanned, and a later action with the same name replaces an earlier
             // one, so the last match wins.
-            foreach (oSurfaceAction _action in (ArrayList)xData.GetTypedCollection("recId", typeof(oSurfaceAction), ""))
+            foreach (oSurfaceAction _action in xData.GetTypedCollection("recId", typeof(oSurfaceAction), ""))
             {
                 if (_action.actionType == (int)pNums.ActionType.Math)
                 {
@@ -112,7 +112,7 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
 
                                     // Only the first column of the first row is shown. A null
                                     // table or no rows leaves the label empty.
-                                    DataTable _lookupFieldResults = (DataTable)xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_GetSurfaceActionLookupFieldValue", _params);
+                                    DataTable _lookupFieldResults = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_GetSurfaceActionLookupFieldValue", _params);
                                     if (_lookupFieldResults != null && _lookupFieldResults.Rows.Count > 0)
                                         _lblCfield.Text = HttpUtility.HtmlEncode(_lookupFieldResults.Rows[0][0].ToString());
                                     else
@@ -122,11 +122,11 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
                                 {
                                     // The first data row whose field id matches is used, and any
                                     // later rows for the same field are ignored.
-                                    foreach (oSurfaceFieldData _surveyFieldDataController in _surveyFieldData)
+                                    foreach (oSurfaceFieldData _fieldData in _surveyFieldData)
                                     {
-                                        if (_surveyField.recId == _surveyFieldDataController.surfaceFieldID)
+                                        if (_surveyField.recId == _fieldData.surfaceFieldID)
                                         {
-                                            _lblCfield.Text = HttpUtility.HtmlEncode(_surveyFieldDataController.surfaceFieldValueChar);
+                                            _lblCfield.Text = HttpUtility.HtmlEncode(_fieldData.surfaceFieldValueChar);
                                             break;
                                         }
                                     }
@@ -152,12 +152,12 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
                                 // and any stored value for this field is not used.
                                 if (_surveyField.actionType == (int)pNums.ActionType.Aggregation && _surveyField.action == _surfaceSumAction.recId)
                                 {
-                                    int _selectedSurveyPractitionerId = 0;
+                                    int _sourceSurfaceId = 0;
                                     // actionValue must parse as a whole number. Otherwise the
                                     // label stays empty.
-                                    if (int.TryParse(_surveyField.actionValue, out _selectedSurveyPractitionerId))
+                                    if (int.TryParse(_surveyField.actionValue, out _sourceSurfaceId))
                                     {
-                                        Decimal _intAgg = xData.GetSurfaceAggregationSum(_selectedSurveyPractitionerId, _surveyField.actionSource, _surfaceItem.recId);
+                                        Decimal _intAgg = xData.GetSurfaceAggregationSum(_sourceSurfaceId, _surveyField.actionSource, _surfaceItem.recId);
                                         // Floor rounds toward negative infinity, so 7.9 shows as
                                         // "7" and -2.5 shows as "-3".
                                         _lblCfieldInt.Text = Math.Floor(_intAgg).ToString();
@@ -167,11 +167,11 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
                                 {
                                     // An integer field with no saved row stays empty rather than
                                     // showing 0.
-                                    foreach (oSurfaceFieldData _surveyFieldDataController in _surveyFieldData)
+                                    foreach (oSurfaceFieldData _fieldData in _surveyFieldData)
                                     {
-                                        if (_surveyField.recId == _surveyFieldDataController.surfaceFieldID)
+                                        if (_surveyField.recId == _fieldData.surfaceFieldID)
                                         {
-                                            _lblCfieldInt.Text = _surveyFieldDataController.surfaceFieldValueNum.ToString();
+                                            _lblCfieldInt.Text = _fieldData.surfaceFieldValueNum.ToString();
                                             break;
                                         }
                                     }
@@ -197,20 +197,20 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
                                 // decimals through returnFormattedDecimal.
                                 if (_surveyField.actionType == (int)pNums.ActionType.Aggregation && _surveyField.action == _surfaceSumAction.recId)
                                 {
-                                    int _selectedSurveyPractitionerId = 0;
-                                    if (int.TryParse(_surveyField.actionValue, out _selectedSurveyPractitionerId))
+                                    int _sourceSurfaceId = 0;
+                                    if (int.TryParse(_surveyField.actionValue, out _sourceSurfaceId))
                                     {
-                                        Decimal _decAgg = xData.GetSurfaceAggregationSum(_selectedSurveyPractitionerId, _surveyField.actionSource, _surfaceItem.recId);
+                                        Decimal _decAgg = xData.GetSurfaceAggregationSum(_sourceSurfaceId, _surveyField.actionSource, _surfaceItem.recId);
                                         _lblCfieldDec.Text = utils.returnFormattedDecimal(System.Convert.ToString(_decAgg), false);
                                     }
                                 }
                                 else
                                 {
-                                    foreach (oSurfaceFieldData _surveyFieldDataController in _surveyFieldData)
+                                    foreach (oSurfaceFieldData _fieldData in _surveyFieldData)
                                     {
-                                        if (_surveyField.recId == _surveyFieldDataController.surfaceFieldID)
+                                        if (_surveyField.recId == _fieldData.surfaceFieldID)
                                         {
-                                            _lblCfieldDec.Text = utils.returnFormattedDecimal(System.Convert.ToString(_surveyFieldDataController.surfaceFieldValueDecimal), false);
+                                            _lblCfieldDec.Text = utils.returnFormattedDecimal(System.Convert.ToString(_fieldData.surfaceFieldValueDecimal), false);
                                             break;
                                         }
                                     }
@@ -232,13 +232,13 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
                             {
                                 _lblCfieldStr.Text = "";
 
-                                foreach (oSurfaceFieldData _surveyFieldDataController in _surveyFieldData)
+                                foreach (oSurfaceFieldData _fieldData in _surveyFieldData)
                                 { 
-                                    if (_surveyField.recId == _surveyFieldDataController.surfaceFieldID)
+                                    if (_surveyField.recId == _fieldData.surfaceFieldID)
                                     {
                                         // The saved lookup id selects one lookup row, and only the
                                         // first returned row is used.
-                                        foreach (oSurfaceLookup _fieldLookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", _surveyFieldDataController.surfaceFieldLookupID.ToString(),""))
+                                        foreach (oSurfaceLookup _fieldLookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", _fieldData.surfaceFieldLookupID.ToString(),""))
                                         {
                                             // The alternate view shows customCode instead of
                                             // display, but only when customCode is not empty.
@@ -270,18 +270,18 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
                             {
                                 _lblCfieldLookup.Text = "";
 
-                                foreach (oSurfaceFieldData _surveyFieldDataController in _surveyFieldData)
+                                foreach (oSurfaceFieldData _fieldData in _surveyFieldData)
                                 {
-                                    if (_surveyField.recId == _surveyFieldDataController.surfaceFieldID)
+                                    if (_surveyField.recId == _fieldData.surfaceFieldID)
                                     {
                                         // The value holds comma-separated lookup ids. Each id is
                                         // queried on its own, and an id with no lookup row adds
                                         // nothing. For example, "4,9" with displays "Red" and
                                         // "Blue" gives "Red, Blue". A null value makes ToString
                                         // throw, which ends in the error redirect.
-                                        foreach (string _surveyFieldLookupController in _surveyFieldDataController.surfaceFieldValueChar.ToString().Split(','))
+                                        foreach (string _lookupId in _fieldData.surfaceFieldValueChar.ToString().Split(','))
                                         {
-                                            foreach (oSurfaceLookup _fieldLookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", _surveyFieldLookupController,""))
+                                            foreach (oSurfaceLookup _fieldLookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", _lookupId,""))
                                             {
                                                 // The separator is added only between entries, so
                                                 // there is no leading comma.
@@ -313,14 +313,14 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
                             {
                                 _lblCfieldDate.Text = "";
 
-                                foreach (oSurfaceFieldData _surveyFieldDataController in _surveyFieldData)
+                                foreach (oSurfaceFieldData _fieldData in _surveyFieldData)
                                 {
-                                    if (_surveyField.recId == _surveyFieldDataController.surfaceFieldID)
+                                    if (_surveyField.recId == _fieldData.surfaceFieldID)
                                     {
                                         // The format is fixed to day/month/year. In a custom
                                         // format, "/" is replaced by the current culture's date
                                         // separator.
-                                        _lblCfieldDate.Text = _surveyFieldDataController.surfaceFieldValueDate.ToString("dd/MM/yyyy");
+                                        _lblCfieldDate.Text = _fieldData.surfaceFieldValueDate.ToString("dd/MM/yyyy");
                                         break;
                                     }
                                 }
@@ -342,12 +342,12 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
                                 // "No" is the default, so a field with no saved row, or with a
                                 // false value, shows "No".
                                 _lblCfieldBool.Text = "No";
-                                foreach (oSurfaceFieldData _surveyFieldDataController in _surveyFieldData)
+                                foreach (oSurfaceFieldData _fieldData in _surveyFieldData)
                                 {
-                                    if (_surveyField.recId == _surveyFieldDataController.surfaceFieldID)
+                                    if (_surveyField.recId == _fieldData.surfaceFieldID)
                                     {
                                         // Only a saved true turns the label into "Yes".
-                                        if (_surveyFieldDataController.surfaceFieldValueBool == true)
+                                        if (_fieldData.surfaceFieldValueBool == true)
                                             _lblCfieldBool.Text = "Yes";
 
                                         break;
@@ -369,11 +369,11 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
                             if (_lblCfieldLookupLink != null)
                             {
                                 _lblCfieldLookupLink.Text = "";
-                                foreach (oSurfaceFieldData _surveyFieldDataController in _surveyFieldData)
+                                foreach (oSurfaceFieldData _fieldData in _surveyFieldData)
                                 {
-                                    if (_surveyField.recId == _surveyFieldDataController.surfaceFieldID)
+                                    if (_surveyField.recId == _fieldData.surfaceFieldID)
                                     {
-                                        foreach (oSurfaceLookup _fieldLookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", _surveyFieldDataController.surfaceFieldLookupID.ToString(),""))
+                                        foreach (oSurfaceLookup _fieldLookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", _fieldData.surfaceFieldLookupID.ToString(),""))
                                         {
                                             // A linked lookup always shows display. The alternate
                                             // view and customCode are not applied here.
@@ -399,13 +399,13 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
                             if (_lblCfieldText != null)
                             {
                                 _lblCfieldText.Text = "";
-                                foreach (oSurfaceFieldData _surveyFieldDataController in _surveyFieldData)
+                                foreach (oSurfaceFieldData _fieldData in _surveyFieldData)
                                 {
-                                    if (_surveyField.recId == _surveyFieldDataController.surfaceFieldID)
+                                    if (_surveyField.recId == _fieldData.surfaceFieldID)
                                     {
                                         // Free text is HTML-encoded because a Label renders its
                                         // Text as markup.
-                                        _lblCfieldText.Text = HttpUtility.HtmlEncode(_surveyFieldDataController.surfaceFieldValueChar);
+                                        _lblCfieldText.Text = HttpUtility.HtmlEncode(_fieldData.surfaceFieldValueChar);
                                         break;
                                     }
                                 }
@@ -438,9 +438,9 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
                                         // Otherwise nothing is parsed and the label stays empty.
                                         if (checkSourceField.recId == _surveyField.actionSource)
                                         {
-                                            foreach (oSurfaceFieldData _surveyFieldDataController in _surveyFieldData)
+                                            foreach (oSurfaceFieldData _fieldData in _surveyFieldData)
                                             {
-                                                if (checkSourceField.recId == _surveyFieldDataController.surfaceFieldID)
+                                                if (checkSourceField.recId == _fieldData.surfaceFieldID)
                                                 {
                                                     // How the source value is read depends on its type.
                                                     // Integer values round-trip through text, decimal
@@ -448,14 +448,14 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
                                                     // parsed from its text. A failed parse leaves the
                                                     // label empty.
                                                     if (checkSourceField.surfaceFieldTypeId == (int)pNums.FieldType.LabelInt)
-                                                        _decimalActionParsed = Decimal.TryParse(_surveyFieldDataController.surfaceFieldValueNum.ToString(), out _decimalAction);
+                                                        _decimalActionParsed = Decimal.TryParse(_fieldData.surfaceFieldValueNum.ToString(), out _decimalAction);
                                                     else if (checkSourceField.surfaceFieldTypeId == (int)pNums.FieldType.LabelDecimal)
                                                     {
                                                         _decimalActionParsed = true;
-                                                        _decimalAction = _surveyFieldDataController.surfaceFieldValueDecimal;
+                                                        _decimalAction = _fieldData.surfaceFieldValueDecimal;
                                                     }
                                                     else
-                                                        _decimalActionParsed = Decimal.TryParse(_surveyFieldDataController.surfaceFieldValueChar, out _decimalAction);
+                                                        _decimalActionParsed = Decimal.TryParse(_fieldData.surfaceFieldValueChar, out _decimalAction);
                                                     break;
                                                 }
                                             }
@@ -469,25 +469,25 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
                                 }
                                 else if (_surveyField.actionType == (int)pNums.ActionType.Aggregation && _surveyField.action == _surfaceSumAction.recId)
                                 {
-                                    int _selectedSurveyPractitionerId = 0;
-                                    if (int.TryParse(_surveyField.actionValue, out _selectedSurveyPractitionerId))
+                                    int _sourceSurfaceId = 0;
+                                    if (int.TryParse(_surveyField.actionValue, out _sourceSurfaceId))
                                     {
-                                        Decimal _decAgg = xData.GetSurfaceAggregationSum(_selectedSurveyPractitionerId, _surveyField.actionSource, _surfaceItem.recId);
+                                        Decimal _decAgg = xData.GetSurfaceAggregationSum(_sourceSurfaceId, _surveyField.actionSource, _surfaceItem.recId);
                                         _lblCfieldCalc.Text = utils.returnFormattedDecimal(System.Convert.ToString(_decAgg), false);
                                     }
                                 }
                                 else
                                 {
-                                    foreach (oSurfaceFieldData _surveyFieldDataController in _surveyFieldData)
+                                    foreach (oSurfaceFieldData _fieldData in _surveyFieldData)
                                     {
-                                        if (_surveyField.recId == _surveyFieldDataController.surfaceFieldID)
+                                        if (_surveyField.recId == _fieldData.surfaceFieldID)
                                         {
                                             // A Divide result is stored as text and shown as
                                             // saved, so it skips decimal formatting.
                                             if (_surveyField.actionType == (int)pNums.ActionType.Math && _surveyField.action == _surfaceDivideAction.recId)
-                                                _lblCfieldCalc.Text = HttpUtility.HtmlEncode(_surveyFieldDataController.surfaceFieldValueChar);
+                                                _lblCfieldCalc.Text = HttpUtility.HtmlEncode(_fieldData.surfaceFieldValueChar);
                                             else
-                                                _lblCfieldCalc.Text = utils.returnFormattedDecimal(System.Convert.ToString(_surveyFieldDataController.surfaceFieldValueDecimal), false);
+                                                _lblCfieldCalc.Text = utils.returnFormattedDecimal(System.Convert.ToString(_fieldData.surfaceFieldValueDecimal), false);
                                             break;
                                         }
                                     }
@@ -508,19 +508,19 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
                             if (_lblCfieldRanked != null)
                             {
                                 _lblCfieldRanked.Text = "";
-                                foreach (oSurfaceFieldData _surveyFieldDataController in _surveyFieldData)
+                                foreach (oSurfaceFieldData _fieldData in _surveyFieldData)
                                 {
                                     // Rows with an empty value are skipped. There is no break, so
                                     // if several rows match, the last non-empty one sets the
                                     // label.
-                                    if (_surveyField.recId == _surveyFieldDataController.surfaceFieldID && _surveyFieldDataController.surfaceFieldValueChar.ToString() != "")
+                                    if (_surveyField.recId == _fieldData.surfaceFieldID && _fieldData.surfaceFieldValueChar.ToString() != "")
                                     {
                                         string _rankedDisplay = "";
                                         // Entries are separated by "~|~" and each may carry a rank
                                         // after "~R~". For example, "12~R~1~|~7~R~2" yields lookup
                                         // ids 12 and 7, shown in stored order, not re-sorted by
                                         // rank.
-                                        foreach (string _rankedEntry in _surveyFieldDataController.surfaceFieldValueChar.Split(new string[] { "~|~" }, StringSplitOptions.None))
+                                        foreach (string _rankedEntry in _fieldData.surfaceFieldValueChar.Split(new string[] { "~|~" }, StringSplitOptions.None))
                                         {
                                             string _rankedLookupId = "";
                                             // An entry without "~R~" is taken whole as the lookup
@@ -560,13 +560,13 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
                             if (_lblImage != null)
                             {
                                 _lblImage.Text = "";
-                                foreach (oSurfaceFieldData _surveyFieldDataController in _surveyFieldData)
+                                foreach (oSurfaceFieldData _fieldData in _surveyFieldData)
                                 {
-                                    if (_surveyField.recId == _surveyFieldDataController.surfaceFieldID)
+                                    if (_surveyField.recId == _fieldData.surfaceFieldID)
                                     {
                                         // An empty saved value shows the placeholder image instead
                                         // of a broken link.
-                                        if (_surveyFieldDataController.surfaceFieldValueChar != String.Empty)
+                                        if (_fieldData.surfaceFieldValueChar != String.Empty)
                                         {
                                             // The label carries raw markup for the image. The
                                             // saved file name is attribute-encoded before it is
@@ -574,7 +574,7 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
                                             // repeats the column number and field name, so each
                                             // column gets its own id.
                                             _lblImage.Text =
-                                               "<div style=\"height:550px;\"><img ID=\"imgC" + colNum + _surveyField.surfaceFieldName + "\" src=\"/upload/surface/" + HttpUtility.HtmlAttributeEncode(_surveyFieldDataController.surfaceFieldValueChar) +
+                                               "<div style=\"height:550px;\"><img ID=\"imgC" + colNum + _surveyField.surfaceFieldName + "\" src=\"/upload/surface/" + HttpUtility.HtmlAttributeEncode(_fieldData.surfaceFieldValueChar) +
                                                "\" class=\"img-responsive img-rounded img-center\" style=\"max-height:550px;\"></div>";
                                         }
                                         else

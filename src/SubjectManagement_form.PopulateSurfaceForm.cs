@@ -24,7 +24,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
     /// </summary>
     private void PopulateSurfaceForm(oSurfaceItem _surfaceItem, bool isNew = false)
     {
-        bool isStudentApplications = false;
+        bool isWizardCompleted = false;
         
         try
         {
@@ -161,7 +161,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                 #region Group Fields
                 // Group heads are rows of type 2 or 16. Groups whose panel is missing or that are
                 // marked isHidden are left untouched.
-                foreach (DataRow _row in fieldTableRows.Where(groupHeads => groupHeads.Field<int>("surfaceFieldTypeId").Equals(2) || groupHeads.Field<int>("surfaceFieldTypeId").Equals(16)).ToList())
+                foreach (DataRow _row in fieldTableRows.Where(groupHeads => groupHeads.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Group) || groupHeads.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Section)).ToList())
                 {
                     string fieldName = _row["surfaceFieldName"].ToString();
                     int fieldType = int.Parse(_row["surfaceFieldTypeId"].ToString());
@@ -179,7 +179,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                         {
                         }
                         // GLOB-1 hides type 16 groups until the wizard is completed
-                        else if (_setup.code == "GLOB-1" && fieldType == 16 && !_surfaceItem.isWizardCompleted)
+                        else if (_setup.code == "GLOB-1" && fieldType == (int)pNums.FieldType.Section && !_surfaceItem.isWizardCompleted)
                         {
                             _groupPanel.Visible = false;
                         }
@@ -190,7 +190,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                             // and a userType 5 user never passes on their own type. A missing or
                             // unparsable accessLevel counts as 0, so the group is visible to any
                             // non-5 userType of 0 or more.
-                            _groupPanel.Visible = (_user.userType >= accessLevel && _user.userType != 5) || (_user.mimicUserType >= accessLevel && _user.userType == 5);
+                            _groupPanel.Visible = (_user.userType >= accessLevel && _user.userType != (int)pNums.UserType.Mimic) || (_user.mimicUserType >= accessLevel && _user.userType == (int)pNums.UserType.Mimic);
                         }
                     }
                 }
@@ -201,7 +201,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                 // Labels are type 29. A label shows a caption (fieldText) and a value
                 // (fieldText1), and relationalSurface chooses where the value comes from: "user",
                 // "date", "static", or the number of another surface.
-                foreach (DataRow _row in fieldTableRows.Where(labels => labels.Field<int>("surfaceFieldTypeId").Equals(29)).ToList())
+                foreach (DataRow _row in fieldTableRows.Where(labels => labels.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Label)).ToList())
                 {
                     bool isControlled = false;
                     bool isReadOnly = false;
@@ -366,11 +366,11 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                                 // day. For example, 5 March 2021 becomes
                                                 // "05/03/2021", "March 2021" or "2021".
                                                 string dateFormat = "dd/MM/yyyy";
-                                                if (surfaceDateTypeId == 2)
+                                                if (surfaceDateTypeId == pNums.SurfaceDateType.MonthYear)
                                                 {
                                                     dateFormat = "MMMM yyyy";
                                                 }
-                                                else if (surfaceDateTypeId == 3)
+                                                else if (surfaceDateTypeId == pNums.SurfaceDateType.Year)
                                                 {
                                                     dateFormat = "yyyy";
                                                 }
@@ -431,11 +431,11 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                                             int.TryParse(_row2["surfaceFieldValueNum"].ToString(), out _number);
                                                             decimal _decimal = 0;
                                                             decimal.TryParse(_row2["surfaceFieldValueDecimal"].ToString(), out _decimal);
-                                                            if (_calculationFieldType == 4)
+                                                            if (_calculationFieldType == (int)pNums.FieldType.Number)
                                                             {
                                                                 _result = decimal.TryParse(_number.ToString(), out _returnValue);
                                                             }
-                                                            else if (_calculationFieldType == 5)
+                                                            else if (_calculationFieldType == (int)pNums.FieldType.Decimal)
                                                             {
                                                                 _result = true;
                                                                 _returnValue = _decimal;
@@ -466,9 +466,9 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                                         // decimal stays.
                                                         if (_oSurfaceAction.action != "Age") { break; }
                                                         DateTime? ddate = null;
-                                                        foreach (oSurfaceFieldData _sup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId,surfaceFieldID", _field.surfaceId + "," + _data.surfaceItemId + "," + _field.actionSource))
+                                                        foreach (oSurfaceFieldData _sourceData in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId,surfaceFieldID", _field.surfaceId + "," + _data.surfaceItemId + "," + _field.actionSource))
                                                         {
-                                                            ddate = _sup.surfaceFieldValueDate;
+                                                            ddate = _sourceData.surfaceFieldValueDate;
                                                             break;
                                                         }
                                                         if (ddate == null) { break; }
@@ -568,13 +568,13 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
                                                 var _noteContainer = (HtmlGenericControl)pnlSurfaceForm.FindControl(
                                                     string.Format("{0}LabelfNotes", fieldName));
-                                                int _ItemId = 0;
-                                                int.TryParse(_itemid, out _ItemId);
+                                                int _notesItemId = 0;
+                                                int.TryParse(_itemid, out _notesItemId);
                                                 // Notes follow the same rule as attachments: bound
                                                 // only when the item id parses above 0.
-                                                if (_noteContainer != null && _ItemId > 0)
+                                                if (_noteContainer != null && _notesItemId > 0)
                                                 {
-                                                    BindNotes(_ItemId, _noteContainer);
+                                                    BindNotes(_notesItemId, _noteContainer);
                                                 }
                                                 break;
                                         }
@@ -612,7 +612,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                 #endregion
 
                 #region Text Boxes
-                foreach (DataRow _row in fieldTableRows.Where(textboxes => textboxes.Field<int>("surfaceFieldTypeId").Equals(3)).ToList())
+                foreach (DataRow _row in fieldTableRows.Where(textboxes => textboxes.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Textbox)).ToList())
                 {
                     bool isControlled = false;
                     bool isReadOnly = false;
@@ -709,7 +709,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                 #region Number Boxes
 
                 // NUMBERBOX
-                foreach (DataRow _row in fieldTableRows.Where(numboxes => numboxes.Field<int>("surfaceFieldTypeId").Equals(4)).ToList())
+                foreach (DataRow _row in fieldTableRows.Where(numboxes => numboxes.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Number)).ToList())
                 {
                     #region Load Number Box
 
@@ -924,7 +924,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
                 #region Decimal Boxes
                 // DECIMALBOX
-                foreach (DataRow _row in fieldTableRows.Where(decboxes => decboxes.Field<int>("surfaceFieldTypeId").Equals(5)).ToList())
+                foreach (DataRow _row in fieldTableRows.Where(decboxes => decboxes.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Decimal)).ToList())
                 {
                     #region Load Dec Box
 
@@ -1042,7 +1042,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
                 #region Picklist
                 // PICKLIST
-                foreach (DataRow _row in fieldTableRows.Where(piclists => piclists.Field<int>("surfaceFieldTypeId").Equals(6)).ToList())
+                foreach (DataRow _row in fieldTableRows.Where(piclists => piclists.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Dropdown)).ToList())
                 {
                     #region Load Pick List
 
@@ -1219,21 +1219,21 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                         // break.
                         if (!IsClone || (IsClone && isCloneable))
                         {
-                            EnumerableRowCollection<DataRow> fieldP = fieldData.Where(field => field.Field<int>("surfaceFieldID").Equals(_recId));
-                            if (fieldP.Count() > 0)
+                            EnumerableRowCollection<DataRow> savedRows = fieldData.Where(field => field.Field<int>("surfaceFieldID").Equals(_recId));
+                            if (savedRows.Count() > 0)
                             {
-                                foreach (DataRow _row1 in fieldP.ToList())
+                                foreach (DataRow _row1 in savedRows.ToList())
                                 {
-                                    string _usergrouscheck = _row1["surfaceFieldValueChar"].ToString();
+                                    string _storedValue = _row1["surfaceFieldValueChar"].ToString();
 
                                     if (handler.ReturnSetup().code == "STUD-1" && (base.SurfaceApp.name == "DeviceManagement" || base.SurfaceApp.name.StartsWith("Mentorship"))
                                         && fieldName.EndsWith("Email"))
                                     {
                                         // E-mail lists store the e-mail text, so the entry is
                                         // found by its text.
-                                        if (_ctrl.Items.FindByText(_usergrouscheck) != null)
+                                        if (_ctrl.Items.FindByText(_storedValue) != null)
                                         {
-                                            _ctrl.Items.FindByText(_usergrouscheck).Selected = true;
+                                            _ctrl.Items.FindByText(_storedValue).Selected = true;
                                         }
                                         break;
                                     }
@@ -1245,41 +1245,41 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                             // oSurface lists also store the display text. If the
                                             // text is not among the items, nothing is selected and
                                             // the dean lookup is skipped.
-                                            if (_ctrl.Items.FindByText(_usergrouscheck) == null)
+                                            if (_ctrl.Items.FindByText(_storedValue) == null)
                                             { break; }
-                                            _ctrl.Items.FindByText(_usergrouscheck).Selected = true;
+                                            _ctrl.Items.FindByText(_storedValue).Selected = true;
                                             if (handler.ReturnSetup().code == "STUD-1" && base.SurfaceApp.name == "Profiles" 
-                                                && fieldName.EndsWith("School") && _dean != null && _usergrouscheck != "")
+                                                && fieldName.EndsWith("School") && _dean != null && _storedValue != "")
                                             {
                                                 // On STUD-1 Profiles, picking a school fills the
                                                 // empty Dean box. It takes the first row of "School
                                                 // Setup" (reading up to 100 rows) whose column
                                                 // ending in "School" equals the chosen school, and
                                                 // copies that row's column ending in "Dean".
-                                                string _school = _usergrouscheck;
+                                                string _school = _storedValue;
                                                 foreach (oSurface _surface in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "surface", "School Setup"))
                                                 {
-                                                    DataTable _result = xData.GetSurfaceQueryDataPaged(_surface.recId, 0, 100, "", "", User.recId, 0, "");
-                                                    DataColumn _newColumn = null;
-                                                    DataColumn _newColumn1 = null;
-                                                    foreach(DataColumn _coltest in _result.Columns) 
+                                                    DataTable _schools = xData.GetSurfaceQueryDataPaged(_surface.recId, 0, 100, "", "", User.recId, 0, "");
+                                                    DataColumn _schoolColumn = null;
+                                                    DataColumn _deanColumn = null;
+                                                    foreach(DataColumn _column in _schools.Columns) 
                                                     {
-                                                        if (_coltest.ColumnName.EndsWith("School"))
+                                                        if (_column.ColumnName.EndsWith("School"))
                                                         {
-                                                            _newColumn = _coltest;
+                                                            _schoolColumn = _column;
                                                         }
-                                                        else if (_coltest.ColumnName.EndsWith("Dean"))
+                                                        else if (_column.ColumnName.EndsWith("Dean"))
                                                         {
-                                                            _newColumn1 = _coltest;
+                                                            _deanColumn = _column;
                                                         }
                                                     }
-                                                    if (_newColumn != null && _newColumn1 != null)
+                                                    if (_schoolColumn != null && _deanColumn != null)
                                                     {
-                                                        foreach (DataRow _schoolRow in _result.Rows)
+                                                        foreach (DataRow _schoolRow in _schools.Rows)
                                                         {
-                                                            if (_schoolRow[_newColumn].ToString() == _school)
+                                                            if (_schoolRow[_schoolColumn].ToString() == _school)
                                                             {
-                                                                _dean.Text = _schoolRow[_newColumn1].ToString();
+                                                                _dean.Text = _schoolRow[_deanColumn].ToString();
                                                                 break;
                                                             }
                                                         }
@@ -1287,9 +1287,9 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                                 }
                                             }
                                         }
-                                        else if (_ctrl.Items.FindByValue(_usergrouscheck) != null)
+                                        else if (_ctrl.Items.FindByValue(_storedValue) != null)
                                         {
-                                            _ctrl.SelectedValue = _usergrouscheck;
+                                            _ctrl.SelectedValue = _storedValue;
                                         }
                                         break;
                                     }
@@ -1310,7 +1310,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
                                         if (_reason != null)
                                         {
-                                            _reason.Text = _usergrouscheck;
+                                            _reason.Text = _storedValue;
                                             //reset visibility for reason
                                             ArrayList _lookup = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "categoryId,wantsReason", lookupCategory.ToString() + ",1");
                                             if (_lookup != null && _lookup.Count > 0)
@@ -1403,7 +1403,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
                 #region Multi Picklist
                 // MULTIPLE PICKLIST
-                foreach (DataRow _row in fieldTableRows.Where(mpiclists => mpiclists.Field<int>("surfaceFieldTypeId").Equals(30)).ToList())
+                foreach (DataRow _row in fieldTableRows.Where(mpiclists => mpiclists.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.ListBox)).ToList())
                 {
                     #region Load Multiple Pick Lists
 
@@ -1445,10 +1445,10 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
                         _ctrl.ClearSelection();
 
-                        EnumerableRowCollection<DataRow> fieldP = fieldData.Where(field => field.Field<int>("surfaceFieldID").Equals(_recId));
+                        EnumerableRowCollection<DataRow> savedRows = fieldData.Where(field => field.Field<int>("surfaceFieldID").Equals(_recId));
                         if (!IsClone || (IsClone && isCloneable))
                         {
-                            foreach (DataRow _row1 in fieldP.ToList())
+                            foreach (DataRow _row1 in savedRows.ToList())
                             {
                                 // Multi pick lists store the selected values joined by commas. For
                                 // example, "3,7" selects the items whose values are 3 and 7.
@@ -1458,11 +1458,11 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                 for (int _index = 0; _index < items.Length; _index++)
                                 {
                                     string _item = items[_index];
-                                    foreach (ListItem _list in _ctrl.Items)
+                                    foreach (ListItem _listItem in _ctrl.Items)
                                     {
-                                        if (_list.Value == _item)
+                                        if (_listItem.Value == _item)
                                         {
-                                            _list.Selected = true;
+                                            _listItem.Selected = true;
                                             break;
                                         }
                                     }
@@ -1486,7 +1486,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
                 #region Date Boxes
                 // DATEBOX
-                foreach (DataRow _row in fieldTableRows.Where(dates => dates.Field<int>("surfaceFieldTypeId").Equals(7)).ToList())
+                foreach (DataRow _row in fieldTableRows.Where(dates => dates.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Date)).ToList())
                 {
                     #region Load Date Box
 
@@ -1517,11 +1517,11 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                     if (_txtDte != null)
                     {
                         string dateFormat = "dd/MM/yyyy";
-                        if (surfaceDateTypeId == 2)
+                        if (surfaceDateTypeId == pNums.SurfaceDateType.MonthYear)
                         {
                             dateFormat = "MMMM yyyy";
                         }
-                        else if (surfaceDateTypeId == 3)
+                        else if (surfaceDateTypeId == pNums.SurfaceDateType.Year)
                         {
                             dateFormat = "yyyy";
                         }
@@ -1581,7 +1581,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
          
                 #region CheckBox
                 // CHECKBOX
-                foreach (DataRow _row in fieldTableRows.Where(boxes => boxes.Field<int>("surfaceFieldTypeId").Equals(8)).ToList())
+                foreach (DataRow _row in fieldTableRows.Where(boxes => boxes.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Checkbox)).ToList())
                 {
                     // CHECKBOXES
                     #region Load Check Boxes
@@ -1633,7 +1633,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
                 #region Radio Buttons
                 // RADIOBUTTONLIST
-                foreach (DataRow _row in fieldTableRows.Where(radios => radios.Field<int>("surfaceFieldTypeId").Equals(9)).ToList())
+                foreach (DataRow _row in fieldTableRows.Where(radios => radios.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.RadioButton)).ToList())
                 {
                     bool isCustomSource = false;
                     bool isControlled = false;
@@ -1719,10 +1719,10 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
                         if (!IsClone || (IsClone && isCloneable))
                         {
-                            EnumerableRowCollection<DataRow> fieldP = fieldData.Where(field => field.Field<int>("surfaceFieldID").Equals(_recId));
-                            if (fieldP.Count() > 0)
+                            EnumerableRowCollection<DataRow> savedRows = fieldData.Where(field => field.Field<int>("surfaceFieldID").Equals(_recId));
+                            if (savedRows.Count() > 0)
                             {
-                                foreach (DataRow _row1 in fieldP.ToList())
+                                foreach (DataRow _row1 in savedRows.ToList())
                                 {
                                     string _value = _row1["surfaceFieldValueChar"].ToString();
                                     int _lookupId = 0;
@@ -1832,7 +1832,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
                 #region Caps Text Boxes
                 // CAPS TEXTBOX
-                foreach (DataRow _row in fieldTableRows.Where(caps => caps.Field<int>("surfaceFieldTypeId").Equals(20)).ToList())
+                foreach (DataRow _row in fieldTableRows.Where(caps => caps.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.CapsText)).ToList())
                 {
                     bool isControlled = false;
                     bool isReadOnly = false;
@@ -1857,10 +1857,10 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                     if (_txtCaps != null)
                     {
                         _txtCaps.Text = "";
-                        EnumerableRowCollection<DataRow> fieldP = fieldData.Where(field => field.Field<int>("surfaceFieldID").Equals(_recId));
-                        if (fieldP.Count() > 0)
+                        EnumerableRowCollection<DataRow> savedRows = fieldData.Where(field => field.Field<int>("surfaceFieldID").Equals(_recId));
+                        if (savedRows.Count() > 0)
                         {
-                            foreach (DataRow _row1 in fieldP.ToList())
+                            foreach (DataRow _row1 in savedRows.ToList())
                             {
                                 _txtCaps.Text = _row1["surfaceFieldValueChar"].ToString();
                             }
@@ -1876,7 +1876,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
                 #region Formula Fields
                 // FORMULA
-                foreach (DataRow _row in fieldTableRows.Where(fflds => fflds.Field<int>("surfaceFieldTypeId").Equals(14)).ToList())
+                foreach (DataRow _row in fieldTableRows.Where(fflds => fflds.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Calculation)).ToList())
                 {
                     bool isControlled = false;
                     bool isReadOnly = false;
@@ -1932,11 +1932,11 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                         decimal _decimal = 0;
                                         decimal.TryParse(_row1["surfaceFieldValueDecimal"].ToString(), out _decimal);
                                         string _char = _row1["surfaceFieldValueChar"].ToString();
-                                        if (_sourceFieldType == 4)
+                                        if (_sourceFieldType == (int)pNums.FieldType.Number)
                                         {
                                             _result = decimal.TryParse(_number.ToString(), out _returnValue);
                                         }
-                                        else if (_sourceFieldType == 5)
+                                        else if (_sourceFieldType == (int)pNums.FieldType.Decimal)
                                         {
                                             _result = true;
                                             _returnValue = _decimal;
@@ -1964,10 +1964,10 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                         }
                         else if (!IsClone || (IsClone && isCloneable))
                         {
-                            EnumerableRowCollection<DataRow> fieldP = fieldData.Where(field => field.Field<int>("surfaceFieldID").Equals(_recId));
-                            if (fieldP.Count() > 0)
+                            EnumerableRowCollection<DataRow> savedRows = fieldData.Where(field => field.Field<int>("surfaceFieldID").Equals(_recId));
+                            if (savedRows.Count() > 0)
                             {
-                                foreach (DataRow _row1 in fieldP.ToList())
+                                foreach (DataRow _row1 in savedRows.ToList())
                                 {
                                     string _char = _row1["surfaceFieldValueChar"].ToString();
                                     decimal _decimal = 0;
@@ -1991,9 +1991,9 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                             {
                                                 if (_oSurfaceAction.action != "Age") { break; }
                                                 DateTime? ddate = null;
-                                                foreach (oSurfaceFieldData _sup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId,surfaceFieldID", surfaceId + "," + _itemId + "," + actionSource))
+                                                foreach (oSurfaceFieldData _sourceData in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId,surfaceFieldID", surfaceId + "," + _itemId + "," + actionSource))
                                                 {
-                                                    ddate = _sup.surfaceFieldValueDate;
+                                                    ddate = _sourceData.surfaceFieldValueDate;
                                                     break;
                                                 }
                                                 if (ddate == null) { break; }
@@ -2076,7 +2076,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
                 #region Address
                 // ADDRESS
-                foreach (DataRow _row in fieldTableRows.Where(addrFlds => addrFlds.Field<int>("surfaceFieldTypeId").Equals(25)).ToList())
+                foreach (DataRow _row in fieldTableRows.Where(addrFlds => addrFlds.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Address)).ToList())
                 {
                     bool isControlled = false;
                     bool isReadOnly = false;
@@ -2144,10 +2144,10 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                     // position, so only single-digit part numbers can match.
                     if (!IsClone || (IsClone && isCloneable))
                     {
-                        EnumerableRowCollection<DataRow> fieldP = fieldData.Where(field => field.Field<int>("surfaceFieldID").Equals(_recId));
-                        if (fieldP.Count() > 0)
+                        EnumerableRowCollection<DataRow> savedRows = fieldData.Where(field => field.Field<int>("surfaceFieldID").Equals(_recId));
+                        if (savedRows.Count() > 0)
                         {
-                            foreach (DataRow _row1 in fieldP.ToList())
+                            foreach (DataRow _row1 in savedRows.ToList())
                             {
                                 string _address = _row1["surfaceFieldValueChar"].ToString();
                                 int _part = 0;
@@ -2208,7 +2208,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
                 #region Checkbox Lists
                 // CHECKBOX LIST
-                foreach (DataRow _row in fieldTableRows.Where(checkblsts => checkblsts.Field<int>("surfaceFieldTypeId").Equals(26)).ToList())
+                foreach (DataRow _row in fieldTableRows.Where(checkblsts => checkblsts.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.CheckboxList)).ToList())
                 {
                     bool isControlled = false;
                     bool isReadOnly = false;
@@ -2243,10 +2243,10 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                             _chkList.SelectedIndex = -1;
                             if (!IsClone || (IsClone && isCloneable))
                             {
-                                EnumerableRowCollection<DataRow> fieldP = fieldData.Where(field => field.Field<int>("surfaceFieldID").Equals(_recId));
-                                if (fieldP.Count() > 0)
+                                EnumerableRowCollection<DataRow> savedRows = fieldData.Where(field => field.Field<int>("surfaceFieldID").Equals(_recId));
+                                if (savedRows.Count() > 0)
                                 {
-                                    foreach (DataRow _row1 in fieldP.ToList())
+                                    foreach (DataRow _row1 in savedRows.ToList())
                                     {
                                         // Uses the same "~|~" and "~R~" encoding as the multiple
                                         // checkbox labels. The reason part is dropped in this
@@ -2307,10 +2307,10 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
                             if (!IsClone || (IsClone && isCloneable))
                             {
-                                EnumerableRowCollection<DataRow> fieldP = fieldData.Where(field => field.Field<int>("surfaceFieldID").Equals(_recId));
-                                if (fieldP.Count() > 0)
+                                EnumerableRowCollection<DataRow> savedRows = fieldData.Where(field => field.Field<int>("surfaceFieldID").Equals(_recId));
+                                if (savedRows.Count() > 0)
                                 {
-                                    foreach (DataRow _row1 in fieldP.ToList())
+                                    foreach (DataRow _row1 in savedRows.ToList())
                                     {
                                         string[] _values = _row1["surfaceFieldValueChar"].ToString().Split(new string[] { "~|~" }, StringSplitOptions.None);
                                         for (int _index = 0; _index < _values.Length; _index++)
@@ -2374,20 +2374,20 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                 // Relational rows (type 13) whose linked field is type 28 set that control state
                 // against the relational row. Type 28 rows then set their own state. The
                 // relational rows are reused for the status buttons below.
-                EnumerableRowCollection<DataRow> relationalFieldRows = fieldTableRows.Where(relFlds => relFlds.Field<int>("surfaceFieldTypeId").Equals(13));
+                EnumerableRowCollection<DataRow> relationalFieldRows = fieldTableRows.Where(relFlds => relFlds.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.RelatedFields));
                 foreach (DataRow _row in relationalFieldRows.ToList())
                 {
                     string relationalFields = _row["relationalFields"].ToString();
                     foreach (oSurfaceField _field in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "recId", relationalFields))
                     {
-                        if (_field.surfaceFieldTypeId == 28)
+                        if (_field.surfaceFieldTypeId == (int)pNums.FieldType.Control)
                         {
                             SetSurfaceControlState(_surfaceItem, fieldData, _row, _field);
                         }
                     }
                 }
 
-                foreach (DataRow _row in fieldTableRows.Where(ctrlFlds => ctrlFlds.Field<int>("surfaceFieldTypeId").Equals(28)).ToList())
+                foreach (DataRow _row in fieldTableRows.Where(ctrlFlds => ctrlFlds.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Control)).ToList())
                 {
                     SetSurfaceControlState(_surfaceItem, fieldData, _row, null);
                 }
@@ -2435,7 +2435,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
                 #region Image
                 // PICTURE
-                foreach (DataRow _row in fieldTableRows.Where(imgFlds => imgFlds.Field<int>("surfaceFieldTypeId").Equals(17)).ToList())
+                foreach (DataRow _row in fieldTableRows.Where(imgFlds => imgFlds.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Image)).ToList())
                 {
                     // Override visibility for pictures
                     #region Load Pictures
@@ -2464,10 +2464,10 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                         // are stored, the last one sets the source.
                         if (!IsClone || (IsClone && isCloneable))
                         {
-                            EnumerableRowCollection<DataRow> fieldP = fieldData.Where(field => field.Field<int>("surfaceFieldID").Equals(_recId));
-                            if (fieldP.Count() > 0)
+                            EnumerableRowCollection<DataRow> savedRows = fieldData.Where(field => field.Field<int>("surfaceFieldID").Equals(_recId));
+                            if (savedRows.Count() > 0)
                             {
-                                foreach (DataRow _row1 in fieldP.ToList())
+                                foreach (DataRow _row1 in savedRows.ToList())
                                 {
                                     _src = "/upload/surface/" + _row1["surfaceFieldValueChar"].ToString();
                                     if (!ControlGroups.Contains("|" + parentRecId + "|"))
@@ -2486,7 +2486,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
                 #region Grid
                 // GRID
-                foreach (DataRow _row in fieldTableRows.Where(grids => grids.Field<int>("surfaceFieldTypeId").Equals(11)).ToList())
+                foreach (DataRow _row in fieldTableRows.Where(grids => grids.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.SurfaceGrid)).ToList())
                 {
                     // SURFACE GRID
                     #region Load Grids
@@ -2545,8 +2545,8 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                         if (_surfaceId > 0)
                         {
                             #region Load Grid Data
-                            int _relValue = 0;
-                            int.TryParse(relValues, out _relValue);
+                            int _rowLimit = 0;
+                            int.TryParse(relValues, out _rowLimit);
                             // STUD-1 has two fixed child sources. Profiles showing a
                             // DeviceManagement surface reads devices for this item and locks the
                             // grid. ScholarInformation showing a Mentorship surface sends option
@@ -2586,17 +2586,17 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                             }
                             else if (isControlled)
                             {
-                                _result = xData.GetChildSurfaceQueryDataSummarized(_surfaceId, this.SurfaceAppItemId, _relValue);
+                                _result = xData.GetChildSurfaceQueryDataSummarized(_surfaceId, this.SurfaceAppItemId, _rowLimit);
                             }
                             else
                             {
                                 if (_published)
                                 {
-                                    _result = xData.GetChildPublishedSurfaceData(_surfaceId, this.SurfaceAppItemId, _user.recId, _relValue, "");
+                                    _result = xData.GetChildPublishedSurfaceData(_surfaceId, this.SurfaceAppItemId, _user.recId, _rowLimit, "");
                                 }
                                 else
                                 {
-                                    _result = xData.GetChildSurfaceQueryData(_surfaceId, this.SurfaceAppItemId, _relValue);
+                                    _result = xData.GetChildSurfaceQueryData(_surfaceId, this.SurfaceAppItemId, _rowLimit);
                                 }
                                 // The condition reads as (no rows and defaultToCurrent) or (app
                                 // item 0, defaultToCurrent and some rows). Only the first case
@@ -2661,7 +2661,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                         // options allow edit with edit type 3, the grid is
                                         // editable, and the result has an itemId column. Only the
                                         // first options row is checked.
-                                        if (!_options.allowEdit || _options.surfaceGridEditTypeId != 3)
+                                        if (!_options.allowEdit || _options.surfaceGridEditTypeId != (int)pNums.GridEditType.InlineForm)
                                         { break; }
                                         int itemId = int.Parse(_result.Rows[0]["itemId"].ToString());
                                         RepeaterItem item = _repeater.Items[0];
@@ -2695,7 +2695,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                 string _expandList = "";
                 // Groups (type 2) marked isControlled start expanded only if ControlGroups
                 // recorded a value in them. For example, groups A and B give "togA,togB".
-                foreach (DataRow _row in fieldTableRows.Where(groups => groups.Field<int>("surfaceFieldTypeId").Equals(2)).ToList())
+                foreach (DataRow _row in fieldTableRows.Where(groups => groups.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Group)).ToList())
                 {
                     bool isToggleOn = false;
                     bool.TryParse(_row["isControlled"].ToString(), out isToggleOn);
@@ -2716,16 +2716,16 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                 {
                     // Check if surfaceAppItem is new or existing.
                     if (SurfaceAppItem != null)
-                        isStudentApplications = SurfaceAppItem.isWizardCompleted;
+                        isWizardCompleted = SurfaceAppItem.isWizardCompleted;
 
                     // Show wizard buttons
-                    if (!isStudentApplications &&
+                    if (!isWizardCompleted &&
                         (_user.userType == 1 ||
                         _user.mimicUserType == 1 ||
                         _setup.code == "GLOB-1"))
                     {
                         // Hide from students
-                        var _rowsVisible = from _data in fieldTableRows.Where(tabs => tabs.Field<int>("surfaceFieldTypeId").Equals(1) && (tabs.Field<bool>("isActive").Equals(true)) && tabs.Field<int>("parentId").Equals(0)) orderby _data.Field<int>("sequence") select _data;
+                        var _rowsVisible = from _data in fieldTableRows.Where(tabs => tabs.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Tab) && (tabs.Field<bool>("isActive").Equals(true)) && tabs.Field<int>("parentId").Equals(0)) orderby _data.Field<int>("sequence") select _data;
                         // Top-level active tabs (type 1, parentId 0) ordered by sequence drive the
                         // wizard steps. With no such tabs, the buttons are left as they are.
                         if (_rowsVisible.Count() > 0)
@@ -2743,7 +2743,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                     else
                     {
                         // Always show tabs that are not hidden.
-                        var _rowsVisible = from _data in fieldTableRows.Where(tabs => tabs.Field<int>("surfaceFieldTypeId").Equals(1) && (tabs.Field<bool>("isActive").Equals(true)) && tabs.Field<int>("parentId").Equals(0)) orderby _data.Field<int>("sequence") select _data;
+                        var _rowsVisible = from _data in fieldTableRows.Where(tabs => tabs.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Tab) && (tabs.Field<bool>("isActive").Equals(true)) && tabs.Field<int>("parentId").Equals(0)) orderby _data.Field<int>("sequence") select _data;
                         ArrayList _list = new ArrayList();
                         if (_rowsVisible.Count() > 0)
                         {
@@ -2758,8 +2758,8 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                         {
                             // Applies to userType 2 and above (excluding 5), or to a userType 5
                             // user whose mimicUserType is 2 or above.
-                            if ((_user.userType >= 2 && _user.userType != 5) ||
-                                (_user.mimicUserType >= 2 && _user.userType == 5))
+                            if ((_user.userType >= 2 && _user.userType != (int)pNums.UserType.Mimic) ||
+                                (_user.mimicUserType >= 2 && _user.userType == (int)pNums.UserType.Mimic))
                             {
                                 if ((SurfaceApp).isWizzard && SurfaceAppItem != null && SurfaceAppItem.recId != 0)
                                 {
@@ -2773,8 +2773,8 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                     {
                                         hiddenTabIndex++;
                                         if (_field.isHiddenFromWizzard && (
-                                            (User.userType >= _field.accessLevel && User.userType != 5) ||
-                                            (User.mimicUserType >= _field.accessLevel && User.userType == 5)))
+                                            (User.userType >= _field.accessLevel && User.userType != (int)pNums.UserType.Mimic) ||
+                                            (User.mimicUserType >= _field.accessLevel && User.userType == (int)pNums.UserType.Mimic)))
                                         {
                                             break;
                                         }
@@ -2799,8 +2799,8 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
                         // if student, show single save button
                         if (_setup.code == "SHOU-1" &&
-                            (_user.userType < 2 && _user.userType != 5 ||
-                            _user.mimicUserType < 2 && _user.userType == 5))
+                            (_user.userType < 2 && _user.userType != (int)pNums.UserType.Mimic ||
+                            _user.mimicUserType < 2 && _user.userType == (int)pNums.UserType.Mimic))
                         {
                             pnlFormButtons.Visible = false;
                             pnlFormButtonsSingleItem.Visible = true;
@@ -2840,7 +2840,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                     lnkRefresh.Visible = true;
                     lnkBack.Visible = true;
 
-                    var _rowsVisible = from _data in fieldTableRows.Where(tabs => tabs.Field<int>("surfaceFieldTypeId").Equals(1) && (tabs.Field<bool>("isActive").Equals(true)) && tabs.Field<int>("parentId").Equals(0)) orderby _data.Field<int>("sequence") select _data;
+                    var _rowsVisible = from _data in fieldTableRows.Where(tabs => tabs.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Tab) && (tabs.Field<bool>("isActive").Equals(true)) && tabs.Field<int>("parentId").Equals(0)) orderby _data.Field<int>("sequence") select _data;
                     if (_rowsVisible.Count() > 0)
                     {
                         ArrayList _list = utils.ConvertDataTableToList(_rowsVisible.CopyToDataTable(), typeof(oSurfaceField));

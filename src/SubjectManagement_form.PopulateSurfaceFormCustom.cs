@@ -310,7 +310,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                     // The stored type id is cast to pNums.FieldType. An id with no
                                     // matching member falls through every case and leaves
                                     // valSecond empty.
-                                    switch ((pNums.FieldType)System.Enum.ToObject(typeof(pNums.FieldType), (int)surfaceField.surfaceFieldTypeId))
+                                    switch ((pNums.FieldType)System.Enum.ToObject(typeof(pNums.FieldType), surfaceField.surfaceFieldTypeId))
                                     {
                                         case pNums.FieldType.TextBox:
                                         case pNums.FieldType.Textarea:
@@ -319,8 +319,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                             valSecond = surfaceFieldDataTxt.surfaceFieldValueChar;
                                             break;
                                         case pNums.FieldType.Count:
-                                            int countVal = surfaceFieldDataTxt.surfaceFieldValueNum;
-                                            valSecond = countVal.ToString();
+                                            valSecond = surfaceFieldDataTxt.surfaceFieldValueNum.ToString();
                                             break;
                                         case pNums.FieldType.Decimal:
                                             valSecond = surfaceFieldDataTxt.surfaceFieldValueDecimal.ToString();
@@ -621,10 +620,10 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                             userIdparam.paramObject = current_user;
                             dynParams.Add(userIdparam);
 
-                            DataTable getItemNumber = xData.GetTypedTableByProc("recId", typeof(oSurfaceItemCode), "sp_GetNextSurfaceItemCodeByUserId", dynParams, "pal_");
-                            if (getItemNumber.Rows.Count > 0)
+                            DataTable itemCodes = xData.GetTypedTableByProc("recId", typeof(oSurfaceItemCode), "sp_GetNextSurfaceItemCodeByUserId", dynParams, "pal_");
+                            if (itemCodes.Rows.Count > 0)
                             {
-                                control.Text = getItemNumber.Rows[0].Field<string>(0);
+                                control.Text = itemCodes.Rows[0].Field<string>(0);
                                 if (control.Text == "-1")
                                     control.Text = "";
                             }
@@ -751,22 +750,22 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
                         if (foreignSurfaceId > 0)
                         {
-                            int relationshipItemId = 0;
-                            int.TryParse(relativeSurfaceItemValue, out relationshipItemId);
+                            int rowLimit = 0;
+                            int.TryParse(relativeSurfaceItemValue, out rowLimit);
 
                             // Controlled grids show summarized child data. Other grids read
                             // published or query data depending on how the child surface is
                             // stored.
                             if (_isControlled)
                             {
-                                dt = xData.GetChildSurfaceQueryDataSummarized(foreignSurfaceId, SurfaceAppItemId, relationshipItemId, false);
+                                dt = xData.GetChildSurfaceQueryDataSummarized(foreignSurfaceId, SurfaceAppItemId, rowLimit, false);
                             }
                             else
                             { 
                                 if (foreignSurfacePublished)
-                                    dt = xData.GetChildPublishedSurfaceData(foreignSurfaceId, SurfaceAppItemId, user.recId, relationshipItemId, "", false);
+                                    dt = xData.GetChildPublishedSurfaceData(foreignSurfaceId, SurfaceAppItemId, user.recId, rowLimit, "", false);
                                 else
-                                    dt = xData.GetChildSurfaceQueryData(foreignSurfaceId, SurfaceAppItemId, relationshipItemId, false);
+                                    dt = xData.GetChildSurfaceQueryData(foreignSurfaceId, SurfaceAppItemId, rowLimit, false);
 
                                 // With defaultToCurrent set, an empty child list is reloaded
                                 // without the parent and relationship filters (ids 0), so that
@@ -795,13 +794,13 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                             if (gridPanel != null)
                             {
                                 Repeater grid = null;
-                                foreach (Control rr in gridPanel.Controls)
+                                foreach (Control gridControl in gridPanel.Controls)
                                 {
                                     // Every Repeater in the grid panel is bound to the same table.
                                     // The child buttons session entry is cleared after each bind.
-                                    if (rr.GetType() == typeof(Repeater))
+                                    if (gridControl.GetType() == typeof(Repeater))
                                     {
-                                        grid = (Repeater)rr;
+                                        grid = (Repeater)gridControl;
                                         SetAggregates(dt, foreignSurfaceId);
                                         grid.DataSource = dt;
                                         grid.DataBind();
@@ -892,7 +891,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                                select tabs);
                         if (tabsVisible.Count() > 0)
                         {
-                            ArrayList al = framework_library.utils.ConvertDataTableToList(tabsVisible.CopyToDataTable<DataRow>(), typeof(oSurfaceField));
+                            ArrayList tabFields = framework_library.utils.ConvertDataTableToList(tabsVisible.CopyToDataTable<DataRow>(), typeof(oSurfaceField));
                             pnlWizzardButtons.Visible = true;
                             pnlFormButtons.Visible = false;
                             pnlFormButtonsSingleItem.Visible = false;
@@ -900,7 +899,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                             lnkRefresh.Visible = false;
                             lnkBack.Visible = false;
 
-                            SetLastTabUsed(al);
+                            SetLastTabUsed(tabFields);
 
                         }
                     }
@@ -912,12 +911,12 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                                      && tabs.Field<int>(_enum.subjectmanageenum.parentId).Equals(0)
                                                orderby tabs.Field<int>(_enum.subjectmanageenum.sequence)
                                                select tabs);
-                        ArrayList al = new ArrayList();
+                        ArrayList tabFields = new ArrayList();
                         if (tabsVisible.Count() > 0)
                         {
-                            al = framework_library.utils.ConvertDataTableToList(tabsVisible.CopyToDataTable<DataRow>(), typeof(oSurfaceField));
-                            MaintainActiveTab(al, false);
-                            SetTabsVisible(al, false);
+                            tabFields = framework_library.utils.ConvertDataTableToList(tabsVisible.CopyToDataTable<DataRow>(), typeof(oSurfaceField));
+                            MaintainActiveTab(tabFields, false);
+                            SetTabsVisible(tabFields, false);
                         }
 
                         // Managers and above who open an existing wizard item start on a tab
@@ -928,7 +927,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                         if (user.userType >= (int)framework_library._enum.UserType.Manager && base.SurfaceApp.isWizzard && base.SurfaceAppItem != null && base.SurfaceAppItem.recId != 0)
                         {
                             int i = 0;
-                            foreach (oSurfaceField surfaceField in al)
+                            foreach (oSurfaceField surfaceField in tabFields)
                             {
                                 i += 1;
                                 if (surfaceField.isHiddenFromWizzard && User.userType >= surfaceField.accessLevel)
@@ -980,8 +979,8 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                            select tabs);
                     if (tabsVisible.Count() > 0)
                     {
-                        ArrayList al = framework_library.utils.ConvertDataTableToList(tabsVisible.CopyToDataTable<DataRow>(), typeof(oSurfaceField));
-                        SetTabsVisibleNoWizard(al, false);
+                        ArrayList tabFields = framework_library.utils.ConvertDataTableToList(tabsVisible.CopyToDataTable<DataRow>(), typeof(oSurfaceField));
+                        SetTabsVisibleNoWizard(tabFields, false);
                     }
                 }
 

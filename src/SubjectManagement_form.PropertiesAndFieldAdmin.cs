@@ -57,7 +57,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                 // used. When none exists, a new default instance is returned. The result is not
                 // written to ViewState here, so each read without a setter call queries again.
                 foreach (oSurfaceGridOptions o in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridOptions), "surfaceId", SurfaceApp.recId.ToString(), "", "pal_", false))
-                    options = (oSurfaceGridOptions)o;
+                    options = o;
                 return options;
             }
             else return (oSurfaceGridOptions)ViewState["mainGridOptions"];
@@ -152,7 +152,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
             if (this.SurfaceApp != null)
             {
                 int surfaceId = this.SurfaceApp.recId;
-                int ctr = 0, div = 0, ctr3 = 0;
+                int tabSeq = 0, groupSeq = 0, fieldSeq = 0;
                 ArrayList orderedFields = new ArrayList();
                 // The sequence comes from the order the controls appear in
                 // pnlSurfaceForm.Controls. Any change to how controls are added to that panel
@@ -166,21 +166,21 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                         int seq = 0;
                         if (c.ID.StartsWith("li_f") == true)
                         {
-                            ctr = ctr + 1;
+                            tabSeq = tabSeq + 1;
                             title = c.ID.Replace("li_f", "");
-                            seq = ctr;
+                            seq = tabSeq;
                         }
                         else if (c.ID.StartsWith("divf") == true)
                         {
-                            div = div + 1;
+                            groupSeq = groupSeq + 1;
                             title = c.ID.Replace("divf", "");
-                            seq = div;
+                            seq = groupSeq;
                         }
                         else if (c.ID.StartsWith("val") != true && c.ID.StartsWith("lnk") != true && c.ID.StartsWith("up") != true && c.ID.StartsWith("req") != true && c.ID.StartsWith("pnl") != true && c.ID.StartsWith("lbl") != true)
                         {
-                            ctr3 = ctr3 + 1;
+                            fieldSeq = fieldSeq + 1;
                             title = c.ID;
-                            seq = ctr3;
+                            seq = fieldSeq;
                         }
                         // A field is matched by surface id plus field name, and only the first
                         // match is kept. If no row matches, that control is skipped without error,
@@ -197,7 +197,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                 // The whole collection is written in one call. The success message is shown only
                 // when at least one field matched and the update returned true. An empty
                 // collection or a false result leaves the panel unchanged and shows no message.
-                if (orderedFields.Count > 0 && xData.UpdateTypedCollection("recId", typeof(oSurfaceField), (ArrayList)orderedFields, "pal_", false))
+                if (orderedFields.Count > 0 && xData.UpdateTypedCollection("recId", typeof(oSurfaceField), orderedFields, "pal_", false))
                 {
                     pnlResult.Visible = true;
                     lblResult.Text = "Layout was saved successfully.";
@@ -372,7 +372,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                     {
                         // A new field becomes a type-3 child of the matched field. If no field
                         // matches, the dialog still opens, with only surfaceId set.
-                        field.surfaceFieldTypeId = 3;
+                        field.surfaceFieldTypeId = (int)pNums.FieldType.Textbox;
                         field.parentId = src.recId;
                         break;
                     }
@@ -384,9 +384,9 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                 }
             }
         }
-        catch (Exception ex2)
+        catch (Exception ex)
         {
-            exception.HandleException("surface:", MethodBase.GetCurrentMethod().Name, ex2, Session["user"], true);
+            exception.HandleException("surface:", MethodBase.GetCurrentMethod().Name, ex, Session["user"], true);
             Response.Redirect("/error", false);
         }
     }
@@ -407,7 +407,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                 {
                     foreach (oSurfaceField src in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldName", surfaceId.ToString() + "," + sourceTitle, "", "pal_", false))
                     {
-                        field = (oSurfaceField)src;
+                        field = src;
                         break;
                     }
                     // Open the modal form control

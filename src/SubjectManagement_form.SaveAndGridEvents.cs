@@ -276,7 +276,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                                                                  oUser.userType == (int) UserType.Admin;
 
                 // Header fields
-                foreach (var oField in from oSurfaceField dataRow in MainFieldTable.Select("surfaceFieldTypeId=" + 22).AsEnumerable()
+                foreach (var oField in from oSurfaceField dataRow in MainFieldTable.Select("surfaceFieldTypeId=" + (int)oSurfaceField.FieldType.accessRow).AsEnumerable()
                                        select dataRow)
                 {
                     // A column is visible when the real user type is at least the field's access
@@ -328,7 +328,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                                                                  oUser.userType == (int) UserType.Admin;
 
                 // Footer fields
-                foreach (var oField in from oSurfaceField dataRow in MainFieldTable.Select("surfaceFieldTypeId=" + 22).AsEnumerable()
+                foreach (var oField in from oSurfaceField dataRow in MainFieldTable.Select("surfaceFieldTypeId=" + (int)oSurfaceField.FieldType.accessRow).AsEnumerable()
                                        select dataRow)
                 {
                     // The footer cells use the same rules as the header so the columns line up.
@@ -419,12 +419,12 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
         // The report link is registered as a full postback control so its download is not caught
         // by a partial update. The handler is attached in ItemCreated so it is wired again on
         // every postback, before the events fire.
-        var lnkReport1 = e.Item.FindControl("ApplicantInformation_ApplicantInformation_SBFCandidateReport") as LinkButton;
+        var lnkReport = e.Item.FindControl("ApplicantInformation_ApplicantInformation_SBFCandidateReport") as LinkButton;
 
-        if (lnkReport1 != null)
+        if (lnkReport != null)
         {
-            lnkReport1.Click += new EventHandler(surfaceButton_Click);
-            scriptManager.RegisterPostBackControl(lnkReport1);
+            lnkReport.Click += new EventHandler(surfaceButton_Click);
+            scriptManager.RegisterPostBackControl(lnkReport);
         }
 
     }
@@ -563,10 +563,10 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                 var action = oAction.action;
                 // The field's action value is used as the recId of the oSurfaceAction record that
                 // names the calculation.
-                var output = action.ToString();
+                var actionRecId = action.ToString();
                 var actionValue = string.Empty;
                 foreach (var dataItem in xData.GetTypedByCriteriaSpecific("recId", typeof (oSurfaceAction), "recId",
-                    output))
+                    actionRecId))
                 {
                     var oDataItem = (oSurfaceAction) dataItem;
                     switch (oDataItem.action)

@@ -33,7 +33,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                 filterTable = bubbleFieldDataTable.Clone();
 
                 //need to find out what kind of action needs to happen
-                oSurfaceAction action = new oSurfaceAction();
+                oSurfaceAction divideAction = new oSurfaceAction();
                 oSurfaceAction lookupAction = new oSurfaceAction();
                 oSurfaceAction lookupControlAction = new oSurfaceAction();
                 oSurfaceAction aggregationAction = new oSurfaceAction();
@@ -41,12 +41,12 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
                 // Each action kind keeps the last match in the collection. When no action of a
                 // kind exists, the default object's recId is compared against field.action.
-                foreach (oSurfaceAction s in (ArrayList)xData.GetTypedCollection("recId", typeof(oSurfaceAction), "", "pal_"))
+                foreach (oSurfaceAction s in xData.GetTypedCollection("recId", typeof(oSurfaceAction), "", "pal_"))
                 {
                     if (s.actionType == (int)pNums.eSurfaceActionType.arithmetic)
                     {
                         if (s.action == "Divide")
-                            action = s;
+                            divideAction = s;
                         else if (s.action == "Lookup")
                             lookupAction = s;
                         else if (s.action == "Lookup Field")
@@ -177,11 +177,11 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                     //find the child app item to add up to this one
                                     //sum up all the grid items this field should be aggregated on
                                     //get the action source
-                                    int actionSource = 0;
-                                    if (!int.TryParse(fieldBinder.field.actionValue, out actionSource))
+                                    int sourceSurfaceId = 0;
+                                    if (!int.TryParse(fieldBinder.field.actionValue, out sourceSurfaceId))
                                         break;
 
-                                decimal aggregationSum = xData.GetSurfaceAggregationSum(actionSource, fieldBinder.field.actionSource, surfaceItem.recId, false);
+                                decimal aggregationSum = xData.GetSurfaceAggregationSum(sourceSurfaceId, fieldBinder.field.actionSource, surfaceItem.recId, false);
 
                                 int sum = 0;
                                 // The aggregate is truncated toward zero before conversion, so
@@ -233,23 +233,23 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                     //find the child app item to add up to this one
                                     //sum up all the grid items this field should be aggregated on
                                     //get the action source
-                                    int actionSource = 0;
-                                    if (!int.TryParse(fieldBinder.field.actionValue, out actionSource))
+                                    int sourceSurfaceId = 0;
+                                    if (!int.TryParse(fieldBinder.field.actionValue, out sourceSurfaceId))
                                         break;
 
-                                    bubbleFieldData.surfaceFieldValueDecimal = xData.GetSurfaceAggregationSum(actionSource, fieldBinder.field.actionSource, surfaceItem.recId, false);
+                                    bubbleFieldData.surfaceFieldValueDecimal = xData.GetSurfaceAggregationSum(sourceSurfaceId, fieldBinder.field.actionSource, surfaceItem.recId, false);
                                 }
-                                else if (fieldBinder.field.actionType == (int)pNums.eSurfaceActionType.arithmetic && fieldBinder.field.action == action.recId)
+                                else if (fieldBinder.field.actionType == (int)pNums.eSurfaceActionType.arithmetic && fieldBinder.field.action == divideAction.recId)
                                 {
                                     decimal? calcOne = null;
                                     decimal? calcTwo = null;
                                     foreach (oSurfaceField f in bubbleFields)
                                     {
-                                        int sCode = 0;
+                                        int divisorFieldId = 0;
                                         // actionValue holds the recId of the divisor field. A
                                         // value of zero or a non-numeric value means no divisor is
                                         // found, so the result falls back to zero.
-                                        int.TryParse(fieldBinder.field.actionValue, out sCode);
+                                        int.TryParse(fieldBinder.field.actionValue, out divisorFieldId);
                                         decimal decim = 0;
 
                                         // The dividend is the field whose recId equals
@@ -280,7 +280,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                                     break;
                                             }
                                         }
-                                        else if (sCode > 0 && f.recId == sCode)
+                                        else if (divisorFieldId > 0 && f.recId == divisorFieldId)
                                         {
                                             switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), f.surfaceFieldTypeId))
                                             {
@@ -451,14 +451,14 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                             TextBox tbca = (TextBox)pnlSurfaceForm.FindControl(fieldBinder.field.surfaceFieldName);
                             if (tbca != null)
                             {
-                                if (fieldBinder.field.actionType == (int)pNums.eSurfaceActionType.arithmetic && fieldBinder.field.action == action.recId)
+                                if (fieldBinder.field.actionType == (int)pNums.eSurfaceActionType.arithmetic && fieldBinder.field.action == divideAction.recId)
                                 {
                                     decimal? calcOne = null;
                                     decimal? calcTwo = null;
                                     foreach (oSurfaceField f in bubbleFields)
                                     {
-                                        int sCode = 0;
-                                        int.TryParse(fieldBinder.field.actionValue, out sCode);
+                                        int divisorFieldId = 0;
+                                        int.TryParse(fieldBinder.field.actionValue, out divisorFieldId);
                                         decimal decim = 0;
 
                                         if (f.recId == fieldBinder.field.actionSource)
@@ -486,7 +486,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                                     break;
                                             }
                                         }
-                                        else if (sCode > 0 && f.recId == sCode)
+                                        else if (divisorFieldId > 0 && f.recId == divisorFieldId)
                                         {
                                             switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), f.surfaceFieldTypeId))
                                             {
@@ -563,11 +563,11 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                     //find the child app item to add up to this one
                                     //sum up all the grid items this field should be aggregated on
                                     //get the action source
-                                    int actionSource = 0;
-                                    if (!int.TryParse(fieldBinder.field.actionValue, out actionSource))
+                                    int sourceSurfaceId = 0;
+                                    if (!int.TryParse(fieldBinder.field.actionValue, out sourceSurfaceId))
                                         break;
 
-                                    bubbleFieldData.surfaceFieldValueDecimal = xData.GetSurfaceAggregationSum(actionSource, fieldBinder.field.actionSource, surfaceItem.recId, false); 
+                                    bubbleFieldData.surfaceFieldValueDecimal = xData.GetSurfaceAggregationSum(sourceSurfaceId, fieldBinder.field.actionSource, surfaceItem.recId, false); 
                                 }
                                 else
                                 {
@@ -692,11 +692,11 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                             sfd.surfaceId = surfaceItem.surfaceId;
                             sfd.surfaceItemId = surfaceItem.recId;
                             sfd.surfaceFieldID = fieldBinder.field.recId;
-                            ArrayList ofs = new ArrayList();
-                            ofs.Add(sfd);
+                            ArrayList imageFieldData = new ArrayList();
+                            imageFieldData.Add(sfd);
                             // Image data is handled by SetSurfaceControlState. The plain record
                             // added below carries only the keys.
-                            SetSurfaceControlState(surfaceItem, ofs, fieldBinder.field, null);
+                            SetSurfaceControlState(surfaceItem, imageFieldData, fieldBinder.field, null);
                             break;
 
                         default:
@@ -775,20 +775,20 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                         childBubble.IsSubChildSurface = true;
                     }
 
-                    PlaceHolder plc = this.Parent.FindControl("plcChildApp" + subName) as PlaceHolder;
-                    Label apptitle = this.Parent.FindControl("lblChildAppTitle" + subName) as Label;
-                    UpdatePanel chappup = this.Parent.FindControl("upChildApp" + subName) as UpdatePanel;
-                    if (plc != null)
+                    PlaceHolder childPlaceholder = this.Parent.FindControl("plcChildApp" + subName) as PlaceHolder;
+                    Label childTitle = this.Parent.FindControl("lblChildAppTitle" + subName) as Label;
+                    UpdatePanel childUpdatePanel = this.Parent.FindControl("upChildApp" + subName) as UpdatePanel;
+                    if (childPlaceholder != null)
                     {
-                        plc.Controls.Clear();
-                        plc.Controls.Add(((System.Web.UI.UserControl)childBubble));
-                        // apptitle and chappup are assumed to be present whenever the placeholder
-                        // is present.
-                        apptitle.Text = childApp.surface;
+                        childPlaceholder.Controls.Clear();
+                        childPlaceholder.Controls.Add(childBubble);
+                        // childTitle and childUpdatePanel are assumed to be present whenever the
+                        // placeholder is present.
+                        childTitle.Text = childApp.surface;
                         // Reloaded only after being added to the page, so the control is part of
                         // the tree.
                         childBubble.ReloadControl(ChildAppItem, ChildIsView, ChildIsNew, true);
-                        chappup.Update();
+                        childUpdatePanel.Update();
 
                         BindChildGrid(childApp);
                     }

@@ -61,9 +61,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
             ArrayList surfaceActions = xData.GetTypedCollection("recId", typeof(oSurfaceAction), "", "pal_", false);
             foreach (oSurfaceAction action in surfaceActions)
             {
-                // GetHashCode on an enum value gives its underlying integer, which is what
-                // actionType stores.
-                if (action.actionType == pNums.ActionType.Calculation.GetHashCode())
+                if (action.actionType == (int)pNums.ActionType.Calculation)
                 {
                     if (action.action == "Divide")
                         actionDiv = action;
@@ -72,7 +70,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                     else if (action.action == "Lookup Field")
                         actionLookupField = action;
                 }
-                else if (action.actionType == pNums.ActionType.Aggregation.GetHashCode() && action.action == "Sum")
+                else if (action.actionType == (int)pNums.ActionType.Aggregation && action.action == "Sum")
                 {
                     actionSum = action;
                 }
@@ -136,7 +134,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                     // Lookup Field: the text is not taken from the user but read
                                     // back through a stored procedure keyed on the field, the item
                                     // and, for new items, a value from the source field.
-                                    if (surfaceField.actionType == pNums.ActionType.Calculation.GetHashCode()
+                                    if (surfaceField.actionType == (int)pNums.ActionType.Calculation
                         && surfaceField.action == actionLookupField.recId)
                                     {
 
@@ -164,14 +162,14 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                                 }
                                                 else if ((pNums.FieldType)lookUpField.surfaceFieldTypeId == pNums.FieldType.DropDown)
                                                 {
-                                                    DropDownList droDown = (DropDownList)pnlSurfaceForm.FindControl(lookUpField.surfaceFieldName);
+                                                    DropDownList sourceDropDown = (DropDownList)pnlSurfaceForm.FindControl(lookUpField.surfaceFieldName);
 
                                                     // A DropDown value of "0" is the no-selection entry
                                                     // and gives no text to match. Otherwise the
                                                     // displayed text is sent, not the value.
-                                                    if (droDown != null && droDown.SelectedItem != null && droDown.SelectedItem.Value != "0")
+                                                    if (sourceDropDown != null && sourceDropDown.SelectedItem != null && sourceDropDown.SelectedItem.Value != "0")
                                                     {
-                                                        saveText = droDown.SelectedItem.Text;
+                                                        saveText = sourceDropDown.SelectedItem.Text;
                                                     }
                                                 }
                                             }
@@ -255,16 +253,16 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                         // A Sum here is stored as a whole number. For example, a
                                         // sum of 12.9 becomes 12, and a sum of -3.7 becomes -3,
                                         // since Truncate drops the fraction toward zero.
-                                        if (surfaceField.actionType == pNums.ActionType.Aggregation.GetHashCode()
+                                        if (surfaceField.actionType == (int)pNums.ActionType.Aggregation
                                             && surfaceField.action == actionSum.recId)
                                         {
-                                            int sourceFieldSourceId = 0;
+                                            int sourceSurfaceId = 0;
 
-                                            // actionValue must parse as an int field id; if it
+                                            // actionValue must parse as an int surface id; if it
                                             // does not, the field keeps its previous value.
-                                            if (int.TryParse(surfaceField.actionValue, out sourceFieldSourceId))
+                                            if (int.TryParse(surfaceField.actionValue, out sourceSurfaceId))
                                             {
-                                                decimal getSum = xData.GetSurfaceAggregationSum(sourceFieldSourceId, surfaceField.actionSource, _surfaceItem.recId);
+                                                decimal getSum = xData.GetSurfaceAggregationSum(sourceSurfaceId, surfaceField.actionSource, _surfaceItem.recId);
 
                                                 int intVal = 0;
                                                 Decimal myDecimal = Math.Truncate(getSum);
@@ -332,7 +330,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                         // keep the stored link.
                                         if (surfaceField.surfaceFieldName == "ParentSurfaceItemId" && _surfaceItem.recId <= 0)
                                         {
-                                            int ParentSurfaceItemId = 0;
+                                            int parentItemId = 0;
                                             // A child surface with no parent item yet gets an
                                             // inactive placeholder parent created first, so the
                                             // child can point at it.
@@ -358,18 +356,18 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                                 // SaveTyped's return value is taken as the new
                                                 // recId.
                                                 surfaceItem.recId = xData.SaveTyped("recId", typeof(oSurfaceItem), surfaceItem, "pal_", false);
-                                                ParentSurfaceItemId = surfaceItem.recId;
+                                                parentItemId = surfaceItem.recId;
                                                 // Stored on the control so later fields and saves on
                                                 // this request use the same parent instead of
                                                 // creating another.
-                                                this.ParentSurfaceItemId = ParentSurfaceItemId;
+                                                this.ParentSurfaceItemId = parentItemId;
                                                 // Tells the caller a placeholder parent was inserted
                                                 // by this save.
                                                 createParentSurfaceItem = true;
                                             }
                                             else
-                                                ParentSurfaceItemId = this.ParentSurfaceItemId;
-                                            surfaceResult.surfaceFieldValueNum = ParentSurfaceItemId;
+                                                parentItemId = this.ParentSurfaceItemId;
+                                            surfaceResult.surfaceFieldValueNum = parentItemId;
                                         }
                                         else
                                         { }
@@ -412,15 +410,15 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 											option.paramObject = surfaceField.surfaceFieldDisplay.Contains("Primary") ? "Primary" : surfaceField.surfaceFieldDisplay.Contains("Member") ? "Member" : "";
 											dynParams.Add(option);
 
-											DataTable retVal = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_STUD1_CalculatePortionOfTotalMonthlyIncome", dynParams, "pal_", false);
+											DataTable procResult = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_STUD1_CalculatePortionOfTotalMonthlyIncome", dynParams, "pal_", false);
 											decimal returnValue = 0;
-											if (retVal != null && retVal.Rows.Count > 0)
+											if (procResult != null && procResult.Rows.Count > 0)
 											{
 												// The control shows the formatted figure, and the
 												// stored value is parsed back from that text, so
 												// stored precision follows the formatting. A failed
 												// parse or no row stores 0.
-												txtDecNum.Text = utils.returnFormattedDecimal(retVal.Rows[0][0].ToString());
+												txtDecNum.Text = utils.returnFormattedDecimal(procResult.Rows[0][0].ToString());
 												decimal.TryParse(txtDecNum.Text, out returnValue);
 											}
 											surfaceResult.surfaceFieldValueDecimal = returnValue;
@@ -428,19 +426,19 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 									}
 									#endregion
 									#region Sum
-									else if (surfaceField.actionType == pNums.ActionType.Aggregation.GetHashCode()
+									else if (surfaceField.actionType == (int)pNums.ActionType.Aggregation
                                    && surfaceField.action == actionSum.recId)
                                     {
-                                        int sourceFieldSourceId = 0;
+                                        int sourceSurfaceId = 0;
 
-                                        if (int.TryParse(surfaceField.actionValue, out sourceFieldSourceId))
+                                        if (int.TryParse(surfaceField.actionValue, out sourceSurfaceId))
                                         {
-                                            surfaceResult.surfaceFieldValueDecimal = xData.GetSurfaceAggregationSum(sourceFieldSourceId, surfaceField.actionSource, _surfaceItem.recId);
+                                            surfaceResult.surfaceFieldValueDecimal = xData.GetSurfaceAggregationSum(sourceSurfaceId, surfaceField.actionSource, _surfaceItem.recId);
                                         }
                                     }
                                     #endregion
                                     #region Division
-                                    else if (surfaceField.actionType == pNums.ActionType.Calculation.GetHashCode()
+                                    else if (surfaceField.actionType == (int)pNums.ActionType.Calculation
                                     && surfaceField.action == actionDiv.recId)
                                     {
                                         // num1 is the value of the actionSource field and num2 is
@@ -450,11 +448,11 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
                                         foreach (oSurfaceField field in theFields)
                                         {
-                                            int sourceFieldSourceId = 0;
+                                            int divisorFieldId = 0;
 
                                             // actionValue is parsed again on every pass; if it
                                             // does not parse, the id is 0 and num2 is never found.
-                                            int.TryParse(surfaceField.actionValue, out sourceFieldSourceId);
+                                            int.TryParse(surfaceField.actionValue, out divisorFieldId);
 
                                             decimal myResult = 0;
 
@@ -481,7 +479,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                                         break;
                                                 }
                                             }
-                                            else if (sourceFieldSourceId > 0 && field.recId == sourceFieldSourceId)
+                                            else if (divisorFieldId > 0 && field.recId == divisorFieldId)
                                             {
                                                 switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), field.surfaceFieldTypeId))
                                                 {
@@ -624,7 +622,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                     // clearing it. A date type of 3 holds only a year, so it is
                                     // padded to the first of January.
                                     if (txtDate.Text != string.Empty)
-                                        if (surfaceField.surfaceDateTypeId == 3)
+                                        if (surfaceField.surfaceDateTypeId == pNums.SurfaceDateType.Year)
                                             surfaceResult.surfaceFieldValueDate = utils.formatStringToDate(txtDate.Text + "/01/01");
                                         else
                                             surfaceResult.surfaceFieldValueDate = utils.formatStringToDate(txtDate.Text);
@@ -701,7 +699,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                 if (txtManageData != null)
                                 {
                                     //Lookup(Division)
-                                    if (surfaceField.actionType == pNums.ActionType.Calculation.GetHashCode()
+                                    if (surfaceField.actionType == (int)pNums.ActionType.Calculation
                                     && surfaceField.action == actionDiv.recId)
                                     {
                                         decimal? num1 = null, num2 = null;
@@ -709,9 +707,9 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
                                         foreach (oSurfaceField field in theFields)
                                         {
-                                            int sourceFieldSourceId = 0;
+                                            int divisorFieldId = 0;
 
-                                            int.TryParse(surfaceField.actionValue, out sourceFieldSourceId);
+                                            int.TryParse(surfaceField.actionValue, out divisorFieldId);
 
                                             decimal myResult = 0;
 
@@ -743,7 +741,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                                 if (field.surfaceFieldTypeId == (int)pNums.FieldType.DecimalValue)
                                                     isCurrency = true;
                                             }
-                                            else if (sourceFieldSourceId > 0 && field.recId == sourceFieldSourceId)
+                                            else if (divisorFieldId > 0 && field.recId == divisorFieldId)
                                             {
                                                 switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), field.surfaceFieldTypeId))
                                                 {
@@ -773,7 +771,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
                                             if (isCurrency)
                                             {
-                                                surfaceResult.surfaceFieldValueChar = utils.returnFormattedDecimal(((decimal)((decimal)num1 / (decimal)num2)).ToString());
+                                                surfaceResult.surfaceFieldValueChar = utils.returnFormattedDecimal(((decimal)num1 / (decimal)num2).ToString());
                                             }
                                             else
                                             {
@@ -786,7 +784,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                             surfaceResult.surfaceFieldValueChar = "";
                                         }
                                     }
-                                    else if (surfaceField.actionType == pNums.ActionType.Calculation.GetHashCode()
+                                    else if (surfaceField.actionType == (int)pNums.ActionType.Calculation
                                        && surfaceField.action == actionLookup.recId)
                                     {
                                         decimal lookValue = 0;
@@ -818,14 +816,14 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                         }
 
                                     }
-                                    else if (surfaceField.actionType == pNums.ActionType.Aggregation.GetHashCode()
+                                    else if (surfaceField.actionType == (int)pNums.ActionType.Aggregation
                         && surfaceField.action == actionSum.recId)
                                     {
-                                        int sourceFieldSourceId = 0;
+                                        int sourceSurfaceId = 0;
 
-                                        if (int.TryParse(surfaceField.actionValue, out sourceFieldSourceId))
+                                        if (int.TryParse(surfaceField.actionValue, out sourceSurfaceId))
                                         {
-                                            surfaceResult.surfaceFieldValueDecimal = xData.GetSurfaceAggregationSum(sourceFieldSourceId, surfaceField.actionSource, _surfaceItem.recId);
+                                            surfaceResult.surfaceFieldValueDecimal = xData.GetSurfaceAggregationSum(sourceSurfaceId, surfaceField.actionSource, _surfaceItem.recId);
                                         }
                                     }
                                     else
@@ -839,7 +837,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                             surfaceResult.surfaceFieldValueChar = txtManageData.Text;
                                         // For a Lookup action, the raw text is also kept in the
                                         // session under surfaceCodeUsed for use after the save.
-                                        if (surfaceField.actionType == pNums.ActionType.Lookup.GetHashCode())
+                                        if (surfaceField.actionType == (int)pNums.ActionType.Lookup)
                                             Session["surfaceCodeUsed"] = txtManageData.Text;
                                     }
                                 }

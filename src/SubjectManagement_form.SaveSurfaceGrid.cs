@@ -82,11 +82,11 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
             oSurfaceAction oAction_Sum = new oSurfaceAction();
             // Finds the Divide, Lookup, Lookup Field and Sum action definitions. The early exit
             // waits for all four. An action that is never found keeps recId 0, which then matches fields
-            // whose action value parsed to 0.
+            // whose action parsed to 0.
             foreach (oSurfaceAction item in xData.GetTypedCollection("recId", typeof(oSurfaceAction)))
             {
 
-                if (item.actionType == 1)
+                if (item.actionType == (int)pNums.ActionType.Calculation)
                 {//Mathematical operation
                     if (item.action == "Divide")
                         oAction_Divide = item;
@@ -95,7 +95,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                     else if (item.action == "Lookup Field")
                         oAction_LookupField = item;
                 }
-                else if (item.actionType == 6)
+                else if (item.actionType == (int)pNums.ActionType.Aggregation)
                 {//Aggregation
                     if (item.action == "Sum")
                         oAction_Sum = item;
@@ -156,7 +156,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                         oSurfaceItem.isWizardCompleted = false;
                         oSurfaceItem.lastTabCompleted = 0;
                         oSurfaceItem.surfaceId = surfaceId;
-                        rowItemId = (int)xData.SaveTyped("recId", typeof(oSurfaceItem), oSurfaceItem);
+                        rowItemId = xData.SaveTyped("recId", typeof(oSurfaceItem), oSurfaceItem);
                     }
 
                     // Switch the row to view mode: show edit, remove and view, and hide save and
@@ -208,13 +208,13 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                         string surfaceFieldDisplay = grdFields["surfaceFieldDisplay"].ToString();
                         int actionType = 0;
                         int.TryParse(grdFields["actionType"].ToString(), out actionType);
-                        int actionValue = 0;
-                        int.TryParse(grdFields["action"].ToString(), out actionValue);
+                        int action = 0;
+                        int.TryParse(grdFields["action"].ToString(), out action);
                         int actionSource = 0;
                         int.TryParse(grdFields["actionSource"].ToString(), out actionSource);
                         // The "actionValue" column holds the second source field id for Divide and
-                        // the field to sum for Sum.
-                        string isActionDefaultable = grdFields["actionValue"].ToString();
+                        // the child surface to sum over for Sum.
+                        string actionValue = grdFields["actionValue"].ToString();
 
                         oSurfaceFieldData oSurfaceFieldData = new oSurfaceFieldData();
                         // A brand-new item has no existing data, so each field gets a fresh record
@@ -299,7 +299,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                     txt.AddCssClass("noShow");
 
                                     //If from surfaceAction, get the lookup value
-                                    if (actionType == 1 && actionValue == oAction_LookupField.recId)
+                                    if (actionType == (int)pNums.ActionType.Calculation && action == oAction_LookupField.recId)
                                     {
                                         //Get the lookup value from the surface items.
                                         List<framework_library.oDynamicParam> oPL = new List<framework_library.oDynamicParam>();
@@ -526,40 +526,40 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                 TextBox txtComputed = (TextBox)reptItem.FindControl(surfaceFieldName);
                                 if (txtComputed != null)
                                 {
-                                    if (actionType == 1 && actionValue == oAction_Divide.recId)
+                                    if (actionType == (int)pNums.ActionType.Calculation && action == oAction_Divide.recId)
                                     {
-                                        decimal? peanutsDono = null;
-                                        decimal? peanutsPenut = null;
-                                        bool isValidDiv = false;
+                                        decimal? numerator = null;
+                                        decimal? denominator = null;
+                                        bool isCurrency = false;
 
-                                        int src2FieldId = 0;
+                                        int divisorFieldId = 0;
                                         // For a Divide action, the numerator is the actionSource
                                         // field and the denominator is the field id parsed from
                                         // actionValue.
-                                        int.TryParse(isActionDefaultable, out src2FieldId);
+                                        int.TryParse(actionValue, out divisorFieldId);
 
-                                        foreach (DataRow div in dataRows.Where(whereclause => whereclause.Field<Int32>("recId") == actionSource
-                                                                                    || whereclause.Field<Int32>("recId") == src2FieldId).ToList())
+                                        foreach (DataRow fieldRow in dataRows.Where(whereclause => whereclause.Field<Int32>("recId") == actionSource
+                                                                                    || whereclause.Field<Int32>("recId") == divisorFieldId).ToList())
                                         {
-                                            int itemId = int.Parse(div["recId"].ToString());
-                                            int itemTypeId = int.Parse(div["surfaceFieldTypeId"].ToString());
-                                            string itemName = div["surfaceFieldName"].ToString();
+                                            int itemId = int.Parse(fieldRow["recId"].ToString());
+                                            int itemTypeId = int.Parse(fieldRow["surfaceFieldTypeId"].ToString());
+                                            string itemName = fieldRow["surfaceFieldName"].ToString();
 
                                             if (itemId == actionSource)
                                             {
                                                 switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), itemTypeId))
                                                 {
                                                     case pNums.FieldType.TextBox:
-                                                        TextBox denominator1 = (TextBox)reptItem.FindControl(itemName);
-                                                        decimal dece = 0;
-                                                        if (denominator1 != null && decimal.TryParse(denominator1.Text, out dece))
-                                                            peanutsDono = dece;
+                                                        TextBox operandTextBox = (TextBox)reptItem.FindControl(itemName);
+                                                        decimal operand = 0;
+                                                        if (operandTextBox != null && decimal.TryParse(operandTextBox.Text, out operand))
+                                                            numerator = operand;
                                                         break;
                                                     case pNums.FieldType.Integer:
                                                     case pNums.FieldType.Decimal:
-                                                        TextBox denominator2 = (TextBox)reptItem.FindControl(itemName);
-                                                        if (denominator2 != null && decimal.TryParse(denominator2.Text, out dece))
-                                                            peanutsDono = dece;
+                                                        TextBox operandNumberBox = (TextBox)reptItem.FindControl(itemName);
+                                                        if (operandNumberBox != null && decimal.TryParse(operandNumberBox.Text, out operand))
+                                                            numerator = operand;
                                                         break;
                                                     default: break;
                                                 }
@@ -571,23 +571,23 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                                 // rounding only when it is halfway, so 7 / 2 gives 4
                                                 // and 5 / 2 gives 2.
                                                 if (itemTypeId == (int)pNums.FieldType.Decimal)
-                                                    isValidDiv = true;
+                                                    isCurrency = true;
                                             }
-                                            else if (itemId == src2FieldId)
+                                            else if (itemId == divisorFieldId)
                                             {
                                                 switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), itemTypeId))
                                                 {
                                                     case pNums.FieldType.TextBox:
-                                                        TextBox denominator1 = (TextBox)reptItem.FindControl(itemName);
-                                                        decimal dece = 0;
-                                                        if (denominator1 != null && decimal.TryParse(denominator1.Text, out dece))
-                                                            peanutsPenut = dece;
+                                                        TextBox operandTextBox = (TextBox)reptItem.FindControl(itemName);
+                                                        decimal operand = 0;
+                                                        if (operandTextBox != null && decimal.TryParse(operandTextBox.Text, out operand))
+                                                            denominator = operand;
                                                         break;
                                                     case pNums.FieldType.Integer:
                                                     case pNums.FieldType.Decimal:
-                                                        TextBox denominator2 = (TextBox)reptItem.FindControl(itemName);
-                                                        if (denominator2 != null && decimal.TryParse(denominator2.Text, out dece))
-                                                            peanutsPenut = dece;
+                                                        TextBox operandNumberBox = (TextBox)reptItem.FindControl(itemName);
+                                                        if (operandNumberBox != null && decimal.TryParse(operandNumberBox.Text, out operand))
+                                                            denominator = operand;
                                                         break;
                                                     default: break;
                                                 }
@@ -597,51 +597,51 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
                                         // Both operands must parse, and a zero denominator leaves
                                         // the result empty instead of throwing.
-                                        if (peanutsDono.HasValue && peanutsPenut.HasValue && peanutsPenut != 0)
+                                        if (numerator.HasValue && denominator.HasValue && denominator != 0)
                                         {
-                                            if (isValidDiv)
-                                                oSurfaceFieldData.surfaceFieldValueChar = utils.returnFormattedDecimal((peanutsDono / peanutsPenut).ToString());
+                                            if (isCurrency)
+                                                oSurfaceFieldData.surfaceFieldValueChar = utils.returnFormattedDecimal((numerator / denominator).ToString());
                                             else
-                                                oSurfaceFieldData.surfaceFieldValueChar = decimal.Round((decimal)(peanutsDono / peanutsPenut), 0).ToString();
+                                                oSurfaceFieldData.surfaceFieldValueChar = decimal.Round((decimal)(numerator / denominator), 0).ToString();
                                         }
                                         else
                                             oSurfaceFieldData.surfaceFieldValueChar = "";
                                     }
-                                    else if (actionType == 1 && actionValue == oAction_Lookup.recId)
+                                    else if (actionType == (int)pNums.ActionType.Calculation && action == oAction_Lookup.recId)
                                     {
-                                        decimal peank = 0;
-                                        bool divResult = false;
+                                        decimal sourceValue = 0;
+                                        bool hasSourceValue = false;
                                         // Only the first definition matching actionSource is used.
                                         // A missing textbox or non-numeric text leaves the stored
                                         // value unchanged.
-                                        foreach (DataRow div in dataRows.Where(whereclause => whereclause.Field<Int32>("recId") == actionSource).ToList())
+                                        foreach (DataRow fieldRow in dataRows.Where(whereclause => whereclause.Field<Int32>("recId") == actionSource).ToList())
                                         {
-                                            string itemName = div["surfaceFieldName"].ToString();
+                                            string itemName = fieldRow["surfaceFieldName"].ToString();
 
-                                            TextBox denominator1 = (TextBox)reptItem.FindControl(itemName);
+                                            TextBox sourceTextBox = (TextBox)reptItem.FindControl(itemName);
 
-                                            if (denominator1 == null)
+                                            if (sourceTextBox == null)
                                             {
                                                 break;
                                             }
                                             else
-                                                divResult = decimal.TryParse(denominator1.Text, out peank);
+                                                hasSourceValue = decimal.TryParse(sourceTextBox.Text, out sourceValue);
 
                                             break;
                                         }
 
-                                        if (divResult)
-                                            oSurfaceFieldData.surfaceFieldValueChar = CalculateLookup(grdFields, peank);
+                                        if (hasSourceValue)
+                                            oSurfaceFieldData.surfaceFieldValueChar = CalculateLookup(grdFields, sourceValue);
                                     }
-                                    else if (actionType == 6 && actionValue == oAction_Sum.recId)
+                                    else if (actionType == (int)pNums.ActionType.Aggregation && action == oAction_Sum.recId)
                                     {
                                         //Sum the value of the field from other surface using the surfaceitemid.
-                                        int selectedSurfaceFieldId = 0;
+                                        int sourceSurfaceId = 0;
                                         // Sums a field from the related surface for this item.
                                         // This is stored as a decimal and skipped when actionValue
                                         // is not an id.
-                                        if (int.TryParse(isActionDefaultable, out selectedSurfaceFieldId))
-                                            oSurfaceFieldData.surfaceFieldValueDecimal = xData.GetSurfaceAggregationSum(selectedSurfaceFieldId, actionSource, rowItemId, false);
+                                        if (int.TryParse(actionValue, out sourceSurfaceId))
+                                            oSurfaceFieldData.surfaceFieldValueDecimal = xData.GetSurfaceAggregationSum(sourceSurfaceId, actionSource, rowItemId, false);
                                     }
                                     else
                                     {
@@ -655,7 +655,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
                                         // Action type 5 records the generated code in session for
                                         // use outside this method.
-                                        if (actionType == 5)//code generating
+                                        if (actionType == (int)pNums.ActionType.GenerateCode)//code generating
                                             Session["surfaceCodeUsed"] = txtComputed.Text;
                                     }
                                 }

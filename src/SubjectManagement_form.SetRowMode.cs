@@ -34,7 +34,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
             // All stored values for this item are loaded once and then filtered per field in
             // memory.
             DataTable fieldData = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId", surfaceItem.surfaceId + "," + surfaceItem.recId, "recId");
-            oSetup s = handler.ReturnSetup();
+            oSetup setup = handler.ReturnSetup();
             DataTable source = new DataTable();
             source = fieldData.Clone();
 
@@ -70,7 +70,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                 // The form-level button panel is hidden while a row is edited only under the
                 // "STUD-1" setup code. The update panel is refreshed so the change reaches the
                 // page on an async postback.
-                if (s.code == "STUD-1")
+                if (setup.code == "STUD-1")
                 {
                     pnlFormButtons.Visible = false;
                     upButtons.Update();
@@ -91,7 +91,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
                 if (lnkView != null) lnkView.RemoveCssClass("noShow");
 
-                if (s.code == "STUD-1")
+                if (setup.code == "STUD-1")
                 {
                     pnlFormButtons.Visible = true;
                     upButtons.Update();
@@ -594,17 +594,17 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                 TextBox dateboxToShow = ((TextBox)repeaterItem.FindControl(field.surfaceFieldName));
                                 if (dateboxToShow != null)
                                 {
-                                    string strDate = "";
+                                    string dateFormat = "";
                                     // The format depends on the field's date type. It is "yyyy"
                                     // for Year, "MMMM yyyy" for MonthYear and "dd/MM/yyyy"
                                     // otherwise. The same format is used to fill the editor and to
                                     // render the labels.
-                                    if (field.surfaceDateTypeId == (int)pNums.SurfaceDateType.Year)
-                                        strDate = "yyyy";
-                                    else if (field.surfaceDateTypeId == (int)pNums.SurfaceDateType.MonthYear)
-                                        strDate = "MMMM yyyy";
+                                    if (field.surfaceDateTypeId == pNums.SurfaceDateType.Year)
+                                        dateFormat = "yyyy";
+                                    else if (field.surfaceDateTypeId == pNums.SurfaceDateType.MonthYear)
+                                        dateFormat = "MMMM yyyy";
                                     else
-                                        strDate = "dd/MM/yyyy";
+                                        dateFormat = "dd/MM/yyyy";
 
                                     if (editMode)
                                     {
@@ -616,18 +616,18 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                         // are switched.
                                         ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "myGridDatePicker", "SetDatePicker();", true);
 
-                                        string dt = string.Empty;
+                                        string dateText = string.Empty;
                                         // The defaults apply in order: the current time if
                                         // defaultToCurrent is set, then defaultValue. A non-empty
                                         // stored date on the next check replaces either one.
-                                        if (field.defaultToCurrent) dt = DateTime.Now.ToString(strDate);
-                                        else if (field.defaultValue != "") dt = field.defaultValue;
-                                        else dt = "";
+                                        if (field.defaultToCurrent) dateText = DateTime.Now.ToString(dateFormat);
+                                        else if (field.defaultValue != "") dateText = field.defaultValue;
+                                        else dateText = "";
 
-                                        if (source.Rows.Count > 0 && source.Rows[0]["surfaceFieldValueDate"].ToString() != string.Empty) dt = Convert.ToDateTime(source.Rows[0]["surfaceFieldValueDate"].ToString()).ToString(strDate);
-                                        dateboxToShow.Text = dt;
-                                        lblToSortData.Text = HttpUtility.HtmlEncode(dt);
-                                        lblToSort.Text = HttpUtility.HtmlEncode(dt);
+                                        if (source.Rows.Count > 0 && source.Rows[0]["surfaceFieldValueDate"].ToString() != string.Empty) dateText = Convert.ToDateTime(source.Rows[0]["surfaceFieldValueDate"].ToString()).ToString(dateFormat);
+                                        dateboxToShow.Text = dateText;
+                                        lblToSortData.Text = HttpUtility.HtmlEncode(dateText);
+                                        lblToSort.Text = HttpUtility.HtmlEncode(dateText);
                                     }
                                     else
                                     {
@@ -642,13 +642,13 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                             var txtS = dateboxToShow.Text.Split(',').Reverse();
                                             var distinct = txtS.Distinct().ToList();
                                             if (distinct.Count > 0)
-                                                if (field.surfaceDateTypeId == (int)pNums.SurfaceDateType.Year)
+                                                if (field.surfaceDateTypeId == pNums.SurfaceDateType.Year)
                                                     fieldValue.surfaceFieldValueDate = (distinct[0].Replace(",,,,", "").Replace(",,,,,", "") + "/01/01").formatStringToDate();
                                                 else
                                                     fieldValue.surfaceFieldValueDate = distinct[0].Replace(",,,,", "").Replace(",,,,,", "").formatStringToDate();
 
-                                            lblToSortData.Text = fieldValue.surfaceFieldValueDate.ToString(strDate);
-                                            lblToSort.Text = fieldValue.surfaceFieldValueDate.ToString(strDate);
+                                            lblToSortData.Text = fieldValue.surfaceFieldValueDate.ToString(dateFormat);
+                                            lblToSort.Text = fieldValue.surfaceFieldValueDate.ToString(dateFormat);
                                         }
                                     }
                                 }

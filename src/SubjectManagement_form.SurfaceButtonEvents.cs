@@ -50,12 +50,12 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
                             surfaceItemId = Convert.ToInt32(xData.GetSurfaceQueryItemData(surfaceId, surfaceItemId).Rows[0]["ParentSurfaceItemId"].ToString());
 
                             //get surfaceId from parent surfaceItemId
-                            var surfaceItem = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", surfaceItemId.ToString());
+                            var parentItems = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", surfaceItemId.ToString());
                             // Matches by recId, so at most one item is expected. If there are
                             // several, the last one wins. If none is found, surfaceId keeps the
                             // current surface's id while surfaceItemId already points at the
                             // parent row.
-                            foreach (oSurfaceItem item in surfaceItem)
+                            foreach (oSurfaceItem item in parentItems)
                             {
                                 // The surface id must come from the parent item. The report is
                                 // built from the pair (surfaceId, surfaceItemId), and the two have

@@ -22,12 +22,12 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
     void SetSurfaceControlState(oSurfaceItem _surfaceItem, ArrayList surfaceFieldData, oSurfaceField field, oSurfaceField relatedField = null)
     {
         //set basic attributes
-        var surfaceFieldNametoHide = field.surfaceFieldName;
+        var surfaceFieldName = field.surfaceFieldName;
         var controlledValue = field.controlledValue;
-        var AlternateViewForPermission = field.alternateView;
+        var alternateView = field.alternateView;
         var fieldRecId = field.recId;
 
-        var ISControlled = field.isControlled;
+        var isControlled = field.isControlled;
 
         // A related field takes over the module lookup and the stored-value match, but its name,
         // isControlled and alternateView are still taken from the field itself.
@@ -47,7 +47,7 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
         {
             module = _module.module;
             control = _module.control;
-            controlName = _module.objectName + surfaceFieldNametoHide;
+            controlName = _module.objectName + surfaceFieldName;
         }
 
         //get correct Surface Item Field
@@ -66,7 +66,7 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
         }
         // A field with no stored row, or any field while cloning, is keyed to this item and
         // surface so a save writes a new row. On clone, the copied values are dropped by the
-        // line-53 guard, and only the keys are set here.
+        // IsClone check above, and only the keys are set here.
         if (_surfaceItemFieldData.surfaceFieldID == 0 || this.IsClone)
         {
             _surfaceItemFieldData.surfaceFieldID = fieldRecId;
@@ -89,8 +89,8 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
                 if (surfaceNotesControl != null)
                 {
                     // Confidential must be set before ReloadControl so the reload sees the flag.
-                    surfaceNotesControl.Confidential = ISControlled;
-                    surfaceNotesControl.ReloadControl(_surfaceItemFieldData, AlternateViewForPermission);
+                    surfaceNotesControl.Confidential = isControlled;
+                    surfaceNotesControl.ReloadControl(_surfaceItemFieldData, alternateView);
                     return;
                 }
                 // A notes control that is not found falls through to nothing. The generic reload
@@ -98,10 +98,10 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
                 break;
             default:
                 //load controlled value to correct control
-                dynamic controlToDisable = this.FindControl(controlName);
-                if (controlToDisable != null)
+                dynamic controlOther = this.FindControl(controlName);
+                if (controlOther != null)
                 {
-                    controlToDisable.ReloadControl(_surfaceItemFieldData, AlternateViewForPermission);
+                    controlOther.ReloadControl(_surfaceItemFieldData, alternateView);
                 }
                 break;
         }
@@ -115,13 +115,13 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
     void SetSurfaceControlState(oSurfaceItem _surfaceItem, EnumerableRowCollection<DataRow> fieldDataTableEnum, DataRow fieldRow, oSurfaceField relatedField = null)
     {
         //set basic attributes
-        var surfaceFieldNametoHide = fieldRow["surfaceFieldName"].ToString();
+        var surfaceFieldName = fieldRow["surfaceFieldName"].ToString();
         var controlledValue = fieldRow["controlledValue"].ToString();
-        var ISControlled = false;
+        var isControlled = false;
         // If TryParse fails, the out value is false, so missing or bad flags read as false.
-        bool.TryParse(fieldRow["isControlled"].ToString(), out ISControlled);
-        var AlternateViewForPermission = false;
-        bool.TryParse(fieldRow["alternateView"].ToString(), out AlternateViewForPermission);
+        bool.TryParse(fieldRow["isControlled"].ToString(), out isControlled);
+        var alternateView = false;
+        bool.TryParse(fieldRow["alternateView"].ToString(), out alternateView);
         // int.Parse throws if recId is empty or not a number.
         var fieldRecId = int.Parse(fieldRow["recId"].ToString());
 
@@ -141,7 +141,7 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
         {
             module = _module.module;
             control = _module.control;
-            controlName = _module.objectName + surfaceFieldNametoHide;
+            controlName = _module.objectName + surfaceFieldName;
         }
 
         //get correct Surface Item Field
@@ -190,17 +190,17 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
                 dynamic surfaceNotesControl = this.FindControl(controlName);
                 if (surfaceNotesControl != null)
                 {
-                    surfaceNotesControl.Confidential = ISControlled;
-                    surfaceNotesControl.ReloadControl(_surfaceItemFieldData, AlternateViewForPermission);
+                    surfaceNotesControl.Confidential = isControlled;
+                    surfaceNotesControl.ReloadControl(_surfaceItemFieldData, alternateView);
                     return;
                 }
                 break;
             default:
                 //load controlled value to correct control
-                dynamic controlToDisable = this.FindControl(controlName);
-                if (controlToDisable != null)
+                dynamic controlOther = this.FindControl(controlName);
+                if (controlOther != null)
                 {
-                    controlToDisable.ReloadControl(_surfaceItemFieldData, AlternateViewForPermission);
+                    controlOther.ReloadControl(_surfaceItemFieldData, alternateView);
                 }
                 break;
         }

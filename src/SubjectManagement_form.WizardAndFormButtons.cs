@@ -21,7 +21,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
             Session["surfaceImageItemId"] = lnkImagePanel.Attributes["data-id"];
             Session["surfaceImageFieldId"] = lnkImagePanel.Attributes["data-fieldId"];
         }
-        System.Web.UI.ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "modImageUpload", "$('#modImageUpload').modal();", true);
+        ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "modImageUpload", "$('#modImageUpload').modal();", true);
     }
 
     protected void surfaceActionButton_Click(object sender, EventArgs e)
@@ -44,7 +44,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                 // When the source field belongs to another surface and this form is a child, the
                 // value comes from the saved parent item in the database. Otherwise it comes from
                 // the control already on this form.
-                if (oParentField.surfaceId != oField.surfaceId && (bool)IsChildSurface)
+                if (oParentField.surfaceId != oField.surfaceId && IsChildSurface)
                 {
                     // This reads the parent item's stored value for the source field. If the
                     // parent item has no saved value for that field, the copy is skipped.
@@ -84,11 +84,11 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                             // A contact detail is stored as one string with its parts separated by
                             // "~|~". Each part carries its sequence digit at index 1 and its value
                             // from index 3 on.
-                            string[] strTemp = oPData.surfaceFieldValueChar.Split(new String[] { "~|~" }, StringSplitOptions.None);
+                            string[] contactParts = oPData.surfaceFieldValueChar.Split(new String[] { "~|~" }, StringSplitOptions.None);
 
-                            for (int i = 0; i < strTemp.Length; i++)
+                            for (int i = 0; i < contactParts.Length; i++)
                             {
-                                string value = strTemp[i];
+                                string value = contactParts[i];
                                 // The sequence is 1-based and matches the numeric suffix on the
                                 // target control IDs, for example field name + "2".
                                 sequence += 1;
@@ -209,7 +209,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                         ActiveTabPanel = string.Empty;
 
                         // A child form returns to its parent item's form.
-                        if ((bool)IsChildSurface)
+                        if (IsChildSurface)
                         {
                             // Only the first matching parent item and surface are used. The inner
                             // and outer breaks leave both loops after the first redirect is
@@ -223,7 +223,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                     oSCP.SurfaceAppItem = oParentItem;
                                     // Going up one level: a sub-child's grandparent becomes the
                                     // parent of the reopened form, which is itself then a child.
-                                    if ((bool)IsSubChildSurface)
+                                    if (IsSubChildSurface)
                                     {
                                         oSCP.ParentSurfaceId = ChildParentSurfaceId;
                                         oSCP.ParentSurfaceItemId = ChildParentSurfaceItemId;
@@ -248,7 +248,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                     // Passing false lets the page lifecycle finish instead of
                                     // aborting the thread, so the code after this call still runs
                                     // during this request.
-                                    Response.Redirect(Request.Url.AbsoluteUri.Split(new char[] { '?' })[0] + "?mode=form", false);
+                                    Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0] + "?mode=form", false);
                                     break;
                                 }
                                 break;
@@ -264,16 +264,16 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                             oSCP.ParentSurfaceItemId = ParentSurfaceItemId;
                             oSCP.ChildParentSurfaceId = 0;
                             oSCP.ChildParentSurfaceItemId = 0;
-                            oSCP.IsChildSurface = (bool)IsChildSurface;
+                            oSCP.IsChildSurface = IsChildSurface;
                             oSCP.IsSubChildSurface = false;
-                            oSCP.IsClone = (bool)IsClone;
+                            oSCP.IsClone = IsClone;
                             Session["SurfaceControlParcel"] = oSCP;
-                            Response.Redirect(Request.Url.AbsoluteUri.Split(new char[] { '?' })[0], false);
+                            Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0], false);
                         }
                     }
                     else if (oUser.userType == 1 && oSetup.code != "SHOU-1")
                     {
-                        if ((bool)IsChildSurface)
+                        if (IsChildSurface)
                         {
                             foreach (oSurfaceItem oParentItem in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", ParentSurfaceItemId.ToString(), "", "pal_", false))
                             {
@@ -282,7 +282,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                     oSurfaceControlParcel oSCP = new oSurfaceControlParcel();
                                     oSCP.SurfaceApp = oParent;
                                     oSCP.SurfaceAppItem = oParentItem;
-                                    if ((bool)IsSubChildSurface)
+                                    if (IsSubChildSurface)
                                     {
                                         oSCP.ParentSurfaceId = ChildParentSurfaceId;
                                         oSCP.ParentSurfaceItemId = ChildParentSurfaceItemId;
@@ -304,7 +304,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                     }
                                     Session["SurfaceControlParcel"] = oSCP;
                                     Session["childAppName"] = oParent.name;
-                                    Response.Redirect(Request.Url.AbsoluteUri.Split(new char[] { '?' })[0] + "?mode=form", false);
+                                    Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0] + "?mode=form", false);
                                     break;
                                 }
                                 break;
@@ -319,11 +319,11 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                             oSCP.ParentSurfaceItemId = ParentSurfaceItemId;
                             oSCP.ChildParentSurfaceId = ChildParentSurfaceId;
                             oSCP.ChildParentSurfaceItemId = ChildParentSurfaceItemId;
-                            oSCP.IsChildSurface = (bool)IsChildSurface;
-                            oSCP.IsSubChildSurface = (bool)IsSubChildSurface;
-                            oSCP.IsClone = (bool)IsClone;
+                            oSCP.IsChildSurface = IsChildSurface;
+                            oSCP.IsSubChildSurface = IsSubChildSurface;
+                            oSCP.IsClone = IsClone;
                             Session["SurfaceControlParcel"] = oSCP;
-                            Response.Redirect(Request.Url.AbsoluteUri.Split(new char[] { '?' })[0], false);
+                            Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0], false);
                         }
                     }
                     else
@@ -331,12 +331,12 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                         // Any other user has the session user removed and sees the
                         // registration-complete dialog instead of being redirected.
                         utils.disposeSession("user");
-                        System.Web.UI.ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "myRegModal", "$('#modCompleteReg').modal();", true);
+                        ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "myRegModal", "$('#modCompleteReg').modal();", true);
                     }
                 }
 
                 // Runs whenever the save succeeds, even if a redirect was queued above.
-                if ((bool)SurfaceApp.isModal) System.Web.UI.ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "hideSurfaceModal", "CloseAllModals();", true);
+                if (SurfaceApp.isModal) ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "hideSurfaceModal", "CloseAllModals();", true);
             }
         }
         catch (Exception ex)
@@ -364,7 +364,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
             {
                 SetNextTab(oFields);
                 SetCustomVisible();
-                if ((bool)SurfaceApp.isModal) System.Web.UI.ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "showSurfaceFormModal", "$('#modSurfaceForm" + SurfaceApp.name + "').modal();", true);
+                if (SurfaceApp.isModal) ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "showSurfaceFormModal", "$('#modSurfaceForm" + SurfaceApp.name + "').modal();", true);
             }
             else
             {
@@ -392,7 +392,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
             SetPreviousTab(oFields);
 
             upSurface.Update();
-            if ((bool)SurfaceApp.isModal) System.Web.UI.ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "showSurfaceFormModal", "$('#modSurfaceForm" + SurfaceApp.name + "').modal();", true);
+            if (SurfaceApp.isModal) ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "showSurfaceFormModal", "$('#modSurfaceForm" + SurfaceApp.name + "').modal();", true);
         }
         catch (Exception ex)
         {
@@ -415,7 +415,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
             SurfaceAppGridEditTypeId = 0;
             ActiveTabPanel = string.Empty;
 
-            if ((bool)IsChildSurface)
+            if (IsChildSurface)
             {
                 foreach (oSurfaceItem oParentItem in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", ParentSurfaceItemId.ToString(), "", "pal_", false))
                 {
@@ -424,7 +424,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                         oSurfaceControlParcel oSCP = new oSurfaceControlParcel();
                         oSCP.SurfaceApp = oParent;
                         oSCP.SurfaceAppItem = oParentItem;
-                        if ((bool)IsSubChildSurface)
+                        if (IsSubChildSurface)
                         {
                             oSCP.ParentSurfaceId = ChildParentSurfaceId;
                             oSCP.ParentSurfaceItemId = ChildParentSurfaceItemId;
@@ -446,7 +446,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                         }
                         Session["SurfaceControlParcel"] = oSCP;
                         Session["childAppName"] = oParent.name;
-                        Response.Redirect(Request.Url.AbsoluteUri.Split(new char[] { '?' })[0] + "?mode=form", false);
+                        Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0] + "?mode=form", false);
                         break;
                     }
                     break;
@@ -461,11 +461,11 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                 oSCP.ParentSurfaceItemId = ParentSurfaceItemId;
                 oSCP.ChildParentSurfaceId = ChildParentSurfaceId;
                 oSCP.ChildParentSurfaceItemId = ChildParentSurfaceItemId;
-                oSCP.IsChildSurface = (bool)IsChildSurface;
-                oSCP.IsSubChildSurface = (bool)IsSubChildSurface;
-                oSCP.IsClone = (bool)IsClone;
+                oSCP.IsChildSurface = IsChildSurface;
+                oSCP.IsSubChildSurface = IsSubChildSurface;
+                oSCP.IsClone = IsClone;
                 Session["SurfaceControlParcel"] = oSCP;
-                Response.Redirect(Request.Url.AbsoluteUri.Split(new char[] { '?' })[0], false);
+                Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0], false);
             }
         }
         catch (Exception ex)
@@ -478,7 +478,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
     protected void btnMediswitch_Click(object sender, EventArgs e)
     {
-        System.Web.UI.ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "modMediSwitchMSV", "$('#modMediSwitchMSV" + SurfaceApp.name + "').modal();", true);
+        ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "modMediSwitchMSV", "$('#modMediSwitchMSV" + SurfaceApp.name + "').modal();", true);
     }
 
 
@@ -544,11 +544,11 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
             oSCP.ParentSurfaceItemId = ParentSurfaceItemId;
             oSCP.ChildParentSurfaceId = ChildParentSurfaceId;
             oSCP.ChildParentSurfaceItemId = ChildParentSurfaceItemId;
-            oSCP.IsChildSurface = (bool)IsChildSurface;
-            oSCP.IsSubChildSurface = (bool)IsSubChildSurface;
-            oSCP.IsClone = (bool)IsClone;
+            oSCP.IsChildSurface = IsChildSurface;
+            oSCP.IsSubChildSurface = IsSubChildSurface;
+            oSCP.IsClone = IsClone;
             Session["SurfaceControlParcel"] = oSCP;
-            Response.Redirect(Request.Url.AbsoluteUri.Split(new char[] { '?' })[0], false);
+            Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0], false);
         }
         catch (Exception ex)
         {
@@ -652,7 +652,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
     {
         CheckBox chkToggle = (CheckBox)sender;
         // Passing true or false to EnableInlineButtons sets the inline button layout.
-        if (chkToggle != null) EnableInlineButtons((bool)chkToggle.Checked);
+        if (chkToggle != null) EnableInlineButtons(chkToggle.Checked);
         upSurface.Update();
     }
 
@@ -670,10 +670,10 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
         oSCP.SurfaceAppItem = SurfaceAppItem;
         oSCP.ParentSurfaceId = ParentSurfaceId;
         oSCP.ParentSurfaceItemId = ParentSurfaceItemId;
-        oSCP.IsChildSurface = (bool)IsChildSurface;
-        oSCP.IsClone = (bool)IsClone;
+        oSCP.IsChildSurface = IsChildSurface;
+        oSCP.IsClone = IsClone;
         Session["SurfaceControlParcel"] = oSCP;
-        Response.Redirect(Request.Url.AbsoluteUri.Split(new char[] { '?' })[0] + "?mode=view", false);
+        Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0] + "?mode=view", false);
     }
 
     protected void CheckBox_FixAutoPostBack_OnPreRender(object sender, System.EventArgs e)

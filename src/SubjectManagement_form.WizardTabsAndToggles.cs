@@ -33,7 +33,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
             HtmlGenericControl li_tab = (HtmlGenericControl)pnlSurfaceForm.FindControl("li_" + fPrefix + field.surfaceFieldName);
             
             if(li_tab != null)
-            if ((oUser.userType >= field.accessLevel && oUser.userType != 5) || (oUser.mimicUserType >= field.accessLevel && oUser.userType == 5))
+            if ((oUser.userType >= field.accessLevel && oUser.userType != (int)pNums.UserType.Mimic) || (oUser.mimicUserType >= field.accessLevel && oUser.userType == (int)pNums.UserType.Mimic))
             if (SurfaceApp.isWizzard && !field.isHiddenFromWizzard)
             {
                 if (field.isHiddenFromForm == false || (isView && !field.isHiddenFromView))
@@ -147,12 +147,12 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
             int finalTabIndex = 0;
             int i = 0;
             bool nextTab = false;
-            for (int iType = 0; iType < fieldTabs.Count; iType++)
+            for (int tabIndex = 0; tabIndex < fieldTabs.Count; tabIndex++)
             {
-                oSurfaceField field = (oSurfaceField)fieldTabs[iType];
+                oSurfaceField field = (oSurfaceField)fieldTabs[tabIndex];
                 if(field.isHiddenFromWizzard==false)
-                if ((User.userType >= field.accessLevel && User.userType != 5) || (User.mimicUserType >= field.accessLevel && User.userType == 5))
-                    finalTabIndex = iType + 1;
+                if ((User.userType >= field.accessLevel && User.userType != (int)pNums.UserType.Mimic) || (User.mimicUserType >= field.accessLevel && User.userType == (int)pNums.UserType.Mimic))
+                    finalTabIndex = tabIndex + 1;
             }
             // numberSteps counts eligible fields even when their li control is missing, but step
             // only counts those that have one, so the labels can read lower than the total.
@@ -160,7 +160,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
             int numberSteps = 0;
             foreach (oSurfaceField field in fieldTabs)
                 if (field.isHiddenFromWizzard == false)
-                    if ((User.userType >= field.accessLevel && User.userType != 5) || (User.mimicUserType >= field.accessLevel && User.userType == 5))
+                    if ((User.userType >= field.accessLevel && User.userType != (int)pNums.UserType.Mimic) || (User.mimicUserType >= field.accessLevel && User.userType == (int)pNums.UserType.Mimic))
                         numberSteps++;
             foreach (oSurfaceField field in fieldTabs)
             {
@@ -168,7 +168,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
                 HtmlGenericControl li_tab = (HtmlGenericControl)pnlSurfaceForm.FindControl("li_f" + field.surfaceFieldName);
                 if (field.isHiddenFromWizzard==false)
-                if ((User.userType >= field.accessLevel && User.userType != 5) || (User.mimicUserType >= field.accessLevel && User.userType == 5))
+                if ((User.userType >= field.accessLevel && User.userType != (int)pNums.UserType.Mimic) || (User.mimicUserType >= field.accessLevel && User.userType == (int)pNums.UserType.Mimic))
                 if (li_tab != null)
                 {
                     ++step;
@@ -254,19 +254,19 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
             // it hides Previous and shows Cancel. If no tab is eligible it stays at Count, which i
             // never equals inside the loop.
             int finalTabIndex = fieldTabs.Count;
-            for (int iType = fieldTabs.Count - 1; iType >= 0; iType--)
+            for (int tabIndex = fieldTabs.Count - 1; tabIndex >= 0; tabIndex--)
             {
-                oSurfaceField field = (oSurfaceField)fieldTabs[iType];
+                oSurfaceField field = (oSurfaceField)fieldTabs[tabIndex];
                 if (field.isHiddenFromWizzard == false)
-                if ((User.userType >= field.accessLevel && User.userType != 5) || (User.mimicUserType >= field.accessLevel && User.userType == 5))
-                    finalTabIndex = iType;
+                if ((User.userType >= field.accessLevel && User.userType != (int)pNums.UserType.Mimic) || (User.mimicUserType >= field.accessLevel && User.userType == (int)pNums.UserType.Mimic))
+                    finalTabIndex = tabIndex;
             }
 
             int step = 0;
             int numberSteps = 0;
             foreach (oSurfaceField field in fieldTabs)
                 if (field.isHiddenFromWizzard == false)
-                    if ((User.userType >= field.accessLevel && User.userType != 5) || (User.mimicUserType >= field.accessLevel && User.userType == 5))
+                    if ((User.userType >= field.accessLevel && User.userType != (int)pNums.UserType.Mimic) || (User.mimicUserType >= field.accessLevel && User.userType == (int)pNums.UserType.Mimic))
                         numberSteps++;
             // Starts one past the count so the first eligible tab met in reverse gets the last
             // step number; with 3 eligible tabs they are labelled 3, 2, 1 in that order.
@@ -285,7 +285,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                 --i;
 
                 if (field.isHiddenFromWizzard==false)
-                if ((User.userType >= field.accessLevel && User.userType != 5) || (User.mimicUserType >= field.accessLevel && User.userType == 5))
+                if ((User.userType >= field.accessLevel && User.userType != (int)pNums.UserType.Mimic) || (User.mimicUserType >= field.accessLevel && User.userType == (int)pNums.UserType.Mimic))
                 {
                     HtmlGenericControl li_tab = (HtmlGenericControl)pnlSurfaceForm.FindControl("li_f" + field.surfaceFieldName);
                     if (li_tab != null)
@@ -378,7 +378,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                     {
                         if (field.isHiddenFromWizzard == true)
                         {
-                            if ((oUser.userType >= 2 && oUser.userType != 5) || (oUser.mimicUserType >= 2 && oUser.userType == 5))
+                            if ((oUser.userType >= 2 && oUser.userType != (int)pNums.UserType.Mimic) || (oUser.mimicUserType >= 2 && oUser.userType == (int)pNums.UserType.Mimic))
                                 li_tab.Attributes.Remove("style");
                             else
                                 if (li_tab.Attributes.ToString().Contains("style") == false)
@@ -386,7 +386,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                         }
                         else
                         {
-                            if ((field.isHiddenFromForm == false || (isView && !field.isHiddenFromView)) && (((oUser.userType >= field.accessLevel) && oUser.userType != 5) || ((oUser.mimicUserType >= field.accessLevel) && oUser.userType == 5)))
+                            if ((field.isHiddenFromForm == false || (isView && !field.isHiddenFromView)) && (((oUser.userType >= field.accessLevel) && oUser.userType != (int)pNums.UserType.Mimic) || ((oUser.mimicUserType >= field.accessLevel) && oUser.userType == (int)pNums.UserType.Mimic)))
                             {
                                 li_tab.Attributes.Remove("style");
                                 ++iTab;
@@ -400,7 +400,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                     }
                     else
                     {
-                        if ((field.isHiddenFromForm == false || (isView && !field.isHiddenFromView)) && ((oUser.userType >= field.accessLevel && oUser.userType != 5) || (oUser.mimicUserType >= field.accessLevel && oUser.userType == 5)))
+                        if ((field.isHiddenFromForm == false || (isView && !field.isHiddenFromView)) && ((oUser.userType >= field.accessLevel && oUser.userType != (int)pNums.UserType.Mimic) || (oUser.mimicUserType >= field.accessLevel && oUser.userType == (int)pNums.UserType.Mimic)))
                         { li_tab.Attributes.Remove("style"); }
                         else
                         {
@@ -433,7 +433,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
             // right one.
             int numberSteps = -1;
             foreach (oSurfaceField field in fieldTabs)
-                if ((oUser.userType >= field.accessLevel && oUser.userType != 5) || (oUser.mimicUserType >= field.accessLevel && oUser.userType == 5))
+                if ((oUser.userType >= field.accessLevel && oUser.userType != (int)pNums.UserType.Mimic) || (oUser.mimicUserType >= field.accessLevel && oUser.userType == (int)pNums.UserType.Mimic))
                     numberSteps++;
             int step = -1;
             int i = -1;
@@ -449,7 +449,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                 // number.
                 if (li_tab != null && span_hidden != null && lb_left != null && lb_right != null)
                 {
-                    if ((oUser.userType >= field.accessLevel && oUser.userType != 5) || (oUser.mimicUserType >= field.accessLevel && oUser.userType == 5))
+                    if ((oUser.userType >= field.accessLevel && oUser.userType != (int)pNums.UserType.Mimic) || (oUser.mimicUserType >= field.accessLevel && oUser.userType == (int)pNums.UserType.Mimic))
                         li_tab.Visible = true;
                     else
                     {
