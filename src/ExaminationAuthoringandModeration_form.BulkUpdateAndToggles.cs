@@ -143,7 +143,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
     {
         // The "~<>" criterion leaves out the item being edited, so an item never clashes with its
         // own saved value.
-        foreach (oSurfaceFieldData sfd in (ArrayList)xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceFieldId,surfaceItemId", field.recId.ToString() + ",~<>" + surfaceItemId.ToString(), "", "pal_", false))
+        foreach (oSurfaceFieldData sfd in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceFieldId,surfaceItemId", field.recId.ToString() + ",~<>" + surfaceItemId.ToString(), "", "pal_", false))
         {
             // Numbers are compared through their string form. For example, stored 42 matches "42"
             // but not "042".
@@ -178,9 +178,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
     {
         string body = string.Empty;
         string subject = string.Empty;
-        oEmail email2 = new oEmail();
+        oEmail message = new oEmail();
         // Only type 5 templates are searched, and the name match ignores case.
-        foreach (oTemplate template in (ArrayList)xData.GetTypedByCriteriaSpecific("recId", typeof(oTemplate), "templateTypeId", 5.ToString(), "", "pal_", false))
+        foreach (oTemplate template in xData.GetTypedByCriteriaSpecific("recId", typeof(oTemplate), "templateTypeId", 5.ToString(), "", "pal_", false))
         {
             if (template.templateName.ToLower() == "patient registration notification")
             {
@@ -203,12 +203,12 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
         // The from, bcc and to addresses all come from app settings, so changing recipients needs
         // no code change.
-        email2.fromAddress = ConfigurationManager.AppSettings["from"];
-        email2.bccAddress = ConfigurationManager.AppSettings["bcc"];
-        email2.toAddress = ConfigurationManager.AppSettings["admin"];
-        email2.Subject = subject;
-        email2.Body = body;
-        return communication.SendAnEmail(email2, "");
+        message.fromAddress = ConfigurationManager.AppSettings["from"];
+        message.bccAddress = ConfigurationManager.AppSettings["bcc"];
+        message.toAddress = ConfigurationManager.AppSettings["admin"];
+        message.Subject = subject;
+        message.Body = body;
+        return communication.SendAnEmail(message, "");
     }
 
     /// <summary>
@@ -544,10 +544,10 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                             // selects "A" and "B".
                                             string txt = lbl != null ? lbl.Text : null;
                                             if (txt != null) box.ClearSelection();
-                                            foreach (string item2 in (txt == null ? new string[0] : txt.Split(';')))
+                                            foreach (string selectedText in (txt == null ? new string[0] : txt.Split(';')))
                                             {
                                                 foreach (ListItem litem in box.Items)
-                                                    if (litem.Text.Trim() == item2.Trim())
+                                                    if (litem.Text.Trim() == selectedText.Trim())
                                                         litem.Selected = true;
                                             }
                                             box.Visible = true;

@@ -29,8 +29,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
             {
                 foreach (oSurfaceGridOptions surfaceOption in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridOptions), "surfaceId", surfaceItem.surfaceId.ToString(), "", "pal_", false))
                 {
-                    pSurfaceGridEditType childSurface = (pSurfaceGridEditType)Enum.ToObject(typeof(pSurfaceGridEditType), surfaceOption.surfaceGridEditTypeId);
-                    if (childSurface == pSurfaceGridEditType.Modal)
+                    pSurfaceGridEditType editType = (pSurfaceGridEditType)Enum.ToObject(typeof(pSurfaceGridEditType), surfaceOption.surfaceGridEditTypeId);
+                    if (editType == pSurfaceGridEditType.Modal)
                     {
                         foreach (oSurface subSurface in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "recId", surfaceItem.surfaceId.ToString(), "", "pal_", false))
                         {
@@ -56,19 +56,19 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                             Panel pnlSurfaceFieldModal = (Panel)ctlSurface.FindControl("pnlSurfaceFieldModal");
                             if (pnlSurfaceFieldModal != null) pnlSurfaceFieldModal.Visible = false;
 
-                            var isSubChild = string.Empty;
+                            var subChildSuffix = string.Empty;
                             // A surface that is itself a child targets the "Sub" placeholder,
                             // label, update panel and modal. This keeps a nested edit from
                             // replacing the panel its parent is shown in.
                             if (IsChildSurface)
                             {
-                                isSubChild = "Sub";
+                                subChildSuffix = "Sub";
                                 ctlSurface.IsSubChildSurface = true;
                             }
 
-                            PlaceHolder plcChildApp = Parent.FindControl("plcChildApp" + isSubChild) as PlaceHolder;
-                            Label lblChildAppTitle = Parent.FindControl("lblChildAppTitle" + isSubChild) as Label;
-                            UpdatePanel upChildApp = Parent.FindControl("upChildApp" + isSubChild) as UpdatePanel;
+                            PlaceHolder plcChildApp = Parent.FindControl("plcChildApp" + subChildSuffix) as PlaceHolder;
+                            Label lblChildAppTitle = Parent.FindControl("lblChildAppTitle" + subChildSuffix) as Label;
+                            UpdatePanel upChildApp = Parent.FindControl("upChildApp" + subChildSuffix) as UpdatePanel;
                             if (plcChildApp != null)
                             {
                                 // Clearing first leaves exactly one child surface in the
@@ -85,7 +85,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                 upChildApp.Update();
                             }
                             // Runs after the partial postback so the modal opens on the client.
-                            ScriptManager.RegisterStartupScript(Page, Page.GetType(), "myChildAppEdit", "$('#modChildApp" + isSubChild + "').modal();", true);
+                            ScriptManager.RegisterStartupScript(Page, Page.GetType(), "myChildAppEdit", "$('#modChildApp" + subChildSuffix + "').modal();", true);
                         }
                     }
                 }

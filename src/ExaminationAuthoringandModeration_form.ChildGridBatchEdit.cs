@@ -64,10 +64,10 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
                                 if (_ParentTemplatePanel != null)
                                 {
-                                    int childRelationalSurfaceId = 0;
-                                    // A non-numeric relationalValues leaves the id at 0, which is
-                                    // still passed to the child queries.
-                                    int.TryParse(oSurfaceFieldChild.relationalValues, out childRelationalSurfaceId);
+                                    int rowLimit = 0;
+                                    // A non-numeric relationalValues leaves the limit at 0, which
+                                    // is still passed to the child queries.
+                                    int.TryParse(oSurfaceFieldChild.relationalValues, out rowLimit);
 
                                     DataTable childSurfaceData = new DataTable();
 
@@ -94,13 +94,13 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                     // get mentorship data
                                     else if (handler.ReturnSetup().code == "STUD-1" && SurfaceApp.name == "ScholarInformation" && oChildSurface.name.Contains("Mentorship"))
                                     {
-                                        List<oDynamicParam> deviceParams = new List<oDynamicParam>();
+                                        List<oDynamicParam> mentorshipParams = new List<oDynamicParam>();
                                         oDynamicParam intChildParam = new oDynamicParam();
                                         // The same record id goes under the name ProfilesItemId
                                         // for the mentorship procedure.
                                         intChildParam.paramDisplayName = "ProfilesItemId";
                                         intChildParam.paramObject = SurfaceAppItemId;
-                                        deviceParams.Add(intChildParam);
+                                        mentorshipParams.Add(intChildParam);
 
                                         oDynamicParam optionParam = new oDynamicParam();
                                         optionParam.paramDisplayName = "option";
@@ -108,15 +108,15 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                         // option "2", otherwise "1". For example, "menteeList"
                                         // sends "2".
                                         optionParam.paramObject = oSurfaceFieldChild.surfaceFieldName.ToUpper().Contains("MENTEE") ? "2" : "1";
-                                        deviceParams.Add(optionParam);
+                                        mentorshipParams.Add(optionParam);
 
-                                        childSurfaceData = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_STUD1_GetMentorshipChildSurfaceData", deviceParams, "pal_", false);
+                                        childSurfaceData = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_STUD1_GetMentorshipChildSurfaceData", mentorshipParams, "pal_", false);
                                     }
                                     // if regular data
                                     else if (oSurfaceFieldChild.isControlled)
-                                        childSurfaceData = xData.GetChildSurfaceQueryDataSummarized(oChildSurface.recId, SurfaceAppItemId, childRelationalSurfaceId, false);
+                                        childSurfaceData = xData.GetChildSurfaceQueryDataSummarized(oChildSurface.recId, SurfaceAppItemId, rowLimit, false);
                                     else
-                                        childSurfaceData = xData.GetChildSurfaceQueryData(oChildSurface.recId, SurfaceAppItem.recId, childRelationalSurfaceId, false);
+                                        childSurfaceData = xData.GetChildSurfaceQueryData(oChildSurface.recId, SurfaceAppItem.recId, rowLimit, false);
                                     #endregion
 
                                     // Stays null when the panel holds no Repeater, which skips the
@@ -152,9 +152,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                             // the error page.
                                             int childRecId = int.Parse(lnkRepeat.CommandArgument);
 
-                                            RepeaterItem lnkItem = childSurfaceRepeater.Items[0];
+                                            RepeaterItem repeaterItem = childSurfaceRepeater.Items[0];
 
-                                            EditChild(childRecId, lnkItem, false);
+                                            EditChild(childRecId, repeaterItem, false);
                                         }
                                     }
                                 }

@@ -37,17 +37,17 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
             {
                 foreach (DataRow fieldrow in this.MainFieldTable.AsEnumerable().Where(row => row.Field<int>("surfaceId") == childSurface.recId).ToList())
                 {
-                    bool isOn = false;
-                    bool isOff = false;
-                    bool.TryParse(fieldrow["isControlled"].ToString(), out isOn);
-                    bool.TryParse(fieldrow["isReadOnly"].ToString(), out isOff);
+                    bool isControlled = false;
+                    bool isReadOnly = false;
+                    bool.TryParse(fieldrow["isControlled"].ToString(), out isControlled);
+                    bool.TryParse(fieldrow["isReadOnly"].ToString(), out isReadOnly);
                     // int.Parse throws on a missing or non-numeric surfaceId or parentId. The
                     // catch below then sends the user to the error page.
                     int surId = int.Parse(fieldrow["surfaceId"].ToString());
                     int _parentId = int.Parse(fieldrow["parentId"].ToString());
-                    string surName = fieldrow["surfaceFieldName"].ToString();
-                    string type = fieldrow["relationalSurface"].ToString();
-                    string vals = fieldrow["relationalValues"].ToString();
+                    string fieldName = fieldrow["surfaceFieldName"].ToString();
+                    string relationalSurface = fieldrow["relationalSurface"].ToString();
+                    string relationalValues = fieldrow["relationalValues"].ToString();
                     bool defCurr = false;
                     bool.TryParse(fieldrow["defaultToCurrent"].ToString(), out defCurr);
                     bool isComp = false;
@@ -61,22 +61,22 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                         Panel pnlCompare = null;
                         UpdatePanel up = null;
 
-                        string fieldname = childfield["surfaceFieldName"].ToString();
+                        string childFieldName = childfield["surfaceFieldName"].ToString();
                         
-                        if (this.pnlSurfaceForm.FindControl("div" + surName) != null)
-                            div = (HtmlGenericControl)this.pnlSurfaceForm.FindControl("div" + surName);
+                        if (this.pnlSurfaceForm.FindControl("div" + fieldName) != null)
+                            div = (HtmlGenericControl)this.pnlSurfaceForm.FindControl("div" + fieldName);
 
-                        if (this.pnlSurfaceForm.FindControl("pnlSurfaceGrid_" + this.SurfaceApp.recId.ToString() + "_" + surName) != null)
-                            pnlGrid = (Panel)this.pnlSurfaceForm.FindControl("pnlSurfaceGrid_" + this.SurfaceApp.recId.ToString() + "_" + surName);
+                        if (this.pnlSurfaceForm.FindControl("pnlSurfaceGrid_" + this.SurfaceApp.recId.ToString() + "_" + fieldName) != null)
+                            pnlGrid = (Panel)this.pnlSurfaceForm.FindControl("pnlSurfaceGrid_" + this.SurfaceApp.recId.ToString() + "_" + fieldName);
 
-                        if (this.pnlSurfaceForm.FindControl("pnlSurfaceCompare_" + this.SurfaceApp.recId.ToString() + "_" + surName) != null)
-                            pnlCompare = (Panel)this.pnlSurfaceForm.FindControl("pnlSurfaceCompare_" + this.SurfaceApp.recId.ToString() + "_" + surName);
+                        if (this.pnlSurfaceForm.FindControl("pnlSurfaceCompare_" + this.SurfaceApp.recId.ToString() + "_" + fieldName) != null)
+                            pnlCompare = (Panel)this.pnlSurfaceForm.FindControl("pnlSurfaceCompare_" + this.SurfaceApp.recId.ToString() + "_" + fieldName);
 
-                        if (this.pnlSurfaceForm.FindControl("pnlSurfaceForm_" + this.SurfaceApp.recId.ToString() + "_" + surName) != null)
-                            pnlForm = (Panel)this.pnlSurfaceForm.FindControl("pnlSurfaceForm_" + this.SurfaceApp.recId.ToString() + "_" + surName);
+                        if (this.pnlSurfaceForm.FindControl("pnlSurfaceForm_" + this.SurfaceApp.recId.ToString() + "_" + fieldName) != null)
+                            pnlForm = (Panel)this.pnlSurfaceForm.FindControl("pnlSurfaceForm_" + this.SurfaceApp.recId.ToString() + "_" + fieldName);
 
-                        if (this.pnlSurfaceForm.FindControl("up" + fieldname) != null)
-                            up = (UpdatePanel)this.pnlSurfaceForm.FindControl("up" + fieldname);
+                        if (this.pnlSurfaceForm.FindControl("up" + childFieldName) != null)
+                            up = (UpdatePanel)this.pnlSurfaceForm.FindControl("up" + childFieldName);
 
                         // The container div is required. Without it, the loop stops for this field
                         // and the page is left as it is.
@@ -91,8 +91,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
                         // relationalValues is parsed as an int to pass to the data queries. Text
                         // that is not a number gives 0.
-                        int _p = 0;
-                        int.TryParse(vals, out _p);
+                        int rowLimit = 0;
+                        int.TryParse(relationalValues, out rowLimit);
 
                         // Two setups with the code "STUD-1" load child data through their own
                         // stored procedures instead of the generic queries. The device-management
@@ -122,24 +122,24 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                             param.paramObject = this.SurfaceAppItemId;
                             parameters.Add(param);
 
-                            oDynamicParam param2 = new oDynamicParam();
-                            param2.paramDisplayName = "option";
+                            oDynamicParam optionParam = new oDynamicParam();
+                            optionParam.paramDisplayName = "option";
                             // The option is "2" when the field name contains "MENTEE" in any
                             // letter case, and "1" otherwise. The same procedure then returns the
                             // matching side of the relationship.
-                            param2.paramObject = surName.ToUpper().Contains("MENTEE") ? "2" : "1";
-                            parameters.Add(param2);
+                            optionParam.paramObject = fieldName.ToUpper().Contains("MENTEE") ? "2" : "1";
+                            parameters.Add(optionParam);
       
                             dt = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_STUD1_GetMentorshipChildSurfaceData", parameters, "pal_");
                         }
-                        else if (isOn)
-                            dt = xData.GetChildSurfaceQueryDataSummarized(childId, this.SurfaceAppItemId, _p, false);
+                        else if (isControlled)
+                            dt = xData.GetChildSurfaceQueryDataSummarized(childId, this.SurfaceAppItemId, rowLimit, false);
                         else
                         {
                             if (childSurface.isPublished)
-                                dt = xData.GetChildPublishedSurfaceData(childId, this.SurfaceAppItemId, handler.ReturnUser().recId, _p);
+                                dt = xData.GetChildPublishedSurfaceData(childId, this.SurfaceAppItemId, handler.ReturnUser().recId, rowLimit);
                             else
-                                dt = xData.GetChildSurfaceQueryData(childId, this.SurfaceAppItemId, _p);
+                                dt = xData.GetChildSurfaceQueryData(childId, this.SurfaceAppItemId, rowLimit);
 
                             // When the record has no child rows and the field defaults to current,
                             // the data is loaded again with item 0 and value 0. In that call, the
@@ -175,8 +175,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
                             // Inline edit of the first row needs a bound repeater with rows, an
                             // itemId column, and a field that is neither read-only nor summarized
-                            // (isOn). Summarized data has no single row to edit.
-                            if (rptGrid != null && rptGrid.Items.Count > 0 && dt.Rows.Count > 0 && dt.Columns["itemId"] != null && !isOff && !isOn)
+                            // (isControlled). Summarized data has no single row to edit.
+                            if (rptGrid != null && rptGrid.Items.Count > 0 && dt.Rows.Count > 0 && dt.Columns["itemId"] != null && !isReadOnly && !isControlled)
                             {
                                 List<oSurfaceGridOptions> gridOptions = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridOptions), "surfaceId", childSurface.recId.ToString(), "", "pal_").Cast<oSurfaceGridOptions>().ToList();
 
@@ -184,7 +184,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                 {
                                     // Only the first grid option counts. If it does not allow edit
                                     // type 3, nothing is edited, and no later option is checked.
-                                    if (!surfaceGridOption.allowEdit || surfaceGridOption.surfaceGridEditTypeId != 3)
+                                    if (!surfaceGridOption.allowEdit || surfaceGridOption.surfaceGridEditTypeId != (int)gridEdittypes.BatchEdit)
                                         break;
 
                                     // Row 0 of the table and item 0 of the repeater are assumed to
@@ -201,9 +201,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
                         // When relationalValues is exactly "1", the form panel is shown instead of
                         // the grid only. If there is a first row, the update panel for the child's
-                        // type-2 fields is used in place of the "up" + fieldname one. When several
-                        // such fields match, the last one found wins.
-                        if (vals == "1" && pnlForm != null)
+                        // type-2 fields is used in place of the "up" + childFieldName one. When
+                        // several such fields match, the last one found wins.
+                        if (relationalValues == "1" && pnlForm != null)
                         {
                             pnlForm.Visible = true;
 
@@ -221,7 +221,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                     pItem = _item;
                                 }
 
-                                foreach (oSurfaceField sf in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId", childSurface.recId + "," + 2, "", "pal_").Cast<oSurfaceField>().ToList())
+                                foreach (oSurfaceField sf in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId", childSurface.recId + "," + (int)pNums.FieldType.Group, "", "pal_").Cast<oSurfaceField>().ToList())
                                 {
                                     if (this.pnlSurfaceForm.FindControl("upv" + childSurface.recId.ToString() + sf.surfaceFieldName) != null)
                                         up = (UpdatePanel)this.pnlSurfaceForm.FindControl("upv" + childSurface.recId.ToString() + sf.surfaceFieldName);
@@ -265,16 +265,16 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                     {
                         foreach (oSurfaceField _parentSurfaceField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "recId", _surfaceField.parentId.ToString(), "", "pal_"))
                         {
-                            foreach (oSurfaceField __parent in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "recId", _parentSurfaceField.parentId.ToString(), "", "pal_"))
+                            foreach (oSurfaceField tabField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "recId", _parentSurfaceField.parentId.ToString(), "", "pal_"))
                             {
                                 HtmlGenericControl li;
 
                                 // Tab ids start with "li_f" in form mode and "li_v" in view mode,
                                 // so the prefix follows which panel is visible.
                                 if (this.pnlSurfaceForm.Visible)
-                                    li = (HtmlGenericControl)this.pnlSurfaceForm.FindControl("li_f" + __parent.surfaceFieldName);
+                                    li = (HtmlGenericControl)this.pnlSurfaceForm.FindControl("li_f" + tabField.surfaceFieldName);
                                 else
-                                    li = (HtmlGenericControl)this.pnlSurfaceForm.FindControl("li_v" + __parent.surfaceFieldName);
+                                    li = (HtmlGenericControl)this.pnlSurfaceForm.FindControl("li_v" + tabField.surfaceFieldName);
 
                                 if (li == null)
                                     break;

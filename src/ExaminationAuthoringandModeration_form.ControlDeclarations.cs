@@ -602,7 +602,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
             // && binds tighter than ||. Layout toggling is offered to user types above 3 other
             // than 5, or to a type-5 user whose mimicked type is above 3. So a type-5 user is
             // judged by the type they mimic, not by their own type.
-            if (user.userType > 3 && user.userType != 5 || (user.mimicUserType > 3 && user.userType == 5))
+            if (user.userType > 3 && user.userType != (int)pNums.UserType.Mimic || (user.mimicUserType > 3 && user.userType == (int)pNums.UserType.Mimic))
                 chkToggleLayout.Visible = true;
             else
             {
@@ -691,11 +691,11 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
             // be added onto the new sums, and a 10 summed twice would read as 20.
             sumDataTable(surfaceData);
         }
-        catch (Exception x2)
+        catch (Exception ex)
         {
             // The failure is logged with the method name and the session user. Any error from the
             // data lookups or the summing lands here.
-            framework_library.exception.HandleException("surface:", System.Reflection.MethodBase.GetCurrentMethod().Name, x2, Session["user"], true);
+            framework_library.exception.HandleException("surface:", System.Reflection.MethodBase.GetCurrentMethod().Name, ex, Session["user"], true);
             // Passing false means the current response is not ended immediately, so no
             // ThreadAbortException is raised. Code after the call in the page lifecycle still
             // runs, but the client is sent to the error page.

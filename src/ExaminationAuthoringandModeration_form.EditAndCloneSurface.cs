@@ -325,19 +325,19 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
             // Only active grid fields of this surface whose action type is DataAggregation are
             // recalculated. The criteria values are comma-joined in the same order as the column
             // names.
-            foreach (oSurfaceField sectionRow in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,isGrid,actionType", _surfaceItem.surfaceId + ",1,1," + (int)pNums.ActionType.DataAggregation, "", "pal_", false))
+            foreach (oSurfaceField aggregateField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,isGrid,actionType", _surfaceItem.surfaceId + ",1,1," + (int)pNums.ActionType.DataAggregation, "", "pal_", false))
             {
                 // This covers each stored value of that field for this item. Fields with no stored
                 // row are skipped, so nothing gets created here.
-                foreach (oSurfaceFieldData fieldRow in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceFieldID,surfaceItemId", _surfaceItem.surfaceId + "," + sectionRow.recId + "," + _surfaceItem.recId, "", "pal_", false))
+                foreach (oSurfaceFieldData fieldRow in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceFieldID,surfaceItemId", _surfaceItem.surfaceId + "," + aggregateField.recId + "," + _surfaceItem.recId, "", "pal_", false))
                 {
-                    switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), sectionRow.surfaceFieldTypeId))
+                    switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), aggregateField.surfaceFieldTypeId))
                     {
                         case pNums.FieldType.Unit:
                             int tmpSourceId = 0;
-                            if (int.TryParse(sectionRow.actionValue, out tmpSourceId))
+                            if (int.TryParse(aggregateField.actionValue, out tmpSourceId))
                             {
-                                decimal currentValue = xData.GetSurfaceAggregationSum(tmpSourceId, sectionRow.actionSource, _surfaceItem.recId);
+                                decimal currentValue = xData.GetSurfaceAggregationSum(tmpSourceId, aggregateField.actionSource, _surfaceItem.recId);
                                 int tmpIntValue = 0;
                                 // The sum is truncated toward zero before it is stored as an
                                 // integer: 12.9 becomes 12 and -3.7 becomes -3. A result beyond
@@ -346,7 +346,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                     tmpIntValue = 0;
 
                                 fieldRow.surfaceFieldValueNum = tmpIntValue;
-                                TextBox fieldControl = (TextBox)pnlSurfaceForm.FindControl(sectionRow.surfaceFieldName);
+                                TextBox fieldControl = (TextBox)pnlSurfaceForm.FindControl(aggregateField.surfaceFieldName);
                                 if (fieldControl != null)
                                     fieldControl.Text = tmpIntValue.ToString();
                             }
@@ -354,12 +354,12 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                         case pNums.FieldType.TextArea:
                         case pNums.FieldType.Money:
                             int tmpValueId = 0;
-                            if (int.TryParse(sectionRow.actionValue, out tmpValueId))
+                            if (int.TryParse(aggregateField.actionValue, out tmpValueId))
                             {
                                 // TextArea is treated like Money: the decimal sum is stored and
                                 // shown formatted.
-                                fieldRow.surfaceFieldValueDecimal = xData.GetSurfaceAggregationSum(tmpValueId, sectionRow.actionSource, _surfaceItem.recId);
-                                TextBox fieldMoneyControl = (TextBox)pnlSurfaceForm.FindControl(sectionRow.surfaceFieldName);
+                                fieldRow.surfaceFieldValueDecimal = xData.GetSurfaceAggregationSum(tmpValueId, aggregateField.actionSource, _surfaceItem.recId);
+                                TextBox fieldMoneyControl = (TextBox)pnlSurfaceForm.FindControl(aggregateField.surfaceFieldName);
                                 if (fieldMoneyControl != null)
                                     fieldMoneyControl.Text = utils.returnFormattedDecimal(fieldRow.surfaceFieldValueDecimal.ToString());
 

@@ -70,8 +70,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
                     case FieldType.fieldNumber:
 
-                        TextBox txtArea = (TextBox)pnlBulkUpdate.FindControl("bulk_" + field.surfaceFieldName);
-                        if (txtArea != null) txtArea.Text = "";
+                        TextBox txtNumber = (TextBox)pnlBulkUpdate.FindControl("bulk_" + field.surfaceFieldName);
+                        if (txtNumber != null) txtNumber.Text = "";
 
                         break;
 
@@ -338,12 +338,12 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
         try
         {
 
-            DropDownList sourceTXT = (DropDownList)pnlSurfaceForm.FindControl(sourceID);
-            if (sourceTXT != null)
+            DropDownList sourceList = (DropDownList)pnlSurfaceForm.FindControl(sourceID);
+            if (sourceList != null)
             {
                 // Any selected item whose text contains "Adult" counts as adult (1). Every other
                 // item counts as baby (2).
-                if (sourceTXT.SelectedItem.Text.Contains("Adult"))
+                if (sourceList.SelectedItem.Text.Contains("Adult"))
                     Session["PatientType"] = 1; //Adult
                 else
                     Session["PatientType"] = 2; //Baby
@@ -579,7 +579,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
             {
                 bool isAdult = Convert.ToInt32(Session["PatientType"].ToString()) == (int)oUtils.patientTypes.pat_1;
                 bool isBaby = Convert.ToInt32(Session["PatientType"].ToString()) == (int)oUtils.patientTypes.pat_2;
-                int isCustom = Convert.ToInt32(Session["PatientType"].ToString());
+                int patientType = Convert.ToInt32(Session["PatientType"].ToString());
 
 
                 Control ctl;
@@ -887,7 +887,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
         {
 
             int lastWizardTab = 0;
-            int lastTabComp2 = 0;
+            int stepNumber = 0;
             int wizzardCount = 0;
 
             // Counts the tabs this user can step through. Usable tabs are not hidden from the
@@ -938,7 +938,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
                         // Counts the usable tabs so far, giving the step number. For example,
                         // resuming on the third usable tab out of five shows "(Step 3 of 5)".
-                        lastTabComp2 += 1;
+                        stepNumber += 1;
 
                         if (lastTabComp > 0)
                         {
@@ -980,7 +980,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                     // The check stops the step suffix from being added a second
                                     // time when this runs again on the same label.
                                     if(!questionNumbering.Text.Contains("(Step "))
-                                        questionNumbering.Text = questionNumbering.Text + " (Step " + lastTabComp2.ToString() + " of " + wizzardCount.ToString() + ")";
+                                        questionNumbering.Text = questionNumbering.Text + " (Step " + stepNumber.ToString() + " of " + wizzardCount.ToString() + ")";
                                 }
 
                                 
@@ -1030,7 +1030,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                             {
                                 // With nothing completed, the first usable tab is shown and the
                                 // rest are hidden.
-                                if (lastTabComp2 == 1)
+                                if (stepNumber == 1)
                                 {
                                     fieldPanel.Attributes.Remove("style");
                                     ActiveTabPanel = fieldPanel.ClientID;
@@ -1047,7 +1047,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                     {
                                         Label questionNumbering = (Label)pnlSurfaceForm.FindControl("lbl_f" + field.surfaceFieldName);
                                         if (!questionNumbering.Text.Contains("(Step "))
-                                            questionNumbering.Text = questionNumbering.Text + " (Step " + lastTabComp2.ToString() + " of " + wizzardCount.ToString() + ")";
+                                            questionNumbering.Text = questionNumbering.Text + " (Step " + stepNumber.ToString() + " of " + wizzardCount.ToString() + ")";
                                     }
 
                                     
@@ -1129,7 +1129,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                 HtmlGenericControl fieldPanel = (HtmlGenericControl)pnlSurfaceForm.FindControl("li_f" + field.surfaceFieldName);
                 if (fieldPanel != null)
                 {
-                    string thy = fieldPanel.ClientID;
+                    string panelClientId = fieldPanel.ClientID;
 
                 }
 

@@ -23,7 +23,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
     {
         TextBox tb = (TextBox)sender;
         int action;
-        string target, calcSourceFieldId, calcResult, calcAction;
+        string target, actionId, calcResult, calcAction;
 
         foreach (oSurfaceField field in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceFieldName", tb.ID))
         {
@@ -33,11 +33,11 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                 action = fieldCalc.action;
                 // The dependent field's action number is reused as the recId of the oSurfaceAction
                 // to look up. It is not a field id.
-                calcSourceFieldId = action.ToString();
+                actionId = action.ToString();
                 // Reset for each target, so an unknown action name, or VAT when not registered,
                 // writes an empty string into the target rather than a stale value.
                 calcResult = string.Empty;
-                foreach (oSurfaceAction a in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceAction), "recId", calcSourceFieldId))
+                foreach (oSurfaceAction a in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceAction), "recId", actionId))
                 {
                     calcAction = a.action;
                     switch (calcAction)
@@ -48,9 +48,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                 if (config.vatRegistered)
                                 {
                                     // Empty or non-numeric text leaves the result empty.
-                                    decimal ratio;
-                                    if (decimal.TryParse(tb.Text, out ratio))
-                                        calcResult = utils.CalculateVAT(config.vatRate, ratio, false).ToString("N2");
+                                    decimal amount;
+                                    if (decimal.TryParse(tb.Text, out amount))
+                                        calcResult = utils.CalculateVAT(config.vatRate, amount, false).ToString("N2");
                                 }
                                 break;
                             }
@@ -58,7 +58,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                             {
                                 // Field type 7 is parsed as a DateTime. Any other type passes the
                                 // raw text to the string overload of CalculateAge.
-                                if (field.surfaceFieldTypeId == 7)
+                                if (field.surfaceFieldTypeId == (int)pNums.FieldType.Date)
                                 {
                                     // The loop variable action is overwritten here. This is
                                     // harmless only because it is not read again for this target.
@@ -88,8 +88,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                 // Assumes every dependent field is a TextBox found directly by this.FindControl. A
                 // missing control throws a NullReferenceException, and a non-TextBox control
                 // throws an InvalidCastException.
-                Control control = (TextBox)this.FindControl(target);
-                ((TextBox)control).Text = calcResult;
+                ((TextBox)this.FindControl(target)).Text = calcResult;
             }
         }
     }
@@ -193,26 +192,26 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                         // list, for example "<Field>,19,42" when field.recId is 42.
                         foreach (oSurfaceField dropField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "actionType,action,actionSource", ((int)pNums.ActionType.Field) + ",19," + field.recId))
                         {
-                            List<oDynamicParam> p = new List<oDynamicParam>();
-                            oDynamicParam pa = new oDynamicParam();
+                            List<oDynamicParam> lookupParams = new List<oDynamicParam>();
+                            oDynamicParam param = new oDynamicParam();
 
-                            pa.paramDisplayName = "surfaceFieldId";
-                            pa.paramObject = dropField.recId;
-                            p.Add(pa);
+                            param.paramDisplayName = "surfaceFieldId";
+                            param.paramObject = dropField.recId;
+                            lookupParams.Add(param);
 
-                            pa = new oDynamicParam();
-                            pa.paramDisplayName = "surfaceItemId";
+                            param = new oDynamicParam();
+                            param.paramDisplayName = "surfaceItemId";
                             // 0 is passed because the item is not saved yet, so matching uses
                             // unsavedItemValueToMatch instead.
-                            pa.paramObject = 0;
-                            p.Add(pa);
+                            param.paramObject = 0;
+                            lookupParams.Add(param);
 
-                            pa = new oDynamicParam();
-                            pa.paramDisplayName = "unsavedItemValueToMatch";
-                            pa.paramObject = surfaceFieldCaption;
-                            p.Add(pa);
+                            param = new oDynamicParam();
+                            param.paramDisplayName = "unsavedItemValueToMatch";
+                            param.paramObject = surfaceFieldCaption;
+                            lookupParams.Add(param);
 
-                            DataTable dt = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_GetSurfaceActionLookupFieldValue", p);
+                            DataTable dt = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_GetSurfaceActionLookupFieldValue", lookupParams);
                             if (dt != null)
                             {
                                 if (dt.Rows.Count > 0)

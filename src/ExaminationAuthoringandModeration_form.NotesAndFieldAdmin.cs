@@ -253,39 +253,39 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
                 ArrayList arrFieldsToSave = new ArrayList();
 
-                foreach (Control param in pnlSurfaceForm.Controls)
+                foreach (Control control in pnlSurfaceForm.Controls)
                 {
-                    if (param.ID != null)
+                    if (control.ID != null)
                     {
                         ArrayList arrGroupFields = new ArrayList();
                         String strFieldName = string.Empty;
                         int intSeq = 0;
 
-                        if (param.ID.StartsWith("li_f"))
+                        if (control.ID.StartsWith("li_f"))
                         {
                             intFieldSeq++;
 
-                            strFieldName = param.ID.Replace("li_f", "");
+                            strFieldName = control.ID.Replace("li_f", "");
 
                             intSeq = intFieldSeq;
                         }
 
-                        else if (param.ID.StartsWith("divf"))
+                        else if (control.ID.StartsWith("divf"))
                         {
                             intGroupSeq++;
 
-                            strFieldName = param.ID.Replace("divf", "");
+                            strFieldName = control.ID.Replace("divf", "");
 
                             intSeq = intGroupSeq;
                         }
 
 
 
-                        else if (!param.ID.StartsWith("val") && !param.ID.StartsWith("lnk") && !param.ID.StartsWith("up") && !param.ID.StartsWith("req") && !param.ID.StartsWith("pnl") && !param.ID.StartsWith("lbl"))
+                        else if (!control.ID.StartsWith("val") && !control.ID.StartsWith("lnk") && !control.ID.StartsWith("up") && !control.ID.StartsWith("req") && !control.ID.StartsWith("pnl") && !control.ID.StartsWith("lbl"))
                         {
                             intDivSeq++;
 
-                            strFieldName = param.ID;
+                            strFieldName = control.ID;
 
                             intSeq = intDivSeq;
                         }
@@ -469,10 +469,10 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                     {
                         ArrayList arrSurfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldName", intRecId + "," + strFieldName, "", "pal_");
 
-                        foreach (oSurfaceField oSurfaceFieldData in arrSurfaceFields)
+                        foreach (oSurfaceField groupField in arrSurfaceFields)
                         {
-                            oSurfaceFieldL.surfaceFieldTypeId = 3;
-                            oSurfaceFieldL.parentId = oSurfaceFieldData.recId;
+                            oSurfaceFieldL.surfaceFieldTypeId = (int)pNums.FieldType.Text;
+                            oSurfaceFieldL.parentId = groupField.recId;
                             break;
                         }
 
@@ -513,9 +513,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                     {
                         ArrayList arrSurfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldName", intRecId + "," + strFieldName, "", "pal_");
 
-                        foreach (oSurfaceField oSurfaceFieldData in arrSurfaceFields)
+                        foreach (oSurfaceField foundField in arrSurfaceFields)
                         {
-                            oSurfaceFieldL = oSurfaceFieldData;
+                            oSurfaceFieldL = foundField;
                             break;
                         }
 
@@ -699,8 +699,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
             {
                 DataTable dtDS = new DataTable();
 
-                foreach (oSurfaceLookupCategory oSurfaceL in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookupCategory), "lookupCategory,isActive", "Suburbs,1", "", "pal_"))
-                    dtDS = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceLookup), "categoryId,isActive", oSurfaceL.recId + ",1", "", "pal_");
+                foreach (oSurfaceLookupCategory suburbCategory in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookupCategory), "lookupCategory,isActive", "Suburbs,1", "", "pal_"))
+                    dtDS = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceLookup), "categoryId,isActive", suburbCategory.recId + ",1", "", "pal_");
                 return dtDS;
             }
             else
@@ -712,7 +712,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
     public oUser User
     {
-        get { return (oUser)handler.ReturnUser(); }
+        get { return handler.ReturnUser(); }
         set { Session["user"] = value; }
     }
 

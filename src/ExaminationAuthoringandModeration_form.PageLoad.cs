@@ -23,29 +23,29 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
         {
             System.Data.DataTable _fieldTable = MainFieldTable;
             //text label controls
-            foreach (System.Data.DataRow contrl in _fieldTable.AsEnumerable().Where(labels => labels.Field<int>("surfaceFieldTypeId").Equals((int)framework_library.Enums.SurfaceFieldTypes.Label)).ToList())
+            foreach (System.Data.DataRow fieldRow in _fieldTable.AsEnumerable().Where(labels => labels.Field<int>("surfaceFieldTypeId").Equals((int)framework_library.Enums.SurfaceFieldTypes.Label)).ToList())
             {
-                string ctrlName = contrl["surfaceFieldName"].ToString();
+                string ctrlName = fieldRow["surfaceFieldName"].ToString();
                 Label lblField = (Label)pnlSurfaceForm.FindControl("lbl" + ctrlName + "Value");
                 if (lblField != null)
                     lblField.Text = string.Empty;
             }
 
             //normal textbox controls
-            foreach (System.Data.DataRow contrl in _fieldTable.AsEnumerable().Where(textboxes => textboxes.Field<int>("surfaceFieldTypeId").Equals((int)framework_library.Enums.SurfaceFieldTypes.TextBox)).ToList())
+            foreach (System.Data.DataRow fieldRow in _fieldTable.AsEnumerable().Where(textboxes => textboxes.Field<int>("surfaceFieldTypeId").Equals((int)framework_library.Enums.SurfaceFieldTypes.TextBox)).ToList())
             {
-                string ctrlName = contrl["surfaceFieldName"].ToString();
+                string ctrlName = fieldRow["surfaceFieldName"].ToString();
                 TextBox txtField = (TextBox)pnlSurfaceForm.FindControl(ctrlName);
                 if (txtField != null)
                     txtField.Text = "";
             }
 
             //numeric textbox controls
-            foreach (System.Data.DataRow contrl in _fieldTable.AsEnumerable().Where(numboxes => numboxes.Field<int>("surfaceFieldTypeId").Equals((int)framework_library.Enums.SurfaceFieldTypes.NumericTextBox)).ToList())
+            foreach (System.Data.DataRow fieldRow in _fieldTable.AsEnumerable().Where(numboxes => numboxes.Field<int>("surfaceFieldTypeId").Equals((int)framework_library.Enums.SurfaceFieldTypes.NumericTextBox)).ToList())
             {
                 bool isControlled = false;
-                bool.TryParse(contrl["isControlled"].ToString(), out isControlled);
-                string ctrlName = contrl["surfaceFieldName"].ToString();
+                bool.TryParse(fieldRow["isControlled"].ToString(), out isControlled);
+                string ctrlName = fieldRow["surfaceFieldName"].ToString();
                 TextBox numField = (TextBox)pnlSurfaceForm.FindControl(ctrlName);
                 if (numField != null)
                 {
@@ -54,11 +54,11 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                         // A controlled numeric field is not cleared. It takes the number now shown
                         // plus one and is locked, so a field showing 7 reads 8 after a reset.
                         // Empty or non-numeric text parses as 0 and becomes 1.
-                        int cnum = 0;
-                        int.TryParse(numField.Text, out cnum);
-                        cnum++;
+                        int nextNumber = 0;
+                        int.TryParse(numField.Text, out nextNumber);
+                        nextNumber++;
                         numField.Enabled = false;
-                        numField.Text = cnum.ToString();
+                        numField.Text = nextNumber.ToString();
                     }
                     else
                         numField.Text = "";
@@ -66,21 +66,21 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
             }
 
             //decimal textbox controls
-            foreach (System.Data.DataRow contrl in _fieldTable.AsEnumerable().Where(decboxes => decboxes.Field<int>("surfaceFieldTypeId").Equals((int)framework_library.Enums.SurfaceFieldTypes.DecimalTextBox)).ToList())
+            foreach (System.Data.DataRow fieldRow in _fieldTable.AsEnumerable().Where(decboxes => decboxes.Field<int>("surfaceFieldTypeId").Equals((int)framework_library.Enums.SurfaceFieldTypes.DecimalTextBox)).ToList())
             {
-                string ctrlName = contrl["surfaceFieldName"].ToString();
+                string ctrlName = fieldRow["surfaceFieldName"].ToString();
                 TextBox decField = (TextBox)pnlSurfaceForm.FindControl(ctrlName);
                 if (decField != null)
                     decField.Text = "";
             }
 
             //picklist controls
-            foreach (System.Data.DataRow contrl in _fieldTable.AsEnumerable().Where(piclists => piclists.Field<int>("surfaceFieldTypeId").Equals((int)framework_library.Enums.SurfaceFieldTypes.PickList)).ToList())
+            foreach (System.Data.DataRow fieldRow in _fieldTable.AsEnumerable().Where(piclists => piclists.Field<int>("surfaceFieldTypeId").Equals((int)framework_library.Enums.SurfaceFieldTypes.PickList)).ToList())
             {
                 bool isCustomSource = false;
-                bool.TryParse(contrl["isCustomSource"].ToString(), out isCustomSource);
-                string ctrlName = (contrl["surfaceFieldName"].ToString());
-                string ctrlDisplay = contrl["surfaceFieldDisplay"].ToString();
+                bool.TryParse(fieldRow["isCustomSource"].ToString(), out isCustomSource);
+                string ctrlName = (fieldRow["surfaceFieldName"].ToString());
+                string ctrlDisplay = fieldRow["surfaceFieldDisplay"].ToString();
                 DropDownList pckField = (DropDownList)pnlSurfaceForm.FindControl(ctrlName);
 
                 TextBox reasonField = (TextBox)pnlSurfaceForm.FindControl("reason" + ctrlName);
@@ -104,25 +104,25 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
             }
 
             //multi-select picklist controls
-            foreach (System.Data.DataRow contrl in _fieldTable.AsEnumerable().Where(mpiclists => mpiclists.Field<int>("surfaceFieldTypeId").Equals((int)framework_library.Enums.SurfaceFieldTypes.MultiSelectBox)).ToList())
+            foreach (System.Data.DataRow fieldRow in _fieldTable.AsEnumerable().Where(mpiclists => mpiclists.Field<int>("surfaceFieldTypeId").Equals((int)framework_library.Enums.SurfaceFieldTypes.MultiSelectBox)).ToList())
             {
-                string ctrlName = contrl["surfaceFieldName"].ToString();
+                string ctrlName = fieldRow["surfaceFieldName"].ToString();
                 ListBox pckFieldMulti = (ListBox)pnlSurfaceForm.FindControl(ctrlName);
                 if (pckFieldMulti != null)
                     pckFieldMulti.ClearSelection();
             }
 
             //date controls
-            foreach (System.Data.DataRow contrl in _fieldTable.AsEnumerable().Where(dates => dates.Field<int>("surfaceFieldTypeId").Equals((int)framework_library.Enums.SurfaceFieldTypes.DateTextBox)).ToList())
+            foreach (System.Data.DataRow fieldRow in _fieldTable.AsEnumerable().Where(dates => dates.Field<int>("surfaceFieldTypeId").Equals((int)framework_library.Enums.SurfaceFieldTypes.DateTextBox)).ToList())
             {
-                string ctrlName = contrl["surfaceFieldName"].ToString();
+                string ctrlName = fieldRow["surfaceFieldName"].ToString();
                 // bool.Parse throws unless the column holds "True" or "False", so a null or blank
                 // defaultToCurrent ends in the catch block and the /error redirect. This differs
                 // from the TryParse calls used for the other flags.
-                bool defaultCurrent = bool.Parse(contrl["defaultToCurrent"].ToString());
-                string defaultValue = contrl["defaultValue"].ToString();
+                bool defaultCurrent = bool.Parse(fieldRow["defaultToCurrent"].ToString());
+                string defaultValue = fieldRow["defaultValue"].ToString();
                 int dateTypeId = 0;
-                int.TryParse(contrl["surfaceDateTypeId"].ToString(), out dateTypeId);
+                int.TryParse(fieldRow["surfaceDateTypeId"].ToString(), out dateTypeId);
                 TextBox date = (TextBox)pnlSurfaceForm.FindControl(ctrlName);
                 if (date != null)
                 {
@@ -130,9 +130,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                     // only the year. Any other value, including a type that fails to parse as 0,
                     // uses day/month/year.
                     string dateFormat = "dd/MM/yyyy";
-                    if (dateTypeId == 2)
+                    if (dateTypeId == (int)pNums.DateType.Month_Year)
                         dateFormat = "MMMM yyyy";
-                    else if (dateTypeId == 3)
+                    else if (dateTypeId == (int)pNums.DateType.Year_Only)
                         dateFormat = "yyyy";
 
                     // Order of precedence: the current date, then the stored default value, then
@@ -148,18 +148,18 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
             }
 
             //checkbox controls
-            foreach (System.Data.DataRow contrl in _fieldTable.AsEnumerable().Where(boxes => boxes.Field<int>("surfaceFieldTypeId").Equals((int)framework_library.Enums.SurfaceFieldTypes.CheckBox)).ToList())
+            foreach (System.Data.DataRow fieldRow in _fieldTable.AsEnumerable().Where(boxes => boxes.Field<int>("surfaceFieldTypeId").Equals((int)framework_library.Enums.SurfaceFieldTypes.CheckBox)).ToList())
             {
-                string ctrlName = contrl["surfaceFieldName"].ToString();
+                string ctrlName = fieldRow["surfaceFieldName"].ToString();
                 CheckBox chkField = (CheckBox)pnlSurfaceForm.FindControl(ctrlName);
                 if (chkField != null)
                     chkField.Checked = false;
             }
 
             //radiobutton controls
-            foreach (System.Data.DataRow contrl in _fieldTable.AsEnumerable().Where(radios => radios.Field<int>("surfaceFieldTypeId").Equals((int)framework_library.Enums.SurfaceFieldTypes.RadioButton)).ToList())
+            foreach (System.Data.DataRow fieldRow in _fieldTable.AsEnumerable().Where(radios => radios.Field<int>("surfaceFieldTypeId").Equals((int)framework_library.Enums.SurfaceFieldTypes.RadioButton)).ToList())
             {
-                string ctrlName = contrl["surfaceFieldName"].ToString();
+                string ctrlName = fieldRow["surfaceFieldName"].ToString();
 
                 RadioButtonList rblField = (RadioButtonList)pnlSurfaceForm.FindControl(ctrlName);
 
@@ -179,18 +179,18 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
             }
 
             //caption controls
-            foreach (System.Data.DataRow contrl in _fieldTable.AsEnumerable().Where(caps => caps.Field<int>("surfaceFieldTypeId").Equals((int)framework_library.Enums.SurfaceFieldTypes.Caption)).ToList())
+            foreach (System.Data.DataRow fieldRow in _fieldTable.AsEnumerable().Where(caps => caps.Field<int>("surfaceFieldTypeId").Equals((int)framework_library.Enums.SurfaceFieldTypes.Caption)).ToList())
             {
-                string ctrlName = contrl["surfaceFieldName"].ToString();
+                string ctrlName = fieldRow["surfaceFieldName"].ToString();
                 TextBox txtField = (TextBox)pnlSurfaceForm.FindControl(ctrlName);
                 if (txtField != null)
                     txtField.Text = "";
             }
 
             //address controls
-            foreach (System.Data.DataRow contrl in _fieldTable.AsEnumerable().Where(addrFlds => addrFlds.Field<int>("surfaceFieldTypeId").Equals((int)framework_library.Enums.SurfaceFieldTypes.AddressTypeControl)).ToList())
+            foreach (System.Data.DataRow fieldRow in _fieldTable.AsEnumerable().Where(addrFlds => addrFlds.Field<int>("surfaceFieldTypeId").Equals((int)framework_library.Enums.SurfaceFieldTypes.AddressTypeControl)).ToList())
             {
-                string ctrlName = contrl["surfaceFieldName"].ToString();
+                string ctrlName = fieldRow["surfaceFieldName"].ToString();
 
                 // An address field is made of numbered text boxes (name1, name2, ...). They are
                 // cleared in order until a number has no box, so a gap in the numbering stops the
@@ -212,9 +212,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
             }
 
             //checkboxlist controls
-            foreach (System.Data.DataRow contrl in _fieldTable.AsEnumerable().Where(checkblsts => checkblsts.Field<int>("surfaceFieldTypeId").Equals((int)framework_library.Enums.SurfaceFieldTypes.CheckBoxList)).ToList())
+            foreach (System.Data.DataRow fieldRow in _fieldTable.AsEnumerable().Where(checkblsts => checkblsts.Field<int>("surfaceFieldTypeId").Equals((int)framework_library.Enums.SurfaceFieldTypes.CheckBoxList)).ToList())
             {
-                string ctrlName = contrl["surfaceFieldName"].ToString();
+                string ctrlName = fieldRow["surfaceFieldName"].ToString();
                 Panel pnlCheckBoxList = (Panel)pnlSurfaceForm.FindControl(ctrlName);
 
                 if (pnlCheckBoxList != null)
@@ -247,9 +247,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
             }
 
             //image controls
-            foreach (System.Data.DataRow contrl in _fieldTable.AsEnumerable().Where(imgFlds => imgFlds.Field<int>("surfaceFieldTypeId").Equals((int)framework_library.Enums.SurfaceFieldTypes.ImageUpload)).ToList())
+            foreach (System.Data.DataRow fieldRow in _fieldTable.AsEnumerable().Where(imgFlds => imgFlds.Field<int>("surfaceFieldTypeId").Equals((int)framework_library.Enums.SurfaceFieldTypes.ImageUpload)).ToList())
             {
-                string ctrlName = contrl["surfaceFieldName"].ToString();
+                string ctrlName = fieldRow["surfaceFieldName"].ToString();
 
                 HtmlGenericControl imgAttachment = (HtmlGenericControl)pnlSurfaceForm.FindControl(ctrlName + "Div");
                 if (imgAttachment != null)
@@ -278,9 +278,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
             System.Data.DataTable _fieldTable = MainFieldTable;
 
             //controlled fields
-            foreach (System.Data.DataRow contrl in _fieldTable.AsEnumerable().Where(ctrlFlds => ctrlFlds.Field<int>("surfaceFieldTypeId").Equals((int)framework_library.Enums.SurfaceFieldTypes.ControlledField)).ToList())
+            foreach (System.Data.DataRow fieldRow in _fieldTable.AsEnumerable().Where(ctrlFlds => ctrlFlds.Field<int>("surfaceFieldTypeId").Equals((int)framework_library.Enums.SurfaceFieldTypes.ControlledField)).ToList())
             {
-                SetSurfaceControlState(_item, contrl, null);
+                SetSurfaceControlState(_item, fieldRow, null);
             }
         }
         catch (Exception ex)
@@ -323,7 +323,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
     {
         try
         {
-            foreach (oSubjectManagement _subject in (System.Collections.ArrayList)xData.GetTypedByCriteriaSpecific("recId", typeof(oSubjectManagement), "itemID", itemID.ToString(), "", "publ_", false))
+            foreach (oSubjectManagement _subject in xData.GetTypedByCriteriaSpecific("recId", typeof(oSubjectManagement), "itemID", itemID.ToString(), "", "publ_", false))
             {
                 SubjectOverview_SubjectInformation_SubjectCode.Text = _subject.Subjects_SubjectDetails_SubjectCode;
                 break;
@@ -348,7 +348,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
     /// </summary>
     protected void Page_Load(object sender, EventArgs e)
     {
-        bool wzLoading = false;
+        bool wizardCompleted = false;
         try
         {
             if (!Page.IsPostBack)
@@ -410,13 +410,13 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                     oSetup _setup = handler.ReturnSetup();
                     System.Collections.ArrayList _tempFields = new System.Collections.ArrayList();
                     if (this.SurfaceAppItem != null)
-                        wzLoading = this.SurfaceAppItem.isWizardCompleted;
+                        wizardCompleted = this.SurfaceAppItem.isWizardCompleted;
 
-                    if (!wzLoading && (_user.userType == 1 || _setup.code == "GLOB-1"))//Admin or global enable
+                    if (!wizardCompleted && (_user.userType == 1 || _setup.code == "GLOB-1"))//Admin or global enable
                     {
                         // This lists the active top-level tabs of the surface that are not hidden
                         // from the wizard, in sequence order.
-                        _tempFields = (System.Collections.ArrayList)xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId,isHiddenFromWizzard", SurfaceApp.recId + ",1,0," + (int)framework_library.Enums.SurfaceFieldTypes.Tab + ",0", "sequence", "pal_", false);
+                        _tempFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId,isHiddenFromWizzard", SurfaceApp.recId + ",1,0," + (int)framework_library.Enums.SurfaceFieldTypes.Tab + ",0", "sequence", "pal_", false);
                         if (_tempFields.Count > 1)
                         {
                             pnlWizzardButtons.Visible = true;
@@ -464,7 +464,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                     else//wizzard disabled for user or already completed
                     {
                         //load all tabs as individual surfaces
-                        _tempFields = (System.Collections.ArrayList)xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", SurfaceApp.recId + ",1,0," + (int)framework_library.Enums.SurfaceFieldTypes.Tab, "sequence", "pal_", false);
+                        _tempFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", SurfaceApp.recId + ",1,0," + (int)framework_library.Enums.SurfaceFieldTypes.Tab, "sequence", "pal_", false);
 
                         #region SetTabsVisible
                         SetTabsVisible(_tempFields, false);
@@ -512,7 +512,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                     this.lnkRefresh.Visible = true;
                     this.lnkBack.Visible = true;
 
-                    System.Collections.ArrayList _tempFields = (System.Collections.ArrayList)xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", SurfaceApp.recId + ",1,0," + (int)framework_library.Enums.SurfaceFieldTypes.Tab, "sequence", "pal_", false);
+                    System.Collections.ArrayList _tempFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", SurfaceApp.recId + ",1,0," + (int)framework_library.Enums.SurfaceFieldTypes.Tab, "sequence", "pal_", false);
                     #region SetTabsVisible
                     SetTabsVisibleNoWizard(_tempFields, true);
                     #endregion
@@ -559,7 +559,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                     }
 
                     //some debugging tools
-                    if (_user.userType > 3 && _user.userType != 5 || (_user.mimicUserType > 3 && _user.userType == 5))
+                    if (_user.userType > 3 && _user.userType != (int)pNums.UserType.Mimic || (_user.mimicUserType > 3 && _user.userType == (int)pNums.UserType.Mimic))
                     {
                         //Show input control
                         CheckBox chkToggleLayout = (CheckBox)pnlSurfaceForm.FindControl("chkToggleLayout");
@@ -572,7 +572,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                             filter.surfaceId = _surface.recId;
 
                             oSurfaceItem _item = null;
-                            foreach (oSurfaceItem _i in (System.Collections.ArrayList)xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", Session["Inline"].ToString(), "", "pal_", false))
+                            foreach (oSurfaceItem _i in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", Session["Inline"].ToString(), "", "pal_", false))
                             {
                                 _item = _i; break;
                             }
@@ -612,24 +612,21 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
                     // On postback the active wizard tab is restored, except for completed wizards,
                     // which show all tabs.
-                    if (!wzLoading)
+                    if (!wizardCompleted)
                     {
                         if (this.SurfaceApp.isWizzard && this.ActiveTabPanel != null && this.ActiveTabPanel != string.Empty)
                         {
-                            System.Collections.ArrayList tabFields = (System.Collections.ArrayList)xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", SurfaceApp.recId + ",1,0," + (int)framework_library.Enums.SurfaceFieldTypes.Tab, "sequence", "pal_", false);
+                            System.Collections.ArrayList tabFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", SurfaceApp.recId + ",1,0," + (int)framework_library.Enums.SurfaceFieldTypes.Tab, "sequence", "pal_", false);
                             MaintainActiveTab(tabFields);
                         }
                     }
                 }
 
                 // The grid edit type is read from MainGridOptions only while it is not yet set
-                // (zero or below). The initial 1 is overwritten at once.
+                // (zero or below).
                 if (this.SurfaceAppGridEditTypeId <= 0)
                 {
-                    int gridEditType = 1;
-
-                    gridEditType = MainGridOptions.surfaceGridEditTypeId;
-                    this.SurfaceAppGridEditTypeId = gridEditType;
+                    this.SurfaceAppGridEditTypeId = MainGridOptions.surfaceGridEditTypeId;
                 }
 
                 // upSurface is refreshed on every request while a surface is loaded.

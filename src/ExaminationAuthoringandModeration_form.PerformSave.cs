@@ -103,11 +103,11 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                 // tabbing turned on renders one repeater per tab. Their ids are
                                 // built from each tab field's recId; an untabbed grid uses 0 in
                                 // that place.
-                                ArrayList surfaces = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", oChildSurface.recId + ",1,0," + ((int)pNums.FieldType.textBox).ToString(), "sequence", "pal_", false);
+                                ArrayList tabFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", oChildSurface.recId + ",1,0," + ((int)pNums.FieldType.textBox).ToString(), "sequence", "pal_", false);
                                 //surface has tab
-                                if (surfaces.Count > 1 && oGridOptions.isTabbed)
+                                if (tabFields.Count > 1 && oGridOptions.isTabbed)
                                 {
-                                    foreach (oSurfaceField oChld in surfaces)
+                                    foreach (oSurfaceField oChld in tabFields)
                                     {
                                         Int32 chldId = oChld.recId;
                                         Repeater rptChld = (Repeater)pnlChild.FindControl("rpt" + oChildSurface.name + "Child" + chldId + oField.surfaceFieldName);
@@ -160,11 +160,11 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                 // parent form.
                                 if (oGridOptions.surfaceGridEditTypeId == (int)pNums.SurfaceGridEditType.bulk)
                                 {
-                                    ArrayList surfaces = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", oChildSurface.recId + ",1,0," + ((int)pNums.FieldType.textBox).ToString(), "sequence", "pal_", false);
+                                    ArrayList tabFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", oChildSurface.recId + ",1,0," + ((int)pNums.FieldType.textBox).ToString(), "sequence", "pal_", false);
                                     //surface has tab
-                                    if (surfaces.Count > 1 && oGridOptions.isTabbed)
+                                    if (tabFields.Count > 1 && oGridOptions.isTabbed)
                                     {
-                                        foreach (oSurfaceField oChld in surfaces)
+                                        foreach (oSurfaceField oChld in tabFields)
                                         {
                                             Int32 chldId = oChld.recId;
                                             Repeater rptChld = (Repeater)pnlChild.FindControl("rpt" + oChildSurface.name + "Child" + chldId + oField.surfaceFieldName);
@@ -248,11 +248,11 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
                                     if (oChildField.isReadOnly)
                                     {
-                                        ArrayList surfaces = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", oChildSurface.recId + ",1,0," + ((int)pNums.FieldType.textBox).ToString(), "sequence", "pal_", false);
+                                        ArrayList tabFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", oChildSurface.recId + ",1,0," + ((int)pNums.FieldType.textBox).ToString(), "sequence", "pal_", false);
 
-                                        if (surfaces.Count > 1 && oGridOptions.isTabbed)
+                                        if (tabFields.Count > 1 && oGridOptions.isTabbed)
                                         {
-                                            foreach (oSurfaceField oChld in surfaces)
+                                            foreach (oSurfaceField oChld in tabFields)
                                             {
                                                 Int32 chldId = oChld.recId;
                                                 Repeater rptChld = (Repeater)pnlChild.FindControl("rpt" + oChildSurface.name + "Child" + chldId + oChildField.surfaceFieldName);
@@ -296,11 +296,11 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                     {
                                         if (oGridOptions.surfaceGridEditTypeId == (int)pNums.SurfaceGridEditType.bulk)
                                         {
-                                            ArrayList surfaces = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", oChildSurface.recId + ",1,0," + ((int)pNums.FieldType.textBox).ToString(), "sequence", "pal_", false);
+                                            ArrayList tabFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", oChildSurface.recId + ",1,0," + ((int)pNums.FieldType.textBox).ToString(), "sequence", "pal_", false);
                                             //surface has tab
-                                            if (surfaces.Count > 1 && oGridOptions.isTabbed)
+                                            if (tabFields.Count > 1 && oGridOptions.isTabbed)
                                             {
-                                                foreach (oSurfaceField oChld in surfaces)
+                                                foreach (oSurfaceField oChld in tabFields)
                                                 {
                                                     Int32 chldId = oChld.recId;
                                                     Repeater rptChld = (Repeater)pnlChild.FindControl("rpt" + oChildSurface.name + "Child" + chldId + oChildField.surfaceFieldName);
@@ -394,7 +394,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                     if (saveSurface)
                     {
                         //save log
-                        if (xData.UpdateTyped("recId", surfaceItem.recId.ToString(), typeof(oSurfaceItem), (object)surfaceItem, "pal_", false))
+                        if (xData.UpdateTyped("recId", surfaceItem.recId.ToString(), typeof(oSurfaceItem), surfaceItem, "pal_", false))
                         {
                             //surface data
                             if (surfaceData.Count > 0)
@@ -526,7 +526,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                     foreach (oSurfaceFieldData oData in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceItemId,surfaceFieldID", surfaceItem.recId + "," + strNameField, "", "pal_", false))
                                     {
                                         oData.surfaceFieldValueChar = surfaceItem.recId.ToString() + "/" + strNameFile;
-                                        xData.UpdateTyped("recId", oData.recId.ToString(), typeof(oSurfaceFieldData), (object)oData, "pal_", false);
+                                        xData.UpdateTyped("recId", oData.recId.ToString(), typeof(oSurfaceFieldData), oData, "pal_", false);
                                     }
                                 }
 
@@ -540,7 +540,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                 foreach (oMedicalPatientDiagnosis oPatDiag in (ArrayList)Session["PatientDiagnosisItemsNotLinked"])
                                 {
                                     oPatDiag.surfaceItemId = surfaceItem.recId;
-                                    xData.UpdateTyped("recId", oPatDiag.recId.ToString(), typeof(oMedicalPatientDiagnosis), (object)oPatDiag, "pal_", false);
+                                    xData.UpdateTyped("recId", oPatDiag.recId.ToString(), typeof(oMedicalPatientDiagnosis), oPatDiag, "pal_", false);
                                 }
                             }
 
@@ -551,7 +551,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                 foreach (oMedicalPatientProcedureBooking oPatBookItem in (ArrayList)Session["PatientBookingItemsNotLinked"])
                                 {
                                     oPatBookItem.surfaceItemId = surfaceItem.recId;
-                                    xData.UpdateTyped("recId", oPatBookItem.recId.ToString(), typeof(oMedicalPatientProcedureBooking), (object)oPatBookItem, "pal_", false);
+                                    xData.UpdateTyped("recId", oPatBookItem.recId.ToString(), typeof(oMedicalPatientProcedureBooking), oPatBookItem, "pal_", false);
                                 }
                             }
 
@@ -584,7 +584,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                             if (surfaceHasChildSurfaces && ParentSurfaceItemId > 0)
                             {
                                 //cheat - get commandargs object, pass it to bubble up receiver through the raisebubbleevent method
-                                CommandEventArgs commandArgs = new CommandEventArgs("SaveParentSurfaceItem", (object)ParentSurfaceItemId);
+                                CommandEventArgs commandArgs = new CommandEventArgs("SaveParentSurfaceItem", ParentSurfaceItemId);
                                 RaiseBubbleEvent(null, commandArgs);
                             }
                         }
@@ -603,7 +603,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                     {
                         oIMap.surfaceItemId = surfaceItem.recId;
                         oIMap.isActive = true;
-                        xData.UpdateTyped("recId", oIMap.recId.ToString(), typeof(oImageMap), (object)oIMap, "pal_", false);
+                        xData.UpdateTyped("recId", oIMap.recId.ToString(), typeof(oImageMap), oIMap, "pal_", false);
                     }
                 }
 
@@ -618,7 +618,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                     foreach (oMedicalPatientComplaints oPatComp in (ArrayList)Session["PatientComplaintItemsNotLinked"])
                     {
                         oPatComp.surfaceItemId = surfaceItem.recId;
-                        xData.UpdateTyped("recId", oPatComp.recId.ToString(), typeof(oMedicalPatientComplaints), (object)oPatComp, "pal_", false);
+                        xData.UpdateTyped("recId", oPatComp.recId.ToString(), typeof(oMedicalPatientComplaints), oPatComp, "pal_", false);
                     }
                 }
 
@@ -639,19 +639,19 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                 //surface code used
                 if (utils.verifySession("surfaceCodeUsed"))
                 {
-                    int curDate = 0;
+                    int lastUsed = 0;
                     // Every active code of the current user is updated to the same value, not only
                     // the code that was used.
                     foreach (oSurfaceItemCode code in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItemCode), "userId,status", oAdmin.recId + ",Active", "", "pal_", false))
                     {
-                        curDate = code.lastUsed;
+                        lastUsed = code.lastUsed;
                         // The stored code string is read from its second character onward, so its
                         // first character is a prefix that is skipped. If the rest is not a
-                        // number, TryParse leaves curDate at 0, not at the previous lastUsed
+                        // number, TryParse leaves lastUsed at 0, not at the code's previous
                         // value, so the code's lastUsed is reset to 0.
-                        Int32.TryParse(Session["surfaceCodeUsed"].ToString().Substring(1), out curDate);
-                        code.lastUsed = curDate;
-                        xData.UpdateTyped("recId", code.recId.ToString(), typeof(oSurfaceItemCode), (object)code, "pal_", false);
+                        Int32.TryParse(Session["surfaceCodeUsed"].ToString().Substring(1), out lastUsed);
+                        code.lastUsed = lastUsed;
+                        xData.UpdateTyped("recId", code.recId.ToString(), typeof(oSurfaceItemCode), code, "pal_", false);
                     }
                 }
 
@@ -727,7 +727,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
             if (SaveBulkUpdate(item, bulkFields, ref surfaceData))
             {
                 //save
-                if (xData.UpdateTyped("recId", item.recId.ToString(), typeof(oSurfaceItem), (object)item, "pal_", false))
+                if (xData.UpdateTyped("recId", item.recId.ToString(), typeof(oSurfaceItem), item, "pal_", false))
                 {
                     //surface data
                     xData.UpdateTypedCollection("recId", typeof(oSurfaceFieldData), surfaceData, "pal_", false);
@@ -740,9 +740,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
                     //get name field
                     String nameField = "";
-                    // GetHashCode on an int returns the same int, so this criterion is the same as
-                    // in the other name-field lookups.
-                    foreach (oSurfaceField oField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,isActive", SurfaceApp.recId + "," + ((int)pNums.FieldType.name).GetHashCode() + ",1", "", "pal_", false))
+                    foreach (oSurfaceField oField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,isActive", SurfaceApp.recId + "," + ((int)pNums.FieldType.name) + ",1", "", "pal_", false))
                     {
                         nameField = oField.surfaceFieldName;
                         break;
@@ -750,8 +748,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
                     //save note
                     oNote oNote = new oNote();
-                    oNote.moduleId = (int)pNums.Module.Surface.GetHashCode();
-                    oNote.typeId = (int)pNums.NoteType.System.GetHashCode();
+                    oNote.moduleId = (int)pNums.Module.Surface;
+                    oNote.typeId = (int)pNums.NoteType.System;
                     oNote.entityId = item.recId;
                     oNote.title = "Surface Item Details Edited";
                     oNote.caption = "The surface item details were edited.";

@@ -15,25 +15,25 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
     /// </summary>
     private void SetToggleViewActionVisibilityPicklist(DropDownList ddl)
     {
-        var field = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceFieldName", ddl.ID) as ArrayList;
-        if (field != null && field.Count > 0)
+        var fields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceFieldName", ddl.ID) as ArrayList;
+        if (fields != null && fields.Count > 0)
         {
-            var surfaceField = (oSurfaceField)field[0];
+            var surfaceField = (oSurfaceField)fields[0];
             var actionGroupNum = "";
             // The loop keeps the recId of the last matching action. If none matches, the group
             // number stays empty and goes into the criteria string as it is.
             foreach (var action in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceAction), "actionType,action", 3 + @",Visible").Cast<oSurfaceAction>())
                 actionGroupNum = action.recId.ToString();
-            foreach (var action in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,actionType,action,actionSource", SurfaceApp.recId + @"," + 3 + @"," + actionGroupNum + @"," + surfaceField.recId).Cast<oSurfaceField>())
+            foreach (var targetField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,actionType,action,actionSource", SurfaceApp.recId + @"," + 3 + @"," + actionGroupNum + @"," + surfaceField.recId).Cast<oSurfaceField>())
             {
-                var actionDiv = pnlSurfaceForm.FindControl("divToggleView" + action.surfaceFieldName);
+                var actionDiv = pnlSurfaceForm.FindControl("divToggleView" + targetField.surfaceFieldName);
                 if (actionDiv != null)
                 {
                     var actionValList = "";
                     // Wrap each value in pipes so that only whole values match. For example,
                     // "Yes;No" becomes "|Yes||No|", which contains "|No|" but not "|N|".
-                    foreach (var action2 in action.actionValue.Split(';'))
-                        actionValList += (@"|" + action2 + @"|");
+                    foreach (var value in targetField.actionValue.Split(';'))
+                        actionValList += (@"|" + value + @"|");
                     // Remove non-breaking-space entities from the item text before matching. With
                     // no selected item, the section is always hidden and cleared.
                     if (ddl.SelectedItem != null && actionValList.Contains(@"|" + ddl.SelectedItem.Text.Replace("&nbsp;", "").Replace("&nbsp", "") + @"|"))
@@ -41,25 +41,25 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                     else
                     {
                         actionDiv.Visible = false;
-                        switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), action.surfaceFieldTypeId))
+                        switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), targetField.surfaceFieldTypeId))
                         {
                             case pNums.FieldType.EmailField:
                             case pNums.FieldType.AlphaNumeric:
                             case pNums.FieldType.Alpha:
                             case pNums.FieldType.Numeric:
-                                ((TextBox)pnlSurfaceForm.FindControl(action.surfaceFieldName)).Text = "";
+                                ((TextBox)pnlSurfaceForm.FindControl(targetField.surfaceFieldName)).Text = "";
                                 break;
                             case pNums.FieldType.Picklist:
-                                ((DropDownList)pnlSurfaceForm.FindControl(action.surfaceFieldName)).ClearSelection();
+                                ((DropDownList)pnlSurfaceForm.FindControl(targetField.surfaceFieldName)).ClearSelection();
                                 break;
                             case pNums.FieldType.Checkbox:
-                                ((CheckBox)pnlSurfaceForm.FindControl(action.surfaceFieldName)).Checked = false;
+                                ((CheckBox)pnlSurfaceForm.FindControl(targetField.surfaceFieldName)).Checked = false;
                                 break;
                             case pNums.FieldType.RadioButtons:
-                                ((RadioButtonList)pnlSurfaceForm.FindControl(action.surfaceFieldName)).ClearSelection();
+                                ((RadioButtonList)pnlSurfaceForm.FindControl(targetField.surfaceFieldName)).ClearSelection();
                                 break;
                             case pNums.FieldType.TextArea:
-                                ((TextBox)pnlSurfaceForm.FindControl(action.surfaceFieldName)).Text = "";
+                                ((TextBox)pnlSurfaceForm.FindControl(targetField.surfaceFieldName)).Text = "";
                                 break;
                             case pNums.FieldType.Grid:
                                 var fieldGridCnt = 0;
@@ -70,7 +70,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                 {
                                     var foundGridData = false;
                                     fieldGridCnt++;
-                                    var tb = (TextBox)pnlSurfaceForm.FindControl(action.surfaceFieldName + fieldGridCnt);
+                                    var tb = (TextBox)pnlSurfaceForm.FindControl(targetField.surfaceFieldName + fieldGridCnt);
                                     if (tb != null)
                                     {
                                         tb.Text = @"";
@@ -85,15 +85,15 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                             case pNums.FieldType.CheckList:
                                 // In alternate view the checklist is a single CheckBoxList.
                                 // Otherwise it is a Panel of separate CheckBoxes.
-                                if (action.alternateView)
+                                if (targetField.alternateView)
                                 {
-                                    var cbl = (CheckBoxList)pnlSurfaceForm.FindControl(action.surfaceFieldName);
+                                    var cbl = (CheckBoxList)pnlSurfaceForm.FindControl(targetField.surfaceFieldName);
                                     if (cbl != null)
                                         cbl.SelectedIndex = -1;
                                 }
                                 else
                                 {
-                                    var cblGroup = (Panel)pnlSurfaceForm.FindControl(action.surfaceFieldName);
+                                    var cblGroup = (Panel)pnlSurfaceForm.FindControl(targetField.surfaceFieldName);
                                     if (cblGroup != null)
                                     {
                                         foreach (Control c in cblGroup.Controls)
@@ -119,7 +119,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                 }
                                 break;
                             case pNums.FieldType.ListBox:
-                                ((ListBox)pnlSurfaceForm.FindControl(action.surfaceFieldName)).ClearSelection();
+                                ((ListBox)pnlSurfaceForm.FindControl(targetField.surfaceFieldName)).ClearSelection();
                                 break;
                         }
                     }

@@ -45,7 +45,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
             // compared against.
             foreach (oSurfaceAction sa in xData.GetTypedCollection("recId", typeof(oSurfaceAction), "", "pal_", false))
             {
-                if (sa.actionType == 1)
+                if (sa.actionType == (int)pNums.ActionType.Calculation)
                 {
                     if (sa.action == "Divide")
                         divideAction = sa;
@@ -54,7 +54,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                     else if (sa.action == "Lookup Field")
                         lookupFieldAction = sa;
                 }
-                else if (sa.actionType == 6)
+                else if (sa.actionType == (int)pNums.ActionType.Aggregation)
                 {
                     if (sa.action == "Sum")
                         sumAction = sa;
@@ -92,19 +92,19 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                 // A "Lookup Field" text field shows the first cell of the stored
                                 // procedure's first row instead of its own stored value. If no row
                                 // comes back, the label is left empty.
-                                if (sf.actionType == 1 && sf.action == lookupFieldAction.recId)
+                                if (sf.actionType == (int)pNums.ActionType.Calculation && sf.action == lookupFieldAction.recId)
                                 {
                                     List<oDynamicParam> parameters = new List<oDynamicParam>();
 
-                                    oDynamicParam Param1 = new oDynamicParam();
-                                    Param1.paramDisplayName = "surfaceFieldId";
-                                    Param1.paramObject = sf.recId;
-                                    parameters.Add(Param1);
+                                    oDynamicParam fieldIdParam = new oDynamicParam();
+                                    fieldIdParam.paramDisplayName = "surfaceFieldId";
+                                    fieldIdParam.paramObject = sf.recId;
+                                    parameters.Add(fieldIdParam);
 
-                                    oDynamicParam Param2 = new oDynamicParam();
-                                    Param2.paramDisplayName = "surfaceItemId";
-                                    Param2.paramObject = _surfaceItem.recId;
-                                    parameters.Add(Param2);
+                                    oDynamicParam itemIdParam = new oDynamicParam();
+                                    itemIdParam.paramDisplayName = "surfaceItemId";
+                                    itemIdParam.paramObject = _surfaceItem.recId;
+                                    parameters.Add(itemIdParam);
 
                                     DataTable dtLookupFieldValue = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_GetSurfaceActionLookupFieldValue", parameters, "pal_", false);
                                     // Guards against a null result or an empty result before
@@ -135,7 +135,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                             if (dataLabel != null)
                             {
                                 dataLabel.Text = "";
-                                if (sf.actionType == 6 && sf.action == sumAction.recId)
+                                if (sf.actionType == (int)pNums.ActionType.Aggregation && sf.action == sumAction.recId)
                                 {
                                     int NumValue = 0;
                                     // actionValue must parse as an int before it is passed to the
@@ -168,7 +168,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                             if (dataLabel != null)
                             {
                                 dataLabel.Text = "";
-                                if (sf.actionType == 6 && sf.action == sumAction.recId)
+                                if (sf.actionType == (int)pNums.ActionType.Aggregation && sf.action == sumAction.recId)
                                 {
                                     int NumValue = 0;
                                     // Same sum as for Number fields, but the result is kept as a
@@ -349,7 +349,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                             if (dataLabel != null)
                             {
                                 dataLabel.Text = "";
-                                if (sf.actionType == 1 && sf.action == lookupAction.recId)
+                                if (sf.actionType == (int)pNums.ActionType.Calculation && sf.action == lookupAction.recId)
                                 {
                                     decimal AutoNumAmount = 0;
                                     bool isActionAmountDecimal = false;
@@ -359,15 +359,15 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                     // decimal value, and any other type parses the text. If the
                                     // source is missing or its text does not parse, the label
                                     // stays empty.
-                                    foreach (oSurfaceField sf2 in FieldList)
-                                        if (sf2.recId == sf.actionSource)
+                                    foreach (oSurfaceField sourceField in FieldList)
+                                        if (sourceField.recId == sf.actionSource)
                                         {
                                             foreach (oSurfaceFieldData d in FieldDataList)
-                                                if (sf2.recId == d.surfaceFieldID)
+                                                if (sourceField.recId == d.surfaceFieldID)
                                                 {
-                                                    if ((pNums.FieldType)sf2.surfaceFieldTypeId == pNums.FieldType.Number)
+                                                    if ((pNums.FieldType)sourceField.surfaceFieldTypeId == pNums.FieldType.Number)
                                                         isActionAmountDecimal = Decimal.TryParse(d.surfaceFieldValueNum.ToString(), out AutoNumAmount);
-                                                    else if ((pNums.FieldType)sf2.surfaceFieldTypeId == pNums.FieldType.Decimal)
+                                                    else if ((pNums.FieldType)sourceField.surfaceFieldTypeId == pNums.FieldType.Decimal)
                                                     {
                                                         isActionAmountDecimal = true;
                                                         AutoNumAmount = d.surfaceFieldValueDecimal;
@@ -382,7 +382,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                     if (isActionAmountDecimal)
                                         dataLabel.Text = CalculateLookup(sf, AutoNumAmount);
                                 }
-                                else if (sf.actionType == 6 && sf.action == sumAction.recId)
+                                else if (sf.actionType == (int)pNums.ActionType.Aggregation && sf.action == sumAction.recId)
                                 {
                                     int NumValue = 0;
                                     if (int.TryParse(sf.actionValue, out NumValue))
@@ -400,7 +400,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                             // For a "Divide" field the text value is shown as
                                             // stored, because it is kept as characters. Every
                                             // other field uses the formatted decimal value.
-                                            if (sf.actionType == 1 && sf.action == divideAction.recId)
+                                            if (sf.actionType == (int)pNums.ActionType.Calculation && sf.action == divideAction.recId)
                                                 dataLabel.Text = HttpUtility.HtmlEncode(d.surfaceFieldValueChar);
                                             else
                                                 dataLabel.Text = utils.returnFormattedDecimal(Convert.ToString(d.surfaceFieldValueDecimal));
@@ -440,13 +440,13 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                         // entry is shown.
                                         foreach (string valueRanking in d.surfaceFieldValueChar.Split(new[] { "~|~" }, StringSplitOptions.None))
                                         {
-                                            string spiltValue = "";
+                                            string lookupId = "";
                                             if (valueRanking.IndexOf("~R~") >= 0)
-                                                spiltValue = valueRanking.Substring(0, valueRanking.IndexOf("~R~"));
+                                                lookupId = valueRanking.Substring(0, valueRanking.IndexOf("~R~"));
                                             else
-                                                spiltValue = valueRanking;
+                                                lookupId = valueRanking;
 
-                                            foreach (oSurfaceLookup l in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", spiltValue, "", "pal_", false))
+                                            foreach (oSurfaceLookup l in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", lookupId, "", "pal_", false))
                                             {
                                                 if (lookups == "")
                                                     lookups = HttpUtility.HtmlEncode(l.display);
@@ -464,20 +464,20 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                     #region Image
                     case pNums.FieldType.Image:
                         {
-                            Label dataLabelGrp = null;
+                            Label dataLabelImage = null;
                             if (parentSurfaceField != "")
                             {
                                 if (pnlSurfaceForm.FindControl("lblC_" + colNum + sf.surfaceFieldName + "__" + parentSurfaceField) != null)
-                                    dataLabelGrp = ((Label)pnlSurfaceForm.FindControl("lblC_" + colNum + sf.surfaceFieldName + "__" + parentSurfaceField));
+                                    dataLabelImage = ((Label)pnlSurfaceForm.FindControl("lblC_" + colNum + sf.surfaceFieldName + "__" + parentSurfaceField));
                             }
                             else
                             {
                                 if (pnlSurfaceForm.FindControl("lblC_" + colNum + sf.surfaceFieldName) != null)
-                                    dataLabelGrp = ((Label)pnlSurfaceForm.FindControl("lblC_" + colNum + sf.surfaceFieldName));
+                                    dataLabelImage = ((Label)pnlSurfaceForm.FindControl("lblC_" + colNum + sf.surfaceFieldName));
                             }
-                            if (dataLabelGrp != null)
+                            if (dataLabelImage != null)
                             {
-                                dataLabelGrp.Text = "";
+                                dataLabelImage.Text = "";
                                 foreach (oSurfaceFieldData d in FieldDataList)
                                     if (sf.recId == d.surfaceFieldID)
                                     {
@@ -487,9 +487,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                         // is raw HTML, so the tag is set directly rather than
                                         // encoded.
                                         if (d.surfaceFieldValueChar != string.Empty)
-                                            dataLabelGrp.Text = "<div style=\"height:550px;\"><img ID=\"imgC" + colNum + sf.surfaceFieldName + "\" src=\"/upload/surface/" + HttpUtility.HtmlAttributeEncode(d.surfaceFieldValueChar) + "\" class=\"img-responsive img-rounded img-center\" style=\"max-height:550px;\"></div>";
+                                            dataLabelImage.Text = "<div style=\"height:550px;\"><img ID=\"imgC" + colNum + sf.surfaceFieldName + "\" src=\"/upload/surface/" + HttpUtility.HtmlAttributeEncode(d.surfaceFieldValueChar) + "\" class=\"img-responsive img-rounded img-center\" style=\"max-height:550px;\"></div>";
                                         else
-                                            dataLabelGrp.Text = "<div style=\"height:550px;\"><img ID=\"imgC" + colNum + sf.surfaceFieldName + "\" src=\"/images/placeholder.png\" class=\"img-responsive img-rounded img-center\" style=\"max-height:550px;\"></div>";
+                                            dataLabelImage.Text = "<div style=\"height:550px;\"><img ID=\"imgC" + colNum + sf.surfaceFieldName + "\" src=\"/images/placeholder.png\" class=\"img-responsive img-rounded img-center\" style=\"max-height:550px;\"></div>";
                                         break;
                                     }
                             }

@@ -32,7 +32,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
     {
         // Set only in the wizard branch, where it carries the item's wizard-completed flag; when
         // true it switches off the wizard-only button layout.
-        bool isVerificationStageError = false;
+        bool wizardCompleted = false;
 
         try
         {
@@ -83,7 +83,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                 // match it.
                 foreach (DataRow dr in xData.GetTypedTable("recId", typeof(oSurfaceAction), "", "pal_", false).Rows)
                 {
-                    if (int.Parse(dr["actionType"].ToString()) == 1)
+                    if (int.Parse(dr["actionType"].ToString()) == (int)pNums.ActionType.Custom)
                     {
                         if (dr["action"].ToString() == "Divide")
                         {
@@ -107,7 +107,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                             lookupFieldAction.recId = int.Parse(dr["recId"].ToString());
                         }
                     }
-                    else if (int.Parse(dr["actionType"].ToString()) == 6)
+                    else if (int.Parse(dr["actionType"].ToString()) == (int)pNums.ActionType.Aggregation)
                     {
                         if (dr["action"].ToString() == "Sum")
                         {
@@ -117,7 +117,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                             sumAction.recId = int.Parse(dr["recId"].ToString());
                         }
                     }
-                    else if (int.Parse(dr["actionType"].ToString()) == 8)
+                    else if (int.Parse(dr["actionType"].ToString()) == (int)pNums.ActionType.Child)
                     {
                         if (dr["action"].ToString() == "Sum")
                         {
@@ -158,14 +158,14 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                 }
 
                 //Group Heads Processing, Staple for when this surface is used as a grid to standalone popup.
-                TextBox _clinicalDispositionTodaysDateTextBox = null;
+                TextBox deanTextBox = null;
                 // Pipe-delimited set of parent group ids that hold at least one value, for example
                 // "|12||40|". The pipes stop id 2 from matching inside id 12. It decides which
                 // controlled groups open expanded at the end.
                 string expandGroups = "";
                 // Group-head fields (types 16 and 2) are shown or hidden by access level. A
                 // Student is judged on mimicUserType, every other user on its own userType.
-                foreach (DataRow groupHeads in mainFieldTable.AsEnumerable().Where(groupHeads => groupHeads.Field<int>("surfaceFieldTypeId").Equals(16) || groupHeads.Field<int>("surfaceFieldTypeId").Equals(2)).ToList())
+                foreach (DataRow groupHeads in mainFieldTable.AsEnumerable().Where(groupHeads => groupHeads.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Group_Head) || groupHeads.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Group)).ToList())
                 {
                     string groupName = groupHeads["surfaceFieldName"].ToString();
                     int dataType = int.Parse(groupHeads["surfaceFieldTypeId"].ToString());
@@ -186,7 +186,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                 }
 
                 //Label Processing
-                foreach (DataRow labels in mainFieldTable.AsEnumerable().Where(labels => labels.Field<int>("surfaceFieldTypeId").Equals(29)).ToList())
+                foreach (DataRow labels in mainFieldTable.AsEnumerable().Where(labels => labels.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Label)).ToList())
                 {
                     var labelMatch = new ComputedFieldRow();
 
@@ -364,7 +364,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                                 // among the action source fields and passes it to
                                                 // CalculateLookup. The value is computed only if at
                                                 // least one parse succeeded.
-                                                if ((sourceField.sourceField.actionType == 1) && (sourceField.sourceField.action == lookupAction.recId))
+                                                if ((sourceField.sourceField.actionType == (int)pNums.ActionType.Custom) && (sourceField.sourceField.action == lookupAction.recId))
                                                 {
                                                     decimal parsedData = 0;
                                                     bool successParse = false;
@@ -400,7 +400,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                                     if (successParse)
                                                         recordValue = CalculateLookup(labels, parsedData);
                                                 }
-                                                else if ((sourceField.sourceField.actionType == 1) && (sourceField.sourceField.action != divideAction.recId))
+                                                else if ((sourceField.sourceField.actionType == (int)pNums.ActionType.Custom) && (sourceField.sourceField.action != divideAction.recId))
                                                 {
                                                     // The stored decimal is the default. It is replaced
                                                     // only when the configured action is named "Age" and
@@ -538,7 +538,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
 
                 //Populate the TextBoxes
-                foreach (DataRow textboxes in mainFields.Where(textboxes => textboxes.Field<int>("surfaceFieldTypeId").Equals(3)).ToList())
+                foreach (DataRow textboxes in mainFields.Where(textboxes => textboxes.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Text_Box)).ToList())
                 {
 
                     var match = new TextFieldRow();
@@ -593,10 +593,10 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                             dynParamList.Add(dynamicParamSurfaceItem);
 
 
-                            DataTable stuff = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_GetSurfaceActionLookupFieldValue", dynParamList, "pal_", false);
+                            DataTable lookupFieldValue = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_GetSurfaceActionLookupFieldValue", dynParamList, "pal_", false);
 
-                            if ((stuff != null) && stuff.Rows.Count > 0)
-                                textBox.Text = stuff.Rows[0][0].ToString();
+                            if ((lookupFieldValue != null) && lookupFieldValue.Rows.Count > 0)
+                                textBox.Text = lookupFieldValue.Rows[0][0].ToString();
 
                             enabled = false;
 
@@ -615,7 +615,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                         // can fill it in. This depends on text boxes being processed before
                         // picklists.
                         if ((setup.code == "STUD-1") && (SurfaceApp.name == "Profiles") && fieldName.EndsWith("Dean") && (textBox.Text == ""))
-                            _clinicalDispositionTodaysDateTextBox = textBox;
+                            deanTextBox = textBox;
 
                         if ((setup.code == "STUD-1") && (SurfaceApp.name == "DeviceManagement") && fieldName.Contains("Profiles"))
                             enabled = false;
@@ -630,7 +630,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                 //START BIND NUMBER BOX OVER WRITE ~ FIELDS POPULATED WITH ACTION VALUES
 
                 //Populate the Number Boxes
-                foreach (DataRow numboxes in mainFields.Where(numboxes => numboxes.Field<int>("surfaceFieldTypeId").Equals(4)).ToList())
+                foreach (DataRow numboxes in mainFields.Where(numboxes => numboxes.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Number_Box)).ToList())
                 {
                     var matchInt = new IntegerFieldRow();
 
@@ -828,7 +828,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                 //START BIND DECIMAL BOX OVER WRITE ~ FIELDS POPULATED WITH ACTION VALUES
 
                 //Populate the Decimal Boxes
-                foreach (DataRow decboxes in mainFields.Where(decboxes => decboxes.Field<int>("surfaceFieldTypeId").Equals(5)).ToList())
+                foreach (DataRow decboxes in mainFields.Where(decboxes => decboxes.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Decimal_Box)).ToList())
                 {
                     var matchDec = new DecimalFieldRow();
 
@@ -953,7 +953,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                 //START BIND PICKLIST OVER WRITE ~ FIELDS POPULATED WITH ACTION VALUES
 
                 //Populate the Picklist
-                foreach (DataRow piclists in mainFields.Where(piclists => piclists.Field<int>("surfaceFieldTypeId").Equals(6)).ToList())
+                foreach (DataRow piclists in mainFields.Where(piclists => piclists.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Pick_List)).ToList())
                 {
                     var matchSource = new PicklistFieldRow();
 
@@ -1016,15 +1016,15 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
                                 // The SELECT statement is built by concatenating configured
                                 // column, table, where and order text.
-                                string data = "Select " + relationalValue + ", " + commaDelimitedFields + " AS Display FROM " + relationalObjects + " ";
+                                string query = "Select " + relationalValue + ", " + commaDelimitedFields + " AS Display FROM " + relationalObjects + " ";
                                 if (relationalWhere != string.Empty)
-                                    data = data + "WHERE " + relationalWhere + " ";
+                                    query = query + "WHERE " + relationalWhere + " ";
 
                                 if (relationalOrderBy != string.Empty)
-                                    data = data + "ORDER By " + relationalOrderBy + " ";
+                                    query = query + "ORDER By " + relationalOrderBy + " ";
 
 
-                                DataTable source = xData.GetCustomTypedTable(data, false);
+                                DataTable source = xData.GetCustomTypedTable(query, false);
 
                                 dropDown.DataSource = source;
                                 dropDown.DataTextField = "Display";
@@ -1141,7 +1141,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                                 dropDown.Items.FindByText(recordValue).Selected = true;
 
                                                 //School dean lookup
-                                                if (setup.code == "STUD-1" && SurfaceApp.name == "Profiles" && fieldName.EndsWith("School") && _clinicalDispositionTodaysDateTextBox != null && recordValue != "")
+                                                if (setup.code == "STUD-1" && SurfaceApp.name == "Profiles" && fieldName.EndsWith("School") && deanTextBox != null && recordValue != "")
                                                 {
                                                     string schoolName = recordValue;
 
@@ -1163,7 +1163,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                                             {
                                                                 if (schoolRow[schoolColumn].ToString() == schoolName)
                                                                 {
-                                                                    _clinicalDispositionTodaysDateTextBox.Text = schoolRow[deanColumn].ToString();
+                                                                    deanTextBox.Text = schoolRow[deanColumn].ToString();
                                                                     break;
                                                                 }
                                                             }
@@ -1273,7 +1273,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                 }
 
                 //Populate the Multi Selects
-                foreach (DataRow piclists in mainFields.Where(piclists => piclists.Field<int>("surfaceFieldTypeId").Equals(30)).ToList())
+                foreach (DataRow piclists in mainFields.Where(piclists => piclists.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.MultiSelect)).ToList())
                 {
                     var matchSource = new MultiSelectFieldRow();
 
@@ -1357,9 +1357,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
 
                 //Populate the DateBoxes
-                foreach (DataRow dates in mainFields.Where(dates => dates.Field<int>("surfaceFieldTypeId").Equals(7)).ToList())
+                foreach (DataRow dates in mainFields.Where(dates => dates.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Date)).ToList())
                 {
-                    var matchPost = new DateFieldRow();
+                    var matchDate = new DateFieldRow();
 
                     bool isControlled = false;
                     bool isReadOnly = false;
@@ -1374,7 +1374,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                         if (!isControlled)
                             enabled = true;
 
-                    matchPost._recId = int.Parse(dates["recId"].ToString());
+                    matchDate._recId = int.Parse(dates["recId"].ToString());
                     int parentId = int.Parse(dates["parentId"].ToString());
                     string fieldName = dates["surfaceFieldName"].ToString();
                     bool defaultValueToCurrent = bool.Parse(dates["defaultToCurrent"].ToString());
@@ -1403,7 +1403,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                         // is cloneable.
                         if (!IsClone || (IsClone && !defaultValueToCurrent) || (IsClone && defaultValueToCurrent && cloneable))
                         {
-                            foreach (DataRow match in surfaceItemDataList.Where(matchPost.MatchesPicklistItem).ToList())
+                            foreach (DataRow match in surfaceItemDataList.Where(matchDate.MatchesPicklistItem).ToList())
                             {
                                 if (match["surfaceFieldValueDate"].ToString() != "")
                                 {
@@ -1430,9 +1430,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                 }
 
                 //Populate the Boxes
-                foreach (DataRow boxes in mainFields.Where(boxes => boxes.Field<int>("surfaceFieldTypeId").Equals(8)).ToList())
+                foreach (DataRow boxes in mainFields.Where(boxes => boxes.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Bool)).ToList())
                 {
-                    var matchMatch = new CheckBoxFieldRow();
+                    var matchCheckbox = new CheckBoxFieldRow();
 
                     bool isControlled = false;
                     bool isReadOnly = false;
@@ -1447,7 +1447,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                         if (!isControlled)
                             enabled = true;
 
-                    matchMatch._recId = int.Parse(boxes["recId"].ToString());
+                    matchCheckbox._recId = int.Parse(boxes["recId"].ToString());
                     int parentId = int.Parse(boxes["parentId"].ToString());
                     string fieldName = boxes["surfaceFieldName"].ToString();
 
@@ -1459,7 +1459,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
                         if (!IsClone || (IsClone && cloneable))
                         {
-                            foreach (DataRow match in surfaceItemDataList.Where(matchMatch.MatchesCheckboxRecord).ToList())
+                            foreach (DataRow match in surfaceItemDataList.Where(matchCheckbox.MatchesCheckboxRecord).ToList())
                             {
                                 if (match["surfaceFieldValueBool"].ToString() != "")
                                     checkbox.Checked = bool.Parse(match["surfaceFieldValueBool"].ToString());
@@ -1475,9 +1475,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                 }
 
                 //Populate the Radio List
-                foreach (DataRow radios in mainFields.Where(radios => radios.Field<int>("surfaceFieldTypeId").Equals(9)).ToList())
+                foreach (DataRow radios in mainFields.Where(radios => radios.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Radio_Button_List)).ToList())
                 {
-                    var matchPicklist = new RadioFieldRow();
+                    var matchRadio = new RadioFieldRow();
 
                     bool isCustomSource = false;
                     bool isControlled = false;
@@ -1497,7 +1497,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                         if (!isControlled)
                             enabled = true;
 
-                    matchPicklist._recId = int.Parse(radios["recId"].ToString());
+                    matchRadio._recId = int.Parse(radios["recId"].ToString());
                     int parentId = int.Parse(radios["parentId"].ToString());
                     string fieldName = radios["surfaceFieldName"].ToString();
                     string relationalObject = radios["relationalObject"].ToString();
@@ -1530,14 +1530,14 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                         commaDelimitedFields = commaDelimitedFields + " + ' ' + " + val;
                                 }
 
-                                string data = "Select " + relationalValue + ", " + commaDelimitedFields + " AS Display FROM " + relationalObject + " ";
+                                string query = "Select " + relationalValue + ", " + commaDelimitedFields + " AS Display FROM " + relationalObject + " ";
                                 if (relationalWhere != string.Empty)
-                                    data = data + "WHERE " + relationalWhere + " ";
+                                    query = query + "WHERE " + relationalWhere + " ";
 
                                 if (relationalOrderBy != string.Empty)
-                                    data = data + "ORDER By " + relationalOrderBy + " ";
+                                    query = query + "ORDER By " + relationalOrderBy + " ";
 
-                                DataTable source = xData.GetCustomTypedTable(data, false);
+                                DataTable source = xData.GetCustomTypedTable(query, false);
 
                                 list.DataSource = source;
                                 list.DataTextField = "Display";
@@ -1564,7 +1564,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
                         if (!IsClone || (IsClone && cloneable))
                         {
-                            var match = surfaceItemDataList.Where(matchPicklist.MatchesRadioRecord);
+                            var match = surfaceItemDataList.Where(matchRadio.MatchesRadioRecord);
                             if (match.Count() > 0)
                             {
                                 foreach (DataRow dr in match.ToList())
@@ -1679,17 +1679,17 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                 }
 
                 //Populate the Captcha Images
-                foreach (DataRow captchas in mainFields.Where(captchas => captchas.Field<int>("surfaceFieldTypeId").Equals(20)).ToList())
+                foreach (DataRow captions in mainFields.Where(captions => captions.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Memo)).ToList())
                 {
-                    var matchCaptcha = new CaptionRecordFilter();
+                    var matchCaption = new CaptionRecordFilter();
 
                     bool isControlled = false;
                     bool isReadOnly = false;
                     bool required = false;
 
-                    bool.TryParse(captchas["isControlled"].ToString(), out isControlled);
-                    bool.TryParse(captchas["isReadOnly"].ToString(), out isReadOnly);
-                    bool.TryParse(captchas["required"].ToString(), out required);
+                    bool.TryParse(captions["isControlled"].ToString(), out isControlled);
+                    bool.TryParse(captions["isReadOnly"].ToString(), out isReadOnly);
+                    bool.TryParse(captions["required"].ToString(), out required);
 
                     bool enabled = isReadOnly || isControlled ? false : true;
 
@@ -1697,9 +1697,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                         if (!isControlled)
                             enabled = true;
 
-                    matchCaptcha._recId = int.Parse(captchas["recId"].ToString());
-                    int parentId = int.Parse(captchas["parentId"].ToString());
-                    string fieldName = captchas["surfaceFieldName"].ToString();
+                    matchCaption._recId = int.Parse(captions["recId"].ToString());
+                    int parentId = int.Parse(captions["parentId"].ToString());
+                    string fieldName = captions["surfaceFieldName"].ToString();
 
                     var textBox = (TextBox)pnlSurfaceForm.FindControl(fieldName);
 
@@ -1707,7 +1707,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                     {
                         textBox.Text = "";
 
-                        var match = surfaceItemDataList.Where(matchCaptcha.MatchesCaptionRecord);
+                        var match = surfaceItemDataList.Where(matchCaption.MatchesCaptionRecord);
                         if (match.Count() > 0)
                         {
                             foreach (DataRow dr in match.ToList())
@@ -1723,7 +1723,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                 }
 
                 //Populate the Custom Text Fields
-                foreach (DataRow customFields in mainFields.Where(customFields => customFields.Field<int>("surfaceFieldTypeId").Equals(14)).ToList())
+                foreach (DataRow customFields in mainFields.Where(customFields => customFields.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Text_Custom)).ToList())
                 {
                     var actionMatch = new ActionFieldFilter();
 
@@ -1916,7 +1916,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                 }
 
                 //Populate the Addresses
-                foreach (DataRow addresses in mainFields.Where(addresses => addresses.Field<int>("surfaceFieldTypeId").Equals(25)).ToList())
+                foreach (DataRow addresses in mainFields.Where(addresses => addresses.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Address)).ToList())
                 {
                     var addressMatch = new AddressFieldRow();
 
@@ -2046,7 +2046,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                 }
 
                 //Populate the Checkbox Lists
-                foreach (DataRow checkLists in mainFields.Where(checkLists => checkLists.Field<int>("surfaceFieldTypeId").Equals(26)).ToList())
+                foreach (DataRow checkLists in mainFields.Where(checkLists => checkLists.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.CheckBoxList)).ToList())
                 {
                     var checkMatch = new CharValueFilter();
 
@@ -2107,7 +2107,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
                             checkBoxList.Enabled = enabled;
 
-                            if ((Extensions.GetSelectedItems(checkBoxList.Items).Count() > 0) && !expandGroups.Contains("|" + parentId.ToString() + "|"))
+                            if ((checkBoxList.Items.GetSelectedItems().Count() > 0) && !expandGroups.Contains("|" + parentId.ToString() + "|"))
                                 expandGroups = expandGroups + "|" + parentId.ToString() + "|";
                         }
                     }
@@ -2203,16 +2203,16 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                 }
 
                 //Set the controlled surface states
-                var relationalFieldRows = mainFields.Where(relFields => relFields.Field<int>("surfaceFieldTypeId").Equals(13));
+                var relationalFieldRows = mainFields.Where(relFields => relFields.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.RelatedFields));
                 foreach (DataRow relationalRow in relationalFieldRows.ToList())
                 {
                     string relationalFieldId = relationalRow["relationalFields"].ToString();
                     foreach (oSurfaceField controlField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "recId", relationalFieldId, "", "pal_", false))
-                        if (controlField.surfaceFieldTypeId == 28)
+                        if (controlField.surfaceFieldTypeId == (int)pNums.FieldType.Control)
                             SetSurfaceControlState(_surfaceItem, surfaceItemDataList, relationalRow, controlField);
                 }
 
-                foreach (DataRow controlRow in mainFields.Where(ctrlFields => ctrlFields.Field<int>("surfaceFieldTypeId").Equals(28)).ToList())
+                foreach (DataRow controlRow in mainFields.Where(ctrlFields => ctrlFields.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Control)).ToList())
                     SetSurfaceControlState(_surfaceItem, surfaceItemDataList, controlRow, null);
 
                 //Patient status buttons
@@ -2248,7 +2248,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                 }
 
                 //Populate the Images
-                foreach (DataRow images in mainFields.Where(images => images.Field<int>("surfaceFieldTypeId").Equals(17)).ToList())
+                foreach (DataRow images in mainFields.Where(images => images.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Image_File_Upload)).ToList())
                 {
                     var imageMatch = new ImageFieldRow();
 
@@ -2283,7 +2283,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                 }
 
                 //Populate the Child Surface Grids
-                foreach (DataRow grids in mainFields.Where(grids => grids.Field<int>("surfaceFieldTypeId").Equals(11)).ToList())
+                foreach (DataRow grids in mainFields.Where(grids => grids.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Grid)).ToList())
                 {
                     bool isControlled = false;
                     bool isReadOnly = false;
@@ -2328,8 +2328,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
                         if (childSurfaceId > 0)
                         {
-                            int relationalFieldId = 0;
-                            int.TryParse(relationalValue, out relationalFieldId);
+                            int rowLimit = 0;
+                            int.TryParse(relationalValue, out rowLimit);
 
                             if ((setup.code == "STUD-1") && (SurfaceApp.name == "Profiles") && childSurface.name.EndsWith("DeviceManagement"))
                             {
@@ -2363,13 +2363,13 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                 childData = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_STUD1_GetMentorshipChildSurfaceData", dynParamList, "pal_", false);
                             }
                             else if (isControlled)
-                                childData = xData.GetChildSurfaceQueryDataSummarized(childSurfaceId, SurfaceAppItemId, relationalFieldId, false);
+                                childData = xData.GetChildSurfaceQueryDataSummarized(childSurfaceId, SurfaceAppItemId, rowLimit, false);
                             else
                             {
                                 if (isPublished)
-                                    childData = xData.GetChildPublishedSurfaceData(childSurfaceId, SurfaceAppItemId, curUser.recId, relationalFieldId, "", false);
+                                    childData = xData.GetChildPublishedSurfaceData(childSurfaceId, SurfaceAppItemId, curUser.recId, rowLimit, "", false);
                                 else
-                                    childData = xData.GetChildSurfaceQueryData(childSurfaceId, SurfaceAppItemId, relationalFieldId, false);
+                                    childData = xData.GetChildSurfaceQueryData(childSurfaceId, SurfaceAppItemId, rowLimit, false);
 
                                 // With defaultToCurrent and no linked rows, the grid falls back to
                                 // the unfiltered child data (ids 0).
@@ -2411,7 +2411,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                 {
                                     foreach (oSurfaceGridOptions gridOptions in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridOptions), "surfaceId", childSurface.recId.ToString(), "", "pal_", false))
                                     {
-                                        if (gridOptions.allowEdit && gridOptions.surfaceGridEditTypeId == 3)
+                                        if (gridOptions.allowEdit && gridOptions.surfaceGridEditTypeId == (int)gridEdittypes.BatchEdit)
                                         {
                                             int childItemId = int.Parse(childData.Rows[0]["itemId"].ToString());
                                             EditChild(childItemId, childRepeater.Items[0], false);
@@ -2431,7 +2431,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                 string expandGroupIds = "";
                 // Only controlled groups (type 2) holding a value are expanded. Their toggle ids
                 // are stored comma-separated, for example "togA,togB".
-                foreach (DataRow groups in mainFields.Where(groups => groups.Field<int>("surfaceFieldTypeId").Equals(2)).ToList())
+                foreach (DataRow groups in mainFields.Where(groups => groups.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Group)).ToList())
                 {
                     bool isControlled = false;
                     bool.TryParse(groups["isControlled"].ToString(), out isControlled);
@@ -2451,12 +2451,12 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                 if (SurfaceApp.isWizzard)
                 {
                     if (SurfaceAppItem != null)
-                        isVerificationStageError = SurfaceAppItem.isWizardCompleted;
+                        wizardCompleted = SurfaceAppItem.isWizardCompleted;
 
                     // Wizard buttons are shown only while the wizard is incomplete, and only for
                     // user type 1 or the GLOB-1 setup; every other case gets the normal form
                     // buttons.
-                    if ((!isVerificationStageError) && ((curUser.userType == 1) || (curUser.mimicUserType == 1) || (setup.code == "GLOB-1")))
+                    if ((!wizardCompleted) && ((curUser.userType == 1) || (curUser.mimicUserType == 1) || (setup.code == "GLOB-1")))
                     {
                         var tabSummary = (from tabs in mainFields
                                           where ((tabs.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Tab_Head)) && (tabs.Field<bool>("isActive").Equals(true)) && (tabs.Field<int>("parentId").Equals(0)))
@@ -2500,27 +2500,27 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                 if ((SurfaceApp.isWizzard) && (SurfaceAppItem != null))
                                     if (SurfaceAppItem.recId != 0)
                                     {
-                                        int HiddenintVal = 0;
+                                        int hiddenTabPosition = 0;
                                         // Counts tabs up to and including the first tab hidden
                                         // from the wizard that the user may see. If none matches,
                                         // the count is the tab total and the last tab is selected.
                                         foreach (oSurfaceField sf in tabList)
                                         {
-                                            HiddenintVal++;
+                                            hiddenTabPosition++;
                                             if (sf.isHiddenFromWizzard && (((User.userType >= sf.accessLevel) && (User.userType != (int)pNums.UserType.Student)) || ((User.mimicUserType >= sf.accessLevel) && (User.userType == (int)pNums.UserType.Student))))
                                                 break;
 
                                         }
 
-                                        if (HiddenintVal > 0)
+                                        if (hiddenTabPosition > 0)
                                         {
-                                            var setLastTabUsed = Page.Master.FindControl("hfTabIndex") as HiddenField;
+                                            var hfTabIndex = Page.Master.FindControl("hfTabIndex") as HiddenField;
                                             // The tab index is set only on first load; a postback
                                             // clears it.
                                             if (!Page.IsPostBack)
-                                                setLastTabUsed.Value = (HiddenintVal - 1).ToString();
+                                                hfTabIndex.Value = (hiddenTabPosition - 1).ToString();
                                             else
-                                                setLastTabUsed.Value = "";
+                                                hfTabIndex.Value = "";
                                         }
                                     }
 

@@ -77,7 +77,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 						}
 					}
 					//Check for aggregate actions
-					else if (int.Parse(_surfaceAction["actionType"].ToString()) == 6)
+					else if (int.Parse(_surfaceAction["actionType"].ToString()) == (int)pNums.SurfaceField.fieldActionType.Aggregation)
 					{
 						//Sum
 						if (_surfaceAction["action"].ToString() == "Sum")
@@ -88,7 +88,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 							_sumAction.recId = int.Parse(_surfaceAction["recId"].ToString());
 						}
 					}
-					else if (int.Parse(_surfaceAction["actionType"].ToString()) == 8)
+					else if (int.Parse(_surfaceAction["actionType"].ToString()) == (int)pNums.ActionType.Child)
 					{
 						//Sum Value
 						if (_surfaceAction["action"].ToString() == "Sum")
@@ -168,9 +168,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 					bool _isReadOnly = false;
 					bool.TryParse(_sLabels["isControlled"].ToString(), out _isControlled);
 					bool.TryParse(_sLabels["isReadOnly"].ToString(), out _isReadOnly);
-					// The name is misleading: true means the field is editable, meaning neither
-					// read-only nor controlled.
-					bool _disabled1 = (_isReadOnly == false && _isControlled == false) ? true : false;
+					// True means the field is editable, meaning neither read-only nor controlled.
+					bool enabled = (_isReadOnly == false && _isControlled == false) ? true : false;
 					int _sLabels_surfaceId = int.Parse(_sLabels["surfaceId"].ToString());
 					string _fieldName = _sLabels["surfaceFieldName"].ToString();
 					string _fieldLabelText = _sLabels["surfaceFieldDisplay"].ToString();
@@ -335,7 +334,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 											// from the stored data of the related item.
 											if (_jumpSurface.actionType == (int)pNums.SurfaceField.fieldActionType.Calculation && _jumpSurface.action == _lookupAction.recId)
 											{
-												decimal _fv3 = 0;
+												decimal parsedData = 0;
 												bool _combineSuccess = false;
 												foreach (DataRow _calcField in _mainFields.Where(fflds => fflds.Field<int>("recId").Equals(_jumpSurface.actionSource)).ToList())
 												{
@@ -353,21 +352,21 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 													}
 													if (_fieldType == (int)pNums.SurfaceField.fieldType.DigitsOnly)
 													{
-														_combineSuccess = decimal.TryParse(_numfld.ToString(), out _fv3);
+														_combineSuccess = decimal.TryParse(_numfld.ToString(), out parsedData);
 													}
 													else if (_fieldType == (int)pNums.SurfaceField.fieldType.Decimal)
 													{
 														_combineSuccess = true;
-														_fv3 = _decimalfld;
+														parsedData = _decimalfld;
 													}
 													else
 													{
-														_combineSuccess = decimal.TryParse(_fieldValue, out _fv3);
+														_combineSuccess = decimal.TryParse(_fieldValue, out parsedData);
 													}
 												}
 												if (_combineSuccess == true)
 												{
-													_labelValue = CalculateLookup(_sLabels, _fv3);
+													_labelValue = CalculateLookup(_sLabels, parsedData);
 												}
 											}
 											else if (_jumpSurface.actionType == (int)pNums.SurfaceField.fieldActionType.Calculation && _jumpSurface.action != _divideAction.recId)
@@ -516,12 +515,12 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
 					// As with labels, true means editable. New items, clones and unfinished wizard
 					// items force every non-controlled hidden field editable.
-					bool _disabled2 = (_isReadOnly == false && _isControlled == false) ? true : false;
+					bool enabled = (_isReadOnly == false && _isControlled == false) ? true : false;
 					if (isNew == true || IsClone == true || (SurfaceApp.isWizzard && _surfaceItem.isWizardCompleted != true))
 					{
 						if (_isControlled == false)
 						{
-							_disabled2 = true;
+							enabled = true;
 						}
 					}
 
@@ -545,16 +544,16 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 						_hiddenTxt.Text = "";
 						if (_actionType == (int)pNums.SurfaceField.fieldActionType.Calculation && _action == _lookupAction.recId)
 						{
-							decimal _fv1 = 0;
+							decimal parsedData = 0;
 							bool _combineSuccess = false;
-							foreach (DataRow _calcFld1 in _mainFields.Where(fflds => fflds.Field<int>("recId").Equals(_actionSource)).ToList())
+							foreach (DataRow _calcField in _mainFields.Where(fflds => fflds.Field<int>("recId").Equals(_actionSource)).ToList())
 							{
-								int fflds_recId = int.Parse(_calcFld1["recId"].ToString());
-								int _fieldType = int.Parse(_calcFld1["surfaceFieldTypeId"].ToString());
+								int fflds_recId = int.Parse(_calcField["recId"].ToString());
+								int _fieldType = int.Parse(_calcField["surfaceFieldTypeId"].ToString());
 								string _fieldValue = "";
 								int _numfld = 0;
 								decimal _decimalfld = 0;
-								foreach (oSurfaceFieldData _srcData in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId,surfaceFieldID", _calcFld1["surfaceId"].ToString() + "," + _surfaceItem.recId + "," + fflds_recId))
+								foreach (oSurfaceFieldData _srcData in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId,surfaceFieldID", _calcField["surfaceId"].ToString() + "," + _surfaceItem.recId + "," + fflds_recId))
 								{
 									_fieldValue = _srcData.surfaceFieldValueChar;
 									int.TryParse(_srcData.surfaceFieldValueNum.ToString(), out _numfld);
@@ -563,21 +562,21 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 								}
 								if (_fieldType == (int)pNums.SurfaceField.fieldType.DigitsOnly)
 								{
-									_combineSuccess = decimal.TryParse(_numfld.ToString(), out _fv1);
+									_combineSuccess = decimal.TryParse(_numfld.ToString(), out parsedData);
 								}
 								else if (_fieldType == (int)pNums.SurfaceField.fieldType.Decimal)
 								{
 									_combineSuccess = true;
-									_fv1 = _decimalfld;
+									parsedData = _decimalfld;
 								}
 								else
 								{
-									_combineSuccess = decimal.TryParse(_fieldValue, out _fv1);
+									_combineSuccess = decimal.TryParse(_fieldValue, out parsedData);
 								}
 							}
 							if (_combineSuccess == true)
 							{
-								_hiddenTxt.Text = CalculateLookup(_hiddenFields, _fv1);
+								_hiddenTxt.Text = CalculateLookup(_hiddenFields, parsedData);
 							}
 						}
 						//Check for aggregate sum actions
@@ -591,7 +590,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 							}
 						}
 						//User Id
-						if (_actionType == 5)
+						if (_actionType == (int)pNums.ActionType.Item_Code)
 						{
 							// Only when no earlier action filled it. The procedure returns the
 							// user's next item code, and "-1" means the user has none.
@@ -619,7 +618,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 							}
 						}
 						//Math logic
-						if (_actionType == 8)
+						if (_actionType == (int)pNums.ActionType.Child)
 						{
 							// Action type 8 always overwrites any value set above. The sum covers
 							// the fields listed in _actionValue.
@@ -632,9 +631,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 						if (
 							(_actionType == (int)pNums.SurfaceField.fieldActionType.Calculation && (_action == _divideAction.recId || _action == _lookupAction.recId)) ||
 							(_actionType == (int)pNums.SurfaceField.fieldActionType.Aggregation && _action == _sumAction.recId) ||
-							_actionType == 8
+							_actionType == (int)pNums.ActionType.Child
 						   ) _hiddenTxt.Enabled = false;
-						else _hiddenTxt.Enabled = _disabled2;
+						else _hiddenTxt.Enabled = enabled;
 						// Records the parent group of each hidden field that has a value, as
 						// "|id|" tokens. Those groups are expanded further down. The delimiters
 						// stop id 1 from matching inside 12.
@@ -703,8 +702,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 				if (SubjectOverview_SubjectInformation_Level.Items.FindByValue(Entity.SubjectOverview_SubjectInformation_Level.ToString()) != null)
 					SubjectOverview_SubjectInformation_Level.SelectedValue = Entity.SubjectOverview_SubjectInformation_Level.ToString();
 				//Dropdown list
-				DataTable _dtKnowledgeOptions = xData.GetCustomTypedTable("Select recId, surname + ', ' + name As Display FROM pal_User WHERE isActive = 1 AND customerCode = '" + EscapeSqlLiteral(handler.ReturnSetup().code) + "' ORDER By surname ", true);
-				SubjectOverview_SubjectResources_Reviewer.DataSource = _dtKnowledgeOptions;
+				DataTable _dtReviewerOptions = xData.GetCustomTypedTable("Select recId, surname + ', ' + name As Display FROM pal_User WHERE isActive = 1 AND customerCode = '" + EscapeSqlLiteral(handler.ReturnSetup().code) + "' ORDER By surname ", true);
+				SubjectOverview_SubjectResources_Reviewer.DataSource = _dtReviewerOptions;
 				SubjectOverview_SubjectResources_Reviewer.DataTextField = "Display";
 				SubjectOverview_SubjectResources_Reviewer.DataValueField = "recId";
 				SubjectOverview_SubjectResources_Reviewer.DataBind();
@@ -784,7 +783,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 					string _relationalValues = _grids["relationalValues"].ToString();
 					bool _defaultCurrent = false; bool.TryParse(_grids["defaultToCurrent"].ToString(), out _defaultCurrent);
 					bool _isComparable = false; bool.TryParse(_grids["isComparable"].ToString(), out _isComparable);
-					bool _disabled2 = (_isReadOnly == false && _isControlled == false) ? true : false;
+					bool enabled = (_isReadOnly == false && _isControlled == false) ? true : false;
 					HtmlGenericControl _gridPlaceHolder = (HtmlGenericControl)pnlSurfaceForm.FindControl("div" + _fieldName);
 					Panel _gridPanel = null;
 					if (pnlSurfaceForm.FindControl("pnlSurfaceGrid_" + _surfaceId.ToString() + "_" + _fieldName) != null) _gridPanel = (Panel)pnlSurfaceForm.FindControl("pnlSurfaceGrid_" + _surfaceId.ToString() + "_" + _fieldName);
@@ -810,21 +809,21 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 						{
 							// For grids, relationalValues holds a row limit. When it is not
 							// numeric the limit is 0.
-							int _extLimit = 0;
-							int.TryParse(_relationalValues, out _extLimit);
+							int rowLimit = 0;
+							int.TryParse(_relationalValues, out rowLimit);
 							if (_isControlled == true)
 							{
-								_surfaceData = xData.GetChildSurfaceQueryDataSummarized(_relSurfaceId, SurfaceAppItemId, _extLimit);
+								_surfaceData = xData.GetChildSurfaceQueryDataSummarized(_relSurfaceId, SurfaceAppItemId, rowLimit);
 							}
 							else
 							{
 								if (_isPublished == true)
 								{
-									_surfaceData = xData.GetChildPublishedSurfaceData(_relSurfaceId, SurfaceAppItemId, _loggedInUser.recId, _extLimit);
+									_surfaceData = xData.GetChildPublishedSurfaceData(_relSurfaceId, SurfaceAppItemId, _loggedInUser.recId, rowLimit);
 								}
 								else
 								{
-									_surfaceData = xData.GetChildSurfaceQueryData(_relSurfaceId, SurfaceAppItemId, _extLimit);
+									_surfaceData = xData.GetChildSurfaceQueryData(_relSurfaceId, SurfaceAppItemId, rowLimit);
 								}
 								//Blank Added Record
 								if ((_surfaceData.Rows.Count == 0 && _defaultCurrent == true) || (SurfaceAppItemId == 0 && _defaultCurrent == true && _surfaceData.Rows.Count > 0))
@@ -880,9 +879,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 										if (_surfOpt.allowEdit == true && _surfOpt.surfaceGridEditTypeId == (int)pNums.SurfaceGridEditType.editType)
 										{
 											//set the first one to the one created
-											int editIdx = int.Parse(_surfaceData.Rows[0]["itemId"].ToString());
+											int childItemId = int.Parse(_surfaceData.Rows[0]["itemId"].ToString());
 											RepeaterItem inlineItem = _gridRepeater.Items[0];
-											EditChild(editIdx, inlineItem);
+											EditChild(childItemId, inlineItem);
 										}
 										break;
 									}
@@ -925,12 +924,12 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 				if (SurfaceApp.isWizzard)
 				{
 					// Set default step
-					bool _hasStepRun = false;
-					if (SurfaceAppItem != null) _hasStepRun = SurfaceAppItem.isWizardCompleted;
+					bool wizardCompleted = false;
+					if (SurfaceAppItem != null) wizardCompleted = SurfaceAppItem.isWizardCompleted;
 					// Until the wizard is finished, users of type 1 see wizard navigation instead
 					// of the save buttons. Other users and finished items get the normal tabbed
 					// form.
-					if (_hasStepRun == false && _loggedInUser.userType == 1)
+					if (wizardCompleted == false && _loggedInUser.userType == 1)
 					{
 						// Remove all tabs but first
 						var _sTabElements = _mainFields.Where(tabs => tabs.Field<int>("surfaceFieldTypeId").Equals((int)pNums.SurfaceField.fieldType.Tab) && tabs.Field<bool>("isActive").Equals(true) && tabs.Field<int>("parentId").Equals(0)).OrderBy(tabs => tabs.Field<int>("sequence"));

@@ -22,7 +22,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 			// the panel update runs.
 			if (sender.GetType() == typeof(LinkButton))
 			{			
-				LinkButton tb = (LinkButton)sender;
+				LinkButton link = (LinkButton)sender;
 				int _id = int.Parse(((LinkButton)sender).CommandArgument);
 				if (_id > 0)
 				{
@@ -122,18 +122,18 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                 // Child records are found through the field named "ParentSurfaceItemId": any field
                 // data row whose numeric value equals the removed id marks its item as a child of
                 // this record.
-                foreach (oSurfaceField item in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceFieldName", "ParentSurfaceItemId", "", "pal_"))
+                foreach (oSurfaceField parentField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceFieldName", "ParentSurfaceItemId", "", "pal_"))
 				{
-					foreach (oSurfaceFieldData data in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceFieldID,surfaceFieldValueNum", item.recId + "," + _id.ToString(), "", "pal_"))
+					foreach (oSurfaceFieldData data in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceFieldID,surfaceFieldValueNum", parentField.recId + "," + _id.ToString(), "", "pal_"))
 					{
 						// Children are soft-deleted through isDeleted rather than removed. They
 						// leave the query table only when the update succeeded, so a failed update
 						// keeps the row listed.
-						foreach (oSurfaceItem item0 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", data.surfaceItemId.ToString(), "", "pal_"))
+						foreach (oSurfaceItem childItem in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", data.surfaceItemId.ToString(), "", "pal_"))
 						{
-							item0.isDeleted = true;
-							if (xData.UpdateTyped("recId", item0.recId.ToString(), typeof(oSurfaceItem), item0, "pal_"))
-								xData.DeleteSurfaceItemFromQueryTable(item0.surfaceId, item0.recId, false);
+							childItem.isDeleted = true;
+							if (xData.UpdateTyped("recId", childItem.recId.ToString(), typeof(oSurfaceItem), childItem, "pal_"))
+								xData.DeleteSurfaceItemFromQueryTable(childItem.surfaceId, childItem.recId, false);
 						}
 					}
 				}
@@ -238,24 +238,24 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 	{
 		try
 		{
-			DropDownList tb = (DropDownList)sender;
+			DropDownList ddl = (DropDownList)sender;
 			// groupId is the single character after the first underscore of the control ID, so
 			// only groups 0 to 9 can be read. For "ddlCompare_3__x__7" the character after the
 			// first "_" is "3", giving groupId 3; a second digit would be cut off.
-			var groupId = System.Convert.ToInt32(tb.ID.Substring(tb.ID.IndexOf('_') + 1, 1));
+			var groupId = System.Convert.ToInt32(ddl.ID.Substring(ddl.ID.IndexOf('_') + 1, 1));
 			
-			string selectedValue = tb.SelectedValue;
+			string selectedValue = ddl.SelectedValue;
 			string surfaceItemPrimaryValueIndex = "";
 			// Removing every "__" shortens the ID by 2 per occurrence, so a difference above 2
 			// means at least two "__" pairs. For "ddlCompare_3__x__7" the difference is 4 and the
 			// index becomes "7"; with only one pair the index stays empty.
-			if (tb.ID.Length - tb.ID.Replace("__", "").Length > 2)
-				surfaceItemPrimaryValueIndex = tb.ID.Substring(tb.ID.LastIndexOf("__") + 2);
+			if (ddl.ID.Length - ddl.ID.Replace("__", "").Length > 2)
+				surfaceItemPrimaryValueIndex = ddl.ID.Substring(ddl.ID.LastIndexOf("__") + 2);
 				
 			// Only the first matching record is used to fill the compare view.
-			foreach (oSurfaceItem surfaceItem1 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", selectedValue, "", "pal_"))
+			foreach (oSurfaceItem compareItem in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", selectedValue, "", "pal_"))
 			{
-				PopulateSurfaceCompareView(surfaceItem1, groupId, surfaceItemPrimaryValueIndex);				
+				PopulateSurfaceCompareView(compareItem, groupId, surfaceItemPrimaryValueIndex);				
 				break;
 			}
 		}
@@ -401,8 +401,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
                     if (framework_business.handler.GetRoutedData("canvas-title") == "sales")
                     {
-                        CommandEventArgs e1 = new CommandEventArgs("ReloadContacts", "");
-                        RaiseBubbleEvent(null, e1);
+                        CommandEventArgs reloadArgs = new CommandEventArgs("ReloadContacts", "");
+                        RaiseBubbleEvent(null, reloadArgs);
                     }
 			}
 				            
@@ -465,24 +465,24 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 				if (SurfaceApp.linkUser && e.Item.FindControl("lnkUserLink") != null)
 				{
 					((HtmlTableCell)e.Item.FindControl("tdUserLink")).Visible = user.userType == (int)xEnumerations.UserType.External;
-					LinkButton tb = (LinkButton)e.Item.FindControl("lnkUserLink");
-					int _id = System.Convert.ToInt32(tb.CommandArgument.ToString());
-					foreach (oSurfaceItem surfaceItem1 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", _id.ToString(), "", "pal_"))
+					LinkButton userLinkButton = (LinkButton)e.Item.FindControl("lnkUserLink");
+					int _id = System.Convert.ToInt32(userLinkButton.CommandArgument.ToString());
+					foreach (oSurfaceItem rowItem in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", _id.ToString(), "", "pal_"))
 					{
 						// The link tooltip shows the linked user's email. When no user matches,
 						// the icon switches to the remove style and the tooltip says no link was
 						// found.
 						bool userFound = false;
-						tb.Attributes.Remove("title");
-						foreach (ovUserShared ovUser in xData.GetTypedByCriteriaSpecific("recId", typeof(ovUserShared), "recId", surfaceItem1.userLink.ToString(), "", "pal_"))
+						userLinkButton.Attributes.Remove("title");
+						foreach (ovUserShared ovUser in xData.GetTypedByCriteriaSpecific("recId", typeof(ovUserShared), "recId", rowItem.userLink.ToString(), "", "pal_"))
 						{
 							userFound = true;
-							tb.Attributes.Add("title", ovUser.email);
+							userLinkButton.Attributes.Add("title", ovUser.email);
 						}
 						if (!userFound)
 						{
-							tb.Attributes.Add("title", "no link found");
-							tb.CssClass = "fa fa-users palette-remove";
+							userLinkButton.Attributes.Add("title", "no link found");
+							userLinkButton.CssClass = "fa fa-users palette-remove";
 						}
 					}
 				}

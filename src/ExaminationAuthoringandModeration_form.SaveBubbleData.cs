@@ -41,7 +41,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
             // Action type 1 covers per-field calculations (divide, lookup, lookup field) and type
             // 6 covers aggregation (sum); a later action with the same name replaces an earlier
             // one.
-            if (action.actionType == 1)
+            if (action.actionType == (int)pNums.ActionType.Calculation)
             {
                 if (action.action == "Divide")
                 {
@@ -58,7 +58,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                 }
 
             }
-            else if (action.actionType == 6)
+            else if (action.actionType == (int)pNums.ActionType.Aggregation)
             {
                 if (action.action == "Sum")
                 {
@@ -103,7 +103,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
             fieldValue.surfaceItemId = surfaceItem.recId;
             // Field types 1 and 2 and inactive fields keep their stored value unchanged and skip
             // the control lookup.
-            if (field.surfaceFieldTypeId == 1 || field.surfaceFieldTypeId == 2 || !field.isActive)
+            if (field.surfaceFieldTypeId == (int)pNums.FieldType.Tab || field.surfaceFieldTypeId == (int)pNums.FieldType.Group || !field.isActive)
             {
                 surfaceFieldDataList.Add(fieldValue);
                 continue;
@@ -117,20 +117,20 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                             // For a lookup-field action, the value comes from the stored procedure
                             // and overwrites whatever the user typed; the break skips the
                             // uniqueness check and the patient-detail capture.
-                            if (field.actionType == 1)
+                            if (field.actionType == (int)pNums.ActionType.Calculation)
                             {
                                 if (field.action == lookupFieldAction.recId)
                                 {
                                     List<oDynamicParam> paramsList = new List<oDynamicParam>();
-                                    oDynamicParam par1 = new oDynamicParam();
-                                    par1.paramDisplayName = "surfaceFieldId";
-                                    par1.paramObject = field.recId;
-                                    paramsList.Add(par1);
+                                    oDynamicParam fieldIdParam = new oDynamicParam();
+                                    fieldIdParam.paramDisplayName = "surfaceFieldId";
+                                    fieldIdParam.paramObject = field.recId;
+                                    paramsList.Add(fieldIdParam);
                                     
-                                    oDynamicParam par2 = new oDynamicParam();
-                                    par2.paramDisplayName = "surfaceItemId";
-                                    par2.paramObject = surfaceItem.recId;
-                                    paramsList.Add(par2);
+                                    oDynamicParam itemIdParam = new oDynamicParam();
+                                    itemIdParam.paramDisplayName = "surfaceItemId";
+                                    itemIdParam.paramObject = surfaceItem.recId;
+                                    paramsList.Add(itemIdParam);
 
                                     DataTable lookupData = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_GetSurfaceActionLookupFieldValue", paramsList, "pal_", false);
                                     // The first column of the first row is used; an empty result
@@ -177,7 +177,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                             // parent item id set on this control.
                             if (field.surfaceFieldName != "ParentSurfaceItemId")
                             {
-                                if (field.actionType == 6)
+                                if (field.actionType == (int)pNums.ActionType.Aggregation)
                                 {
                                     if (field.action == sumAction.recId)
                                     {
@@ -192,8 +192,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                         // The sum is truncated, not rounded, toward zero, so 7.9
                                         // gives 7 and -7.9 gives -7; a total too large for an int
                                         // is stored as 0.
-                                        decimal tempDec = Math.Truncate(totalValue);
-                                        if (!int.TryParse(tempDec.ToString(), out finalValue))
+                                        if (!int.TryParse(Math.Truncate(totalValue).ToString(), out finalValue))
 			                                finalValue = 0;
                                         fieldValue.surfaceFieldValueNum = finalValue;
                                         break;
@@ -245,7 +244,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                         TextBox decimalBox = (TextBox)this.pnlSurfaceForm.FindControl(field.surfaceFieldName);
                         if (decimalBox != null)
                         {
-                            if (field.actionType == 6)
+                            if (field.actionType == (int)pNums.ActionType.Aggregation)
                             {
                                 if (field.action == sumAction.recId)
                                 {
@@ -258,7 +257,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                     break;
                                 }
                             }
-                            if (field.actionType == 1)
+                            if (field.actionType == (int)pNums.ActionType.Calculation)
                             {
 
                                 // The quotient is actionSource divided by the field whose id is
@@ -270,12 +269,12 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                     decimal? secondVal = null;
                                     foreach (oSurfaceField actionField in surfaceFields)
                                     {
-                                        int sActionField = 0;
-                                        // An actionValue that does not parse leaves sActionField
+                                        int divisorFieldId = 0;
+                                        // An actionValue that does not parse leaves divisorFieldId
                                         // at 0, so no divisor is found and the result falls back
                                         // to zero.
-                                        int.TryParse(field.actionValue, out sActionField);
-                                        decimal sresultVal = 0;
+                                        int.TryParse(field.actionValue, out divisorFieldId);
+                                        decimal parsedValue = 0;
                                         if (actionField.recId == field.actionSource)
                                         {
                                             switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), actionField.surfaceFieldTypeId))
@@ -284,8 +283,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                                     TextBox textBox = (TextBox)this.pnlSurfaceForm.FindControl(actionField.surfaceFieldName);
                                                     if (textBox != null)
                                                     {
-                                                        if (decimal.TryParse(textBox.Text, out sresultVal))
-                                                            firstVal = sresultVal;
+                                                        if (decimal.TryParse(textBox.Text, out parsedValue))
+                                                            firstVal = parsedValue;
                                                     }
                                                     break;
                                                 case (pNums.FieldType.Number):
@@ -293,13 +292,13 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                                     TextBox numberBox = (TextBox)this.pnlSurfaceForm.FindControl(actionField.surfaceFieldName);
                                                     if (numberBox != null)
                                                     {
-                                                        if (decimal.TryParse(numberBox.Text, out sresultVal))
-                                                            firstVal = sresultVal;
+                                                        if (decimal.TryParse(numberBox.Text, out parsedValue))
+                                                            firstVal = parsedValue;
                                                     }
                                                     break;
                                             }
                                         }
-                                        else if ((sActionField > 0) && (actionField.recId == sActionField))
+                                        else if ((divisorFieldId > 0) && (actionField.recId == divisorFieldId))
                                         {
                                             switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), actionField.surfaceFieldTypeId))
                                             {
@@ -307,8 +306,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                                     TextBox textBox = (TextBox)this.pnlSurfaceForm.FindControl(actionField.surfaceFieldName);
                                                     if (textBox != null)
                                                     {
-                                                        if (decimal.TryParse(textBox.Text, out sresultVal))
-                                                            secondVal = sresultVal;
+                                                        if (decimal.TryParse(textBox.Text, out parsedValue))
+                                                            secondVal = parsedValue;
                                                     }
                                                     break;
                                                 case (pNums.FieldType.Number):
@@ -316,8 +315,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                                     TextBox numberBox = (TextBox)this.pnlSurfaceForm.FindControl(actionField.surfaceFieldName);
                                                     if (numberBox != null)
                                                     {
-                                                        if (decimal.TryParse(numberBox.Text, out sresultVal))
-                                                            secondVal = sresultVal;
+                                                        if (decimal.TryParse(numberBox.Text, out parsedValue))
+                                                            secondVal = parsedValue;
                                                     }
                                                     break;
                                             }
@@ -400,18 +399,18 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                         }
                     break;
                 case (pNums.FieldType.CheckBox):
-                        CheckBox functionPanel = (CheckBox)this.pnlSurfaceForm.FindControl(field.surfaceFieldName);
-                        if (functionPanel != null)
+                        CheckBox checkBox = (CheckBox)this.pnlSurfaceForm.FindControl(field.surfaceFieldName);
+                        if (checkBox != null)
                         {
                             // The checkbox state before the save decides whether an email was
                             // already sent; the box and saved value are set after the send.
                             if (field.surfaceFieldName == "PatientInformation_PatientDetails_EmailSent")
                             {
-                                mailSent = functionPanel.Checked;
-                                emailSentBox = functionPanel;
+                                mailSent = checkBox.Checked;
+                                emailSentBox = checkBox;
                                 emailSentData = fieldValue;
                             }
-                            fieldValue.surfaceFieldValueBool = functionPanel.Checked;
+                            fieldValue.surfaceFieldValueBool = checkBox.Checked;
                         }
                     break;
                 case (pNums.FieldType.RadioButton):
@@ -435,7 +434,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                         TextBox currencyBox = (TextBox)this.pnlSurfaceForm.FindControl(field.surfaceFieldName);
                         if (currencyBox != null)
                         {
-                            if (field.actionType == 1)
+                            if (field.actionType == (int)pNums.ActionType.Calculation)
                             {
                                 if (field.action == divideAction.recId)
                                 {
@@ -443,9 +442,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                     decimal? secondVal = null;
                                     foreach (oSurfaceField actionField in surfaceFields)
                                     {
-                                        int sActionField = 0;
-                                        int.TryParse(field.actionValue, out sActionField);
-                                        decimal sresultVal = 0;
+                                        int divisorFieldId = 0;
+                                        int.TryParse(field.actionValue, out divisorFieldId);
+                                        decimal parsedValue = 0;
                                         if (actionField.recId == field.actionSource)
                                         {
                                             switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), actionField.surfaceFieldTypeId))
@@ -454,8 +453,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                                     TextBox textBox = (TextBox)this.pnlSurfaceForm.FindControl(actionField.surfaceFieldName);
                                                     if (textBox != null)
                                                     {
-                                                        if (decimal.TryParse(textBox.Text, out sresultVal))
-                                                            firstVal = sresultVal;
+                                                        if (decimal.TryParse(textBox.Text, out parsedValue))
+                                                            firstVal = parsedValue;
                                                     }
                                                     break;
                                                 case (pNums.FieldType.Number):
@@ -463,13 +462,13 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                                     TextBox numberBox = (TextBox)this.pnlSurfaceForm.FindControl(actionField.surfaceFieldName);
                                                     if (numberBox != null)
                                                     {
-                                                        if (decimal.TryParse(numberBox.Text, out sresultVal))
-                                                            firstVal = sresultVal;
+                                                        if (decimal.TryParse(numberBox.Text, out parsedValue))
+                                                            firstVal = parsedValue;
                                                     }
                                                     break;
                                             }
                                         }
-                                        else if ((sActionField > 0) && (actionField.recId == sActionField))
+                                        else if ((divisorFieldId > 0) && (actionField.recId == divisorFieldId))
                                         {
                                             switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), actionField.surfaceFieldTypeId))
                                             {
@@ -477,8 +476,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                                     TextBox textBox = (TextBox)this.pnlSurfaceForm.FindControl(actionField.surfaceFieldName);
                                                     if (textBox != null)
                                                     {
-                                                        if (decimal.TryParse(textBox.Text, out sresultVal))
-                                                            secondVal = sresultVal;
+                                                        if (decimal.TryParse(textBox.Text, out parsedValue))
+                                                            secondVal = parsedValue;
                                                     }
                                                     break;
                                                 case (pNums.FieldType.Number):
@@ -486,8 +485,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                                     TextBox numberBox = (TextBox)this.pnlSurfaceForm.FindControl(actionField.surfaceFieldName);
                                                     if (numberBox != null)
                                                     {
-                                                        if (decimal.TryParse(numberBox.Text, out sresultVal))
-                                                            secondVal = sresultVal;
+                                                        if (decimal.TryParse(numberBox.Text, out parsedValue))
+                                                            secondVal = parsedValue;
                                                     }
                                                     break;
                                             }
@@ -515,7 +514,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                     break;
                                 }
                             }
-                            if (field.actionType == 1)
+                            if (field.actionType == (int)pNums.ActionType.Calculation)
                             {
                                 if (field.action == lookupAction.recId)
                                 {
@@ -543,7 +542,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                     break;
                                 }
                             }
-                            if (field.actionType == 6)
+                            if (field.actionType == (int)pNums.ActionType.Aggregation)
                             {
                                 if (field.action == sumAction.recId)
                                 {
@@ -625,11 +624,11 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                         }
                         else
                         {
-                            Panel functionalPanel = (Panel)this.pnlSurfaceForm.FindControl(field.surfaceFieldName);
-                            if (functionalPanel != null)
+                            Panel checkPanel = (Panel)this.pnlSurfaceForm.FindControl(field.surfaceFieldName);
+                            if (checkPanel != null)
                             {
                                 string checkBoxValues = "";
-                                foreach (Control control in functionalPanel.Controls)
+                                foreach (Control control in checkPanel.Controls)
                                 {
                                     // Matches CheckBox exactly, so subclasses such as RadioButton
                                     // are skipped.
@@ -671,13 +670,13 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
             // SetSurfaceControlState with a fresh value record.
             if (field.surfaceFieldTypeId == (int)pNums.FieldType.Attachment)
             {
-                oSurfaceFieldData fieldValue2 = new oSurfaceFieldData();
-                fieldValue2.surfaceId = surfaceItem.surfaceId;
-                fieldValue2.surfaceItemId = surfaceItem.recId;
-                fieldValue2.surfaceFieldID = field.recId;
+                oSurfaceFieldData attachmentValue = new oSurfaceFieldData();
+                attachmentValue.surfaceId = surfaceItem.surfaceId;
+                attachmentValue.surfaceItemId = surfaceItem.recId;
+                attachmentValue.surfaceFieldID = field.recId;
                 ArrayList FieldDataList = new ArrayList();
-                FieldDataList.Add(fieldValue2);
-                this.SetSurfaceControlState(surfaceItem, FieldDataList, field, (oSurfaceField)null);
+                FieldDataList.Add(attachmentValue);
+                this.SetSurfaceControlState(surfaceItem, FieldDataList, field, null);
             }
             surfaceFieldDataList.Add(fieldValue);
         }
@@ -733,21 +732,21 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                     formControl.SurfaceAppItemId = base.ChildAppItem.recId;
                     formControl.IsClone = base.ChildIsClone;
                     formControl.IsChildSurface = true;
-                    Panel movementPanel = (Panel)formControl.FindControl("pnlSurfaceFieldModal");
-                    if (movementPanel != null)
-                        movementPanel.Visible = false;
-                    string tIndex = string.Empty;
+                    Panel pnlSurfaceFieldModal = (Panel)formControl.FindControl("pnlSurfaceFieldModal");
+                    if (pnlSurfaceFieldModal != null)
+                        pnlSurfaceFieldModal.Visible = false;
+                    string subChildSuffix = string.Empty;
                     // A child surface that itself loads a child uses the "Sub" placeholders and
                     // marks the child a sub-child.
                     if (base.IsChildSurface)
                     {
-                        tIndex = "Sub";
+                        subChildSuffix = "Sub";
                         formControl.IsSubChildSurface = true;
                     }    
 
-                    PlaceHolder holder = this.Parent.FindControl("plcChildApp" + tIndex) as PlaceHolder;
-                    Label title = this.Parent.FindControl("lblChildAppTitle" + tIndex) as Label;
-                    UpdatePanel viewUpdatePanel = this.Parent.FindControl("upChildApp" + tIndex) as UpdatePanel;
+                    PlaceHolder holder = this.Parent.FindControl("plcChildApp" + subChildSuffix) as PlaceHolder;
+                    Label title = this.Parent.FindControl("lblChildAppTitle" + subChildSuffix) as Label;
+                    UpdatePanel upChildApp = this.Parent.FindControl("upChildApp" + subChildSuffix) as UpdatePanel;
 
                     if (holder != null)
                     {
@@ -761,7 +760,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                         // Reload runs after the control is added to the holder, so it runs inside
                         // the page's control tree.
                         formControl.ReloadControl(base.ChildAppItem, base.ChildIsView, base.ChildIsNew, true);
-                        viewUpdatePanel.Update();
+                        upChildApp.Update();
                         this.BindChildGrid(subSurface);
                     }
 

@@ -35,24 +35,24 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
             DataTable dtCopy = new DataTable();
             dtCopy = dt.Clone();
 
-            oSurfaceAction actionDivideLookupField = new oSurfaceAction();
+            oSurfaceAction actionDivide = new oSurfaceAction();
             oSurfaceAction actionLookup = new oSurfaceAction();
             oSurfaceAction actionLookupField = new oSurfaceAction();
             oSurfaceAction actionSumField = new oSurfaceAction();
 
             foreach (oSurfaceAction action in xData.GetTypedCollection("recId", typeof(oSurfaceAction), "", "pal_", false))
             {
-                if (action.actionType == 1)
+                if (action.actionType == (int)pNums.ActionType.Calculation)
                 {
                     if (action.action == "Divide")
-                        actionDivideLookupField = action;
+                        actionDivide = action;
                     else if (action.action == "Lookup")
                         actionLookup = action;
                     else if (action.action == "Lookup Field")
                         actionLookupField = action;
 
                 }
-                else if (action.actionType == 6)
+                else if (action.actionType == (int)pNums.ActionType.Aggregation)
                     if (action.action == "Sum")
                         actionSumField = action;
             }
@@ -101,7 +101,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                             TextBox txtString = (TextBox)pnlSurfaceForm.FindControl(field.surfaceFieldName);
                             if (txtString != null)
                             {
-                                if (field.actionType == 1 && field.action == actionLookupField.recId)
+                                if (field.actionType == (int)pNums.ActionType.Calculation && field.action == actionLookupField.recId)
                                 {
                                     string strUnsavedItemValueToMatch = "";
                                     // Only an unsaved item (recId 0) has no stored value to match
@@ -202,7 +202,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                 // read from the textbox.
                                 if (field.surfaceFieldName != "ParentSurfaceItemId")
                                 {
-                                    if (field.actionType == 6 && field.action == actionSumField.recId)
+                                    if (field.actionType == (int)pNums.ActionType.Aggregation && field.action == actionSumField.recId)
                                     {
                                         int intSourceFieldId = 0;
                                         // actionValue holds the id of the field being summed. If
@@ -210,15 +210,15 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                         // value is kept as is.
                                         if (int.TryParse(field.actionValue, out intSourceFieldId))
                                         {
-                                            decimal decSumSourceFieldId = xData.GetSurfaceAggregationSum(intSourceFieldId, field.actionSource, _surfaceItem.recId, false);
-                                            int intSumSourceFieldId = 0;
+                                            decimal totalValue = xData.GetSurfaceAggregationSum(intSourceFieldId, field.actionSource, _surfaceItem.recId, false);
+                                            int finalValue = 0;
                                             // The decimal sum is cut down to a whole number, not
                                             // rounded: 7.9 becomes 7 and -7.9 becomes -7. A result
                                             // outside the int range fails TryParse and is stored
                                             // as 0.
-                                            if (!int.TryParse(Math.Truncate(decSumSourceFieldId).ToString(), out intSumSourceFieldId))
-                                                intSumSourceFieldId = 0;
-                                            data.surfaceFieldValueNum = intSumSourceFieldId;
+                                            if (!int.TryParse(Math.Truncate(totalValue).ToString(), out finalValue))
+                                                finalValue = 0;
+                                            data.surfaceFieldValueNum = finalValue;
                                         }
                                     }
                                     else
@@ -358,62 +358,62 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                         data.surfaceFieldValueDecimal = decValue;
                                     }
                                 }
-                                else if (field.actionType == 6 && field.action == actionSumField.recId)
+                                else if (field.actionType == (int)pNums.ActionType.Aggregation && field.action == actionSumField.recId)
                                 {
                                     int intSourceId = 0;
                                     if (int.TryParse(field.actionValue, out intSourceId))
                                         data.surfaceFieldValueDecimal = xData.GetSurfaceAggregationSum(intSourceId, field.actionSource, _surfaceItem.recId, false);
                                 }
-                                else if (field.actionType == 1 && field.action == actionDivideLookupField.recId)
+                                else if (field.actionType == (int)pNums.ActionType.Calculation && field.action == actionDivide.recId)
                                 {
                                     // The result is actionSource's value divided by the value of
                                     // the field whose id is in actionValue. Both values are read
                                     // from the live controls on the form. For example, 150 and 4
                                     // give 37.5.
-                                    decimal? dcl1 = null;
-                                    decimal? dcl2 = null;
+                                    decimal? firstVal = null;
+                                    decimal? secondVal = null;
 
-                                    foreach (oSurfaceField surff in fields)
+                                    foreach (oSurfaceField actionField in fields)
                                     {
-                                        int intFieldId = 0;
-                                        // A non-numeric actionValue gives 0, and then only dcl1
+                                        int divisorFieldId = 0;
+                                        // A non-numeric actionValue gives 0, and then only firstVal
                                         // can be set, so the result is 0.
-                                        int.TryParse(field.actionValue, out intFieldId);
-                                        decimal decVal = 0;
+                                        int.TryParse(field.actionValue, out divisorFieldId);
+                                        decimal parsedValue = 0;
                                         // actionSource is checked first. If actionSource and
-                                        // actionValue name the same field, only dcl1 gets a value,
-                                        // and the result is 0.
-                                        if (surff.recId == field.actionSource)
+                                        // actionValue name the same field, only firstVal gets a
+                                        // value, and the result is 0.
+                                        if (actionField.recId == field.actionSource)
                                         {
-                                            switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), surff.surfaceFieldTypeId))
+                                            switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), actionField.surfaceFieldTypeId))
                                             {
                                                 case pNums.FieldType.STRING:
-                                                    TextBox txtS = (TextBox)pnlSurfaceForm.FindControl(surff.surfaceFieldName);
-                                                    if (txtS != null && decimal.TryParse(txtS.Text, out decVal))
-                                                        dcl1 = decVal;
+                                                    TextBox textBox = (TextBox)pnlSurfaceForm.FindControl(actionField.surfaceFieldName);
+                                                    if (textBox != null && decimal.TryParse(textBox.Text, out parsedValue))
+                                                        firstVal = parsedValue;
                                                     break;
                                                 case pNums.FieldType.INTEGER:
                                                 case pNums.FieldType.DECIMAL:
-                                                    TextBox txtID = (TextBox)pnlSurfaceForm.FindControl(surff.surfaceFieldName);
-                                                    if (txtID != null && decimal.TryParse(txtID.Text, out decVal))
-                                                        dcl1 = decVal;
+                                                    TextBox numberBox = (TextBox)pnlSurfaceForm.FindControl(actionField.surfaceFieldName);
+                                                    if (numberBox != null && decimal.TryParse(numberBox.Text, out parsedValue))
+                                                        firstVal = parsedValue;
                                                     break;
                                             }
                                         }
-                                        else if (intFieldId > 0 && surff.recId == intFieldId)
+                                        else if (divisorFieldId > 0 && actionField.recId == divisorFieldId)
                                         {
-                                            switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), surff.surfaceFieldTypeId))
+                                            switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), actionField.surfaceFieldTypeId))
                                             {
                                                 case pNums.FieldType.STRING:
-                                                    TextBox txtS = (TextBox)pnlSurfaceForm.FindControl(surff.surfaceFieldName);
-                                                    if (txtS != null && decimal.TryParse(txtS.Text, out decVal))
-                                                        dcl2 = decVal;
+                                                    TextBox textBox = (TextBox)pnlSurfaceForm.FindControl(actionField.surfaceFieldName);
+                                                    if (textBox != null && decimal.TryParse(textBox.Text, out parsedValue))
+                                                        secondVal = parsedValue;
                                                     break;
                                                 case pNums.FieldType.INTEGER:
                                                 case pNums.FieldType.DECIMAL:
-                                                    TextBox txtID = (TextBox)pnlSurfaceForm.FindControl(surff.surfaceFieldName);
-                                                    if (txtID != null && decimal.TryParse(txtID.Text, out decVal))
-                                                        dcl2 = decVal;
+                                                    TextBox numberBox = (TextBox)pnlSurfaceForm.FindControl(actionField.surfaceFieldName);
+                                                    if (numberBox != null && decimal.TryParse(numberBox.Text, out parsedValue))
+                                                        secondVal = parsedValue;
                                                     break;
                                             }
                                         }
@@ -421,8 +421,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
                                     // A missing operand, or a divisor of zero, stores 0 instead of
                                     // throwing DivideByZeroException.
-                                    if (dcl1.HasValue && dcl2.HasValue && dcl2 != 0)
-                                        data.surfaceFieldValueDecimal = dcl1.Value / dcl2.Value;
+                                    if (firstVal.HasValue && secondVal.HasValue && secondVal != 0)
+                                        data.surfaceFieldValueDecimal = firstVal.Value / secondVal.Value;
                                     else
                                         data.surfaceFieldValueDecimal = 0;
                                 }
@@ -545,7 +545,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                 // kept rather than cleared. Date type 3 holds only a year, so
                                 // "/01/01" is added: "2020" becomes "2020/01/01".
                                 if (txtDate.Text != string.Empty)
-                                    if (field.surfaceDateTypeId == 3)
+                                    if (field.surfaceDateTypeId == pNums.SurfaceDateType.yyyyOnly)
                                         data.surfaceFieldValueDate = utils.formatStringToDate(txtDate.Text + "/01/01");
                                     else
                                         data.surfaceFieldValueDate = utils.formatStringToDate(txtDate.Text);
@@ -611,62 +611,62 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
                             TextBox lblLabelText = (TextBox)pnlSurfaceForm.FindControl(field.surfaceFieldName);
                             if (lblLabelText != null)
-                                if (field.actionType == 1 && field.action == actionDivideLookupField.recId)
+                                if (field.actionType == (int)pNums.ActionType.Calculation && field.action == actionDivide.recId)
                                 {
-                                    decimal? dcl1 = null;
-                                    decimal? dcl2 = null;
+                                    decimal? firstVal = null;
+                                    decimal? secondVal = null;
                                     //*INFO: show decimal point where dealing with monetary data
                                     bool bolMonetaryCalc = false;
 
-                                    foreach (oSurfaceField surff in fields)
+                                    foreach (oSurfaceField actionField in fields)
                                     {
-                                        int intFieldId = 0;
-                                        int.TryParse(field.actionValue, out intFieldId);
-                                        decimal decVal = 0;
+                                        int divisorFieldId = 0;
+                                        int.TryParse(field.actionValue, out divisorFieldId);
+                                        decimal parsedValue = 0;
 
-                                        if (surff.recId == field.actionSource)
+                                        if (actionField.recId == field.actionSource)
                                         {
-                                            switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), surff.surfaceFieldTypeId))
+                                            switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), actionField.surfaceFieldTypeId))
                                             {
                                                 case pNums.FieldType.STRING:
-                                                    TextBox txtS = (TextBox)pnlSurfaceForm.FindControl(surff.surfaceFieldName);
-                                                    if (txtS != null && decimal.TryParse(txtS.Text, out decVal))
-                                                        dcl1 = decVal;
+                                                    TextBox textBox = (TextBox)pnlSurfaceForm.FindControl(actionField.surfaceFieldName);
+                                                    if (textBox != null && decimal.TryParse(textBox.Text, out parsedValue))
+                                                        firstVal = parsedValue;
                                                     break;
                                                 case pNums.FieldType.INTEGER:
-                                                    TextBox txtI = (TextBox)pnlSurfaceForm.FindControl(surff.surfaceFieldName);
-                                                    if (txtI != null && decimal.TryParse(txtI.Text, out decVal))
-                                                        dcl1 = decVal;
+                                                    TextBox integerBox = (TextBox)pnlSurfaceForm.FindControl(actionField.surfaceFieldName);
+                                                    if (integerBox != null && decimal.TryParse(integerBox.Text, out parsedValue))
+                                                        firstVal = parsedValue;
                                                     break;
                                                 case pNums.FieldType.DECIMAL:
-                                                    TextBox txtID = (TextBox)pnlSurfaceForm.FindControl(surff.surfaceFieldName);
-                                                    if (txtID != null && decimal.TryParse(txtID.Text, out decVal))
-                                                        dcl1 = decVal;
+                                                    TextBox decimalBox = (TextBox)pnlSurfaceForm.FindControl(actionField.surfaceFieldName);
+                                                    if (decimalBox != null && decimal.TryParse(decimalBox.Text, out parsedValue))
+                                                        firstVal = parsedValue;
                                                     break;
                                             }
                                             // Only a DECIMAL source field makes the result show
                                             // decimals. Other source types give a whole number,
                                             // using decimal.Round's default banker's rounding: 2.5
                                             // becomes 2 and 3.5 becomes 4.
-                                            if (surff.surfaceFieldTypeId == (int)pNums.FieldType.DECIMAL)
+                                            if (actionField.surfaceFieldTypeId == (int)pNums.FieldType.DECIMAL)
                                                 bolMonetaryCalc = true;
                                         }
-                                        else if (intFieldId > 0 && surff.recId == intFieldId)
+                                        else if (divisorFieldId > 0 && actionField.recId == divisorFieldId)
                                         {
-                                            switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), surff.surfaceFieldTypeId))
+                                            switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), actionField.surfaceFieldTypeId))
                                             {
                                                 case pNums.FieldType.STRING:
-                                                    TextBox txtS = (TextBox)pnlSurfaceForm.FindControl(surff.surfaceFieldName);
-                                                    if (txtS != null && decimal.TryParse(txtS.Text, out decVal))
-                                                        dcl2 = decVal;
+                                                    TextBox textBox = (TextBox)pnlSurfaceForm.FindControl(actionField.surfaceFieldName);
+                                                    if (textBox != null && decimal.TryParse(textBox.Text, out parsedValue))
+                                                        secondVal = parsedValue;
                                                     break;
                                                 case pNums.FieldType.INTEGER:
                                                 // The divisor's type has no effect on the
                                                 // formatting. Only the dividend's type is looked at.
                                                 case pNums.FieldType.DECIMAL:
-                                                    TextBox txtID = (TextBox)pnlSurfaceForm.FindControl(surff.surfaceFieldName);
-                                                    if (txtID != null && decimal.TryParse(txtID.Text, out decVal))
-                                                        dcl2 = decVal;
+                                                    TextBox numberBox = (TextBox)pnlSurfaceForm.FindControl(actionField.surfaceFieldName);
+                                                    if (numberBox != null && decimal.TryParse(numberBox.Text, out parsedValue))
+                                                        secondVal = parsedValue;
                                                     break;
                                             }
                                         }
@@ -674,29 +674,29 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
                                     // A missing operand, or a divisor of zero, stores "" instead
                                     // of throwing.
-                                    if (dcl1.HasValue && dcl2.HasValue && dcl2 != 0)
+                                    if (firstVal.HasValue && secondVal.HasValue && secondVal != 0)
                                     {
                                         if (bolMonetaryCalc)
-                                            data.surfaceFieldValueChar = utils.returnFormattedDecimal((dcl1.Value / dcl2.Value).ToString(), false);
+                                            data.surfaceFieldValueChar = utils.returnFormattedDecimal((firstVal.Value / secondVal.Value).ToString(), false);
                                         else
-                                            data.surfaceFieldValueChar = decimal.Round(dcl1.Value / dcl2.Value, 0).ToString();
+                                            data.surfaceFieldValueChar = decimal.Round(firstVal.Value / secondVal.Value, 0).ToString();
 
                                         lblLabelText.Text = data.surfaceFieldValueChar;
                                     }
                                     else
                                         data.surfaceFieldValueChar = "";
                                 }
-                                else if (field.actionType == 1 && field.action == actionLookup.recId)
+                                else if (field.actionType == (int)pNums.ActionType.Calculation && field.action == actionLookup.recId)
                                 {
                                     decimal decFromAmount = 0;
                                     bool bolFromAmount = false;
 
                                     // The loop stops at the source field, whether or not its
                                     // control is on the page.
-                                    foreach (oSurfaceField surff in fields)
-                                        if (surff.recId == field.actionSource)
+                                    foreach (oSurfaceField actionField in fields)
+                                        if (actionField.recId == field.actionSource)
                                         {
-                                            TextBox txtVal = (TextBox)pnlSurfaceForm.FindControl(surff.surfaceFieldName);
+                                            TextBox txtVal = (TextBox)pnlSurfaceForm.FindControl(actionField.surfaceFieldName);
                                             if (txtVal == null)
                                                 break;
                                             else
@@ -714,7 +714,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                         lblLabelText.Text = data.surfaceFieldValueChar;
                                     }
                                 }
-                                else if (field.actionType == 6 && field.action == actionSumField.recId)
+                                else if (field.actionType == (int)pNums.ActionType.Aggregation && field.action == actionSumField.recId)
                                 {
                                     int intSourceId = 0;
                                     if (int.TryParse(field.actionValue, out intSourceId))
@@ -878,14 +878,14 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                 if (auFileUpload.UploadedFiles.Count > 0)
                                     foreach (UploadedFile flUploaded in auFileUpload.UploadedFiles)
                                     {
-                                        string filename = flUploaded.GetExtension();
+                                        string extension = flUploaded.GetExtension();
 
                                         Guid guiGUID = new Guid();
                                         guiGUID = Guid.NewGuid();
                                         // The stored file name is a new GUID plus the uploaded
                                         // extension. This avoids clashes and never uses the
                                         // client's file name.
-                                        string strFilename = guiGUID.ToString() + filename;
+                                        string strFilename = guiGUID.ToString() + extension;
 
                                         string strSavePath = Server.MapPath(tempPath) + strFilename;
 
@@ -911,13 +911,13 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                                 Session["SurfaceItemImagesNotLinked"] = (strImagePath.TrimEnd('/')) + "|" + strFilename + "|" + data.surfaceFieldID;
                                         else
                                         {
-                                            HtmlGenericControl myDiv = (HtmlGenericControl)pnlSurfaceForm.FindControl(field.surfaceFieldName + "Div");
-                                            if (myDiv != null)
+                                            HtmlGenericControl previewDiv = (HtmlGenericControl)pnlSurfaceForm.FindControl(field.surfaceFieldName + "Div");
+                                            if (previewDiv != null)
                                             {
                                                 string strImageUrl = "/upload/surface/" + intCurrentSurfaceItemId.ToString() + "/" + strFilename;
                                                 // The preview div shows the new image straight away
                                                 // on this postback.
-                                                myDiv.Style.Add("background-image", "url(" + strImageUrl + ")");
+                                                previewDiv.Style.Add("background-image", "url(" + strImageUrl + ")");
                                             }
                                         }
                                     }
@@ -953,9 +953,9 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                 // late-bound. Any such control must have a SaveControlData(ref
                                 // oSurfaceFieldData) method, or a RuntimeBinderException is thrown
                                 // and handled by the catch.
-                                dynamic uscCUSTOM = (object)this.FindControl(strControlId);
-                                if (uscCUSTOM != null)
-                                    uscCUSTOM.SaveControlData(ref data);
+                                dynamic userControl = this.FindControl(strControlId);
+                                if (userControl != null)
+                                    userControl.SaveControlData(ref data);
                             }
                             break;
                         #endregion

@@ -26,7 +26,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
             oExaminationAuthoringandModeration _Exam = new oExaminationAuthoringandModeration();
             // When an entity is already loaded it is reused, so fields not read from the form keep
             // their stored values; otherwise a new, empty entity is filled.
-            if ((dynamic)Entity != null) {
+            if (Entity != null) {
                 _Exam = (oExaminationAuthoringandModeration)Entity;
             }
             //set item values
@@ -191,7 +191,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
         try
         {
             //get reference to appropriate setup
-            oSetup _gs = handler.ReturnSetup(false);
+            oSetup _setup = handler.ReturnSetup(false);
             SubjectOverview_SubjectInformation_SubjectCode.Enabled = false;
             SubjectOverview_SubjectInformation_DocumentPassword.ReadOnly = true;
             // A document password is generated only when the box is empty, so an existing password
@@ -232,15 +232,15 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                     SubjectOverview_SubjectInformation_Status.Enabled = true;
                 else
                     SubjectOverview_SubjectInformation_Status.Enabled = false;
-            int _result = 0;                
+            int _resourceRole = 0;                
             
                 //get the current user's role on the subject
-                _result = examHandler.GetSubjectResourceRole((int)SurfaceAppItem.recId, User);
+                _resourceRole = examHandler.GetSubjectResourceRole(SurfaceAppItem.recId, User);
                 // A role of zero or less leaves the new document pack button as the markup set it;
                 // Reviewer and Examiner show it, and the other roles hide it.
-                if (_result > 0)
+                if (_resourceRole > 0)
                 {
-                    switch ((examNums.SubjectResourceRole)Enum.ToObject(typeof(examNums.SubjectResourceRole), _result))
+                    switch ((examNums.SubjectResourceRole)Enum.ToObject(typeof(examNums.SubjectResourceRole), _resourceRole))
                     {
                         case examNums.SubjectResourceRole.Reviewer:
                             btnNewChild_3037_ExaminationWorkbench_ExaminationDocumentPacks_ExaminationDocumentPacks.Visible = true;
@@ -273,7 +273,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
         bool returnValue = false;
         try {
             //get reference to appropriate setup
-            oSetup _gs = handler.ReturnSetup(false);
+            oSetup _setup = handler.ReturnSetup(false);
 
         }
         catch (Exception ex) {

@@ -31,7 +31,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
             // All stored field values for the surface, read once up front. Each row's existing
             // records are found by surfaceItemId and surfaceFieldId instead of a query per field.
             DataTable dtDynamicForSave = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceFieldData), "surfaceId", surfaceId.ToString(), "", "pal_", false);
-            EnumerableRowCollection<DataRow> dr = dtDynamics.AsEnumerable(); //fields in form
+            EnumerableRowCollection<DataRow> fieldRows = dtDynamics.AsEnumerable(); //fields in form
             EnumerableRowCollection<DataRow> drSaveDynamic = dtDynamicForSave.AsEnumerable(); //all the data from the current surfaceId
 
             //this section gets the controls that have Edit and Delete
@@ -75,13 +75,13 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
             // saALookupField is part of the early-exit test below, so it is loaded wherever it
             // comes in the collection.
             oSurfaceAction saALookupField = new oSurfaceAction();
-            // Despite its name, this holds the "Sum" action of actionType 6.
-            oSurfaceAction saAAdd = new oSurfaceAction();
+            // This holds the "Sum" action of actionType 6.
+            oSurfaceAction saASum = new oSurfaceAction();
             //since many fields can use these, we only want to pull them out 1 time.
             foreach (oSurfaceAction surfaceAction in xData.GetTypedCollection("recId", typeof(oSurfaceAction),"", "pal_", false))
             {
                 //for case options
-                if (surfaceAction.actionType == 1)
+                if (surfaceAction.actionType == (int)pNums.ActionType.Calculation)
                 {
                     // If several actions share a name and type, the last one read before the break
                     // wins.
@@ -89,12 +89,12 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                     else if (surfaceAction.action == "Lookup") saALookup = surfaceAction;
                     else if (surfaceAction.action == "Lookup Field") saALookupField = surfaceAction;
                 }
-                else if (surfaceAction.actionType == 6)
+                else if (surfaceAction.actionType == (int)pNums.ActionType.Aggregation)
                 {
-                    if (surfaceAction.action == "Sum") saAAdd = surfaceAction;
+                    if (surfaceAction.action == "Sum") saASum = surfaceAction;
                 }
                 //exit case once all 4 are established
-                if (saADivide.recId > 0 && saALookup.recId > 0 && saALookupField.recId > 0 && saAAdd.recId > 0) break; 
+                if (saADivide.recId > 0 && saALookup.recId > 0 && saALookupField.recId > 0 && saASum.recId > 0) break; 
             }
 
             // Rows are processed in repeater order. typeOfIncome and incomeAmount are reset per
@@ -160,12 +160,12 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                     if (lnkView != null) lnkView.RemoveCssClass("noShow");
 
                     // New field values, written in one SaveTypedCollection call.
-                    ArrayList saveRows = new ArrayList(); //create new record
+                    ArrayList insertRows = new ArrayList(); //create new record
                     // Existing field values (recId > 0), written in one UpdateTypedCollection
                     // call.
-                    ArrayList saveRows2 = new ArrayList(); //update
+                    ArrayList updateRows = new ArrayList(); //update
 
-                    foreach (DataRow drFields in dr // build surfacefielddeta with current data
+                    foreach (DataRow drFields in fieldRows // build surfacefielddeta with current data
 
                         .Where(grdFields => (grdFields.Field<bool>("isGrid").Equals(true) //grid only
                         && grdFields.Field<bool>("isActive").Equals(true)
@@ -288,7 +288,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                     // Lookup Field takes its value from the stored procedure, not
                                     // from user input. The first column of the first row is used,
                                     // or empty if there is none.
-                                    if (actionType == 1 && action == saALookupField.recId)
+                                    if (actionType == (int)pNums.ActionType.Calculation && action == saALookupField.recId)
                                     {
                                         //get field value and return
                                         List<oDynamicParam> sqlParams = new List<oDynamicParam>();
@@ -461,7 +461,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                         // Date option 3 holds a year only. "/01/01" is added so
                                         // the year parses as a full date, e.g. "2020" becomes
                                         // "2020/01/01".
-                                        if (dateOptionsId == 3) sfd.surfaceFieldValueDate = utils.formatStringToDate(txtDateTime.Text + "/01/01");
+                                        if (dateOptionsId == pNums.SurfaceDateType.yyyyOnly) sfd.surfaceFieldValueDate = utils.formatStringToDate(txtDateTime.Text + "/01/01");
                                         else sfd.surfaceFieldValueDate = utils.formatStringToDate(txtDateTime.Text);
                                         lblToSort.Text = sfd.surfaceFieldValueDate.ToString("dd/MM/yyyy"); ;
                                         lblInGrid.Text = sfd.surfaceFieldValueDate.ToString("dd/MM/yyyy"); ;
@@ -539,26 +539,26 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                     // Divide: actionSource names the numerator field and
                                     // actionValue the denominator field. Both are read from this
                                     // row's unsaved controls, not from stored data.
-                                    if (actionType == 1 && action == saADivide.recId)
+                                    if (actionType == (int)pNums.ActionType.Calculation && action == saADivide.recId)
                                     {
-                                        Decimal? LookupSource1;
-                                        Decimal? LookupSource2;
+                                        Decimal? firstVal;
+                                        Decimal? secondVal;
                                         Decimal decimalResult;
 
-                                        LookupSource1 = null;
-                                        LookupSource2 = null;
+                                        firstVal = null;
+                                        secondVal = null;
                                         //next line is tricky - wanting to pull out decimal to calculate with
                                         //source one is defined in actionsource - source two is the value in source 2 is defined in actionvalue
-                                        bool foundSource1 = false;
+                                        bool bolMonetaryCalc = false;
                                         int actionValue2FieldId = 0;
                                         int.TryParse(actionValue, out actionValue2FieldId);
                                         // Only active fields of types 3, 4 and 5 are searched for
                                         // the two sources.
-                                        foreach (DataRow newDataRows in dr
+                                        foreach (DataRow newDataRows in fieldRows
                                         .Where(grdFields => grdFields.Field<bool>("isActive").Equals(true)
-                                            && (grdFields.Field<int>("surfaceFieldTypeId").Equals(3)
-                                            || grdFields.Field<int>("surfaceFieldTypeId").Equals(4)
-                                            || grdFields.Field<int>("surfaceFieldTypeId").Equals(5))).ToList())
+                                            && (grdFields.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.textbox)
+                                            || grdFields.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.numbertext)
+                                            || grdFields.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.decimaltext))).ToList())
                                         {
                                             int newFieldId = int.Parse(newDataRows["recId"].ToString());
                                             int fieldTypeIdDivide = int.Parse(newDataRows["surfaceFieldTypeId"].ToString());
@@ -569,16 +569,16 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                                 switch (ftDivide)
                                                 {
                                                     case pNums.FieldType.textbox:
-                                                        TextBox num1 = (TextBox)ri.FindControl(fieldNameDivide);
-                                                        if (num1 != null && decimal.TryParse(num1.Text, out decimalResult)) LookupSource1 = decimalResult;
+                                                        TextBox textBox = (TextBox)ri.FindControl(fieldNameDivide);
+                                                        if (textBox != null && decimal.TryParse(textBox.Text, out decimalResult)) firstVal = decimalResult;
                                                         else
                                                         {
                                                         }
                                                         break;
                                                     case pNums.FieldType.numbertext:
                                                     case pNums.FieldType.decimaltext:
-                                                        TextBox txt1 = (TextBox)ri.FindControl(fieldNameDivide);
-                                                        if (txt1 != null && decimal.TryParse(txt1.Text, out decimalResult)) LookupSource1 = decimalResult;
+                                                        TextBox numberBox = (TextBox)ri.FindControl(fieldNameDivide);
+                                                        if (numberBox != null && decimal.TryParse(numberBox.Text, out decimalResult)) firstVal = decimalResult;
                                                         break;
                                                 }
 
@@ -586,21 +586,21 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                                 // result. Any other type gives a result rounded to a
                                                 // whole number, e.g. 7 / 2 gives "4" with
                                                 // MidpointRounding.ToEven.
-                                                if (fieldTypeIdDivide == 5) foundSource1 = true;
+                                                if (fieldTypeIdDivide == (int)pNums.FieldType.decimaltext) bolMonetaryCalc = true;
                                             }
                                             else if (newFieldId == actionValue2FieldId)
                                             {
                                                 switch (((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), fieldTypeIdDivide)))
                                                 {
                                                     case pNums.FieldType.textbox:
-                                                        TextBox num1 = (TextBox)ri.FindControl(fieldNameDivide);
-                                                        if (num1 != null && decimal.TryParse(num1.Text, out decimalResult)) LookupSource2 = decimalResult;
+                                                        TextBox textBox = (TextBox)ri.FindControl(fieldNameDivide);
+                                                        if (textBox != null && decimal.TryParse(textBox.Text, out decimalResult)) secondVal = decimalResult;
                                                         else continue;
                                                         break;
                                                     case pNums.FieldType.numbertext:
                                                     case pNums.FieldType.decimaltext:
-                                                        TextBox num2 = (TextBox)ri.FindControl(fieldNameDivide);
-                                                        if (num2 != null && decimal.TryParse(num2.Text, out decimalResult)) LookupSource2 = decimalResult;
+                                                        TextBox numberBox = (TextBox)ri.FindControl(fieldNameDivide);
+                                                        if (numberBox != null && decimal.TryParse(numberBox.Text, out decimalResult)) secondVal = decimalResult;
                                                         break;
                                                     default:
                                                         continue;
@@ -610,40 +610,40 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
                                         // A missing source or a zero denominator clears the result
                                         // instead of dividing.
-                                        if (LookupSource1 != null && LookupSource2 != null && LookupSource2 != 0)
+                                        if (firstVal != null && secondVal != null && secondVal != 0)
                                         {
-                                            if (foundSource1) sfd.surfaceFieldValueChar = utils.returnFormattedDecimal((LookupSource1 / LookupSource2).ToString(), false);
-                                            else sfd.surfaceFieldValueChar = (Math.Round(LookupSource1.Value / LookupSource2.Value, 0)).ToString();
+                                            if (bolMonetaryCalc) sfd.surfaceFieldValueChar = utils.returnFormattedDecimal((firstVal / secondVal).ToString(), false);
+                                            else sfd.surfaceFieldValueChar = (Math.Round(firstVal.Value / secondVal.Value, 0)).ToString();
                                         }
                                         //no result so reset it back
                                         else sfd.surfaceFieldValueChar = "";
                                     }//end divide
-                                    else if (actionType == 1 && action == saALookup.recId) //we enter which record we want to reteive - placed in value2
+                                    else if (actionType == (int)pNums.ActionType.Calculation && action == saALookup.recId) //we enter which record we want to reteive - placed in value2
                                     {
                                         Decimal decimalResult = 0;
-                                        bool foundSource2 = false;
+                                        bool bolFromAmount = false;
                                         //we retrieve the value stored in source1- which is a field id - and
                                         //we return the value stored in that field.
-                                        foreach (DataRow newDataRows in dr
+                                        foreach (DataRow newDataRows in fieldRows
                                             .Where(grdFields => grdFields.Field<bool>("isActive").Equals(true)
-                                                && grdFields.Field<int>("surfaceFieldTypeId").Equals(3)
+                                                && grdFields.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.textbox)
                                                 && grdFields.Field<int>("recId").Equals(actionSource)))
                                         {
                                             string fieldNameLookup = newDataRows["surfaceFieldName"].ToString();
-                                            TextBox txt1 = (TextBox)ri.FindControl(fieldNameLookup);
-                                            if (txt1 == null)
+                                            TextBox sourceBox = (TextBox)ri.FindControl(fieldNameLookup);
+                                            if (sourceBox == null)
                                             {
                                                 break;
                                             }
-                                            foundSource2 = decimal.TryParse(txt1.Text, out decimalResult);
+                                            bolFromAmount = decimal.TryParse(sourceBox.Text, out decimalResult);
                                             break;
                                         }
                                         // When the source is not numeric, the text value stays
                                         // cleared.
-                                        if (foundSource2) sfd.surfaceFieldValueChar = CalculateLookup(drFields, decimalResult);
+                                        if (bolFromAmount) sfd.surfaceFieldValueChar = CalculateLookup(drFields, decimalResult);
                                         
                                     } //end lookup
-                                    else if (actionType == 6 && action == saAAdd.recId)
+                                    else if (actionType == (int)pNums.ActionType.Aggregation && action == saASum.recId)
                                     {
                                         int actionSourceValueId = 0;
                                         if (int.TryParse(actionValue, out actionSourceValueId))
@@ -658,7 +658,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                         else sfd.surfaceFieldValueChar = txtLookup.Text;
                                         // Action type 5 also stores the entered code in session
                                         // for later use.
-                                        if (actionType == 5) //Surface Code
+                                        if (actionType == (int)pNums.ActionType.Item_Code) //Surface Code
                                             Session["surfaceCodeUsed"] = txtLookup.Text;
                                         else
                                         {
@@ -715,10 +715,10 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                         } //end switch
                         // A recId of 0 means the value has never been stored, so it goes to the
                         // insert batch. Otherwise it goes to the update batch.
-                        if (sfd.recId == 0) saveRows.Add(sfd); else saveRows2.Add(sfd);
+                        if (sfd.recId == 0) insertRows.Add(sfd); else updateRows.Add(sfd);
                     }
-                    if (saveRows.Count > 0) xData.SaveTypedCollection("recId", typeof(oSurfaceFieldData), saveRows, "pal_", false);
-                    if (saveRows2.Count > 0) xData.UpdateTypedCollection("recId", typeof(oSurfaceFieldData), saveRows2, "pal_", false);
+                    if (insertRows.Count > 0) xData.SaveTypedCollection("recId", typeof(oSurfaceFieldData), insertRows, "pal_", false);
+                    if (updateRows.Count > 0) xData.UpdateTypedCollection("recId", typeof(oSurfaceFieldData), updateRows, "pal_", false);
                     // Runs after both batches, so the query table reflects this row's saved
                     // values.
                     xData.SaveSurfaceItemToQueryTable(surfaceId, itemId);

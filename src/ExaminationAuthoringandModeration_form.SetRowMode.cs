@@ -37,10 +37,10 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
             oSetup handlerSetup = handler.ReturnSetup(false);
 
             // create a table for filtering
-            DataTable dtSt1 = new DataTable();
-            // Clone copies only the schema, so dtSt1 starts empty and can be refilled per field
-            // with the same columns.
-            dtSt1 = currentRow.Clone();
+            DataTable filteredTable = new DataTable();
+            // Clone copies only the schema, so filteredTable starts empty and can be refilled per
+            // field with the same columns.
+            filteredTable = currentRow.Clone();
 
             // lb is still null when the mode block below runs, so its null checks skip it there.
             // It only receives a label inside the field loop, where it is looked up per field.
@@ -130,17 +130,17 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
             foreach (oSurfaceField field in fieldList)
             {
-                // dtSt1 is reused for every field, so it must be cleared first, or rows of earlier
-                // fields would remain. OverwriteChanges then loads only the rows for the current
-                // field.
-                dtSt1.Clear();
+                // filteredTable is reused for every field, so it must be cleared first, or rows of
+                // earlier fields would remain. OverwriteChanges then loads only the rows for the
+                // current field.
+                filteredTable.Clear();
                 // CopyToDataTable with a target table adds nothing when no row matches. An active
                 // grid field then gets a new record below, so its entered value is still collected.
-                currentRow.AsEnumerable().Where(row => row.Field<int>("surfaceFieldId").Equals(field.recId)).CopyToDataTable<DataRow>(dtSt1, LoadOption.OverwriteChanges);
+                currentRow.AsEnumerable().Where(row => row.Field<int>("surfaceFieldId").Equals(field.recId)).CopyToDataTable<DataRow>(filteredTable, LoadOption.OverwriteChanges);
 
                 // Only the first stored row of a field is handled, because of the break at the end
                 // of this loop. Duplicate rows for the same field are ignored.
-                List<oSurfaceFieldData> fieldItems = framework_library.utils.ConvertDataTableToList(dtSt1, typeof(oSurfaceFieldData)).Cast<oSurfaceFieldData>().ToList();
+                List<oSurfaceFieldData> fieldItems = framework_library.utils.ConvertDataTableToList(filteredTable, typeof(oSurfaceFieldData)).Cast<oSurfaceFieldData>().ToList();
                 if (fieldItems.Count == 0 && field.isGrid && field.isActive)
                     fieldItems.Add(new oSurfaceFieldData());
                 foreach (oSurfaceFieldData fieldData in fieldItems)
@@ -195,7 +195,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
                                         string inputCharacter = string.Empty;
                                         string inputFilteredCharacter = string.Empty;
-                                        if (dtSt1.Rows.Count > 0) inputCharacter = dtSt1.Rows[0]["surfaceFieldValueChar"].ToString();
+                                        if (filteredTable.Rows.Count > 0) inputCharacter = filteredTable.Rows[0]["surfaceFieldValueChar"].ToString();
                                         // Comma-joined duplicates collapse to a single value. The
                                         // text is split on ',' and reversed, so the last segment
                                         // wins. Example: "a,b,b" gives ["b","a"] and yields "b". A
@@ -239,7 +239,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                         // The stored number is shown as it comes from the data
                                         // table, without the comma filtering used by the other
                                         // types.
-                                        if (dtSt1.Rows.Count > 0) inputCharacter = dtSt1.Rows[0]["surfaceFieldValueNum"].ToString();
+                                        if (filteredTable.Rows.Count > 0) inputCharacter = filteredTable.Rows[0]["surfaceFieldValueNum"].ToString();
                                         txtNumber.Text = inputCharacter;
                                         lb.Text = inputCharacter;
                                         lbToSort.Text = inputCharacter;
@@ -291,14 +291,13 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
                                                 string inputCharacter = string.Empty;
                                                 string inputCharacterOutput = string.Empty;
-                                                if (dtSt1.Rows.Count > 0) inputCharacter = dtSt1.Rows[0]["surfaceFieldValueDecimal"].ToString();
+                                                if (filteredTable.Rows.Count > 0) inputCharacter = filteredTable.Rows[0]["surfaceFieldValueDecimal"].ToString();
                                                 List<String> inputCharacterFiltered = inputCharacter.Split(',').Reverse().Distinct().ToList();
                                                 if (inputCharacterFiltered.Count > 0) inputCharacterOutput = inputCharacterFiltered[0].Replace(",,,,", "").Replace(",,,,,", "");
 
-                                                string OutputValue = inputCharacterOutput;
-                                                txtCurrency.Text = OutputValue;
-                                                lb.Text = OutputValue;
-                                                lbToSort.Text = OutputValue;
+                                                txtCurrency.Text = inputCharacterOutput;
+                                                lb.Text = inputCharacterOutput;
+                                                lbToSort.Text = inputCharacterOutput;
                                             }
                                             else
                                             {
@@ -332,7 +331,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
                                             string inputCharacter = string.Empty;
 
-                                            if (dtSt1.Rows.Count > 0) inputCharacter = dtSt1.Rows[0]["surfaceFieldValueDecimal"].ToString();
+                                            if (filteredTable.Rows.Count > 0) inputCharacter = filteredTable.Rows[0]["surfaceFieldValueDecimal"].ToString();
                                             txtCurrency.Text = inputCharacter;
                                             lb.Text = inputCharacter;
                                             lbToSort.Text = inputCharacter;
@@ -371,7 +370,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                         // The stored lookup id is selected in the drop-down only
                                         // if an item with that value exists. Otherwise the
                                         // previous selection stays.
-                                        if (dtSt1.Rows.Count > 0) inputCharacter = dtSt1.Rows[0]["surfaceFieldLookupID"].ToString();
+                                        if (filteredTable.Rows.Count > 0) inputCharacter = filteredTable.Rows[0]["surfaceFieldLookupID"].ToString();
                                         List<String> inputCharacterFiltered = inputCharacter.Split(',').Reverse().Distinct().ToList();
                                         if (inputCharacterFiltered.Count > 0) inputCharacterOutput = inputCharacterFiltered[0].Replace(",,,,", "").Replace(",,,,,", "");
 
@@ -475,7 +474,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                         string lookupCharacter = string.Empty;
                                         string lookupCharacterOutput = string.Empty;
 
-                                        if (dtSt1.Rows.Count > 0) lookupCharacter = dtSt1.Rows[0]["surfaceFieldLookupID"].ToString();
+                                        if (filteredTable.Rows.Count > 0) lookupCharacter = filteredTable.Rows[0]["surfaceFieldLookupID"].ToString();
                                         List<String> lookupCharacterFiltered = lookupCharacter.Split(',').Reverse().Distinct().ToList();
                                         if (lookupCharacterFiltered.Count > 0) lookupCharacterOutput = lookupCharacterFiltered[0].Replace(",,,,", "").Replace(",,,,,", "");
 
@@ -565,16 +564,16 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                 TextBox dpDateTime = (TextBox)repeaterItem.FindControl(field.surfaceFieldName);
                                 if (dpDateTime != null)
                                 {
-                                    string dtType = "";
+                                    string dateFormat = "";
                                     // The display format follows the field's date type. Example: a
                                     // year-only field formats a date in 2024 as "2024", month-year
                                     // as "March 2024", and the others as "dd/MM/yyyy".
-                                    if (field.surfaceDateTypeId == (int)pNums.SurfaceDateType.yyyyOnly)
-                                        dtType = "yyyy";
-                                    else if (field.surfaceDateTypeId == (int)pNums.SurfaceDateType.mmyyOnly)
-                                        dtType = "MMMM yyyy";
+                                    if (field.surfaceDateTypeId == pNums.SurfaceDateType.yyyyOnly)
+                                        dateFormat = "yyyy";
+                                    else if (field.surfaceDateTypeId == pNums.SurfaceDateType.mmyyOnly)
+                                        dateFormat = "MMMM yyyy";
                                     else
-                                        dtType = "dd/MM/yyyy";
+                                        dateFormat = "dd/MM/yyyy";
 
                                     if (editMode)
                                     {
@@ -591,11 +590,11 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                         // The default applies only when no stored date exists. A
                                         // stored non-empty date always wins over defaultToCurrent
                                         // and defaultValue.
-                                        if (field.defaultToCurrent) inputDate = DateTime.Now.ToString(dtType);
+                                        if (field.defaultToCurrent) inputDate = DateTime.Now.ToString(dateFormat);
                                         else if (field.defaultValue != "") inputDate = field.defaultValue;
                                         else inputDate = "";
 
-                                        if (dtSt1.Rows.Count > 0 && dtSt1.Rows[0]["surfaceFieldValueDate"].ToString() != string.Empty) inputDate = Convert.ToDateTime(dtSt1.Rows[0]["surfaceFieldValueDate"].ToString()).ToString(dtType);
+                                        if (filteredTable.Rows.Count > 0 && filteredTable.Rows[0]["surfaceFieldValueDate"].ToString() != string.Empty) inputDate = Convert.ToDateTime(filteredTable.Rows[0]["surfaceFieldValueDate"].ToString()).ToString(dateFormat);
 
                                         dpDateTime.Text = inputDate;
                                         lb.Text = inputDate;
@@ -613,13 +612,13 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                         {
                                             List<String> inputCharacterFiltered = dpDateTime.Text.Split(',').Reverse().Distinct().ToList();
                                             if (inputCharacterFiltered.Count > 0)
-                                                if (field.surfaceDateTypeId == (int)pNums.SurfaceDateType.yyyyOnly)
+                                                if (field.surfaceDateTypeId == pNums.SurfaceDateType.yyyyOnly)
                                                     fieldData.surfaceFieldValueDate = utils.formatStringToDate(inputCharacterFiltered[0].Replace(",,,,", "").Replace(",,,,,", "") + "/01/01");
                                                 else
                                                     fieldData.surfaceFieldValueDate = utils.formatStringToDate(inputCharacterFiltered[0].Replace(",,,,", "").Replace(",,,,,", ""));
 
-                                            lb.Text = fieldData.surfaceFieldValueDate.ToString(dtType);
-                                            lbToSort.Text = fieldData.surfaceFieldValueDate.ToString(dtType);
+                                            lb.Text = fieldData.surfaceFieldValueDate.ToString(dateFormat);
+                                            lbToSort.Text = fieldData.surfaceFieldValueDate.ToString(dateFormat);
                                         }
                                     }
                                 }
@@ -652,7 +651,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                             // Convert.ToBoolean on the stored text accepts only
                                             // "True"/"False", ignoring case. Any other text throws
                                             // and leads to the error redirect.
-                                            if (dtSt1.Rows.Count > 0 && dtSt1.Rows[0]["surfaceFieldValueBool"].ToString() != string.Empty) inputValue = Convert.ToBoolean(dtSt1.Rows[0]["surfaceFieldValueBool"].ToString());
+                                            if (filteredTable.Rows.Count > 0 && filteredTable.Rows[0]["surfaceFieldValueBool"].ToString() != string.Empty) inputValue = Convert.ToBoolean(filteredTable.Rows[0]["surfaceFieldValueBool"].ToString());
                                             checkBox.Checked = inputValue;
                                             lblCheckBox.Checked = inputValue;
 
@@ -690,7 +689,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                             checkBox.Attributes.Remove("class");
 
                                             bool inputValue = false;
-                                            if (dtSt1.Rows.Count > 0 && dtSt1.Rows[0]["surfaceFieldValueBool"].ToString() != string.Empty) inputValue = Convert.ToBoolean(dtSt1.Rows[0]["surfaceFieldValueBool"].ToString());
+                                            if (filteredTable.Rows.Count > 0 && filteredTable.Rows[0]["surfaceFieldValueBool"].ToString() != string.Empty) inputValue = Convert.ToBoolean(filteredTable.Rows[0]["surfaceFieldValueBool"].ToString());
                                             checkBox.Checked = inputValue;
                                             lblCheckBox.Checked = inputValue;
 
@@ -725,7 +724,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
                                         string inputCharacter = string.Empty;
                                         string inputCharacterOutput = string.Empty;
-                                        if (dtSt1.Rows.Count > 0) inputCharacter = dtSt1.Rows[0]["surfaceFieldValueChar"].ToString();
+                                        if (filteredTable.Rows.Count > 0) inputCharacter = filteredTable.Rows[0]["surfaceFieldValueChar"].ToString();
                                         List<String> inputCharacterFiltered = inputCharacter.Split(',').Reverse().Distinct().ToList();
                                         if (inputCharacterFiltered.Count > 0) inputCharacterOutput = inputCharacterFiltered[0].Replace(",,,,", "").Replace(",,,,,", "");
 

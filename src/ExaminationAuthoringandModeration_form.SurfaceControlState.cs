@@ -1,180 +1,172 @@
 using Microsoft.CSharp.RuntimeBinder;
+using System;
+using System.Collections;
+using System.Data;
+using System.Linq;
+using System.Web;
+using System.Web.UI;
 
-public partial class controls_surface_custom_ExaminationAuthoringandModeration_form : global::framework_business.ISurfaceBase
+public partial class controls_surface_custom_ExaminationAuthoringandModeration_form : ISurfaceBase
 {
 	/// <summary>
 	/// Loads one surface field's saved value into its page control. When relatedField is given, its
 	/// module and record id replace the field's own, but the control name still uses this field's
 	/// surfaceFieldName.
 	/// </summary>
-	private void SetSurfaceControlState(global::framework_business.oSurfaceItem _surfaceItem, global::System.Collections.ArrayList surfaceFieldData, global::framework_business.oSurfaceField field, global::framework_business.oSurfaceField relatedField = null)
+	private void SetSurfaceControlState(oSurfaceItem _surfaceItem, ArrayList surfaceFieldData, oSurfaceField field, oSurfaceField relatedField = null)
 	{
 		int fieldRecId = field.recId;
-		string text = field.surfaceFieldName;
-		bool flag = field.isControlled;
-		string text3 = field.controlledValue;
-		bool flag2 = field.alternateView;
+		string fieldName = field.surfaceFieldName;
+		bool isControlled = field.isControlled;
+		string controlledValue = field.controlledValue;
+		bool alternateView = field.alternateView;
 		if (relatedField != null)
 		{
-			text3 = relatedField.controlledValue;
+			controlledValue = relatedField.controlledValue;
 			fieldRecId = relatedField.recId;
 		}
-		string text4 = string.Empty;
-		string text6 = string.Empty;
+		string moduleName = string.Empty;
+		string controlId = string.Empty;
 		// If several modules match, the last one wins. If none match, module and control name stay
 		// empty and only the final FindControl with an empty id is tried.
-		foreach (object typedByCriteriaSpecific in global::framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(global::framework_business.oModule), "recId", text3, "", "pal_", false))
+		foreach (oModule module in xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", controlledValue, "", "pal_", false))
 		{
-			text4 = ((global::framework_business.oModule)typedByCriteriaSpecific).module;
-			text6 = ((global::framework_business.oModule)typedByCriteriaSpecific).objectName + text;
+			moduleName = module.module;
+			controlId = module.objectName + fieldName;
 		}
 
-		global::framework_business.oSurfaceFieldData oSurfaceFieldData = new global::framework_business.oSurfaceFieldData();
+		oSurfaceFieldData fieldData = new oSurfaceFieldData();
 		if (surfaceFieldData != null && surfaceFieldData.Count > 0 && !this.IsClone)
 		{
 			// Copying the matches into a new list lets surfaceFieldData change while this loop
 			// runs. When several rows match, the last one is used.
-			foreach (global::framework_business.oSurfaceFieldData oSurfaceFieldData2 in new global::System.Collections.ArrayList(global::System.Linq.Enumerable.ToList<global::framework_business.oSurfaceFieldData>(global::System.Linq.Enumerable.Where<global::framework_business.oSurfaceFieldData>(global::System.Linq.Enumerable.Cast<global::framework_business.oSurfaceFieldData>(surfaceFieldData), (global::framework_business.oSurfaceFieldData item) => item.surfaceFieldID == fieldRecId))))
+			foreach (oSurfaceFieldData match in new ArrayList(surfaceFieldData.Cast<oSurfaceFieldData>().Where(item => item.surfaceFieldID == fieldRecId).ToList()))
 			{
-				if (fieldRecId == oSurfaceFieldData2.surfaceFieldID)
+				if (fieldRecId == match.surfaceFieldID)
 				{
-					oSurfaceFieldData = oSurfaceFieldData2;
+					fieldData = match;
 				}
 			}
 		}
 
 		// A fresh object has surfaceFieldID 0, which means no saved row was found. A clone always
 		// gets new keys from this item, even if saved data was found.
-		if (oSurfaceFieldData.surfaceFieldID == 0 || this.IsClone)
+		if (fieldData.surfaceFieldID == 0 || this.IsClone)
 		{
-			oSurfaceFieldData.surfaceFieldID = fieldRecId;
-			oSurfaceFieldData.surfaceItemId = _surfaceItem.recId;
-			oSurfaceFieldData.surfaceId = _surfaceItem.surfaceId;
+			fieldData.surfaceFieldID = fieldRecId;
+			fieldData.surfaceItemId = _surfaceItem.recId;
+			fieldData.surfaceId = _surfaceItem.surfaceId;
 		}
 
-		string a = text4;
-		if (a == "BodyMap")
+		if (moduleName == "BodyMap")
 		{
-			string surfaceFieldValueChar = oSurfaceFieldData.surfaceFieldValueChar;
 			// The fixed script key means only one SetupBodyParts call is registered per page
 			// request, so a second body map field on the same page adds no second call. The stored
 			// text is JavaScript-encoded because it is placed inside a quoted string literal.
-			global::System.Web.UI.ScriptManager.RegisterStartupScript(base.Page, base.Page.GetType(), "SetupBodyParts", string.Concat(new string[]
-			{
-				"SetupBodyParts('",
-				global::System.Web.HttpUtility.JavaScriptStringEncode(surfaceFieldValueChar),
-				"','1');"
-			}), true);
+			ScriptManager.RegisterStartupScript(base.Page, base.Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + HttpUtility.JavaScriptStringEncode(fieldData.surfaceFieldValueChar) + "','1');", true);
 			return;
 		}
 
-		if (a == "Surface Notes")
+		if (moduleName == "Surface Notes")
 		{
 			// The control is dynamic, so a missing Confidential or ReloadControl member fails at
 			// run time with a RuntimeBinderException, not at compile time.
-			dynamic obj2 = this.FindControl(text6);
-			if (obj2 != null)
+			dynamic notesControl = this.FindControl(controlId);
+			if (notesControl != null)
 			{
 				// Confidential must be set before ReloadControl so the reload can use it.
-				obj2.Confidential = flag;
-				obj2.ReloadControl(oSurfaceFieldData, flag2);
+				notesControl.Confidential = isControlled;
+				notesControl.ReloadControl(fieldData, alternateView);
 			}
 
 			return;
 		}
 
-		dynamic obj3 = this.FindControl(text6);
-		if (obj3 != null)
+		dynamic control = this.FindControl(controlId);
+		if (control != null)
 		{
-			obj3.ReloadControl(oSurfaceFieldData, flag2);
+			control.ReloadControl(fieldData, alternateView);
 		}
 	}
 
-	private void SetSurfaceControlState(global::framework_business.oSurfaceItem _surfaceItem, global::System.Data.EnumerableRowCollection<global::System.Data.DataRow> fieldDataTableEnum, global::System.Data.DataRow fieldRow, global::framework_business.oSurfaceField relatedField = null)
+	private void SetSurfaceControlState(oSurfaceItem _surfaceItem, EnumerableRowCollection<DataRow> fieldDataTableEnum, DataRow fieldRow, oSurfaceField relatedField = null)
 	{
-		string text = fieldRow["surfaceFieldName"].ToString();
-		bool flag = false;
+		string fieldName = fieldRow["surfaceFieldName"].ToString();
+		bool isControlled = false;
 		// An unparseable or null value leaves the flag false.
-		bool.TryParse(fieldRow["isControlled"].ToString(), out flag);
-		string text3 = fieldRow["controlledValue"].ToString();
-		bool flag2 = false;
-		bool.TryParse(fieldRow["alternateView"].ToString(), out flag2);
+		bool.TryParse(fieldRow["isControlled"].ToString(), out isControlled);
+		string controlledValue = fieldRow["controlledValue"].ToString();
+		bool alternateView = false;
+		bool.TryParse(fieldRow["alternateView"].ToString(), out alternateView);
 		int fieldRecId = int.Parse(fieldRow["recId"].ToString());
 		if (relatedField != null)
 		{
-			text3 = relatedField.controlledValue;
+			controlledValue = relatedField.controlledValue;
 			fieldRecId = relatedField.recId;
 		}
 
-		string text4 = string.Empty;
-		string text6 = string.Empty;
-		foreach (object typedByCriteriaSpecific in global::framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(global::framework_business.oModule), "recId", text3, "", "pal_", false))
+		string moduleName = string.Empty;
+		string controlId = string.Empty;
+		foreach (oModule module in xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", controlledValue, "", "pal_", false))
 		{
-			text4 = ((global::framework_business.oModule)typedByCriteriaSpecific).module;
-			text6 = ((global::framework_business.oModule)typedByCriteriaSpecific).objectName + text;
+			moduleName = module.module;
+			controlId = module.objectName + fieldName;
 		}
 
-		global::framework_business.oSurfaceFieldData oSurfaceFieldData = new global::framework_business.oSurfaceFieldData();
+		oSurfaceFieldData fieldData = new oSurfaceFieldData();
 		// Each matching row overwrites all values, so the last match wins. A DBNull typed value
 		// column is skipped and keeps its default; any other bad value makes the Parse calls throw.
-		foreach (global::System.Data.DataRow dataRow in global::System.Linq.Enumerable.ToList<global::System.Data.DataRow>(global::System.Data.EnumerableRowCollectionExtensions.Where<global::System.Data.DataRow>(fieldDataTableEnum, (global::System.Data.DataRow row) => int.Parse(row["surfaceFieldID"].ToString()) == fieldRecId)))
+		foreach (DataRow dataRow in fieldDataTableEnum.Where(row => int.Parse(row["surfaceFieldID"].ToString()) == fieldRecId).ToList())
 		{
-			oSurfaceFieldData.surfaceFieldID = int.Parse(dataRow["surfaceFieldID"].ToString());
-			oSurfaceFieldData.surfaceItemId = int.Parse(dataRow["surfaceItemId"].ToString());
-			oSurfaceFieldData.surfaceId = int.Parse(dataRow["surfaceId"].ToString());
-			if (!global::System.Convert.IsDBNull(dataRow["surfaceFieldValueDate"]))
-				oSurfaceFieldData.surfaceFieldValueDate = global::System.DateTime.Parse(dataRow["surfaceFieldValueDate"].ToString());
-			if (!global::System.Convert.IsDBNull(dataRow["surfaceFieldValueDecimal"]))
-				oSurfaceFieldData.surfaceFieldValueDecimal = decimal.Parse(dataRow["surfaceFieldValueDecimal"].ToString());
-			oSurfaceFieldData.surfaceFieldValueChar = dataRow["surfaceFieldValueChar"].ToString();
-			if (!global::System.Convert.IsDBNull(dataRow["surfaceFieldValueNum"]))
-				oSurfaceFieldData.surfaceFieldValueNum = int.Parse(dataRow["surfaceFieldValueNum"].ToString());
-			if (!global::System.Convert.IsDBNull(dataRow["surfaceFieldValueBool"]))
-				oSurfaceFieldData.surfaceFieldValueBool = bool.Parse(dataRow["surfaceFieldValueBool"].ToString());
-			if (!global::System.Convert.IsDBNull(dataRow["surfaceFieldValueTime"]))
-				oSurfaceFieldData.surfaceFieldValueTime = global::System.DateTime.Parse(dataRow["surfaceFieldValueTime"].ToString());
-			if (!global::System.Convert.IsDBNull(dataRow["surfaceFieldLookupID"]))
-				oSurfaceFieldData.surfaceFieldLookupID = int.Parse(dataRow["surfaceFieldLookupID"].ToString());
+			fieldData.surfaceFieldID = int.Parse(dataRow["surfaceFieldID"].ToString());
+			fieldData.surfaceItemId = int.Parse(dataRow["surfaceItemId"].ToString());
+			fieldData.surfaceId = int.Parse(dataRow["surfaceId"].ToString());
+			if (!Convert.IsDBNull(dataRow["surfaceFieldValueDate"]))
+				fieldData.surfaceFieldValueDate = DateTime.Parse(dataRow["surfaceFieldValueDate"].ToString());
+			if (!Convert.IsDBNull(dataRow["surfaceFieldValueDecimal"]))
+				fieldData.surfaceFieldValueDecimal = decimal.Parse(dataRow["surfaceFieldValueDecimal"].ToString());
+			fieldData.surfaceFieldValueChar = dataRow["surfaceFieldValueChar"].ToString();
+			if (!Convert.IsDBNull(dataRow["surfaceFieldValueNum"]))
+				fieldData.surfaceFieldValueNum = int.Parse(dataRow["surfaceFieldValueNum"].ToString());
+			if (!Convert.IsDBNull(dataRow["surfaceFieldValueBool"]))
+				fieldData.surfaceFieldValueBool = bool.Parse(dataRow["surfaceFieldValueBool"].ToString());
+			if (!Convert.IsDBNull(dataRow["surfaceFieldValueTime"]))
+				fieldData.surfaceFieldValueTime = DateTime.Parse(dataRow["surfaceFieldValueTime"].ToString());
+			if (!Convert.IsDBNull(dataRow["surfaceFieldLookupID"]))
+				fieldData.surfaceFieldLookupID = int.Parse(dataRow["surfaceFieldLookupID"].ToString());
 		}
 
 		// Same rule as the list overload: no matching row, or a clone, gets new keys from this
 		// item.
-		if (oSurfaceFieldData.surfaceFieldID == 0 || this.IsClone)
+		if (fieldData.surfaceFieldID == 0 || this.IsClone)
 		{
-			oSurfaceFieldData.surfaceFieldID = fieldRecId;
-			oSurfaceFieldData.surfaceItemId = _surfaceItem.recId;
-			oSurfaceFieldData.surfaceId = _surfaceItem.surfaceId;
+			fieldData.surfaceFieldID = fieldRecId;
+			fieldData.surfaceItemId = _surfaceItem.recId;
+			fieldData.surfaceId = _surfaceItem.surfaceId;
 		}
 
-		string a = text4;
-		if (a == "BodyMap")
+		if (moduleName == "BodyMap")
 		{
-			string surfaceFieldValueChar = oSurfaceFieldData.surfaceFieldValueChar;
-			global::System.Web.UI.ScriptManager.RegisterStartupScript(base.Page, base.Page.GetType(), "SetupBodyParts", string.Concat(new string[]
-			{
-				"SetupBodyParts('",
-				global::System.Web.HttpUtility.JavaScriptStringEncode(surfaceFieldValueChar),
-				"','1');"
-			}), true);
+			ScriptManager.RegisterStartupScript(base.Page, base.Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + HttpUtility.JavaScriptStringEncode(fieldData.surfaceFieldValueChar) + "','1');", true);
 			return;
 		}
 
-		if (a == "Surface Notes")
+		if (moduleName == "Surface Notes")
 		{
-			dynamic obj = this.FindControl(text6);
-			if (obj != null)
+			dynamic notesControl = this.FindControl(controlId);
+			if (notesControl != null)
 			{
-				obj.Confidential = flag;
-				obj.ReloadControl(oSurfaceFieldData, flag2);
+				notesControl.Confidential = isControlled;
+				notesControl.ReloadControl(fieldData, alternateView);
 			}
 
 			return;
 		}
 
-		dynamic obj2 = this.FindControl(text6);
-		if (obj2 != null)
+		dynamic control = this.FindControl(controlId);
+		if (control != null)
 		{
-			obj2.ReloadControl(oSurfaceFieldData, flag2);
+			control.ReloadControl(fieldData, alternateView);
 		}
 	}
 }

@@ -87,8 +87,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                             // Each segment is read as a marker whose second character is the
                             // segment's 1-based position, followed by the value from index 3 on. A
                             // segment shorter than three characters is skipped.
-                            string[] strS = fieldData.surfaceFieldValueChar.Split(new string[] { "~|~" }, StringSplitOptions.None);
-                            foreach (var stringVal in strS)
+                            string[] segments = fieldData.surfaceFieldValueChar.Split(new string[] { "~|~" }, StringSplitOptions.None);
+                            foreach (var segment in segments)
                             {
                                 i++;
                                 // In this branch the second segment is the only one whose control
@@ -98,11 +98,11 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                 {
                                     if (handler.ReturnSetup(false).code == "STUD-1")
                                     {
-                                        DropDownList cb = ((DropDownList)pnlSurfaceForm.FindControl(targetFieldName + i + "dd"));
+                                        DropDownList partList = ((DropDownList)pnlSurfaceForm.FindControl(targetFieldName + i + "dd"));
                                         // The value is selected only when it exists in the list,
                                         // because assigning an unknown SelectedValue throws.
-                                        if (cb != null && stringVal.Length >= 3 && cb.Items.FindByValue(stringVal.Substring(3)) != null)
-                                            cb.SelectedValue = stringVal.Substring(3);
+                                        if (partList != null && segment.Length >= 3 && partList.Items.FindByValue(segment.Substring(3)) != null)
+                                            partList.SelectedValue = segment.Substring(3);
                                     }
                                     else
                                     {
@@ -112,8 +112,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                             // The segment is written only when its embedded
                                             // position matches the loop counter, so out-of-order
                                             // or missing segments leave their textbox unchanged.
-                                            if (stringVal.Length >= 3 && stringVal.Substring(1, 1) == i.ToString())
-                                                tb.Text = stringVal.Substring(3);
+                                            if (segment.Length >= 3 && segment.Substring(1, 1) == i.ToString())
+                                                tb.Text = segment.Substring(3);
                                         }
                                     }
                                 }
@@ -122,8 +122,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                     TextBox tb = ((TextBox)pnlSurfaceForm.FindControl(targetFieldName + i));
                                     if (tb != null)
                                     {
-                                        if (stringVal.Length >= 3 && stringVal.Substring(1, 1) == i.ToString())
-                                            tb.Text = stringVal.Substring(3);
+                                        if (segment.Length >= 3 && segment.Substring(1, 1) == i.ToString())
+                                            tb.Text = segment.Substring(3);
                                     }
                                 }
                             }
@@ -153,45 +153,45 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                         case pNums.FieldType.CompositeTelephoneMultiple:
                             // Composite controls share a base name with suffixes "1" to "6". Each
                             // pair is copied only when both the source and target parts exist.
-                            TextBox comp2 = ((TextBox)pnlSurfaceForm.FindControl(copyFieldName + "1"));
-                            TextBox comp2t = ((TextBox)pnlSurfaceForm.FindControl(targetFieldName + "1"));
-                            if (comp2t != null && comp2 != null)
-                                comp2t.Text = comp2.Text;
+                            TextBox sourcePart1 = ((TextBox)pnlSurfaceForm.FindControl(copyFieldName + "1"));
+                            TextBox targetPart1 = ((TextBox)pnlSurfaceForm.FindControl(targetFieldName + "1"));
+                            if (targetPart1 != null && sourcePart1 != null)
+                                targetPart1.Text = sourcePart1.Text;
 
                             if (handler.ReturnSetup(false).code == "STUD-1")
                             {
-                                DropDownList comp2ddc = (DropDownList)pnlSurfaceForm.FindControl(copyFieldName + "2dd");
-                                DropDownList comp2ddt = (DropDownList)pnlSurfaceForm.FindControl(targetFieldName + "2dd");
-                                if (comp2ddt != null && comp2ddc != null)
-                                    comp2ddt.SelectedIndex = comp2ddc.SelectedIndex;
+                                DropDownList sourcePart2List = (DropDownList)pnlSurfaceForm.FindControl(copyFieldName + "2dd");
+                                DropDownList targetPart2List = (DropDownList)pnlSurfaceForm.FindControl(targetFieldName + "2dd");
+                                if (targetPart2List != null && sourcePart2List != null)
+                                    targetPart2List.SelectedIndex = sourcePart2List.SelectedIndex;
                             }
                             else
                             {
-                                TextBox comp3 = ((TextBox)pnlSurfaceForm.FindControl(copyFieldName + "2"));
-                                TextBox comp3t = ((TextBox)pnlSurfaceForm.FindControl(targetFieldName + "2"));
-                                if (comp3t != null && comp3 != null)
-                                    comp3t.Text = comp3.Text;
+                                TextBox sourcePart2 = ((TextBox)pnlSurfaceForm.FindControl(copyFieldName + "2"));
+                                TextBox targetPart2 = ((TextBox)pnlSurfaceForm.FindControl(targetFieldName + "2"));
+                                if (targetPart2 != null && sourcePart2 != null)
+                                    targetPart2.Text = sourcePart2.Text;
                             }
 
-                            TextBox comp4 = ((TextBox)pnlSurfaceForm.FindControl(copyFieldName + "3"));
-                            TextBox comp4t = ((TextBox)pnlSurfaceForm.FindControl(targetFieldName + "3"));
-                            if (comp4t != null && comp4 != null)
-                                comp4t.Text = comp4.Text;
+                            TextBox sourcePart3 = ((TextBox)pnlSurfaceForm.FindControl(copyFieldName + "3"));
+                            TextBox targetPart3 = ((TextBox)pnlSurfaceForm.FindControl(targetFieldName + "3"));
+                            if (targetPart3 != null && sourcePart3 != null)
+                                targetPart3.Text = sourcePart3.Text;
 
-                            TextBox comp5 = ((TextBox)pnlSurfaceForm.FindControl(copyFieldName + "4"));
-                            TextBox comp5t = ((TextBox)pnlSurfaceForm.FindControl(targetFieldName + "4"));
-                            if (comp5t != null && comp5 != null)
-                                comp5t.Text = comp5.Text;
+                            TextBox sourcePart4 = ((TextBox)pnlSurfaceForm.FindControl(copyFieldName + "4"));
+                            TextBox targetPart4 = ((TextBox)pnlSurfaceForm.FindControl(targetFieldName + "4"));
+                            if (targetPart4 != null && sourcePart4 != null)
+                                targetPart4.Text = sourcePart4.Text;
 
-                            TextBox comp6 = ((TextBox)pnlSurfaceForm.FindControl(copyFieldName + "5"));
-                            TextBox comp6t = ((TextBox)pnlSurfaceForm.FindControl(targetFieldName + "5"));
-                            if (comp6t != null && comp6 != null)
-                                comp6t.Text = comp6.Text;
+                            TextBox sourcePart5 = ((TextBox)pnlSurfaceForm.FindControl(copyFieldName + "5"));
+                            TextBox targetPart5 = ((TextBox)pnlSurfaceForm.FindControl(targetFieldName + "5"));
+                            if (targetPart5 != null && sourcePart5 != null)
+                                targetPart5.Text = sourcePart5.Text;
 
-                            TextBox comp7 = ((TextBox)pnlSurfaceForm.FindControl(copyFieldName + "6"));
-                            TextBox comp7t = ((TextBox)pnlSurfaceForm.FindControl(targetFieldName + "6"));
-                            if (comp7t != null && comp7 != null)
-                                comp7t.Text = comp7.Text;
+                            TextBox sourcePart6 = ((TextBox)pnlSurfaceForm.FindControl(copyFieldName + "6"));
+                            TextBox targetPart6 = ((TextBox)pnlSurfaceForm.FindControl(targetFieldName + "6"));
+                            if (targetPart6 != null && sourcePart6 != null)
+                                targetPart6.Text = sourcePart6.Text;
                             break;
                     }
                 }
@@ -220,7 +220,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
                     // Users of type 2 and above, or anyone under setup "GLOB-1", go back to a
                     // fresh form. User type 5 is always excluded from this path.
-                    if ((objUser.userType >= 2 || handler.ReturnSetup(false).code == "GLOB-1") && objUser.userType != 5)
+                    if ((objUser.userType >= 2 || handler.ReturnSetup(false).code == "GLOB-1") && objUser.userType != (int)pNums.UserType.Mimic)
                     {
                         // The current item and tab state are cleared before redirecting, so the
                         // next load starts empty.
@@ -582,17 +582,17 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
             if (ce.CommandName == "SaveParentSurfaceItem")
             {
                 int itemId = Int32.Parse(ce.CommandArgument.ToString());
-                ArrayList spi = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", itemId.ToString());
+                ArrayList parentItems = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", itemId.ToString());
                 // An unknown item id leaves the event unhandled rather than throwing.
-                if (spi == null || spi.Count <= 0)
+                if (parentItems == null || parentItems.Count <= 0)
                     return false;
 
-                oSurfaceItem customSpi = (oSurfaceItem)spi[0];
+                oSurfaceItem parentItem = (oSurfaceItem)parentItems[0];
                 // The bubbled item becomes the current item, so the note below is attached to its
                 // id.
-                SaveBubbleData(customSpi);
-                SurfaceAppItem = customSpi;
-                SurfaceAppItemId = customSpi.recId;
+                SaveBubbleData(parentItem);
+                SurfaceAppItem = parentItem;
+                SurfaceAppItemId = parentItem.recId;
 
                 String fieldName = "";
                 foreach (oSurfaceField f in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,isActive", this.SurfaceApp.recId + "," + (int)pNums.FieldType.Notes + ",1"))
@@ -600,18 +600,18 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                     fieldName = f.surfaceFieldName;
                     break;
                 }
-                oNote n = new oNote();
-                n.moduleId = (int)pNums.Module.Administrator;
-                n.typeId = (int)pNums.NoteType.Administrator;
-                n.entityId = this.SurfaceAppItemId;
-                n.title = "Surface Item Created";
-                n.caption = "A new surface item was created.";
-                n.dateSaved = DateTime.Now;
+                oNote note = new oNote();
+                note.moduleId = (int)pNums.Module.Administrator;
+                note.typeId = (int)pNums.NoteType.Administrator;
+                note.entityId = this.SurfaceAppItemId;
+                note.title = "Surface Item Created";
+                note.caption = "A new surface item was created.";
+                note.dateSaved = DateTime.Now;
                 // The note is credited to the item's creator, not to the user currently signed in.
-                n.userIdSaved = customSpi.createdBy;
-                n.isActive = true;
-                n.fieldName = fieldName;
-                n.recId = xData.SaveTyped("recId", typeof(oNote), n);
+                note.userIdSaved = parentItem.createdBy;
+                note.isActive = true;
+                note.fieldName = fieldName;
+                note.recId = xData.SaveTyped("recId", typeof(oNote), note);
 
                 //set a session signalling the new item was saved
                 this.Session["newItem"] = "saved";
@@ -653,15 +653,15 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
     protected void lnkCompareView_Click(object sender, EventArgs e)
     {
         //store in session and redirect with query string
-        oSurfaceControlParcel c = new oSurfaceControlParcel();
-        c.SurfaceApp = SurfaceApp;
-        c.SurfaceAppItem = this.SurfaceAppItem;
-        c.ParentSurfaceId = this.ParentSurfaceId;
-        c.ParentSurfaceItemId = this.ParentSurfaceItemId;
-        c.IsChildSurface = this.IsChildSurface;
-        c.IsClone = this.IsClone;
+        oSurfaceControlParcel sControl = new oSurfaceControlParcel();
+        sControl.SurfaceApp = SurfaceApp;
+        sControl.SurfaceAppItem = this.SurfaceAppItem;
+        sControl.ParentSurfaceId = this.ParentSurfaceId;
+        sControl.ParentSurfaceItemId = this.ParentSurfaceItemId;
+        sControl.IsChildSurface = this.IsChildSurface;
+        sControl.IsClone = this.IsClone;
 
-        this.Session["SurfaceControlParcel"] = c;
+        this.Session["SurfaceControlParcel"] = sControl;
 
         Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0] + "?mode=view", false);
     }

@@ -21,7 +21,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
         var tabMade = false;
         // Form and view controls share field names and are told apart by the "f" or "v" prefix in
         // their IDs.
-        var tabPrefix1 = isView ? "v" : "f";
+        var tabPrefix = isView ? "v" : "f";
         // Without a session user the default oUser is used, so the access checks run against its
         // default type values.
         oUser cUser = new oUser();
@@ -33,13 +33,13 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
         {
             tabCount++;
 
-            HtmlGenericControl field = (HtmlGenericControl)pnlSurfaceForm.FindControl("li_" + tabPrefix1 + surfaceField.surfaceFieldName);
+            HtmlGenericControl field = (HtmlGenericControl)pnlSurfaceForm.FindControl("li_" + tabPrefix + surfaceField.surfaceFieldName);
             if (field != null)
             {
                 // A tab is allowed when userType reaches the field's accessLevel. The exception is
                 // userType 5, which is judged by mimicUserType instead. For example, with
                 // accessLevel 2, userType 3 passes, while userType 5 with mimicUserType 1 fails.
-                if ((cUser.userType >= surfaceField.accessLevel) && (cUser.userType != 5) || ((cUser.mimicUserType >= surfaceField.accessLevel) && (cUser.userType == 5)))
+                if ((cUser.userType >= surfaceField.accessLevel) && (cUser.userType != (int)pNums.UserType.Mimic) || ((cUser.mimicUserType >= surfaceField.accessLevel) && (cUser.userType == (int)pNums.UserType.Mimic)))
                 {
                     // Wizard tabs are handled first. A tab hidden from the wizard falls to the
                     // next branch, and is only laid out there when the app is not a wizard or the
@@ -85,10 +85,10 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                     field.Attributes.Remove("class");
                                     field.Attributes.Add("class", "tb-item");
 
-                                    string setCurrentTab1 = "setCurrentTab(" + (tabCount - 1) + ",'" + "fsurfaceTabs" + SurfaceApp.name + "');";
+                                    string setCurrentTab = "setCurrentTab(" + (tabCount - 1) + ",'" + "fsurfaceTabs" + SurfaceApp.name + "');";
 
                                     if (Page.IsPostBack)
-                                        ScriptManager.RegisterStartupScript(Page, Page.GetType(), "setCurrentTab1", setCurrentTab1, true);
+                                        ScriptManager.RegisterStartupScript(Page, Page.GetType(), "setCurrentTab1", setCurrentTab, true);
                                 }
 
                                 #endregion tabs made
@@ -110,7 +110,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                             field.Attributes.Remove("style");
 
                             //first is active
-                            string setClickDefault = "$('#" + tabPrefix1 + "surfaceTabs li:eq(" + (tabCount - 1) + ") a').tab('show');";
+                            string setClickDefault = "$('#" + tabPrefix + "surfaceTabs li:eq(" + (tabCount - 1) + ") a').tab('show');";
                             if (Page.IsPostBack)
                                 ScriptManager.RegisterStartupScript(Page, Page.GetType(), "clickDefaultTrigger", setClickDefault, true);
 
@@ -131,7 +131,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
                             if (field.ClientID == ActiveTabPanel)
                             {
-                                string setClickActiveTab = "$('#" + tabPrefix1 + "surfaceTabs li:eq(" + (tabCount - 1) + ") a').tab('show');";
+                                string setClickActiveTab = "$('#" + tabPrefix + "surfaceTabs li:eq(" + (tabCount - 1) + ") a').tab('show');";
                                 if (Page.IsPostBack)
                                     ScriptManager.RegisterStartupScript(Page, Page.GetType(), "clickActiveTab", setClickActiveTab, true);
 
@@ -186,7 +186,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
             {
                 oSurfaceField surfaceField = (oSurfaceField)fieldTabs[i];
                 if (!surfaceField.isHiddenFromWizzard)
-                    if ((User.userType >= surfaceField.accessLevel) && (User.userType != 5) || ((User.mimicUserType >= surfaceField.accessLevel) && (User.userType == 5)))
+                    if ((User.userType >= surfaceField.accessLevel) && (User.userType != (int)pNums.UserType.Mimic) || ((User.mimicUserType >= surfaceField.accessLevel) && (User.userType == (int)pNums.UserType.Mimic)))
                         totalInList = i + 1;
 
             }
@@ -197,7 +197,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
             foreach (oSurfaceField surfaceField in fieldTabs)
                 if (!surfaceField.isHiddenFromWizzard)
-                    if ((User.userType >= surfaceField.accessLevel) && (User.userType != 5) || ((User.mimicUserType >= surfaceField.accessLevel) && (User.userType == 5)))
+                    if ((User.userType >= surfaceField.accessLevel) && (User.userType != (int)pNums.UserType.Mimic) || ((User.mimicUserType >= surfaceField.accessLevel) && (User.userType == (int)pNums.UserType.Mimic)))
                         tabTotal++;
 
             foreach (oSurfaceField surfaceField in fieldTabs)
@@ -206,7 +206,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 
                 HtmlGenericControl field = (HtmlGenericControl)pnlSurfaceForm.FindControl("li_f" + surfaceField.surfaceFieldName);
                 if (!surfaceField.isHiddenFromWizzard)
-                    if ((User.userType >= surfaceField.accessLevel) && (User.userType != 5) || ((User.mimicUserType >= surfaceField.accessLevel) && (User.userType == 5)))
+                    if ((User.userType >= surfaceField.accessLevel) && (User.userType != (int)pNums.UserType.Mimic) || ((User.mimicUserType >= surfaceField.accessLevel) && (User.userType == (int)pNums.UserType.Mimic)))
                         if (field != null)
                         {
                             tabIndex++;
@@ -307,13 +307,13 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
             {
                 oSurfaceField surfaceField = (oSurfaceField)fieldTabs[i];
                 if (!surfaceField.isHiddenFromWizzard)
-                    if ((User.userType >= surfaceField.accessLevel) && (User.userType != 5) || ((User.mimicUserType >= surfaceField.accessLevel) && (User.userType == 5)))
+                    if ((User.userType >= surfaceField.accessLevel) && (User.userType != (int)pNums.UserType.Mimic) || ((User.mimicUserType >= surfaceField.accessLevel) && (User.userType == (int)pNums.UserType.Mimic)))
                         tabTotal = i;
 
             }
             foreach (oSurfaceField surfaceField in fieldTabs)
                 if (!surfaceField.isHiddenFromWizzard)
-                    if ((User.userType >= surfaceField.accessLevel) && (User.userType != 5) || ((User.mimicUserType >= surfaceField.accessLevel) && (User.userType == 5)))
+                    if ((User.userType >= surfaceField.accessLevel) && (User.userType != (int)pNums.UserType.Mimic) || ((User.mimicUserType >= surfaceField.accessLevel) && (User.userType == (int)pNums.UserType.Mimic)))
                         tabCorrectTotal++;
 
             // The index starts one above the total and drops by one per eligible tab walked from
@@ -332,7 +332,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                 tabCount--;
 
                 if (!surfaceField.isHiddenFromWizzard)
-                    if ((User.userType >= surfaceField.accessLevel) && (User.userType != 5) || ((User.mimicUserType >= surfaceField.accessLevel) && (User.userType == 5)))
+                    if ((User.userType >= surfaceField.accessLevel) && (User.userType != (int)pNums.UserType.Mimic) || ((User.mimicUserType >= surfaceField.accessLevel) && (User.userType == (int)pNums.UserType.Mimic)))
                     {
                         HtmlGenericControl field = (HtmlGenericControl)pnlSurfaceForm.FindControl("li_f" + surfaceField.surfaceFieldName);
                         if (field != null)
@@ -415,11 +415,11 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
             if (utils.verifySession("user"))
                 user = (oUser)(Session["user"]);
             oSetup currentSetup = handler.ReturnSetup(false);
-            var tabPrefix1 = isView ? "v" : "f";
+            var tabPrefix = isView ? "v" : "f";
 
             foreach (oSurfaceField surfaceField in fieldTabs)
             {
-                HtmlGenericControl field = (HtmlGenericControl)pnlSurfaceForm.FindControl("li_" + tabPrefix1 + surfaceField.surfaceFieldName);
+                HtmlGenericControl field = (HtmlGenericControl)pnlSurfaceForm.FindControl("li_" + tabPrefix + surfaceField.surfaceFieldName);
                 if (field != null)
                 {
                     // For these setup codes, tabs hidden from the wizard ignore the field's access
@@ -429,7 +429,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                     {
                         if (surfaceField.isHiddenFromWizzard)
                         {
-                            if (((user.userType >= 2) && (user.userType != 5)) || ((user.mimicUserType >= 2) && (user.userType == 5)))
+                            if (((user.userType >= 2) && (user.userType != (int)pNums.UserType.Mimic)) || ((user.mimicUserType >= 2) && (user.userType == (int)pNums.UserType.Mimic)))
                                 field.Attributes.Remove("style");
                             else
                             {//can see wizzard tabs locked
@@ -440,7 +440,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                         else
                         {
                             if ((!surfaceField.isHiddenFromForm || (isView && !surfaceField.isHiddenFromView))
-                                && (((user.userType >= surfaceField.accessLevel) && (user.userType != 5)) || ((user.mimicUserType >= surfaceField.accessLevel) && (user.userType == 5))))
+                                && (((user.userType >= surfaceField.accessLevel) && (user.userType != (int)pNums.UserType.Mimic)) || ((user.mimicUserType >= surfaceField.accessLevel) && (user.userType == (int)pNums.UserType.Mimic))))
                             {
                                 field.Attributes.Remove("style");
                             }
@@ -454,7 +454,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                     else
                     {
                         if ((!surfaceField.isHiddenFromForm || (isView && !surfaceField.isHiddenFromView))
-                            && (((user.userType >= surfaceField.accessLevel) && (user.userType != 5)) || ((user.mimicUserType >= surfaceField.accessLevel) && (user.userType == 5))))
+                            && (((user.userType >= surfaceField.accessLevel) && (user.userType != (int)pNums.UserType.Mimic)) || ((user.mimicUserType >= surfaceField.accessLevel) && (user.userType == (int)pNums.UserType.Mimic))))
                             field.Attributes.Remove("style");
                         else
                         {
@@ -488,7 +488,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
             int countVisible = -1;
             foreach (oSurfaceField surfaceField in fieldTabs)
             {
-                if ((user.userType >= surfaceField.accessLevel) && (user.userType != 5) || ((user.mimicUserType >= surfaceField.accessLevel) && (user.userType == 5)))
+                if ((user.userType >= surfaceField.accessLevel) && (user.userType != (int)pNums.UserType.Mimic) || ((user.mimicUserType >= surfaceField.accessLevel) && (user.userType == (int)pNums.UserType.Mimic)))
                 {
                     countVisible++;
                 }
@@ -506,7 +506,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                 // with neither its visibility nor its counter touched.
                 if (field != null && currentTabLabel != null && previousTabButton != null && nextTabButton != null)
                 {
-                    if ((user.userType >= surfaceField.accessLevel) && (user.userType != 5) || ((user.mimicUserType >= surfaceField.accessLevel) && (user.userType == 5)))
+                    if ((user.userType >= surfaceField.accessLevel) && (user.userType != (int)pNums.UserType.Mimic) || ((user.mimicUserType >= surfaceField.accessLevel) && (user.userType == (int)pNums.UserType.Mimic)))
                         field.Visible = true;
                     else
                     {
@@ -624,23 +624,23 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                 break;
                             case FieldType.Common:
 
-                                bool isSelected = false;
-                                int numCheckbox = 0;
+                                bool found = false;
+                                int boxNumber = 0;
                                 // Common fields use numbered text boxes named with the field name
                                 // plus 1, 2 and so on. Clearing stops at the first missing number
                                 // or after 50.
                                 do
                                 {
-                                    isSelected = false;
-                                    numCheckbox++;
-                                    TextBox textBoxOther = (TextBox)pnlSurfaceForm.FindControl(toggleSurfaceField.surfaceFieldName + numCheckbox.ToString());
+                                    found = false;
+                                    boxNumber++;
+                                    TextBox textBoxOther = (TextBox)pnlSurfaceForm.FindControl(toggleSurfaceField.surfaceFieldName + boxNumber.ToString());
                                     if (textBoxOther != null)
                                     {
                                         textBoxOther.Text = "";
-                                        isSelected = true;
+                                        found = true;
                                     }
                                 }
-                                while (isSelected && numCheckbox < 50);
+                                while (found && boxNumber < 50);
 
                                 break;
                             case FieldType.CheckBoxListRef:
@@ -750,20 +750,20 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                 break;
                             case FieldType.Common:
 
-                                bool isSelected = false;
-                                int numCheckbox = 0;
+                                bool found = false;
+                                int boxNumber = 0;
                                 do
                                 {
-                                    isSelected = false;
-                                    numCheckbox++;
-                                    TextBox textBoxOther = (TextBox)pnlSurfaceForm.FindControl(toggleSurfaceField.surfaceFieldName + numCheckbox.ToString());
+                                    found = false;
+                                    boxNumber++;
+                                    TextBox textBoxOther = (TextBox)pnlSurfaceForm.FindControl(toggleSurfaceField.surfaceFieldName + boxNumber.ToString());
                                     if (textBoxOther != null)
                                     {
                                         textBoxOther.Text = "";
-                                        isSelected = true;
+                                        found = true;
                                     }
                                 }
-                                while (isSelected && numCheckbox < 50);
+                                while (found && boxNumber < 50);
 
                                 break;
                             case FieldType.CheckBoxListRef:
