@@ -60,7 +60,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
             }
 
             //need to get control settings from dB and stor custom control data etc
-            var controls = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,isActive", _surfaceItem.surfaceId + "," + 28 + ",1", "sequence", "pal_", false);
+            var controls = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,isActive", _surfaceItem.surfaceId + "," + (int)pNums.FieldType.Control + ",1", "sequence", "pal_", false);
             // These are the active fields of type 28 on this surface, in sequence order. Each one
             // is backed by a module.
             foreach (oSurfaceField dr in controls)
@@ -272,7 +272,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
             var set = MainFieldTable.AsEnumerable();
 
             // Type 29 is cleared through its label, named "lbl" + field name + "Value".
-            foreach (var labels in set.Where(labels => labels.Field<int>("surfaceFieldTypeId").Equals(29)).ToList())
+            foreach (var labels in set.Where(labels => labels.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Label)).ToList())
             {
                 string labelFieldName = labels["surfaceFieldName"].ToString();
                 Label displayLabel = (Label)pnlSurfaceForm.FindControl("lbl" + labelFieldName + "Value");
@@ -280,7 +280,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                     displayLabel.Text = string.Empty;
             }
 
-            foreach (var textboxes in set.Where(textboxes => textboxes.Field<int>("surfaceFieldTypeId").Equals(3)).ToList())
+            foreach (var textboxes in set.Where(textboxes => textboxes.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Text)).ToList())
             {
                 string textFieldName = textboxes["surfaceFieldName"].ToString();
                 TextBox textBox = (TextBox)pnlSurfaceForm.FindControl(textFieldName);
@@ -288,7 +288,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                     textBox.Text = "";
             }
 
-            foreach (var numboxes in set.Where(numboxes => numboxes.Field<int>("surfaceFieldTypeId").Equals(4)).ToList())
+            foreach (var numboxes in set.Where(numboxes => numboxes.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Number)).ToList())
             {
                 bool controlled = false;
                 bool.TryParse(numboxes["isControlled"].ToString(), out controlled);
@@ -316,7 +316,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 }
             }
 
-            foreach (var decboxes in set.Where(decboxes => decboxes.Field<int>("surfaceFieldTypeId").Equals(5)).ToList())
+            foreach (var decboxes in set.Where(decboxes => decboxes.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Decimal)).ToList())
             {
                 string decFieldName = decboxes["surfaceFieldName"].ToString();
                 TextBox decBox = (TextBox)pnlSurfaceForm.FindControl(decFieldName);
@@ -324,7 +324,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                     decBox.Text = "";
             }
 
-            foreach (var piclists in set.Where(piclists => piclists.Field<int>("surfaceFieldTypeId").Equals(6)).ToList())
+            foreach (var piclists in set.Where(piclists => piclists.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.DropDownList)).ToList())
             {
                 bool customSource = false;
                 bool.TryParse(piclists["isCustomSource"].ToString(), out customSource);
@@ -347,7 +347,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 }
             }
 
-            foreach (var mpiclists in set.Where(mpiclists => mpiclists.Field<int>("surfaceFieldTypeId").Equals(30)).ToList())
+            foreach (var mpiclists in set.Where(mpiclists => mpiclists.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.MultiSelect)).ToList())
             {
                 string multipleLookupFieldName = mpiclists["surfaceFieldName"].ToString();
                 ListBox multipleLookupList = (ListBox)pnlSurfaceForm.FindControl(multipleLookupFieldName);
@@ -355,7 +355,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                     multipleLookupList.ClearSelection();
             }
 
-            foreach (var dates in set.Where(dates => dates.Field<int>("surfaceFieldTypeId").Equals(7)).ToList())
+            foreach (var dates in set.Where(dates => dates.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Date)).ToList())
             {
                 string dateFieldName = dates["surfaceFieldName"].ToString();
                 // bool.Parse throws when defaultToCurrent is not "True" or "False".
@@ -371,8 +371,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                     // "dd/MM/yyyy". A current-date default takes precedence over the stored
                     // default value.
                     string dateFormat = "dd/MM/yyyy";
-                    if (dateType == 2) dateFormat = "MMMM yyyy";
-                    else if (dateType == 3) dateFormat = "yyyy";
+                    if (dateType == pNums.SurfaceDateType.MonthYear) dateFormat = "MMMM yyyy";
+                    else if (dateType == pNums.SurfaceDateType.Year) dateFormat = "yyyy";
 
                     if (defToCurr)
                         dateField.Text = DateTime.Now.ToString(dateFormat);
@@ -383,7 +383,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 }
             }
 
-            foreach (var boxes in set.Where(boxes => boxes.Field<int>("surfaceFieldTypeId").Equals(8)).ToList())
+            foreach (var boxes in set.Where(boxes => boxes.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.CheckBox)).ToList())
             {
                 string boxFieldName = boxes["surfaceFieldName"].ToString();
                 CheckBox checkBox = (CheckBox)pnlSurfaceForm.FindControl(boxFieldName);
@@ -391,7 +391,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                     checkBox.Checked = false;
             }
 
-            foreach (var radios in set.Where(radios => radios.Field<int>("surfaceFieldTypeId").Equals(9)).ToList())
+            foreach (var radios in set.Where(radios => radios.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.RadioButtonList)).ToList())
             {
                 string radioFieldName = radios["surfaceFieldName"].ToString();
                 RadioButtonList radioButtons = (RadioButtonList)pnlSurfaceForm.FindControl(radioFieldName);
@@ -411,7 +411,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 }
             }
 
-            foreach (var caps in set.Where(caps => caps.Field<int>("surfaceFieldTypeId").Equals(20)).ToList())
+            foreach (var caps in set.Where(caps => caps.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Memo)).ToList())
             {
                 string captureBoxFieldName = caps["surfaceFieldName"].ToString();
                 TextBox capTextBox = (TextBox)pnlSurfaceForm.FindControl(captureBoxFieldName);
@@ -420,7 +420,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
             }
 
             // Type 25 fields are numbered row boxes, named field name + 1, 2, and so on.
-            foreach (var addrFlds in set.Where(addrFlds => addrFlds.Field<int>("surfaceFieldTypeId").Equals(25)).ToList())
+            foreach (var addrFlds in set.Where(addrFlds => addrFlds.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Address)).ToList())
             {
                 string rowcontrolName = addrFlds["surfaceFieldName"].ToString();
                 bool foundControl = false;
@@ -442,7 +442,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
             }
 
-            foreach (var checkblsts in set.Where(checkblsts => checkblsts.Field<int>("surfaceFieldTypeId").Equals(26)).ToList())
+            foreach (var checkblsts in set.Where(checkblsts => checkblsts.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.CheckBoxList)).ToList())
             {
                 string checkboxControlName = checkblsts["surfaceFieldName"].ToString();
                 Panel chkBxListControl = (Panel)pnlSurfaceForm.FindControl(checkboxControlName);
@@ -476,7 +476,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 }
             }
 
-            foreach (var imgFlds in set.Where(imgFlds => imgFlds.Field<int>("surfaceFieldTypeId").Equals(17)).ToList())
+            foreach (var imgFlds in set.Where(imgFlds => imgFlds.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Image)).ToList())
             {
                 string imageField = imgFlds["surfaceFieldName"].ToString();
                 HtmlGenericControl imageDivBox = (HtmlGenericControl)pnlSurfaceForm.FindControl(imageField + "Div");
@@ -506,7 +506,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
         {
             var set = MainFieldTable.AsEnumerable();
 
-            foreach (var ctrlFlds in set.Where(ctrlFlds => ctrlFlds.Field<int>("surfaceFieldTypeId").Equals(28)).ToList())
+            foreach (var ctrlFlds in set.Where(ctrlFlds => ctrlFlds.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Control)).ToList())
                 SetSurfaceControlState(_item, ctrlFlds, null);
         }
         catch (Exception ex)

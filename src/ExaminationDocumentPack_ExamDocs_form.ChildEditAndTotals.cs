@@ -23,17 +23,17 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
     {
         if (itemId > 0)
         {
-            List<oSurfaceItem> tossi = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", itemId.ToString(), "", "pal_");
-            foreach (oSurfaceItem t in tossi)
+            List<oSurfaceItem> surfaceItems = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", itemId.ToString(), "", "pal_");
+            foreach (oSurfaceItem surfaceItem in surfaceItems)
             {
-                List<oSurfaceGridOptions> tosgo = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridOptions), "surfaceId", t.surfaceId.ToString(), "", "pal_");
-                foreach (oSurfaceGridOptions so in tosgo)
+                List<oSurfaceGridOptions> gridOptionsList = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridOptions), "surfaceId", surfaceItem.surfaceId.ToString(), "", "pal_");
+                foreach (oSurfaceGridOptions gridOptions in gridOptionsList)
                 {
-                    pNums.SurfaceGridEditType editType = (pNums.SurfaceGridEditType)Enum.ToObject(typeof(pNums.SurfaceGridEditType), so.surfaceGridEditTypeId);
+                    pNums.SurfaceGridEditType editType = (pNums.SurfaceGridEditType)Enum.ToObject(typeof(pNums.SurfaceGridEditType), gridOptions.surfaceGridEditTypeId);
                     if (editType == pNums.SurfaceGridEditType.Modal)
                     {
-                        List<oSurface> tos = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "recId", t.surfaceId.ToString(), "", "pal_");
-                        foreach (oSurface surface in tos)
+                        List<oSurface> surfaces = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "recId", surfaceItem.surfaceId.ToString(), "", "pal_");
+                        foreach (oSurface surface in surfaces)
                         {
                             // A missing .ascx file is generated before it is loaded, so
                             // LoadControl can find it.
@@ -41,12 +41,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 BuildControl(surface);
 
                             ISurfaceBase ctl = (ISurfaceBase)(Page.LoadControl(surfacePath + surface.name + ".ascx"));
-                            ctl.ID = surface.name + t.recId;
+                            ctl.ID = surface.name + surfaceItem.recId;
                             ctl.SurfaceApp = surface;
                             ctl.ParentSurfaceItemId = SurfaceAppItemId;
                             ctl.ParentSurfaceId = SurfaceApp.recId;
-                            ctl.SurfaceAppItem = t;
-                            ctl.SurfaceAppItemId = t.recId;
+                            ctl.SurfaceAppItem = surfaceItem;
+                            ctl.SurfaceAppItemId = surfaceItem.recId;
                             ctl.IsChildSurface = true;
 
                             Panel foundlocation = (Panel)ctl.FindControl("pnlSurfaceFieldModal");
@@ -74,7 +74,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 plcChildApp.Controls.Clear();
                                 plcChildApp.Controls.Add(ctl);
                                 lblChildAppTitle.Text = surface.surface;
-                                ChildAppItem = t;
+                                ChildAppItem = surfaceItem;
                                 ChildIsView = false;
                                 ChildIsNew = false;
                                 ctl.ReloadControl(ChildAppItem, ChildIsView, ChildIsNew);
@@ -153,7 +153,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
         }
         catch (Exception ex)
         {
-            exception.HandleException("surface:", System.Reflection.MethodBase.GetCurrentMethod().Name.ToString(), ex, Session["user"], true);
+            exception.HandleException("surface:", System.Reflection.MethodBase.GetCurrentMethod().Name, ex, Session["user"], true);
             Response.Redirect("/error", false);
         }
     }

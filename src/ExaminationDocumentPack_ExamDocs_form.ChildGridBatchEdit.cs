@@ -27,7 +27,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                         "recId"
                         , typeof(oSurfaceField)
                         , "surfaceId,surfaceFieldTypeId"
-                        , SurfaceApp.recId + "," + 11
+                        , SurfaceApp.recId + "," + (int)pNums.FieldType.Grid
                         , ""
                         , "pal_"
                         , false))
@@ -62,7 +62,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 , false))
                             {
                                 // Only grids with editing allowed and edit type 3 are reloaded.
-                                if (gridOptions.allowEdit && gridOptions.surfaceGridEditTypeId == 3) //batch edit
+                                if (gridOptions.allowEdit && gridOptions.surfaceGridEditTypeId == (int)pNums.SurfaceGridEditType.Grid) //batch edit
                                 {
                                     System.Web.UI.WebControls.Panel panelChildSurfaceContents = null;
 

@@ -32,8 +32,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
             foreach (oSurfaceField item in bulkFields)
             {
                 // Sections and groups are containers and have no input of their own to clear.
-                if (item.surfaceFieldTypeId != pNums.FieldType.Section.GetHashCode()
-                    && item.surfaceFieldTypeId != pNums.FieldType.Group.GetHashCode())
+                if (item.surfaceFieldTypeId != (int)pNums.FieldType.Section
+                    && item.surfaceFieldTypeId != (int)pNums.FieldType.Group)
                 {
                     switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), item.surfaceFieldTypeId))
                     {
@@ -371,7 +371,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
     /// </summary>
     private void SetRoomTypeCountTextField(DropDownList list)
     {
-        string recId = list.SelectedValue.ToString();
+        string recId = list.SelectedValue;
         DataTable roomLookup = xData.GetTypedByCriteriaSpecificTable(
             "recId",
             typeof(oSurfaceLookup),
@@ -476,7 +476,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                         "recId",
                         typeof(oSurfaceField),
                         "surfaceId,isActive,parentId,surfaceFieldTypeId",
-                        SurfaceApp.recId + ",1,0," + pNums.FieldType.Section.GetHashCode(),
+                        SurfaceApp.recId + ",1,0," + (int)pNums.FieldType.Section,
                         "sequence",
                         "pal_",
                         false);
@@ -489,7 +489,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                     {
                         // jQuery :eq is zero-based while i counts from 1. The third section gives
                         // ":eq(2)".
-                        string script = string.Concat("$('#gSurfaceTabs li:eq(", i - 1, ") a').tab('show');");
+                        string script = "$('#gSurfaceTabs li:eq(" + (i - 1) + ") a').tab('show');";
                         // A fixed key means only one grid-tab script is registered per page.
                         ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "ClickGridTab", script, true);
                         break;
@@ -505,7 +505,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
     /// </summary>
     private static void BuildControl(oSurface surface)
     {
-        foreach (oModule module in (ArrayList)xData.GetTypedByCriteriaSpecific(
+        foreach (oModule module in xData.GetTypedByCriteriaSpecific(
             "recId",
             typeof(oModule),
             "recId",
@@ -538,11 +538,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
         // next-exam-number query field.
         if (handler.ReturnSetup().code == "STUD-1")
         {
-            foreach (oSurfaceField field in (ArrayList)xData.GetTypedByCriteriaSpecific(
+            foreach (oSurfaceField field in xData.GetTypedByCriteriaSpecific(
                 "recId",
                 typeof(oSurfaceField),
                 "surfaceId,isActive,surfaceFieldTypeId,actionType",
-                item.surfaceId + ",1," + pNums.FieldType.Query.GetHashCode() + "," + pNums.QueryAction.PopulateNextExamDocNo.GetHashCode(),
+                item.surfaceId + ",1," + (int)pNums.FieldType.Query + "," + (int)pNums.QueryAction.PopulateNextExamDocNo,
                 "",
                 "pal_",
                 false))
@@ -708,7 +708,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
         try
         {
             oSurfaceField labelField = null;
-            foreach (oSurfaceField item in (ArrayList)xData.GetTypedByCriteriaSpecific(
+            foreach (oSurfaceField item in xData.GetTypedByCriteriaSpecific(
                 "recId",
                 typeof(oSurfaceField),
                 "surfaceId,isFilter,isComparable",
@@ -750,14 +750,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                     if (IsChildSurface)
                     {
                         DataTable dt = new DataTable();
-                        dt = (DataTable)(xData.GetChildSurfaceQueryData(SurfaceApp.recId, base.ParentSurfaceItemId, 0, false));
+                        dt = xData.GetChildSurfaceQueryData(SurfaceApp.recId, base.ParentSurfaceItemId, 0, false);
                         dv = dt.DefaultView;
                         list.DataSource = dt;
                         list.DataValueField = "itemID";
                         list.DataTextField = labelField.surfaceFieldName;
                         dv = dt.DefaultView;
                         dv.Sort = labelField.surfaceFieldName + " DESC";
-                        if (labelField.surfaceFieldTypeId == pNums.FieldType.Date.GetHashCode())
+                        if (labelField.surfaceFieldTypeId == (int)pNums.FieldType.Date)
                         {
                             // The expression column converts the label to DateTime so that the
                             // date format string can apply.
@@ -774,11 +774,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                         if (SurfaceAppItem != null)
                         {
                             DataTable dt = new DataTable();
-                            dt = (DataTable)xData.GetChildSurfaceQueryData(surface.recId, SurfaceAppItem.recId, 0, false);
+                            dt = xData.GetChildSurfaceQueryData(surface.recId, SurfaceAppItem.recId, 0, false);
                             dv = dt.DefaultView;
                             list.DataValueField = "itemID";
                             list.DataTextField = labelField.surfaceFieldName;
-                            if (labelField.surfaceFieldTypeId == pNums.FieldType.Date.GetHashCode())
+                            if (labelField.surfaceFieldTypeId == (int)pNums.FieldType.Date)
                             {
                                 dt.Columns.Add("dateField", typeof(DateTime), labelField.surfaceFieldName);
                                 list.DataTextField = "dateField";

@@ -20,7 +20,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                 System.Web.UI.WebControls.DropDownList ddl = (System.Web.UI.WebControls.DropDownList)sender;
                 string dropDownId = ddl.ID;
-                string ddlText = string.Format("{0}", ddl.SelectedItem.Text.ToString());
+                string ddlText = string.Format("{0}", ddl.SelectedItem.Text);
 
                 // Only for setup code "STUD-1" on the DeviceManagement or Mentorship surfaces, and
                 // only for lists whose ID ends in "Email"; the selected value is taken as a record
@@ -147,11 +147,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                     // The dean box sits three levels up, inside a container whose ID ends in
                     // "_ProfilesDean" and one level of child controls below it.
-                    foreach (System.Web.UI.Control divvLogbooks in ddl.Parent.Parent.Parent.Controls)
+                    foreach (System.Web.UI.Control container in ddl.Parent.Parent.Parent.Controls)
                     {
-                        if (divvLogbooks.ID != null && divvLogbooks.ID.EndsWith("_ProfilesDean"))
+                        if (container.ID != null && container.ID.EndsWith("_ProfilesDean"))
                         {
-                            foreach (System.Web.UI.Control ctrl in divvLogbooks.Controls)
+                            foreach (System.Web.UI.Control ctrl in container.Controls)
                             {
                                 foreach(System.Web.UI.Control ctrl1 in ctrl.Controls)
                                 {
@@ -180,9 +180,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                     {
                         // The option's value is the lookup record ID; if no record matches, the
                         // box keeps its current state.
-                        foreach (oSurfaceLookup srf in framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", idString))
+                        foreach (oSurfaceLookup lookup in framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", idString))
                         {
-                            if (srf.wantsReason)
+                            if (lookup.wantsReason)
                             {
                                 txtReason.Enabled = true;
                                 // The validator is pointed at the reason box and enabled only when
@@ -214,14 +214,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 {
                     // Finds the field record for this list, then every field whose Lookup action
                     // (action 19) uses it as its source.
-                    foreach (oSurfaceField f in framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceFieldName", ddl.ID))
+                    foreach (oSurfaceField sourceField in framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceFieldName", ddl.ID))
                     {
-                        foreach (oSurfaceField f1 in framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "actionType,action,actionSource", String.Format("{0},{1},{2}", (Int32)framework_business.pNums.ActionType.Lookup, 19, f.recId)))
+                        foreach (oSurfaceField targetField in framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "actionType,action,actionSource", String.Format("{0},{1},{2}", (Int32)framework_business.pNums.ActionType.Lookup, 19, sourceField.recId)))
                         {
                             List<framework_library.oDynamicParam> paramColl = new List<framework_library.oDynamicParam>();
 
                             framework_library.oDynamicParam param1 = new framework_library.oDynamicParam();
-                            param1.paramDisplayName = "surfaceFieldId"; param1.paramObject = f1.recId; paramColl.Add(param1);
+                            param1.paramDisplayName = "surfaceFieldId"; param1.paramObject = targetField.recId; paramColl.Add(param1);
                             framework_library.oDynamicParam param2 = new framework_library.oDynamicParam();
                             // Item ID 0 with the unsaved text makes the procedure match on what is
                             // on screen instead of a saved item.
@@ -236,7 +236,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 // field's text box; a target that is not on the form is skipped.
                                 string newDdlText = dt.Rows[0][0].ToString();
 
-                                System.Web.UI.WebControls.TextBox txtNewVal = (System.Web.UI.WebControls.TextBox)(pnlSurfaceForm.FindControl(f1.surfaceFieldName));
+                                System.Web.UI.WebControls.TextBox txtNewVal = (System.Web.UI.WebControls.TextBox)(pnlSurfaceForm.FindControl(targetField.surfaceFieldName));
                                 if (txtNewVal != null) txtNewVal.Text = newDdlText;
                             }
                         }
@@ -304,7 +304,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
             System.Web.UI.WebControls.RadioButtonList rdoList = (System.Web.UI.WebControls.RadioButtonList)sender;
             string dropDownId = rdoList.ID;
 
-            string ddlText = string.Format("{0}", rdoList.SelectedItem.Text.ToString());
+            string ddlText = string.Format("{0}", rdoList.SelectedItem.Text);
 
             // Without a reason box the lookup branches leave the reason handling out.
             System.Web.UI.WebControls.TextBox txtReason = (System.Web.UI.WebControls.TextBox)rdoList.Parent.FindControl("reason" + dropDownId);
@@ -314,9 +314,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
             // The injury-on-duty step is inside this loop, so it runs only when the selected value
             // matches a lookup record.
-            foreach (oSurfaceLookup srf in framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", idString))
+            foreach (oSurfaceLookup lookup in framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", idString))
             {
-                if (txtReason != null && srf.wantsReason) 
+                if (txtReason != null && lookup.wantsReason) 
                 {
                     txtReason.Enabled = true;
                     if (reqReason != null)

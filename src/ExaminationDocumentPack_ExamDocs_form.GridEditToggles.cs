@@ -31,35 +31,35 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
         try
         {
             //Get all surface item data for bulk update
-            DataTable ot = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId", _surfaceItem.surfaceId + "," + _surfaceItem.recId, "recId");
+            DataTable itemData = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId", _surfaceItem.surfaceId + "," + _surfaceItem.recId, "recId");
 
             //Create a resultset to store the data in
-            DataTable ots = new DataTable();
+            DataTable fieldRows = new DataTable();
 
             //Create object type specific datatable
-            ots = ot.Clone();
+            fieldRows = itemData.Clone();
 
             //Loop through all fields that where selected for bulk update
             foreach (oSurfaceField _bulkField in bulkFields)
             {
                 //Check that the field selected, is not an upload field
-                if (!(_bulkField.surfaceFieldTypeId == FieldType.Upload.GetHashCode() || _bulkField.surfaceFieldTypeId == FieldType.CustomUpload.GetHashCode()))
+                if (!(_bulkField.surfaceFieldTypeId == (int)FieldType.Upload || _bulkField.surfaceFieldTypeId == (int)FieldType.CustomUpload))
                 {
                     //Create a new surface item data object
                     oSurfaceFieldData _surfaceItemData = new oSurfaceFieldData();
 
                     //Clear the resultset, for the next field that will be selected.
-                    ots.Clear();
+                    fieldRows.Clear();
 
                     //Select all surface item data, specific to the field being processed
-                    ot.AsEnumerable().Where(r => r.Field<int>("surfaceFieldID") == _bulkField.recId).CopyToDataTable(ots, LoadOption.OverwriteChanges);
+                    itemData.AsEnumerable().Where(r => r.Field<int>("surfaceFieldID") == _bulkField.recId).CopyToDataTable(fieldRows, LoadOption.OverwriteChanges);
 
                     // Only the first stored row for this field is kept, so the existing record
                     // (and its recId) is updated rather than a second one being added. If there is
                     // no stored row, the fresh object from above is used and becomes a new record.
-                    foreach (oSurfaceFieldData _lists in utils.ConvertDataTableToList(ots, typeof(oSurfaceFieldData)))
+                    foreach (oSurfaceFieldData _storedData in utils.ConvertDataTableToList(fieldRows, typeof(oSurfaceFieldData)))
                     {
-                        _surfaceItemData = _lists;
+                        _surfaceItemData = _storedData;
                         break;
                     }
 
@@ -118,7 +118,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                     if (_bulkField.relationalObject == "oSurface" && _dropdown.SelectedItem != null)
                                         _surfaceItemData.surfaceFieldValueChar = _dropdown.SelectedItem.Text;
                                     else
-                                        _surfaceItemData.surfaceFieldValueChar = _dropdown.SelectedValue.ToString();
+                                        _surfaceItemData.surfaceFieldValueChar = _dropdown.SelectedValue;
 
                                 }
                                 else
@@ -131,10 +131,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                             break;
                         case FieldType.CustomTextLine:
-                            TextBox _tten = (TextBox)(pnlBulkUpdate.FindControl("bulk_" + _bulkField.surfaceFieldName));
-                            if (_tten != null)
+                            TextBox _textLine = (TextBox)(pnlBulkUpdate.FindControl("bulk_" + _bulkField.surfaceFieldName));
+                            if (_textLine != null)
                             {
-                                _surfaceItemData.surfaceFieldValueChar = _tten.Text;
+                                _surfaceItemData.surfaceFieldValueChar = _textLine.Text;
 
                             }
                             break;
@@ -293,7 +293,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
         try
         {
             //Get all the surface items for the supplied surface
-            ArrayList _fields = (ArrayList)xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId", surfaceId.ToString(), "sequence");
+            ArrayList _fields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId", surfaceId.ToString(), "sequence");
 
             // The header cells are looked up in the repeater's header template, which is assumed
             // to be the first child control. An empty repeater with no header would throw here,
@@ -368,7 +368,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                && _field.surfaceFieldTypeId != 23
                                && _field.surfaceFieldTypeId != 21
                                && _field.surfaceFieldTypeId != 19
-                               && _field.surfaceFieldTypeId != FieldType.Heading.GetHashCode()
+                               && _field.surfaceFieldTypeId != (int)FieldType.Heading
                                && _field.surfaceFieldTypeId != 27
                   ) || _field.surfaceFieldName == "ParentSurfaceItemId")
                     {
@@ -592,10 +592,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                             // The label holds the selected texts separated by ';'.
                                             // Each one is trimmed and matched against the list
                                             // item texts, so "A; B" selects A and B.
-                                            foreach (string _iItems in (selectedText == null ? new string[0] : selectedText.Split(';')))
+                                            foreach (string _itemText in (selectedText == null ? new string[0] : selectedText.Split(';')))
                                             {
                                                 foreach (ListItem _listItem in _multiSelect.Items)
-                                                { if (_listItem.Text.Trim() == _iItems.Trim()) _listItem.Selected = true; }
+                                                { if (_listItem.Text.Trim() == _itemText.Trim()) _listItem.Selected = true; }
                                               
                                             }
                                             _multiSelect.Visible = true;
@@ -686,8 +686,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                                     if (_row.FindControl(_field.surfaceFieldName).GetType().Name == ("HtmlInputCheckBox"))
                                     {
-                                        System.Web.UI.HtmlControls.HtmlInputCheckBox _htmlcheck = ((HtmlInputCheckBox)_row.FindControl(_field.surfaceFieldName));
-                                        System.Web.UI.HtmlControls.HtmlInputCheckBox _htmlchecklabel = ((HtmlInputCheckBox)_row.FindControl("lblchk" + _field.surfaceFieldName));
+                                        HtmlInputCheckBox _htmlcheck = ((HtmlInputCheckBox)_row.FindControl(_field.surfaceFieldName));
+                                        HtmlInputCheckBox _htmlchecklabel = ((HtmlInputCheckBox)_row.FindControl("lblchk" + _field.surfaceFieldName));
                                         if (_htmlcheck != null && _htmlchecklabel != null)
                                         {
                                             if (editMode)

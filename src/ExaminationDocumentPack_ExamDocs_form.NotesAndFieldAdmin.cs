@@ -32,7 +32,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
         {
             parentControl.InnerHtml = "";
 
-            ArrayList lcl = new ArrayList();
+            ArrayList noteList = new ArrayList();
 
             if (parentControl.ID.IndexOf("LabelfNotes") > 0)
                 parentControl.ID.Replace("LabelfNotes", "");
@@ -40,12 +40,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 parentControl.ID.Replace("fNotes", "").Replace("vNotes", "");
 
             foreach (oNote note in xData.GetTypedByCriteriaSpecific("recId", typeof(oNote), "moduleId,entityId,typeId", 10 + "," + itemId.ToString() + "," + 1, "", "pal_"))
-                lcl.Add(note);
+                noteList.Add(note);
 
-            if (lcl == null || lcl.Count <= 0)
+            if (noteList == null || noteList.Count <= 0)
                 return;
 
-            oNote[] notes = lcl.OfType<oNote>().OrderByDescending(n => n.dateSaved).ToArray();
+            oNote[] notes = noteList.OfType<oNote>().OrderByDescending(n => n.dateSaved).ToArray();
 
             StringBuilder sb = new StringBuilder();
             bool first = true;
@@ -260,8 +260,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
             if (attachment.typeId == 1)
             {
                 e.File.SaveAs(sTempImagesPath + attachment.fileName);
-                framework_library.utils.ResizeCropImagePrecise(sTempImagesPath + attachment.fileName, sTumbsPath, attachment.fileName, 383, 264, false);
-                framework_library.utils.ResizeImage(sTempImagesPath + attachment.fileName, sImagesPath, attachment.fileName, 400, true, true);
+                utils.ResizeCropImagePrecise(sTempImagesPath + attachment.fileName, sTumbsPath, attachment.fileName, 383, 264, false);
+                utils.ResizeImage(sTempImagesPath + attachment.fileName, sImagesPath, attachment.fileName, 400, true, true);
             }
             else
                 e.File.SaveAs(sTempFilesPath + attachment.fileName);
@@ -381,8 +381,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
             if (attachment.typeId == 1)
             {
                 e.File.SaveAs(sTempImagesPath + attachment.fileName);
-                framework_library.utils.ResizeImage(sTempImagesPath + attachment.fileName, sImagesPath, attachment.fileName, 400, true);
-                framework_library.utils.ResizeCropImagePrecise(sImagesPath + attachment.fileName, sTumbsPath, attachment.fileName, 383, 264, false);
+                utils.ResizeImage(sTempImagesPath + attachment.fileName, sImagesPath, attachment.fileName, 400, true);
+                utils.ResizeCropImagePrecise(sImagesPath + attachment.fileName, sTumbsPath, attachment.fileName, 383, 264, false);
             }
             else
                 e.File.SaveAs(sTempFilesPath + attachment.fileName);
@@ -528,7 +528,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 int count2 = 0;
                 int count3 = 0;
 
-                ArrayList lcl = new ArrayList();
+                ArrayList updatedFields = new ArrayList();
 
                 foreach (Control control in pnlSurfaceForm.Controls)
                 {
@@ -567,16 +567,16 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                             foreach (oSurfaceField field in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldName", surfaceId + "," + surfaceFieldName, "", "pal_", false))
                             {
                                 field.sequence = fieldSequence;
-                                lcl.Add(field);
+                                updatedFields.Add(field);
                                 break;
                             }
                         }
                     }
                 }
 
-                if (lcl.Count > 0)
+                if (updatedFields.Count > 0)
                 {
-                    if (xData.UpdateTypedCollection("recId", typeof(oSurfaceField), lcl, "pal_", false))
+                    if (xData.UpdateTypedCollection("recId", typeof(oSurfaceField), updatedFields, "pal_", false))
                     {
                         pnlResult.Visible = true;
                         lblResult.Text = "Layout was saved successfully.";
@@ -739,7 +739,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 {
                     foreach (oSurfaceField fld in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldName", surfaceId + "," + surfaceFieldName, "", "pal_", false))
                     {
-                        field.surfaceFieldTypeId = 3;
+                        field.surfaceFieldTypeId = (int)pNums.FieldType.Text;
                         field.parentId = fld.recId;
                         break;
                     }

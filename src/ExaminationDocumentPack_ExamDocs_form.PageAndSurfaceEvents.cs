@@ -30,17 +30,17 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                 if (utils.verifySession("SurfaceControlParcel"))
                 {
-                    oSurfaceControlParcel decPar = (oSurfaceControlParcel)Session["SurfaceControlParcel"];
-                    SurfaceApp = decPar.SurfaceApp;
-                    SurfaceAppItem = decPar.SurfaceAppItem;
-                    SurfaceAppItemId = decPar.SurfaceAppItem.recId;
-                    base.ParentSurfaceItemId = decPar.ParentSurfaceItemId;
-                    ParentSurfaceId = decPar.ParentSurfaceId;
-                    ChildParentSurfaceId = decPar.ChildParentSurfaceId;
-                    ChildParentSurfaceItemId = decPar.ChildParentSurfaceItemId;
-                    IsChildSurface = decPar.IsChildSurface;
-                    IsSubChildSurface = decPar.IsSubChildSurface;
-                    IsClone = decPar.IsClone;
+                    oSurfaceControlParcel parcel = (oSurfaceControlParcel)Session["SurfaceControlParcel"];
+                    SurfaceApp = parcel.SurfaceApp;
+                    SurfaceAppItem = parcel.SurfaceAppItem;
+                    SurfaceAppItemId = parcel.SurfaceAppItem.recId;
+                    base.ParentSurfaceItemId = parcel.ParentSurfaceItemId;
+                    ParentSurfaceId = parcel.ParentSurfaceId;
+                    ChildParentSurfaceId = parcel.ChildParentSurfaceId;
+                    ChildParentSurfaceItemId = parcel.ChildParentSurfaceItemId;
+                    IsChildSurface = parcel.IsChildSurface;
+                    IsSubChildSurface = parcel.IsSubChildSurface;
+                    IsClone = parcel.IsClone;
 
                     utils.disposeSession("SurfaceControlParcel");
                 }
@@ -242,7 +242,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                     // Inline layout is offered when userType is above 3 and not 5. For userType 5,
                     // the mimicked type must be above 3 instead.
-                    if ((cUser.userType > 3 && cUser.userType != 5) || (cUser.mimicUserType > 3 && cUser.userType == 5))
+                    if ((cUser.userType > 3 && cUser.userType != (int)pNums.UserType.Mimic) || (cUser.mimicUserType > 3 && cUser.userType == (int)pNums.UserType.Mimic))
                     {
                         CheckBox chkInLine = (CheckBox)pnlSurfaceForm.FindControl("chkToggleLayout");
 
@@ -321,19 +321,19 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
             {
                 // There is no surface to show, so an empty item is placed in the session and the
                 // page reloads. The reload then goes through the parcel branch above.
-                oSurfaceControlParcel decPar = new oSurfaceControlParcel();
+                oSurfaceControlParcel parcel = new oSurfaceControlParcel();
 
-                decPar.SurfaceApp = SurfaceApp;
-                decPar.SurfaceAppItem = new oSurfaceItem();
-                decPar.ParentSurfaceId = ParentSurfaceId;
-                decPar.ParentSurfaceItemId = base.ParentSurfaceItemId;
-                decPar.ChildParentSurfaceId = ChildParentSurfaceId;
-                decPar.ChildParentSurfaceItemId = ChildParentSurfaceItemId;
-                decPar.IsChildSurface = IsChildSurface;
-                decPar.IsSubChildSurface = IsSubChildSurface;
-                decPar.IsClone = IsClone;
+                parcel.SurfaceApp = SurfaceApp;
+                parcel.SurfaceAppItem = new oSurfaceItem();
+                parcel.ParentSurfaceId = ParentSurfaceId;
+                parcel.ParentSurfaceItemId = base.ParentSurfaceItemId;
+                parcel.ChildParentSurfaceId = ChildParentSurfaceId;
+                parcel.ChildParentSurfaceItemId = ChildParentSurfaceItemId;
+                parcel.IsChildSurface = IsChildSurface;
+                parcel.IsSubChildSurface = IsSubChildSurface;
+                parcel.IsClone = IsClone;
 
-                Session["SurfaceControlParcel"] = decPar;
+                Session["SurfaceControlParcel"] = parcel;
 
                 Response.Redirect(Request.Url.AbsoluteUri.Split(new char[] { '?' })[0], false);
             }
@@ -611,19 +611,19 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                         // read-only form after the redirect.
                         SurfaceApp.isWizzard = false;
 
-                        oSurfaceControlParcel decPar = new oSurfaceControlParcel();
+                        oSurfaceControlParcel parcel = new oSurfaceControlParcel();
 
-                        decPar.SurfaceApp = SurfaceApp;
-                        decPar.SurfaceAppItem = itm;
-                        decPar.ParentSurfaceId = ParentSurfaceId;
-                        decPar.ParentSurfaceItemId = base.ParentSurfaceItemId;
-                        decPar.ChildParentSurfaceId = ChildParentSurfaceId;
-                        decPar.ChildParentSurfaceItemId = ChildParentSurfaceItemId;
-                        decPar.IsChildSurface = IsChildSurface;
-                        decPar.IsSubChildSurface = IsSubChildSurface;
-                        decPar.IsClone = IsClone;
+                        parcel.SurfaceApp = SurfaceApp;
+                        parcel.SurfaceAppItem = itm;
+                        parcel.ParentSurfaceId = ParentSurfaceId;
+                        parcel.ParentSurfaceItemId = base.ParentSurfaceItemId;
+                        parcel.ChildParentSurfaceId = ChildParentSurfaceId;
+                        parcel.ChildParentSurfaceItemId = ChildParentSurfaceItemId;
+                        parcel.IsChildSurface = IsChildSurface;
+                        parcel.IsSubChildSurface = IsSubChildSurface;
+                        parcel.IsClone = IsClone;
 
-                        Session["SurfaceControlParcel"] = decPar;
+                        Session["SurfaceControlParcel"] = parcel;
 
                         // State travels to the next request only through the session parcel. The
                         // "mode=view" query value selects the view layout.
@@ -705,40 +705,40 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 //we need to go back up one more level
                 foreach (oSurfaceItem itm in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", base.ParentSurfaceItemId.ToString(), "", "pal_", false))
                 {
-                    foreach (oSurface ps in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "recId", itm.surfaceId.ToString(), "", "pal_", false))
+                    foreach (oSurface parentSurface in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "recId", itm.surfaceId.ToString(), "", "pal_", false))
                     {
-                        oSurfaceControlParcel decPar = new oSurfaceControlParcel();
+                        oSurfaceControlParcel parcel = new oSurfaceControlParcel();
 
-                        decPar.SurfaceApp = ps;
-                        decPar.SurfaceAppItem = itm;
+                        parcel.SurfaceApp = parentSurface;
+                        parcel.SurfaceAppItem = itm;
 
                         // A sub-child moves up one level: its child-parent ids become the parent
                         // ids, and the child-parent slots are zeroed. A first-level child returns
                         // to a top-level form with no parent.
                         if (IsSubChildSurface)
                         {
-                            decPar.ParentSurfaceId = ChildParentSurfaceId;
-                            decPar.ParentSurfaceItemId = ChildParentSurfaceItemId;
-                            decPar.ChildParentSurfaceId = 0;
-                            decPar.ChildParentSurfaceItemId = 0;
-                            decPar.IsChildSurface = true;
-                            decPar.IsSubChildSurface = false;
-                            decPar.IsClone = false;
+                            parcel.ParentSurfaceId = ChildParentSurfaceId;
+                            parcel.ParentSurfaceItemId = ChildParentSurfaceItemId;
+                            parcel.ChildParentSurfaceId = 0;
+                            parcel.ChildParentSurfaceItemId = 0;
+                            parcel.IsChildSurface = true;
+                            parcel.IsSubChildSurface = false;
+                            parcel.IsClone = false;
                         }
                         else
                         {
-                            decPar.ParentSurfaceId = 0;
-                            decPar.ParentSurfaceItemId = 0;
-                            decPar.ChildParentSurfaceId = 0;
-                            decPar.ChildParentSurfaceItemId = 0;
-                            decPar.IsChildSurface = false;
-                            decPar.IsSubChildSurface = false;
-                            decPar.IsClone = false;
+                            parcel.ParentSurfaceId = 0;
+                            parcel.ParentSurfaceItemId = 0;
+                            parcel.ChildParentSurfaceId = 0;
+                            parcel.ChildParentSurfaceItemId = 0;
+                            parcel.IsChildSurface = false;
+                            parcel.IsSubChildSurface = false;
+                            parcel.IsClone = false;
                         }
 
-                        Session["SurfaceControlParcel"] = decPar;
+                        Session["SurfaceControlParcel"] = parcel;
 
-                        Session["childAppName"] = ps.name;
+                        Session["childAppName"] = parentSurface.name;
                         // Only the first parent item and surface are used, and both loops break
                         // after the redirect is set.
                         Response.Redirect(Request.Url.AbsoluteUri.Split(new char[] { '?' })[0] + "?mode=form", false); // return to the original url to open the modal again
@@ -750,19 +750,19 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
             }
             else
             {
-                oSurfaceControlParcel decPar = new oSurfaceControlParcel();
+                oSurfaceControlParcel parcel = new oSurfaceControlParcel();
 
-                decPar.SurfaceApp = SurfaceApp;
-                decPar.SurfaceAppItem = new oSurfaceItem();
-                decPar.ParentSurfaceId = ParentSurfaceId;
-                decPar.ParentSurfaceItemId = base.ParentSurfaceItemId;
-                decPar.ChildParentSurfaceId = ChildParentSurfaceId;
-                decPar.ChildParentSurfaceItemId = ChildParentSurfaceItemId;
-                decPar.IsChildSurface = IsChildSurface;
-                decPar.IsSubChildSurface = IsSubChildSurface;
-                decPar.IsClone = IsClone;
+                parcel.SurfaceApp = SurfaceApp;
+                parcel.SurfaceAppItem = new oSurfaceItem();
+                parcel.ParentSurfaceId = ParentSurfaceId;
+                parcel.ParentSurfaceItemId = base.ParentSurfaceItemId;
+                parcel.ChildParentSurfaceId = ChildParentSurfaceId;
+                parcel.ChildParentSurfaceItemId = ChildParentSurfaceItemId;
+                parcel.IsChildSurface = IsChildSurface;
+                parcel.IsSubChildSurface = IsSubChildSurface;
+                parcel.IsClone = IsClone;
 
-                Session["SurfaceControlParcel"] = decPar;
+                Session["SurfaceControlParcel"] = parcel;
 
                 // For a top-level form, cancel reloads the same surface with a new empty item and
                 // keeps the current parent context.
@@ -785,7 +785,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
             // ID, so only columns 0 to 9 are supported. For example, "ddlCompare_2__a__b" gives 2.
             // A non-digit there makes ToInt32 throw, and the handler below sends the user to
             // /error.
-            int nCount = System.Convert.ToInt32(ddlComp.ID.Substring(ddlComp.ID.IndexOf('_') + 1, 1));
+            int colNum = System.Convert.ToInt32(ddlComp.ID.Substring(ddlComp.ID.IndexOf('_') + 1, 1));
             String surfaceItemId = ddlComp.SelectedValue;
             String groupID = "";
             // Each "__" removed shortens the ID by 2, so a difference above 2 means at least two
@@ -798,7 +798,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
             // rows and leaves the view unchanged.
             foreach (oSurfaceItem itm in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", surfaceItemId, "", "pal_", false))
             {
-                PopulateSurfaceCompareView(itm, nCount, groupID);
+                PopulateSurfaceCompareView(itm, colNum, groupID);
                 break;
             }
         }

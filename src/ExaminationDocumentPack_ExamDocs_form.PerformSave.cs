@@ -38,28 +38,28 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
         try {
             if (SurfaceApp != null) {
-                foreach (oSurfaceField surfaceField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", SurfaceApp.recId + ",1," + 11)) {
+                foreach (oSurfaceField surfaceField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", SurfaceApp.recId + ",1," + (int)pNums.FieldType.Grid)) {
                     Panel pnl = (Panel)pnlSurfaceForm.FindControl("pnlSurfaceGrid_" + SurfaceApp.recId + "_" + surfaceField.surfaceFieldName);
                     if (pnl != null) {
                         oSurface surface = new oSurface();
                         // Only the first surface matching the relational name is used. With no
                         // match, recId stays 0 and the field is skipped.
-                        foreach (oSurface oSurface in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "name", surfaceField.relationalSurface, "", "pal_")) {
-                            surface = oSurface;
+                        foreach (oSurface foundSurface in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "name", surfaceField.relationalSurface, "", "pal_")) {
+                            surface = foundSurface;
                             break;
                         }
                         // Because && binds tighter than ||, this reads as (any found surface when
                         // no filter is given) or (exactly the requested surface).
                         if (surface.recId > 0 && childSurfaceId == 0 || surface.recId == childSurfaceId) {
                             oSurfaceGridOptions grid = new oSurfaceGridOptions();
-                            foreach (oSurfaceGridOptions oSurfaceGridOptions in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridOptions), "surfaceId", surface.recId.ToString(), "", "pal_")) {
-                                grid = oSurfaceGridOptions;
+                            foreach (oSurfaceGridOptions foundGridOptions in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridOptions), "surfaceId", surface.recId.ToString(), "", "pal_")) {
+                                grid = foundGridOptions;
                                 break;
                             }
                             // Read-only grids are not saved back. Each existing row, identified by
                             // the id on its edit link, is only refreshed in the query table.
                             if (surfaceField.isReadOnly) {
-                                ArrayList surfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", surface.recId + ",1,0," + 1, "sequence", "pal_");
+                                ArrayList surfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", surface.recId + ",1,0," + (int)pNums.FieldType.Tab, "sequence", "pal_");
                                 // A tabbed grid with more than one top-level field renders one
                                 // repeater per tab, named by that field's recId. Otherwise a
                                 // single repeater uses id 0.
@@ -92,8 +92,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                         }
                                     }
                                 }
-                            } else if (grid.surfaceGridEditTypeId == 3) {
-                                ArrayList surfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", surface.recId + ",1,0," + 1, "sequence", "pal_");
+                            } else if (grid.surfaceGridEditTypeId == (int)pNums.SurfaceGridEditType.Grid) {
+                                ArrayList surfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", surface.recId + ",1,0," + (int)pNums.FieldType.Tab, "sequence", "pal_");
                                 if (surfaceFields.Count > 1 && grid.isTabbed) {
                                     foreach (oSurfaceField item in surfaceFields) {
                                         int surfaceFieldChildChildId = item.recId;
@@ -145,22 +145,22 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                         surfaceFieldGroups = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,parentId", SurfaceApp.recId + ",2," + surfaceFieldTab.recId);
 
                     foreach (oSurfaceField surfaceFieldGroup in surfaceFieldGroups) {
-                        foreach (oSurfaceField surfaceField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId,parentId", SurfaceApp.recId + ",1," + 11 + "," + surfaceFieldGroup.recId)) {
+                        foreach (oSurfaceField surfaceField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId,parentId", SurfaceApp.recId + ",1," + (int)pNums.FieldType.Grid + "," + surfaceFieldGroup.recId)) {
                             Panel pnl = (Panel)pnlSurfaceForm.FindControl("pnlSurfaceGrid_" + SurfaceApp.recId + "_" + surfaceField.surfaceFieldName);
                             if (pnl != null) {
                                 oSurface surface = new oSurface();
-                                foreach (oSurface oSurface in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "name", surfaceField.relationalSurface, "", "pal_")) {
-                                    surface = oSurface;
+                                foreach (oSurface foundSurface in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "name", surfaceField.relationalSurface, "", "pal_")) {
+                                    surface = foundSurface;
                                     break;
                                 }
                                 if (surface.recId > 0) {
                                     oSurfaceGridOptions grid = new oSurfaceGridOptions();
-                                    foreach (oSurfaceGridOptions oSurfaceGridOptions in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridOptions), "surfaceId", surface.recId.ToString(), "", "pal_")) {
-                                        grid = oSurfaceGridOptions;
+                                    foreach (oSurfaceGridOptions foundGridOptions in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridOptions), "surfaceId", surface.recId.ToString(), "", "pal_")) {
+                                        grid = foundGridOptions;
                                         break;
                                     }
                                     if (surfaceField.isReadOnly) {
-                                        ArrayList surfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", surface.recId + ",1,0," + 1, "sequence", "pal_");
+                                        ArrayList surfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", surface.recId + ",1,0," + (int)pNums.FieldType.Tab, "sequence", "pal_");
                                         if (surfaceFields.Count > 1 && grid.isTabbed) {
                                             foreach (oSurfaceField item in surfaceFields) {
                                                 int surfaceFieldChildChildId = item.recId;
@@ -188,8 +188,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                                 }
                                             }
                                         }
-                                    } else if (grid.surfaceGridEditTypeId == 3) {
-                                        ArrayList surfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", surface.recId + ",1,0," + 1, "sequence", "pal_");
+                                    } else if (grid.surfaceGridEditTypeId == (int)pNums.SurfaceGridEditType.Grid) {
+                                        ArrayList surfaceFields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", surface.recId + ",1,0," + (int)pNums.FieldType.Tab, "sequence", "pal_");
                                         if (surfaceFields.Count > 1 && grid.isTabbed) {
                                             foreach (oSurfaceField item in surfaceFields) {
                                                 int surfaceFieldChildChildId = item.recId;
@@ -236,7 +236,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
         ArrayList updatedFields = new ArrayList();
 
         try {
-            if (framework_library.utils.verifySession("user")) user = (oUser)base.Session["user"];
+            if (utils.verifySession("user")) user = (oUser)base.Session["user"];
             if (SurfaceApp != null) {
                 oSurface surface = SurfaceApp;
                 // A clone always takes the create path, even though it carries an existing recId,
@@ -275,8 +275,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                     string caption = "";
                                     // Field type 21 supplies the note caption, and only the first
                                     // active one is used. With none, the caption stays empty.
-                                    foreach (oSurfaceField sFields in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,isActive", SurfaceApp.recId + "," + 21 + ",1", "", "pal_")) {
-                                        caption = sFields.surfaceFieldName;
+                                    foreach (oSurfaceField notesField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,isActive", SurfaceApp.recId + "," + (int)pNums.FieldType.Notes + ",1", "", "pal_")) {
+                                        caption = notesField.surfaceFieldName;
                                         break;
                                     }
 
@@ -371,20 +371,20 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                                 utils.disposeSession("SurfaceItemImagesNotLinked");
                             } if (utils.verifySession("PatientDiagnosisItemsNotLinked")) {
-                                foreach (oMedicalPatientDiagnosis diResult in (System.Collections.ArrayList)base.Session["PatientDiagnosisItemsNotLinked"]) {
-                                    diResult.surfaceItemId = item.recId;
-                                    xData.UpdateTyped("recId", diResult.recId.ToString(), typeof(oMedicalPatientDiagnosis), diResult, "pal_");
+                                foreach (oMedicalPatientDiagnosis diagnosis in (ArrayList)base.Session["PatientDiagnosisItemsNotLinked"]) {
+                                    diagnosis.surfaceItemId = item.recId;
+                                    xData.UpdateTyped("recId", diagnosis.recId.ToString(), typeof(oMedicalPatientDiagnosis), diagnosis, "pal_");
                                 }
                             } if (utils.verifySession("PatientBookingItemsNotLinked")) {
-                                foreach (oMedicalPatientProcedureBooking booking in (System.Collections.ArrayList)base.Session["PatientBookingItemsNotLinked"]) {
+                                foreach (oMedicalPatientProcedureBooking booking in (ArrayList)base.Session["PatientBookingItemsNotLinked"]) {
                                     booking.surfaceItemId = item.recId;
                                     xData.UpdateTyped("recId", booking.recId.ToString(), typeof(oMedicalPatientProcedureBooking), booking, "pal_");
                                 }
                             }
 
                             string caption = "";
-                            foreach (oSurfaceField sFields in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,isActive", SurfaceApp.recId + "," + 21 + ",1", "", "pal_")) {
-                                caption = sFields.surfaceFieldName;
+                            foreach (oSurfaceField notesField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,isActive", SurfaceApp.recId + "," + (int)pNums.FieldType.Notes + ",1", "", "pal_")) {
+                                caption = notesField.surfaceFieldName;
                                 break;
                             }
 
@@ -423,17 +423,17 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 // This block runs for both edits and creates, once the item has a record id, so a
                 // failed create links nothing to item 0.
                 if (item.recId > 0 && utils.verifySession("ImageMapItemsNotLinked")) {
-                    foreach (oImageMap imLink in (System.Collections.ArrayList)base.Session["ImageMapItemsNotLinked"]) {
-                        imLink.surfaceItemId = item.recId;
-                        imLink.isActive = true;
-                        xData.UpdateTyped("recId", imLink.recId.ToString(), typeof(oImageMap), imLink, "pal_");
+                    foreach (oImageMap imageMap in (ArrayList)base.Session["ImageMapItemsNotLinked"]) {
+                        imageMap.surfaceItemId = item.recId;
+                        imageMap.isActive = true;
+                        xData.UpdateTyped("recId", imageMap.recId.ToString(), typeof(oImageMap), imageMap, "pal_");
                     }
                 } utils.disposeSession("ImageMapItemsNotLinked");
 
                 if (item.recId > 0 && utils.verifySession("PatientComplaintItemsNotLinked")) {
-                    foreach (oMedicalPatientComplaints diResult in (System.Collections.ArrayList)base.Session["PatientComplaintItemsNotLinked"]) {
-                        diResult.surfaceItemId = item.recId;
-                        xData.UpdateTyped("recId", diResult.recId.ToString(), typeof(oMedicalPatientComplaints), diResult, "pal_");
+                    foreach (oMedicalPatientComplaints complaint in (ArrayList)base.Session["PatientComplaintItemsNotLinked"]) {
+                        complaint.surfaceItemId = item.recId;
+                        xData.UpdateTyped("recId", complaint.recId.ToString(), typeof(oMedicalPatientComplaints), complaint, "pal_");
                     }
                 }
                 utils.disposeSession("PatientComplaintItemsNotLinked");
@@ -525,8 +525,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                     success = true;
 
                     string caption = "";
-                    foreach (oSurfaceField sFields in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,isActive", SurfaceApp.recId + "," + 21 + ",1", "", "pal_")) {
-                        caption = sFields.surfaceFieldName;
+                    foreach (oSurfaceField notesField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,isActive", SurfaceApp.recId + "," + (int)pNums.FieldType.Notes + ",1", "", "pal_")) {
+                        caption = notesField.surfaceFieldName;
                         break;
                     }
 

@@ -17,27 +17,27 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
     /// every field it hides. The form's update panel is refreshed once, after all fields are
     /// handled.
     /// </summary>
-    private void SetToggleViewActionVisibilityPicklist(System.Web.UI.WebControls.DropDownList ddl)
+    private void SetToggleViewActionVisibilityPicklist(DropDownList ddl)
     {
         //Iterate actions
-        ArrayList alItems = framework_business.xData.GetTypedByCriteriaSpecific("recId",
-                                                                                 typeof(framework_business.oSurfaceField), "surfaceFieldName",
+        ArrayList alItems = xData.GetTypedByCriteriaSpecific("recId",
+                                                                                 typeof(oSurfaceField), "surfaceFieldName",
                                                                                  ddl.ID, "", "pal_", false);
         // The first record is used as the source field when several share this dropdown's ID.
         if (alItems != null && alItems.Count > 0)
         {
-            framework_business.oSurfaceField _selectedField = (framework_business.oSurfaceField)alItems[0];
+            oSurfaceField _selectedField = (oSurfaceField)alItems[0];
             string _toAction = "";
             // If several Toggle/Visible actions exist, the last one read wins. If none exist,
             // _toAction stays empty and that empty value is used as the action criterion below.
-            foreach (oSurfaceAction sa in framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceAction), "actionType,action", ((int)pNums.SurfaceActionTypes.Toggle).ToString() + ",Visible", "", "pal_", false))
+            foreach (oSurfaceAction toggleAction in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceAction), "actionType,action", ((int)pNums.SurfaceActionTypes.Toggle).ToString() + ",Visible", "", "pal_", false))
             {
-                _toAction = sa.recId.ToString();
+                _toAction = toggleAction.recId.ToString();
             }
 
-            IEnumerator eall = framework_business.xData.GetTypedByCriteriaSpecific("recId",
+            IEnumerator fieldEnumerator = xData.GetTypedByCriteriaSpecific("recId",
                                                                                    typeof(
-                                                                                       framework_business.oSurfaceField),
+                                                                                       oSurfaceField),
                                                                                    "surfaceId,actionType,action,actionSource",
                                                                                    base.SurfaceApp.recId + "," +
                                                                                    ((int)pNums.SurfaceActionTypes.
@@ -45,10 +45,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                                                                    _toAction + "," + _selectedField.recId,
                                                                                    "", "pal_",
                                                                                    false).GetEnumerator();
-            while (eall.MoveNext())
+            while (fieldEnumerator.MoveNext())
             {
-                oSurfaceField osf = (oSurfaceField)eall.Current;
-                Control ctrl = pnlSurfaceForm.FindControl("divToggleView" + osf.surfaceFieldName);
+                oSurfaceField toggleField = (oSurfaceField)fieldEnumerator.Current;
+                Control ctrl = pnlSurfaceForm.FindControl("divToggleView" + toggleField.surfaceFieldName);
                 // A field with no divToggleView container on the form is skipped, so it is neither
                 // hidden nor cleared.
                 if (ctrl != null)
@@ -56,7 +56,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                     // Each allowed value is wrapped in pipes so only whole values match: "Yes;No"
                     // becomes "|Yes||No|", so "Ye" does not match but "No" does.
                     string formattedValues = "";
-                    foreach (string s in osf.actionValue.Split(';'))
+                    foreach (string s in toggleField.actionValue.Split(';'))
                         formattedValues += "|" + s + "|";
 
                     // The &nbsp; entities are removed from the item text so that padded dropdown
@@ -68,30 +68,30 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                     {
                         ctrl.Visible = false;
                         //clear field
-                        switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), osf.surfaceFieldTypeId))
+                        switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), toggleField.surfaceFieldTypeId))
                         {
                             //string
-                            case framework_business.pNums.FieldType.VARCHAR:
-                            case framework_business.pNums.FieldType.VARCHAR_40:
-                            case framework_business.pNums.FieldType.VARCHAR_15:
-                            case framework_business.pNums.FieldType.VARCHAR_5:
+                            case pNums.FieldType.VARCHAR:
+                            case pNums.FieldType.VARCHAR_40:
+                            case pNums.FieldType.VARCHAR_15:
+                            case pNums.FieldType.VARCHAR_5:
                             case pNums.FieldType.AUTO:
-                                ((TextBox)pnlSurfaceForm.FindControl(osf.surfaceFieldName)).Text = "";
+                                ((TextBox)pnlSurfaceForm.FindControl(toggleField.surfaceFieldName)).Text = "";
                                 break;
 
                             //picklist
                             case pNums.FieldType.PICKLIST:
-                                ((DropDownList)pnlSurfaceForm.FindControl(osf.surfaceFieldName)).ClearSelection();
+                                ((DropDownList)pnlSurfaceForm.FindControl(toggleField.surfaceFieldName)).ClearSelection();
                                 break;
 
                             //checkbox
                             case pNums.FieldType.CHECKBOX:
-                                ((CheckBox)pnlSurfaceForm.FindControl(osf.surfaceFieldName)).Checked = false;
+                                ((CheckBox)pnlSurfaceForm.FindControl(toggleField.surfaceFieldName)).Checked = false;
                                 break;
 
                             //radiobuttons
                             case pNums.FieldType.RADIOS:
-                                ((RadioButtonList)pnlSurfaceForm.FindControl(osf.surfaceFieldName)).ClearSelection();
+                                ((RadioButtonList)pnlSurfaceForm.FindControl(toggleField.surfaceFieldName)).ClearSelection();
                                 break;
 
                             //textboxpicklist:
@@ -105,7 +105,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 {
                                     notNull = false;
                                     i++;
-                                    TextBox tb = (TextBox)pnlSurfaceForm.FindControl(osf.surfaceFieldName + i);
+                                    TextBox tb = (TextBox)pnlSurfaceForm.FindControl(toggleField.surfaceFieldName + i);
                                     if (tb != null)
                                     {
                                         tb.Text = "";
@@ -115,15 +115,15 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 break;
 
                             case pNums.FieldType.MULTIPICKLIST:
-                                ((ListBox)pnlSurfaceForm.FindControl(osf.surfaceFieldName)).ClearSelection();
+                                ((ListBox)pnlSurfaceForm.FindControl(toggleField.surfaceFieldName)).ClearSelection();
                                 break;
 
                             case pNums.FieldType.RADIOCOLS:
                                 //uncheck checkboxes
-                                if (!osf.alternateView)
+                                if (!toggleField.alternateView)
                                 {
                                     //default
-                                    Panel ctrlRC = (Panel)pnlSurfaceForm.FindControl(osf.surfaceFieldName);
+                                    Panel ctrlRC = (Panel)pnlSurfaceForm.FindControl(toggleField.surfaceFieldName);
                                     if (ctrlRC != null)
                                     {
                                         foreach (Control rc in ctrlRC.Controls)
@@ -150,7 +150,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 else
                                 {
                                     //alt view
-                                    CheckBoxList cblRC = (CheckBoxList)pnlSurfaceForm.FindControl(osf.surfaceFieldName);
+                                    CheckBoxList cblRC = (CheckBoxList)pnlSurfaceForm.FindControl(toggleField.surfaceFieldName);
                                     if (cblRC != null)
                                         cblRC.SelectedIndex = -1;
                                 }

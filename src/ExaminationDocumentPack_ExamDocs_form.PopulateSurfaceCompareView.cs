@@ -32,10 +32,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
             // These start as empty actions so the recId comparisons below never dereference null
             // when an action is not defined. If several actions share a name and type, the last
             // one read wins.
-            oSurfaceAction sndivide = new oSurfaceAction();
-            oSurfaceAction snlookup = new oSurfaceAction();
-            oSurfaceAction snlookupfield = new oSurfaceAction();
-            oSurfaceAction ssum = new oSurfaceAction();
+            oSurfaceAction actionDivide = new oSurfaceAction();
+            oSurfaceAction actionLookup = new oSurfaceAction();
+            oSurfaceAction actionLookupField = new oSurfaceAction();
+            oSurfaceAction actionSum = new oSurfaceAction();
             foreach (oSurfaceAction item in xData.GetTypedCollection("recId", typeof(oSurfaceAction), "", "pal_", false))
             {
                 // Action type 1 holds Divide, Lookup and Lookup Field. Type 6 holds Sum. The same
@@ -44,22 +44,22 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 {
                     if (item.action == "Divide")
                     {
-                        sndivide = item;
+                        actionDivide = item;
                     }
                     else if (item.action == "Lookup")
                     {
-                        snlookup = item;
+                        actionLookup = item;
                     }
                     else if (item.action == "Lookup Field")
                     {
-                        snlookupfield = item;
+                        actionLookupField = item;
                     }
                 }
                 else if (item.actionType == 6)
                 {
                     if (item.action == "Sum")
                     {
-                        ssum = item;
+                        actionSum = item;
                     }
                 }
             }
@@ -67,7 +67,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
             foreach (oSurfaceField lsurfaceField in alSurfaceFields)
             {
                 // Type 1 fields are skipped before the switch, and get no label handling at all.
-                if (lsurfaceField.surfaceFieldTypeId != 1)
+                if (lsurfaceField.surfaceFieldTypeId != (int)pNums.FieldType.Tab)
                 {
                     switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), lsurfaceField.surfaceFieldTypeId))
                     {
@@ -123,7 +123,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 // A Lookup Field value is not stored on the item. It is read from
                                 // the first cell of the first row the procedure returns for this
                                 // field and item.
-                                if (lsurfaceField.actionType == 1 && lsurfaceField.action == snlookupfield.recId)
+                                if (lsurfaceField.actionType == 1 && lsurfaceField.action == actionLookupField.recId)
                                 {
 
                                     List<oDynamicParam> lstParams = new List<oDynamicParam>();
@@ -136,15 +136,15 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                     surFieldItemIdParam.paramDisplayName = "surfaceItemId";
                                     surFieldItemIdParam.paramObject = _surfaceItem.recId;
                                     lstParams.Add(surFieldItemIdParam);
-                                    DataTable dtLSFV = new DataTable();
+                                    DataTable dtLookupFieldValue = new DataTable();
                                     // Both parameter names must match the procedure's parameters:
                                     // surfaceFieldId and surfaceItemId.
-                                    dtLSFV = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_GetSurfaceActionLookupFieldValue", lstParams, "pal_", false);
-                                    if (dtLSFV != null && dtLSFV.Rows.Count > 0)
+                                    dtLookupFieldValue = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_GetSurfaceActionLookupFieldValue", lstParams, "pal_", false);
+                                    if (dtLookupFieldValue != null && dtLookupFieldValue.Rows.Count > 0)
                                     {
                                         // Label.Text is written out as raw HTML, so stored text is
                                         // encoded before display.
-                                        lblTextCompare.Text = HttpUtility.HtmlEncode(dtLSFV.Rows[0][0].ToString());
+                                        lblTextCompare.Text = HttpUtility.HtmlEncode(dtLookupFieldValue.Rows[0][0].ToString());
                                     }
                                     else
                                     {
@@ -199,12 +199,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 // its own stored value. actionValue must parse as a whole number,
                                 // the id passed as the field to aggregate. If it does not parse,
                                 // the label stays empty.
-                                if (lsurfaceField.actionType == 6 && lsurfaceField.action == ssum.recId)
+                                if (lsurfaceField.actionType == 6 && lsurfaceField.action == actionSum.recId)
                                 {
-                                    int asurfaceFieldId = 0;
-                                    if (int.TryParse(lsurfaceField.actionValue, out asurfaceFieldId))
+                                    int childSurfaceId = 0;
+                                    if (int.TryParse(lsurfaceField.actionValue, out childSurfaceId))
                                     {
-                                        decimal totalAggregationSum = xData.GetSurfaceAggregationSum(asurfaceFieldId, lsurfaceField.actionSource, _surfaceItem.recId, false);
+                                        decimal totalAggregationSum = xData.GetSurfaceAggregationSum(childSurfaceId, lsurfaceField.actionSource, _surfaceItem.recId, false);
                                         // Numeric sums are floored, not rounded. For example, 12.7
                                         // shows as 12 and -1.5 shows as -2.
                                         lblNumericCompare.Text = Math.Floor(totalAggregationSum).ToString();
@@ -255,12 +255,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 #region Sum Aggregate calculate
                                 // Same Sum rule as for Numeric, but the total keeps its decimals
                                 // and goes through the shared decimal formatter.
-                                if (lsurfaceField.actionType == 6 && lsurfaceField.action == ssum.recId)
+                                if (lsurfaceField.actionType == 6 && lsurfaceField.action == actionSum.recId)
                                 {
-                                    int asurfaceFieldId = 0;
-                                    if (int.TryParse(lsurfaceField.actionValue, out asurfaceFieldId))
+                                    int childSurfaceId = 0;
+                                    if (int.TryParse(lsurfaceField.actionValue, out childSurfaceId))
                                     {
-                                        decimal totalAggregationSum = xData.GetSurfaceAggregationSum(asurfaceFieldId, lsurfaceField.actionSource, _surfaceItem.recId, false);
+                                        decimal totalAggregationSum = xData.GetSurfaceAggregationSum(childSurfaceId, lsurfaceField.actionSource, _surfaceItem.recId, false);
                                         lblCurrencyCompare.Text = utils.returnFormattedDecimal(Convert.ToString(totalAggregationSum), false);
                                     }
                                 }
@@ -563,7 +563,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 // CalculateLookup. The source must be among the active fields
                                 // loaded above. If it is missing, has no stored row, or its value
                                 // does not parse, the label stays empty.
-                                if (lsurfaceField.actionType == 1 && lsurfaceField.action == snlookup.recId)
+                                if (lsurfaceField.actionType == 1 && lsurfaceField.action == actionLookup.recId)
                                 {
                                     decimal sourceValue = 0;
                                     bool hasSourceValue = false;
@@ -612,12 +612,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 }
                                 #endregion
                                 #region Sum Aggregate calculate
-                                else if (lsurfaceField.actionType == 6 && lsurfaceField.action == ssum.recId)
+                                else if (lsurfaceField.actionType == 6 && lsurfaceField.action == actionSum.recId)
                                 {
-                                    int asurfaceFieldId = 0;
-                                    if (int.TryParse(lsurfaceField.actionValue, out asurfaceFieldId))
+                                    int childSurfaceId = 0;
+                                    if (int.TryParse(lsurfaceField.actionValue, out childSurfaceId))
                                     {
-                                        decimal totalAggregationSum = xData.GetSurfaceAggregationSum(asurfaceFieldId, lsurfaceField.actionSource, _surfaceItem.recId, false);
+                                        decimal totalAggregationSum = xData.GetSurfaceAggregationSum(childSurfaceId, lsurfaceField.actionSource, _surfaceItem.recId, false);
                                         lblCalculatedCompare.Text = utils.returnFormattedDecimal(totalAggregationSum.ToString(), false);
                                     }
                                 }
@@ -631,7 +631,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                             // A Divide result is kept in the text column, so it is
                                             // shown as stored text. Other calculated fields are
                                             // read from the decimal column.
-                                            if (lsurfaceField.actionType == 1 && lsurfaceField.action == sndivide.recId)
+                                            if (lsurfaceField.actionType == 1 && lsurfaceField.action == actionDivide.recId)
                                             {
                                                 lblCalculatedCompare.Text = HttpUtility.HtmlEncode(lsurfaceFieldData.surfaceFieldValueChar);
                                             }
@@ -678,17 +678,17 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                         // may carry a "~R~" suffix that is cut off before the
                                         // lookup id is used. For example, "12~R~note~|~15" gives
                                         // ids "12" and "15".
-                                        foreach (string lspliturfaceLookupMultiSelects in lsurfaceFieldData.surfaceFieldValueChar.Split(new string[] { "~|~" }, StringSplitOptions.None))
+                                        foreach (string multiSelectEntry in lsurfaceFieldData.surfaceFieldValueChar.Split(new string[] { "~|~" }, StringSplitOptions.None))
                                         {
 
                                             string surfaceLookup = "";
-                                            if (lspliturfaceLookupMultiSelects.IndexOf("~R~") >= 0)
+                                            if (multiSelectEntry.IndexOf("~R~") >= 0)
                                             {
-                                                surfaceLookup = lspliturfaceLookupMultiSelects.Substring(0, lspliturfaceLookupMultiSelects.IndexOf("~R~"));
+                                                surfaceLookup = multiSelectEntry.Substring(0, multiSelectEntry.IndexOf("~R~"));
                                             }
                                             else
                                             {
-                                                surfaceLookup = lspliturfaceLookupMultiSelects;
+                                                surfaceLookup = multiSelectEntry;
                                             }
                                             // Only the first lookup record per id is used. Ids
                                             // with no record add nothing, so no empty item appears

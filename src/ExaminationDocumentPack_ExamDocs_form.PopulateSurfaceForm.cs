@@ -182,7 +182,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 // A user of type 5 is judged by mimicUserType, everyone else by
                                 // userType. Example: userType 3 against accessLevel 2 is shown.
                                 // userType 5 with mimicUserType 1 against accessLevel 2 is hidden.
-                                ctl.Visible = (((currentUser.userType >= surfaceAccessLevel) && (currentUser.userType != 5)) || ((currentUser.mimicUserType >= surfaceAccessLevel) && (currentUser.userType == 5)));
+                                ctl.Visible = (((currentUser.userType >= surfaceAccessLevel) && (currentUser.userType != (int)pNums.UserType.Mimic)) || ((currentUser.mimicUserType >= surfaceAccessLevel) && (currentUser.userType == (int)pNums.UserType.Mimic)));
                             }
                         }
                     }
@@ -192,39 +192,39 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 #region labels
                 // Field type 29 is handled as a read-only label that shows a value taken from
                 // another field, the user, a date or static text.
-                foreach (DataRow sr in exposedFieldValues.Where(labels => labels.Field<int>("surfaceFieldTypeId").Equals(29)).ToList())
+                foreach (DataRow labelRow in exposedFieldValues.Where(labels => labels.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Label)).ToList())
                 {
                     bool isReadOnly = false;
-                    bool.TryParse(sr["isReadOnly"].ToString(), out isReadOnly);
+                    bool.TryParse(labelRow["isReadOnly"].ToString(), out isReadOnly);
 
-                    int surfaceId = int.Parse(sr["surfaceId"].ToString());
-                    var surfaceFieldName = sr["surfaceFieldName"].ToString();
-                    var surfaceFieldDisplay = sr["surfaceFieldDisplay"].ToString();
-                    var controlText = sr["controlText"].ToString();
+                    int surfaceId = int.Parse(labelRow["surfaceId"].ToString());
+                    var surfaceFieldName = labelRow["surfaceFieldName"].ToString();
+                    var surfaceFieldDisplay = labelRow["surfaceFieldDisplay"].ToString();
+                    var controlText = labelRow["controlText"].ToString();
 
                     // A non-empty controlText replaces the field's display caption for this label.
                     if (controlText != string.Empty)
                     {
                         surfaceFieldDisplay = controlText;
                     }
-                    var relationalSurface = sr["relationalSurface"].ToString();
-                    var relationalValues = sr["relationalValues"].ToString();
-                    var relationalFields = sr["relationalFields"].ToString();
+                    var relationalSurface = labelRow["relationalSurface"].ToString();
+                    var relationalValues = labelRow["relationalValues"].ToString();
+                    var relationalFields = labelRow["relationalFields"].ToString();
                     var defaultToCurrent = false;
-                    bool.TryParse(sr["defaultToCurrent"].ToString(), out defaultToCurrent);
+                    bool.TryParse(labelRow["defaultToCurrent"].ToString(), out defaultToCurrent);
                     var isComparable = false;
-                    bool.TryParse(sr["isComparable"].ToString(), out isComparable);
+                    bool.TryParse(labelRow["isComparable"].ToString(), out isComparable);
                     int dateType = 0;
-                    int.TryParse(sr["surfaceDateTypeId"].ToString(), out dateType);
+                    int.TryParse(labelRow["surfaceDateTypeId"].ToString(), out dateType);
                     int actionType = 0;
-                    int.TryParse(sr["actionType"].ToString(), out actionType);
+                    int.TryParse(labelRow["actionType"].ToString(), out actionType);
                     int action = 0;
-                    int.TryParse(sr["action"].ToString(), out action);
+                    int.TryParse(labelRow["action"].ToString(), out action);
                     int actionSource = 0;
-                    int.TryParse(sr["actionSource"].ToString(), out actionSource);
-                    var actionValue = sr["actionValue"].ToString();
+                    int.TryParse(labelRow["actionSource"].ToString(), out actionSource);
+                    var actionValue = labelRow["actionValue"].ToString();
 
-                    int sri_recId = int.Parse(sr["recId"].ToString());
+                    int fieldRecId = int.Parse(labelRow["recId"].ToString());
                     var itemId = _surfaceItem.recId.ToString();
 
                     // For a read-only label the "srt" control is hidden and no value is worked
@@ -303,7 +303,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 // surface's items for one whose "parentSurfaceItemId" field holds
                                 // this record's recId as a number. If several match, the last one
                                 // found supplies itemId.
-                                bool custom = false;
+                                bool childItemFound = false;
                                 if (relationalSurface != _surfaceItem.surfaceId.ToString())
                                 {
                                     foreach (oSurfaceField field in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "recId", relationalFields))
@@ -312,7 +312,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                         {
                                             foreach (oSurfaceFieldData value in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceFieldID,surfaceFieldValueNum", childItemField.surfaceId + "," + childItemField.recId + "," + _surfaceItem.recId))
                                             {
-                                                custom = true;
+                                                childItemFound = true;
                                                 itemId = value.surfaceItemId.ToString();
                                             }
                                         }
@@ -320,7 +320,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 }
                                 // If no such child item exists, the form's parent item id is used
                                 // instead, provided there is one (> 0).
-                                if (!custom && relationalSurface != _surfaceItem.surfaceId.ToString())
+                                if (!childItemFound && relationalSurface != _surfaceItem.surfaceId.ToString())
                                 {
                                     if (base.ParentSurfaceItemId > 0)
                                     {
@@ -358,11 +358,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                                 // Date types 2 and 3 narrow the format to month and
                                                 // year, or to year only. Any other type gives a
                                                 // day/month/year date, e.g. "05/03/2021".
-                                                if (dateType == 2)
+                                                if (dateType == pNums.SurfaceDateType.MonthYear)
                                                 {
                                                     dateFormat = "MMMM yyyy";
                                                 }
-                                                else if (dateType == 3)
+                                                else if (dateType == pNums.SurfaceDateType.Year)
                                                 {
                                                     dateFormat = "yyyy";
                                                 }
@@ -435,7 +435,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                                                     if (exists)
                                                     {
-                                                        outputValue = CalculateLookup(sr, derivedSum);
+                                                        outputValue = CalculateLookup(labelRow, derivedSum);
                                                     }
                                                 }
                                                 else if (sourceField.actionType == 1 && sourceField.action != divide.recId)
@@ -444,9 +444,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                                     // Only the first action row with this recId is
                                                     // examined, because the loop always breaks after one
                                                     // pass.
-                                                    foreach (oSurfaceAction action2 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceAction), "recId", sourceField.action.ToString()))
+                                                    foreach (oSurfaceAction ageAction in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceAction), "recId", sourceField.action.ToString()))
                                                     {
-                                                        if (action2.action == "Age")
+                                                        if (ageAction.action == "Age")
                                                         {
                                                             DateTime? dobValue = null;
 
@@ -606,17 +606,17 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 // fields start disabled. A new item, a clone or an unfinished wizard makes every
                 // field that is not controlled editable again, even a read-only one. Controlled
                 // always stays disabled.
-                foreach (DataRow tb in exposedFieldValues.Where(textboxes => textboxes.Field<int>("surfaceFieldTypeId").Equals((int)(pNums.FieldType.Text))).ToList())
+                foreach (DataRow textRow in exposedFieldValues.Where(textboxes => textboxes.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Text)).ToList())
                 {
                     bool isControlled = false;
                     bool isReadOnly = false;
                     bool customSource = false;
 
-                    bool.TryParse(tb["isControlled"].ToString(), out isControlled);
-                    bool.TryParse(tb["isReadOnly"].ToString(), out isReadOnly);
+                    bool.TryParse(textRow["isControlled"].ToString(), out isControlled);
+                    bool.TryParse(textRow["isReadOnly"].ToString(), out isReadOnly);
                     // The isCloneable column is read into customSource here. It decides whether a
                     // clone copies this field's value.
-                    bool.TryParse(tb["isCloneable"].ToString(), out customSource);
+                    bool.TryParse(textRow["isCloneable"].ToString(), out customSource);
 
                     bool editable = true;
 
@@ -633,13 +633,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                         }
                     }
 
-                    int sri_recId = int.Parse(tb["recId"].ToString());
-                    int sri_parentId = int.Parse(tb["parentId"].ToString());
-                    var txtId = tb["surfaceFieldName"].ToString();
+                    int fieldRecId = int.Parse(textRow["recId"].ToString());
+                    int fieldParentId = int.Parse(textRow["parentId"].ToString());
+                    var txtId = textRow["surfaceFieldName"].ToString();
                     int actionType = 0;
-                    int.TryParse(tb["actionType"].ToString(), out actionType);
+                    int.TryParse(textRow["actionType"].ToString(), out actionType);
                     int action = 0;
-                    int.TryParse(tb["action"].ToString(), out action);
+                    int.TryParse(textRow["action"].ToString(), out action);
 
                     TextBox tbox = (TextBox)(pnlSurfaceForm.FindControl(txtId));
 
@@ -658,7 +658,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                             oDynamicParam dpField = new oDynamicParam();
                             dpField.paramDisplayName = "surfaceFieldId";
-                            dpField.paramObject = sri_recId;
+                            dpField.paramObject = fieldRecId;
                             parameters.Add(dpField);
 
                             oDynamicParam dpItem = new oDynamicParam();
@@ -666,11 +666,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                             dpItem.paramObject = _surfaceItem.recId;
                             parameters.Add(dpItem);
 
-                            DataTable db = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_GetSurfaceActionLookupFieldValue", parameters);
+                            DataTable dtLookupFieldValue = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_GetSurfaceActionLookupFieldValue", parameters);
 
-                            if (db != null && db.Rows.Count > 0)
+                            if (dtLookupFieldValue != null && dtLookupFieldValue.Rows.Count > 0)
                             {
-                                tbox.Text = db.Rows[0][0].ToString();
+                                tbox.Text = dtLookupFieldValue.Rows[0][0].ToString();
                             }
 
                             editable = false;
@@ -679,7 +679,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                         {
                             // A clone reads its values from auxId, not from its own recId.
                             foreach (DataRow fdRow in fieldValues.Where(fieldValue => fieldValue.Field<int?>("surfaceId") == _surfaceItem.surfaceId
-                                                                    && fieldValue.Field<int?>("surfaceFieldId") == sri_recId
+                                                                    && fieldValue.Field<int?>("surfaceFieldId") == fieldRecId
                                                                     && (fieldValue.Field<int?>("surfaceItemId") == (base.IsClone
                                                                                                                     ? _surfaceItem.auxId
                                                                                                                     : _surfaceItem.recId))).ToList<DataRow>())
@@ -707,23 +707,23 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                         // A non-empty box marks its parent group for expansion. The same rule is
                         // repeated in every loop below.
-                        if (tbox.Text != "" && !expandedGroupIds.Contains("|" + sri_parentId + "|"))
+                        if (tbox.Text != "" && !expandedGroupIds.Contains("|" + fieldParentId + "|"))
                         {
-                            expandedGroupIds += "|" + sri_parentId + "|";
+                            expandedGroupIds += "|" + fieldParentId + "|";
                         }
                     }
                 }
                 #endregion
 
                 #region numberBoxes
-                foreach (DataRow nb in exposedFieldValues.Where(numboxes => numboxes.Field<int>("surfaceFieldTypeId").Equals((int)(pNums.FieldType.Numeric))).ToList())
+                foreach (DataRow numberRow in exposedFieldValues.Where(numboxes => numboxes.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Numeric)).ToList())
                 {
                     bool isControlled = false;
                     bool isReadOnly = false;
                     bool customSource = false;
-                    bool.TryParse(nb["isControlled"].ToString(), out isControlled);
-                    bool.TryParse(nb["isReadOnly"].ToString(), out isReadOnly);
-                    bool.TryParse(nb["isCloneable"].ToString(), out customSource);
+                    bool.TryParse(numberRow["isControlled"].ToString(), out isControlled);
+                    bool.TryParse(numberRow["isReadOnly"].ToString(), out isReadOnly);
+                    bool.TryParse(numberRow["isCloneable"].ToString(), out customSource);
 
                     bool editable = true;
 
@@ -740,18 +740,18 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                         }
                     }
 
-                    int sri_recId = int.Parse(nb["recId"].ToString());
-                    int sri_parentId = int.Parse(nb["parentId"].ToString());
-                    var txtId = nb["surfaceFieldName"].ToString();
-                    var textDisplay = nb["surfaceFieldDisplay"].ToString();
-                    var controlledValue = nb["controlledValue"].ToString();
+                    int fieldRecId = int.Parse(numberRow["recId"].ToString());
+                    int fieldParentId = int.Parse(numberRow["parentId"].ToString());
+                    var txtId = numberRow["surfaceFieldName"].ToString();
+                    var textDisplay = numberRow["surfaceFieldDisplay"].ToString();
+                    var controlledValue = numberRow["controlledValue"].ToString();
                     int actionType = 0;
-                    int.TryParse(nb["actionType"].ToString(), out actionType);
+                    int.TryParse(numberRow["actionType"].ToString(), out actionType);
                     int action = 0;
-                    int.TryParse(nb["action"].ToString(), out action);
+                    int.TryParse(numberRow["action"].ToString(), out action);
                     int actionSource = 0;
-                    int.TryParse(nb["actionSource"].ToString(), out actionSource);
-                    var actionValue = nb["actionValue"].ToString();
+                    int.TryParse(numberRow["actionSource"].ToString(), out actionSource);
+                    var actionValue = numberRow["actionValue"].ToString();
 
                     TextBox tbox = (TextBox)(pnlSurfaceForm.FindControl(txtId));
 
@@ -898,7 +898,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                             else
                             {
                                 foreach (DataRow fdRow in fieldValues.Where(fieldValue => fieldValue.Field<int?>("surfaceId") == _surfaceItem.surfaceId
-                                                                    && fieldValue.Field<int?>("surfaceFieldId") == sri_recId
+                                                                    && fieldValue.Field<int?>("surfaceFieldId") == fieldRecId
                                                                     && (fieldValue.Field<int?>("surfaceItemId") == (base.IsClone
                                                                                                                     ? _surfaceItem.auxId
                                                                                                                     : _surfaceItem.recId))).ToList<DataRow>())
@@ -923,24 +923,24 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                             tbox.Enabled = editable;
                         }
 
-                        if (tbox.Text != "" && !expandedGroupIds.Contains("|" + sri_parentId + "|"))
+                        if (tbox.Text != "" && !expandedGroupIds.Contains("|" + fieldParentId + "|"))
                         {
-                            expandedGroupIds += "|" + sri_parentId + "|";
+                            expandedGroupIds += "|" + fieldParentId + "|";
                         }
                     }
                 }
                 #endregion
 
                 #region decimalBoxes
-                foreach (DataRow db in exposedFieldValues.Where(decboxes => decboxes.Field<int>("surfaceFieldTypeId").Equals((int)(pNums.FieldType.Decimal))).ToList())
+                foreach (DataRow decimalRow in exposedFieldValues.Where(decboxes => decboxes.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Decimal)).ToList())
                 {
 
                     bool isControlled = false;
                     bool isReadOnly = false;
                     bool customSource = false;
-                    bool.TryParse(db["isControlled"].ToString(), out isControlled);
-                    bool.TryParse(db["isReadOnly"].ToString(), out isReadOnly);
-                    bool.TryParse(db["isCloneable"].ToString(), out customSource);
+                    bool.TryParse(decimalRow["isControlled"].ToString(), out isControlled);
+                    bool.TryParse(decimalRow["isReadOnly"].ToString(), out isReadOnly);
+                    bool.TryParse(decimalRow["isCloneable"].ToString(), out customSource);
 
                     bool editable = true;
 
@@ -957,17 +957,17 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                         }
                     }
 
-                    int sri_recId = int.Parse(db["recId"].ToString());
-                    int sri_parentId = int.Parse(db["parentId"].ToString());
-                    var txtId = db["surfaceFieldName"].ToString();
-                    var textDisplay = db["surfaceFieldDisplay"].ToString();
+                    int fieldRecId = int.Parse(decimalRow["recId"].ToString());
+                    int fieldParentId = int.Parse(decimalRow["parentId"].ToString());
+                    var txtId = decimalRow["surfaceFieldName"].ToString();
+                    var textDisplay = decimalRow["surfaceFieldDisplay"].ToString();
                     int actionType = 0;
-                    int.TryParse(db["actionType"].ToString(), out actionType);
+                    int.TryParse(decimalRow["actionType"].ToString(), out actionType);
                     int action = 0;
-                    int.TryParse(db["action"].ToString(), out action);
+                    int.TryParse(decimalRow["action"].ToString(), out action);
                     int actionSource = 0;
-                    int.TryParse(db["actionSource"].ToString(), out actionSource);
-                    var actionValue = db["actionValue"].ToString();
+                    int.TryParse(decimalRow["actionSource"].ToString(), out actionSource);
+                    var actionValue = decimalRow["actionValue"].ToString();
 
                     TextBox tbox = (TextBox)(pnlSurfaceForm.FindControl(txtId));
 
@@ -1033,7 +1033,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                         else if (!this.IsClone || (this.IsClone && customSource))
                         {
                             foreach (DataRow fdRow in fieldValues.Where(fieldValue => fieldValue.Field<int?>("surfaceId") == _surfaceItem.surfaceId
-                                                                    && fieldValue.Field<int?>("surfaceFieldId") == sri_recId
+                                                                    && fieldValue.Field<int?>("surfaceFieldId") == fieldRecId
                                                                     && (fieldValue.Field<int?>("surfaceItemId") == (base.IsClone
                                                                                                                     ? _surfaceItem.auxId
                                                                                                                     : _surfaceItem.recId))).ToList<DataRow>())
@@ -1055,29 +1055,29 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                             tbox.Enabled = editable;
                         }
 
-                        if (tbox.Text != "" && (!expandedGroupIds.Contains("|" + sri_parentId + "|")))
+                        if (tbox.Text != "" && (!expandedGroupIds.Contains("|" + fieldParentId + "|")))
                         {
-                            expandedGroupIds += "|" + sri_parentId + "|";
+                            expandedGroupIds += "|" + fieldParentId + "|";
                         }
                     }
                 }
                 #endregion
 
                 #region lookups
-                foreach (DataRow ppl in exposedFieldValues.Where(piclists => piclists.Field<int>("surfaceFieldTypeId").Equals((int)(pNums.FieldType.Picklist))).ToList())
+                foreach (DataRow picklistRow in exposedFieldValues.Where(piclists => piclists.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Picklist)).ToList())
                 {
                     bool customSource = false;
                     // For picklists, isCustomSource chooses a SQL-built list. Cloning is governed
                     // separately by isCloneable.
-                    bool.TryParse(ppl["isCustomSource"].ToString(), out customSource);
+                    bool.TryParse(picklistRow["isCustomSource"].ToString(), out customSource);
 
                     bool isControlled = false;
                     bool isReadOnly = false;
                     bool isCloneable = false;
 
-                    bool.TryParse(ppl["isControlled"].ToString(), out isControlled);
-                    bool.TryParse(ppl["isReadOnly"].ToString(), out isReadOnly);
-                    bool.TryParse(ppl["isCloneable"].ToString(), out isCloneable);
+                    bool.TryParse(picklistRow["isControlled"].ToString(), out isControlled);
+                    bool.TryParse(picklistRow["isReadOnly"].ToString(), out isReadOnly);
+                    bool.TryParse(picklistRow["isCloneable"].ToString(), out isCloneable);
 
                     bool editable = true;
 
@@ -1093,17 +1093,17 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                             editable = true;
                         }
                     }
-                    int sri_recId = int.Parse(ppl["recId"].ToString());
-                    int sri_parentId = int.Parse(ppl["parentId"].ToString());
-                    var txtId = ppl["surfaceFieldName"].ToString();
-                    var textDisplay = ppl["surfaceFieldDisplay"].ToString();
-                    var relationalObject = ppl["relationalObject"].ToString();
-                    var relationalFields = ppl["relationalFields"].ToString();
-                    var relationalValues = ppl["relationalValues"].ToString();
-                    var relationalOrderBy = ppl["relationalOrderBy"].ToString();
-                    var relationalWhere = ppl["relationalWhere"].ToString();
+                    int fieldRecId = int.Parse(picklistRow["recId"].ToString());
+                    int fieldParentId = int.Parse(picklistRow["parentId"].ToString());
+                    var txtId = picklistRow["surfaceFieldName"].ToString();
+                    var textDisplay = picklistRow["surfaceFieldDisplay"].ToString();
+                    var relationalObject = picklistRow["relationalObject"].ToString();
+                    var relationalFields = picklistRow["relationalFields"].ToString();
+                    var relationalValues = picklistRow["relationalValues"].ToString();
+                    var relationalOrderBy = picklistRow["relationalOrderBy"].ToString();
+                    var relationalWhere = picklistRow["relationalWhere"].ToString();
                     int lookupCategory = 0;
-                    int.TryParse(ppl["lookupCategory"].ToString(), out lookupCategory);
+                    int.TryParse(picklistRow["lookupCategory"].ToString(), out lookupCategory);
 
                     DropDownList ddl = (DropDownList)(pnlSurfaceForm.FindControl(txtId));
                     TextBox tb = (TextBox)(pnlSurfaceForm.FindControl("reason" + txtId));
@@ -1161,7 +1161,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                                 // A "select" item with value "0" is always placed first. Value "0"
                                 // is treated as no choice when groups are expanded.
-                                ddl.Items.Insert(0, new System.Web.UI.WebControls.ListItem("select", "0"));
+                                ddl.Items.Insert(0, new ListItem("select", "0"));
                             }
                         }
                         else
@@ -1192,7 +1192,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 ddl.DataBind();
                             }
 
-                            ddl.Items.Insert(0, new System.Web.UI.WebControls.ListItem("Select", "0"));
+                            ddl.Items.Insert(0, new ListItem("Select", "0"));
                         }
                         else if (relationalObject.Length > 0 && relationalObject != "0")
                         {
@@ -1201,7 +1201,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                             if (relationalObject == "oSurface")
                             {
                                 int moduleId = 0;
-                                int.TryParse(ppl["relationalFields"].ToString(), out moduleId);
+                                int.TryParse(picklistRow["relationalFields"].ToString(), out moduleId);
 
                                 DataTable surfaceList = xData.GetSurfaceModulePicklist(moduleId);
                                 ddl.DataSource = surfaceList;
@@ -1214,11 +1214,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 if (ddl.Items.Count == 0)
                                 {
                                     editable = false;
-                                    ddl.Items.Insert(0, new System.Web.UI.WebControls.ListItem("No available items", "0"));
+                                    ddl.Items.Insert(0, new ListItem("No available items", "0"));
                                 }
                                 else
                                 {
-                                    ddl.Items.Insert(0, new System.Web.UI.WebControls.ListItem("Select", "0"));
+                                    ddl.Items.Insert(0, new ListItem("Select", "0"));
                                 }
                             }
                             else
@@ -1242,11 +1242,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 if (ddl.Items.Count == 0)
                                 {
                                     editable = false;
-                                    ddl.Items.Insert(0, new System.Web.UI.WebControls.ListItem("No available items", "0"));
+                                    ddl.Items.Insert(0, new ListItem("No available items", "0"));
                                 }
                                 else
                                 {
-                                    ddl.Items.Insert(0, new System.Web.UI.WebControls.ListItem("Select", "0"));
+                                    ddl.Items.Insert(0, new ListItem("Select", "0"));
                                 }
                             }
                         }
@@ -1256,7 +1256,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                             // Picklists on a clone read from SurfaceAppItemId, unlike text and
                             // number boxes, which read from auxId.
                             EnumerableRowCollection<DataRow> values = fieldValues.Where(fieldValue => fieldValue.Field<int?>("surfaceId") == _surfaceItem.surfaceId
-                                                          && fieldValue.Field<int?>("surfaceFieldId") == sri_recId
+                                                          && fieldValue.Field<int?>("surfaceFieldId") == fieldRecId
                                                           && (fieldValue.Field<int?>("surfaceItemId") == (base.IsClone
                                                                                                             ? base.SurfaceAppItemId
                                                                                                             : (_surfaceItem.recId))));
@@ -1301,8 +1301,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                                         // Only the first 100 rows of the setup data are
                                                         // searched.
                                                         DataTable dtSchool = xData.GetSurfaceQueryDataPaged(surface.recId, 0, 100, "", "", this.User.recId);
-                                                        DataColumn colD1 = null;
-                                                        DataColumn colD2 = null;
+                                                        DataColumn dataColSchool = null;
+                                                        DataColumn dataColDean = null;
 
                                                         // The School and Dean columns are found by name
                                                         // suffix. If several columns match, the last one
@@ -1311,21 +1311,21 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                                         {
                                                             if (col.ColumnName.EndsWith("School"))
                                                             {
-                                                                colD1 = col;
+                                                                dataColSchool = col;
                                                             }
                                                             else if (col.ColumnName.EndsWith("Dean"))
                                                             {
-                                                                colD2 = col;
+                                                                dataColDean = col;
                                                             }
                                                         }
 
-                                                        if (colD1 != null && colD2 != null)
+                                                        if (dataColSchool != null && dataColDean != null)
                                                         {
-                                                            foreach (DataRow drD1 in dtSchool.Rows)
+                                                            foreach (DataRow schoolRow in dtSchool.Rows)
                                                             {
-                                                                if (drD1[colD1].ToString() == school)
+                                                                if (schoolRow[dataColSchool].ToString() == school)
                                                                 {
-                                                                    tbDean.Text = drD1[colD2].ToString();
+                                                                    tbDean.Text = schoolRow[dataColDean].ToString();
                                                                     break;
                                                                 }
                                                             }
@@ -1449,9 +1449,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                         }
 
                         // A "0" placeholder selection does not expand the group.
-                        if (ddl.SelectedItem != null && ddl.SelectedIndex != -1 && ddl.SelectedValue != "0" && !expandedGroupIds.Contains("|" + sri_parentId + "|"))
+                        if (ddl.SelectedItem != null && ddl.SelectedIndex != -1 && ddl.SelectedValue != "0" && !expandedGroupIds.Contains("|" + fieldParentId + "|"))
                         {
-                            expandedGroupIds += "|" + sri_parentId + "|";
+                            expandedGroupIds += "|" + fieldParentId + "|";
                         }
 
                         // Auto-postback pickers also drive the visibility of other fields, so
@@ -1465,14 +1465,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 #endregion
 
                 #region lookupMultis
-                foreach (DataRow mpl in exposedFieldValues.Where(mpiclists => mpiclists.Field<int>("surfaceFieldTypeId").Equals((int)(pNums.FieldType.PicklistMulti))).ToList())
+                foreach (DataRow multiPicklistRow in exposedFieldValues.Where(mpiclists => mpiclists.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.PicklistMulti)).ToList())
                 {
                     bool isControlled = false;
                     bool isReadOnly = false;
                     bool isCloneable = false;
-                    bool.TryParse(mpl["isControlled"].ToString(), out isControlled);
-                    bool.TryParse(mpl["isReadOnly"].ToString(), out isReadOnly);
-                    bool.TryParse(mpl["isCloneable"].ToString(), out isCloneable);
+                    bool.TryParse(multiPicklistRow["isControlled"].ToString(), out isControlled);
+                    bool.TryParse(multiPicklistRow["isReadOnly"].ToString(), out isReadOnly);
+                    bool.TryParse(multiPicklistRow["isCloneable"].ToString(), out isCloneable);
 
                     bool editable = true;
 
@@ -1489,13 +1489,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                         }
                     }
 
-                    int sri_recId = int.Parse(mpl["recId"].ToString());
-                    int sri_parentId = int.Parse(mpl["parentId"].ToString());
-                    var txtId = mpl["surfaceFieldName"].ToString();
+                    int fieldRecId = int.Parse(multiPicklistRow["recId"].ToString());
+                    int fieldParentId = int.Parse(multiPicklistRow["parentId"].ToString());
+                    var txtId = multiPicklistRow["surfaceFieldName"].ToString();
 
-                    var relationalObject = mpl["relationalObject"].ToString();
+                    var relationalObject = multiPicklistRow["relationalObject"].ToString();
                     int lookupCategory = 0;
-                    int.TryParse(mpl["lookupCategory"].ToString(), out lookupCategory);
+                    int.TryParse(multiPicklistRow["lookupCategory"].ToString(), out lookupCategory);
 
                     ListBox ddl = (ListBox)(pnlSurfaceForm.FindControl(txtId));
                     if (ddl != null)
@@ -1517,19 +1517,19 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                         // selected.
                         ddl.ClearSelection();
 
-                        EnumerableRowCollection<DataRow> dr0 = fieldValues.Where(fP => (fP.Field<int?>("surfaceId") == _surfaceItem.surfaceId)
-                                                                    && (fP.Field<int?>("surfaceFieldId") == sri_recId)
+                        EnumerableRowCollection<DataRow> values = fieldValues.Where(fP => (fP.Field<int?>("surfaceId") == _surfaceItem.surfaceId)
+                                                                    && (fP.Field<int?>("surfaceFieldId") == fieldRecId)
                                                                     && (fP.Field<int?>("surfaceItemId") == (_surfaceItem.recId)));
                         if (!this.IsClone || (this.IsClone && isCloneable))
                         {
-                            foreach (DataRow row in dr0.ToList<DataRow>())
+                            foreach (DataRow row in values.ToList<DataRow>())
                             {
                                 // Multi-picklist values are stored comma-separated, e.g. "3,7"
                                 // selects the items with values 3 and 7. Values with no matching
                                 // item are ignored.
                                 foreach (string fd in row["surfaceFieldValueChar"].ToString().Split(new string[] { "," }, StringSplitOptions.None))
                                 {
-                                    foreach (System.Web.UI.WebControls.ListItem li in ddl.Items)
+                                    foreach (ListItem li in ddl.Items)
                                     {
                                         if (li.Value == fd)
                                         {
@@ -1543,16 +1543,16 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                         ddl.Enabled = editable;
 
-                        if (ddl.GetSelectedIndices().Count() > 0 && !expandedGroupIds.Contains("|" + sri_parentId + "|"))
+                        if (ddl.GetSelectedIndices().Count() > 0 && !expandedGroupIds.Contains("|" + fieldParentId + "|"))
                         {
-                            expandedGroupIds += "|" + sri_parentId + "|";
+                            expandedGroupIds += "|" + fieldParentId + "|";
                         }
                     }
                 }
                 #endregion
 
                 #region dates
-                foreach (DataRow dates in exposedFieldValues.Where(dates => dates.Field<int>("surfaceFieldTypeId").Equals((int)(pNums.FieldType.Date))).ToList())
+                foreach (DataRow dates in exposedFieldValues.Where(dates => dates.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Date)).ToList())
                 {
                     bool isControlled = false;
                     bool isReadOnly = false;
@@ -1576,8 +1576,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                         }
                     }
 
-                    int sri_recId = int.Parse(dates["recId"].ToString());
-                    int sri_parentId = int.Parse(dates["parentId"].ToString());
+                    int fieldRecId = int.Parse(dates["recId"].ToString());
+                    int fieldParentId = int.Parse(dates["parentId"].ToString());
                     var txtId = dates["surfaceFieldName"].ToString();
                     // bool.Parse throws when defaultToCurrent is empty or not "True"/"False".
                     bool defaultToCurrent = bool.Parse(dates["defaultToCurrent"].ToString());
@@ -1591,11 +1591,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                     if (tbox != null)
                     {
                         string dateFormat = "dd/MM/yyyy";
-                        if (dateType == 2)
+                        if (dateType == pNums.SurfaceDateType.MonthYear)
                         {
                             dateFormat = "MMMM yyyy";
                         }
-                        else if (dateType == 3)
+                        else if (dateType == pNums.SurfaceDateType.Year)
                         {
                             dateFormat = "yyyy";
                         }
@@ -1620,7 +1620,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                         if (!this.IsClone || (this.IsClone && !defaultToCurrent) || (this.IsClone && isCloneable))
                         {
                             foreach (DataRow row in fieldValues.Where(fP => (fP.Field<int?>("surfaceId") == _surfaceItem.surfaceId)
-                                                                     && (fP.Field<int?>("surfaceFieldId") == sri_recId)
+                                                                     && (fP.Field<int?>("surfaceFieldId") == fieldRecId)
                                                                      && (fP.Field<int?>("surfaceItemId") == (base.IsClone
                                                                                                              ? base.SurfaceAppItemId
                                                                                                              : (_surfaceItem.recId)))).ToList<DataRow>())
@@ -1644,9 +1644,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                     {
                                         if (tbox.Text != _surfaceItem.dateCreated.ToString(dateFormat))
                                         {
-                                            if (row["surfaceFieldValueDate"].ToString() != "" && DateTime.Parse(row["surfaceFieldValueDate"].ToString()) != DateTime.Parse("1900/01/01") && !expandedGroupIds.Contains("|" + sri_parentId + "|"))
+                                            if (row["surfaceFieldValueDate"].ToString() != "" && DateTime.Parse(row["surfaceFieldValueDate"].ToString()) != DateTime.Parse("1900/01/01") && !expandedGroupIds.Contains("|" + fieldParentId + "|"))
                                             {
-                                                expandedGroupIds += "|" + sri_parentId + "|";
+                                                expandedGroupIds += "|" + fieldParentId + "|";
                                             }
                                         }
                                     }
@@ -1661,7 +1661,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 #endregion
 
                 #region checkboxes
-                foreach (DataRow boxes in exposedFieldValues.Where(boxes => boxes.Field<int>("surfaceFieldTypeId").Equals((int)(pNums.FieldType.Bit))).ToList())
+                foreach (DataRow boxes in exposedFieldValues.Where(boxes => boxes.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Bit)).ToList())
                 {
                     bool isControlled = false;
                     bool isReadOnly = false;
@@ -1685,8 +1685,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                         }
                     }
 
-                    int sri_recId = int.Parse(boxes["recId"].ToString());
-                    int sri_parentId = int.Parse(boxes["parentId"].ToString());
+                    int fieldRecId = int.Parse(boxes["recId"].ToString());
+                    int fieldParentId = int.Parse(boxes["parentId"].ToString());
                     var txtId = boxes["surfaceFieldName"].ToString();
 
                     CheckBox cb = (CheckBox)(pnlSurfaceForm.FindControl(txtId));
@@ -1698,7 +1698,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                         if (!this.IsClone || (this.IsClone && isCloneable))
                         {
                             foreach (DataRow row in fieldValues.Where(fP => (fP.Field<int?>("surfaceId") == _surfaceItem.surfaceId)
-                                                                     && (fP.Field<int?>("surfaceFieldId") == sri_recId)
+                                                                     && (fP.Field<int?>("surfaceFieldId") == fieldRecId)
                                                                      && (fP.Field<int?>("surfaceItemId") == (base.IsClone
                                                                                                                     ? base.SurfaceAppItemId
                                                                                                                     : (_surfaceItem.recId)))).ToList<DataRow>())
@@ -1714,9 +1714,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                         if (cb.Checked == true)
                         {
-                            if (!expandedGroupIds.Contains("|" + sri_parentId + "|"))
+                            if (!expandedGroupIds.Contains("|" + fieldParentId + "|"))
                             {
-                                expandedGroupIds += "|" + sri_parentId + "|";
+                                expandedGroupIds += "|" + fieldParentId + "|";
                             }
                         }
                     }
@@ -1724,19 +1724,19 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 #endregion
 
                 #region radiobuttons
-                foreach (DataRow rad in exposedFieldValues.Where(radios => radios.Field<int>("surfaceFieldTypeId").Equals((int)(pNums.FieldType.RadioButton))).ToList())
+                foreach (DataRow radioRow in exposedFieldValues.Where(radios => radios.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.RadioButton)).ToList())
                 {
                     bool customSource = false;
-                    bool.TryParse(rad["isCustomSource"].ToString(), out customSource);
+                    bool.TryParse(radioRow["isCustomSource"].ToString(), out customSource);
 
                     bool isControlled = false;
                     bool isReadOnly = false;
                     bool required = false;
                     bool isCloneable = false;
-                    bool.TryParse(rad["isControlled"].ToString(), out isControlled);
-                    bool.TryParse(rad["isReadOnly"].ToString(), out isReadOnly);
-                    bool.TryParse(rad["required"].ToString(), out required);
-                    bool.TryParse(rad["isCloneable"].ToString(), out isCloneable);
+                    bool.TryParse(radioRow["isControlled"].ToString(), out isControlled);
+                    bool.TryParse(radioRow["isReadOnly"].ToString(), out isReadOnly);
+                    bool.TryParse(radioRow["required"].ToString(), out required);
+                    bool.TryParse(radioRow["isCloneable"].ToString(), out isCloneable);
 
                     bool editable = true;
 
@@ -1753,16 +1753,16 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                         }
                     }
 
-                    int sri_recId = int.Parse(rad["recId"].ToString());
-                    int sri_parentId = int.Parse(rad["parentId"].ToString());
-                    var txtId = rad["surfaceFieldName"].ToString();
-                    var relationalObject = rad["relationalObject"].ToString();
-                    var relationalFields = rad["relationalFields"].ToString();
-                    var relationalValues = rad["relationalValues"].ToString();
-                    var relationalOrderBy = rad["relationalOrderBy"].ToString();
-                    var relationalWhere = rad["relationalWhere"].ToString();
+                    int fieldRecId = int.Parse(radioRow["recId"].ToString());
+                    int fieldParentId = int.Parse(radioRow["parentId"].ToString());
+                    var txtId = radioRow["surfaceFieldName"].ToString();
+                    var relationalObject = radioRow["relationalObject"].ToString();
+                    var relationalFields = radioRow["relationalFields"].ToString();
+                    var relationalValues = radioRow["relationalValues"].ToString();
+                    var relationalOrderBy = radioRow["relationalOrderBy"].ToString();
+                    var relationalWhere = radioRow["relationalWhere"].ToString();
                     int lookupCategory = 0;
-                    int.TryParse(rad["lookupCategory"].ToString(), out lookupCategory);
+                    int.TryParse(radioRow["lookupCategory"].ToString(), out lookupCategory);
 
                     RadioButtonList rbl = (RadioButtonList)(pnlSurfaceForm.FindControl(txtId));
                     TextBox tb = (TextBox)(pnlSurfaceForm.FindControl("reason" + txtId));
@@ -1832,7 +1832,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                         if (!this.IsClone || (this.IsClone && isCloneable))
                         {
                             EnumerableRowCollection<DataRow> values = fieldValues.Where(fieldValue => fieldValue.Field<int?>("surfaceId") == _surfaceItem.surfaceId
-                                                          && fieldValue.Field<int?>("surfaceFieldId") == sri_recId
+                                                          && fieldValue.Field<int?>("surfaceFieldId") == fieldRecId
                                                           && (fieldValue.Field<int?>("surfaceItemId") == (base.IsClone
                                                                                                             ? base.SurfaceAppItemId
                                                                                                             : (_surfaceItem.recId))));
@@ -1957,16 +1957,16 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                         }
 
-                        if (rbl.SelectedItem != null && (!expandedGroupIds.Contains("|" + sri_parentId + "|")))
+                        if (rbl.SelectedItem != null && (!expandedGroupIds.Contains("|" + fieldParentId + "|")))
                         {
-                            expandedGroupIds += "|" + sri_parentId + "|";
+                            expandedGroupIds += "|" + fieldParentId + "|";
                         }
                     }
                 }
                 #endregion
 
                 #region caps
-                foreach (DataRow caps in exposedFieldValues.Where(caps => caps.Field<int>("surfaceFieldTypeId").Equals((int)(pNums.FieldType.Memo))).ToList())
+                foreach (DataRow caps in exposedFieldValues.Where(caps => caps.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Memo)).ToList())
                 {
                     bool isControlled = false;
                     bool isReadOnly = false;
@@ -1990,8 +1990,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                         }
                     }
 
-                    int sri_recId = int.Parse(caps["recId"].ToString());
-                    int sri_parentId = int.Parse(caps["parentId"].ToString());
+                    int fieldRecId = int.Parse(caps["recId"].ToString());
+                    int fieldParentId = int.Parse(caps["parentId"].ToString());
                     var txtId = caps["surfaceFieldName"].ToString();
                     TextBox tbox = (TextBox)(pnlSurfaceForm.FindControl(txtId));
 
@@ -2000,7 +2000,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                         tbox.Text = "";
 
                         EnumerableRowCollection<DataRow> capValues = fieldValues.Where(fieldValue => fieldValue.Field<int?>("surfaceId") == _surfaceItem.surfaceId
-                                                          && fieldValue.Field<int?>("surfaceFieldId") == sri_recId
+                                                          && fieldValue.Field<int?>("surfaceFieldId") == fieldRecId
                                                           && (fieldValue.Field<int?>("surfaceItemId") == _surfaceItem.recId));
                         if (capValues.Count() > 0)
                         {
@@ -2013,16 +2013,16 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                         tbox.Enabled = editable;
 
-                        if (tbox.Text != "" && !expandedGroupIds.Contains("|" + sri_parentId + "|"))
+                        if (tbox.Text != "" && !expandedGroupIds.Contains("|" + fieldParentId + "|"))
                         {
-                            expandedGroupIds += "|" + sri_parentId + "|";
+                            expandedGroupIds += "|" + fieldParentId + "|";
                         }
                     }
                 }
                 #endregion
 
                 #region calculated
-                foreach (DataRow calcFlds in exposedFieldValues.Where(fflds => fflds.Field<int>("surfaceFieldTypeId").Equals((int)(pNums.FieldType.Calculated))).ToList())
+                foreach (DataRow calcFlds in exposedFieldValues.Where(fflds => fflds.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Calculated)).ToList())
                 {
                     bool isControlled = false;
                     bool isReadOnly = false;
@@ -2048,9 +2048,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                         }
                     }
 
-                    int sri_recId = int.Parse(calcFlds["recId"].ToString());
-                    int sri_parentId = int.Parse(calcFlds["parentId"].ToString());
-                    int sri_surfaceId = int.Parse(calcFlds["surfaceId"].ToString());
+                    int fieldRecId = int.Parse(calcFlds["recId"].ToString());
+                    int fieldParentId = int.Parse(calcFlds["parentId"].ToString());
+                    int fieldSurfaceId = int.Parse(calcFlds["surfaceId"].ToString());
                     var txtId = calcFlds["surfaceFieldName"].ToString();
                     int actionType = 0;
                     int.TryParse(calcFlds["actionType"].ToString(), out actionType);
@@ -2125,7 +2125,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                         else if (!this.IsClone || (this.IsClone && isCloneable))
                         {
                             EnumerableRowCollection<DataRow> calcValues = fieldValues.Where(fieldValue => fieldValue.Field<int?>("surfaceId") == _surfaceItem.surfaceId
-                                                          && fieldValue.Field<int?>("surfaceFieldId") == sri_recId
+                                                          && fieldValue.Field<int?>("surfaceFieldId") == fieldRecId
                                                           && (fieldValue.Field<int?>("surfaceItemId") == _surfaceItem.recId));
                             if (calcValues.Count() > 0)
                             {
@@ -2157,7 +2157,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                                                 DateTime? dobValue = null;
 
-                                                foreach (oSurfaceFieldData source in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId,surfaceFieldID", sri_surfaceId + "," + calcItemId + "," + actionSource))
+                                                foreach (oSurfaceFieldData source in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId,surfaceFieldID", fieldSurfaceId + "," + calcItemId + "," + actionSource))
                                                 {
                                                     dobValue = source.surfaceFieldValueDate;
                                                     break;
@@ -2247,16 +2247,16 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                             tbox.Enabled = editable;
                         }
 
-                        if (tbox.Text != "" && !expandedGroupIds.Contains("|" + sri_parentId + "|"))
+                        if (tbox.Text != "" && !expandedGroupIds.Contains("|" + fieldParentId + "|"))
                         {
-                            expandedGroupIds += "|" + sri_parentId + "|";
+                            expandedGroupIds += "|" + fieldParentId + "|";
                         }
                     }
                 }
                 #endregion
 
                 #region addresses
-                foreach (DataRow addrFlds in exposedFieldValues.Where(addrFlds => addrFlds.Field<int>("surfaceFieldTypeId").Equals((int)(pNums.FieldType.Html))).ToList())
+                foreach (DataRow addrFlds in exposedFieldValues.Where(addrFlds => addrFlds.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Html)).ToList())
                 {
                     bool isControlled = false;
                     bool isReadOnly = false;
@@ -2282,25 +2282,25 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                         }
                     }
 
-                    int sri_recId = int.Parse(addrFlds["recId"].ToString());
-                    int sri_parentId = int.Parse(addrFlds["parentId"].ToString());
-                    int sri_surfaceId = int.Parse(addrFlds["surfaceId"].ToString());
+                    int fieldRecId = int.Parse(addrFlds["recId"].ToString());
+                    int fieldParentId = int.Parse(addrFlds["parentId"].ToString());
+                    int fieldSurfaceId = int.Parse(addrFlds["surfaceId"].ToString());
                     var txtId = addrFlds["surfaceFieldName"].ToString();
 
                     // Address parts are separate controls named txtId1, txtId2, and so on. The
                     // loop clears each one and stops at the first missing name, or at 50.
                     bool more = false;
-                    int t = 0;
+                    int rowCounter = 0;
                     do
                     {
                         more = false;
-                        t = t + 1;
+                        rowCounter = rowCounter + 1;
 
                         // Under STUD-1, part 2 is a suburb dropdown named with a "dd" suffix and
                         // is reset to its "Select" entry.
-                        if ((t == 2) && (setup.code == "STUD-1"))
+                        if ((rowCounter == 2) && (setup.code == "STUD-1"))
                         {
-                            DropDownList ddlAddress = (DropDownList)(pnlSurfaceForm.FindControl(txtId + t + "dd"));
+                            DropDownList ddlAddress = (DropDownList)(pnlSurfaceForm.FindControl(txtId + rowCounter + "dd"));
                             if (ddlAddress != null)
                             {
                                 more = true;
@@ -2309,13 +2309,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 ddlAddress.DataTextField = "display";
                                 ddlAddress.DataBind();
 
-                                ddlAddress.Items.Insert(0, new System.Web.UI.WebControls.ListItem("Select", "0"));
+                                ddlAddress.Items.Insert(0, new ListItem("Select", "0"));
                                 ddlAddress.SelectedIndex = 0;
                             }
                         }
                         else
                         {
-                            TextBox txtAddress = (TextBox)(pnlSurfaceForm.FindControl(txtId + t));
+                            TextBox txtAddress = (TextBox)(pnlSurfaceForm.FindControl(txtId + rowCounter));
                             if (txtAddress != null)
                             {
                                 txtAddress.Text = "";
@@ -2323,19 +2323,19 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                                 // Under STUD-1, part 4 is fixed to "Western Cape" and locked, even
                                 // before stored values are applied.
-                                if ((t == 4) && (setup.code == "STUD-1"))
+                                if ((rowCounter == 4) && (setup.code == "STUD-1"))
                                 {
                                     txtAddress.Text = "Western Cape";
                                     txtAddress.Enabled = false;
                                 }
                             }
                         }
-                    } while (more && t < 50);
+                    } while (more && rowCounter < 50);
 
                     if (!this.IsClone || (this.IsClone && isCloneable))
                     {
                         EnumerableRowCollection<DataRow> addrValues = fieldValues.Where(fieldValue => fieldValue.Field<int?>("surfaceId") == _surfaceItem.surfaceId
-                                                          && fieldValue.Field<int?>("surfaceFieldId") == sri_recId
+                                                          && fieldValue.Field<int?>("surfaceFieldId") == fieldRecId
                                                           && (fieldValue.Field<int?>("surfaceItemId") == _surfaceItem.recId));
 
                         if (addrValues.Count() > 0)
@@ -2344,18 +2344,18 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                             {
                                 var adrValues = adrRow["surfaceFieldValueChar"].ToString();
 
-                                int t1 = 0;
+                                int partNumber = 0;
                                 // Stored parts are separated by "~|~". A part is applied only when
                                 // its character at index 1 equals its position, and the text from
                                 // index 3 on is the value. Only positions 1 to 9 can match one
                                 // character.
                                 foreach (var addressItem in adrValues.Split(new string[] { "~|~" }, StringSplitOptions.None))
                                 {
-                                    t1 = t1 + 1;
+                                    partNumber = partNumber + 1;
 
-                                    if ((t1 == 2) && (setup.code == "STUD-1"))
+                                    if ((partNumber == 2) && (setup.code == "STUD-1"))
                                     {
-                                        DropDownList ddlAddress = (DropDownList)(pnlSurfaceForm.FindControl(txtId + t1 + "dd"));
+                                        DropDownList ddlAddress = (DropDownList)(pnlSurfaceForm.FindControl(txtId + partNumber + "dd"));
                                         if (ddlAddress != null)
                                         {
                                             ddlAddress.Items.Clear();
@@ -2368,7 +2368,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                                 ddlAddress.DataBind();
                                             }
 
-                                            ddlAddress.Items.Insert(0, new System.Web.UI.WebControls.ListItem("Select", "0"));
+                                            ddlAddress.Items.Insert(0, new ListItem("Select", "0"));
                                             ddlAddress.SelectedIndex = 0;
 
                                             // An item shorter than 3 characters holds no value
@@ -2382,23 +2382,23 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                     }
                                     else
                                     {
-                                        TextBox tbAddress = (TextBox)(pnlSurfaceForm.FindControl(txtId + t1));
-                                        if (tbAddress != null && addressItem.Length >= 3 && (addressItem.Substring(1, 1) == t1.ToString()))
+                                        TextBox tbAddress = (TextBox)(pnlSurfaceForm.FindControl(txtId + partNumber));
+                                        if (tbAddress != null && addressItem.Length >= 3 && (addressItem.Substring(1, 1) == partNumber.ToString()))
                                         {
                                             // Address boxes take the edit state only when a stored
                                             // part fills them. Boxes left empty keep the state
                                             // they already had.
                                             tbAddress.Enabled = editable;
                                             tbAddress.Text = addressItem.Substring(3);
-                                            if ((t1 == 4) && (setup.code == "STUD-1"))
+                                            if ((partNumber == 4) && (setup.code == "STUD-1"))
                                             {
                                                 tbAddress.Text = "Western Cape";
                                                 tbAddress.Enabled = false;
                                             }
 
-                                            if (tbAddress.Text != "" && !expandedGroupIds.Contains("|" + sri_parentId + "|"))
+                                            if (tbAddress.Text != "" && !expandedGroupIds.Contains("|" + fieldParentId + "|"))
                                             {
-                                                expandedGroupIds += "|" + sri_parentId + "|";
+                                                expandedGroupIds += "|" + fieldParentId + "|";
                                             }
                                         }
                                     }
@@ -2410,7 +2410,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 #endregion
 
                 #region checkboxlists
-                foreach (DataRow checkblsts in exposedFieldValues.Where(checkblsts => checkblsts.Field<int>("surfaceFieldTypeId").Equals((int)(pNums.FieldType.CheckBoxList))).ToList())
+                foreach (DataRow checkblsts in exposedFieldValues.Where(checkblsts => checkblsts.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.CheckBoxList)).ToList())
                 {
                     bool isControlled = false;
                     bool isReadOnly = false;
@@ -2438,9 +2438,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                         }
                     }
 
-                    int sri_recId = int.Parse(checkblsts["recId"].ToString());
-                    int sri_parentId = int.Parse(checkblsts["parentId"].ToString());
-                    int sri_surfaceId = int.Parse(checkblsts["surfaceId"].ToString());
+                    int fieldRecId = int.Parse(checkblsts["recId"].ToString());
+                    int fieldParentId = int.Parse(checkblsts["parentId"].ToString());
+                    int fieldSurfaceId = int.Parse(checkblsts["surfaceId"].ToString());
                     var txtId = checkblsts["surfaceFieldName"].ToString();
 
                     // alternateView uses a real CheckBoxList. Otherwise the field is a panel of
@@ -2454,7 +2454,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                             if (!this.IsClone || (this.IsClone && isCloneable))
                             {
                                 EnumerableRowCollection<DataRow> cblValues = fieldValues.Where(fieldValue => fieldValue.Field<int?>("surfaceId") == _surfaceItem.surfaceId
-                                                              && fieldValue.Field<int?>("surfaceFieldId") == sri_recId
+                                                              && fieldValue.Field<int?>("surfaceFieldId") == fieldRecId
                                                               && (fieldValue.Field<int?>("surfaceItemId") == _surfaceItem.recId));
                                 if (cblValues.Count() > 0)
                                 {
@@ -2483,9 +2483,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                             cbl.Enabled = editable;
 
-                            if (cbl.Items.GetSelectedItems().Count() > 0 && !expandedGroupIds.Contains("|" + sri_parentId + "|"))
+                            if (cbl.Items.GetSelectedItems().Count() > 0 && !expandedGroupIds.Contains("|" + fieldParentId + "|"))
                             {
-                                expandedGroupIds += "|" + sri_parentId + "|";
+                                expandedGroupIds += "|" + fieldParentId + "|";
                             }
                         }
                     }
@@ -2496,14 +2496,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                         {
                             // Every checkbox is first unticked and its reason box is cleared and
                             // disabled, so that only stored items end up ticked.
-                            foreach (System.Web.UI.Control ctrl in pnl.Controls)
+                            foreach (Control ctrl in pnl.Controls)
                             {
                                 if ((ctrl != null) && (ctrl.Controls.Count > 0))
                                 {
-                                    Control ex = ctrl.Controls[0];
-                                    if (ex.GetType() == typeof(System.Web.UI.WebControls.CheckBox))
+                                    Control checkBoxItem = ctrl.Controls[0];
+                                    if (checkBoxItem.GetType() == typeof(CheckBox))
                                     {
-                                        CheckBox cb = (CheckBox)ex;
+                                        CheckBox cb = (CheckBox)checkBoxItem;
                                         cb.Checked = false;
 
                                         TextBox tb = (TextBox)(ctrl.FindControl(cb.ID + "Text"));
@@ -2519,7 +2519,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                             if (!this.IsClone || (this.IsClone && isCloneable))
                             {
                                 EnumerableRowCollection<DataRow> cblValues = fieldValues.Where(fieldValue => fieldValue.Field<int?>("surfaceId") == _surfaceItem.surfaceId
-                                                              && fieldValue.Field<int?>("surfaceFieldId") == sri_recId
+                                                              && fieldValue.Field<int?>("surfaceFieldId") == fieldRecId
                                                               && (fieldValue.Field<int?>("surfaceItemId") == _surfaceItem.recId));
                                 if (cblValues.Count() > 0)
                                 {
@@ -2562,9 +2562,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                                         tb.Enabled = true;
                                                     }
 
-                                                    if (!expandedGroupIds.Contains("|" + sri_parentId + "|"))
+                                                    if (!expandedGroupIds.Contains("|" + fieldParentId + "|"))
                                                     {
-                                                        expandedGroupIds += "|" + sri_parentId + "|";
+                                                        expandedGroupIds += "|" + fieldParentId + "|";
                                                     }
                                                 }
                                             }
@@ -2575,9 +2575,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                             // Only checkboxes that sit directly in the panel are checked for
                             // auto-postback toggles.
-                            foreach (System.Web.UI.Control ctrln in pnl.Controls)
+                            foreach (Control ctrln in pnl.Controls)
                             {
-                                if (ctrln.GetType() == typeof(System.Web.UI.WebControls.CheckBox))
+                                if (ctrln.GetType() == typeof(CheckBox))
                                 {
                                     CheckBox cb = (CheckBox)ctrln;
                                     if (cb.AutoPostBack)
@@ -2597,7 +2597,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 // Related-field rows point at a ControllerControl field through relationalFields.
                 // That controller's state is applied first, before the controllers placed on this
                 // form.
-                IEnumerable<DataRow> relatedFields = exposedFieldValues.Where(relFlds => relFlds.Field<int>("surfaceFieldTypeId").Equals((int)(pNums.FieldType.RelatedFields)));
+                IEnumerable<DataRow> relatedFields = exposedFieldValues.Where(relFlds => relFlds.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.RelatedFields));
 
                 foreach (DataRow relationalRows in relatedFields.ToList())
                 {
@@ -2612,18 +2612,18 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 }
 
                 /*Go through Controller Control fields*/
-                foreach (DataRow ctrlFlds in exposedFieldValues.Where(ctrlFlds => ctrlFlds.Field<int>("surfaceFieldTypeId").Equals((int)(pNums.FieldType.ControllerControl))).ToList())
+                foreach (DataRow ctrlFlds in exposedFieldValues.Where(ctrlFlds => ctrlFlds.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.ControllerControl)).ToList())
                 {
                     SetSurfaceControlState(_surfaceItem, fieldValues, ctrlFlds, null);
                 }
 
-                EnumerableRowCollection<DataRow> buttons = exposedFieldValues.Where(btnFlds => btnFlds.Field<int>("surfaceFieldTypeId").Equals((int)(pNums.FieldType.Button)));
+                EnumerableRowCollection<DataRow> buttons = exposedFieldValues.Where(btnFlds => btnFlds.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Button));
 
                 /*Go through Button fields*/
                 foreach (DataRow btnFlds in buttons.ToList())
                 {
-                    int sri_recId = int.Parse(btnFlds["recId"].ToString());
-                    int sri_parentId = int.Parse(btnFlds["parentId"].ToString());
+                    int fieldRecId = int.Parse(btnFlds["recId"].ToString());
+                    int fieldParentId = int.Parse(btnFlds["parentId"].ToString());
                     var txtId = btnFlds["surfaceFieldName"].ToString();
                     Button btn = (Button)(pnlSurfaceForm.FindControl(txtId));
                     if (btn != null)
@@ -2657,16 +2657,16 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 #endregion
 
                 #region images
-                IEnumerable<DataRow> imageFields = exposedFieldValues.Where(imgFlds => imgFlds.Field<int>("surfaceFieldTypeId").Equals((int)(pNums.FieldType.Picture)));
+                IEnumerable<DataRow> imageFields = exposedFieldValues.Where(imgFlds => imgFlds.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Picture));
 
                 foreach (DataRow imageRows in imageFields.ToList())
                 {
                     bool isCloneable = false;
                     bool.TryParse(imageRows["isCloneable"].ToString(), out isCloneable);
 
-                    int sri_recId = int.Parse(imageRows["recId"].ToString());
-                    int sri_parentId = int.Parse(imageRows["parentId"].ToString());
-                    int sri_surfaceId = int.Parse(imageRows["surfaceId"].ToString());
+                    int fieldRecId = int.Parse(imageRows["recId"].ToString());
+                    int fieldParentId = int.Parse(imageRows["parentId"].ToString());
+                    int fieldSurfaceId = int.Parse(imageRows["surfaceId"].ToString());
                     var txtId = imageRows["surfaceFieldName"].ToString();
 
                     HtmlGenericControl img = (HtmlGenericControl)pnlSurfaceForm.FindControl(txtId + "Div");
@@ -2679,7 +2679,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                         if (!this.IsClone || (this.IsClone && isCloneable))
                         {
                             EnumerableRowCollection<DataRow> imgList = fieldValues.Where(fieldValue => fieldValue.Field<int?>("surfaceId") == _surfaceItem.surfaceId
-                                                          && fieldValue.Field<int?>("surfaceFieldId") == sri_recId
+                                                          && fieldValue.Field<int?>("surfaceFieldId") == fieldRecId
                                                           && (fieldValue.Field<int?>("surfaceItemId") == _surfaceItem.recId));
                             if (imgList.Count() > 0)
                             {
@@ -2687,9 +2687,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 {
                                     path = "/upload/surface/" + imgListRow["surfaceFieldValueChar"].ToString();
 
-                                    if (!expandedGroupIds.Contains("|" + sri_parentId + "|"))
+                                    if (!expandedGroupIds.Contains("|" + fieldParentId + "|"))
                                     {
-                                        expandedGroupIds += "|" + sri_parentId + "|";
+                                        expandedGroupIds += "|" + fieldParentId + "|";
                                     }
                                 }
                             }
@@ -2703,7 +2703,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                 #region GRIDS
                 /* Populate grids*/
-                foreach (DataRow grids in exposedFieldValues.Where(grids => grids.Field<int>("surfaceFieldTypeId").Equals((int)(pNums.FieldType.Grid))).ToList())
+                foreach (DataRow grids in exposedFieldValues.Where(grids => grids.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Grid)).ToList())
                 {
                     bool isControlled = false;
                     bool isReadOnly = false;
@@ -2834,7 +2834,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 Repeater rpt = null;
                                 foreach (Control ctl in gridPanel.Controls)
                                 {
-                                    if (ctl.GetType() == typeof(System.Web.UI.WebControls.Repeater))
+                                    if (ctl.GetType() == typeof(Repeater))
                                     {
                                         rpt = (Repeater)ctl;
                                         // The aggregates are worked out from the child rows before
@@ -2864,7 +2864,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                         // Edit type 3 opens the first child row for inline editing
                                         // straight away. Only the first grid-options row is
                                         // checked.
-                                        if (options.allowEdit == true && options.surfaceGridEditTypeId == 3)
+                                        if (options.allowEdit == true && options.surfaceGridEditTypeId == (int)pNums.SurfaceGridEditType.Grid)
                                         {
                                             int itemId = int.Parse(childSurfaceItems.Rows[0]["itemId"].ToString());
                                             RepeaterItem rptItem = rpt.Items[0];
@@ -2886,16 +2886,16 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                 /*Set expand accordion ids*/
                 string expandAccordionIds = "";
-                foreach (DataRow groups in exposedFieldValues.Where(groups => groups.Field<int>("surfaceFieldTypeId").Equals((int)(pNums.FieldType.Group))).ToList())
+                foreach (DataRow groups in exposedFieldValues.Where(groups => groups.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Group)).ToList())
                 {
                     bool isControlled = false;
                     bool.TryParse(groups["isControlled"].ToString(), out isControlled);
-                    int sri_recId = int.Parse(groups["recId"].ToString());
+                    int fieldRecId = int.Parse(groups["recId"].ToString());
                     var txtId = groups["surfaceFieldName"].ToString();
 
                     // Only controlled groups can be expanded, and only when a field inside them
                     // holds a value. The ids are sent as "togA,togB".
-                    if (isControlled && expandedGroupIds.Contains("|" + sri_recId + "|"))
+                    if (isControlled && expandedGroupIds.Contains("|" + fieldRecId + "|"))
                     {
                         if (expandAccordionIds == string.Empty)
                         {
@@ -2920,7 +2920,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                     // wizard buttons in place of the save buttons.
                     if (!wizardCompleted && (currentUser.userType == 1 || currentUser.mimicUserType == 1 || setup.code == "GLOB-1"))
                     {
-                        OrderedEnumerableRowCollection<DataRow> tabRows = exposedFieldValues.Where(tabs => ((tabs.Field<int>("surfaceFieldTypeId").Equals((int)(pNums.FieldType.Tab)))
+                        OrderedEnumerableRowCollection<DataRow> tabRows = exposedFieldValues.Where(tabs => ((tabs.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Tab))
                                                                                 && (tabs.Field<bool>("isActive").Equals(true))
                                                                                 && (tabs.Field<int>("parentId").Equals(0))
                                                                                 )).OrderBy(tabs => tabs.Field<int>("sequence"));
@@ -2940,7 +2940,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                     }
                     else
                     {
-                        OrderedEnumerableRowCollection<DataRow> tabRows = exposedFieldValues.Where(tabs => ((tabs.Field<int>("surfaceFieldTypeId").Equals((int)(pNums.FieldType.Tab)))
+                        OrderedEnumerableRowCollection<DataRow> tabRows = exposedFieldValues.Where(tabs => ((tabs.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Tab))
                                                                                     && (tabs.Field<bool>("isActive").Equals(true))
                                                                                     && (tabs.Field<int>("parentId").Equals(0))
                                                                                     )).OrderBy(tabs => tabs.Field<int>("sequence"));
@@ -2955,7 +2955,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                         if (setup.code == "SHOU-1" || setup.code == "GLOB-1")
                         {
-                            if ((currentUser.userType >= 2 && currentUser.userType != 5) || (currentUser.mimicUserType >= 2 && currentUser.userType == 5))
+                            if ((currentUser.userType >= 2 && currentUser.userType != (int)pNums.UserType.Mimic) || (currentUser.mimicUserType >= 2 && currentUser.userType == (int)pNums.UserType.Mimic))
                             {
                                 if (base.SurfaceApp.isWizzard)
                                 {
@@ -2973,8 +2973,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                                             if (tab.isHiddenFromWizzard)
                                             {
-                                                if ((this.User.userType >= tab.accessLevel && this.User.userType != 5)
-                                                        || (this.User.mimicUserType >= tab.accessLevel && this.User.userType == 5))
+                                                if ((this.User.userType >= tab.accessLevel && this.User.userType != (int)pNums.UserType.Mimic)
+                                                        || (this.User.mimicUserType >= tab.accessLevel && this.User.userType == (int)pNums.UserType.Mimic))
                                                 {
                                                     break;
                                                 }
@@ -3004,7 +3004,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                         // Low-level SHOU-1 users get the single-item save button. The buttons in
                         // both branches validate all wizard tabs on the client instead of one
                         // validation group.
-                        if (setup.code == "SHOU-1" && ((currentUser.userType < 2 && currentUser.userType != 5) || (currentUser.mimicUserType < 2 && currentUser.userType == 5)))
+                        if (setup.code == "SHOU-1" && ((currentUser.userType < 2 && currentUser.userType != (int)pNums.UserType.Mimic) || (currentUser.mimicUserType < 2 && currentUser.userType == (int)pNums.UserType.Mimic)))
                         {
                             pnlFormButtons.Visible = false;
                             pnlFormButtonsSingleItem.Visible = true;
@@ -3044,7 +3044,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                     lnkRefresh.Visible = true;
                     lnkBack.Visible = true;
 
-                    OrderedEnumerableRowCollection<DataRow> tabRows = exposedFieldValues.Where(tabs => ((tabs.Field<int>("surfaceFieldTypeId").Equals((int)(pNums.FieldType.Tab)))
+                    OrderedEnumerableRowCollection<DataRow> tabRows = exposedFieldValues.Where(tabs => ((tabs.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Tab))
                                                                                         && (tabs.Field<bool>("isActive").Equals(true))
                                                                                         && (tabs.Field<int>("parentId").Equals(0))
                                                                                         )).OrderBy(tabs => tabs.Field<int>("sequence"));

@@ -22,7 +22,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
         /// </summary>
         private void PopulateSurfaceFormCustom(oSurfaceItem _surfaceItem, Boolean isNew = false)
         {
-            Boolean isTofilUsers = false;
+            Boolean wizardCompleted = false;
             try
             {
                 Boolean saveClicked = false;
@@ -53,7 +53,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                             DataTable _actions = xData.GetTypedTable("recId", typeof(oSurfaceAction), "", "pal_");
                             foreach (DataRow action in _actions.Rows)
                             {
-                                if (Int32.Parse(action["actionType"].ToString()) == Convert.ToInt32((int)oSurfaceActionType.To_Value))
+                                if (Int32.Parse(action["actionType"].ToString()) == (int)oSurfaceActionType.To_Value)
                                 {
                                     if (action["action"].ToString() == "Divide")
                                     {
@@ -70,7 +70,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                         _setLookup.recId = Int32.Parse(action["recId"].ToString());
                                     }
                                 }
-                                else if (Int32.Parse(action["actionType"].ToString()) == Convert.ToInt32((int)oSurfaceActionType.Aggregate))
+                                else if (Int32.Parse(action["actionType"].ToString()) == (int)oSurfaceActionType.Aggregate)
                                 {
                                     if (action["action"].ToString() == "Sum")
                                     {
@@ -80,7 +80,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                         _setAggregateSum.recId = Int32.Parse(action["recId"].ToString());
                                     }
                                 }
-                                else if (Int32.Parse(action["actionType"].ToString()) == Convert.ToInt32((int)oSurfaceActionType.To_Field))
+                                else if (Int32.Parse(action["actionType"].ToString()) == (int)oSurfaceActionType.To_Field)
                                 {
                                     if (action["action"].ToString() == "Sum")
                                     {
@@ -120,18 +120,18 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 }
                             }
 
-                            String postPopulateJs = "";
+                            String expandedGroupIds = "";
                                 // Field types 16 and 2 are shown only to users whose userType is
                                 // at least the row's accessLevel. A missing or unparsable level
                                 // counts as 0, which shows the section to every user type of 0 or
                                 // more. Rows flagged hidden are left as they are.
-                                foreach (DataRow frow in surfaceStructure.AsEnumerable().Where(groupHeads => groupHeads.Field<int>("surfaceFieldTypeId").Equals(16) | groupHeads.Field<int>("surfaceFieldTypeId").Equals(2)).ToList())
+                                foreach (DataRow frow in surfaceStructure.AsEnumerable().Where(groupHeads => groupHeads.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Section) | groupHeads.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Group)).ToList())
                                 {
-                                    String defaultName = frow["surfaceFieldName"].ToString();
+                                    String surfaceFieldName = frow["surfaceFieldName"].ToString();
                                     int surfaceType = Int32.Parse(frow["surfaceFieldTypeId"].ToString());
                                     int accessLevel = 0;
                                     Int32.TryParse(frow["accessLevel"].ToString(), out accessLevel);
-                                    Control ctrl = pnlSurfaceForm.FindControl("divf" + defaultName);
+                                    Control ctrl = pnlSurfaceForm.FindControl("divf" + surfaceFieldName);
                                     Boolean isHidden = false;
                                     Boolean.TryParse(frow["isHidden"].ToString(), out isHidden);
                                     // With a non-short-circuit &, both operands are evaluated
@@ -141,13 +141,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                         ctrl.Visible = (_activeUser.userType >= accessLevel);
                                 }
 
-                            foreach (DataRow frow in surfaceStructure.AsEnumerable().Where(labels => labels.Field<int>("surfaceFieldTypeId").Equals(29)).ToList())
+                            foreach (DataRow frow in surfaceStructure.AsEnumerable().Where(labels => labels.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Label)).ToList())
                             {
                                 Boolean isControlled = false;
                                 Boolean isReadOnly = false;
                                 Boolean.TryParse(frow["isControlled"].ToString(), out isControlled);
                                 Boolean.TryParse(frow["isReadOnly"].ToString(), out isReadOnly);
-                                Boolean contCont = (!isReadOnly && !isControlled);
+                                Boolean passIfControlled = (!isReadOnly && !isControlled);
 
                                 // This block is empty, so new, cloned and unfinished wizard items
                                 // get no special handling for label fields.
@@ -155,20 +155,20 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 { }
 
                                 Int32 surfaceId = Int32.Parse(frow["surfaceId"].ToString());
-                                String defaultName = frow["surfaceFieldName"].ToString();
+                                String surfaceFieldName = frow["surfaceFieldName"].ToString();
                                 //check default and existing section name's
-                                String type = frow["surfaceFieldDisplay"].ToString();
-                                String newText = frow["controlText"].ToString();
+                                String surfaceFieldDisplay = frow["surfaceFieldDisplay"].ToString();
+                                String controlText = frow["controlText"].ToString();
                                 // A non-empty controlText replaces the field's display name as the
                                 // caption.
-                                if (newText != String.Empty)
-                                    type = newText;
+                                if (controlText != String.Empty)
+                                    surfaceFieldDisplay = controlText;
                                 String relationalSurface = frow["relationalSurface"].ToString();
                                 String relationalValues = frow["relationalValues"].ToString();
                                 String relationalFieldId = frow["relationalFields"].ToString();
 
-                                Boolean pre = false;
-                                Boolean.TryParse(frow["defaultToCurrent"].ToString(), out pre);
+                                Boolean defaultToCurrent = false;
+                                Boolean.TryParse(frow["defaultToCurrent"].ToString(), out defaultToCurrent);
                                 Boolean isComparable = false;
                                 Boolean.TryParse(frow["isComparable"].ToString(), out isComparable);
                                 int dateTypeId = 0;
@@ -189,7 +189,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 // value are not filled.
                                 if (isReadOnly)
                                 {
-                                    Control srt = this.FindControl("srt" + defaultName);
+                                    Control srt = this.FindControl("srt" + surfaceFieldName);
                                     if (srt != null) srt.Visible = false;
                                 }
                                 else
@@ -198,15 +198,15 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                     //intercept type for Date
                                     //retrieve setup for relationalSurface
                                     Boolean found = false;
-                                    String val = String.Empty;
-                                    String ctrlHeader = String.Empty;
+                                    String outputDisplay = String.Empty;
+                                    String outputValue = String.Empty;
                                     if (relationalSurface == "user")
                                     {
                                         //instantly know we getting logged in user as default value
-                                        foreach (ovUserShared u in xData.GetTypedByCriteriaSpecific("recId", typeof(ovUserShared), "recId", (_surfaceItem.updatedBy > 0 ? _surfaceItem.updatedBy : _surfaceItem.createdBy).ToString(), ""))
+                                        foreach (ovUserShared user in xData.GetTypedByCriteriaSpecific("recId", typeof(ovUserShared), "recId", (_surfaceItem.updatedBy > 0 ? _surfaceItem.updatedBy : _surfaceItem.createdBy).ToString(), ""))
                                         {
-                                            val = type;
-                                            ctrlHeader = u.userDisplay;
+                                            outputDisplay = surfaceFieldDisplay;
+                                            outputValue = user.userDisplay;
                                         }
                                     }
                                     else if (relationalSurface == "date")
@@ -217,14 +217,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                         // form of the current culture.
                                         if (_surfaceItem.dateCreated > new DateTime(1901, 1, 1) || _surfaceItem.dateUpdated > new DateTime(1901, 1, 1))
                                         {
-                                            val = type;
-                                            ctrlHeader = String.Format("{0:g}", (_surfaceItem.dateUpdated > new DateTime(1901, 1, 1) ? _surfaceItem.dateUpdated : _surfaceItem.dateCreated));
+                                            outputDisplay = surfaceFieldDisplay;
+                                            outputValue = String.Format("{0:g}", (_surfaceItem.dateUpdated > new DateTime(1901, 1, 1) ? _surfaceItem.dateUpdated : _surfaceItem.dateCreated));
                                         }
                                     }
                                     else if (relationalSurface == "static")
                                     {
-                                        val = type;
-                                        ctrlHeader = relationalValues;
+                                        outputDisplay = surfaceFieldDisplay;
+                                        outputValue = relationalValues;
                                     }
                                     else
                                     {
@@ -233,12 +233,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                             // caption, and no value is read.
                                             if (SurfaceApp.isLinkedSurface && relationalSurface != SurfaceApp.recId.ToString())
                                             {
-                                                val = type;
+                                                outputDisplay = surfaceFieldDisplay;
                                             }
                                             else
                                             {
                                                 //2. check if relationSurface is a valid id
-                                                Boolean iParent = false;
+                                                Boolean childItemFound = false;
                                                 // When the relation points at another surface, the
                                                 // code looks for a record on that surface whose
                                                 // parentSurfaceItemId field holds this item's id. If
@@ -246,13 +246,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                                 // becomes the item whose value is shown.
                                                 if (relationalSurface != _surfaceItem.surfaceId.ToString())
                                                 {
-                                                    foreach (oSurfaceField f in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "recId", relationalFieldId, ""))
+                                                    foreach (oSurfaceField field in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "recId", relationalFieldId, ""))
                                                     {
-                                                        foreach (oSurfaceField f2 in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldName", f.surfaceId.ToString() + "," + "parentSurfaceItemId", ""))
+                                                        foreach (oSurfaceField childItemField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldName", field.surfaceId.ToString() + "," + "parentSurfaceItemId", ""))
                                                         {
-                                                            foreach (oSurfaceFieldData fd in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceFieldID,surfaceFieldValueNum", f2.surfaceId.ToString() + "," + f2.recId.ToString() + "," + _surfaceItem.recId.ToString() + ""))
+                                                            foreach (oSurfaceFieldData fd in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceFieldID,surfaceFieldValueNum", childItemField.surfaceId.ToString() + "," + childItemField.recId.ToString() + "," + _surfaceItem.recId.ToString() + ""))
                                                             {
-                                                                iParent = true;
+                                                                childItemFound = true;
                                                                 surfaceItemId = fd.surfaceItemId;
                                                                 surfaceItemIdStr = surfaceItemId.ToString();
                                                             }
@@ -263,7 +263,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                                 // item is used instead, but only when it is set
                                                 // (greater than zero) and the relation points at
                                                 // another surface.
-                                                if (!iParent)
+                                                if (!childItemFound)
                                                 {
                                                     //3. check if it is parent
                                                     if (relationalSurface != _surfaceItem.surfaceId.ToString() && ParentSurfaceItemId > 0)
@@ -275,7 +275,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                                                 foreach (oSurfaceField sourceField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,recId", relationalSurface.ToString() + "," + relationalFieldId.ToString() + ""))
                                                 {
-                                                    val = sourceField.surfaceFieldDisplay;
+                                                    outputDisplay = sourceField.surfaceFieldDisplay;
                                                     foreach (oSurfaceFieldData fd in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceFieldID,surfaceItemId", relationalSurface.ToString() + "," + relationalFieldId.ToString() + "," + surfaceItemIdStr + ""))
                                                     {
                                                         switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), sourceField.surfaceFieldTypeId))
@@ -284,47 +284,47 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                                             case pNums.FieldType.Hyperlink:
                                                             case pNums.FieldType.Phonenumber:
                                                             case pNums.FieldType.Emailaddress:
-                                                                ctrlHeader = fd.surfaceFieldValueChar;
+                                                                outputValue = fd.surfaceFieldValueChar;
                                                                 break;
                                                             case pNums.FieldType.Numeric:
-                                                                ctrlHeader = fd.surfaceFieldValueNum.ToString();
+                                                                outputValue = fd.surfaceFieldValueNum.ToString();
                                                                 break;
                                                             case pNums.FieldType.Decimal:
-                                                                ctrlHeader = fd.surfaceFieldValueDecimal.ToString();
+                                                                outputValue = fd.surfaceFieldValueDecimal.ToString();
                                                                 break;
                                                             case pNums.FieldType.Date:
                                                                 // Date-only fields default to day/month/year.
                                                                 // Month-type fields show the month name and year,
                                                                 // and year-type fields show the year alone.
-                                                                String sFormat = "dd/MM/yyyy"; //default
-                                                                if (dateTypeId == Convert.ToInt32(pNums.DateType.Month))
-                                                                    sFormat = "MMMM yyyy";
-                                                                else if (dateTypeId == Convert.ToInt32(pNums.DateType.Year))
-                                                                    sFormat = "yyyy";
-                                                                ctrlHeader = fd.surfaceFieldValueDate.ToString(sFormat);
+                                                                String dateFormat = "dd/MM/yyyy"; //default
+                                                                if (dateTypeId == (int)pNums.DateType.Month)
+                                                                    dateFormat = "MMMM yyyy";
+                                                                else if (dateTypeId == (int)pNums.DateType.Year)
+                                                                    dateFormat = "yyyy";
+                                                                outputValue = fd.surfaceFieldValueDate.ToString(dateFormat);
                                                                 break;
                                                             case pNums.FieldType.Dropdown:
                                                             case pNums.FieldType.Relational:
-                                                                ctrlHeader = "";
+                                                                outputValue = "";
                                                                 // Only the first lookup row is taken; if there is
                                                                 // none, the header stays empty.
-                                                                foreach (oSurfaceLookup lkP in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", fd.surfaceFieldLookupID.ToString()))
+                                                                foreach (oSurfaceLookup picklistLookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", fd.surfaceFieldLookupID.ToString()))
                                                                 {
-                                                                    ctrlHeader = lkP.display;
+                                                                    outputValue = picklistLookup.display;
                                                                     break;
                                                                 }
                                                                 break;
                                                             case pNums.FieldType.YesNoTri:
-                                                                ctrlHeader = fd.surfaceFieldValueBool ? "Yes" : "No";
+                                                                outputValue = fd.surfaceFieldValueBool ? "Yes" : "No";
                                                                 break;
                                                             case pNums.FieldType.Calculated:
-                                                                ctrlHeader = "";
+                                                                outputValue = "";
                                                                 // A calculated source field is shown three ways:
                                                                 // through the lookup action, through a To_Value
                                                                 // action other than Divide (formatted decimal or
                                                                 // age), or through an aggregate sum. Any other case
                                                                 // falls back to the stored text value.
-                                                                if (sourceField.actionType == Convert.ToInt32((int)oSurfaceActionType.To_Value) && sourceField.action == _setLookup.recId)
+                                                                if (sourceField.actionType == (int)oSurfaceActionType.To_Value && sourceField.action == _setLookup.recId)
                                                                 {
                                                                     //convert numeric value from controller in order to get the associated display
                                                                     decimal valueDecimal = 0;
@@ -347,11 +347,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                                                             surfaceFieldValueDecimal = cfData.surfaceFieldValueDecimal;
                                                                             break;
                                                                         }
-                                                                        if (cfType == Convert.ToInt32((int)pNums.FieldType.Numeric))
+                                                                        if (cfType == (int)pNums.FieldType.Numeric)
                                                                         {
                                                                             isValueDecimalFormatted = Decimal.TryParse(surfaceFieldValueNum.ToString(), out valueDecimal);
                                                                         }
-                                                                        else if (cfType == Convert.ToInt32((int)pNums.FieldType.Decimal))
+                                                                        else if (cfType == (int)pNums.FieldType.Decimal)
                                                                         {
                                                                             isValueDecimalFormatted = true;
                                                                             valueDecimal = surfaceFieldValueDecimal;
@@ -360,53 +360,53 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                                                             isValueDecimalFormatted = Decimal.TryParse(surfaceFieldValueChar, out valueDecimal);
                                                                     }
                                                                     if (isValueDecimalFormatted)
-                                                                        ctrlHeader = this.CalculateLookup(frow, valueDecimal);
+                                                                        outputValue = this.CalculateLookup(frow, valueDecimal);
                                                                 }
-                                                                else if (sourceField.actionType == Convert.ToInt32((int)oSurfaceActionType.To_Value)
+                                                                else if (sourceField.actionType == (int)oSurfaceActionType.To_Value
                                                                         && sourceField.action != _setDivide.recId)
                                                                 {
-                                                                    ctrlHeader = utils.returnFormattedDecimal(Convert.ToString(fd.surfaceFieldValueDecimal), false);
+                                                                    outputValue = utils.returnFormattedDecimal(Convert.ToString(fd.surfaceFieldValueDecimal), false);
                                                                     // Only the first action row is examined, because of
                                                                     // the break at the end of the loop.
-                                                                    foreach (oSurfaceAction act in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceAction), "recId", sourceField.action.ToString()))
+                                                                    foreach (oSurfaceAction ageAction in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceAction), "recId", sourceField.action.ToString()))
                                                                     {
-                                                                        if (act.action == "Age")
+                                                                        if (ageAction.action == "Age")
                                                                         {
                                                                             //select the age and store it on the label
-                                                                            DateTime? dtValue = new DateTime?();
-                                                                            foreach (oSurfaceFieldData fdt in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId,surfaceFieldID", sourceField.surfaceId + "," + fd.surfaceItemId + "," + sourceField.actionSource))
+                                                                            DateTime? dobValue = new DateTime?();
+                                                                            foreach (oSurfaceFieldData source in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId,surfaceFieldID", sourceField.surfaceId + "," + fd.surfaceItemId + "," + sourceField.actionSource))
                                                                             {
-                                                                                dtValue = fdt.surfaceFieldValueDate;
+                                                                                dobValue = source.surfaceFieldValueDate;
                                                                                 break;
                                                                             }
 
                                                                             // This break leaves the action loop, so a missing
                                                                             // date keeps the formatted decimal as the header
                                                                             // instead of an age.
-                                                                            if (dtValue == null)
+                                                                            if (dobValue == null)
                                                                                 break;
 
                                                                             // Only whole years are shown; the age is measured up
                                                                             // to the server's current time.
-                                                                            ctrlHeader = utils.FormatAge(Convert.ToDateTime(dtValue), DateTime.Now).years.ToString();
+                                                                            outputValue = utils.FormatAge(Convert.ToDateTime(dobValue), DateTime.Now).years.ToString();
                                                                         }
                                                                         break;
                                                                     }
                                                                 }
-                                                                else if (actionType == Convert.ToInt32((int)oSurfaceActionType.Aggregate) && action == _setAggregateSum.recId)
+                                                                else if (actionType == (int)oSurfaceActionType.Aggregate && action == _setAggregateSum.recId)
                                                                 {
                                                                     //convert numeric value from controller in order to get the associated display
-                                                                    int actionParms = 0;
+                                                                    int childSurfaceId = 0;
                                                                     // The aggregate needs actionValue to parse as an
                                                                     // integer; when it does not, the header stays empty.
-                                                                    if (Int32.TryParse(actionValue, out actionParms))
-                                                                        ctrlHeader = utils.returnFormattedDecimal(xData.GetSurfaceAggregationSum(actionParms, actionSource, _surfaceItem.recId, false).ToString(), false);
+                                                                    if (Int32.TryParse(actionValue, out childSurfaceId))
+                                                                        outputValue = utils.returnFormattedDecimal(xData.GetSurfaceAggregationSum(childSurfaceId, actionSource, _surfaceItem.recId, false).ToString(), false);
                                                                 }
                                                                 else
-                                                                    ctrlHeader = fd.surfaceFieldValueChar;
+                                                                    outputValue = fd.surfaceFieldValueChar;
                                                                 break;
                                                             case pNums.FieldType.CheckboxList:
-                                                                ctrlHeader = "";
+                                                                outputValue = "";
                                                                 // Checkbox list values are stored as entries
                                                                 // separated by "~|~". An entry may carry a "~R~"
                                                                 // suffix, and only the part before it is used as the
@@ -415,27 +415,27 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                                                 String[] checkFields = fd.surfaceFieldValueChar.Split(new string[] { "~|~" }, StringSplitOptions.None);
                                                                 for (int l = 0; l < checkFields.Length; l++)
                                                                 {
-                                                                    String nvPair = checkFields[l];
-                                                                    String sVal = "";
-                                                                    if (nvPair.IndexOf("~R~") >= 0)
-                                                                        sVal = nvPair.Substring(0, nvPair.IndexOf("~R~"));
+                                                                    String checkItem = checkFields[l];
+                                                                    String checkValue = "";
+                                                                    if (checkItem.IndexOf("~R~") >= 0)
+                                                                        checkValue = checkItem.Substring(0, checkItem.IndexOf("~R~"));
                                                                     else
-                                                                        sVal = nvPair;
-                                                                    foreach (oSurfaceLookup lkP in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", sVal))
+                                                                        checkValue = checkItem;
+                                                                    foreach (oSurfaceLookup checkLookup in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", checkValue))
                                                                     {
                                                                         // The separator is added only after the first
                                                                         // display, so there is never a leading ", ".
-                                                                        if (ctrlHeader == String.Empty)
-                                                                            ctrlHeader = lkP.display;
+                                                                        if (outputValue == String.Empty)
+                                                                            outputValue = checkLookup.display;
                                                                         else
-                                                                            ctrlHeader = ctrlHeader + ", " + lkP.display;
+                                                                            outputValue = outputValue + ", " + checkLookup.display;
                                                                         // Only the first lookup row for each id is used.
                                                                         break;
                                                                     }
                                                                 }
                                                                 break;
                                                             case pNums.FieldType.ImageUpload:
-                                                                HtmlGenericControl imageDZ = (HtmlGenericControl)pnlSurfaceForm.FindControl(defaultName + "Div");
+                                                                HtmlGenericControl imageDZ = (HtmlGenericControl)pnlSurfaceForm.FindControl(surfaceFieldName + "Div");
                                                                 if (imageDZ != null)
                                                                 {
                                                                     String imagePath = "/images/placeholder.png";
@@ -456,7 +456,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                                                 found = true;
                                                                 break;
                                                             case pNums.FieldType.File:
-                                                                HtmlGenericControl childAttachmentList = (HtmlGenericControl)pnlSurfaceForm.FindControl(defaultName + "LabelfAttachments");
+                                                                HtmlGenericControl childAttachmentList = (HtmlGenericControl)pnlSurfaceForm.FindControl(surfaceFieldName + "LabelfAttachments");
                                                                 int childAttachmentSurfaceItemId = 0;
                                                                 // Attachments and notes are bound only when the
                                                                 // resolved item id parses to a positive number, so
@@ -466,7 +466,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                                                     BindAttachments(childAttachmentSurfaceItemId, childAttachmentList, sourceField.surfaceFieldName);
                                                                 break;
                                                             case pNums.FieldType.Note:
-                                                                HtmlGenericControl childNoteList = (HtmlGenericControl)pnlSurfaceForm.FindControl(defaultName + "LabelfNotes");
+                                                                HtmlGenericControl childNoteList = (HtmlGenericControl)pnlSurfaceForm.FindControl(surfaceFieldName + "LabelfNotes");
                                                                 int childNoteSurfaceItemId = 0;
                                                                 Int32.TryParse(surfaceItemIdStr, out childNoteSurfaceItemId);
                                                                 if (childNoteList != null && childNoteSurfaceItemId > 0)
@@ -478,32 +478,32 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                             }
                                     }
 
-                                            Label lblHeader = (Label)pnlSurfaceForm.FindControl("lbl" + defaultName + "Label");
-                                            // The caption always wins over val when it is
-                                            // non-empty, so val only shows when both display and
+                                            Label lblHeader = (Label)pnlSurfaceForm.FindControl("lbl" + surfaceFieldName + "Label");
+                                            // The caption always wins over outputDisplay when it is
+                                            // non-empty, so outputDisplay only shows when both display and
                                             // controlText are empty.
                                             if (lblHeader != null)
-                                                if (!String.IsNullOrEmpty(type))
-                                                    lblHeader.Text = type;
+                                                if (!String.IsNullOrEmpty(surfaceFieldDisplay))
+                                                    lblHeader.Text = surfaceFieldDisplay;
                                                 else
-                                                    lblHeader.Text = val;
+                                                    lblHeader.Text = outputDisplay;
                                         
 
                                         // For every non-image type, the value label is written
                                         // even when no data row matched, which leaves it empty.
                                         if (!found)
                                         {
-                                            Label selectedControl = (Label)pnlSurfaceForm.FindControl("lbl" + defaultName + "Value");
+                                            Label selectedControl = (Label)pnlSurfaceForm.FindControl("lbl" + surfaceFieldName + "Value");
                                             if (selectedControl != null)
-                                                selectedControl.Text = Server.HtmlEncode(ctrlHeader);
+                                                selectedControl.Text = Server.HtmlEncode(outputValue);
                                         }
                                 }
-                                postPopulateJs = postPopulateJs ?? "";
+                                expandedGroupIds = expandedGroupIds ?? "";
                             }
 
                             //now we look for calculated and preset values fields
                             //we will need itterate again since the lookup values have to be bound by this stage
-                            foreach (DataRow frow in surfaceStructure.AsEnumerable().Where(fflds => fflds.Field<int>("surfaceFieldTypeId").Equals(14)).ToList())
+                            foreach (DataRow frow in surfaceStructure.AsEnumerable().Where(fflds => fflds.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Calculated)).ToList())
                             {
                                 //now populate the values. we will try to cover all fieldtypes except MOA and section name's
                                 Boolean isControlled = false;
@@ -526,33 +526,33 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 Int32 recId = Int32.Parse(frow["recId"].ToString());
                                 int parentId = Int32.Parse(frow["parentId"].ToString());
                                 Int32 surfaceId = Int32.Parse(frow["surfaceId"].ToString());
-                                String defaultName = frow["surfaceFieldName"].ToString();
+                                String surfaceFieldName = frow["surfaceFieldName"].ToString();
                                 String controlledValue = frow["controlledValue"].ToString();
 
                                 int actionType = 0;
                                 int action = 0;
                                 Int32.TryParse(frow["actionType"].ToString(), out actionType);
                                 Int32.TryParse(frow["action"].ToString(), out action);
-                                int _actionSource = 0;
-                                Int32.TryParse(frow["actionSource"].ToString(), out _actionSource);
+                                int actionSource = 0;
+                                Int32.TryParse(frow["actionSource"].ToString(), out actionSource);
                                 String actionValue = frow["actionValue"].ToString();
 
-                                TextBox lbl = (TextBox)pnlSurfaceForm.FindControl(defaultName);
-                                if (lbl != null)
+                                TextBox tbox = (TextBox)pnlSurfaceForm.FindControl(surfaceFieldName);
+                                if (tbox != null)
                                 {
                                     // The box is cleared first, so a field that matches no rule
                                     // below ends up empty.
-                                    lbl.Text = "";
+                                    tbox.Text = "";
                                     // The literal 1 is compared the same way as To_Value is
                                     // elsewhere in this method.
-                                    if (actionType == 1 && action == _setLookup.recId)
+                                    if (actionType == (int)oSurfaceActionType.To_Value && action == _setLookup.recId)
                                     {
                                         //convert numeric value from controller in order to get the associated display
                                         decimal valueDecimal = 0;
                                         Boolean isValueDecimalFormatted = false;
                                         EnumerableRowCollection<DataRow> cFields = from flds
                                                                                        in surfaceStructure.AsEnumerable()
-                                                                                   where flds.Field<int>("recId").Equals(_actionSource)
+                                                                                   where flds.Field<int>("recId").Equals(actionSource)
                                                                                    select flds;
                                         foreach (DataRow cFd in cFields.ToList())
                                         {
@@ -568,11 +568,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                                 surfaceFieldValueDecimal = cfData.surfaceFieldValueDecimal;
                                                 break;
                                             }
-                                            if (cfType == Convert.ToInt32((int)pNums.FieldType.Numeric))
+                                            if (cfType == (int)pNums.FieldType.Numeric)
                                             {
                                                 isValueDecimalFormatted = Decimal.TryParse(surfaceFieldValueNum.ToString(), out valueDecimal);
                                             }
-                                            else if (cfType == Convert.ToInt32((int)pNums.FieldType.Decimal))
+                                            else if (cfType == (int)pNums.FieldType.Decimal)
                                             {
                                                 isValueDecimalFormatted = true;
                                                 valueDecimal = surfaceFieldValueDecimal;
@@ -581,17 +581,17 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                                 isValueDecimalFormatted = Decimal.TryParse(surfaceFieldValueChar, out valueDecimal);
                                         }
                                         if (isValueDecimalFormatted)
-                                            lbl.Text = this.CalculateLookup(frow, valueDecimal);
+                                            tbox.Text = this.CalculateLookup(frow, valueDecimal);
                                     }
-                                    else if (actionType == Convert.ToInt32((int)oSurfaceActionType.Aggregate) && action == _setAggregateSum.recId)
+                                    else if (actionType == (int)oSurfaceActionType.Aggregate && action == _setAggregateSum.recId)
                                     {
-                                        int actionParms = 0;
+                                        int childSurfaceId = 0;
                                         // The sum is skipped when actionValue is not an integer,
                                         // which leaves the box empty.
-                                        if (Int32.TryParse(actionValue, out actionParms))
+                                        if (Int32.TryParse(actionValue, out childSurfaceId))
                                         {
-                                            decimal valueDecimal = xData.GetSurfaceAggregationSum(actionParms, _actionSource, _surfaceItem.recId, false);                                            
-                                            lbl.Text = utils.returnFormattedDecimal(valueDecimal.ToString(), false);
+                                            decimal valueDecimal = xData.GetSurfaceAggregationSum(childSurfaceId, actionSource, _surfaceItem.recId, false);                                            
+                                            tbox.Text = utils.returnFormattedDecimal(valueDecimal.ToString(), false);
                                         }
                                     }
                                     else if (IsClone)
@@ -605,101 +605,101 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                     // It asks the stored procedure for the next code for the
                                     // session user, or for user 0 when there is no session. A
                                     // result of "-1" or no rows leaves the box empty.
-                                    if (actionType == 5 && lbl.Text == "")
+                                    if (actionType == 5 && tbox.Text == "")
                                     {
                                         //Internal Naming Generator
                                         int userId = 0;
                                         if (utils.verifySession("user"))
                                             userId = ((oUser)Session["user"]).recId;
-                                        List<oDynamicParam> sparam = new List<oDynamicParam>();
-                                        oDynamicParam p1 = new oDynamicParam();
-                                        p1.paramDisplayName = "userId";
-                                        p1.paramObject = userId;
-                                        sparam.Add(p1);
+                                        List<oDynamicParam> parameters = new List<oDynamicParam>();
+                                        oDynamicParam dpUser = new oDynamicParam();
+                                        dpUser.paramDisplayName = "userId";
+                                        dpUser.paramObject = userId;
+                                        parameters.Add(dpUser);
 
-                                        DataTable dtResult = xData.GetTypedTableByProc("recId", typeof(oSurfaceItemCode), "sp_GetNextSurfaceItemCodeByUserId", sparam, "pal_");
+                                        DataTable dtResult = xData.GetTypedTableByProc("recId", typeof(oSurfaceItemCode), "sp_GetNextSurfaceItemCodeByUserId", parameters, "pal_");
                                         if (dtResult.Rows.Count > 0)
                                         {
-                                            lbl.Text = dtResult.Rows[0].Field<String>(0);
-                                            if (lbl.Text == "-1")
-                                                lbl.Text = "";
+                                            tbox.Text = dtResult.Rows[0].Field<String>(0);
+                                            if (tbox.Text == "-1")
+                                                tbox.Text = "";
                                         }
                                         else
-                                            lbl.Text = "";
+                                            tbox.Text = "";
                                     }
 
                                     // The section score runs after the other rules and replaces
                                     // whatever text they set.
-                                    if (actionType == 8)
+                                    if (actionType == (int)oSurfaceActionType.To_Field)
                                     {
                                         //exam section score
                                         var sectionSum = xData.GetSurfaceFieldAggregationSum(_surfaceItem.recId, actionValue);
-                                        lbl.Text = utils.returnFormattedDecimal(sectionSum.ToString(), false);
+                                        tbox.Text = utils.returnFormattedDecimal(sectionSum.ToString(), false);
                                     }
 
                                     // Divide, lookup, aggregate-sum and section-score fields are
                                     // always disabled, because their values are derived. Other
                                     // fields follow the editability worked out above.
-                                    if (actionType == 1 && (action == _setDivide.recId || action == _setLookup.recId)
-                                        || actionType == 6 && action == _setAggregateSum.recId
-                                        || actionType == 8)
-                                        lbl.Enabled = false;
+                                    if (actionType == (int)oSurfaceActionType.To_Value && (action == _setDivide.recId || action == _setLookup.recId)
+                                        || actionType == (int)oSurfaceActionType.Aggregate && action == _setAggregateSum.recId
+                                        || actionType == (int)oSurfaceActionType.To_Field)
+                                        tbox.Enabled = false;
                                     else
-                                        lbl.Enabled = passIfControlled;
+                                        tbox.Enabled = passIfControlled;
 
                                     // Collects the parent group id of every calculated field that
                                     // ended up with a value, wrapped in pipes, for example
                                     // "|12||40|". The pipes make the check for 1 miss 12, and the
                                     // duplicate check keeps each id once. Group expansion further
                                     // down reads this string.
-                                    if (lbl.Text != "" && !postPopulateJs.Contains("|" + parentId + "|"))
-                                        postPopulateJs = postPopulateJs + "|" + parentId + "|";
+                                    if (tbox.Text != "" && !expandedGroupIds.Contains("|" + parentId + "|"))
+                                        expandedGroupIds = expandedGroupIds + "|" + parentId + "|";
                                 }
                             }
 
                             //select the top level item for the form
-                            oExaminationDocumentPack _surfaceData = new oExaminationDocumentPack();
+                            oExaminationDocumentPack _oDocPack = new oExaminationDocumentPack();
                             // Only the first pack record for this item is used. With none, the
                             // empty object built above stays as Entity and fills the root fields.
-                            foreach (oExaminationDocumentPack sv in xData.GetTypedByCriteriaSpecific("recId", typeof(oExaminationDocumentPack), "itemId", _surfaceItem.recId.ToString(), "", "publ_"))
+                            foreach (oExaminationDocumentPack pack in xData.GetTypedByCriteriaSpecific("recId", typeof(oExaminationDocumentPack), "itemId", _surfaceItem.recId.ToString(), "", "publ_"))
                             {
-                                _surfaceData = sv;
+                                _oDocPack = pack;
                                 break;
                             }
                             //===========================
                             // root level fields
                             //===========================
 
-                            Entity = _surfaceData;
+                            Entity = _oDocPack;
                                 //populate the HTML controls section first
-                                if (_surfaceData.DocumentPackInformation_DocumentPack != String.Empty)
-                                    this.DocumentPackInformation_DocumentPack.Text = _surfaceData.DocumentPackInformation_DocumentPack;
+                                if (_oDocPack.DocumentPackInformation_DocumentPack != String.Empty)
+                                    this.DocumentPackInformation_DocumentPack.Text = _oDocPack.DocumentPackInformation_DocumentPack;
 
-                                this.DocumentPackInformation_Revision.Text = _surfaceData.DocumentPackInformation_Revision.ToString();
+                                this.DocumentPackInformation_Revision.Text = _oDocPack.DocumentPackInformation_Revision.ToString();
                             
 
                             // For each relational field, only related fields of the Control type
                             // change the control state.
-                            foreach (DataRow frow in surfaceStructure.AsEnumerable().Where(relFlds => relFlds.Field<int>("surfaceFieldTypeId").Equals(13)).ToList())
+                            foreach (DataRow frow in surfaceStructure.AsEnumerable().Where(relFlds => relFlds.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.RelatedFields)).ToList())
                             {
-                                String relationFields = frow["relationalFields"].ToString();
+                                String relationalFields = frow["relationalFields"].ToString();
 
-                                foreach (oSurfaceField fi in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "recId", relationFields, ""))
+                                foreach (oSurfaceField field in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "recId", relationalFields, ""))
                                 {
-                                    if (fi.surfaceFieldTypeId == Convert.ToInt32((int)pNums.FieldType.Control))
-                                        SetSurfaceControlState(_surfaceItem, frow, fi);
+                                    if (field.surfaceFieldTypeId == (int)pNums.FieldType.Control)
+                                        SetSurfaceControlState(_surfaceItem, frow, field);
                                 }
                             }
 
                             // Control fields of type 28 set their own state, without a related
                             // field.
-                            foreach (DataRow frow in surfaceStructure.AsEnumerable().Where(ctrlFlds => ctrlFlds.Field<int>("surfaceFieldTypeId").Equals(28)).ToList())
+                            foreach (DataRow frow in surfaceStructure.AsEnumerable().Where(ctrlFlds => ctrlFlds.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Control)).ToList())
                                 SetSurfaceControlState(_surfaceItem, frow);
                                
                             //===========================
                             // child surface fields grid
                             //===========================
-                            foreach (DataRow frow in surfaceStructure.AsEnumerable().Where(grids => grids.Field<int>("surfaceFieldTypeId").Equals(11)).ToList())
+                            foreach (DataRow frow in surfaceStructure.AsEnumerable().Where(grids => grids.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Grid)).ToList())
                             {
                                 Boolean isControlled = false;
                                 Boolean isReadOnly = false;
@@ -714,27 +714,27 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                     { }
                                 }
                                 int surfaceId = Int32.Parse(frow["surfaceId"].ToString());
-                                String defaultName = frow["surfaceFieldName"].ToString();
+                                String surfaceFieldName = frow["surfaceFieldName"].ToString();
 
                                 String relationalSurfaceName = frow["relationalSurface"].ToString();
-                                String relationalProperties = frow["relationalValues"].ToString();
-                                Boolean pre = false;
-                                Boolean.TryParse(frow["defaultToCurrent"].ToString(), out pre);
+                                String relationalValues = frow["relationalValues"].ToString();
+                                Boolean defaultToCurrent = false;
+                                Boolean.TryParse(frow["defaultToCurrent"].ToString(), out defaultToCurrent);
                                 Boolean isComparable = false;
                                 Boolean.TryParse(frow["isComparable"].ToString(), out isComparable);
 
-                                HtmlGenericControl childLabel = (HtmlGenericControl)pnlSurfaceForm.FindControl("div" + defaultName);
-                                Panel pSurfaceGrid = null;
-                                if (pnlSurfaceForm.FindControl("pnlSurfaceGrid_" + surfaceId.ToString() + "_" + defaultName) != null)
-                                    pSurfaceGrid = (Panel)pnlSurfaceForm.FindControl("pnlSurfaceGrid_" + surfaceId.ToString() + "_" + defaultName);
-                                Panel pSurfaceCompare = null;
-                                if (pnlSurfaceForm.FindControl("pnlSurfaceCompare_" + surfaceId.ToString() + "_" + defaultName) != null)
-                                    pSurfaceCompare = (Panel)pnlSurfaceForm.FindControl("pnlSurfaceCompare_" + surfaceId.ToString() + "_" + defaultName);
-                                Panel pSurfaceForm = null;
-                                if (pnlSurfaceForm.FindControl("pnlSurfaceForm_" + surfaceId.ToString() + "_" + defaultName) != null)
-                                    pSurfaceForm = (Panel)pnlSurfaceForm.FindControl("pnlSurfaceForm_" + surfaceId.ToString() + "_" + defaultName);
+                                HtmlGenericControl htmlGroup = (HtmlGenericControl)pnlSurfaceForm.FindControl("div" + surfaceFieldName);
+                                Panel gridPanel = null;
+                                if (pnlSurfaceForm.FindControl("pnlSurfaceGrid_" + surfaceId.ToString() + "_" + surfaceFieldName) != null)
+                                    gridPanel = (Panel)pnlSurfaceForm.FindControl("pnlSurfaceGrid_" + surfaceId.ToString() + "_" + surfaceFieldName);
+                                Panel comparePanel = null;
+                                if (pnlSurfaceForm.FindControl("pnlSurfaceCompare_" + surfaceId.ToString() + "_" + surfaceFieldName) != null)
+                                    comparePanel = (Panel)pnlSurfaceForm.FindControl("pnlSurfaceCompare_" + surfaceId.ToString() + "_" + surfaceFieldName);
+                                Panel formPanel = null;
+                                if (pnlSurfaceForm.FindControl("pnlSurfaceForm_" + surfaceId.ToString() + "_" + surfaceFieldName) != null)
+                                    formPanel = (Panel)pnlSurfaceForm.FindControl("pnlSurfaceForm_" + surfaceId.ToString() + "_" + surfaceFieldName);
 
-                                if (childLabel != null)
+                                if (htmlGroup != null)
                                 {
                                     DataTable childData = new DataTable();
                                     int childSurfaceId = 0;
@@ -744,37 +744,37 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                     // A child surface is matched by name, and only the first match
                                     // is used. A missing match leaves childSurfaceId at 0, and the
                                     // grid is not bound.
-                                    foreach (oSurface sval in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "name", relationalSurfaceName))
+                                    foreach (oSurface result in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "name", relationalSurfaceName))
                                     {
-                                        childSurfaceId = sval.recId;
-                                        childPublishedSurface = sval;
-                                        childIsPublished = sval.isPublished;
+                                        childSurfaceId = result.recId;
+                                        childPublishedSurface = result;
+                                        childIsPublished = result.isPublished;
                                         break;
                                     }
                                     if (childSurfaceId > 0)
                                     {
-                                        int fk = 0;
+                                        int rowLimit = 0;
                                         // relationalValues is read as the foreign key. When it
                                         // does not parse, 0 is passed.
-                                        Int32.TryParse(relationalProperties, out fk);
+                                        Int32.TryParse(relationalValues, out rowLimit);
                                         String sortOrder = "";
                                         // A controlled grid gets summarized data and skips the
                                         // default-to-current handling below.
                                         if (isControlled)
-                                            childData = xData.GetChildSurfaceQueryDataSummarized(childSurfaceId, SurfaceAppItemId, fk);
+                                            childData = xData.GetChildSurfaceQueryDataSummarized(childSurfaceId, SurfaceAppItemId, rowLimit);
                                         else
                                         {
                                             if (childIsPublished)
-                                                childData = xData.GetChildPublishedSurfaceData(childSurfaceId, SurfaceAppItemId, _activeUser.recId, fk, sortOrder);
+                                                childData = xData.GetChildPublishedSurfaceData(childSurfaceId, SurfaceAppItemId, _activeUser.recId, rowLimit, sortOrder);
                                             else
-                                                childData = xData.GetChildSurfaceQueryData(childSurfaceId, SurfaceAppItemId, fk);
+                                                childData = xData.GetChildSurfaceQueryData(childSurfaceId, SurfaceAppItemId, rowLimit);
 
                                             // The & operators bind tighter than && and ||, so this
                                             // reads as (no rows and defaultToCurrent) or (unsaved
                                             // app item and defaultToCurrent and some rows). Only
                                             // the no-rows case loads fresh data below; in the
                                             // other case the rows already loaded are kept.
-                                            if (childData.Rows.Count == 0 & pre || SurfaceAppItemId == 0 & pre && (childData.Rows.Count > 0))
+                                            if (childData.Rows.Count == 0 & defaultToCurrent || SurfaceAppItemId == 0 & defaultToCurrent && (childData.Rows.Count > 0))
                                             {
                                                 //we are creating a new item and we need
                                                 //the child surface to default to the current user
@@ -795,49 +795,49 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                             }
                                         }
 
-                                        if (pSurfaceGrid != null)
+                                        if (gridPanel != null)
                                         {
-                                            Repeater rp = null;
+                                            Repeater rpt = null;
                                             // Every Repeater directly inside the grid panel is
                                             // bound to the same data. The "childButtons" session
                                             // entry is cleared after each bind.
-                                            foreach (Control ppnl in pSurfaceGrid.Controls)
+                                            foreach (Control ctl in gridPanel.Controls)
                                             {
-                                                if (ppnl.GetType() == typeof(Repeater))
+                                                if (ctl.GetType() == typeof(Repeater))
                                                 {
-                                                    rp = (Repeater)ppnl;
+                                                    rpt = (Repeater)ctl;
 
                                                     SetAggregates(childData, childSurfaceId);
-                                                    rp.DataSource = childData;
-                                                    rp.DataBind();
+                                                    rpt.DataSource = childData;
+                                                    rpt.DataBind();
 
                                                     utils.disposeSession("childButtons");
                                                 }
                                             }
                                             // For comparable grids, the compare panel replaces the
                                             // grid and no row is opened for editing.
-                                            if (isComparable && pSurfaceCompare != null)
+                                            if (isComparable && comparePanel != null)
                                             {
                                                 //show comparision panels
-                                                BindCompareDropdowns(childPublishedSurface, defaultName);
-                                                pSurfaceCompare.Visible = true;
-                                                pSurfaceGrid.Visible = false;
+                                                BindCompareDropdowns(childPublishedSurface, surfaceFieldName);
+                                                comparePanel.Visible = true;
+                                                gridPanel.Visible = false;
                                             }
-                                            else if (rp != null && rp.Items.Count > 0 && childData.Rows.Count > 0 && childData.Columns["itemId"] != null && !isReadOnly && !isControlled)
+                                            else if (rpt != null && rpt.Items.Count > 0 && childData.Rows.Count > 0 && childData.Columns["itemId"] != null && !isReadOnly && !isControlled)
                                             {
                                                 //set open if only one item
-                                                foreach (oSurfaceGridOptions ogo in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridOptions), "surfaceId", childPublishedSurface.recId.ToString(), ""))
+                                                foreach (oSurfaceGridOptions options in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridOptions), "surfaceId", childPublishedSurface.recId.ToString(), ""))
                                                 {
                                                     // Only the first grid options row of the child
                                                     // surface is checked. With inline editing allowed,
                                                     // the first row is opened in edit mode, which needs
                                                     // at least one repeater item and one data row with
                                                     // an itemId column.
-                                                    if (ogo.allowEdit && ogo.surfaceGridEditTypeId == Convert.ToInt32((int)oSurfaceGridEditType.Inline))
+                                                    if (options.allowEdit && options.surfaceGridEditTypeId == oSurfaceGridEditType.Inline)
                                                     {
                                                         int itemId = Int32.Parse(childData.Rows[0]["itemId"].ToString());
-                                                        RepeaterItem rpItem = rp.Items[0];
-                                                        EditChild(itemId, rpItem, false);
+                                                        RepeaterItem rptItem = rpt.Items[0];
+                                                        EditChild(itemId, rptItem, false);
                                                     }
                                                     break;
                                                 }
@@ -853,29 +853,29 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                             //populate notes
                             BindSurfaceNotes(_surfaceItem.recId);
 
-                            String visibleControls = "";
-                            foreach (DataRow frow in surfaceStructure.AsEnumerable().Where(groups => groups.Field<int>("surfaceFieldTypeId").Equals(2)).ToList())
+                            String expandAccordionIds = "";
+                            foreach (DataRow frow in surfaceStructure.AsEnumerable().Where(groups => groups.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Group)).ToList())
                             {
                                 Boolean isControlled = false;
                                 Boolean.TryParse(frow["isControlled"].ToString(), out isControlled);
                                 int recId = Int32.Parse(frow["recId"].ToString());
-                                String defaultName = frow["surfaceFieldName"].ToString();
+                                String surfaceFieldName = frow["surfaceFieldName"].ToString();
                                 // Only controlled groups that hold a filled calculated field are
                                 // expanded. The ids are joined with commas and the "tog" prefix,
                                 // for example "togScores,togResults".
-                                if (isControlled && postPopulateJs.Contains("|" + recId + "|"))
+                                if (isControlled && expandedGroupIds.Contains("|" + recId + "|"))
                                 {
-                                    if (visibleControls == string.Empty)
-                                        visibleControls = "tog" + defaultName;
+                                    if (expandAccordionIds == string.Empty)
+                                        expandAccordionIds = "tog" + surfaceFieldName;
                                     else
-                                        visibleControls = visibleControls + ",tog" + defaultName;
+                                        expandAccordionIds = expandAccordionIds + ",tog" + surfaceFieldName;
                                 }
                             }
                             // The expand list is stored in ViewState for every request. The
                             // startup script is only registered here on postback.
-                            ViewState["ExpandSurfaceGroupAccordianIds"] = visibleControls;
+                            ViewState["ExpandSurfaceGroupAccordianIds"] = expandAccordionIds;
                             if (Page.IsPostBack)
-                                ScriptManager.RegisterStartupScript(Page, Page.GetType(), "expandGroupsPopulate", "ExpandSurfaceGroupAccordian('" + visibleControls + "');", true);
+                                ScriptManager.RegisterStartupScript(Page, Page.GetType(), "expandGroupsPopulate", "ExpandSurfaceGroupAccordian('" + expandAccordionIds + "');", true);
 
                             //if it is a wizard we will need to return tabs properly and show completed and index tabs
                             //as well as previous, next and finish buttons
@@ -885,50 +885,50 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 // The wizard buttons are used only when the wizard is not yet
                                 // completed and the user type is exactly 1. Every other case gets
                                 // normal tabs and save buttons.
-                                if (SurfaceAppItem != null) isTofilUsers = SurfaceAppItem.isWizardCompleted;
+                                if (SurfaceAppItem != null) wizardCompleted = SurfaceAppItem.isWizardCompleted;
 
-                                if (!isTofilUsers && _activeUser.userType == 1)
+                                if (!wizardCompleted && _activeUser.userType == 1)
                                 {
                                     //make default first tab
-                                    EnumerableRowCollection<DataRow> wTabs = from tabs
+                                    EnumerableRowCollection<DataRow> tabRows = from tabs
                                                                              in surfaceStructure.AsEnumerable()
-                                                                             where (tabs.Field<int>("surfaceFieldTypeId").Equals(1)
+                                                                             where (tabs.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Tab)
                                                                                 && tabs.Field<Boolean>("isActive").Equals(true)
                                                                                 && tabs.Field<int>("parentId").Equals(0))
                                                                              orderby (tabs.Field<int>("sequence"))
                                                                              select tabs;
                                     // With no active top-level tabs, the panels and links keep
                                     // their previous visibility.
-                                    if (wTabs.Count() > 0)
+                                    if (tabRows.Count() > 0)
                                     {
-                                        ArrayList li = utils.ConvertDataTableToList(wTabs.CopyToDataTable(), (typeof(oSurfaceField)));
+                                        ArrayList enabledTabs = utils.ConvertDataTableToList(tabRows.CopyToDataTable(), (typeof(oSurfaceField)));
                                         pnlWizzardButtons.Visible = true;
                                         pnlFormButtons.Visible = false;
                                         pnlFormButtonsSingleItem.Visible = false;
                                         lnkSave.Visible = false;
                                         lnkRefresh.Visible = false;
                                         lnkBack.Visible = false;
-                                        SetLastTabUsed(li);
+                                        SetLastTabUsed(enabledTabs);
                                     }
                                 }
                                 else
                                 {
                                     //make default first tab
-                                    EnumerableRowCollection<DataRow> wTabs = from tabs
+                                    EnumerableRowCollection<DataRow> tabRows = from tabs
                                                                              in surfaceStructure.AsEnumerable()
-                                                                             where (tabs.Field<int>("surfaceFieldTypeId").Equals(1)
+                                                                             where (tabs.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Tab)
                                                                                 && tabs.Field<Boolean>("isActive").Equals(true)
                                                                                 && tabs.Field<int>("parentId").Equals(0))
                                                                              orderby (tabs.Field<int>("sequence"))
                                                                              select tabs;
 
-                                    ArrayList li = new ArrayList();
-                                    if (wTabs.Count() > 0)
+                                    ArrayList enabledTabs = new ArrayList();
+                                    if (tabRows.Count() > 0)
                                     {
-                                        li = utils.ConvertDataTableToList(wTabs.CopyToDataTable(), (typeof(oSurfaceField)));
+                                        enabledTabs = utils.ConvertDataTableToList(tabRows.CopyToDataTable(), (typeof(oSurfaceField)));
 
-                                        MaintainActiveTab(li);
-                                        SetTabsVisible(li);
+                                        MaintainActiveTab(enabledTabs);
+                                        SetTabsVisible(enabledTabs);
                                     }
 
                                     if (_activeUser.userType >= 2)
@@ -938,29 +938,29 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                             if (SurfaceAppItem != null
                                                 && SurfaceAppItem.recId != 0)
                                             {
-                                                // Index counts from 1 up to the first tab that is
+                                                // activeTabIndex counts from 1 up to the first tab that is
                                                 // hidden from the wizard and open to this user. With
-                                                // no such tab, Index equals the tab count and the
+                                                // no such tab, activeTabIndex equals the tab count and the
                                                 // last tab is chosen.
-                                                int Index = 0;
-                                                foreach (oSurfaceField ti in li)
+                                                int activeTabIndex = 0;
+                                                foreach (oSurfaceField tab in enabledTabs)
                                                 {
-                                                    Index = Index + 1;
-                                                    if (ti.isHiddenFromWizzard & User.userType >= ti.accessLevel)
+                                                    activeTabIndex = activeTabIndex + 1;
+                                                    if (tab.isHiddenFromWizzard & User.userType >= tab.accessLevel)
                                                     {
                                                         break;
                                                     }
                                                 }
-                                                if (Index > 0)
+                                                if (activeTabIndex > 0)
                                                 {
                                                     // This relies on the master page having an
                                                     // hfTabIndex field. Its zero-based index is set on
                                                     // the first request and cleared on postback.
-                                                    HiddenField hField = (HiddenField)Page.Master.FindControl("hfTabIndex");
+                                                    HiddenField hfActiveTab = (HiddenField)Page.Master.FindControl("hfTabIndex");
                                                     if (!Page.IsPostBack)
-                                                        hField.Value = (Index - 1).ToString();
+                                                        hfActiveTab.Value = (activeTabIndex - 1).ToString();
                                                     else
-                                                        hField.Value = ""; // default
+                                                        hfActiveTab.Value = ""; // default
                                                 }
                                             }
                                         }
@@ -993,19 +993,19 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 lnkRefresh.Visible = true;
                                 lnkBack.Visible = true;
 
-                                EnumerableRowCollection<DataRow> wTabs = from tabs
+                                EnumerableRowCollection<DataRow> tabRows = from tabs
                                                                          in surfaceStructure.AsEnumerable()
-                                                                         where (tabs.Field<int>("surfaceFieldTypeId").Equals(1)
+                                                                         where (tabs.Field<int>("surfaceFieldTypeId").Equals((int)pNums.FieldType.Tab)
                                                                             && tabs.Field<Boolean>("isActive").Equals(true)
                                                                             && tabs.Field<int>("parentId").Equals(0))
                                                                          orderby (tabs.Field<int>("sequence"))
                                                                          select tabs;
-                                if (wTabs.Count() > 0)
+                                if (tabRows.Count() > 0)
                                 {
-                                    ArrayList li = utils.ConvertDataTableToList(wTabs.CopyToDataTable(), (typeof(oSurfaceField)));
+                                    ArrayList enabledTabs = utils.ConvertDataTableToList(tabRows.CopyToDataTable(), (typeof(oSurfaceField)));
                                     // Without a wizard, the same active top-level tabs, sorted by
                                     // sequence, go through the non-wizard tab setup.
-                                    SetTabsVisibleNoWizard(li);
+                                    SetTabsVisibleNoWizard(enabledTabs);
                                 }
 
                             }

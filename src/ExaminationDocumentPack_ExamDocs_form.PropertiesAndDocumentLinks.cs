@@ -84,8 +84,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                 // Every matching row overwrites the previous one, so the last row returned wins;
                 // with no rows, default options are returned.
-                foreach (oSurfaceGridOptions so in xData.GetTypedByCriteriaSpecific("redId", typeof(oSurfaceGridOptions), "surfaceId", SurfaceApp.recId.ToString(), "", "pal_", false))
-                    mainGridOptions = so;
+                foreach (oSurfaceGridOptions gridOptions in xData.GetTypedByCriteriaSpecific("redId", typeof(oSurfaceGridOptions), "surfaceId", SurfaceApp.recId.ToString(), "", "pal_", false))
+                    mainGridOptions = gridOptions;
 
                 return mainGridOptions;
             }
@@ -142,11 +142,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                 // If several active "Suburbs" categories match, only the last one's lookups are
                 // returned; with none, an empty table is returned.
-                foreach (oSurfaceLookupCategory lc in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookupCategory),
+                foreach (oSurfaceLookupCategory category in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookupCategory),
                     "lookupCategory,isActive", "Suburbs,1", "", "pal_", false))
                 
                     suburbDT = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceLookup),
-                        "categoryId,isActive", lc.recId.ToString() + ",1", "", "pal_", false);
+                        "categoryId,isActive", category.recId.ToString() + ",1", "", "pal_", false);
 
                 return suburbDT;
             }
@@ -169,29 +169,29 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
         // the click leaves the page as it was.
         if (appItemId > 0)
         {
-            foreach (oSurfaceItem i in xData.GetTypedByCriteriaSpecific("rcId", typeof(oSurfaceItem), "recId", appItemId.ToString(), "", "pal_", false))
+            foreach (oSurfaceItem item in xData.GetTypedByCriteriaSpecific("rcId", typeof(oSurfaceItem), "recId", appItemId.ToString(), "", "pal_", false))
             {
-                this.SurfaceAppItem = i;
-                this.SurfaceAppItemId = i.recId;
+                this.SurfaceAppItem = item;
+                this.SurfaceAppItemId = item.recId;
                 this.ActiveTabPanel = string.Empty;
                 this.SurfaceApp.isWizzard = false;
 
-                oSurfaceControlParcel scp = new oSurfaceControlParcel();
+                oSurfaceControlParcel parcel = new oSurfaceControlParcel();
 
-                scp.SurfaceApp = this.SurfaceApp;
-                scp.SurfaceAppItem = i;
-                scp.ParentSurfaceId = this.ParentSurfaceId;
-                scp.ParentSurfaceItemId = base.ParentSurfaceItemId;
-                scp.ChildParentSurfaceId = this.ChildParentSurfaceId;
-                scp.ChildParentSurfaceItemId = this.ChildParentSurfaceItemId;
-                scp.IsChildSurface = IsChildSurface;
-                scp.IsSubChildSurface = IsSubChildSurface;
-                scp.IsClone = IsClone;
+                parcel.SurfaceApp = this.SurfaceApp;
+                parcel.SurfaceAppItem = item;
+                parcel.ParentSurfaceId = this.ParentSurfaceId;
+                parcel.ParentSurfaceItemId = base.ParentSurfaceItemId;
+                parcel.ChildParentSurfaceId = this.ChildParentSurfaceId;
+                parcel.ChildParentSurfaceItemId = this.ChildParentSurfaceItemId;
+                parcel.IsChildSurface = IsChildSurface;
+                parcel.IsSubChildSurface = IsSubChildSurface;
+                parcel.IsClone = IsClone;
 
                 // The parcel carries the app, item and parent/child surface ids across the
                 // redirect, so the form view opens on this item; every property must be set before
                 // it is stored.
-                Session["SurfaceControlParcel"] = scp;
+                Session["SurfaceControlParcel"] = parcel;
 
                 // The view name is the app name plus a suffix such as "_ExamDocs", so the three
                 // link handlers differ only in the suffix they pass.
@@ -272,22 +272,22 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
             if (newItem.recId > 0)
             {
                 // Field 42 - Document Name
-                oSurfaceFieldData ed = new oSurfaceFieldData();
-                ed.surfaceFieldID = 42;
-                ed.surfaceId = 3038;
-                ed.surfaceItemId = newItem.recId;
-                ed.surfaceFieldValueChar = ExaminationDocuments_ExaminationDocumentDetails_DocumentName.Text; 
-                ed.recId = xData.SaveTyped("recId", typeof(oSurfaceFieldData), ed , "pal_", false);
+                oSurfaceFieldData documentNameData = new oSurfaceFieldData();
+                documentNameData.surfaceFieldID = 42;
+                documentNameData.surfaceId = 3038;
+                documentNameData.surfaceItemId = newItem.recId;
+                documentNameData.surfaceFieldValueChar = ExaminationDocuments_ExaminationDocumentDetails_DocumentName.Text; 
+                documentNameData.recId = xData.SaveTyped("recId", typeof(oSurfaceFieldData), documentNameData , "pal_", false);
 
                 // Field 45 - Exam Pack Item
-                oSurfaceFieldData epi = new oSurfaceFieldData();
-                epi.surfaceFieldID = 45;
-                epi.surfaceId = 3038;
-                epi.surfaceItemId = newItem.recId;
+                oSurfaceFieldData examPackItemData = new oSurfaceFieldData();
+                examPackItemData.surfaceFieldID = 45;
+                examPackItemData.surfaceId = 3038;
+                examPackItemData.surfaceItemId = newItem.recId;
                 // Links the new document to the pack currently open, so SurfaceAppItem must be
                 // loaded before this handler runs.
-                epi.surfaceFieldValueNum = SurfaceAppItem.recId; 
-                epi.recId = xData.SaveTyped("recId", typeof(oSurfaceFieldData), epi, "pal_", false);
+                examPackItemData.surfaceFieldValueNum = SurfaceAppItem.recId; 
+                examPackItemData.recId = xData.SaveTyped("recId", typeof(oSurfaceFieldData), examPackItemData, "pal_", false);
 
                 // Run after both field rows are saved so the query table holds the name and pack
                 // link for the grid rebind below.
@@ -295,9 +295,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                 // Only the first matching surface is used to rebind the child grid, so the new
                 // document shows without a full reload.
-                foreach (oSurface s in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "recId", "3038", "", "pal_", false))
+                foreach (oSurface surface in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "recId", "3038", "", "pal_", false))
                 {
-                    BindChildGrid(s);
+                    BindChildGrid(surface);
                     break;
                 }
 

@@ -295,7 +295,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 {
                                     // The column is read as "itemID" here, while the check above
                                     // uses "itemId". Field<int> throws if the value is DBNull.
-                                    int itemId = (int)childData.Rows[0].Field<int>("itemID");
+                                    int itemId = childData.Rows[0].Field<int>("itemID");
                                     oSurfaceItem childItem = new oSurfaceItem();
                                     // When several items match, the last one returned is kept.
                                     // When none match, childItem stays a new, empty item.
@@ -342,11 +342,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
             // The tab is found by walking up two levels from the surface field that links to this
             // child: the field, then its section, then the tab field. Only the first match at each
             // level is used.
-            foreach (oSurface si in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "recId", surfaceId.ToString(), string.Empty))
+            foreach (oSurface childSurface in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "recId", surfaceId.ToString(), string.Empty))
             {
                 foreach (oSurfaceField sField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", base.SurfaceApp.recId.ToString() + ",1," + ((int)pNums.FieldType.Surface).ToString(), "sequence"))
                 {
-                    if (sField.relationalSurface == si.name)
+                    if (sField.relationalSurface == childSurface.name)
                     {
                         foreach (oSurfaceField sectionField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "recId", sField.parentId.ToString(), string.Empty))
                         {

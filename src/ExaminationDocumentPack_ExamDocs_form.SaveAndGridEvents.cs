@@ -21,7 +21,7 @@ using static framework_library._enum;
 
 public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_form : ISurfaceBase
 {
-    protected void btnSave_Click(object sender, System.EventArgs e)
+    protected void btnSave_Click(object sender, EventArgs e)
     {
         try
         {
@@ -29,7 +29,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
             // finally block always sets it back to false, even when the save fails or throws.
             ViewState["saveClicked"] = true;
 
-            System.Web.UI.Control ctrl = (System.Web.UI.Control)sender;
+            Control ctrl = (Control)sender;
             if (ctrl == null)
                 return;
 
@@ -54,16 +54,16 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                         // Only the first parent item and its first surface are used. Both loops
                         // break straight after the redirect, so later matches never replace the
                         // session parcel.
-                        foreach (oSurfaceItem iten in (xData.GetTypedByCriteriaSpecific("recId"
+                        foreach (oSurfaceItem parentItem in (xData.GetTypedByCriteriaSpecific("recId"
                                     , typeof(oSurfaceItem), "recId", base.ParentSurfaceItemId.ToString(), ""
                                     , "pal_", false)))
                         {
-                            foreach (oSurface sur in (xData.GetTypedByCriteriaSpecific("recId"
-                                        , typeof(oSurface), "recId", iten.surfaceId.ToString(), "", "pal_", false)))
+                            foreach (oSurface parentSurface in (xData.GetTypedByCriteriaSpecific("recId"
+                                        , typeof(oSurface), "recId", parentItem.surfaceId.ToString(), "", "pal_", false)))
                             {
                                 oSurfaceControlParcel parcel = new oSurfaceControlParcel();
-                                parcel.SurfaceApp = sur;
-                                parcel.SurfaceAppItem = iten;
+                                parcel.SurfaceApp = parentSurface;
+                                parcel.SurfaceAppItem = parentItem;
                                 // A sub-child form goes back up one level and becomes a plain
                                 // child of its own parent. Any other child goes back to a
                                 // top-level parcel with all parent ids zeroed.
@@ -88,7 +88,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                     parcel.IsClone = false;
                                 }
                                 Session["SurfaceControlParcel"] = parcel;
-                                Session["childAppName"] = sur.name;
+                                Session["childAppName"] = parentSurface.name;
 
                                 //Redirect to form
                                 Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0] + "?mode=form", false);
@@ -305,7 +305,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                         LinkButton lnkUserLink = (LinkButton)e.Item.FindControl("lnkUserLink");
                         // CommandArgument must hold an integer record id. Any other value throws
                         // and is handled by the catch block below.
-                        int recId = Convert.ToInt32(lnkUserLink.CommandArgument.ToString());
+                        int recId = Convert.ToInt32(lnkUserLink.CommandArgument);
                         foreach (oSurfaceItem itm in xData.GetTypedByCriteriaSpecific("recId"
                                     , typeof(oSurfaceItem), "recId", recId.ToString(), "", "pal_", false))
                         {
@@ -315,13 +315,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                             // The title is removed first so that rebinding a row never leaves an
                             // old title behind.
                             lnkUserLink.Attributes.Remove("title");
-                            foreach (ovUserShared usrL in xData.GetTypedByCriteriaSpecific("recId"
+                            foreach (ovUserShared linkedUser in xData.GetTypedByCriteriaSpecific("recId"
                                     , typeof(ovUserShared), "recId", itm.userLink.ToString(), "", "pal_", false))
                             {
                                 // When several shared users match, the title ends up as the last
                                 // one's email.
                                 active = true;
-                                lnkUserLink.Attributes.Add("title", usrL.email);
+                                lnkUserLink.Attributes.Add("title", linkedUser.email);
                             }
                             if (!active)
                             {
@@ -346,12 +346,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
         // The button is registered as a postback control so its click does a full postback instead
         // of an async one.
         ScriptManager sm = ScriptManager.GetCurrent(Page);
-        System.Web.UI.WebControls.LinkButton surfaceButtonSurfaceBuilderForm = e.Item.FindControl("ApplicantInformation_ApplicantInformation_SBFCandidateReport") as System.Web.UI.WebControls.LinkButton;
+        LinkButton surfaceButtonSurfaceBuilderForm = e.Item.FindControl("ApplicantInformation_ApplicantInformation_SBFCandidateReport") as LinkButton;
         if(surfaceButtonSurfaceBuilderForm != null)
         {
             // The handler is attached in ItemCreated because that runs on every request, including
             // postbacks. Without it, the click event would not fire after the rows are rebuilt.
-            surfaceButtonSurfaceBuilderForm.Click += new System.EventHandler(this.surfaceButton_Click);
+            surfaceButtonSurfaceBuilderForm.Click += new EventHandler(this.surfaceButton_Click);
 
             sm.RegisterPostBackControl(surfaceButtonSurfaceBuilderForm);
         }
@@ -360,7 +360,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
     {
     }
 
-    protected void lnkSaveRow_Click(object sender, System.EventArgs e)
+    protected void lnkSaveRow_Click(object sender, EventArgs e)
     {
         try
         {
@@ -371,7 +371,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 // different depths in the markup.
                 RepeaterItem item = (RepeaterItem)((LinkButton)sender).Parent.Parent;
 
-                oSurfaceItem surfaceApp = new oSurfaceItem();
+                oSurfaceItem surfaceAppItem = new oSurfaceItem();
                 ArrayList alNewValues = new ArrayList();
 
                 if (SurfaceApp != null)
@@ -386,26 +386,26 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                     {
                         if (SurfaceAppItem != null)
                         {
-                            surfaceApp = SurfaceAppItem;
-                            SaveSurfaceRow(ref surfaceApp, ref alNewValues, item);
+                            surfaceAppItem = SurfaceAppItem;
+                            SaveSurfaceRow(ref surfaceAppItem, ref alNewValues, item);
 
                             // Field values and the reporting table are written only when the item
                             // row itself updates successfully.
-                            if (xData.UpdateTyped("recId", surfaceApp.recId.ToString(),
-                                    typeof(oSurfaceItem), surfaceApp, "pal_", false))
+                            if (xData.UpdateTyped("recId", surfaceAppItem.recId.ToString(),
+                                    typeof(oSurfaceItem), surfaceAppItem, "pal_", false))
                             {
                                 xData.UpdateTypedCollection("recId", typeof(oSurfaceFieldData)
                                     , alNewValues, "pal_", false);
                                 //Dashboard Reporting (update) on Grid Inline Edit
-                                xData.SaveSurfaceItemToQueryTable(surfaceApp.surfaceId, surfaceApp.recId, false, false);
+                                xData.SaveSurfaceItemToQueryTable(surfaceAppItem.surfaceId, surfaceAppItem.recId, false, false);
 
                                 //Inline Grid Edit
-                                SurfaceAppItem = surfaceApp;
-                                SurfaceAppItemId = surfaceApp.recId;
+                                SurfaceAppItem = surfaceAppItem;
+                                SurfaceAppItemId = surfaceAppItem.recId;
 
                                 // After a successful save the row switches back to read-only with
                                 // the saved values.
-                                ToggleRowEdit(surfaceApp.recId, surfaceApp, false, item);
+                                ToggleRowEdit(surfaceAppItem.recId, surfaceAppItem, false, item);
                             }
                         }
                     }
@@ -424,7 +424,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
             Response.Redirect("/error", false);
         }
     }
-    protected void lnkCancel_Click(object sender, System.EventArgs e)
+    protected void lnkCancel_Click(object sender, EventArgs e)
     {
         try
         {
@@ -432,16 +432,16 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
             {
                 RepeaterItem item = (RepeaterItem)((LinkButton)sender).Parent.Parent;
 
-                oSurfaceItem surfaceApp = new oSurfaceItem();
+                oSurfaceItem surfaceAppItem = new oSurfaceItem();
                 ArrayList alNewValues = new ArrayList();
 
                 if (SurfaceApp != null)
                 {
                     if (SurfaceAppItem != null)
                     {
-                        surfaceApp = SurfaceAppItem;
+                        surfaceAppItem = SurfaceAppItem;
 
-                        ToggleRowEdit(surfaceApp.recId, surfaceApp, false, item);
+                        ToggleRowEdit(surfaceAppItem.recId, surfaceAppItem, false, item);
                     }
                 }
                 // Unlike the save handler, this checks only the parent's type and not whether the

@@ -32,7 +32,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
         oSurfaceAction actionDivide = new oSurfaceAction();
         oSurfaceAction actionLookup = new oSurfaceAction();
-        oSurfaceAction actionLookupFields = new oSurfaceAction();
+        oSurfaceAction actionLookupField = new oSurfaceAction();
         oSurfaceAction actionSum = new oSurfaceAction();
         // The action ids used below come from the action names. An action that is not defined
         // stays a new object, whose recId a field action is compared against.
@@ -43,7 +43,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
             {
                 if (action.action == "Divide") actionDivide = action;
                 if (action.action == "Lookup") actionLookup = action;
-                if (action.action == "Lookup Field") actionLookupFields = action;
+                if (action.action == "Lookup Field") actionLookupField = action;
             }
             else if (action.actionType == (int)pNums.ActionType.Aggregation)
             {
@@ -64,9 +64,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
         {
             // Existing data for a field, if any, is used so that saving updates that row. Only the
             // first match is taken, and a field without data starts from a new empty object.
-            var row = from t1 in surfaceFieldDataTable.AsEnumerable()
-                      where t1.Field<int>("surfaceFieldID") == field.recId
-                      select t1;
+            var row = from dataRow in surfaceFieldDataTable.AsEnumerable()
+                      where dataRow.Field<int>("surfaceFieldID") == field.recId
+                      select dataRow;
 
             oSurfaceFieldData surfaceFieldData = new oSurfaceFieldData();
             // The scratch table is a clone of the data table's schema and is cleared for each
@@ -100,7 +100,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 // for this field and item, and both the box and the stored value
                                 // follow it. An empty result clears both. The break skips the
                                 // uniqueness check and the patient-detail capture below.
-                                if (field.actionType == 1 && field.action == actionLookupFields.recId)
+                                if (field.actionType == (int)pNums.ActionType.Simple && field.action == actionLookupField.recId)
                                 {
                                     List<oDynamicParam> parms = new List<oDynamicParam>();
                                     oDynamicParam parm1 = new oDynamicParam();
@@ -165,7 +165,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                     // over child items, not from the text box. If actionValue is
                                     // not an integer, the field keeps whatever value it already
                                     // had.
-                                    if (field.actionType == 6 && field.action == actionSum.recId)// Sum
+                                    if (field.actionType == (int)pNums.ActionType.Aggregation && field.action == actionSum.recId)// Sum
                                     {
                                         int actionValue = 0;
                                         if (!int.TryParse(field.actionValue, out actionValue))
@@ -227,7 +227,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                             if (surfaceFieldControl != null)
                             {
-                                if (field.actionType == 6 && field.action == actionSum.recId)// Sum
+                                if (field.actionType == (int)pNums.ActionType.Aggregation && field.action == actionSum.recId)// Sum
                                 {
                                     int actionValue = 0;
                                     if (!int.TryParse(field.actionValue, out actionValue))
@@ -236,7 +236,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                     break;
                                 }
 
-                                if (field.actionType == 1 && field.action == actionDivide.recId) // Divide
+                                if (field.actionType == (int)pNums.ActionType.Simple && field.action == actionDivide.recId) // Divide
                                 {
                                     decimal? divider = null;
                                     decimal? dividend = null;
@@ -256,16 +256,16 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                             switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), tField.surfaceFieldTypeId))
                                             {
                                                 case pNums.FieldType.TextBox:
-                                                    TextBox tNColl = (TextBox)pnlSurfaceForm.FindControl(tField.surfaceFieldName);
-                                                    if (tNColl != null)
-                                                        if (decimal.TryParse(tNColl.Text, out tempVal))
+                                                    TextBox sourceTextBox = (TextBox)pnlSurfaceForm.FindControl(tField.surfaceFieldName);
+                                                    if (sourceTextBox != null)
+                                                        if (decimal.TryParse(sourceTextBox.Text, out tempVal))
                                                             divider = tempVal;
                                                     break;
                                                 case pNums.FieldType.TextBoxNumeric:
                                                 case pNums.FieldType.TextBoxDecimal:
-                                                    TextBox tDColl = (TextBox)pnlSurfaceForm.FindControl(tField.surfaceFieldName);
-                                                    if (tDColl != null)
-                                                        if (decimal.TryParse(tDColl.Text, out tempVal))
+                                                    TextBox sourceNumberBox = (TextBox)pnlSurfaceForm.FindControl(tField.surfaceFieldName);
+                                                    if (sourceNumberBox != null)
+                                                        if (decimal.TryParse(sourceNumberBox.Text, out tempVal))
                                                             divider = tempVal;
                                                     break;
                                             }
@@ -275,16 +275,16 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                             switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), tField.surfaceFieldTypeId))
                                             {
                                                 case pNums.FieldType.TextBox:
-                                                    TextBox tNColl = (TextBox)pnlSurfaceForm.FindControl(tField.surfaceFieldName);
-                                                    if (tNColl != null)
-                                                        if (decimal.TryParse(tNColl.Text, out tempVal))
+                                                    TextBox sourceTextBox = (TextBox)pnlSurfaceForm.FindControl(tField.surfaceFieldName);
+                                                    if (sourceTextBox != null)
+                                                        if (decimal.TryParse(sourceTextBox.Text, out tempVal))
                                                             dividend = tempVal;
                                                     break;
                                                 case pNums.FieldType.TextBoxNumeric:
                                                 case pNums.FieldType.TextBoxDecimal:
-                                                    TextBox tDColl = (TextBox)pnlSurfaceForm.FindControl(tField.surfaceFieldName);
-                                                    if (tDColl != null)
-                                                        if (decimal.TryParse(tDColl.Text, out tempVal))
+                                                    TextBox sourceNumberBox = (TextBox)pnlSurfaceForm.FindControl(tField.surfaceFieldName);
+                                                    if (sourceNumberBox != null)
+                                                        if (decimal.TryParse(sourceNumberBox.Text, out tempVal))
                                                             dividend = tempVal;
                                                     break;
                                             }
@@ -330,7 +330,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                     }
                                     else
                                     {
-                                        surfaceFieldData.surfaceFieldValueChar = surfaceFieldControl.SelectedValue.ToString();
+                                        surfaceFieldData.surfaceFieldValueChar = surfaceFieldControl.SelectedValue;
                                     }
                                 }
                                 else
@@ -358,7 +358,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 // With no selection the empty string is stored.
                                 foreach (ListItem item in surfaceFieldControl.Items)
                                     if (item.Selected)
-                                        if (selectedList == String.Empty) selectedList = item.Value.ToString(); else selectedList = selectedList + "," + item.Value; ;
+                                        if (selectedList == String.Empty) selectedList = item.Value; else selectedList = selectedList + "," + item.Value; ;
 
                                 surfaceFieldData.surfaceFieldValueChar = selectedList;
                             }
@@ -429,7 +429,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                             if (surfaceFieldControl != null)
                             {
-                                if (field.actionType == 1 && field.action == actionDivide.recId) // Divide
+                                if (field.actionType == (int)pNums.ActionType.Simple && field.action == actionDivide.recId) // Divide
                                 {
                                     decimal? divider = null;
                                     decimal? dividend = null;
@@ -445,16 +445,16 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                             switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), tField.surfaceFieldTypeId))
                                             {
                                                 case pNums.FieldType.TextBox:
-                                                    TextBox tNColl = (TextBox)pnlSurfaceForm.FindControl(tField.surfaceFieldName);
-                                                    if (tNColl != null)
-                                                        if (decimal.TryParse(tNColl.Text, out tempVal))
+                                                    TextBox sourceTextBox = (TextBox)pnlSurfaceForm.FindControl(tField.surfaceFieldName);
+                                                    if (sourceTextBox != null)
+                                                        if (decimal.TryParse(sourceTextBox.Text, out tempVal))
                                                             divider = tempVal;
                                                     break;
                                                 case pNums.FieldType.TextBoxNumeric:
                                                 case pNums.FieldType.TextBoxDecimal:
-                                                    TextBox tDColl = (TextBox)pnlSurfaceForm.FindControl(tField.surfaceFieldName);
-                                                    if (tDColl != null)
-                                                        if (decimal.TryParse(tDColl.Text, out tempVal))
+                                                    TextBox sourceNumberBox = (TextBox)pnlSurfaceForm.FindControl(tField.surfaceFieldName);
+                                                    if (sourceNumberBox != null)
+                                                        if (decimal.TryParse(sourceNumberBox.Text, out tempVal))
                                                             divider = tempVal;
                                                     break;
                                             }
@@ -464,16 +464,16 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                             switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), tField.surfaceFieldTypeId))
                                             {
                                                 case pNums.FieldType.TextBox:
-                                                    TextBox tNColl = (TextBox)pnlSurfaceForm.FindControl(tField.surfaceFieldName);
-                                                    if (tNColl != null)
-                                                        if (decimal.TryParse(tNColl.Text, out tempVal))
+                                                    TextBox sourceTextBox = (TextBox)pnlSurfaceForm.FindControl(tField.surfaceFieldName);
+                                                    if (sourceTextBox != null)
+                                                        if (decimal.TryParse(sourceTextBox.Text, out tempVal))
                                                             dividend = tempVal;
                                                     break;
                                                 case pNums.FieldType.TextBoxNumeric:
                                                 case pNums.FieldType.TextBoxDecimal:
-                                                    TextBox tDColl = (TextBox)pnlSurfaceForm.FindControl(tField.surfaceFieldName);
-                                                    if (tDColl != null)
-                                                        if (decimal.TryParse(tDColl.Text, out tempVal))
+                                                    TextBox sourceNumberBox = (TextBox)pnlSurfaceForm.FindControl(tField.surfaceFieldName);
+                                                    if (sourceNumberBox != null)
+                                                        if (decimal.TryParse(sourceNumberBox.Text, out tempVal))
                                                             dividend = tempVal;
                                                     break;
                                             }
@@ -492,7 +492,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                         surfaceFieldControl.Text = "";
                                     }
                                 }
-                                else if (field.actionType == 1 && field.action == actionLookup.recId) // Lookup
+                                else if (field.actionType == (int)pNums.ActionType.Simple && field.action == actionLookup.recId) // Lookup
                                 {
                                     decimal tempVal = 0.0m;
                                     bool tempLookupDone = false;
@@ -515,7 +515,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                                     surfaceFieldData.surfaceFieldValueChar = CalculateLookup(field, tempVal);
                                 }
-                                else if (field.actionType == 6 && field.action == actionSum.recId)// Sum
+                                else if (field.actionType == (int)pNums.ActionType.Aggregation && field.action == actionSum.recId)// Sum
                                 {
                                     int actionValue = 0;
                                     if (!int.TryParse(field.actionValue, out actionValue))
@@ -607,7 +607,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 {
                                     // In the alternate view only selected items are written, each
                                     // as "value~R~~|~" with no text part.
-                                    if (item.Selected) finalValue = finalValue + item.Value.ToString() + "~R~~|~";
+                                    if (item.Selected) finalValue = finalValue + item.Value + "~R~~|~";
                                 }
                                 surfaceFieldData.surfaceFieldValueChar = finalValue;
                             }
@@ -690,8 +690,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
         // surfaceItemId is set again on every row just before saving, including rows built for
         // inactive, section and tab fields, so the whole collection saves against this item.
-        foreach (oSurfaceFieldData sFD in surfaceFieldDataCol)
-            sFD.surfaceItemId = surfaceItem.recId;
+        foreach (oSurfaceFieldData fieldData in surfaceFieldDataCol)
+            fieldData.surfaceItemId = surfaceItem.recId;
 
 
         // Field data is saved as one collection, and only then is the item copied to the query
@@ -774,7 +774,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
         {
             // Any failure is logged with the method name, and the user is sent to the error page.
             // Passing false means the response is not ended here.
-            framework_library.exception.HandleException("surface:", System.Reflection.MethodInfo.GetCurrentMethod().Name, ex, Session["user"]);
+            exception.HandleException("surface:", System.Reflection.MethodInfo.GetCurrentMethod().Name, ex, Session["user"]);
             Response.Redirect("/error", false);
         }
     }

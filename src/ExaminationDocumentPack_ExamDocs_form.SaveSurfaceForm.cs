@@ -48,24 +48,24 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
             // These defaults are new instances that no action record supplied. A field only
             // matches them if its action equals whatever recId a fresh oSurfaceAction carries.
-            oSurfaceAction setupAction = new oSurfaceAction();
-            oSurfaceAction fillAction = new oSurfaceAction();
+            oSurfaceAction divideAction = new oSurfaceAction();
+            oSurfaceAction lookupAction = new oSurfaceAction();
             oSurfaceAction lookupFieldAction = new oSurfaceAction();
             oSurfaceAction sumAction = new oSurfaceAction();
             // Every action record is scanned with no filter. If two actions share a type and name,
             // the later one in recId order wins.
             foreach (oSurfaceAction _action in xData.GetTypedCollection("recId", typeof(oSurfaceAction), "", "pal_"))
             {
-                if (_action.actionType == 1)
+                if (_action.actionType == (int)pNums.ActionField.Setup)
                 {
                     if (_action.action == "Divide")
-                        setupAction = _action;
+                        divideAction = _action;
                     else if (_action.action == "Lookup")
-                        fillAction = _action;
+                        lookupAction = _action;
                     else if (_action.action == "Lookup Field")
                         lookupFieldAction = _action;
                 }
-                else if (_action.actionType == 6 && _action.action == "Sum")
+                else if (_action.actionType == (int)pNums.ActionField.Computed && _action.action == "Sum")
                 {
                     sumAction = _action;
                 }
@@ -126,16 +126,13 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                         {
                                             foreach (oSurfaceField lookupField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "recId", _field.actionSource.ToString(), "", "pal_"))
                                             {
-                                                // GetHashCode on an enum returns its underlying
-                                                // integer, so this is a plain compare of the type
-                                                // id.
-                                                if (lookupField.surfaceFieldTypeId == pNums.FieldType.TextBox.GetHashCode())
+                                                if (lookupField.surfaceFieldTypeId == (int)pNums.FieldType.TextBox)
                                                 {
                                                     TextBox txtLook = (TextBox)pnlSurfaceForm.FindControl(lookupField.surfaceFieldName);
                                                     if (txtLook != null)
                                                         matchValue = txtLook.Text;
                                                 }
-                                                else if (lookupField.surfaceFieldTypeId == pNums.FieldType.DropDownList.GetHashCode())
+                                                else if (lookupField.surfaceFieldTypeId == (int)pNums.FieldType.DropDownList)
                                                 {
                                                     DropDownList ddlLook = (DropDownList)pnlSurfaceForm.FindControl(lookupField.surfaceFieldName);
                                                     if (ddlLook != null)
@@ -223,10 +220,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                         // parse, the stored value is left as it was.
                                         if (_field.actionType == (int)pNums.ActionField.Computed && _field.action == sumAction.recId)
                                         {
-                                            int surfaceField;
-                                            if (int.TryParse(_field.actionValue, out surfaceField))
+                                            int childSurfaceId;
+                                            if (int.TryParse(_field.actionValue, out childSurfaceId))
                                             {
-                                                decimal sum = xData.GetSurfaceAggregationSum(surfaceField, _field.actionSource, _surfaceItem.recId, false);
+                                                decimal sum = xData.GetSurfaceAggregationSum(childSurfaceId, _field.actionSource, _surfaceItem.recId, false);
 
                                                 int wholeNumberResult = 0;
                                                 decimal truncatedResult = Math.Truncate(sum);
@@ -319,7 +316,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                                                     // The parent record is saved right away. If the save
                                                     // fails later, it stays in storage.
-                                                    parentSurfaceItem.recId = (int)xData.SaveTyped("recId", typeof(oSurfaceItem), parentSurfaceItem, "pal_");
+                                                    parentSurfaceItem.recId = xData.SaveTyped("recId", typeof(oSurfaceItem), parentSurfaceItem, "pal_");
                                                     parentSurfaceItemId = parentSurfaceItem.recId;
                                                     base.ParentSurfaceItemId = parentSurfaceItemId;
 
@@ -391,20 +388,20 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                     }
                                     else if (_field.actionType == (int)pNums.ActionField.Computed && _field.action == sumAction.recId)
                                     {
-                                        int surfaceField;
-                                        if (int.TryParse(_field.actionValue, out surfaceField))
-                                            fieldData.surfaceFieldValueDecimal = xData.GetSurfaceAggregationSum(surfaceField, _field.actionSource, _surfaceItem.recId, false);
+                                        int childSurfaceId;
+                                        if (int.TryParse(_field.actionValue, out childSurfaceId))
+                                            fieldData.surfaceFieldValueDecimal = xData.GetSurfaceAggregationSum(childSurfaceId, _field.actionSource, _surfaceItem.recId, false);
                                     }
-                                    else if (_field.actionType == (int)pNums.ActionField.Setup && _field.action == setupAction.recId)
+                                    else if (_field.actionType == (int)pNums.ActionField.Setup && _field.action == divideAction.recId)
                                     {
                                         decimal? value1 = null;
                                         decimal? value2 = null;
 
                                         foreach (oSurfaceField setupField in fields)
                                         {
-                                            int field;
+                                            int sourceRecId;
                                             decimal numericValue = 0;
-                                            int.TryParse(_field.actionValue, out field);
+                                            int.TryParse(_field.actionValue, out sourceRecId);
                                             if (setupField.recId == _field.actionSource)
                                             {
                                                 switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), setupField.surfaceFieldTypeId))
@@ -426,9 +423,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                                         }
                                                 }
                                             }
-                                            else if (field > 0)
+                                            else if (sourceRecId > 0)
                                             {
-                                                if (setupField.recId == field)
+                                                if (setupField.recId == sourceRecId)
                                                 {
                                                     switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), setupField.surfaceFieldTypeId))
                                                     {
@@ -506,7 +503,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                             }
                                             else
                                             {
-                                                fieldData.surfaceFieldValueChar = ddl.SelectedValue.ToString();
+                                                fieldData.surfaceFieldValueChar = ddl.SelectedValue;
                                             }
                                         }
                                         else
@@ -541,15 +538,15 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 if (lstBox != null)
                                 {
                                     string val = string.Empty;
-                                    foreach (ListItem orgStatement in lstBox.Items)
+                                    foreach (ListItem item in lstBox.Items)
                                     {
                                         // The selected values are joined with commas, such as
                                         // "3,7,9". When nothing is selected, the result is "".
-                                        if (orgStatement.Selected)
+                                        if (item.Selected)
                                             if (val == string.Empty)
-                                                val = orgStatement.Value.ToString();
+                                                val = item.Value;
                                             else
-                                                val += "," + orgStatement.Value;
+                                                val += "," + item.Value;
                                     }
 
                                     fieldData.surfaceFieldValueChar = val;
@@ -632,7 +629,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 TextBox txt = (TextBox)pnlSurfaceForm.FindControl(_field.surfaceFieldName);
                                 if (txt != null)
                                 {
-                                    if (_field.actionType == (int)pNums.ActionField.Setup && _field.action == setupAction.recId)
+                                    if (_field.actionType == (int)pNums.ActionField.Setup && _field.action == divideAction.recId)
                                     {
                                         decimal? value1 = null;
                                         decimal? value2 = null;
@@ -645,9 +642,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                                         foreach (oSurfaceField setupField in fields)
                                         {
-                                            int field;
+                                            int sourceRecId;
                                             decimal numericValue = 0;
-                                            int.TryParse(_field.actionValue, out field);
+                                            int.TryParse(_field.actionValue, out sourceRecId);
                                             if (setupField.recId == _field.actionSource)
                                             {
                                                 switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), setupField.surfaceFieldTypeId))
@@ -676,9 +673,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                                 if (setupField.surfaceFieldTypeId == (int)pNums.FieldType.TextBoxNumericDecimal)
                                                     isPercent = true;
                                             }
-                                            else if (field > 0)
+                                            else if (sourceRecId > 0)
                                             {
-                                                if (setupField.recId == field)
+                                                if (setupField.recId == sourceRecId)
                                                 {
                                                     switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), setupField.surfaceFieldTypeId))
                                                     {
@@ -753,9 +750,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                     }
                                     else if (_field.actionType == (int)pNums.ActionField.Computed && _field.action == sumAction.recId)
                                     {
-                                        int surfaceField;
-                                        if (int.TryParse(_field.actionValue, out surfaceField))
-                                            fieldData.surfaceFieldValueDecimal = xData.GetSurfaceAggregationSum(surfaceField, _field.actionSource, _surfaceItem.recId, false);
+                                        int childSurfaceId;
+                                        if (int.TryParse(_field.actionValue, out childSurfaceId))
+                                            fieldData.surfaceFieldValueDecimal = xData.GetSurfaceAggregationSum(childSurfaceId, _field.actionSource, _surfaceItem.recId, false);
                                     }
                                     else
                                     {
@@ -873,7 +870,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                         foreach (ListItem chk in chkBoxList.Items)
                                         {
                                             if (chk.Selected)
-                                                result += chk.Value.ToString() + "~R~~|~";
+                                                result += chk.Value + "~R~~|~";
                                         }
 
                                         fieldData.surfaceFieldValueChar = result;
@@ -907,9 +904,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                                     if (chk.ID.LastIndexOf("_") > 0)
                                                     {
                                                         id = chk.ID.Substring(chk.ID.LastIndexOf("_") + 1);
-                                                        TextBox htmlText = (TextBox)chk.Parent.FindControl(chk.ID + "Text");
-                                                        if (htmlText != null)
-                                                            textValue = htmlText.Text;
+                                                        TextBox txtBox = (TextBox)chk.Parent.FindControl(chk.ID + "Text");
+                                                        if (txtBox != null)
+                                                            textValue = txtBox.Text;
                                                     }
                                                     result += id + "~R~" + textValue + "~|~";
                                                 }
@@ -927,7 +924,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                         case pNums.FieldType.UploadAPicture:
                             {
-                                Telerik.Web.UI.RadAsyncUpload upImage = (Telerik.Web.UI.RadAsyncUpload)pnlSurfaceForm.FindControl(_field.surfaceFieldName);
+                                RadAsyncUpload upImage = (RadAsyncUpload)pnlSurfaceForm.FindControl(_field.surfaceFieldName);
                                 if (upImage != null)
                                 {
                                     int surfaceItemId = fieldData.surfaceItemId;

@@ -45,19 +45,19 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 			// createdBy 0.
 			if (utils.verifySession("user")) userId = ((oUser)Session["user"]).recId;
 
-			DataTable dtFiles = new DataTable();
+			DataTable dtIncome = new DataTable();
 			// Monthly income figures are only loaded for the STUD-1 setup, on a child
 			// "PrimaryCaregivers" surface with a known parent item. The "Post Interview" decimals
 			// read them by income-type column name.
 			if(handler.ReturnSetup().code == "STUD-1" && isChildSurface && SurfaceApp != null && SurfaceApp.name.Contains("PrimaryCaregivers") && parentSurfaceItemId != 0)
 			{
-				List<oDynamicParam> pParentSurfaceItemId = new List<oDynamicParam>();
-				oDynamicParam pParent = new oDynamicParam();
-				pParent.paramDisplayName = "surfaceItemId";
-				pParent.paramObject = parentSurfaceItemId;
-				pParentSurfaceItemId.Add(pParent);
+				List<oDynamicParam> incomeParams = new List<oDynamicParam>();
+				oDynamicParam parentParam = new oDynamicParam();
+				parentParam.paramDisplayName = "surfaceItemId";
+				parentParam.paramObject = parentSurfaceItemId;
+				incomeParams.Add(parentParam);
 
-				dtFiles = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_STUD1_CalculateTotalMonthlyIncomePostInterview", pParentSurfaceItemId);
+				dtIncome = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_STUD1_CalculateTotalMonthlyIncomePostInterview", incomeParams);
 			}
 
 			oSurfaceAction appActionDivide = new oSurfaceAction();
@@ -142,7 +142,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 					ArrayList collectionToSaveTyped = new ArrayList();
 					// This takes active grid fields whose type is not in the listed set, plus the
 					// ParentSurfaceItemId field whatever its type.
-					foreach (DataRow gridFields in ersurfaceFields.Where(grdFields => (grdFields.Field<bool>("isGrid").Equals(true) && grdFields.Field<bool>("isActive").Equals(true) &&
+					foreach (DataRow field in ersurfaceFields.Where(grdFields => (grdFields.Field<bool>("isGrid").Equals(true) && grdFields.Field<bool>("isActive").Equals(true) &&
 						(grdFields.Field<int>("surfaceFieldTypeId").Equals(1) || grdFields.Field<int>("surfaceFieldTypeId").Equals(2) || grdFields.Field<int>("surfaceFieldTypeId").Equals(16) ||
 						  grdFields.Field<int>("surfaceFieldTypeId").Equals(12) || grdFields.Field<int>("surfaceFieldTypeId").Equals(10) || grdFields.Field<int>("surfaceFieldTypeId").Equals(24) ||
 						  grdFields.Field<int>("surfaceFieldTypeId").Equals(18) || grdFields.Field<int>("surfaceFieldTypeId").Equals(28) ||
@@ -151,8 +151,6 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 						  grdFields.Field<int>("surfaceFieldTypeId").Equals(13) || grdFields.Field<int>("surfaceFieldTypeId").Equals(27)) == false) ||
 						  grdFields.Field<string>("surfaceFieldName").Equals("ParentSurfaceItemId")).ToList<DataRow>())
 					{
-						var field = gridFields;
-
 						int fieldTypeId = int.Parse(field["surfaceFieldTypeId"].ToString());
 						int surfaceFieldID = int.Parse(field["recId"].ToString());
 						int surfaceDateTypeId = 0;
@@ -261,21 +259,21 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 									// from user input. With no row returned, the value is cleared.
 									if (actionType == (int)pNums.SurfaceActionType.Sql && action == appActionLookupField.recId)
 									{
-										List<oDynamicParam> paramPackID = new List<oDynamicParam>();
-										oDynamicParam pParam = new oDynamicParam();
-										pParam.paramDisplayName = "surfaceFieldId";
-										pParam.paramObject = surfaceFieldID;
-										paramPackID.Add(pParam);
+										List<oDynamicParam> lookupParams = new List<oDynamicParam>();
+										oDynamicParam fieldParam = new oDynamicParam();
+										fieldParam.paramDisplayName = "surfaceFieldId";
+										fieldParam.paramObject = surfaceFieldID;
+										lookupParams.Add(fieldParam);
 
-										oDynamicParam pParam1 = new oDynamicParam();
-										pParam1.paramDisplayName = "surfaceItemId";
-										pParam1.paramObject = itemId;
-										paramPackID.Add(pParam1);
+										oDynamicParam itemParam = new oDynamicParam();
+										itemParam.paramDisplayName = "surfaceItemId";
+										itemParam.paramObject = itemId;
+										lookupParams.Add(itemParam);
 
-										DataTable dtPackages = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_GetSurfaceActionLookupFieldValue", paramPackID);
-										if (dtPackages != null && dtPackages.Rows.Count > 0)
+										DataTable lookupResults = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_GetSurfaceActionLookupFieldValue", lookupParams);
+										if (lookupResults != null && lookupResults.Rows.Count > 0)
 										{
-											txtName.Text = dtPackages.Rows[0][0].ToString();
+											txtName.Text = lookupResults.Rows[0][0].ToString();
 											fieldDataField.surfaceFieldValueChar = txtName.Text;
 										}
 										else
@@ -333,10 +331,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 										// income row, that figure is stored. Otherwise the
 										// Pre-Interview value seen earlier in this row is used,
 										// which is 0 if none came before.
-										if (incomeType != string.Empty && dtFiles.Rows.Count > 0 && dtFiles.Columns[incomeType] != null)
+										if (incomeType != string.Empty && dtIncome.Rows.Count > 0 && dtIncome.Columns[incomeType] != null)
 										{
 											decimal fileValue = 0;
-											decimal.TryParse(dtFiles.Rows[0][incomeType].ToString(), out fileValue);
+											decimal.TryParse(dtIncome.Rows[0][incomeType].ToString(), out fileValue);
 											fieldDataField.surfaceFieldValueDecimal = fileValue;
 										}
 										else fieldDataField.surfaceFieldValueDecimal = preInterviewValue;
@@ -361,50 +359,50 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 								break;
 
 							case pNums.FieldType.SelectDrop:
-								DropDownList ddlStatus = (DropDownList)rptItem.FindControl(surfaceFieldName);
+								DropDownList ddl = (DropDownList)rptItem.FindControl(surfaceFieldName);
 
-								if (ddlStatus != null)
+								if (ddl != null)
 								{
-									if (ddlStatus != null) ddlStatus.AddCssClass("noShow");
+									if (ddl != null) ddl.AddCssClass("noShow");
 
-									int lookStatus = 0;
-									int.TryParse(ddlStatus.SelectedValue, out lookStatus);
+									int lookupId = 0;
+									int.TryParse(ddl.SelectedValue, out lookupId);
 									// An unselected or non-numeric choice (0) leaves any
 									// previously stored lookup id unchanged.
-									if (lookStatus > 0)
-										fieldDataField.surfaceFieldLookupID = lookStatus;
+									if (lookupId > 0)
+										fieldDataField.surfaceFieldLookupID = lookupId;
 
-									lblField.Text = ddlStatus.SelectedItem.Text;
-									lblSort.Text = ddlStatus.SelectedItem.Text;
+									lblField.Text = ddl.SelectedItem.Text;
+									lblSort.Text = ddl.SelectedItem.Text;
 								}
 								break;
 
 								case pNums.FieldType.SelectMulti:
-																	ListBox ddlStatus1 = (ListBox)rptItem.FindControl(surfaceFieldName);
-																	if (ddlStatus1 != null)
+																	ListBox lstBox = (ListBox)rptItem.FindControl(surfaceFieldName);
+																	if (lstBox != null)
 																	{
 																		string selTex = string.Empty; string selVal = string.Empty;
 										// Selected values are stored comma-joined and shown
 										// semicolon-joined. For example, with items 3/"A" and
 										// 7/"B" selected, the stored value is "3,7" and the label
 										// shows "A; B".
-										foreach (ListItem li in ddlStatus1.Items)
+										foreach (ListItem li in lstBox.Items)
 										{
 											if (li.Selected)
 											{ 
 												if(selVal == string.Empty)
 												{
-													selVal = li.Value.ToString();
-													selTex = li.Text.ToString();
+													selVal = li.Value;
+													selTex = li.Text;
 												}
 												else
 												{
 													selVal = selVal + "," + li.Value;
-													selTex = selTex + "; " + li.Text.ToString();
+													selTex = selTex + "; " + li.Text;
 												}
 											}
 										}
-										ddlStatus1.Visible = false;
+										lstBox.Visible = false;
 										fieldDataField.surfaceFieldValueChar = selVal;
 										lblField.Text = selTex;
 										lblSort.Text = selTex;
@@ -423,7 +421,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 									{
 										// Date type 3 holds only a year. "2020" becomes
 										// "2020/01/01" before parsing.
-										if (surfaceDateTypeId == 3) fieldDataField.surfaceFieldValueDate = utils.formatStringToDate(txtDate.Text + "/01/01");
+										if (surfaceDateTypeId == pNums.SurfaceDateType.Year) fieldDataField.surfaceFieldValueDate = utils.formatStringToDate(txtDate.Text + "/01/01");
 										else fieldDataField.surfaceFieldValueDate = utils.formatStringToDate(txtDate.Text);
 
 										lblField.Text = fieldDataField.surfaceFieldValueDate.ToString("dd/MM/yyyy");
@@ -440,28 +438,28 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 									break;
 								if (rptItem.FindControl(surfaceFieldName).GetType().Name == "CheckBox")
 								{
-									CheckBox chkRBL = (CheckBox)rptItem.FindControl(surfaceFieldName);
-									CheckBox chkRBL1 = (CheckBox)rptItem.FindControl("lblchk" + surfaceFieldName);
-									if (chkRBL != null && chkRBL1 != null)
+									CheckBox chkBox = (CheckBox)rptItem.FindControl(surfaceFieldName);
+									CheckBox chkLabel = (CheckBox)rptItem.FindControl("lblchk" + surfaceFieldName);
+									if (chkBox != null && chkLabel != null)
 									{
-										if (chkRBL != null) chkRBL.AddCssClass("noShow");
-										if (chkRBL1 != null) chkRBL1.RemoveCssClass("noShow");
-										fieldDataField.surfaceFieldValueBool = chkRBL.Checked;
-										chkRBL1.Checked = chkRBL.Checked;
+										if (chkBox != null) chkBox.AddCssClass("noShow");
+										if (chkLabel != null) chkLabel.RemoveCssClass("noShow");
+										fieldDataField.surfaceFieldValueBool = chkBox.Checked;
+										chkLabel.Checked = chkBox.Checked;
 										if (fieldDataField.surfaceFieldValueBool) lblSort.Text = "Yes";
 										else lblSort.Text = "No";
 									}
 								}
 								else if (rptItem.FindControl(surfaceFieldName).GetType().Name == "HtmlInputCheckBox")
 								{
-									HtmlInputCheckBox chkRBL2 = (HtmlInputCheckBox)rptItem.FindControl(surfaceFieldName);
-									HtmlInputCheckBox chkRBL3 = (HtmlInputCheckBox)rptItem.FindControl("lblchk" + surfaceFieldName);
-									if (chkRBL2 != null && chkRBL3 != null)
+									HtmlInputCheckBox htmlCheck = (HtmlInputCheckBox)rptItem.FindControl(surfaceFieldName);
+									HtmlInputCheckBox htmlCheckLabel = (HtmlInputCheckBox)rptItem.FindControl("lblchk" + surfaceFieldName);
+									if (htmlCheck != null && htmlCheckLabel != null)
 									{
-										chkRBL2.Attributes.Add("class", "noShow");
-										chkRBL3.Attributes.Remove("class");
-										fieldDataField.surfaceFieldValueBool = chkRBL2.Checked;
-										chkRBL3.Checked = chkRBL2.Checked;
+										htmlCheck.Attributes.Add("class", "noShow");
+										htmlCheckLabel.Attributes.Remove("class");
+										fieldDataField.surfaceFieldValueBool = htmlCheck.Checked;
+										htmlCheckLabel.Checked = htmlCheck.Checked;
 										if (fieldDataField.surfaceFieldValueBool) lblSort.Text = "Yes";
 										else lblSort.Text = "No";
 									}
@@ -495,66 +493,66 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
 										bool fieldValDec = false;
 
-										int src2FieldId = 0;
-										int.TryParse(actionValue, out src2FieldId);
+										int denominatorFieldId = 0;
+										int.TryParse(actionValue, out denominatorFieldId);
 
-										decimal fieldNumD = 0;
+										decimal parsedValue = 0;
 
 										// This picks the numerator (actionSource) and denominator
 										// (actionValue parsed as a field id) from this row's
 										// inputs.
-										EnumerableRowCollection<DataRow> fieldDenomnEmpty = from qFields in ersurfaceFields
-																							where qFields.Field<int>("recId").Equals(actionSource) || qFields.Field<int>("recId").Equals(src2FieldId)
+										EnumerableRowCollection<DataRow> sourceFields = from qFields in ersurfaceFields
+																							where qFields.Field<int>("recId").Equals(actionSource) || qFields.Field<int>("recId").Equals(denominatorFieldId)
 																							select qFields;
 
-										foreach (DataRow denomField in fieldDenomnEmpty.ToList())
+										foreach (DataRow sourceField in sourceFields.ToList())
 										{
-											int denomFieldID = int.Parse(denomField["recId"].ToString());
-											int denomFieldType = int.Parse(denomField["surfaceFieldTypeId"].ToString());
-											string denomSurName = denomField["surfaceFieldName"].ToString();
-											if (denomFieldID == actionSource)
+											int sourceFieldId = int.Parse(sourceField["recId"].ToString());
+											int sourceFieldType = int.Parse(sourceField["surfaceFieldTypeId"].ToString());
+											string sourceFieldName = sourceField["surfaceFieldName"].ToString();
+											if (sourceFieldId == actionSource)
 											{
-												switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), denomFieldType))
+												switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), sourceFieldType))
 												{
 													case pNums.FieldType.Text:
-														TextBox txtDecDeDe = (TextBox)rptItem.FindControl(denomSurName);
-														if (txtDecDeDe != null)
+														TextBox txtSourceText = (TextBox)rptItem.FindControl(sourceFieldName);
+														if (txtSourceText != null)
 														{
-															if (decimal.TryParse(txtDecDeDe.Text, out fieldNumD)) fieldNum = fieldNumD;
+															if (decimal.TryParse(txtSourceText.Text, out parsedValue)) fieldNum = parsedValue;
 														}
 														break;
 
 													case pNums.FieldType.Num:
 													case pNums.FieldType.Decimal:
-														TextBox txtIntDeDe = (TextBox)rptItem.FindControl(denomSurName);
-														if (txtIntDeDe != null)
+														TextBox txtSourceNumber = (TextBox)rptItem.FindControl(sourceFieldName);
+														if (txtSourceNumber != null)
 														{
-															if (decimal.TryParse(txtIntDeDe.Text, out fieldNumD)) fieldNum = fieldNumD;
+															if (decimal.TryParse(txtSourceNumber.Text, out parsedValue)) fieldNum = parsedValue;
 														}
 														break;
 												}
 
 												// The result is shown with decimals only when the
 												// numerator field is of Decimal type.
-												if (denomFieldType == (int)pNums.FieldType.Decimal) fieldValDec = true;
+												if (sourceFieldType == (int)pNums.FieldType.Decimal) fieldValDec = true;
 											}
-											else if (denomFieldID == src2FieldId)
+											else if (sourceFieldId == denominatorFieldId)
 											{
-												switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), denomFieldType))
+												switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), sourceFieldType))
 												{
 													case pNums.FieldType.Text:
-														TextBox txtDecDeDe1 = (TextBox)rptItem.FindControl(denomSurName);
-														if (txtDecDeDe1 != null)
+														TextBox txtSourceText = (TextBox)rptItem.FindControl(sourceFieldName);
+														if (txtSourceText != null)
 														{
-															if (decimal.TryParse(txtDecDeDe1.Text, out fieldNumD)) fieldDenomin = fieldNumD;
+															if (decimal.TryParse(txtSourceText.Text, out parsedValue)) fieldDenomin = parsedValue;
 														}
 														break;
 													case pNums.FieldType.Num:
 													case pNums.FieldType.Decimal:
-														TextBox txtIntDeDe1 = (TextBox)rptItem.FindControl(denomSurName);
-														if (txtIntDeDe1 != null)
+														TextBox txtSourceNumber = (TextBox)rptItem.FindControl(sourceFieldName);
+														if (txtSourceNumber != null)
 														{
-															if (decimal.TryParse(txtIntDeDe1.Text, out fieldNumD)) fieldDenomin = fieldNumD;
+															if (decimal.TryParse(txtSourceNumber.Text, out parsedValue)) fieldDenomin = parsedValue;
 														}
 														break;
 												}
@@ -577,8 +575,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 									else if (actionType == (int)pNums.SurfaceActionType.Sql && action == appActionLookup.recId)
 									{
 
-										decimal fieldTotalAmount = 0;
-										bool fieldContains = false;
+										decimal sourceValue = 0;
+										bool hasSourceValue = false;
 
 										EnumerableRowCollection<DataRow> fieldLookups = from qFields in ersurfaceFields
 																						where qFields.Field<int>("recId").Equals(actionSource)
@@ -588,38 +586,38 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 										// or an unparsable amount leaves the value empty.
 										foreach (DataRow lookupField in fieldLookups.ToList())
 										{
-											string fName = lookupField["surfaceFieldName"].ToString();
+											string lookupFieldName = lookupField["surfaceFieldName"].ToString();
 
-											TextBox txtHidVAT = (TextBox)rptItem.FindControl(fName);
-											if (txtHidVAT == null)
+											TextBox txtSource = (TextBox)rptItem.FindControl(lookupFieldName);
+											if (txtSource == null)
 											{
 												break;
 											}
 											else
 											{
-												fieldContains = decimal.TryParse((txtHidVAT.Text), out fieldTotalAmount);
+												hasSourceValue = decimal.TryParse((txtSource.Text), out sourceValue);
 												break;
 											}
 										}
 
-										if (fieldContains)
-											fieldDataField.surfaceFieldValueChar = CalculateLookup(field, fieldTotalAmount);
+										if (hasSourceValue)
+											fieldDataField.surfaceFieldValueChar = CalculateLookup(field, sourceValue);
 									}
 									else if (actionType == (int)pNums.SurfaceActionType.SqlAgg && action == appSqlAggAction.recId)
 									{
 										// actionValue must parse as the surface id to sum over.
 										// Otherwise nothing is stored.
-										int surIdAgg = 0;
-										if (int.TryParse(actionValue, out surIdAgg))
-											fieldDataField.surfaceFieldValueDecimal = xData.GetSurfaceAggregationSum(surIdAgg, actionSource, itemId);
+										int childSurfaceId = 0;
+										if (int.TryParse(actionValue, out childSurfaceId))
+											fieldDataField.surfaceFieldValueDecimal = xData.GetSurfaceAggregationSum(childSurfaceId, actionSource, itemId);
 									}
 									else
 									{
-										decimal none = 0;
+										decimal numericValue = 0;
 										// A numeric entry is stored as a decimal, and anything
 										// else as text.
-										if (decimal.TryParse(txtNone.Text, out none))
-											fieldDataField.surfaceFieldValueDecimal = none;
+										if (decimal.TryParse(txtNone.Text, out numericValue))
+											fieldDataField.surfaceFieldValueDecimal = numericValue;
 										else fieldDataField.surfaceFieldValueChar = txtNone.Text;
 
 										// Lookup-type entries are also kept in session under
@@ -638,14 +636,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 											break;
 								case pNums.FieldType.DropDownDetail:
 												HtmlGenericControl divUpDownFiles = (HtmlGenericControl)rptItem.FindControl("div" + surfaceFieldName);
-												DropDownList ddlStatus2 = (DropDownList)rptItem.FindControl(surfaceFieldName);
+												DropDownList ddlDetail = (DropDownList)rptItem.FindControl(surfaceFieldName);
 												TextBox txtBox = (TextBox)rptItem.FindControl("reason" + surfaceFieldName);
-												if (ddlStatus2 != null && divUpDownFiles != null)
+												if (ddlDetail != null && divUpDownFiles != null)
 												{
 													divUpDownFiles.Attributes.Add("class", "noShow");
-													int lookStatus1 = 0;
-													int.TryParse(ddlStatus2.SelectedValue, out lookStatus1);
-													if (lookStatus1 > 0) fieldDataField.surfaceFieldLookupID = lookStatus1;
+													int detailLookupId = 0;
+													int.TryParse(ddlDetail.SelectedValue, out detailLookupId);
+													if (detailLookupId > 0) fieldDataField.surfaceFieldLookupID = detailLookupId;
 
 													if (txtBox != null && txtBox.Enabled)
 													{
@@ -655,8 +653,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 													}
 													else
 													{
-														lblField.Text = ddlStatus2.SelectedItem.Text;
-														lblSort.Text = ddlStatus2.SelectedItem.Text;
+														lblField.Text = ddlDetail.SelectedItem.Text;
+														lblSort.Text = ddlDetail.SelectedItem.Text;
 														fieldDataField.surfaceFieldValueChar = string.Empty;
 													}
 												}

@@ -149,7 +149,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 // has no stored rows, nothing is copied, and an active grid field gets a new record
                 // below.
                 fieldsData.AsEnumerable().Where(x => x.Field<int>("surfaceFieldId").Equals(field.recId)).CopyToDataTable(singleRowTable, LoadOption.OverwriteChanges);
-                List<oSurfaceFieldData> fieldItems = framework_library.utils.ConvertDataTableToList(singleRowTable, typeof(oSurfaceFieldData)).Cast<oSurfaceFieldData>().ToList();
+                List<oSurfaceFieldData> fieldItems = utils.ConvertDataTableToList(singleRowTable, typeof(oSurfaceFieldData)).Cast<oSurfaceFieldData>().ToList();
                 if (fieldItems.Count == 0 && field.isGrid && field.isActive)
                     fieldItems.Add(new oSurfaceFieldData());
                 foreach (oSurfaceFieldData fd in fieldItems)
@@ -174,16 +174,16 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                     // Excluded types still get a record in surfaceData, but their controls are
                     // left untouched.
                     if (field.isGrid && field.isActive
-                        && field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.HyperLink) && field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.fileSurfaceField) 
-                        && field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.fileSurfaceMedia) 
-                        && field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.Image) && field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.View)
-                        && field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.Copy) && field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.DropDownList_Altered)
-                         && field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.DropDownList_Dynamic) && field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.ButtonOrderUp)
-                         && field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.ButtonOrderDown)
-                         && field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.Label)
-                        && field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.Relationship) && field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.Static) &&
-                         field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.File) && field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.FileMP3) && field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.pdfSignatureForm)
-                         && field.surfaceFieldTypeId != Convert.ToInt32(pNums.FieldType.Barcode) 
+                        && field.surfaceFieldTypeId != (int)pNums.FieldType.HyperLink && field.surfaceFieldTypeId != (int)pNums.FieldType.fileSurfaceField 
+                        && field.surfaceFieldTypeId != (int)pNums.FieldType.fileSurfaceMedia 
+                        && field.surfaceFieldTypeId != (int)pNums.FieldType.Image && field.surfaceFieldTypeId != (int)pNums.FieldType.View
+                        && field.surfaceFieldTypeId != (int)pNums.FieldType.Copy && field.surfaceFieldTypeId != (int)pNums.FieldType.DropDownList_Altered
+                         && field.surfaceFieldTypeId != (int)pNums.FieldType.DropDownList_Dynamic && field.surfaceFieldTypeId != (int)pNums.FieldType.ButtonOrderUp
+                         && field.surfaceFieldTypeId != (int)pNums.FieldType.ButtonOrderDown
+                         && field.surfaceFieldTypeId != (int)pNums.FieldType.Label
+                        && field.surfaceFieldTypeId != (int)pNums.FieldType.Relationship && field.surfaceFieldTypeId != (int)pNums.FieldType.Static &&
+                         field.surfaceFieldTypeId != (int)pNums.FieldType.File && field.surfaceFieldTypeId != (int)pNums.FieldType.FileMP3 && field.surfaceFieldTypeId != (int)pNums.FieldType.pdfSignatureForm
+                         && field.surfaceFieldTypeId != (int)pNums.FieldType.Barcode 
                         || field.surfaceFieldName == "ParentSurfaceItemId"
                         )
                     {
@@ -237,26 +237,26 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 break;
 
                             case pNums.FieldType.Number:
-                                TextBox menum = (TextBox)repeaterItem.FindControl(field.surfaceFieldName);
-                                if (menum != null)
+                                TextBox txtNumber = (TextBox)repeaterItem.FindControl(field.surfaceFieldName);
+                                if (txtNumber != null)
                                 {
                                     if (editMode)
                                     {
-                                        menum.RemoveCssClass("noShow");
+                                        txtNumber.RemoveCssClass("noShow");
 
                                         string old = String.Empty;
                                         if (oldRow != null)
                                             old = oldRow["surfaceFieldValueNum"].ToString();
 
-                                        menum.Text = old;
+                                        txtNumber.Text = old;
                                         lblToView.Text = old;
                                         lblToSort.Text = old;
                                     }
                                     else
                                     {
-                                        menum.AddCssClass("noShow");
+                                        txtNumber.AddCssClass("noShow");
                                         int numVal = 0;
-                                        List<string> remD = menum.Text.Split(',').Reverse().Distinct().ToList();
+                                        List<string> remD = txtNumber.Text.Split(',').Reverse().Distinct().ToList();
                                         if (remD.Count > 0)
                                             int.TryParse(remD[0].Replace(",,,,", "").Replace(",,,,,", ""), out numVal);
 
@@ -270,17 +270,17 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 break;
 
                             case pNums.FieldType.Decimal:
-                                TextBox menumdec = (TextBox)repeaterItem.FindControl(field.surfaceFieldName);
-                                if (menumdec != null)
+                                TextBox txtDecimal = (TextBox)repeaterItem.FindControl(field.surfaceFieldName);
+                                if (txtDecimal != null)
                                 {
 
                                     // A currency decimal sits inside an HtmlGenericControl wrapper
                                     // with an input-group layout. Visibility is switched on the
                                     // wrapper divs instead of on the textbox. lblToView is assumed
                                     // to have a matching wrapper as its parent.
-                                    if (field.isCurrency && menumdec.Parent.GetType() == typeof(HtmlGenericControl))
+                                    if (field.isCurrency && txtDecimal.Parent.GetType() == typeof(HtmlGenericControl))
                                     {
-                                        HtmlGenericControl divtxt = (HtmlGenericControl)menumdec.Parent;
+                                        HtmlGenericControl divtxt = (HtmlGenericControl)txtDecimal.Parent;
                                         HtmlGenericControl divlbl = (HtmlGenericControl)lblToView.Parent;
                                         if (divtxt != null && divlbl != null)
                                         {
@@ -300,10 +300,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                                 if (remD.Count > 0)
                                                     final = remD[0].Replace(",,,,", "").Replace(",,,,,", "");
 
-                                                var test = final;
-                                                menumdec.Text = test;
-                                                lblToView.Text = test;
-                                                lblToSort.Text = test;
+                                                txtDecimal.Text = final;
+                                                lblToView.Text = final;
+                                                lblToSort.Text = final;
                                             }
                                             else
                                             {
@@ -313,24 +312,24 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                                 divlbl.Attributes.Add("class", "input-group");
 
                                                 string check = String.Empty;
-                                                List<string> remD = menumdec.Text.Split(',').Reverse().Distinct().ToList();
+                                                List<string> remD = txtDecimal.Text.Split(',').Reverse().Distinct().ToList();
                                                 if (remD.Count > 0)
                                                     check = remD[0].Replace(",,,,", "").Replace(",,,,,", "");
 
                                                 else
                                                     check = String.Empty;
 
-                                                decimal dobj = 0;
+                                                decimal decimalValue = 0;
 
-                                                // A failed parse leaves dobj at 0, so unparseable
+                                                // A failed parse leaves decimalValue at 0, so unparseable
                                                 // text is saved as 0.
-                                                decimal.TryParse(menumdec.Text, NumberStyles.Number, CultureInfo.CurrentCulture, out dobj);
-                                                fd.surfaceFieldValueDecimal = dobj;
+                                                decimal.TryParse(txtDecimal.Text, NumberStyles.Number, CultureInfo.CurrentCulture, out decimalValue);
+                                                fd.surfaceFieldValueDecimal = decimalValue;
 
                                                 // The label shows the formatted decimal instead of
                                                 // the raw text typed by the user.
-                                                lblToView.Text = framework_library.utils.returnFormattedDecimal(Convert.ToString(fd.surfaceFieldValueDecimal), false);
-                                                lblToSort.Text = framework_library.utils.returnFormattedDecimal(Convert.ToString(fd.surfaceFieldValueDecimal), false);
+                                                lblToView.Text = utils.returnFormattedDecimal(Convert.ToString(fd.surfaceFieldValueDecimal), false);
+                                                lblToSort.Text = utils.returnFormattedDecimal(Convert.ToString(fd.surfaceFieldValueDecimal), false);
                                             }
                                         }
                                     }
@@ -338,30 +337,30 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                     {
                                         if (editMode)
                                         {
-                                            menumdec.RemoveCssClass("noShow");
+                                            txtDecimal.RemoveCssClass("noShow");
 
                                             string old = String.Empty;
 
                                             if (oldRow != null)
                                                 old = oldRow["surfaceFieldValueDecimal"].ToString();
 
-                                            menumdec.Text = old;
+                                            txtDecimal.Text = old;
                                             lblToView.Text = old;
                                             lblToSort.Text = old;
                                         }
                                         else
                                         {
-                                            menumdec.AddCssClass("noShow");
+                                            txtDecimal.AddCssClass("noShow");
 
                                             // As with the currency branch, text that does not
                                             // parse as a decimal is stored as zero.
-                                            decimal dobj1 = default(decimal);
+                                            decimal decimalValue = default(decimal);
 
-                                            decimal.TryParse(menumdec.Text, out dobj1);
-                                            fd.surfaceFieldValueDecimal = dobj1;
+                                            decimal.TryParse(txtDecimal.Text, out decimalValue);
+                                            fd.surfaceFieldValueDecimal = decimalValue;
 
-                                            lblToView.Text = framework_library.utils.returnFormattedDecimal(Convert.ToString(fd.surfaceFieldValueDecimal), false);
-                                            lblToSort.Text = framework_library.utils.returnFormattedDecimal(Convert.ToString(fd.surfaceFieldValueDecimal), false);
+                                            lblToView.Text = utils.returnFormattedDecimal(Convert.ToString(fd.surfaceFieldValueDecimal), false);
+                                            lblToSort.Text = utils.returnFormattedDecimal(Convert.ToString(fd.surfaceFieldValueDecimal), false);
                                         }
                                     }
                                 }
@@ -369,12 +368,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
 
                             case pNums.FieldType.DropDownList:
-                                HtmlGenericControl replace = (HtmlGenericControl)repeaterItem.FindControl("div" + field.surfaceFieldName);
+                                HtmlGenericControl divSelect = (HtmlGenericControl)repeaterItem.FindControl("div" + field.surfaceFieldName);
                                 DropDownList dd = (DropDownList)repeaterItem.FindControl(field.surfaceFieldName);
-                                TextBox backd = (TextBox)repeaterItem.FindControl("reason" + field.surfaceFieldName);
+                                TextBox txtReason = (TextBox)repeaterItem.FindControl("reason" + field.surfaceFieldName);
                                 TextBox selectedValue = (TextBox)repeaterItem.FindControl("sel" + field.surfaceFieldName);
                     
-                                if (dd != null && replace != null && selectedValue != null)
+                                if (dd != null && divSelect != null && selectedValue != null)
                                 {
                                     if (editMode)
                                     {
@@ -398,7 +397,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                             // The reason box is enabled only when the record
                                             // already holds a text value. Its content is reduced
                                             // to the text after the last comma.
-                                            if (backd != null)
+                                            if (txtReason != null)
                                                 if (fd.surfaceFieldValueChar != String.Empty)
                                                 {
                                                     String valueFromRecords = fd.surfaceFieldValueChar;
@@ -407,20 +406,20 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                                     List<string> remDDT = valueFromRecords.Split(',').Reverse().Distinct().ToList();
                                                     if (remDDT.Count > 0)
                                                         finalDisp = remDDT[0].Replace(",,,,", "").Replace(",,,,,", "");
-                                                    backd.Enabled = true;
-                                                    backd.Text = finalDisp;
+                                                    txtReason.Enabled = true;
+                                                    txtReason.Text = finalDisp;
                                                 }
                                                 else
                                                 {
-                                                    backd.Enabled = false;
-                                                    backd.Text = String.Empty;
+                                                    txtReason.Enabled = false;
+                                                    txtReason.Text = String.Empty;
                                                 }
                                         }
-                                        replace.Attributes.Remove("class");
+                                        divSelect.Attributes.Remove("class");
                                     }
                                     else
                                     {
-                                        replace.Attributes.Add("class", "noShow");
+                                        divSelect.Attributes.Add("class", "noShow");
 
                                         int lkpID = 0;
 
@@ -452,17 +451,17 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                         if (lkpID > 0)
                                         {
                                             fd.surfaceFieldLookupID = lkpID;
-                                            if (backd != null && backd.Text != String.Empty)
+                                            if (txtReason != null && txtReason.Text != String.Empty)
                                             {
-                                                List<string> remDD = backd.Text.Split(',').Reverse().Distinct().ToList();
+                                                List<string> remDD = txtReason.Text.Split(',').Reverse().Distinct().ToList();
 
                                                 if (remDD.Count > 0)
                                                     fd.surfaceFieldValueChar = remDD[0].Replace(",,,,", "").Replace(",,,,,", "");
                                                 else
                                                     fd.surfaceFieldValueChar = String.Empty;
 
-                                                lblToView.Text = HttpUtility.HtmlEncode(backd.Text);
-                                                lblToSort.Text = HttpUtility.HtmlEncode(backd.Text);
+                                                lblToView.Text = HttpUtility.HtmlEncode(txtReason.Text);
+                                                lblToSort.Text = HttpUtility.HtmlEncode(txtReason.Text);
                                             }
                                             else
                                             {
@@ -489,12 +488,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 break;
 
                             case pNums.FieldType.DropDownListSearchable:
-                                HtmlGenericControl replaceSearchable = (HtmlGenericControl)repeaterItem.FindControl("div" + field.surfaceFieldName);
+                                HtmlGenericControl divSelectSearchable = (HtmlGenericControl)repeaterItem.FindControl("div" + field.surfaceFieldName);
                                 DropDownList ddSearchable = (DropDownList)repeaterItem.FindControl(field.surfaceFieldName);
-                                TextBox backdSearchable = (TextBox)repeaterItem.FindControl("reason" + field.surfaceFieldName);
+                                TextBox txtReasonSearchable = (TextBox)repeaterItem.FindControl("reason" + field.surfaceFieldName);
                                 TextBox selectedValueSearchable = (TextBox)repeaterItem.FindControl("sel" + field.surfaceFieldName);
 
-                                if (ddSearchable != null && replaceSearchable != null && selectedValueSearchable != null)
+                                if (ddSearchable != null && divSelectSearchable != null && selectedValueSearchable != null)
                                 {
                                     if (editMode)
                                     {
@@ -512,7 +511,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                         {
                                             ddSearchable.ClearSelection();
                                             ddSearchable.Items.FindByValue(old).Selected = true;
-                                            if (backdSearchable != null)
+                                            if (txtReasonSearchable != null)
                                                 if (fd.surfaceFieldValueChar != String.Empty)
                                                 {
                                                     String valueFromRecords = fd.surfaceFieldValueChar;
@@ -521,24 +520,24 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                                     List<string> remDDT = valueFromRecords.Split(',').Reverse().Distinct().ToList();
                                                     if (remDDT.Count > 0)
                                                         finalDisp = remDDT[0].Replace(",,,,", "").Replace(",,,,,", "");
-                                                    backdSearchable.Enabled = true;
-                                                    backdSearchable.Text = finalDisp;
+                                                    txtReasonSearchable.Enabled = true;
+                                                    txtReasonSearchable.Text = finalDisp;
                                                 }
                                                 else
                                                 {
-                                                    backdSearchable.Enabled = false;
-                                                    backdSearchable.Text = String.Empty;
+                                                    txtReasonSearchable.Enabled = false;
+                                                    txtReasonSearchable.Text = String.Empty;
                                                 }
                                         }
                                         // Only the searchable dropdown writes the stored lookup
                                         // back into its "sel" box. This gives the fallback read in
                                         // view mode a starting value.
                                         selectedValueSearchable.Text = old;
-                                        replaceSearchable.Attributes.Remove("class");
+                                        divSelectSearchable.Attributes.Remove("class");
                                     }
                                     else
                                     {
-                                        replaceSearchable.Attributes.Add("class", "noShow");
+                                        divSelectSearchable.Attributes.Add("class", "noShow");
 
                                         int lkpID = 0;
 
@@ -562,9 +561,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                         if (lkpID > 0)
                                         {
                                             fd.surfaceFieldLookupID = lkpID;
-                                            if (backdSearchable != null && backdSearchable.Text != String.Empty)
+                                            if (txtReasonSearchable != null && txtReasonSearchable.Text != String.Empty)
                                             {
-                                                List<string> remDD = backdSearchable.Text.Split(',').Reverse().Distinct().ToList();
+                                                List<string> remDD = txtReasonSearchable.Text.Split(',').Reverse().Distinct().ToList();
 
                                                 if (remDD.Count > 0)
                                                     fd.surfaceFieldValueChar = remDD[0].Replace(",,,,", "").Replace(",,,,,", "");
@@ -608,11 +607,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                         // for this type.
                                         string oldLookUp = lblToView.Text;
                                         lstValue.ClearSelection();
-                                        foreach (String t in oldLookUp.Split(';'))
+                                        foreach (String itemText in oldLookUp.Split(';'))
                                         {
                                             foreach (ListItem itm in lstValue.Items)
                                             {
-                                                if (itm.Text.Trim() == t.Trim()) itm.Selected = true;
+                                                if (itm.Text.Trim() == itemText.Trim()) itm.Selected = true;
                                             }
                                         }
                                         lstValue.Visible = true;
@@ -641,7 +640,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 break;
                             case pNums.FieldType.Date:
 
-                                HtmlGenericControl replaceDate = (HtmlGenericControl)repeaterItem.FindControl("dvdt" + field.surfaceFieldName);
+                                HtmlGenericControl divDate = (HtmlGenericControl)repeaterItem.FindControl("dvdt" + field.surfaceFieldName);
                                 TextBox tbdt = (TextBox)repeaterItem.FindControl(field.surfaceFieldName);
 
                                 if (tbdt != null)
@@ -650,9 +649,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                     // The display format follows the date type. Year gives "2020",
                                     // month and year gives "March 2020", and anything else gives
                                     // day/month/year.
-                                    if (field.surfaceDateTypeId == ((int)pNums.SurfaceDateType.Year))
+                                    if (field.surfaceDateTypeId == pNums.SurfaceDateType.Year)
                                         dateFormat = "yyyy";
-                                    else if (field.surfaceDateTypeId == ((int)pNums.SurfaceDateType.MonthAndYear))
+                                    else if (field.surfaceDateTypeId == pNums.SurfaceDateType.MonthAndYear)
                                         dateFormat = "MMMM yyyy";
                                     else
                                         dateFormat = "dd/MM/yyyy";
@@ -660,8 +659,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                     //Edit mode
                                     if (editMode)
                                     {
-                                        replaceDate.Attributes.Remove("class");
-                                        replaceDate.Attributes.Add("class", "input-group date ");
+                                        divDate.Attributes.Remove("class");
+                                        divDate.Attributes.Add("class", "input-group date ");
                                         tbdt.RemoveCssClass("noShow");
                                         // The script key makes the date picker setup run once per
                                         // request, however many date fields or rows call this.
@@ -693,8 +692,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                     //Read mode
                                     else
                                     {
-                                        replaceDate.Attributes.Remove("class");
-                                        replaceDate.Attributes.Add("class", "input-group date noShow");
+                                        divDate.Attributes.Remove("class");
+                                        divDate.Attributes.Add("class", "input-group date noShow");
 
                                         tbdt.AddCssClass("noShow");
                                         // When the date box is empty, fd keeps the date it was
@@ -704,10 +703,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                             List<string> remDD = tbdt.Text.Split(',').Reverse().Distinct().ToList();
 
                                             if (remDD.Count > 0)
-                                                if (field.surfaceDateTypeId == ((int)pNums.SurfaceDateType.Year))
-                                                    fd.surfaceFieldValueDate = framework_library.utils.formatStringToDate(remDD[0].Replace(",,,,", "").Replace(",,,,,", "") + "/01/01");
+                                                if (field.surfaceDateTypeId == pNums.SurfaceDateType.Year)
+                                                    fd.surfaceFieldValueDate = utils.formatStringToDate(remDD[0].Replace(",,,,", "").Replace(",,,,,", "") + "/01/01");
                                                 else
-                                                    fd.surfaceFieldValueDate = framework_library.utils.formatStringToDate(remDD[0].Replace(",,,,", "").Replace(",,,,,", ""));
+                                                    fd.surfaceFieldValueDate = utils.formatStringToDate(remDD[0].Replace(",,,,", "").Replace(",,,,,", ""));
 
                                             // The label shows the parsed date in the field format,
                                             // not the raw text that was posted.
@@ -820,15 +819,15 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
 
                             case pNums.FieldType.FieldFormatter:
-                                TextBox menumFormatter = (TextBox)repeaterItem.FindControl(field.surfaceFieldName);
-                                if (menumFormatter != null)
+                                TextBox txtFormatter = (TextBox)repeaterItem.FindControl(field.surfaceFieldName);
+                                if (txtFormatter != null)
                                 {
                                     if (editMode)
                                     {
-                                        menumFormatter.RemoveCssClass("noShow");
+                                        txtFormatter.RemoveCssClass("noShow");
                                         // A read-only formatter field is shown but disabled, so
                                         // its posted text is not editable.
-                                        menumFormatter.Enabled = !field.isReadOnly;
+                                        txtFormatter.Enabled = !field.isReadOnly;
 
                                         string old = String.Empty;
                                         string final = String.Empty;
@@ -839,15 +838,15 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                         if (remD.Count > 0)
                                             final = remD[0].Replace(",,,,", "").Replace(",,,,,", "");
 
-                                        menumFormatter.Text = final;
+                                        txtFormatter.Text = final;
                                         lblToView.Text = HttpUtility.HtmlEncode(final);
                                         lblToSort.Text = HttpUtility.HtmlEncode(final);
 
                                     }
                                     else
                                     {
-                                        menumFormatter.AddCssClass("noShow");
-                                        List<string> remD = menumFormatter.Text.Split(',').Reverse().Distinct().ToList();
+                                        txtFormatter.AddCssClass("noShow");
+                                        List<string> remD = txtFormatter.Text.Split(',').Reverse().Distinct().ToList();
                                         if (remD.Count > 0)
                                             fd.surfaceFieldValueChar = remD[0].Replace(",,,,", "").Replace(",,,,,", "");
                                         else

@@ -67,10 +67,10 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 case "ExaminationDocuments_ExaminationDocuments_DocumentUploadComplete":
                     oUser myUser = handler.ReturnUser(); oNote mynote = new oNote();
                     mynote.entityId = base.ParentSurfaceItemId;
-                    // GetHashCode on an enum gives its underlying integer, so the field name
-                    // stored on the note is that number as text.
-                    mynote.fieldName = examNums.CollaborationLogField.ExamDocs.GetHashCode().ToString(); mynote.isActive = true;
-                    mynote.dateSaved = DateTime.Now; mynote.typeId = framework_business.pNums.NoteType.Collaboration.GetHashCode(); mynote.moduleId = framework_business.pNums.Module.Content.GetHashCode();
+                    // The field name stored on the note is the enum's underlying integer as
+                    // text.
+                    mynote.fieldName = ((int)examNums.CollaborationLogField.ExamDocs).ToString(); mynote.isActive = true;
+                    mynote.dateSaved = DateTime.Now; mynote.typeId = (int)pNums.NoteType.Collaboration; mynote.moduleId = (int)pNums.Module.Content;
                     mynote.title = "Internal Moderation Log";
 
                     // One note is shared by every record in the loop below, and the parcel is
@@ -89,9 +89,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                         // the comparison is against the current user's id as text. The examiner
                         // check runs first and wins if the same user is in both roles.
                         if (myExamAut.SubjectOverview_SubjectResources_Examiner == myUser.recId.ToString())
-                        { myExamAut.SubjectOverview_SubjectInformation_Status = examNums.SubjectStatus.ExamDocsUploaded.GetHashCode(); myCollab.collabMsg = "Examination documents uploaded"; }
+                        { myExamAut.SubjectOverview_SubjectInformation_Status = (int)examNums.SubjectStatus.ExamDocsUploaded; myCollab.collabMsg = "Examination documents uploaded"; }
                         else if (myExamAut.SubjectOverview_SubjectResources_Reviewer == myUser.recId.ToString())
-                        { myExamAut.SubjectOverview_SubjectInformation_Status = examNums.SubjectStatus.RevDocsUploaded.GetHashCode(); myCollab.collabMsg = "Revised examination documents uploaded"; }
+                        { myExamAut.SubjectOverview_SubjectInformation_Status = (int)examNums.SubjectStatus.RevDocsUploaded; myCollab.collabMsg = "Revised examination documents uploaded"; }
                         // The status e-mail goes out only after the record update succeeds. The
                         // collaboration log below is written either way.
                         if (xData.UpdateTyped("recId", myExamAut.recId.ToString(), typeof(oExaminationAuthoringandModeration), myExamAut, "publ_"))
@@ -222,51 +222,51 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
             if (((oSurfaceAction)xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceAction), "recId", myField.action.ToString(), "", "pal_")[0]).action == "Copy")
             {
                 string fieldToFill = myField.surfaceFieldName;
-                framework_business.pNums.FieldType myCurrentFieldType = (framework_business.pNums.FieldType)Enum.ToObject(typeof(framework_business.pNums.FieldType), myField.surfaceFieldTypeId);
+                pNums.FieldType myCurrentFieldType = (pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), myField.surfaceFieldTypeId);
                 oSurfaceField mySourceField = (oSurfaceField)xData.GetTypedByCriteriaSpecific("recId",typeof(oSurfaceField),"recId",myField.actionSource.ToString(),"","pal_")[0];
                 // When the source field sits on another surface and this form is a child surface,
                 // the value is read from the data stored for the parent item. Otherwise it is
                 // copied from the source control on this same form.
                 if (mySourceField.surfaceId != myField.surfaceId && this.IsChildSurface)
                 {
-                    System.Collections.ArrayList mySourceFileDataList = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceItemId,surfaceFieldId",
+                    System.Collections.ArrayList mySourceFieldDataList = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceItemId,surfaceFieldId",
                         base.ParentSurfaceItemId + "," + mySourceField.recId.ToString(), "", "pal_");
-                    if (mySourceFileDataList == null || mySourceFileDataList.Count == 0)
+                    if (mySourceFieldDataList == null || mySourceFieldDataList.Count == 0)
                         continue;
-                    oSurfaceFieldData mySourceFileData = (oSurfaceFieldData)mySourceFileDataList[0];
+                    oSurfaceFieldData mySourceFieldData = (oSurfaceFieldData)mySourceFieldDataList[0];
                     switch (myCurrentFieldType)
                     {
                         // File uploads are never copied.
-                        case framework_business.pNums.FieldType.FileUpload:
+                        case pNums.FieldType.FileUpload:
                             break;
-                        case framework_business.pNums.FieldType.Text:
+                        case pNums.FieldType.Text:
                             if (base.pnlSurfaceForm.FindControl(fieldToFill) != null && base.pnlSurfaceForm.FindControl(fieldToFill) != null)
-                                ((TextBox)base.pnlSurfaceForm.FindControl(fieldToFill)).Text = mySourceFileData.surfaceFieldValueChar;
+                                ((TextBox)base.pnlSurfaceForm.FindControl(fieldToFill)).Text = mySourceFieldData.surfaceFieldValueChar;
                             break;
-                        case framework_business.pNums.FieldType.Number:
+                        case pNums.FieldType.Number:
                             if (base.pnlSurfaceForm.FindControl(fieldToFill) != null && base.pnlSurfaceForm.FindControl(fieldToFill) != null)
-                                ((TextBox)base.pnlSurfaceForm.FindControl(fieldToFill)).Text = mySourceFileData.surfaceFieldValueNum.ToString();
+                                ((TextBox)base.pnlSurfaceForm.FindControl(fieldToFill)).Text = mySourceFieldData.surfaceFieldValueNum.ToString();
                             break;
-                        case framework_business.pNums.FieldType.Decimal:
+                        case pNums.FieldType.Decimal:
                             if (base.pnlSurfaceForm.FindControl(fieldToFill) != null && base.pnlSurfaceForm.FindControl(fieldToFill) != null)
-                                ((TextBox)base.pnlSurfaceForm.FindControl(fieldToFill)).Text = utils.returnFormattedDecimal(Convert.ToString(mySourceFileData.surfaceFieldValueDecimal), false);
+                                ((TextBox)base.pnlSurfaceForm.FindControl(fieldToFill)).Text = utils.returnFormattedDecimal(Convert.ToString(mySourceFieldData.surfaceFieldValueDecimal), false);
                             break;
                         // Dates are written in day/month/year order regardless of culture.
-                        case framework_business.pNums.FieldType.Date:
+                        case pNums.FieldType.Date:
                             if (base.pnlSurfaceForm.FindControl(fieldToFill) != null && base.pnlSurfaceForm.FindControl(fieldToFill) != null)
-                                ((TextBox)base.pnlSurfaceForm.FindControl(fieldToFill)).Text = mySourceFileData.surfaceFieldValueDate.ToString("dd/MM/yyyy");
+                                ((TextBox)base.pnlSurfaceForm.FindControl(fieldToFill)).Text = mySourceFieldData.surfaceFieldValueDate.ToString("dd/MM/yyyy");
                             break;
-                        case framework_business.pNums.FieldType.Permission:
+                        case pNums.FieldType.Permission:
                             if (base.pnlSurfaceForm.FindControl(fieldToFill) != null && base.pnlSurfaceForm.FindControl(fieldToFill) != null)
-                                ((TextBox)base.pnlSurfaceForm.FindControl(fieldToFill)).Text = mySourceFileData.surfaceFieldValueChar;
+                                ((TextBox)base.pnlSurfaceForm.FindControl(fieldToFill)).Text = mySourceFieldData.surfaceFieldValueChar;
                             break;
-                        case framework_business.pNums.FieldType.QualificationSelection:
+                        case pNums.FieldType.QualificationSelection:
                             int myControlCounter = 0;
                             // A stored qualification value holds several parts joined by "~|~". In
                             // each part the second character is the part's position and the value
                             // starts at the fourth character. Any part shorter than that is
                             // skipped.
-                            foreach (string qualSelection in mySourceFileData.surfaceFieldValueChar.Split(new string[] { "~|~" }, StringSplitOptions.None))
+                            foreach (string qualSelection in mySourceFieldData.surfaceFieldValueChar.Split(new string[] { "~|~" }, StringSplitOptions.None))
                             {
                                 myControlCounter++;
                                 if (qualSelection.Length < 3)
@@ -301,20 +301,20 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                     string sourceFieldName = ((oSurfaceField)xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "recId", myField.actionSource.ToString(), "", "pal_")[0]).surfaceFieldName;
                     switch (myCurrentFieldType)
                     {
-                        case framework_business.pNums.FieldType.FileUpload:
+                        case pNums.FieldType.FileUpload:
                             break;
                         //Single textboxes
-                        case framework_business.pNums.FieldType.Text:
+                        case pNums.FieldType.Text:
                         // All single-value types are plain text boxes, so their text is copied
                         // as-is with no reformatting.
-                        case framework_business.pNums.FieldType.Number:
-                        case framework_business.pNums.FieldType.Decimal:
-                        case framework_business.pNums.FieldType.Date:
-                        case framework_business.pNums.FieldType.Permission:
+                        case pNums.FieldType.Number:
+                        case pNums.FieldType.Decimal:
+                        case pNums.FieldType.Date:
+                        case pNums.FieldType.Permission:
                             if (base.pnlSurfaceForm.FindControl(fieldToFill) != null && base.pnlSurfaceForm.FindControl(sourceFieldName) != null)
                                 ((TextBox)base.pnlSurfaceForm.FindControl(fieldToFill)).Text = ((TextBox)base.pnlSurfaceForm.FindControl(sourceFieldName)).Text;
                             break;
-                        case framework_business.pNums.FieldType.QualificationSelection:
+                        case pNums.FieldType.QualificationSelection:
                             // The qualification selection is made of six controls with suffixes 1
                             // to 6. Each pair is copied only when both the source and target
                             // controls exist.

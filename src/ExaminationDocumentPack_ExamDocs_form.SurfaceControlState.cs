@@ -29,14 +29,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
             fieldRecId = relatedField.recId;
         }
 
-        string tableName = string.Empty;
+        string moduleName = string.Empty;
         string objectName = string.Empty;
 
-        // If the lookup returns several modules, the last one wins. If it returns none, tableName
+        // If the lookup returns several modules, the last one wins. If it returns none, moduleName
         // and objectName stay empty, so the switch falls to default and FindControl is given an
         // empty name.
         foreach (oModule module in xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", controlledValue, "", "pal_", false)) {
-            tableName = module.module;
+            moduleName = module.module;
             objectName = module.objectName + surfaceFieldName;
         }
         oSurfaceFieldData fieldData = new oSurfaceFieldData();
@@ -57,7 +57,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
             fieldData.surfaceId = _surfaceItem.surfaceId;
         }
 
-        switch (tableName) {
+        switch (moduleName) {
             case "BodyMap":
                 string charValue = fieldData.surfaceFieldValueChar;
                 // The script key is fixed, so only one SetupBodyParts call is registered per page
@@ -95,9 +95,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
         string surfaceFieldName = fieldRow["surfaceFieldName"].ToString();
         string controlledValue = fieldRow["controlledValue"].ToString();
         bool isControlled = false;
-        _ = bool.TryParse(fieldRow["isControlled"].ToString(), out isControlled);
+        bool.TryParse(fieldRow["isControlled"].ToString(), out isControlled);
         bool alternateView = false;
-        _ = bool.TryParse(fieldRow["alternateView"].ToString(), out alternateView);
+        bool.TryParse(fieldRow["alternateView"].ToString(), out alternateView);
         int fieldRecId = int.Parse(fieldRow["recId"].ToString());
 
         if (relatedField != null) {
@@ -105,11 +105,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
             fieldRecId = relatedField.recId;
         }
 
-        string tableName = string.Empty;
+        string moduleName = string.Empty;
         string objectName = string.Empty;
 
         foreach (oModule module in xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", controlledValue, "", "pal_", false)) {
-            tableName = module.module;
+            moduleName = module.module;
             objectName = module.objectName + surfaceFieldName;
         }
         oSurfaceFieldData fieldData = new oSurfaceFieldData();
@@ -143,7 +143,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
             fieldData.surfaceItemId = _surfaceItem.recId;
             fieldData.surfaceId = _surfaceItem.surfaceId;
         }
-        switch (tableName) {
+        switch (moduleName) {
             case "BodyMap":
                 string charValue = fieldData.surfaceFieldValueChar;
                 ScriptManager.RegisterStartupScript(Page, Page.GetType(), "SetupBodyParts",

@@ -43,7 +43,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                     // User types 2 and up, or any type under setup code GLOB-1, go back to the
                     // parent or to a fresh form. Type 5 is always kept out of this branch.
-                    if ((user.userType >= 2 || framework_business.handler.ReturnSetup(false).code == "GLOB-1") && user.userType != 5)
+                    if ((user.userType >= 2 || framework_business.handler.ReturnSetup(false).code == "GLOB-1") && user.userType != (int)framework_business.pNums.UserType.Mimic)
                     {
                         // Clears the item context so the next form load starts without the item
                         // just finished.
@@ -234,19 +234,19 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
             // Delinquent fields are filtered as active, not read-only, top-level (parentId 0), in
             // sequence order. The Previous handler does not filter on isReadonly, so its list can
             // be longer.
-            ArrayList delinquents = framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,isReadonly,parentId,surfaceFieldTypeId", string.Concat(base.SurfaceApp.recId, ",", 1, ",", 0, ",", 0, ",", (int)framework_business.surfaceFieldType.TypeName.Delinquent), "sequence", "pal_", false);
+            ArrayList fieldTabs = framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,isReadonly,parentId,surfaceFieldTypeId", base.SurfaceApp.recId + ",1,0,0," + (int)framework_business.surfaceFieldType.TypeName.Delinquent, "sequence", "pal_", false);
             // Moves to the next tab only after a successful save. On failure the current tab is
             // kept so validation messages stay in view.
             if (PerformSave(false, false, false, false, ""))
             {
-                SetNextTab(delinquents);
+                SetNextTab(fieldTabs);
                 SetCustomVisible();
 
                 // A partial postback closes the modal, so it is shown again for modal surfaces.
                 if (base.SurfaceApp.isModal) ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "showSurfaceFormModal", "$('#modSurfaceForm" + base.SurfaceApp.name + "').modal();", true);
             }
             else
-                MaintainActiveTab(delinquents, false);
+                MaintainActiveTab(fieldTabs, false);
 
             // The update panel is refreshed in both outcomes.
             upSurface.Update();
@@ -269,11 +269,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
         {
             // Same field filter as Next, minus isReadonly. Read-only delinquent fields count
             // toward the tabs here.
-            ArrayList delinquents = framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", string.Concat(base.SurfaceApp.recId, ",", 1, ",", 0, ",", (int)framework_business.surfaceFieldType.TypeName.Delinquent), "sequence", "pal_", false);
+            ArrayList fieldTabs = framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,parentId,surfaceFieldTypeId", base.SurfaceApp.recId + ",1,0," + (int)framework_business.surfaceFieldType.TypeName.Delinquent, "sequence", "pal_", false);
 
 
 
-            SetPreviousTab(delinquents);
+            SetPreviousTab(fieldTabs);
 
 
             upSurface.Update();
@@ -412,7 +412,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
             int noteSurfaceFieldId = 0;
             // Finds the first active field of type 21 on this surface. If there is none, 0 is
             // stored.
-            foreach (oSurfaceField surfaceField in framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,isActive", string.Concat(base.SurfaceApp.recId, ",", 21, ",1"), "", "pal_", false))
+            foreach (oSurfaceField surfaceField in framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,isActive", base.SurfaceApp.recId + "," + (int)framework_business.pNums.FieldType.Notes + ",1", "", "pal_", false))
             {
                 noteSurfaceFieldId = surfaceField.recId;
                 break;
@@ -515,7 +515,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 string noteFieldName = "";
                 // The note is tied to the first active type-21 field on this surface. The name
                 // stays empty if there is none.
-                foreach (object objSurfaceField in framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,isActive", string.Concat(base.SurfaceApp.recId, ",", 21, ",1"), "", "pal_", false))
+                foreach (object objSurfaceField in framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId,isActive", base.SurfaceApp.recId + "," + (int)framework_business.pNums.FieldType.Notes + ",1", "", "pal_", false))
                 {
                     noteFieldName = ((oSurfaceField)objSurfaceField).surfaceFieldName;
                     break;
@@ -638,7 +638,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                     childButtons = (DataTable)Session["childButtons"];
                 else
                 {
-                    childButtons = framework_business.xData.GetTypedByCriteriaSpecificTable("redId", typeof(oSurfaceGridOptions), "surfaceId", hfChildSurfaceId.Value.ToString(), "", "pal_", false);
+                    childButtons = framework_business.xData.GetTypedByCriteriaSpecificTable("redId", typeof(oSurfaceGridOptions), "surfaceId", hfChildSurfaceId.Value, "", "pal_", false);
                     childButtons.ExtendedProperties["surfaceId"] = hfChildSurfaceId.Value;
                     Session["childButtons"] = childButtons;
                 }
@@ -673,7 +673,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
                     // User type 5 is checked against mimicUserType. Everyone else is checked
                     // against userType.
-                    bool isMimic = user.userType == 5;
+                    bool isMimic = user.userType == (int)framework_business.pNums.UserType.Mimic;
 
                     HtmlTableCell statusCell = (HtmlTableCell)e.Item.FindControl(cellPrefix + "Status");
                     if (statusCell != null) statusCell.Visible = showWizardStatus;

@@ -44,7 +44,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 // A user whose userType is 5 is checked against mimicUserType instead of userType.
                 // The same access rule is repeated in every tab method below, so change all copies
                 // together.
-                if ((User.userType >= sf.accessLevel && User.userType != 5) || (User.mimicUserType >= sf.accessLevel && User.userType == 5))
+                if ((User.userType >= sf.accessLevel && User.userType != (int)pNums.UserType.Mimic) || (User.mimicUserType >= sf.accessLevel && User.userType == (int)pNums.UserType.Mimic))
                 {
                     if (this.SurfaceApp.isWizzard && !(sf.isHiddenFromWizzard))
                     {
@@ -164,7 +164,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 oSurfaceField sf = (oSurfaceField)fieldTabs[i];
                 if (!sf.isHiddenFromWizzard)
                 {
-                    if ((User.userType >= sf.accessLevel && User.userType != 5) || (User.mimicUserType >= sf.accessLevel && User.userType == 5))
+                    if ((User.userType >= sf.accessLevel && User.userType != (int)pNums.UserType.Mimic) || (User.mimicUserType >= sf.accessLevel && User.userType == (int)pNums.UserType.Mimic))
                     {
                         // finalTab is the one-based position of the last eligible wizard tab. For
                         // example, eligible tabs at indexes 0, 2 and 3 give finalTab 4, which
@@ -181,7 +181,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
             {
                 if (!sf.isHiddenFromWizzard)
                 {
-                    if ((User.userType >= sf.accessLevel && User.userType != 5) || (User.mimicUserType >= sf.accessLevel && User.userType == 5))
+                    if ((User.userType >= sf.accessLevel && User.userType != (int)pNums.UserType.Mimic) || (User.mimicUserType >= sf.accessLevel && User.userType == (int)pNums.UserType.Mimic))
                     {
                         maxTab++;
                     }
@@ -193,7 +193,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 HtmlGenericControl liTab = (HtmlGenericControl)this.pnlSurfaceForm.FindControl("li_f" + sf.surfaceFieldName);
                 if (!sf.isHiddenFromWizzard)
                 {
-                    if ((User.userType >= sf.accessLevel && User.userType != 5) || (User.mimicUserType >= sf.accessLevel && User.userType == 5))
+                    if ((User.userType >= sf.accessLevel && User.userType != (int)pNums.UserType.Mimic) || (User.mimicUserType >= sf.accessLevel && User.userType == (int)pNums.UserType.Mimic))
                     {
                         if (liTab != null)
                         {
@@ -288,7 +288,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 oSurfaceField sf = (oSurfaceField)fieldTabs[i];
                 if (!sf.isHiddenFromWizzard)
                 {
-                    if ((User.userType >= sf.accessLevel && User.userType != 5) || (User.mimicUserType >= sf.accessLevel && User.userType == 5))
+                    if ((User.userType >= sf.accessLevel && User.userType != (int)pNums.UserType.Mimic) || (User.mimicUserType >= sf.accessLevel && User.userType == (int)pNums.UserType.Mimic))
                     {
                         finalTab = i;
                     }
@@ -300,7 +300,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
             {
                 if (!sf.isHiddenFromWizzard)
                 {
-                    if ((User.userType >= sf.accessLevel && User.userType != 5) || (User.mimicUserType >= sf.accessLevel && User.userType == 5))
+                    if ((User.userType >= sf.accessLevel && User.userType != (int)pNums.UserType.Mimic) || (User.mimicUserType >= sf.accessLevel && User.userType == (int)pNums.UserType.Mimic))
                     {
                         maxTab++;
                     }
@@ -322,7 +322,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 counter--;
                 if (!sf.isHiddenFromWizzard)
                 {
-                    if ((User.userType >= sf.accessLevel && User.userType != 5) || (User.mimicUserType >= sf.accessLevel && User.userType == 5))
+                    if ((User.userType >= sf.accessLevel && User.userType != (int)pNums.UserType.Mimic) || (User.mimicUserType >= sf.accessLevel && User.userType == (int)pNums.UserType.Mimic))
                     {
                         HtmlGenericControl liTab = (HtmlGenericControl)this.pnlSurfaceForm.FindControl("li_f" + sf.surfaceFieldName);
                         if (liTab != null)
@@ -421,7 +421,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                     {
                         if (sf.isHiddenFromWizzard)
                         {
-                            if ((User.userType >= 2 && User.userType != 5) || (User.mimicUserType >= 2 && User.userType == 5))
+                            if ((User.userType >= 2 && User.userType != (int)pNums.UserType.Mimic) || (User.mimicUserType >= 2 && User.userType == (int)pNums.UserType.Mimic))
                             {
                                 liTab.Attributes.Remove("style");
                             }
@@ -436,7 +436,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                 // A visible tab has its style removed and skips the hide step
                                 // below. The hide step adds display:none only when no style is
                                 // recorded, so an existing style is not doubled.
-                                if ((User.userType >= sf.accessLevel && User.userType != 5) || (User.mimicUserType >= sf.accessLevel && User.userType == 5))
+                                if ((User.userType >= sf.accessLevel && User.userType != (int)pNums.UserType.Mimic) || (User.mimicUserType >= sf.accessLevel && User.userType == (int)pNums.UserType.Mimic))
                                 {
                                     liTab.Attributes.Remove("style");
                                     activeTabCountAll++;
@@ -453,7 +453,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                         // isHiddenFromWizzard is ignored.
                         if (!(sf.isHiddenFromForm) || (isView && !(sf.isHiddenFromView)))
                         {
-                            if ((User.userType >= sf.accessLevel && User.userType != 5) || (User.mimicUserType >= sf.accessLevel && User.userType == 5))
+                            if ((User.userType >= sf.accessLevel && User.userType != (int)pNums.UserType.Mimic) || (User.mimicUserType >= sf.accessLevel && User.userType == (int)pNums.UserType.Mimic))
                             {
                                 liTab.Attributes.Remove("style");
                                 continue;
@@ -490,7 +490,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
             int totalTabs = -1;
             foreach (oSurfaceField sf in fieldTabs)
             {
-                if ((User.userType >= sf.accessLevel && User.userType != 5) || (User.mimicUserType >= sf.accessLevel && User.userType == 5))
+                if ((User.userType >= sf.accessLevel && User.userType != (int)pNums.UserType.Mimic) || (User.mimicUserType >= sf.accessLevel && User.userType == (int)pNums.UserType.Mimic))
                     totalTabs++;
             }
             int counter = -1;
@@ -508,7 +508,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 {
                     // An inaccessible tab is removed from rendering and takes no offset, so
                     // offsets stay consecutive across accessible tabs.
-                    if ((User.userType >= sf.accessLevel && User.userType != 5) || (User.mimicUserType >= sf.accessLevel && User.userType == 5))
+                    if ((User.userType >= sf.accessLevel && User.userType != (int)pNums.UserType.Mimic) || (User.mimicUserType >= sf.accessLevel && User.userType == (int)pNums.UserType.Mimic))
                         liTab.Visible = true;
                     else
                     {

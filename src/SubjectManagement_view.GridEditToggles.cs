@@ -32,44 +32,44 @@ public partial class controls_surface_custom_SubjectManagement_view : framework_
             // The header row is taken from the first child of the repeater, which assumes a header
             // template exists; with no header, Controls[0] throws and the catch redirects to the
             // error page.
-            HtmlTableCell tdSave = (HtmlTableCell)rptEdit.Controls[0].Controls[0].FindControl("thEdit");
-            HtmlTableCell tdDelete = (HtmlTableCell)rptEdit.Controls[0].Controls[0].FindControl("thRemove");
+            HtmlTableCell thEdit = (HtmlTableCell)rptEdit.Controls[0].Controls[0].FindControl("thEdit");
+            HtmlTableCell thRemove = (HtmlTableCell)rptEdit.Controls[0].Controls[0].FindControl("thRemove");
             //Change the Edit/Save Header text and Remove/Cancel
             if (editMode)
             {
-                if (tdSave != null) tdSave.InnerText = "Save";
-                if (tdDelete != null) tdDelete.InnerText = "Cancel";
+                if (thEdit != null) thEdit.InnerText = "Save";
+                if (thRemove != null) thRemove.InnerText = "Cancel";
             }
             else
             {
-                if (tdSave != null) tdSave.InnerText = "Edit";
-                if (tdDelete != null) tdDelete.InnerText = "Delete";
+                if (thEdit != null) thEdit.InnerText = "Edit";
+                if (thRemove != null) thRemove.InnerText = "Delete";
             }
             //iterate through repeater items
             foreach (RepeaterItem rptItem in rptEdit.Items)
             {
                 // Any link that a row template lacks stays null and is skipped.
-                LinkButton lbEdit = null, lbSaveR = null, lbRemove = null, lbRemoveR = null, lbView = null;
+                LinkButton lbEdit = null, lbSave = null, lbRemove = null, lbCancel = null, lbView = null;
                 lbEdit = (LinkButton)rptItem.FindControl("lnkEdit");
-                lbSaveR = (LinkButton)rptItem.FindControl("lnkSaveRow");
+                lbSave = (LinkButton)rptItem.FindControl("lnkSaveRow");
                 lbRemove = (LinkButton)rptItem.FindControl("lnkRemove");
-                lbRemoveR = (LinkButton)rptItem.FindControl("lnkCancel");
+                lbCancel = (LinkButton)rptItem.FindControl("lnkCancel");
                 lbView = (LinkButton)rptItem.FindControl("lnkView");
                 //show/hide relevant controls
                 if (editMode)
                 {
                     if (lbEdit != null) lbEdit.AddCssClass("noShow");
-                    if (lbSaveR != null) lbSaveR.RemoveCssClass("noShow");
+                    if (lbSave != null) lbSave.RemoveCssClass("noShow");
                     if (lbRemove != null) lbRemove.AddCssClass("noShow");
-                    if (lbRemoveR != null) lbRemoveR.RemoveCssClass("noShow");
+                    if (lbCancel != null) lbCancel.RemoveCssClass("noShow");
                     if (lbView != null) lbView.AddCssClass("noShow");
                 }
                 else
                 {
                     if (lbEdit != null) lbEdit.RemoveCssClass("noShow");
-                    if (lbSaveR != null) lbSaveR.AddCssClass("noShow");
+                    if (lbSave != null) lbSave.AddCssClass("noShow");
                     if (lbRemove != null) lbRemove.RemoveCssClass("noShow");
-                    if (lbRemoveR != null) lbRemoveR.AddCssClass("noShow");
+                    if (lbCancel != null) lbCancel.AddCssClass("noShow");
                     if (lbView != null) lbView.RemoveCssClass("noShow");
                 }
 
@@ -229,14 +229,14 @@ public partial class controls_surface_custom_SubjectManagement_view : framework_
                                 else lbOpt.Visible = false;
                                 continue;
                             case pNums.FieldType.Date: //datetime picker
-                                TextBox dt = (TextBox)rptItem.FindControl(surfaceField.surfaceFieldName);
+                                TextBox txtDate = (TextBox)rptItem.FindControl(surfaceField.surfaceFieldName);
 
-                                if (dt == null) continue;
+                                if (txtDate == null) continue;
 
                                 // The date textbox is wrapped in a date input-group div; the div
                                 // is toggled so the picker button hides with the box. A parent of
                                 // another type throws on the cast.
-                                HtmlGenericControl divDt = (HtmlGenericControl)dt.Parent;
+                                HtmlGenericControl divDt = (HtmlGenericControl)txtDate.Parent;
 
                                 if (divDt == null) continue;
 
@@ -295,13 +295,13 @@ public partial class controls_surface_custom_SubjectManagement_view : framework_
                                 continue;
                             case pNums.FieldType.TextArea: //mutli-line text
 
-                                HtmlTextArea mtxt = (HtmlTextArea)rptItem.FindControl(surfaceField.surfaceFieldName);
-                                if (mtxt == null) continue;
+                                HtmlTextArea txtArea = (HtmlTextArea)rptItem.FindControl(surfaceField.surfaceFieldName);
+                                if (txtArea == null) continue;
                                 // In edit mode noShow is removed in place so other classes
                                 // survive; this throws when the text area has no class attribute
                                 // yet.
-                                if (editMode) mtxt.Attributes["class"] = mtxt.Attributes["class"].Replace("noShow", "");
-                                else mtxt.Attributes.Add("class", "noShow");
+                                if (editMode) txtArea.Attributes["class"] = txtArea.Attributes["class"].Replace("noShow", "");
+                                else txtArea.Attributes.Add("class", "noShow");
                                 continue;
                             default: continue;
                         }

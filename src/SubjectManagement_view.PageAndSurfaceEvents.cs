@@ -433,7 +433,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                 {
                     // Edit type 3 saves the whole grid from the repeater. Other types save only
                     // the edited row.
-                    if (SurfaceAppGridEditTypeId == 3)
+                    if (SurfaceAppGridEditTypeId == (int)pNums.SurfaceGridEditType.InlineGrid)
                         SaveSurfaceGrid((Repeater)rowItm.Parent, SurfaceApp.recId);
                     else
                     {
@@ -481,7 +481,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
             if (sender.GetType() == typeof(LinkButton))
             {
                 // Type 3 grids have no per-row edit state to cancel.
-                if (SurfaceAppGridEditTypeId != 3)
+                if (SurfaceAppGridEditTypeId != (int)pNums.SurfaceGridEditType.InlineGrid)
                 {
                     // Like the save link, the cancel link sits one container below the repeater item.
                     var rowItm = (RepeaterItem)((LinkButton)sender).Parent.Parent;
@@ -515,20 +515,20 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
             var ddlSel = (DropDownList)sender;
             // The compare slot number is the single character after the first underscore. For
             // "ddlCompare_2__x__pnlA" this gives 2. A slot of 10 or more would read as 1.
-            var ctrInt = Convert.ToInt32(ddlSel.ID.Substring(ddlSel.ID.IndexOf('_') + 1, 1));
+            var colNum = Convert.ToInt32(ddlSel.ID.Substring(ddlSel.ID.IndexOf('_') + 1, 1));
             var selVal = ddlSel.SelectedValue;
-            var pnlId = "";
+            var parentSurfaceField = "";
 
             // Each "__" removed shortens the ID by 2, so a difference above 2 means at least two
-            // "__" separators. With one "__", pnlId stays empty. For "ddlCompare_2__x__pnlA",
-            // pnlId becomes "pnlA".
+            // "__" separators. With one "__", parentSurfaceField stays empty. For "ddlCompare_2__x__pnlA",
+            // parentSurfaceField becomes "pnlA".
             if (ddlSel.ID.Length - ddlSel.ID.Replace("__", "").Length > 2)
-                pnlId = ddlSel.ID.Substring(ddlSel.ID.LastIndexOf("__") + 2);
+                parentSurfaceField = ddlSel.ID.Substring(ddlSel.ID.LastIndexOf("__") + 2);
 
             foreach (oSurfaceItem surfaceItem in
                 xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", selVal))
             {
-                PopulateSurfaceCompareView(surfaceItem, ctrInt, pnlId);
+                PopulateSurfaceCompareView(surfaceItem, colNum, parentSurfaceField);
                 // This stops after the first match.
                 break; //selected surface item should be unique
             }

@@ -40,7 +40,7 @@ public partial class controls_surface_custom_SubjectManagement_view : framework_
             // wins.
             foreach (oSurfaceAction surfaceAction in xData.GetTypedCollection("recId", typeof(oSurfaceAction), "", "pal_"))
             {
-                if (surfaceAction.actionType == (Int32)framework_business.pNums.SurfaceActionTypes.CalculatedField)
+                if (surfaceAction.actionType == (Int32)pNums.SurfaceActionTypes.CalculatedField)
                 {
                     if (surfaceAction.action == "Divide")
                     {
@@ -51,7 +51,7 @@ public partial class controls_surface_custom_SubjectManagement_view : framework_
                         lookupAction = surfaceAction;
                     }
                 }
-                else if (surfaceAction.actionType == (Int32)framework_business.pNums.SurfaceActionTypes.AggregationField)
+                else if (surfaceAction.actionType == (Int32)pNums.SurfaceActionTypes.AggregationField)
                 {
                     if (surfaceAction.action == "Sum")
                     {
@@ -62,12 +62,12 @@ public partial class controls_surface_custom_SubjectManagement_view : framework_
             foreach (oSurfaceField surfaceField in surfaceFields)
             {
                 // Video and information icon fields have no value label to fill.
-                if (surfaceField.surfaceFieldTypeId != (Int32)framework_business.pNums.SurfaceFieldTypes.YouTubeVideo && surfaceField.surfaceFieldTypeId != (Int32)framework_business.pNums.SurfaceFieldTypes.InformationIcon)
+                if (surfaceField.surfaceFieldTypeId != (Int32)pNums.SurfaceFieldTypes.YouTubeVideo && surfaceField.surfaceFieldTypeId != (Int32)pNums.SurfaceFieldTypes.InformationIcon)
                 {
                     // Field types with no case below are left untouched.
-                    switch ((framework_business.pNums.FieldType)Enum.ToObject(typeof(framework_business.pNums.FieldType), surfaceField.surfaceFieldTypeId))
+                    switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), surfaceField.surfaceFieldTypeId))
                     {
-                        case (framework_business.pNums.FieldType)3:
+                        case pNums.FieldType.Text:
                             Label lblFieldInputText = null;
                             if (parentSurfaceField != "")
                             {
@@ -95,7 +95,7 @@ public partial class controls_surface_custom_SubjectManagement_view : framework_
                                 }
                             }
                             break;
-                        case (framework_business.pNums.FieldType)4:
+                        case pNums.FieldType.Number:
                             Label lblFieldInputNumber = null;
                             if (parentSurfaceField != "")
                             {
@@ -111,14 +111,14 @@ public partial class controls_surface_custom_SubjectManagement_view : framework_
                                 // A sum field shows the aggregate instead of its own stored value.
                                 // The aggregate is computed from actionValue and actionSource for
                                 // this item.
-                                if (surfaceField.actionType == (Int32)framework_business.pNums.SurfaceActionTypes.AggregationField && surfaceField.action == sumAction.recId)
+                                if (surfaceField.actionType == (Int32)pNums.SurfaceActionTypes.AggregationField && surfaceField.action == sumAction.recId)
                                 {
-                                    Int32 summedField = 0;
+                                    Int32 childSurfaceId = 0;
                                     // If actionValue is not an integer, no sum is computed and the
                                     // label stays empty.
-                                    if (Int32.TryParse(surfaceField.actionValue, out summedField))
+                                    if (Int32.TryParse(surfaceField.actionValue, out childSurfaceId))
                                     {
-                                        Decimal sumFieldValue = xData.GetSurfaceAggregationSum(summedField, surfaceField.actionSource, _surfaceItem.recId, false);
+                                        Decimal sumFieldValue = xData.GetSurfaceAggregationSum(childSurfaceId, surfaceField.actionSource, _surfaceItem.recId, false);
                                         // Math.Floor drops the fraction toward negative infinity.
                                         // For example, 7.9 shows "7" and -2.5 shows "-3".
                                         lblFieldInputNumber.Text = Math.Floor(sumFieldValue).ToString();
@@ -137,7 +137,7 @@ public partial class controls_surface_custom_SubjectManagement_view : framework_
                                 }
                             }
                             break;
-                        case (framework_business.pNums.FieldType)5:
+                        case pNums.FieldType.Decimal:
                             Label lblFieldInputDecimal = null;
                             if (parentSurfaceField != "")
                             {
@@ -149,12 +149,12 @@ public partial class controls_surface_custom_SubjectManagement_view : framework_
                             if (lblFieldInputDecimal != null)
                             {
                                 lblFieldInputDecimal.Text = "";
-                                if (surfaceField.actionType == (Int32)framework_business.pNums.SurfaceActionTypes.AggregationField && surfaceField.action == sumAction.recId)
+                                if (surfaceField.actionType == (Int32)pNums.SurfaceActionTypes.AggregationField && surfaceField.action == sumAction.recId)
                                 {
-                                    Int32 summedField = 0;
-                                    if (Int32.TryParse(surfaceField.actionValue, out summedField))
+                                    Int32 childSurfaceId = 0;
+                                    if (Int32.TryParse(surfaceField.actionValue, out childSurfaceId))
                                     {
-                                        Decimal sumFieldValue = xData.GetSurfaceAggregationSum(summedField, surfaceField.actionSource, _surfaceItem.recId, false);
+                                        Decimal sumFieldValue = xData.GetSurfaceAggregationSum(childSurfaceId, surfaceField.actionSource, _surfaceItem.recId, false);
                                         // The sum goes through the same decimal formatting as
                                         // stored decimals, so both read alike.
                                         lblFieldInputDecimal.Text = utils.returnFormattedDecimal(Convert.ToString(sumFieldValue), false);
@@ -173,7 +173,7 @@ public partial class controls_surface_custom_SubjectManagement_view : framework_
                                 }
                             }
                             break;
-                        case (framework_business.pNums.FieldType)6:
+                        case pNums.FieldType.DropDownList:
                             Label lblFieldInputLookup = null;
                             if (parentSurfaceField != "")
                             {
@@ -208,7 +208,7 @@ public partial class controls_surface_custom_SubjectManagement_view : framework_
                                 }
                             }
                             break;
-                        case (framework_business.pNums.FieldType)30:
+                        case pNums.FieldType.MultiSelect:
                             Label lblFieldInputLookupMultiple = null;
                             if (parentSurfaceField != "")
                             {
@@ -247,7 +247,7 @@ public partial class controls_surface_custom_SubjectManagement_view : framework_
                                 }
                             }
                             break;
-                        case (framework_business.pNums.FieldType)7:
+                        case pNums.FieldType.Date:
                             Label lblFieldInputDate = null;
                             if (parentSurfaceField != "")
                             {
@@ -272,7 +272,7 @@ public partial class controls_surface_custom_SubjectManagement_view : framework_
                                 }
                             }
                             break;
-                        case (framework_business.pNums.FieldType)8:
+                        case pNums.FieldType.CheckBox:
                             Label lblFieldInputCheckBox = null;
                             if (parentSurfaceField != "")
                             {
@@ -299,7 +299,7 @@ public partial class controls_surface_custom_SubjectManagement_view : framework_
                                 }
                             }
                             break;
-                        case (framework_business.pNums.FieldType)9:
+                        case pNums.FieldType.RadioButtonList:
                             Label lblFieldInputDropDown = null;
                             if (parentSurfaceField != "")
                             {
@@ -327,7 +327,7 @@ public partial class controls_surface_custom_SubjectManagement_view : framework_
                                 }
                             }
                             break;
-                        case (framework_business.pNums.FieldType)20:
+                        case pNums.FieldType.Memo:
                             Label lblFieldInputTextArea = null;
                             if (parentSurfaceField != "")
                             {
@@ -349,7 +349,7 @@ public partial class controls_surface_custom_SubjectManagement_view : framework_
                                 }
                             }
                             break;
-                        case (framework_business.pNums.FieldType)14:
+                        case pNums.FieldType.Calculated:
                             Label lblFieldCalculated = null;
                             if (parentSurfaceField != "")
                             {
@@ -365,49 +365,49 @@ public partial class controls_surface_custom_SubjectManagement_view : framework_
                                 // to that field's own type: the number column for Number, the
                                 // decimal column for Decimal, and otherwise the text parsed as a
                                 // decimal. The result goes to CalculateLookup.
-                                if (surfaceField.actionType == (Int32)framework_business.pNums.SurfaceActionTypes.CalculatedField && surfaceField.action == lookupAction.recId)
+                                if (surfaceField.actionType == (Int32)pNums.SurfaceActionTypes.CalculatedField && surfaceField.action == lookupAction.recId)
                                 {
-                                    Decimal dividendValue = 0;
-                                    Boolean quotientFound = false;
-                                    foreach (oSurfaceField surfaceField2 in surfaceFields)
+                                    Decimal sourceValue = 0;
+                                    Boolean hasSourceValue = false;
+                                    foreach (oSurfaceField sourceField in surfaceFields)
                                     {
                                         //find nominator value
-                                        if (surfaceField2.recId == surfaceField.actionSource)
+                                        if (sourceField.recId == surfaceField.actionSource)
                                         {
                                             //find the stored value
                                             foreach (oSurfaceFieldData surfaceFieldValue in surfaceFieldValues)
                                             {
-                                                if (surfaceField2.recId == surfaceFieldValue.surfaceFieldID)
+                                                if (sourceField.recId == surfaceFieldValue.surfaceFieldID)
                                                 {
-                                                    if (surfaceField2.surfaceFieldTypeId == (Int32)framework_business.pNums.FieldType.Number)
-                                                        quotientFound = Decimal.TryParse(surfaceFieldValue.surfaceFieldValueNum.ToString(), out dividendValue);
-                                                    else if (surfaceField2.surfaceFieldTypeId == (Int32)framework_business.pNums.FieldType.Decimal)
+                                                    if (sourceField.surfaceFieldTypeId == (Int32)pNums.FieldType.Number)
+                                                        hasSourceValue = Decimal.TryParse(surfaceFieldValue.surfaceFieldValueNum.ToString(), out sourceValue);
+                                                    else if (sourceField.surfaceFieldTypeId == (Int32)pNums.FieldType.Decimal)
                                                     {
-                                                        quotientFound = true;
-                                                        dividendValue = surfaceFieldValue.surfaceFieldValueDecimal;
+                                                        hasSourceValue = true;
+                                                        sourceValue = surfaceFieldValue.surfaceFieldValueDecimal;
                                                     }
                                                     else
-                                                        quotientFound = Decimal.TryParse(surfaceFieldValue.surfaceFieldValueChar, out dividendValue);
+                                                        hasSourceValue = Decimal.TryParse(surfaceFieldValue.surfaceFieldValueChar, out sourceValue);
                                                     break;
                                                 }
                                             }
                                             // Stop once the source field is found. If it has no
-                                            // stored value, quotientFound stays false and the
+                                            // stored value, hasSourceValue stays false and the
                                             // label stays empty.
                                             break;
                                         }
                                     }
                                     // Nothing is shown when the source value is missing or is text
                                     // that does not parse.
-                                    if (quotientFound) lblFieldCalculated.Text = CalculateLookup(surfaceField, dividendValue);
+                                    if (hasSourceValue) lblFieldCalculated.Text = CalculateLookup(surfaceField, sourceValue);
                                     //end of lookup
                                 }
-                                else if (surfaceField.actionType == (Int32)framework_business.pNums.SurfaceActionTypes.AggregationField && surfaceField.action == sumAction.recId)
+                                else if (surfaceField.actionType == (Int32)pNums.SurfaceActionTypes.AggregationField && surfaceField.action == sumAction.recId)
                                 {
-                                    Int32 summedField = 0;
-                                    if (Int32.TryParse(surfaceField.actionValue, out summedField))
+                                    Int32 childSurfaceId = 0;
+                                    if (Int32.TryParse(surfaceField.actionValue, out childSurfaceId))
                                     {
-                                        Decimal sumFieldValue = xData.GetSurfaceAggregationSum(summedField, surfaceField.actionSource, _surfaceItem.recId, false);
+                                        Decimal sumFieldValue = xData.GetSurfaceAggregationSum(childSurfaceId, surfaceField.actionSource, _surfaceItem.recId, false);
                                         lblFieldCalculated.Text = utils.returnFormattedDecimal(sumFieldValue.ToString(), false);
                                     }
                                 }
@@ -420,7 +420,7 @@ public partial class controls_surface_custom_SubjectManagement_view : framework_
                                             // Values from the divide action are stored as text and
                                             // shown as they are, encoded. Every other calculated
                                             // value is read from the decimal column and formatted.
-                                            if (surfaceField.actionType == (Int32)framework_business.pNums.SurfaceActionTypes.CalculatedField && surfaceField.action == quotientAction.recId)
+                                            if (surfaceField.actionType == (Int32)pNums.SurfaceActionTypes.CalculatedField && surfaceField.action == quotientAction.recId)
                                                 lblFieldCalculated.Text = HttpUtility.HtmlEncode(surfaceFieldValue.surfaceFieldValueChar);
                                             else
                                                 lblFieldCalculated.Text = utils.returnFormattedDecimal(Convert.ToString(surfaceFieldValue.surfaceFieldValueDecimal), false);
@@ -430,7 +430,7 @@ public partial class controls_surface_custom_SubjectManagement_view : framework_
                                 }
                             }
                             break;
-                        case (framework_business.pNums.FieldType)26:
+                        case pNums.FieldType.CheckBoxList:
                             Label lblFieldMultipleUpload = null;
                             if (parentSurfaceField != "")
                             {
@@ -485,7 +485,7 @@ public partial class controls_surface_custom_SubjectManagement_view : framework_
                                 }                               
                             }
                             break;
-                        case (framework_business.pNums.FieldType)17:
+                        case pNums.FieldType.Image:
                             Label lblFieldInputFile = null;
                             if (parentSurfaceField != "")
                             {
@@ -532,9 +532,9 @@ public partial class controls_surface_custom_SubjectManagement_view : framework_
     {
         try
         {
-            foreach (oSurfaceField surfaceField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", _surfaceId + ",1," + (Int32)framework_business.pNums.SurfaceFieldTypes.Content, "sequence", "pal_"))
+            foreach (oSurfaceField surfaceField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", _surfaceId + ",1," + (Int32)pNums.SurfaceFieldTypes.Content, "sequence", "pal_"))
             {
-                if (surfaceField.surfaceFieldTypeId != (Int32)framework_business.pNums.SurfaceFieldTypes.YouTubeVideo && surfaceField.surfaceFieldTypeId != (Int32)framework_business.pNums.SurfaceFieldTypes.InformationIcon)
+                if (surfaceField.surfaceFieldTypeId != (Int32)pNums.SurfaceFieldTypes.YouTubeVideo && surfaceField.surfaceFieldTypeId != (Int32)pNums.SurfaceFieldTypes.InformationIcon)
                 {
                     pNums.FieldType selectedSurfaceFieldType = (pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), surfaceField.surfaceFieldTypeId);
                     switch (selectedSurfaceFieldType)

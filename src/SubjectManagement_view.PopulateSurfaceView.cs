@@ -29,7 +29,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
             
             oUser _CurrentUser = new oUser();
             if (utils.verifySession("user")) { _CurrentUser = (oUser)Session["user"]; }
-            btnEdit.Visible = ((_CurrentUser.userType >= MainGridOptions.editAccessType && _CurrentUser.userType != 5) || (_CurrentUser.mimicUserType >= MainGridOptions.editAccessType && _CurrentUser.userType == 5));
+            btnEdit.Visible = ((_CurrentUser.userType >= MainGridOptions.editAccessType && _CurrentUser.userType != (int)pNums.UserType.Mimic) || (_CurrentUser.mimicUserType >= MainGridOptions.editAccessType && _CurrentUser.userType == (int)pNums.UserType.Mimic));
 
             oSurfaceAction oSurfActionDivide = new oSurfaceAction();
             oSurfaceAction oSurfActionLookup = new oSurfaceAction();
@@ -53,7 +53,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                     Control divSurface = (Control)this.pnlSurfaceView.FindControl("divv" + strSurfaceId + _field.surfaceFieldName);
                     if (divSurface != null) 
                     {
-                        divSurface.Visible = ((_CurrentUser.userType >= _field.accessLevel && _CurrentUser.userType != 5) || (_CurrentUser.mimicUserType >= _field.accessLevel && _CurrentUser.userType == 5));
+                        divSurface.Visible = ((_CurrentUser.userType >= _field.accessLevel && _CurrentUser.userType != (int)pNums.UserType.Mimic) || (_CurrentUser.mimicUserType >= _field.accessLevel && _CurrentUser.userType == (int)pNums.UserType.Mimic));
                     }
                 }
                 if (_field.surfaceFieldTypeId != (int)pNums.FieldType.DynamicControl || _field.surfaceFieldTypeId != (int)pNums.FieldType.Container)
@@ -103,13 +103,13 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                                                 strDisplayValue = _fData.surfaceFieldValueDate.ToShortDateString();
                                                 break;
                                             case pNums.FieldType.Image:
-                                                HtmlGenericControl v162Div = (HtmlGenericControl)this.pnlSurfaceView.FindControl("v" + strSurfaceId + _field.surfaceFieldName + "Div");
-                                                if (v162Div != null)
+                                                HtmlGenericControl relatedImageDiv = (HtmlGenericControl)this.pnlSurfaceView.FindControl("v" + strSurfaceId + _field.surfaceFieldName + "Div");
+                                                if (relatedImageDiv != null)
                                                 {
                                                     string strImageVal = "/images/placeholder.png";
 
                                                     strImageVal = "/upload/surface/" + _fData.surfaceFieldValueChar;
-                                                    v162Div.Style.Add("background-image", "url(" + strImageVal + ")");
+                                                    relatedImageDiv.Style.Add("background-image", "url(" + strImageVal + ")");
                                                 }
                                                 fieldHandled = true;
                                                 break;
@@ -289,9 +289,9 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                             }
                             break;
                         case pNums.FieldType.Grid:
-                            HtmlGenericControl v162 = (HtmlGenericControl)this.pnlSurfaceView.FindControl("divv" + strSurfaceId + _field.surfaceFieldName);
+                            HtmlGenericControl gridDiv = (HtmlGenericControl)this.pnlSurfaceView.FindControl("divv" + strSurfaceId + _field.surfaceFieldName);
                             Panel pnlRepeater = (Panel)this.pnlSurfaceView.FindControl("pnlSurfaceGrid_v0_" + _field.surfaceFieldName);
-                            if (v162 != null && pnlRepeater != null)
+                            if (gridDiv != null && pnlRepeater != null)
                             {
                                 DataTable dtSurfaceData = new DataTable();
                                 int childSurfaceId = 0; bool published = false;
@@ -385,17 +385,17 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                                 {
                                     decimal decActionValue = 0.0M;
                                     bool isNumeric = false;
-                                    foreach (oSurfaceField f in arrSurfaceFields)
+                                    foreach (oSurfaceField sourceField in arrSurfaceFields)
                                     {
-                                        if (f.recId == _field.actionSource)
+                                        if (sourceField.recId == _field.actionSource)
                                         {
-                                            foreach (oSurfaceFieldData df in arrSurfaceFieldData)
+                                            foreach (oSurfaceFieldData sourceFieldData in arrSurfaceFieldData)
                                             {
-                                                if (f.recId == df.surfaceFieldID)
+                                                if (sourceField.recId == sourceFieldData.surfaceFieldID)
                                                 {
-                                                    if (f.surfaceFieldTypeId == (int)pNums.FieldType.Numeric) { isNumeric = decimal.TryParse(df.surfaceFieldValueNum.ToString(), out decActionValue); }
-                                                    else if (f.surfaceFieldTypeId == (int)pNums.FieldType.Decimal) { isNumeric = true; decActionValue = df.surfaceFieldValueDecimal; }
-                                                    else { isNumeric = decimal.TryParse(df.surfaceFieldValueChar, out decActionValue); }
+                                                    if (sourceField.surfaceFieldTypeId == (int)pNums.FieldType.Numeric) { isNumeric = decimal.TryParse(sourceFieldData.surfaceFieldValueNum.ToString(), out decActionValue); }
+                                                    else if (sourceField.surfaceFieldTypeId == (int)pNums.FieldType.Decimal) { isNumeric = true; decActionValue = sourceFieldData.surfaceFieldValueDecimal; }
+                                                    else { isNumeric = decimal.TryParse(sourceFieldData.surfaceFieldValueChar, out decActionValue); }
                                                     break;
                                                 }
                                             }
@@ -455,8 +455,8 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                             }
                             break;
                         case pNums.FieldType.Image:
-                            HtmlGenericControl v17 = (HtmlGenericControl)this.pnlSurfaceView.FindControl("v" + strSurfaceId + _field.surfaceFieldName + "Div");
-                            if (v17 != null)
+                            HtmlGenericControl imageDiv = (HtmlGenericControl)this.pnlSurfaceView.FindControl("v" + strSurfaceId + _field.surfaceFieldName + "Div");
+                            if (imageDiv != null)
                             {
                                 string strImageVal = "/images/placeholder.png";
                                 foreach (oSurfaceFieldData _fData in arrSurfaceFieldData)
@@ -472,7 +472,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                                     }
                                 }
 
-                                v17.Style.Add("background-image", "url(" + strImageVal + ")");
+                                imageDiv.Style.Add("background-image", "url(" + strImageVal + ")");
                             }
                                 break;
                         case pNums.FieldType.BodyMap:

@@ -126,16 +126,16 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
         try
         {
             //Get the name field for the surface.
-            oSurfaceField s = null;
+            oSurfaceField labelField = null;
             // Only the first filterable, comparable field in sequence order is used as the
             // dropdown text. If the surface has none, no dropdowns are bound.
-            foreach (oSurfaceField sDataItem in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isFilter,isComparable", surface.recId + ",1,1", "sequence"))
+            foreach (oSurfaceField item in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isFilter,isComparable", surface.recId + ",1,1", "sequence"))
             {
-                s = sDataItem;
+                labelField = item;
                 break;
             }
 
-            if (s != null)
+            if (labelField != null)
             {
                 // Dropdown IDs are ddlCompare_{i}__{surfaceId}, with __{parentSurface} added when
                 // a parent is given, for i from 1 to columnCount inclusive.
@@ -158,31 +158,31 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                     if (IsChildSurface)
                     {
                         DataTable dt = new DataTable();
-                        List<oDynamicParam> lPrms = new List<oDynamicParam>();
+                        List<oDynamicParam> parameters = new List<oDynamicParam>();
                         oDynamicParam prm = new oDynamicParam();
                         prm.paramDisplayName = "SurfaceID";
                         prm.paramObject = this.SurfaceApp.recId;
-                        lPrms.Add(prm);
+                        parameters.Add(prm);
 
                         oDynamicParam prm2 = new oDynamicParam();
                         prm2.paramDisplayName = "ParentSurfaceItemId";
                         prm2.paramObject = this.ParentSurfaceItemId;
-                        lPrms.Add(prm2);
+                        parameters.Add(prm2);
 
-                        dt = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_GetChildSurfaceData", lPrms);
+                        dt = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_GetChildSurfaceData", parameters);
 
                         // ddlCompare is only set if a matching control was found under
                         // pnlSurfaceCompare. If no such control exists, this line and the DataBind
                         // below throw, and the catch sends the user to /error.
                         ddlCompare.DataSource = dt;
                         ddlCompare.DataValueField = "itemID";
-                        ddlCompare.DataTextField = s.surfaceFieldName;
-                        if (s.surfaceFieldTypeId == (int)pNums.FieldType.date)
+                        ddlCompare.DataTextField = labelField.surfaceFieldName;
+                        if (labelField.surfaceFieldTypeId == (int)pNums.FieldType.date)
                         {
                             // This expression column copies the named field as a DateTime, so the
                             // dd/MM/yyyy format string applies. Formatting the raw column could
                             // print a full date-time or a string value.
-                            dt.Columns.Add("dateField", typeof(DateTime), s.surfaceFieldName);
+                            dt.Columns.Add("dateField", typeof(DateTime), labelField.surfaceFieldName);
                             ddlCompare.DataTextField = "dateField";
                             ddlCompare.DataTextFormatString = "{0:dd/MM/yyyy}";
                         }
@@ -197,24 +197,24 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                             if (SurfaceAppItem != null)
                             {
                                 DataTable dt = new DataTable();
-                                List<oDynamicParam> lPrms = new List<oDynamicParam>();
+                                List<oDynamicParam> parameters = new List<oDynamicParam>();
                                 oDynamicParam prm = new oDynamicParam();
                                 prm.paramDisplayName = "SurfaceID";
                                 prm.paramObject = surface.recId;
-                                lPrms.Add(prm);
+                                parameters.Add(prm);
 
                                 oDynamicParam prm2 = new oDynamicParam();
                                 prm2.paramDisplayName = "ParentSurfaceItemId";
                                 prm2.paramObject = SurfaceAppItem.recId;
-                                lPrms.Add(prm2);
-                                dt = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_GetChildSurfaceData", lPrms);
+                                parameters.Add(prm2);
+                                dt = xData.GetTypedTableByProc("recId", typeof(oSurfaceFieldData), "sp_GetChildSurfaceData", parameters);
 
                                 ddlCompare.DataSource = dt;
                                 ddlCompare.DataValueField = "itemID";
-                                ddlCompare.DataTextField = s.surfaceFieldName;
-                                if (s.surfaceFieldTypeId == (int)pNums.FieldType.date)
+                                ddlCompare.DataTextField = labelField.surfaceFieldName;
+                                if (labelField.surfaceFieldTypeId == (int)pNums.FieldType.date)
                                 {
-                                    dt.Columns.Add("dateField", typeof(DateTime), s.surfaceFieldName);
+                                    dt.Columns.Add("dateField", typeof(DateTime), labelField.surfaceFieldName);
                                     ddlCompare.DataTextField = "dateField";
                                     ddlCompare.DataTextFormatString = "{0:dd/MM/yyyy}";
                                 }
@@ -225,10 +225,10 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                             // Rows are keyed by surfaceItemId. A field type other than shortText
                             // or date leaves DataTextField unset, so the dropdown shows the bound
                             // object's default text.
-                            ArrayList nItems = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceFieldID", surface.recId.ToString() + "," + s.recId.ToString());
+                            ArrayList nItems = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceFieldID", surface.recId.ToString() + "," + labelField.recId.ToString());
                             ddlCompare.DataSource = nItems;
                             ddlCompare.DataValueField = "surfaceItemId";
-                            switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), s.surfaceFieldTypeId))
+                            switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), labelField.surfaceFieldTypeId))
                             {
                                 case pNums.FieldType.shortText:
                                         ddlCompare.DataTextField = "surfaceFieldValueChar";
@@ -294,18 +294,18 @@ private void PersistChildApp()
                 {
                     BuildControl(surface);
                 }
-                ISurfaceBase sServerControl = (ISurfaceBase)LoadControl(surfacePath + surface.name + ".ascx");
+                ISurfaceBase childControl = (ISurfaceBase)LoadControl(surfacePath + surface.name + ".ascx");
                 // The ID includes the item recId so that each child instance keeps the same ID
                 // across postbacks, which view state and event routing depend on.
-                sServerControl.ID = surface.name + ChildAppItem.recId;
-                sServerControl.SurfaceApp = surface;
-                sServerControl.ParentSurfaceItemId = SurfaceAppItemId;
-                sServerControl.ParentSurfaceId = SurfaceApp.recId;
-                sServerControl.SurfaceAppItem = ChildAppItem;
-                sServerControl.SurfaceAppItemId = ChildAppItem.recId;
-                sServerControl.IsClone = ChildIsClone;
-                sServerControl.IsChildSurface = true;
-                Panel modal = (Panel)sServerControl.FindControl("pnlSurfaceFieldModal");
+                childControl.ID = surface.name + ChildAppItem.recId;
+                childControl.SurfaceApp = surface;
+                childControl.ParentSurfaceItemId = SurfaceAppItemId;
+                childControl.ParentSurfaceId = SurfaceApp.recId;
+                childControl.SurfaceAppItem = ChildAppItem;
+                childControl.SurfaceAppItemId = ChildAppItem.recId;
+                childControl.IsClone = ChildIsClone;
+                childControl.IsChildSurface = true;
+                Panel modal = (Panel)childControl.FindControl("pnlSurfaceFieldModal");
                 if (modal != null)
                 {
                     modal.Visible = false;
@@ -316,7 +316,7 @@ private void PersistChildApp()
                 if (IsChildSurface)
                 {
                     IDsuffix = "Sub";
-                    sServerControl.IsSubChildSurface = true;
+                    childControl.IsSubChildSurface = true;
                 }
                 PlaceHolder plcHolder = this.Parent.FindControl("plcChildApp" + IDsuffix) as PlaceHolder;
                 Label plcChildLabel = this.Parent.FindControl("lblChildAppTitle" + IDsuffix) as Label;
@@ -327,9 +327,9 @@ private void PersistChildApp()
                     // The placeholder is cleared first so that only one child control ever sits in
                     // the modal.
                     plcHolder.Controls.Clear();
-                    plcHolder.Controls.Add(sServerControl);
+                    plcHolder.Controls.Add(childControl);
                     plcChildLabel.Text = surface.surface;
-                    sServerControl.ReloadControl(ChildAppItem, ChildIsView, ChildIsNew, true);
+                    childControl.ReloadControl(ChildAppItem, ChildIsView, ChildIsNew, true);
                     plcUpdatePanel.Update();
                     BindChildGrid(ChildAppItem.surfaceId);
                 }
@@ -364,15 +364,15 @@ private void PersistChildEdit(int itemId)
                                 {
                                     BuildControl(surface);
                                 }
-                                ISurfaceBase sServerControl = (ISurfaceBase)LoadControl(surfacePath + surface.name + ".ascx");
-                                sServerControl.ID = surface.name + surfaceItem.recId;
-                                sServerControl.SurfaceApp = surface;
-                                sServerControl.ParentSurfaceItemId = SurfaceAppItemId;
-                                sServerControl.ParentSurfaceId = SurfaceApp.recId;
-                                sServerControl.SurfaceAppItem = surfaceItem;
-                                sServerControl.SurfaceAppItemId = surfaceItem.recId;
-                                sServerControl.IsChildSurface = true;
-                                Panel modal = (Panel)sServerControl.FindControl("pnlSurfaceFieldModal");
+                                ISurfaceBase childControl = (ISurfaceBase)LoadControl(surfacePath + surface.name + ".ascx");
+                                childControl.ID = surface.name + surfaceItem.recId;
+                                childControl.SurfaceApp = surface;
+                                childControl.ParentSurfaceItemId = SurfaceAppItemId;
+                                childControl.ParentSurfaceId = SurfaceApp.recId;
+                                childControl.SurfaceAppItem = surfaceItem;
+                                childControl.SurfaceAppItemId = surfaceItem.recId;
+                                childControl.IsChildSurface = true;
+                                Panel modal = (Panel)childControl.FindControl("pnlSurfaceFieldModal");
                                 if (modal != null)
                                 {
                                     modal.Visible = false;
@@ -381,7 +381,7 @@ private void PersistChildEdit(int itemId)
                                 if (IsChildSurface)
                                 {
                                     IDsuffix = "Sub";
-                                    sServerControl.IsSubChildSurface = true;
+                                    childControl.IsSubChildSurface = true;
                                 }
                                 PlaceHolder plcHolder = this.Parent.FindControl("plcChildApp" + IDsuffix) as PlaceHolder;
                                 Label plcChildLabel = this.Parent.FindControl("lblChildAppTitle" + IDsuffix) as Label;
@@ -390,7 +390,7 @@ private void PersistChildEdit(int itemId)
                                 if (plcHolder != null)
                                 {
                                     plcHolder.Controls.Clear();
-                                    plcHolder.Controls.Add(sServerControl);
+                                    plcHolder.Controls.Add(childControl);
                                     plcChildLabel.Text = surface.surface;
                                     // The item and its edit/view flags are saved so that
                                     // PersistChildApp can rebuild the same control on the next
@@ -398,7 +398,7 @@ private void PersistChildEdit(int itemId)
                                     ChildAppItem = surfaceItem;
                                     ChildIsView = false;
                                     ChildIsNew = false;
-                                    sServerControl.ReloadControl(ChildAppItem, ChildIsView, ChildIsNew);
+                                    childControl.ReloadControl(ChildAppItem, ChildIsView, ChildIsNew);
                                     plcUpdatePanel.Update();
                                 }
 
@@ -455,19 +455,19 @@ private void PersistChildEdit(int itemId)
 
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
-                    foreach (string tF in totalFields)
+                    foreach (string totalField in totalFields)
                     {
                         // A total key with no matching column is skipped. A DBNull cell makes
                         // Convert.ToDecimal throw, and the catch then redirects.
-                        if (dt.Columns.Contains(tF))
-                            SurfaceGridTotals[tF] += Convert.ToDecimal(dt.Rows[i][tF]);
+                        if (dt.Columns.Contains(totalField))
+                            SurfaceGridTotals[totalField] += Convert.ToDecimal(dt.Rows[i][totalField]);
                     }
                 }
-                foreach (string cF in countFields)
+                foreach (string countField in countFields)
                 {
                     // Each average key must also exist in SurfaceGridTotals, otherwise the lookup
                     // throws KeyNotFoundException.
-                    SurfaceGridAverages[cF] = SurfaceGridTotals[cF] / dt.Rows.Count;
+                    SurfaceGridAverages[countField] = SurfaceGridTotals[countField] / dt.Rows.Count;
                 }
             }
         }
@@ -496,12 +496,12 @@ private void PersistChildEdit(int itemId)
 
             btnEdit.CommandArgument = _surfaceItem.recId.ToString();
 
-            oUser u = handler.ReturnUser();
+            oUser user = handler.ReturnUser();
             handler.ReturnSetup(false);
             
             // Management users are checked by the user type they are mimicking. All other users
             // are checked by their own type against the grid's edit access level.
-            btnEdit.Visible = ((u.userType >= MainGridOptions.editAccessType && u.userType != (int)pNums.UserTypes.Management) || ((u.mimicUserType >= MainGridOptions.editAccessType && u.userType == (int)pNums.UserTypes.Management)));
+            btnEdit.Visible = ((user.userType >= MainGridOptions.editAccessType && user.userType != (int)pNums.UserTypes.Management) || ((user.mimicUserType >= MainGridOptions.editAccessType && user.userType == (int)pNums.UserTypes.Management)));
             
             string expandButtonsString = "";          
                        
@@ -519,7 +519,7 @@ private void PersistChildEdit(int itemId)
                 // Groups flagged as hidden keep whatever visibility they already have. Only the
                 // other groups are gated by access level.
                 if (divV != null && isHidden == false)
-                    divV.Visible = u.userType >= accessLevel;
+                    divV.Visible = user.userType >= accessLevel;
             }
 
             #region bind page fields
@@ -528,17 +528,17 @@ private void PersistChildEdit(int itemId)
             oSubjectManagement item = new oSubjectManagement();
             // Only the first matching entity is used. If none exists, an empty entity is kept, so
             // the labels keep their defaults.
-            foreach (oSubjectManagement iDataItem in xData.GetTypedByCriteriaSpecific("recId", typeof(oSubjectManagement), "itemId", _surfaceItem.recId.ToString(), "", "publ_"))
+            foreach (oSubjectManagement subject in xData.GetTypedByCriteriaSpecific("recId", typeof(oSubjectManagement), "itemId", _surfaceItem.recId.ToString(), "", "publ_"))
             {
-                item = iDataItem;
+                item = subject;
                 break;
             }
             Entity = item;
             if (item.Subjects_SubjectDetails_Level.ToString() != string.Empty)
             {
-                foreach (oSurfaceLookup Subjects_SubjectDetails_Level in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", item.Subjects_SubjectDetails_Level.ToString()))
+                foreach (oSurfaceLookup level in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceLookup), "recId", item.Subjects_SubjectDetails_Level.ToString()))
                 {
-                    lblvSubjects_SubjectDetails_Level.Text = Subjects_SubjectDetails_Level.display;
+                    lblvSubjects_SubjectDetails_Level.Text = level.display;
                     break;
                 }
             }
@@ -614,17 +614,17 @@ private void PersistChildEdit(int itemId)
                     }
                     if (childSurfaceId > 0)
                     {
-                        int nSearchItemId = 0;
-                        int.TryParse(relationalValues, out nSearchItemId);
+                        int rowLimit = 0;
+                        int.TryParse(relationalValues, out rowLimit);
 
                         if (isControlled)
-                            gridData = xData.GetChildSurfaceQueryDataSummarized(childSurfaceId, this.SurfaceAppItemId, nSearchItemId, false);
+                            gridData = xData.GetChildSurfaceQueryDataSummarized(childSurfaceId, this.SurfaceAppItemId, rowLimit, false);
                         else
                         {
                             if (isChildSurfacePublished)
-                                gridData = xData.GetChildPublishedSurfaceData(childSurfaceId, this.SurfaceAppItemId, u.recId, nSearchItemId, "", false);
+                                gridData = xData.GetChildPublishedSurfaceData(childSurfaceId, this.SurfaceAppItemId, user.recId, rowLimit, "", false);
                             else
-                                gridData = xData.GetChildSurfaceQueryData(childSurfaceId, this.SurfaceAppItemId, nSearchItemId, false);
+                                gridData = xData.GetChildSurfaceQueryData(childSurfaceId, this.SurfaceAppItemId, rowLimit, false);
 
                             //If no child records are found, but data should be auto-generated. Create blank child record for display.
                             if ((gridData.Rows.Count == 0 && defaultToCurrent) || (this.SurfaceAppItemId==0 && defaultToCurrent && gridData.Rows.Count>0))
@@ -632,7 +632,7 @@ private void PersistChildEdit(int itemId)
                                 if (gridData.Rows.Count == 0)
                                 {
                                     if (isChildSurfacePublished)
-                                        gridData = xData.GetChildPublishedSurfaceData(childSurfaceId, 0, u.recId, 0);
+                                        gridData = xData.GetChildPublishedSurfaceData(childSurfaceId, 0, user.recId, 0);
                                     else
                                         gridData = xData.GetChildSurfaceQueryData(childSurfaceId, 0, 0);
                                 }
@@ -642,7 +642,7 @@ private void PersistChildEdit(int itemId)
                         if(pnlSurfaceGrid!=null)
                         {
                             Repeater gridRepeater = null;
-                            foreach (System.Web.UI.Control c in pnlSurfaceGrid.Controls)
+                            foreach (Control c in pnlSurfaceGrid.Controls)
                             {
                                 if (c.GetType() == typeof(Repeater))
                                 {

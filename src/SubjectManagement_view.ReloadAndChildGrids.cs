@@ -121,7 +121,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
             foreach (oSurface surface in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "recId", surfaceId.ToString(), "", "pal_", false))
             {
                 // loop thru all child surface grids
-                foreach (oSurfaceField item in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", SurfaceApp.recId + "," + 1 + "," + 11, "sequence", "pal_", false))
+                foreach (oSurfaceField item in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", SurfaceApp.recId + "," + 1 + "," + (int)pNums.FieldType.Grid, "sequence", "pal_", false))
                 {
                     // Declared outside the parent loop so the form branch further down can swap in
                     // a different update panel before Update is called.
@@ -168,12 +168,12 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
 
                             // get relational surface
                             int relationalSurfaceId = 0;
-                            oSurface o = new oSurface();
+                            oSurface relationalSurfaceObject = new oSurface();
                             // Only the first surface with a matching name is used.
-                            foreach (oSurface v in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "name", item.relationalSurface, "", "pal_", false))
+                            foreach (oSurface result in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "name", item.relationalSurface, "", "pal_", false))
                             {
-                                relationalSurfaceId = v.recId;
-                                o = v;
+                                relationalSurfaceId = result.recId;
+                                relationalSurfaceObject = result;
                                 break;
                             }
 
@@ -245,7 +245,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                                     if (utils.verifySession("user"))
                                     {
                                         oUser user = (oUser)Session["user"];
-                                        int currentYear = user.recId;
+                                        int userId = user.recId;
                                     }
 
                                     // get child items for current year surface item
@@ -290,7 +290,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                                 {
                                     // The comparison view replaces the grid. Dropdowns are built
                                     // from the related surface, not the parent.
-                                    BindCompareDropdowns(o, item.surfaceFieldName);
+                                    BindCompareDropdowns(relationalSurfaceObject, item.surfaceFieldName);
                                     pnlCompare.Visible = true;
                                     pnlGrid.Visible = false;
                                 }
@@ -307,11 +307,11 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                                             // Only the first options record of the related surface
                                             // is considered. The break runs whether or not it
                                             // matches.
-                                            foreach(oSurfaceGridOptions options in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridOptions), "surfaceId", o.recId.ToString(), "", "pal_", false))
+                                            foreach(oSurfaceGridOptions options in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceGridOptions), "surfaceId", relationalSurfaceObject.recId.ToString(), "", "pal_", false))
                                             {
                                                 // Edit type 3 is the only one that opens the row
                                                 // directly in the repeater.
-                                                if (options.allowEdit && options.surfaceGridEditTypeId == 3)
+                                                if (options.allowEdit && options.surfaceGridEditTypeId == (int)pNums.SurfaceGridEditType.InlineGrid)
                                                 {
                                                     // Row 0 and repeater item 0 are assumed to be the
                                                     // same record, since the repeater was bound to this
@@ -343,17 +343,17 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                                         // "itemId". Field<int> requires the stored value to be an
                                         // int.
                                         int itemId = dt.Rows[0].Field<int>("itemID");
-                                        oSurfaceItem i = new oSurfaceItem();
+                                        oSurfaceItem childItem = new oSurfaceItem();
                                         // When several items match, the last one wins. With no
                                         // match, an empty item is populated.
-                                        foreach (oSurfaceItem s in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", itemId.ToString(), "", "pal_", false))
+                                        foreach (oSurfaceItem surfaceItem in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", itemId.ToString(), "", "pal_", false))
                                         {
-                                            i = s;
+                                            childItem = surfaceItem;
                                         }
-                                        PopulateSurfaceView(i, true);
+                                        PopulateSurfaceView(childItem, true);
 
                                         //get form update panel
-                                        foreach (oSurfaceField sf in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId", surface.recId + "," + 2, "", "pal_", false))
+                                        foreach (oSurfaceField sf in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId", surface.recId + "," + (int)pNums.FieldType.Group, "", "pal_", false))
                                         {
                                             if (pnlSurfaceView.FindControl("upv" + surfaceId.ToString() + sf.surfaceFieldName) != null)
                                                 upv = (UpdatePanel)pnlSurfaceView.FindControl("upv" + surfaceId.ToString() + sf.surfaceFieldName );
@@ -394,7 +394,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
             foreach (oSurface surface in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "recId", surfaceId.ToString(), "", "pal_", false))
             {
                 // loop thru all child surface grids
-                foreach (oSurfaceField item in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", SurfaceApp.recId + "," + 1 + "," + 11, "sequence", "pal_", false))
+                foreach (oSurfaceField item in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId", SurfaceApp.recId + "," + 1 + "," + (int)pNums.FieldType.Grid, "sequence", "pal_", false))
                 {
                     // set active tab
                     if (item.relationalSurface == surface.name)

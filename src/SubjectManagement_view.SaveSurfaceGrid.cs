@@ -91,7 +91,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                         surfaceItem.lastTabCompleted = 0;
                         surfaceItem.surfaceId = surfaceId;
 
-                        surfaceItemId = (int)xData.SaveTyped("recId", typeof(oSurfaceItem), surfaceItem, "pal_", false);
+                        surfaceItemId = xData.SaveTyped("recId", typeof(oSurfaceItem), surfaceItem, "pal_", false);
 
                     }
 
@@ -278,13 +278,13 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                                             {
                                                 if (value == string.Empty)
                                                 {
-                                                    value = li.Value.ToString();
-                                                    text = li.Text.ToString();
+                                                    value = li.Value;
+                                                    text = li.Text;
                                                 }
                                                 else
                                                 {
                                                     value = value + "," + li.Value;
-                                                    text = text + "; " + li.Text.ToString();
+                                                    text = text + "; " + li.Text;
                                                 }
                                             }
                                         }
@@ -463,7 +463,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                     {
                         // The panel id follows the pattern pnlSurfaceGrid_v{surfaceId}_{fieldName}
                         // and must match the id used when the grid was built.
-                        Panel pnlChildGrid = (Panel)pnlSurfaceView.FindControl(string.Concat(new object[] { "pnlSurfaceGrid_v", SurfaceApp.recId, "_", surfaceField.surfaceFieldName }));
+                        Panel pnlChildGrid = (Panel)pnlSurfaceView.FindControl("pnlSurfaceGrid_v" + SurfaceApp.recId + "_" + surfaceField.surfaceFieldName);
 
                         if (pnlChildGrid != null)
                         {
@@ -558,7 +558,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
     /// </summary>
     private string CalculateLookup(oSurfaceField lookupField, decimal sourceValue)
     {
-        string actionValue = "";
+        string lookup = "";
         try
         {
             int lookupSurfaceId = 0;
@@ -611,7 +611,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                                 {
                                     if (sourceValue <= top)
                                     {
-                                        actionValue = row["Lookup"].ToString();
+                                        lookup = row["Lookup"].ToString();
                                         break;
                                     }
                                 }
@@ -619,7 +619,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                                 {
                                     if (sourceValue >= bottom)
                                     {
-                                        actionValue = row["Lookup"].ToString();
+                                        lookup = row["Lookup"].ToString();
                                         break;
                                     }
                                 }
@@ -627,7 +627,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                                 {
                                     if (sourceValue >= bottom && sourceValue <= top)
                                     {
-                                        actionValue = row["Lookup"].ToString();
+                                        lookup = row["Lookup"].ToString();
                                         break;
                                     }
                                 }
@@ -651,7 +651,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
             Response.Redirect("/error", false);
         }
 
-        return actionValue;
+        return lookup;
 
     }
     /// <summary>
@@ -660,7 +660,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
     /// </summary>
     private string CalculateLookup(DataRow lookupFieldRow, decimal sourceValue)
     {
-        string actionValue = "";
+        string lookup = "";
 
         try
         {
@@ -707,7 +707,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                                 {
                                     if (sourceValue <= top)
                                     {
-                                        actionValue = row["Lookup"].ToString();
+                                        lookup = row["Lookup"].ToString();
                                         break;
                                     }
                                 }
@@ -715,7 +715,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                                 {
                                     if (sourceValue >= bottom)
                                     {
-                                        actionValue = row["Lookup"].ToString();
+                                        lookup = row["Lookup"].ToString();
                                         break;
                                     }
                                 }
@@ -723,7 +723,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                                 {
                                     if (sourceValue >= bottom && sourceValue <= top)
                                     {
-                                        actionValue = row["Lookup"].ToString();
+                                        lookup = row["Lookup"].ToString();
                                         break;
                                     }
                                 }
@@ -743,7 +743,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
             Response.Redirect("/error", false);
         }
 
-        return actionValue;
+        return lookup;
 
     }
     /// <summary>
@@ -766,7 +766,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
 
                 if (surfaceField.recId == parentSurfaceFieldId)
                 {
-                    string js = string.Concat("$('#gSurfaceTabs li:eq(", tabCount - 1, ") a').tab('show');");
+                    string js = "$('#gSurfaceTabs li:eq(" + (tabCount - 1) + ") a').tab('show');";
 
                     ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "ClickGridTab", js, true);
 
@@ -782,7 +782,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
     {
         foreach (oModule module in xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", ((int)pNums.Module.Administrator).ToString(), "", "pal_", false)) //only admin
         {
-            surfaceHandler.BuildSurfaceAppTemplate(surface, string.Concat(controlPath, module.control), surfacePath, true);
+            surfaceHandler.BuildSurfaceAppTemplate(surface, controlPath + module.control, surfacePath, true);
         }
 
     }
@@ -802,7 +802,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
 
         surfaceItem.surfaceId = surface.recId;
 
-        bool throwMod = false;
+        bool isBlocking = false;
 
         if (handler.ReturnSetup(false).code == "STUD-1")
         {
@@ -817,14 +817,14 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                 if (utils.verifySession("user"))
                     userId = ((oUser)Session["user"]).recId;
 
-                List<oDynamicParam> queryParams2 = new List<oDynamicParam>();
+                List<oDynamicParam> queryParams = new List<oDynamicParam>();
 
-                oDynamicParam param2 = new oDynamicParam();
-                param2.paramDisplayName = "userId";
-                param2.paramObject = userId;
-                queryParams2.Add(param2);
+                oDynamicParam userParam = new oDynamicParam();
+                userParam.paramDisplayName = "userId";
+                userParam.paramObject = userId;
+                queryParams.Add(userParam);
 
-                DataTable examNoData = xData.GetTypedTableByProc("recId", typeof(oSurfaceItemCode), "sp_GetNextSurfaceItemCodeByUserId", queryParams2, "pal_", false);
+                DataTable examNoData = xData.GetTypedTableByProc("recId", typeof(oSurfaceItemCode), "sp_GetNextSurfaceItemCodeByUserId", queryParams, "pal_", false);
 
                 // No row from the procedure means no exam number is left for this user, so the
                 // redirect is blocked.
@@ -841,7 +841,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                         litModCleanBody.Text = sbContent.ToString();
                     }
 
-                    throwMod = true;
+                    isBlocking = true;
                     // The modal id is "modClean" followed by the surface name, which must match
                     // the markup.
                     ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "showModClean", "$('#modClean" + SurfaceApp.name + "').modal();", true);
@@ -850,7 +850,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
             }
         }
 
-        if (!throwMod)
+        if (!isBlocking)
         {
             oSurfaceControlParcel surfaceControlParcel = new oSurfaceControlParcel();
 

@@ -13,7 +13,7 @@ using framework_business;
 public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBase
 {
 
-    private void SetRowMode(System.Web.UI.WebControls.RepeaterItem repeaterItem, oSurfaceItem surfaceItem, bool editMode, ref ArrayList surfaceData)
+    private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, bool editMode, ref ArrayList surfaceData)
     {
         try
         {
@@ -21,26 +21,26 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
             DataTable surfaceFieldData = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceItemId", surfaceItem.surfaceId + "," + surfaceItem.recId, "recId", "pal_", false);
             DataTable surfaceFieldDataItem = new DataTable();
             surfaceFieldDataItem = surfaceFieldData.Clone();
-            System.Web.UI.WebControls.Label label = null;
-            System.Web.UI.WebControls.LinkButton lnkEdit = null;
-            System.Web.UI.WebControls.LinkButton lnkSave = null;
-            System.Web.UI.WebControls.LinkButton lnkRemove = null;
-            System.Web.UI.WebControls.LinkButton lnkCancel = null;
-            System.Web.UI.WebControls.LinkButton lnkView = null;
-            lnkEdit = ((System.Web.UI.WebControls.LinkButton)(repeaterItem.FindControl("lnkEdit")));
-            lnkSave = ((System.Web.UI.WebControls.LinkButton)(repeaterItem.FindControl("lnkSaveRow")));
-            lnkRemove = ((System.Web.UI.WebControls.LinkButton)(repeaterItem.FindControl("lnkRemove")));
-            lnkCancel = ((System.Web.UI.WebControls.LinkButton)(repeaterItem.FindControl("lnkCancel")));
-            lnkView = ((System.Web.UI.WebControls.LinkButton)(repeaterItem.FindControl("lnkView")));
+            Label label = null;
+            LinkButton lnkEdit = null;
+            LinkButton lnkSave = null;
+            LinkButton lnkRemove = null;
+            LinkButton lnkCancel = null;
+            LinkButton lnkView = null;
+            lnkEdit = (LinkButton)repeaterItem.FindControl("lnkEdit");
+            lnkSave = (LinkButton)repeaterItem.FindControl("lnkSaveRow");
+            lnkRemove = (LinkButton)repeaterItem.FindControl("lnkRemove");
+            lnkCancel = (LinkButton)repeaterItem.FindControl("lnkCancel");
+            lnkView = (LinkButton)repeaterItem.FindControl("lnkView");
 
-            HtmlTableCell htmlTableCell1 = ((HtmlTableCell)(repeaterItem.Parent.Controls[0].Controls[0].FindControl("thEdit")));
-            HtmlTableCell htmlTableCell2 = ((HtmlTableCell)(repeaterItem.Parent.Controls[0].Controls[0].FindControl("thDelete")));
+            HtmlTableCell thEdit = (HtmlTableCell)repeaterItem.Parent.Controls[0].Controls[0].FindControl("thEdit");
+            HtmlTableCell thDelete = (HtmlTableCell)repeaterItem.Parent.Controls[0].Controls[0].FindControl("thDelete");
             if (editMode)
             {
-                if (htmlTableCell1 != null)
-                    htmlTableCell1.InnerText = "Save";
-                if (htmlTableCell2 != null)
-                    htmlTableCell2.InnerText = "Cancel";
+                if (thEdit != null)
+                    thEdit.InnerText = "Save";
+                if (thDelete != null)
+                    thDelete.InnerText = "Cancel";
                 if (label != null)
                     label.AddCssClass("noShow");
                 if (lnkEdit != null)
@@ -56,10 +56,10 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
             }
             else
             {
-                if (htmlTableCell1 != null)
-                    htmlTableCell1.InnerText = "Edit";
-                if (htmlTableCell2 != null)
-                    htmlTableCell2.InnerText = "Delete";
+                if (thEdit != null)
+                    thEdit.InnerText = "Edit";
+                if (thDelete != null)
+                    thDelete.InnerText = "Delete";
                 if (label != null)
                     label.RemoveCssClass("noShow");
                 if (lnkEdit != null)
@@ -77,9 +77,9 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
             {
                 if (item != repeaterItem)
                 {
-                    System.Web.UI.WebControls.LinkButton otherEdit = ((System.Web.UI.WebControls.LinkButton)(item.FindControl("lnkEdit")));
-                    System.Web.UI.WebControls.LinkButton otherRemove = ((System.Web.UI.WebControls.LinkButton)(item.FindControl("lnkRemove")));
-                    System.Web.UI.WebControls.LinkButton otherView = ((System.Web.UI.WebControls.LinkButton)(item.FindControl("lnkView")));
+                    LinkButton otherEdit = (LinkButton)item.FindControl("lnkEdit");
+                    LinkButton otherRemove = (LinkButton)item.FindControl("lnkRemove");
+                    LinkButton otherView = (LinkButton)item.FindControl("lnkView");
                     if (editMode)
                     {
                         if (otherEdit != null)
@@ -113,7 +113,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                     itemField.surfaceId = surfaceItem.surfaceId;
                     itemField.surfaceItemId = surfaceItem.recId;
 
-                    label = ((System.Web.UI.WebControls.Label)(repeaterItem.FindControl("lbl" + field.surfaceFieldName)));
+                    label = (Label)repeaterItem.FindControl("lbl" + field.surfaceFieldName);
                     if (editMode)
                     {
                         if (label != null)
@@ -126,10 +126,10 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                     }
                     if ((field.isGrid && field.isActive && field.surfaceFieldTypeId != 1 && field.surfaceFieldTypeId != 2 && field.surfaceFieldTypeId != 16 && field.surfaceFieldTypeId != 12 && field.surfaceFieldTypeId != 10 && field.surfaceFieldTypeId != 24 && field.surfaceFieldTypeId != 18 && field.surfaceFieldTypeId != 28 && field.surfaceFieldTypeId != 22 && field.surfaceFieldTypeId != 14 && field.surfaceFieldTypeId != 11 && field.surfaceFieldTypeId != 29 && field.surfaceFieldTypeId != 23 && field.surfaceFieldTypeId != 21 && field.surfaceFieldTypeId != 19 && field.surfaceFieldTypeId != 13 && field.surfaceFieldTypeId != 27) || field.surfaceFieldName == "ParentSurfaceItemId")
                     {
-                        System.Web.UI.WebControls.Label labelToSort = ((System.Web.UI.WebControls.Label)(repeaterItem.FindControl("lblToSort" + field.surfaceFieldName)));
-                        System.Web.UI.WebControls.Label labelSort = ((System.Web.UI.WebControls.Label)(repeaterItem.FindControl("lbl" + field.surfaceFieldName)));
-                        pNums.FieldType recType = (pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), field.surfaceFieldTypeId);
-                        switch (recType)
+                        Label labelToSort = (Label)repeaterItem.FindControl("lblToSort" + field.surfaceFieldName);
+                        Label labelSort = (Label)repeaterItem.FindControl("lbl" + field.surfaceFieldName);
+                        pNums.FieldType fieldType = (pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), field.surfaceFieldTypeId);
+                        switch (fieldType)
                         {
                             case pNums.FieldType.Text:
                                 TextBox txtBox = ((TextBox)(repeaterItem.FindControl(field.surfaceFieldName)));
@@ -263,7 +263,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                                 if (repeaterItem.FindControl(field.surfaceFieldName).GetType().Name == "CheckBox")
                                 {
                                     CheckBox chkBox = ((CheckBox)(repeaterItem.FindControl(field.surfaceFieldName)));
-                                    CheckBox chkLabelBox = ((CheckBox)(repeaterItem.FindControl("lblchk" + field.surfaceFieldName)));
+                                    CheckBox chkLabelBox = (CheckBox)repeaterItem.FindControl("lblchk" + field.surfaceFieldName);
                                     if (chkBox == null || chkLabelBox == null)
                                         break;
                                     chkBox.Visible = editMode;
@@ -296,7 +296,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                                 else if (repeaterItem.FindControl(field.surfaceFieldName).GetType().Name == "HtmlInputCheckBox")
                                 {
                                     HtmlInputCheckBox chkBox = ((HtmlInputCheckBox)(repeaterItem.FindControl(field.surfaceFieldName)));
-                                    HtmlInputCheckBox chkLabelBox = ((HtmlInputCheckBox)(repeaterItem.FindControl("lblchk" + field.surfaceFieldName)));
+                                    HtmlInputCheckBox chkLabelBox = (HtmlInputCheckBox)repeaterItem.FindControl("lblchk" + field.surfaceFieldName);
                                     if (chkBox == null || chkLabelBox == null)
                                         break;
                                     chkBox.Visible = editMode;
@@ -329,31 +329,31 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                                 break;
                             case pNums.FieldType.Lookup_Multi:
                                 //listbox
-                                ListBox ltxtBox = ((ListBox)(repeaterItem.FindControl(field.surfaceFieldName)));
-                                if (ltxtBox == null)
+                                ListBox lstBox = ((ListBox)(repeaterItem.FindControl(field.surfaceFieldName)));
+                                if (lstBox == null)
                                     break;
 
                                 if (editMode)
                                 {
                                     string setValue = labelSort.Text;
-                                    ltxtBox.ClearSelection();
+                                    lstBox.ClearSelection();
                                     foreach (string val in setValue.Split(new char[] { ';' }))
                                     {
-                                        foreach (ListItem lvl in ltxtBox.Items)
+                                        foreach (ListItem listItem in lstBox.Items)
                                         {
-                                            if (lvl.Text.Trim() == val.Trim())
-                                                lvl.Selected=true;
+                                            if (listItem.Text.Trim() == val.Trim())
+                                                listItem.Selected=true;
                                         }
                                     }
-                                    ltxtBox.Visible = true;
+                                    lstBox.Visible = true;
                                 }else
                                 {
-                                    ltxtBox.Visible = false;
+                                    lstBox.Visible = false;
                                     // Selected values are stored joined with "," and their
                                     // texts shown joined with "; ", which edit mode reads back.
                                     List<string> selectedValues = new List<string>();
                                     List<string> selectedTexts = new List<string>();
-                                    foreach (ListItem li in ltxtBox.Items)
+                                    foreach (ListItem li in lstBox.Items)
                                     {
                                         if (li.Selected)
                                         {

@@ -38,11 +38,11 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
 
         // Only the last module returned sets the names; with none, moduleName stays empty and the
         // default control path is taken with an objectName of "View" alone.
-        foreach (oModule m in xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", controlledValue, "", "pal_", false))
+        foreach (oModule module in xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", controlledValue, "", "pal_", false))
         {
-            moduleName = m.module;
-            controlUserControl = m.control;
-            objectName = m.objectName + controlName + "View"; 
+            moduleName = module.module;
+            controlUserControl = module.control;
+            objectName = module.objectName + controlName + "View"; 
         }
 
         DataRow dataRow = surfaceTable.NewRow();
@@ -62,7 +62,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
 
         // A row with no match is a fresh NewRow whose columns are DBNull unless the table defines
         // defaults, so it only gets keys here when surfaceFieldID holds 0 or this is a clone.
-        if ((dataRow["surfaceFieldID"] != System.DBNull.Value && ((int)dataRow["surfaceFieldID"]) == 0) || this.IsClone)
+        if ((dataRow["surfaceFieldID"] != DBNull.Value && ((int)dataRow["surfaceFieldID"]) == 0) || this.IsClone)
         {
             // Stamps the current item's keys so a placeholder or cloned row is saved against this
             // item rather than the source one.
@@ -73,11 +73,11 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
 
         if (moduleName == "BodyMap")
         {
-            string findedParts = dataRow["surfaceFieldValueChar"].ToString();
+            string bodyParts = dataRow["surfaceFieldValueChar"].ToString();
             // The stored text is JavaScript-encoded because it is placed inside a single-quoted
             // script literal; the fixed key means only one SetupBodyParts script is registered per
             // request.
-            ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + HttpUtility.JavaScriptStringEncode(findedParts) + "','1');", true);
+            ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + HttpUtility.JavaScriptStringEncode(bodyParts) + "','1');", true);
         }
         else
         {
@@ -89,7 +89,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                 // Rows.Add throws if dataRow already belongs to a table, which holds when it was a
                 // copied row from surfaceTable, since Clear detaches it first.
                 surfaceTable.Rows.Add(dataRow);
-                surfaceControl.ReloadControl((oSurfaceFieldData)framework_library.utils.ConvertDataTableToList(surfaceTable, typeof(oSurfaceFieldData))[0], alternateView);
+                surfaceControl.ReloadControl((oSurfaceFieldData)utils.ConvertDataTableToList(surfaceTable, typeof(oSurfaceFieldData))[0], alternateView);
             }
         }
     }
@@ -114,11 +114,11 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
 
         string moduleName = string.Empty, controlUserControl = string.Empty, objectName = string.Empty;
 
-        foreach (oModule m in xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", controlledValue, "", "pal_", false))
+        foreach (oModule module in xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", controlledValue, "", "pal_", false))
         {
-            moduleName = m.module;
-            controlUserControl = m.control;
-            objectName = m.objectName + controlName + "View";
+            moduleName = module.module;
+            controlUserControl = module.control;
+            objectName = module.objectName + controlName + "View";
         }
 
         DataRow dataRow = surfaceTable.NewRow();
@@ -132,7 +132,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
             }
         }
 
-        if ((dataRow["surfaceFieldID"] != System.DBNull.Value && ((int)dataRow["surfaceFieldID"]) == 0) || this.IsClone)
+        if ((dataRow["surfaceFieldID"] != DBNull.Value && ((int)dataRow["surfaceFieldID"]) == 0) || this.IsClone)
         {
             dataRow["surfaceFieldID"] = fieldRecId;
             dataRow["surfaceItemId"] = _surfaceItem.recId;
@@ -141,8 +141,8 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
 
         if (moduleName == "BodyMap")
         {
-            string findedParts = dataRow["surfaceFieldValueChar"].ToString();
-            ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + HttpUtility.JavaScriptStringEncode(findedParts) + "','1');", true);
+            string bodyParts = dataRow["surfaceFieldValueChar"].ToString();
+            ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + HttpUtility.JavaScriptStringEncode(bodyParts) + "','1');", true);
         }
         else
         {
@@ -151,7 +151,7 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
             {
                 surfaceTable.Clear();
                 surfaceTable.Rows.Add(dataRow);
-                surfaceControl.ReloadControl((oSurfaceFieldData)framework_library.utils.ConvertDataTableToList(surfaceTable, typeof(oSurfaceFieldData))[0], alternateView);
+                surfaceControl.ReloadControl((oSurfaceFieldData)utils.ConvertDataTableToList(surfaceTable, typeof(oSurfaceFieldData))[0], alternateView);
             }
         }
     }
@@ -184,11 +184,11 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
 
         string moduleName = string.Empty, controlUserControl = string.Empty, objectName = string.Empty;
 
-        foreach (oModule m in xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", controlledValue, "", "pal_", false))
+        foreach (oModule module in xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", controlledValue, "", "pal_", false))
         {
-            moduleName = m.module;
-            controlUserControl = m.control;
-            objectName = m.objectName + controlName + "View";
+            moduleName = module.module;
+            controlUserControl = module.control;
+            objectName = module.objectName + controlName + "View";
         }
 
         oSurfaceFieldData fieldData = new oSurfaceFieldData();
@@ -202,10 +202,10 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
             case "BodyMap":
                 // fieldData is freshly created, so the stored value of this field for the item is
                 // read when one exists.
-                string findedParts = fieldData.surfaceFieldValueChar;
+                string bodyParts = fieldData.surfaceFieldValueChar;
                 foreach (oSurfaceFieldData storedData in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceFieldID,surfaceItemId", fieldData.surfaceId + "," + fieldData.surfaceFieldID + "," + fieldData.surfaceItemId, "", "pal_", false))
-                    findedParts = storedData.surfaceFieldValueChar;
-                ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + HttpUtility.JavaScriptStringEncode(findedParts) + "','1');", true);
+                    bodyParts = storedData.surfaceFieldValueChar;
+                ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "SetupBodyParts", "SetupBodyParts('" + HttpUtility.JavaScriptStringEncode(bodyParts) + "','1');", true);
                 break;
             case "Surface Notes":
                 dynamic surfaceControlSN = this.FindControl(objectName);
@@ -236,22 +236,22 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
     {
         try
         {
-            foreach (oSurfaceItem surface in xData.GetTypedByCriteriaSpecific("rcId", typeof(oSurfaceItem), "recId", itemId.ToString(), "", "pal_", false))
+            foreach (oSurfaceItem surfaceItem in xData.GetTypedByCriteriaSpecific("rcId", typeof(oSurfaceItem), "recId", itemId.ToString(), "", "pal_", false))
             {
-                this.SurfaceAppItem = surface;
-                this.SurfaceAppItemId = surface.recId;
+                this.SurfaceAppItem = surfaceItem;
+                this.SurfaceAppItemId = surfaceItem.recId;
                 this.ActiveTabPanel = string.Empty;
 
                 // The stored edit-type id maps to the enum even if undefined; unknown values fall
                 // to the default branch and open the form.
-                framework_business.pNums.SurfaceGridEditType editType = (framework_business.pNums.SurfaceGridEditType)Enum.ToObject(typeof(framework_business.pNums.SurfaceGridEditType), this.SurfaceAppGridEditTypeId);
+                pNums.SurfaceGridEditType editType = (pNums.SurfaceGridEditType)Enum.ToObject(typeof(pNums.SurfaceGridEditType), this.SurfaceAppGridEditTypeId);
 
                 oSurfaceControlParcel surfaceControlParcel = new oSurfaceControlParcel();
 
                 if (this.SurfaceApp.isPublished)
                 {
                     surfaceControlParcel.SurfaceApp = this.SurfaceApp;
-                    surfaceControlParcel.SurfaceAppItem = surface;
+                    surfaceControlParcel.SurfaceAppItem = surfaceItem;
                     surfaceControlParcel.ParentSurfaceId = this.ParentSurfaceId;
                     surfaceControlParcel.ParentSurfaceItemId = this.ParentSurfaceItemId;
                     surfaceControlParcel.IsChildSurface = this.IsChildSurface;
@@ -267,9 +267,9 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
 
                 switch (editType)
                 {
-                    case framework_business.pNums.SurfaceGridEditType.OpenForm:
+                    case pNums.SurfaceGridEditType.OpenForm:
                         surfaceControlParcel.SurfaceApp = this.SurfaceApp;
-                        surfaceControlParcel.SurfaceAppItem = surface;
+                        surfaceControlParcel.SurfaceAppItem = surfaceItem;
                         surfaceControlParcel.ParentSurfaceId = this.ParentSurfaceId;
                         surfaceControlParcel.ParentSurfaceItemId = this.ParentSurfaceItemId;
                         surfaceControlParcel.IsChildSurface = this.IsChildSurface;
@@ -277,11 +277,11 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                         this.Session["SurfaceControlParcel"] = surfaceControlParcel;
                         Response.Redirect(Request.Url.AbsoluteUri.Split('?')[0] + "?mode=form", false);
                         break;
-                    case framework_business.pNums.SurfaceGridEditType.InlineRows:
+                    case pNums.SurfaceGridEditType.InlineRows:
                         // check rptItem not null
                         if (rptItem != null)
                         {
-                            ToggleRowEdit(itemId, surface, true, rptItem);
+                            ToggleRowEdit(itemId, surfaceItem, true, rptItem);
                             // Tab state is kept only when the row sits directly in a Repeater.
                             if (rptItem.Parent.GetType() == typeof(Repeater))
                             {
@@ -289,17 +289,17 @@ public partial class controls_surface_custom_SubjectManagement_view : ISurfaceBa
                             }
                         }
                         break;
-                    case framework_business.pNums.SurfaceGridEditType.InlineGrid:
+                    case pNums.SurfaceGridEditType.InlineGrid:
                         if (rptItem != null)
                         {
                             // Unlike the row branch, this cast throws if the parent is not a
                             // Repeater, landing in the catch and the error page.
-                            ToggleGridEdit(true, (Repeater)rptItem.Parent, itemId, surface.surfaceId);
+                            ToggleGridEdit(true, (Repeater)rptItem.Parent, itemId, surfaceItem.surfaceId);
                         }
                         break;
                     default:
                         surfaceControlParcel.SurfaceApp = this.SurfaceApp;
-                        surfaceControlParcel.SurfaceAppItem = surface;
+                        surfaceControlParcel.SurfaceAppItem = surfaceItem;
                         surfaceControlParcel.ParentSurfaceId = this.ParentSurfaceId;
                         surfaceControlParcel.ParentSurfaceItemId = this.ParentSurfaceItemId;
                         surfaceControlParcel.IsChildSurface = this.IsChildSurface;
