@@ -434,7 +434,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 				
 				// Access rule used for every column: a mimic user is checked by mimicUserType,
 				// anyone else by userType, and either must be at least the required level.
-				foreach (oSurfaceField f in MainFieldTable.Select("surfaceFieldTypeId=" + ((int)xEnumerations.schemaDataType.viewButton).ToString() + "").AsEnumerable().Cast<oSurfaceField>())
+				foreach (oSurfaceField f in utils.ConvertDataTableToList(new DataView(MainFieldTable, "surfaceFieldTypeId=" + ((int)xEnumerations.schemaDataType.viewButton).ToString() + "", "", DataViewRowState.CurrentRows).ToTable(), typeof(oSurfaceField)))
 					if (e.Item.FindControl("th" + f.surfaceFieldName) != null) ((HtmlTableCell)e.Item.FindControl("th" + f.surfaceFieldName)).Visible = (user.userType >= f.accessLevel && user.userType != (int)xEnumerations.UserType.Mimic) || (user.mimicUserType >= f.accessLevel && user.userType == (int)xEnumerations.UserType.Mimic);
 					
 				// Header and footer cells follow identical rules, so a change here must be
@@ -450,7 +450,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
 			{
 				if (e.Item.FindControl("tfUserLink") != null) ((HtmlTableCell)e.Item.FindControl("tfUserLink")).Visible = SurfaceApp.linkUser && user.userType == (int)xEnumerations.UserType.External;
 				
-				foreach (oSurfaceField f in MainFieldTable.Select("surfaceFieldTypeId=" + ((int)xEnumerations.schemaDataType.viewButton).ToString() + "").AsEnumerable().Cast<oSurfaceField>())
+				foreach (oSurfaceField f in utils.ConvertDataTableToList(new DataView(MainFieldTable, "surfaceFieldTypeId=" + ((int)xEnumerations.schemaDataType.viewButton).ToString() + "", "", DataViewRowState.CurrentRows).ToTable(), typeof(oSurfaceField)))
 					if (e.Item.FindControl("tf" + f.surfaceFieldName) != null) ((HtmlTableCell)e.Item.FindControl("tf" + f.surfaceFieldName)).Visible = (user.userType >= f.accessLevel && user.userType != (int)xEnumerations.UserType.Mimic) || (user.mimicUserType >= f.accessLevel && user.userType == (int)xEnumerations.UserType.Mimic);
 					
 				if (e.Item.FindControl("tfStatus") != null) ((HtmlTableCell)e.Item.FindControl("tfStatus")).Visible = MainGridOptions.showWizardStatus;

@@ -514,7 +514,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                 }
 
                 // add logic for user access here - user access sf
-                List<oSurfaceField> surfaceFields = this.MainFieldTable.Select("surfaceFieldTypeId=" + (int)TypeSurfaceFieldType.UserAccess).AsEnumerable().Cast<oSurfaceField>().ToList();
+                List<oSurfaceField> surfaceFields = utils.ConvertDataTableToList(new DataView(this.MainFieldTable, "surfaceFieldTypeId=" + (int)TypeSurfaceFieldType.UserAccess, "", DataViewRowState.CurrentRows).ToTable(), typeof(oSurfaceField)).Cast<oSurfaceField>().ToList();
 
                 foreach (oSurfaceField surfaceField in surfaceFields)
                 {
@@ -547,7 +547,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                 }
 
                 // add logic for user access here - user access sf
-                List<oSurfaceField> surfaceFields = this.MainFieldTable.Select("surfaceFieldTypeId=" + (int)TypeSurfaceFieldType.UserAccess).AsEnumerable().Cast<oSurfaceField>().ToList();
+                List<oSurfaceField> surfaceFields = utils.ConvertDataTableToList(new DataView(this.MainFieldTable, "surfaceFieldTypeId=" + (int)TypeSurfaceFieldType.UserAccess, "", DataViewRowState.CurrentRows).ToTable(), typeof(oSurfaceField)).Cast<oSurfaceField>().ToList();
 
                 foreach (oSurfaceField surfaceField in surfaceFields)
                 {

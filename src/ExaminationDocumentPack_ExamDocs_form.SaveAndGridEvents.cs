@@ -216,8 +216,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                 // Column rule, used again below: a normal user sees a column when their userType
                 // is at least the field's accessLevel. A MimicUser is checked against
                 // mimicUserType instead.
-                foreach (oSurfaceField fld in MainFieldTable.Select("surfaceFieldTypeId="
-                    + ((int)surfaceFieldType.ListingGrid)).AsEnumerable().Cast<oSurfaceField>())
+                foreach (oSurfaceField fld in utils.ConvertDataTableToList(new DataView(MainFieldTable, "surfaceFieldTypeId="
+                    + ((int)surfaceFieldType.ListingGrid), "", DataViewRowState.CurrentRows).ToTable(), typeof(oSurfaceField)))
                 {
                     if (e.Item.FindControl("th" + fld.surfaceFieldName) != null)
                         ((HtmlTableCell)e.Item.FindControl("th" + fld.surfaceFieldName)).Visible
@@ -259,8 +259,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                     ((HtmlTableCell)e.Item.FindControl("tfUserLink")).Visible
                         = (SurfaceApp.linkUser && usr.userType == 4);
 
-                foreach (oSurfaceField fld in MainFieldTable.Select("surfaceFieldTypeId="
-                    + ((int)surfaceFieldType.ListingGrid)).AsEnumerable().Cast<oSurfaceField>())
+                foreach (oSurfaceField fld in utils.ConvertDataTableToList(new DataView(MainFieldTable, "surfaceFieldTypeId="
+                    + ((int)surfaceFieldType.ListingGrid), "", DataViewRowState.CurrentRows).ToTable(), typeof(oSurfaceField)))
                 {
                     if (e.Item.FindControl("tf" + fld.surfaceFieldName) != null)
                         ((HtmlTableCell)e.Item.FindControl("tf" + fld.surfaceFieldName)).Visible

@@ -202,9 +202,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                 // Header cells for access-row fields are shown only to users whose level reaches
                 // the field's accessLevel. A palAdmin is judged by mimicUserType instead of
                 // userType, so an admin sees what the mimicked type would see.
-                var accessRowSelectionHeader = MainFieldTable.Select("surfaceFieldTypeId=" 
-                    + ((int)oSurfaceField.FieldType.accessRow).ToString());
-                foreach (oSurfaceField oField in accessRowSelectionHeader.AsEnumerable().Cast<oSurfaceField>())
+                var accessRowSelectionHeader = new DataView(MainFieldTable, "surfaceFieldTypeId=" 
+                    + ((int)oSurfaceField.FieldType.accessRow).ToString(), "", DataViewRowState.CurrentRows).ToTable();
+                foreach (oSurfaceField oField in utils.ConvertDataTableToList(accessRowSelectionHeader, typeof(oSurfaceField)))
                 {
                     if (e.Item.FindControl("th" + oField.surfaceFieldName) != null)
                         ((HtmlTableCell)e.Item.FindControl("th" + oField.surfaceFieldName)).Visible = 
@@ -246,9 +246,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
 
                 // Footer rule matches the header rule above so the columns stay aligned; any
                 // change to one visibility condition must be mirrored in the other block.
-                var accessRowSelectionHeader = MainFieldTable.Select("surfaceFieldTypeId=" 
-                    + ((int)oSurfaceField.FieldType.accessRow).ToString());
-                foreach (oSurfaceField oField in accessRowSelectionHeader.AsEnumerable().Cast<oSurfaceField>())
+                var accessRowSelectionHeader = new DataView(MainFieldTable, "surfaceFieldTypeId=" 
+                    + ((int)oSurfaceField.FieldType.accessRow).ToString(), "", DataViewRowState.CurrentRows).ToTable();
+                foreach (oSurfaceField oField in utils.ConvertDataTableToList(accessRowSelectionHeader, typeof(oSurfaceField)))
                 {
                     if (e.Item.FindControl("tf" + oField.surfaceFieldName) != null)
                         ((HtmlTableCell)e.Item.FindControl("tf" + oField.surfaceFieldName)).Visible = 

@@ -433,7 +433,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                     ((HtmlTableCell)e.Item.FindControl("thUserLink")).Visible = SurfaceApp.linkUser && activeUser.userType == 4;
 
                 // data fields
-                foreach (oSurfaceField field in MainFieldTable.Select("surfaceFieldTypeId=" + (int)SurfaceFieldType.Data).AsEnumerable().Cast<oSurfaceField>())
+                foreach (oSurfaceField field in utils.ConvertDataTableToList(new DataView(MainFieldTable, "surfaceFieldTypeId=" + (int)SurfaceFieldType.Data, "", DataViewRowState.CurrentRows).ToTable(), typeof(oSurfaceField)))
                     if (e.Item.FindControl("th" + field.surfaceFieldName) != null)
                         ((HtmlTableCell)e.Item.FindControl("th" + field.surfaceFieldName)).Visible = (activeUser.userType >= field.accessLevel && activeUser.userType != (int)enumUserSecurityLevel.CANDIDATE) || (activeUser.mimicUserType >= field.accessLevel && activeUser.userType == (int)enumUserSecurityLevel.CANDIDATE);
 
@@ -462,7 +462,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                     ((HtmlTableCell)e.Item.FindControl("tfUserLink")).Visible = SurfaceApp.linkUser && activeUser.userType == 4;
 
                 // data fields
-                foreach (oSurfaceField field in MainFieldTable.Select("surfaceFieldTypeId=" + (int)SurfaceFieldType.Data).AsEnumerable().Cast<oSurfaceField>())
+                foreach (oSurfaceField field in utils.ConvertDataTableToList(new DataView(MainFieldTable, "surfaceFieldTypeId=" + (int)SurfaceFieldType.Data, "", DataViewRowState.CurrentRows).ToTable(), typeof(oSurfaceField)))
                     if (e.Item.FindControl("tf" + field.surfaceFieldName) != null)
                         ((HtmlTableCell)e.Item.FindControl("tf" + field.surfaceFieldName)).Visible = (activeUser.userType >= field.accessLevel && activeUser.userType != (int)enumUserSecurityLevel.CANDIDATE) || (activeUser.mimicUserType >= field.accessLevel && activeUser.userType == (int)enumUserSecurityLevel.CANDIDATE);
 

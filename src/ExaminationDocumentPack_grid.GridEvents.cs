@@ -491,7 +491,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
                 if (e.Item.FindControl("thUserLink") != null) ((HtmlTableCell)(e.Item.FindControl("thUserLink"))).Visible = (this.SurfaceApp.linkUser && user.userType == 4);
                 // Media field columns follow each field's own accessLevel. The header cell id is
                 // "th" plus the field name.
-                foreach (oSurfaceField f in MainFieldTable.Select("surfaceFieldTypeId=" + (int)webFormTypeEnum.MediaField).AsEnumerable().Cast<oSurfaceField>())
+                foreach (oSurfaceField f in utils.ConvertDataTableToList(new DataView(MainFieldTable, "surfaceFieldTypeId=" + (int)webFormTypeEnum.MediaField, "", DataViewRowState.CurrentRows).ToTable(), typeof(oSurfaceField)))
                 {
                     if (e.Item.FindControl("th" + f.surfaceFieldName) != null) ((HtmlTableCell)(e.Item.FindControl("th" + f.surfaceFieldName))).Visible = ((user.userType >= f.accessLevel && user.userType != (int)enumUserSecurityLevel.CANDIDATE) || (user.mimicUserType >= f.accessLevel && user.userType == (int)enumUserSecurityLevel.CANDIDATE));
                 }
@@ -507,7 +507,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : ISur
                 // The footer uses the same rules as the header, with a "tf" prefix. Both must
                 // change together, or the columns will not line up.
                 if (e.Item.FindControl("tfUserLink") != null) ((HtmlTableCell)(e.Item.FindControl("tfUserLink"))).Visible = (this.SurfaceApp.linkUser && user.userType == 4);
-                foreach (oSurfaceField f in MainFieldTable.Select("surfaceFieldTypeId=" + (int)webFormTypeEnum.MediaField).AsEnumerable().Cast<oSurfaceField>())
+                foreach (oSurfaceField f in utils.ConvertDataTableToList(new DataView(MainFieldTable, "surfaceFieldTypeId=" + (int)webFormTypeEnum.MediaField, "", DataViewRowState.CurrentRows).ToTable(), typeof(oSurfaceField)))
                 {
                     if (e.Item.FindControl("tf" + f.surfaceFieldName) != null) ((HtmlTableCell)(e.Item.FindControl("tf" + f.surfaceFieldName))).Visible = ((user.userType >= f.accessLevel && user.userType != (int)enumUserSecurityLevel.CANDIDATE) || (user.mimicUserType >= f.accessLevel && user.userType == (int)enumUserSecurityLevel.CANDIDATE));
                 }

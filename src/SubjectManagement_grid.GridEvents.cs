@@ -439,7 +439,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
           ((System.Web.UI.HtmlControls.HtmlTableCell)e.Item.FindControl("thUserLink")).Visible = this.SurfaceApp.linkUser && lUser.userType == (int)pNums.UserType.Admin;
           }
 
-        foreach (oSurfaceField f in MainFieldTable.Select("surfaceFieldTypeId=" + (int)oSurfaceField.surfaceFieldType.PassWord).AsEnumerable().Cast<oSurfaceField>())
+        foreach (oSurfaceField f in utils.ConvertDataTableToList(new DataView(MainFieldTable, "surfaceFieldTypeId=" + (int)oSurfaceField.surfaceFieldType.PassWord, "", DataViewRowState.CurrentRows).ToTable(), typeof(oSurfaceField)))
           {
           if (e.Item.FindControl("th" + f.surfaceFieldName) != null)
             {
@@ -486,7 +486,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
           ((System.Web.UI.HtmlControls.HtmlTableCell)e.Item.FindControl("tfUserLink")).Visible = this.SurfaceApp.linkUser && lUser.userType == (int)pNums.UserType.Admin;
           }
 
-        foreach (oSurfaceField f in MainFieldTable.Select("surfaceFieldTypeId=" + (int)oSurfaceField.surfaceFieldType.PassWord).AsEnumerable().Cast<oSurfaceField>())
+        foreach (oSurfaceField f in utils.ConvertDataTableToList(new DataView(MainFieldTable, "surfaceFieldTypeId=" + (int)oSurfaceField.surfaceFieldType.PassWord, "", DataViewRowState.CurrentRows).ToTable(), typeof(oSurfaceField)))
           {
           if (e.Item.FindControl("tf" + f.surfaceFieldName) != null)
             {

@@ -240,6 +240,17 @@ public class SubjectManagementTests
         var mimicGrid = mia.Get(Canvas);
         Assert.True(mimicGrid.Has("thRemove"));
 
+        // an access-row field's column follows its access level: the grid still shows
+        int access = Db.Insert("INSERT INTO pal_surfaceField (surfaceId, parentId, surfaceFieldTypeId, surfaceFieldName, accessLevel, isActive) VALUES (1, 1002, 22, 'Subjects_SubjectDetails_Access', 4, true)");
+        try
+        {
+            Assert.True(mia.Get(Canvas).Has("thRemove"));
+        }
+        finally
+        {
+            Db.Scalar("DELETE FROM pal_surfaceField WHERE recId = @p0", access);
+        }
+
         // the view offers Edit to staff and up; design mode is offered to administrators
         var view = sam.PostBack(SmGrid.RowTarget(SmGrid.Find(sam, "MATH2"), "MATH2", "lnkView"));
         Assert.True(view.Has("btnEdit"));
