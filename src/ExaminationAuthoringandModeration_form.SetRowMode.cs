@@ -10,6 +10,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
+using System.Globalization;
 using Telerik.Web.UI;
 using framework_library;
 using framework_business;
@@ -196,14 +197,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                         string inputCharacter = string.Empty;
                                         string inputFilteredCharacter = string.Empty;
                                         if (filteredTable.Rows.Count > 0) inputCharacter = filteredTable.Rows[0]["surfaceFieldValueChar"].ToString();
-                                        // Comma-joined duplicates collapse to a single value. The
-                                        // text is split on ',' and reversed, so the last segment
-                                        // wins. Example: "a,b,b" gives ["b","a"] and yields "b". A
-                                        // plain value with no comma passes through unchanged.
-                                        List<String> inputCharacterFiltered = inputCharacter.Split(',').Reverse().Distinct().ToList();
-                                        // Split on ',' always yields at least one element, even
-                                        // for an empty string, so this count test always passes.
-                                        if (inputCharacterFiltered.Count > 0) inputFilteredCharacter = inputCharacterFiltered[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                        inputFilteredCharacter = inputCharacter;
                                         txtField.Text = inputFilteredCharacter;
                                         lb.Text = HttpUtility.HtmlEncode(inputFilteredCharacter);
                                         lbToSort.Text = HttpUtility.HtmlEncode(inputFilteredCharacter);
@@ -212,13 +206,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                     {
                                         txtField.AddCssClass("noShow");
 
-                                        // The posted text may carry repeated comma-joined copies
-                                        // of the value. Only the last segment is kept as the
-                                        // stored text, so a value whose own content contains
-                                        // commas keeps only its final part.
-                                        List<String> inputCharacterFiltered = txtField.Text.Split(',').Reverse().Distinct().ToList();
-                                        if (inputCharacterFiltered.Count > 0) fieldData.surfaceFieldValueChar = inputCharacterFiltered[0].Replace(",,,,", "").Replace(",,,,,", "");
-                                        else fieldData.surfaceFieldValueChar = string.Empty;
+                                        // The whole typed text is stored.
+                                        fieldData.surfaceFieldValueChar = txtField.Text;
                                         lb.Text = HttpUtility.HtmlEncode(fieldData.surfaceFieldValueChar);
                                         lbToSort.Text = HttpUtility.HtmlEncode(fieldData.surfaceFieldValueChar);
                                     }
@@ -249,11 +238,10 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                         txtNumber.AddCssClass("noShow");
 
                                         int inputValue = 0;
-                                        List<String> inputCharacterFiltered = txtNumber.Text.Split(',').Reverse().Distinct().ToList();
-                                        // If the last segment does not parse as an integer,
+                                        // If the text does not parse as an integer,
                                         // TryParse leaves inputValue at 0, so the number is saved
                                         // as 0. For example, "12.5" becomes 0.
-                                        if (inputCharacterFiltered.Count > 0) int.TryParse(inputCharacterFiltered[0].Replace(",,,,", "").Replace(",,,,,", ""), out inputValue);
+                                        int.TryParse(txtNumber.Text, NumberStyles.Number, CultureInfo.CurrentCulture, out inputValue);
                                         fieldData.surfaceFieldValueNum = inputValue;
                                         lb.Text = fieldData.surfaceFieldValueNum.ToString();
                                         lbToSort.Text = fieldData.surfaceFieldValueNum.ToString();
@@ -292,8 +280,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                                 string inputCharacter = string.Empty;
                                                 string inputCharacterOutput = string.Empty;
                                                 if (filteredTable.Rows.Count > 0) inputCharacter = filteredTable.Rows[0]["surfaceFieldValueDecimal"].ToString();
-                                                List<String> inputCharacterFiltered = inputCharacter.Split(',').Reverse().Distinct().ToList();
-                                                if (inputCharacterFiltered.Count > 0) inputCharacterOutput = inputCharacterFiltered[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                                inputCharacterOutput = inputCharacter;
 
                                                 txtCurrency.Text = inputCharacterOutput;
                                                 lb.Text = inputCharacterOutput;
@@ -306,17 +293,11 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                                 divParent.Attributes.Remove("class");
                                                 divParent.Attributes.Add("class", "input-group");
 
-                                                string inputCharacter = string.Empty;
-
-                                                List<String> inputCharacterFiltered = txtCurrency.Text.Split(',').Reverse().Distinct().ToList();
-                                                if (inputCharacterFiltered.Count > 0) inputCharacter = inputCharacterFiltered[0].Replace(",,,,", "").Replace(",,,,,", "");
-                                                else inputCharacter = string.Empty;
-
                                                 // A value that fails to parse is stored as 0. The
                                                 // label shows the formatted decimal, not the typed
                                                 // text.
                                                 decimal inputValue = 0;
-                                                decimal.TryParse(inputCharacter, out inputValue);
+                                                decimal.TryParse(txtCurrency.Text, NumberStyles.Number, CultureInfo.CurrentCulture, out inputValue);
                                                 fieldData.surfaceFieldValueDecimal = inputValue;
                                                 lb.Text = utils.returnFormattedDecimal(Convert.ToString(fieldData.surfaceFieldValueDecimal), false);
                                                 lbToSort.Text = utils.returnFormattedDecimal(Convert.ToString(fieldData.surfaceFieldValueDecimal), false);
@@ -341,9 +322,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                             txtCurrency.AddCssClass("noShow");
 
                                             decimal inputValue = 0;
-                                            // In this path the raw text is parsed without the
-                                            // comma filtering. Example: "1,2" fails to parse and
-                                            // is stored as 0.
+                                            // In this path the raw text is parsed; text that
+                                            // does not parse is stored as 0.
                                             decimal.TryParse(txtCurrency.Text, out inputValue);
                                             fieldData.surfaceFieldValueDecimal = inputValue;
                                             lb.Text = utils.returnFormattedDecimal(Convert.ToString(fieldData.surfaceFieldValueDecimal), false);
@@ -388,8 +368,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                                 {
                                                     string input = fieldData.surfaceFieldValueChar;
                                                     string inputCharacterOut = string.Empty;
-                                                    var inputCharactersOutput = input.Split(',').Reverse().Distinct().ToList();
-                                                    if (inputCharactersOutput.Count > 0) inputCharacterOut = inputCharactersOutput[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                                    inputCharacterOut = input;
 
                                                     reasonLK.Enabled = true; reasonLK.Text = inputCharacterOut;
                                                 }
@@ -428,16 +407,14 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                         {
                                             fieldData.surfaceFieldLookupID = inputLookupID;
                                             // A non-empty reason takes priority for display and is
-                                            // saved as the value text. The label shows the raw
-                                            // reason text, not the filtered one.
+                                            // saved as the value text. The label shows the reason
+                                            // text, HTML-encoded.
                                             if (reasonLK != null && reasonLK.Text != string.Empty)
                                             {
-                                                var inputCharactersOutput = reasonLK.Text.Split(',').Reverse().Distinct().ToList();
-                                                if (inputCharactersOutput.Count > 0) fieldData.surfaceFieldValueChar = inputCharactersOutput[0].Replace(",,,,", "").Replace(",,,,,", "");
-                                                else fieldData.surfaceFieldValueChar = string.Empty;
+                                                fieldData.surfaceFieldValueChar = reasonLK.Text;
 
-                                                lb.Text = reasonLK.Text;
-                                                lbToSort.Text = reasonLK.Text;
+                                                lb.Text = HttpUtility.HtmlEncode(reasonLK.Text);
+                                                lbToSort.Text = HttpUtility.HtmlEncode(reasonLK.Text);
                                             }
                                             else
                                             {
@@ -488,8 +465,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                                 {
                                                     string reasonInput = fieldData.surfaceFieldValueChar;
                                                     string reasonOut = string.Empty;
-                                                    var reasonFiltered = reasonInput.Split(',').Reverse().Distinct().ToList();
-                                                    if (reasonFiltered.Count > 0) reasonOut = reasonFiltered[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                                    reasonOut = reasonInput;
 
                                                     reasonLookup.Enabled = true; reasonLookup.Text = reasonOut;
                                                 }
@@ -527,13 +503,10 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                             fieldData.surfaceFieldLookupID = selectedLookupID;
                                             if (reasonLookup != null && reasonLookup.Text != string.Empty)
                                             {
-                                                var reasonFiltered = reasonLookup.Text.Split(',').Reverse().Distinct().ToList();
-                                                if (reasonFiltered.Count > 0) fieldData.surfaceFieldValueChar = reasonFiltered[0].Replace(",,,,", "").Replace(",,,,,", "");
-                                                else fieldData.surfaceFieldValueChar = string.Empty;
+                                                fieldData.surfaceFieldValueChar = reasonLookup.Text;
 
                                                 // This differs from Lookup: the label shows the
-                                                // filtered reason, which is the same text that is
-                                                // stored.
+                                                // stored reason text, HTML-encoded.
                                                 lb.Text = HttpUtility.HtmlEncode(fieldData.surfaceFieldValueChar);
                                                 lbToSort.Text = HttpUtility.HtmlEncode(fieldData.surfaceFieldValueChar);
                                             }
@@ -725,8 +698,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                         string inputCharacter = string.Empty;
                                         string inputCharacterOutput = string.Empty;
                                         if (filteredTable.Rows.Count > 0) inputCharacter = filteredTable.Rows[0]["surfaceFieldValueChar"].ToString();
-                                        List<String> inputCharacterFiltered = inputCharacter.Split(',').Reverse().Distinct().ToList();
-                                        if (inputCharacterFiltered.Count > 0) inputCharacterOutput = inputCharacterFiltered[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                        inputCharacterOutput = inputCharacter;
 
 
                                         txtEditorText.Text = inputCharacterOutput;
@@ -738,9 +710,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                         txtEditorText.AddCssClass("noShow");
 
 
-                                        List<String> inputCharacterFiltered = txtEditorText.Text.Split(',').Reverse().Distinct().ToList();
-                                        if (inputCharacterFiltered.Count > 0) fieldData.surfaceFieldValueChar = inputCharacterFiltered[0].Replace(",,,,", "").Replace(",,,,,", "");
-                                        else fieldData.surfaceFieldValueChar = string.Empty;
+                                        fieldData.surfaceFieldValueChar = txtEditorText.Text;
 
                                         lb.Text = fieldData.surfaceFieldValueChar;
                                         lbToSort.Text = fieldData.surfaceFieldValueChar;

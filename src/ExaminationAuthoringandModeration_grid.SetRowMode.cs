@@ -227,8 +227,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                     {
                                         // Keeps the last comma-separated segment of the posted
                                         // text. For example "01/02/2020,05/06/2021" becomes
-                                        // "05/06/2021". The same pattern is used for every text
-                                        // input below.
+                                        // "05/06/2021".
                                         string text = txtBoxD.Text.Split(',').Reverse().Distinct().First().Replace(",,,,", "").Replace(",,,,,", "");
                                         // A year-only value is completed to the first of January
                                         // before parsing. For example "2021" becomes "2021/01/01".
@@ -338,7 +337,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                             {
                                                 string storedReason = fd.surfaceFieldValueChar;
                                                 string reasonText = string.Empty;
-                                                reasonText = storedReason.Split(',').Reverse().Distinct().First().Replace(",,,,", "").Replace(",,,,,", "");
+                                                reasonText = storedReason;
                                                 reasonddlDataBound.Enabled = true;
                                                 reasonddlDataBound.Text = reasonText;
                                             }
@@ -375,7 +374,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                         // the dropdown item's text.
                                         if (reasonddlDataBound != null && reasonddlDataBound.Text != string.Empty)
                                         {
-                                            fd.surfaceFieldValueChar = reasonddlDataBound.Text.Split(',').Reverse().Distinct().First().Replace(",,,,", "").Replace(",,,,,", "");
+                                            fd.surfaceFieldValueChar = reasonddlDataBound.Text;
                                             lblItem.Text = HttpUtility.HtmlEncode(reasonddlDataBound.Text);
                                             lblToSort.Text = HttpUtility.HtmlEncode(reasonddlDataBound.Text);
                                         }
@@ -408,7 +407,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                     string storedValue = string.Empty;
                                     string text = string.Empty;
                                     if (dt_tmpFieldData.Rows.Count > 0) storedValue = dt_tmpFieldData.Rows[0]["surfaceFieldValueChar"].ToString();
-                                    text = storedValue.Split(',').Reverse().Distinct().First().Replace(",,,,", "").Replace(",,,,,", "");
+                                    text = storedValue;
 
                                     txtBoxT.Text = text;
                                     lblItem.Text = HttpUtility.HtmlEncode(text);
@@ -417,9 +416,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                 else
                                 {
                                     txtBoxT.AddCssClass("noShow");
-                                    // Only the last comma-separated segment is stored. For example
-                                    // "Smith, John" is stored as " John".
-                                    fd.surfaceFieldValueChar = txtBoxT.Text.Split(',').Reverse().Distinct().First().Replace(",,,,", "").Replace(",,,,,", "");
+                                    // The whole typed text is stored.
+                                    fd.surfaceFieldValueChar = txtBoxT.Text;
                                     lblItem.Text = HttpUtility.HtmlEncode(fd.surfaceFieldValueChar);
                                     lblToSort.Text = HttpUtility.HtmlEncode(fd.surfaceFieldValueChar);
                                 }
@@ -439,7 +437,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                     string storedValue = string.Empty;
                                     string text = string.Empty;
                                     if (dt_tmpFieldData.Rows.Count > 0) storedValue = dt_tmpFieldData.Rows[0]["surfaceFieldValueChar"].ToString();
-                                    text = storedValue.Split(',').Reverse().Distinct().First().Replace(",,,,", "").Replace(",,,,,", "");
+                                    text = storedValue;
 
                                     txtBoxA.Text = text;
                                     lblItem.Text = HttpUtility.HtmlEncode(text);
@@ -448,7 +446,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                 else
                                 {
                                     txtBoxA.AddCssClass("noShow");
-                                    fd.surfaceFieldValueChar = txtBoxA.Text.Split(',').Reverse().Distinct().First().Replace(",,,,", "").Replace(",,,,,", "");
+                                    fd.surfaceFieldValueChar = txtBoxA.Text;
                                     lblItem.Text = HttpUtility.HtmlEncode(fd.surfaceFieldValueChar);
                                     lblToSort.Text = HttpUtility.HtmlEncode(fd.surfaceFieldValueChar);
                                 }
@@ -476,7 +474,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                     int number = 0;
                                     // Text that does not parse as a whole number is stored as 0.
                                     // For example "12.5" becomes 0.
-                                    int.TryParse(txtBoxN.Text.Split(',').Reverse().Distinct().First().Replace(",,,,", "").Replace(",,,,,", ""), out number);
+                                    int.TryParse(txtBoxN.Text, NumberStyles.Number, CultureInfo.CurrentCulture, out number);
                                     fd.surfaceFieldValueNum = number;
                                     lblItem.Text = fd.surfaceFieldValueNum.ToString();
                                     lblToSort.Text = fd.surfaceFieldValueNum.ToString();
@@ -506,7 +504,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                         string storedValue = string.Empty;
                                         string text = string.Empty;
                                         if (dt_tmpFieldData.Rows.Count > 0) storedValue = dt_tmpFieldData.Rows[0]["surfaceFieldValueDecimal"].ToString();
-                                        text = storedValue.Split(',').Reverse().Distinct().First().Replace(",,,,", "").Replace(",,,,,", "");
+                                        text = storedValue;
                                         txtBoxC.Text = text;
                                         lblItem.Text = text;
                                         lblToSort.Text = text;
@@ -623,7 +621,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                                 {
                                                     string storedReason = fd.surfaceFieldValueChar;
                                                     string reasonText = string.Empty;
-                                                    reasonText = storedReason.Split(',').Reverse().Distinct().First().Replace(",,,,", "").Replace(",,,,,", "");
+                                                    reasonText = storedReason;
                                                     reasonddlDataBoundLarge.Enabled = true;
                                                     reasonddlDataBoundLarge.Text = reasonText;
                                                 }
@@ -658,7 +656,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                             fd.surfaceFieldLookupID = lookupId;
                                             if (reasonddlDataBoundLarge != null && reasonddlDataBoundLarge.Text != string.Empty)
                                             {
-                                                fd.surfaceFieldValueChar = reasonddlDataBoundLarge.Text.Split(',').Reverse().Distinct().First().Replace(",,,,", "").Replace(",,,,,", "");
+                                                fd.surfaceFieldValueChar = reasonddlDataBoundLarge.Text;
                                                 lblItem.Text = HttpUtility.HtmlEncode(fd.surfaceFieldValueChar);
                                                 lblToSort.Text = HttpUtility.HtmlEncode(fd.surfaceFieldValueChar);
                                             }

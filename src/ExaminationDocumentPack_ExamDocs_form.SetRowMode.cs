@@ -208,13 +208,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                         if (oldRow != null)
                                             old = oldRow["surfaceFieldValueChar"].ToString();
 
-                                        // Splitting on commas, reversing and de-duplicating keeps
-                                        // the text after the last comma. For example, "a,b,c"
-                                        // becomes "c" and "x,y" becomes "y". An empty string still
-                                        // yields one empty element, so remD is never empty here.
-                                        List<string> remD = old.Split(',').Reverse().Distinct().ToList();
-                                        if (remD.Count > 0)
-                                            final = remD[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                        final = old;
 
                                         txt.Text = final;
                                         lblToView.Text = HttpUtility.HtmlEncode(final);
@@ -224,11 +218,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                     else
                                     {
                                         txt.AddCssClass("noShow");
-                                        List<string> remD = txt.Text.Split(',').Reverse().Distinct().ToList();
-                                        if (remD.Count > 0)
-                                            fd.surfaceFieldValueChar = remD[0].Replace(",,,,", "").Replace(",,,,,", "");
-                                        else
-                                            fd.surfaceFieldValueChar = String.Empty;
+                                        fd.surfaceFieldValueChar = txt.Text;
 
                                         lblToView.Text = HttpUtility.HtmlEncode(fd.surfaceFieldValueChar);
                                         lblToSort.Text = HttpUtility.HtmlEncode(fd.surfaceFieldValueChar);
@@ -256,9 +246,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                     {
                                         txtNumber.AddCssClass("noShow");
                                         int numVal = 0;
-                                        List<string> remD = txtNumber.Text.Split(',').Reverse().Distinct().ToList();
-                                        if (remD.Count > 0)
-                                            int.TryParse(remD[0].Replace(",,,,", "").Replace(",,,,,", ""), out numVal);
+                                        int.TryParse(txtNumber.Text, NumberStyles.Number, CultureInfo.CurrentCulture, out numVal);
 
                                         fd.surfaceFieldValueNum = numVal;
 
@@ -296,9 +284,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                                     old = oldRow["surfaceFieldValueDecimal"].ToString();
 
 
-                                                List<string> remD = old.Split(',').Reverse().Distinct().ToList();
-                                                if (remD.Count > 0)
-                                                    final = remD[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                                final = old;
 
                                                 txtDecimal.Text = final;
                                                 lblToView.Text = final;
@@ -395,17 +381,14 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                             dd.ClearSelection();
                                             dd.Items.FindByValue(old).Selected = true;
                                             // The reason box is enabled only when the record
-                                            // already holds a text value. Its content is reduced
-                                            // to the text after the last comma.
+                                            // already holds a text value.
                                             if (txtReason != null)
                                                 if (fd.surfaceFieldValueChar != String.Empty)
                                                 {
                                                     String valueFromRecords = fd.surfaceFieldValueChar;
                                                     String finalDisp = String.Empty;
 
-                                                    List<string> remDDT = valueFromRecords.Split(',').Reverse().Distinct().ToList();
-                                                    if (remDDT.Count > 0)
-                                                        finalDisp = remDDT[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                                    finalDisp = valueFromRecords;
                                                     txtReason.Enabled = true;
                                                     txtReason.Text = finalDisp;
                                                 }
@@ -453,12 +436,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                             fd.surfaceFieldLookupID = lkpID;
                                             if (txtReason != null && txtReason.Text != String.Empty)
                                             {
-                                                List<string> remDD = txtReason.Text.Split(',').Reverse().Distinct().ToList();
-
-                                                if (remDD.Count > 0)
-                                                    fd.surfaceFieldValueChar = remDD[0].Replace(",,,,", "").Replace(",,,,,", "");
-                                                else
-                                                    fd.surfaceFieldValueChar = String.Empty;
+                                                fd.surfaceFieldValueChar = txtReason.Text;
 
                                                 lblToView.Text = HttpUtility.HtmlEncode(txtReason.Text);
                                                 lblToSort.Text = HttpUtility.HtmlEncode(txtReason.Text);
@@ -517,9 +495,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                                     String valueFromRecords = fd.surfaceFieldValueChar;
                                                     String finalDisp = String.Empty;
 
-                                                    List<string> remDDT = valueFromRecords.Split(',').Reverse().Distinct().ToList();
-                                                    if (remDDT.Count > 0)
-                                                        finalDisp = remDDT[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                                    finalDisp = valueFromRecords;
                                                     txtReasonSearchable.Enabled = true;
                                                     txtReasonSearchable.Text = finalDisp;
                                                 }
@@ -563,12 +539,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                             fd.surfaceFieldLookupID = lkpID;
                                             if (txtReasonSearchable != null && txtReasonSearchable.Text != String.Empty)
                                             {
-                                                List<string> remDD = txtReasonSearchable.Text.Split(',').Reverse().Distinct().ToList();
-
-                                                if (remDD.Count > 0)
-                                                    fd.surfaceFieldValueChar = remDD[0].Replace(",,,,", "").Replace(",,,,,", "");
-                                                else
-                                                    fd.surfaceFieldValueChar = String.Empty;
+                                                fd.surfaceFieldValueChar = txtReasonSearchable.Text;
 
                                                 lblToView.Text = HttpUtility.HtmlEncode(fd.surfaceFieldValueChar);
                                                 lblToSort.Text = HttpUtility.HtmlEncode(fd.surfaceFieldValueChar);
@@ -834,9 +805,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                         if (oldRow != null)
                                             old = oldRow["surfaceFieldValueChar"].ToString();
 
-                                        List<string> remD = old.Split(',').Reverse().Distinct().ToList();
-                                        if (remD.Count > 0)
-                                            final = remD[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                        final = old;
 
                                         txtFormatter.Text = final;
                                         lblToView.Text = HttpUtility.HtmlEncode(final);
@@ -846,11 +815,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                     else
                                     {
                                         txtFormatter.AddCssClass("noShow");
-                                        List<string> remD = txtFormatter.Text.Split(',').Reverse().Distinct().ToList();
-                                        if (remD.Count > 0)
-                                            fd.surfaceFieldValueChar = remD[0].Replace(",,,,", "").Replace(",,,,,", "");
-                                        else
-                                            fd.surfaceFieldValueChar = String.Empty;
+                                        fd.surfaceFieldValueChar = txtFormatter.Text;
 
                                         lblToView.Text = HttpUtility.HtmlEncode(fd.surfaceFieldValueChar);
                                         lblToSort.Text = HttpUtility.HtmlEncode(fd.surfaceFieldValueChar);

@@ -177,15 +177,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                         string name = string.Empty;
                                         string name2 = string.Empty;
                                         if (dTable.Rows.Count > 0) name = dTable.Rows[0]["surfaceFieldValueChar"].ToString();
-                                        // The value is split on commas, reversed and
-                                        // de-duplicated, and the last comma-separated segment is
-                                        // kept. For example, "a,b,c" becomes "c" and "x,,y"
-                                        // becomes "y". Stored text that contains a comma is
-                                        // therefore cut down to its final segment.
-                                        List<string> names = name.Split(',').Reverse().Distinct().ToList<string>();
-                                        // A single segment from the split can never contain a
-                                        // comma, so these Replace calls do not change it.
-                                        if (names.Count > 0) name2 = names[0].Replace(",,,,","").Replace(",,,,,","");
+                                        name2 = name;
 
                                         txtBox.Text = name2;
                                         // Label text is HTML-encoded because it holds user-entered
@@ -196,12 +188,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                     else
                                     {
                                         txtBox.AddCssClass("noShow");
-                                        // Postback text is reduced the same way as stored text:
-                                        // only the last comma-separated segment is saved and
-                                        // displayed.
-                                        List<string> names = txtBox.Text.Split(',').Reverse().Distinct().ToList<string>();
-                                        if (names.Count > 0) fld.surfaceFieldValueChar = names[0].Replace(",,,,", "").Replace(",,,,,", "");
-                                        else fld.surfaceFieldValueChar = string.Empty;
+                                        fld.surfaceFieldValueChar = txtBox.Text;
                                         fieldLabel.Text = HttpUtility.HtmlEncode(fld.surfaceFieldValueChar);
                                         lblToSort.Text = HttpUtility.HtmlEncode(fld.surfaceFieldValueChar);
                                     }
@@ -224,10 +211,9 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                     {
                                         intBox.AddCssClass("noShow");
                                         int iValue = 0;
-                                        List<string> Values = intBox.Text.Split(',').Reverse().Distinct().ToList<string>();
                                         // If parsing fails, iValue stays 0, so non-numeric input
                                         // is saved and shown as 0.
-                                        if (Values.Count > 0) Int32.TryParse(Values[0].Replace(",,,,", "").Replace(",,,,,", ""), out iValue);
+                                        Int32.TryParse(intBox.Text, NumberStyles.Number, CultureInfo.CurrentCulture, out iValue);
                                         fld.surfaceFieldValueNum = iValue;
                                         fieldLabel.Text = fld.surfaceFieldValueNum.ToString();
                                         lblToSort.Text = fld.surfaceFieldValueNum.ToString();
@@ -260,8 +246,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                                 string value = string.Empty;
                                                 string value2=string.Empty;
                                                 if (dTable.Rows.Count > 0) value = dTable.Rows[0]["surfaceFieldValueDecimal"].ToString();
-                                                List<string> Values = value.Split(',').Reverse().Distinct().ToList<string>();
-                                                if (Values.Count > 0) value2 = Values[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                                value2 = value;
                                                 decimalBox.Text = value2;
                                                 fieldLabel.Text = value2;
                                                 lblToSort.Text = value2;
@@ -302,8 +287,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                     {
                                         decimalBox.AddCssClass("noShow");
                                         decimal value = 0;
-                                        // Here the whole TextBox text is parsed without the comma
-                                        // reduction used for currency fields. A failed parse
+                                        // Here the whole TextBox text is parsed. A failed parse
                                         // stores 0.
                                         decimal.TryParse(decimalBox.Text, out value);
                                         fld.surfaceFieldValueDecimal = value;
@@ -342,8 +326,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                                 {
                                                     string reasonValue = fld.surfaceFieldValueChar;
                                                     string reasonValue2 = string.Empty;
-                                                    List<string> reasonValues = reasonValue.Split(',').Reverse().Distinct().ToList<string>();
-                                                    if (reasonValues.Count > 0) reasonValue2 = reasonValues[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                                    reasonValue2 = reasonValue;
 
                                                     lookupReason.Enabled = true;
                                                     lookupReason.Text = reasonValue2;
@@ -388,9 +371,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                             // text is shown and the stored reason is cleared.
                                             if (lookupReason != null && lookupReason.Text != string.Empty)
                                             {
-                                                List<string> Values = lookupReason.Text.Split(',').Reverse().Distinct().ToList<string>();
-                                                if (Values.Count > 0) fld.surfaceFieldValueChar = Values[0].Replace(",,,,", "").Replace(",,,,,", "");
-                                                else fld.surfaceFieldValueChar = string.Empty;
+                                                fld.surfaceFieldValueChar = lookupReason.Text;
                                                 fieldLabel.Text = HttpUtility.HtmlEncode(lookupReason.Text);
                                                 lblToSort.Text = HttpUtility.HtmlEncode(lookupReason.Text);
                                             }
@@ -435,8 +416,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                                 {
                                                     string reasonValue = fld.surfaceFieldValueChar;
                                                     string reasonValue2 = string.Empty;
-                                                    List<string> reasonValues = reasonValue.Split(',').Reverse().Distinct().ToList<string>();
-                                                    if (reasonValues.Count > 0) reasonValue2 = reasonValues[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                                    reasonValue2 = reasonValue;
 
                                                     yesNoReason.Enabled = true;
                                                     yesNoReason.Text = reasonValue2;
@@ -474,9 +454,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                                             if (yesNoReason != null && yesNoReason.Text != string.Empty)
                                             {
-                                                List<string> Values = yesNoReason.Text.Split(',').Reverse().Distinct().ToList<string>();
-                                                if (Values.Count > 0) fld.surfaceFieldValueChar = Values[0].Replace(",,,,", "").Replace(",,,,,", "");
-                                                else fld.surfaceFieldValueChar = string.Empty;
+                                                fld.surfaceFieldValueChar = yesNoReason.Text;
                                                 fieldLabel.Text = HttpUtility.HtmlEncode(fld.surfaceFieldValueChar);
                                                 lblToSort.Text = HttpUtility.HtmlEncode(fld.surfaceFieldValueChar);
                                             }
@@ -686,8 +664,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                         string name = string.Empty;
                                         string name2 = string.Empty;
                                         if (dTable.Rows.Count > 0) name = dTable.Rows[0]["surfaceFieldValueChar"].ToString();
-                                        List<string> names = name.Split(',').Reverse().Distinct().ToList<string>();
-                                        if (names.Count > 0) name2 = names[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                        name2 = name;
 
                                         emailBox.Text = name2;
                                         fieldLabel.Text = HttpUtility.HtmlEncode(name2);
@@ -696,9 +673,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                     else
                                     {
                                         emailBox.AddCssClass("noShow");
-                                        List<string> names = emailBox.Text.Split(',').Reverse().Distinct().ToList<string>();
-                                        if (names.Count > 0) fld.surfaceFieldValueChar = names[0].Replace(",,,,", "").Replace(",,,,,", "");
-                                        else fld.surfaceFieldValueChar = string.Empty;
+                                        fld.surfaceFieldValueChar = emailBox.Text;
 
                                         fieldLabel.Text = HttpUtility.HtmlEncode(fld.surfaceFieldValueChar);
                                         lblToSort.Text = HttpUtility.HtmlEncode(fld.surfaceFieldValueChar);

@@ -255,13 +255,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                         string fvalue = string.Empty;
                                         if (MyTable.Rows.Count > 0)
                                             val = MyTable.Rows[0]["surfaceFieldValueChar"].ToString();
-                                        // A posted or stored value can carry several comma-joined
-                                        // copies. Reversing and taking the first entry keeps the
-                                        // last segment, so "a,b" becomes "b", and an empty value
-                                        // yields one empty string.
-                                        List<string> vals = val.Split(',').Reverse().Distinct().ToList<string>(); // in case of orphans
-                                        if (vals.Count > 0)
-                                            fvalue = vals[0].Replace(",,,,", "").Replace(",,,,,","");
+                                        fvalue = val;
                                         txt.Text = fvalue; //bind values
                                         lblFieldValue.Text = HttpUtility.HtmlEncode(fvalue);
                                         lblToSort.Text = HttpUtility.HtmlEncode(fvalue);
@@ -270,13 +264,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                     else
                                     {
                                         txt.AddCssClass("noShow");
-                                        // Reads back the entered text with the same rule: the last
-                                        // comma segment is stored, e.g. "x,y" is saved as "y".
-                                        List<string> vals = txt.Text.Split(',').Reverse().Distinct().ToList<string>(); // in case of orphans
-                                        if (vals.Count > 0)
-                                            data.surfaceFieldValueChar = vals[0].Replace(",,,,", "").Replace(",,,,,", "");
-                                        else
-                                            data.surfaceFieldValueChar = string.Empty;
+                                        data.surfaceFieldValueChar = txt.Text;
                                         lblFieldValue.Text = HttpUtility.HtmlEncode(data.surfaceFieldValueChar);
                                         lblToSort.Text = HttpUtility.HtmlEncode(data.surfaceFieldValueChar);
                                     }
@@ -304,9 +292,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                         numberBox.AddCssClass("noShow");
                                         // A value that does not parse as an int is stored as 0.
                                         int number = 0;
-                                        List<string> vals = numberBox.Text.Split(',').Reverse().Distinct().ToList<string>();// in case of orphans
-                                        if(vals.Count > 0)
-                                        int.TryParse(vals[0].Replace(",,,,","").Replace(",,,,,",""), out number);
+                                        int.TryParse(numberBox.Text, NumberStyles.Number, CultureInfo.CurrentCulture, out number);
                                         data.surfaceFieldValueNum = number;
                                         lblFieldValue.Text = data.surfaceFieldValueNum.ToString();
                                         lblToSort.Text = data.surfaceFieldValueNum.ToString();
@@ -338,9 +324,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                                 string fval = string.Empty;
                                                 if (MyTable.Rows.Count > 0)
                                                     val = MyTable.Rows[0]["surfaceFieldValueDecimal"].ToString();
-                                                List<string> vals = val.Split(',').Reverse().Distinct().ToList<string>();// in case of orphans
-                                                if (vals.Count > 0)
-                                                    fval = vals[0].Replace(",,,,","").Replace(",,,,,","");
+                                                fval = val;
                                                 string tofval = fval;
                                                 currencyBox.Text = tofval; //bind values
                                                 lblFieldValue.Text = tofval;
@@ -385,9 +369,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                         else
                                         {
                                             currencyBox.AddCssClass("noShow");
-                                            // Without a wrapper the raw text is parsed directly,
-                                            // so a comma-joined value will not parse and is stored
-                                            // as 0.
+                                            // Without a wrapper the raw text is parsed directly;
+                                            // text that does not parse is stored as 0.
                                             decimal amount = 0;
                                             decimal.TryParse(currencyBox.Text, out amount);
                                             data.surfaceFieldValueDecimal = amount;
@@ -432,9 +415,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                                 if (data.surfaceFieldValueChar != string.Empty)
                                                 {
                                                     string localSFVC = data.surfaceFieldValueChar;
-                                                    vals = localSFVC.Split(',').Reverse().Distinct().ToList<string>();// in case of orphans
-                                                    if (vals.Count > 0)
-                                                        localVal = vals[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                                    localVal = localSFVC;
                                                     cldloadlisttextboxexisting.Enabled = true;
                                                     cldloadlisttextboxexisting.Text = localVal;
                                                 }
@@ -476,11 +457,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                             data.surfaceFieldLookupID = lcdlistvalue;
                                             if (cldloadlisttextboxexisting != null && cldloadlisttextboxexisting.Text != string.Empty)
                                             {
-                                                List<string> vals = cldloadlisttextboxexisting.Text.Split(',').Reverse().Distinct().ToList<string>();// in case of orphans
-                                                if (vals.Count > 0)
-                                                    data.surfaceFieldValueChar = vals[0].Replace(",,,,", "").Replace(",,,,,", "");
-                                                else
-                                                    data.surfaceFieldValueChar = string.Empty;
+                                                data.surfaceFieldValueChar = cldloadlisttextboxexisting.Text;
                                                 lblFieldValue.Text = HttpUtility.HtmlEncode(cldloadlisttextboxexisting.Text);
                                                 lblToSort.Text = HttpUtility.HtmlEncode(cldloadlisttextboxexisting.Text);
                                             }
@@ -530,9 +507,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                                 if (data.surfaceFieldValueChar != string.Empty)
                                                 {
                                                     string reasonVal = string.Empty;
-                                                    List<string> reasons = data.surfaceFieldValueChar.Split(',').Reverse().Distinct().ToList<string>();// in case of orphans
-                                                    if (reasons.Count > 0)
-                                                        reasonVal = reasons[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                                    reasonVal = data.surfaceFieldValueChar;
                                                     cbreasontextbox.Enabled = true;
                                                     cbreasontextbox.Text = reasonVal;
                                                 }
@@ -572,11 +547,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                             data.surfaceFieldLookupID = cblistvalue;
                                             if (cbreasontextbox != null && cbreasontextbox.Text != string.Empty)
                                             {
-                                                List<string> vals = cbreasontextbox.Text.Split(',').Reverse().Distinct().ToList<string>();// in case of orphans
-                                                if (vals.Count > 0)
-                                                    data.surfaceFieldValueChar = vals[0].Replace(",,,,", "").Replace(",,,,,", "");
-                                                else
-                                                    data.surfaceFieldValueChar = string.Empty;
+                                                data.surfaceFieldValueChar = cbreasontextbox.Text;
                                                 lblFieldValue.Text = HttpUtility.HtmlEncode(data.surfaceFieldValueChar);
                                                 lblToSort.Text = HttpUtility.HtmlEncode(data.surfaceFieldValueChar);
                                             }
@@ -811,9 +782,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                             string decodedValue = string.Empty;
                                             if (MyTable.Rows.Count > 0)
                                                 encrypted = MyTable.Rows[0]["surfaceFieldValueChar"].ToString();
-                                            List<string> encrypts = encrypted.Split(',').Reverse().Distinct().ToList<string>(); // in case of orphans
-                                            if(encrypts.Count > 0)
-                                            decodedValue = encrypts[0].Replace(",,,,", "").Replace(",,,,,","");
+                                            decodedValue = encrypted;
                                             encryptedBox.Text = decodedValue; //bind values
                                             lblFieldValue.Text = HttpUtility.HtmlEncode(decodedValue);
                                             lblToSort.Text = HttpUtility.HtmlEncode(decodedValue);
@@ -821,11 +790,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                         else
                                         {
                                             encryptedBox.AddCssClass("noShow");
-                                            List<string> encrypts = encryptedBox.Text.Split(',').Reverse().Distinct().ToList<string>();// in case of orphans
-                                            if (encrypts.Count > 0)
-                                                data.surfaceFieldValueChar = encrypts[0].Replace(",,,,", "").Replace(",,,,,", "");
-                                            else
-                                                data.surfaceFieldValueChar = string.Empty;
+                                            data.surfaceFieldValueChar = encryptedBox.Text;
                                             lblFieldValue.Text = HttpUtility.HtmlEncode(data.surfaceFieldValueChar);
                                             lblToSort.Text = HttpUtility.HtmlEncode(data.surfaceFieldValueChar);
                                         }

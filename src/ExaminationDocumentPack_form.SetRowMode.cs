@@ -176,25 +176,16 @@ private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, Boo
                             if (txt == null) break;
                             if (editMode) {
                                 txt.RemoveCssClass("noShow");
-                                List<char> separator = new List<char> { ',' };
                                 string valueChar = string.Empty; string comment = string.Empty;
                                 if (FilteredFieldData.Rows.Count > 0) valueChar = FilteredFieldData.Rows[0]["surfaceFieldValueChar"].ToString();
-                                // Splitting on commas and reversing keeps only the text after the
-                                // last comma, for example "draft,final" gives "final". Splitting
-                                // an empty string still yields one empty part, so parts.Count is
-                                // at least 1.
-                                List<string> parts = valueChar.Split(separator.ToArray()).Reverse().Distinct().ToList();
-                                if (parts.Count > 0) comment = parts[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                comment = valueChar;
                                 txt.Text = comment;
                                 fieldLabel.Text = HttpUtility.HtmlEncode(comment);
                                 lblToSort.Text = HttpUtility.HtmlEncode(comment);
                             }
                             else {
                                 txt.AddCssClass("noShow");
-                                List<char> separator = new List<char> { ',' };
-                                List<string> parts = txt.Text.Split(separator.ToArray()).Reverse().Distinct().ToList();
-                                if (parts.Count > 0) row.surfaceFieldValueChar = parts[0].Replace(",,,,", "").Replace(",,,,,", "");
-                                else row.surfaceFieldValueChar = string.Empty;
+                                row.surfaceFieldValueChar = txt.Text;
                                 fieldLabel.Text = HttpUtility.HtmlEncode(row.surfaceFieldValueChar);
                                 lblToSort.Text = HttpUtility.HtmlEncode(row.surfaceFieldValueChar);
                             }
@@ -214,11 +205,9 @@ private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, Boo
                             else {
                                 txt.AddCssClass("noShow");
                                 int valueNum = 0;
-                                List<char> separator = new List<char> { ',' };
-                                List<string> parts = txt.Text.Split(separator.ToArray()).Reverse().Distinct().ToList();
                                 // A non-numeric entry saves 0, because TryParse leaves valueNum at
                                 // 0 on failure.
-                                if (parts.Count > 0) int.TryParse(parts[0].Replace(",,,,", "").Replace(",,,,,", ""), out valueNum);
+                                int.TryParse(txt.Text, NumberStyles.Number, CultureInfo.CurrentCulture, out valueNum);
                                 row.surfaceFieldValueNum = valueNum;
                                 fieldLabel.Text = row.surfaceFieldValueNum.ToString();
                                 lblToSort.Text = row.surfaceFieldValueNum.ToString();
@@ -243,8 +232,7 @@ private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, Boo
 
                                         string valueNum = string.Empty; string comment = string.Empty;
                                         if (FilteredFieldData.Rows.Count > 0) valueNum = FilteredFieldData.Rows[0]["surfaceFieldValueDecimal"].ToString();
-                                        List<string> parts = valueNum.Split(',').Reverse().Distinct().ToList();
-                                        if (parts.Count > 0) comment = parts[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                        comment = valueNum;
                                         string s = comment;
                                         txt.Text = s;
                                         fieldLabel.Text = s;
@@ -315,14 +303,11 @@ private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, Boo
                                     ddl.Items.FindByValue(value).Selected = true;
                                     if (txt != null) {
                                         // The reason textbox is enabled only when the record
-                                        // already carries char text, and it shows the last
-                                        // comma-separated part of that text.
+                                        // already carries char text, and it shows that text.
                                         if (row.surfaceFieldValueChar != string.Empty) {
                                             string valueChar = row.surfaceFieldValueChar;
-                                            List<char> separator2 = new List<char> { ',' };
                                             string comment = string.Empty;
-                                            List<string> parts2 = valueChar.Split(separator2.ToArray()).Reverse().Distinct().ToList();
-                                            if (parts2.Count > 0) comment = parts2[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                            comment = valueChar;
 
                                             txt.Enabled = true;
                                             txt.Text = comment;
@@ -361,10 +346,7 @@ private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, Boo
                                 if (value > 0) {
                                     row.surfaceFieldLookupID = value;
                                     if (txt != null && txt.Text != string.Empty) {
-                                        List<char> separator2 = new List<char> { ',' };
-                                        List<string> parts3 = txt.Text.Split(separator2.ToArray()).Reverse().Distinct().ToList();
-                                        if (parts3.Count > 0) row.surfaceFieldValueChar = parts3[0].Replace(",,,,", "").Replace(",,,,,", "");
-                                        else row.surfaceFieldValueChar = string.Empty;
+                                        row.surfaceFieldValueChar = txt.Text;
                                         fieldLabel.Text = HttpUtility.HtmlEncode(txt.Text);
                                         lblToSort.Text = HttpUtility.HtmlEncode(txt.Text);
                                     }
@@ -402,8 +384,7 @@ private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, Boo
                                     if (txt != null) {
                                         if (row.surfaceFieldValueChar != string.Empty) {
                                             string comment = string.Empty;
-                                            List<string> commentParts = row.surfaceFieldValueChar.Split(',').Reverse().Distinct().ToList();
-                                            if (commentParts.Count > 0) comment = commentParts[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                            comment = row.surfaceFieldValueChar;
 
                                             txt.Enabled = true;
                                             txt.Text = comment;
@@ -438,9 +419,7 @@ private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, Boo
                                 if (value > 0) {
                                     row.surfaceFieldLookupID = value;
                                     if (txt != null && txt.Text != string.Empty) {
-                                        List<string> reasonParts = txt.Text.Split(',').Reverse().Distinct().ToList();
-                                        if (reasonParts.Count > 0) row.surfaceFieldValueChar = reasonParts[0].Replace(",,,,", "").Replace(",,,,,", "");
-                                        else row.surfaceFieldValueChar = string.Empty;
+                                        row.surfaceFieldValueChar = txt.Text;
                                         fieldLabel.Text = HttpUtility.HtmlEncode(row.surfaceFieldValueChar);
                                         lblToSort.Text = HttpUtility.HtmlEncode(row.surfaceFieldValueChar);
                                     }
@@ -654,21 +633,16 @@ private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, Boo
                                 // The URL box is disabled for read-only fields, but its stored
                                 // text is still shown and read back.
                                 txt.Enabled = !surfaceField.isReadOnly;
-                                List<char> separator = new List<char> { ',' };
                                 string valueCharProgress = string.Empty; string commentProgress = string.Empty;
                                 if (FilteredFieldData.Rows.Count > 0) valueCharProgress = FilteredFieldData.Rows[0]["surfaceFieldValueChar"].ToString();
-                                List<string> parts = valueCharProgress.Split(separator.ToArray()).Reverse().Distinct().ToList();
-                                if (parts.Count > 0) commentProgress = parts[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                commentProgress = valueCharProgress;
                                 txt.Text = commentProgress;
                                 fieldLabel.Text = HttpUtility.HtmlEncode(commentProgress);
                                 lblToSort.Text = HttpUtility.HtmlEncode(commentProgress);
                             }
                             else {
                                 txt.AddCssClass("noShow");
-                                List<char> separator = new List<char> { ',' };
-                                List<string> parts = txt.Text.Split(separator.ToArray()).Reverse().Distinct().ToList();
-                                if (parts.Count > 0) row.surfaceFieldValueChar = parts[0].Replace(",,,,", "").Replace(",,,,,", "");
-                                else row.surfaceFieldValueChar = string.Empty;
+                                row.surfaceFieldValueChar = txt.Text;
                                 fieldLabel.Text = HttpUtility.HtmlEncode(row.surfaceFieldValueChar);
                                 lblToSort.Text = HttpUtility.HtmlEncode(row.surfaceFieldValueChar);
                             }

@@ -247,13 +247,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : fram
                                         if (innerDT.Rows.Count > 0)
                                             valueChar = innerDT.Rows[0]["surfaceFieldValueChar"].ToString();
 
-                                        // Splits on commas and keeps the last part, so the stored
-                                        // value "a,b,c" shows as "c". Distinct runs after Reverse,
-                                        // so the last part always stays first. An empty string
-                                        // gives one empty entry, so Count is never zero here.
-                                        List<string> charValues = valueChar.Split(',').Reverse().Distinct().ToList();
-                                        if (charValues.Count > 0)
-                                            value = charValues[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                        value = valueChar;
 
                                         textbox.Text = value;
                                         // Stored text is HTML-encoded before it goes into the
@@ -265,13 +259,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : fram
                                     else
                                     {
                                         textbox.AddCssClass("noShow");
-                                        // Reads back only the last comma-separated part of what
-                                        // was entered. For example, "x,y" is saved as "y".
-                                        List<string> charValues = textbox.Text.Split(',').Reverse().Distinct().ToList();
-                                        if (charValues.Count > 0)
-                                            fieldData.surfaceFieldValueChar = charValues[0].Replace(",,,,", "").Replace(",,,,,", "");
-                                        else
-                                            fieldData.surfaceFieldValueChar = string.Empty;
+                                        fieldData.surfaceFieldValueChar = textbox.Text;
 
                                         lblOtherValue.Text = System.Web.HttpUtility.HtmlEncode(fieldData.surfaceFieldValueChar);
                                         lblSort.Text = System.Web.HttpUtility.HtmlEncode(fieldData.surfaceFieldValueChar);
@@ -300,9 +288,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : fram
                                     else
                                     {
                                         textboxValue.AddCssClass("noShow");
-                                        List<string> numValues = textboxValue.Text.Split(',').Reverse().Distinct().ToList();
-                                        if (numValues.Count > 0)
-                                            int.TryParse(numValues[0].Replace(",,,,", "").Replace(",,,,,", ""), out i);
+                                        int.TryParse(textboxValue.Text, NumberStyles.Number, CultureInfo.CurrentCulture, out i);
                                         fieldData.surfaceFieldValueNum = i;
                                         lblOtherValue.Text = fieldData.surfaceFieldValueNum.ToString();
                                         lblSort.Text = fieldData.surfaceFieldValueNum.ToString();
@@ -346,9 +332,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : fram
                                             if (innerDT.Rows.Count > 0)
                                                 valueDecimal = innerDT.Rows[0]["surfaceFieldValueDecimal"].ToString();
 
-                                            List<string> decimalValues = valueDecimal.Split(',').Reverse().Distinct().ToList();
-                                            if (decimalValues.Count > 0)
-                                                valueText = decimalValues[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                            valueText = valueDecimal;
 
                                             string newValue = valueText;
                                             textbox.Text = newValue;
@@ -442,9 +426,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : fram
                                                 {
                                                     string lookupValueChar = fieldData.surfaceFieldValueChar;
                                                     string lookupValue = string.Empty;
-                                                    List<string> lookupValues = lookupValueChar.Split(',').Reverse().Distinct().ToList();
-                                                    if (lookupValues.Count > 0)
-                                                        lookupValue = lookupValues[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                                    lookupValue = lookupValueChar;
 
                                                     reasonBox.Enabled = true;
                                                     reasonBox.Text = lookupValue;
@@ -493,11 +475,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : fram
                                             // label shows the text of the list item.
                                             if (reasonBox != null && reasonBox.Text != string.Empty)
                                             {
-                                                List<string> valueChar = reasonBox.Text.Split(',').Reverse().Distinct().ToList();
-                                                if (valueChar.Count > 0)
-                                                    fieldData.surfaceFieldValueChar = valueChar[0].Replace(",,,,", "").Replace(",,,,,", "");
-                                                else
-                                                    fieldData.surfaceFieldValueChar = string.Empty;
+                                                fieldData.surfaceFieldValueChar = reasonBox.Text;
 
                                                 lblOtherValue.Text = System.Web.HttpUtility.HtmlEncode(reasonBox.Text);
                                                 lblSort.Text = System.Web.HttpUtility.HtmlEncode(reasonBox.Text);
@@ -743,9 +721,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : fram
                                         if (innerDT.Rows.Count > 0)
                                             valueChar = innerDT.Rows[0]["surfaceFieldValueChar"].ToString();
 
-                                        List<string> charValues = valueChar.Split(',').Reverse().Distinct().ToList();
-                                        if (charValues.Count > 0)
-                                            newvalueChar = charValues[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                        newvalueChar = valueChar;
 
                                         textbox.Text = newvalueChar;
                                         lblOtherValue.Text = System.Web.HttpUtility.HtmlEncode(newvalueChar);
@@ -754,11 +730,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : fram
                                     else
                                     {
                                         textbox.AddCssClass("noShow");
-                                        List<string> charValues = textbox.Text.Split(',').Reverse().Distinct().ToList();
-                                        if (charValues.Count > 0)
-                                            fieldData.surfaceFieldValueChar = charValues[0].Replace(",,,,", "").Replace(",,,,,", "");
-                                        else
-                                            fieldData.surfaceFieldValueChar = string.Empty;
+                                        fieldData.surfaceFieldValueChar = textbox.Text;
 
                                         lblOtherValue.Text = System.Web.HttpUtility.HtmlEncode(fieldData.surfaceFieldValueChar);
                                         lblSort.Text = System.Web.HttpUtility.HtmlEncode(fieldData.surfaceFieldValueChar);
@@ -796,9 +768,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : fram
                                                 {
                                                     string reasonValueChar = fieldData.surfaceFieldValueChar;
                                                     string reasonValue = string.Empty;
-                                                    List<string> reasonValues = reasonValueChar.Split(',').Reverse().Distinct().ToList();
-                                                    if (reasonValues.Count > 0)
-                                                        reasonValue = reasonValues[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                                    reasonValue = reasonValueChar;
 
                                                     lookupReason.Enabled = true;
                                                     lookupReason.Text = reasonValue;
@@ -839,11 +809,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : fram
                                             fieldData.surfaceFieldLookupID = lookupID;
                                             if (lookupReason != null && lookupReason.Text != string.Empty)
                                             {
-                                                List<string> reasonValues = lookupReason.Text.Split(',').Reverse().Distinct().ToList();
-                                                if (reasonValues.Count > 0)
-                                                    fieldData.surfaceFieldValueChar = reasonValues[0].Replace(",,,,", "").Replace(",,,,,", "");
-                                                else
-                                                    fieldData.surfaceFieldValueChar = string.Empty;
+                                                fieldData.surfaceFieldValueChar = lookupReason.Text;
 
                                                 lblOtherValue.Text = System.Web.HttpUtility.HtmlEncode(fieldData.surfaceFieldValueChar);
                                                 lblSort.Text = System.Web.HttpUtility.HtmlEncode(fieldData.surfaceFieldValueChar);

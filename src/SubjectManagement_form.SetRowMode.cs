@@ -193,15 +193,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                         string txt = string.Empty, clearTxt = string.Empty;
 
                                         if (source.Rows.Count > 0) txt = source.Rows[0]["surfaceFieldValueChar"].ToString();
-                                        // Only the last comma-separated segment is kept, after
-                                        // duplicates are removed. For "12,12" the result is "12",
-                                        // and for "a,b,c" it is "c". The same split, reverse and
-                                        // distinct pattern is used for every text read in this
-                                        // method. Any value that legitimately contains commas
-                                        // keeps only its final part.
-                                        var txtS = txt.Split(',').Reverse();
-                                        var distinct = txtS.Distinct().ToList();
-                                        if (distinct.Count > 0) clearTxt = distinct[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                        clearTxt = txt;
 
                                         txtboxToShow.Text = clearTxt;
                                         lblToSortData.Text = HttpUtility.HtmlEncode(clearTxt);
@@ -211,12 +203,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                     {
                                         txtboxToShow.AddCssClass("noShow");
 
-                                        var txtS = txtboxToShow.Text.Split(',').Reverse();
-                                        var distinct = txtS.Distinct().ToList();
-                                        // The saved value and the label both use the cleaned last
-                                        // segment, not the raw textbox text.
-                                        if (distinct.Count > 0) fieldValue.surfaceFieldValueChar = distinct[0].Replace(",,,,", "").Replace(",,,,,", "");
-                                        else fieldValue.surfaceFieldValueChar = string.Empty;
+                                        fieldValue.surfaceFieldValueChar = txtboxToShow.Text;
 
                                         lblToSortData.Text = HttpUtility.HtmlEncode(fieldValue.surfaceFieldValueChar);
                                         lblToSort.Text = HttpUtility.HtmlEncode(fieldValue.surfaceFieldValueChar);
@@ -244,11 +231,9 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                         numberToShow.AddCssClass("noShow");
 
                                         int intVal = 0;
-                                        var txtS = numberToShow.Text.Split(',').Reverse();
-                                        var distinct = txtS.Distinct().ToList();
                                         // Text that fails to parse as an integer is saved and
                                         // shown as 0.
-                                        if (distinct.Count > 0) int.TryParse(distinct[0].Replace(",,,,", "").Replace(",,,,,", ""), out intVal);
+                                        int.TryParse(numberToShow.Text, NumberStyles.Number, CultureInfo.CurrentCulture, out intVal);
 
                                         fieldValue.surfaceFieldValueNum = intVal;
                                         lblToSortData.Text = fieldValue.surfaceFieldValueNum.ToString();
@@ -283,9 +268,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
 
                                                 string txtHere = string.Empty, txtHereClean = string.Empty;
                                                 if (source.Rows.Count > 0) txtHere = source.Rows[0]["surfaceFieldValueDecimal"].ToString();
-                                                var txtS = txtHere.Split(',').Reverse();
-                                                var distinct = txtS.Distinct().ToList();
-                                                if (distinct.Count > 0) txtHereClean = distinct[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                                txtHereClean = txtHere;
 
                                                 string txt = txtHereClean;
                                                 decimalboxToShow.Text = txt;
@@ -370,9 +353,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                                 {
                                                     string sfVCR = fieldValue.surfaceFieldValueChar;
                                                     string clearSFVCR = string.Empty;
-                                                    var txtSFVCR = sfVCR.Split(',').Reverse();
-                                                    var distinctSFVCR = txtSFVCR.Distinct().ToList();
-                                                    if (distinctSFVCR.Count > 0) clearSFVCR = distinctSFVCR[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                                    clearSFVCR = sfVCR;
 
                                                     reason.Enabled = true;
                                                     reason.Text = clearSFVCR;
@@ -418,13 +399,8 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                             // stored with the value is reset to empty.
                                             if (reason != null && reason.Text != string.Empty)
                                             {
-                                                var txtS = reason.Text.Split(',').Reverse();
-                                                var distinct = txtS.Distinct().ToList();
-                                                if (distinct.Count > 0) fieldValue.surfaceFieldValueChar = distinct[0].Replace(",,,,", "").Replace(",,,,,", "");
-                                                else fieldValue.surfaceFieldValueChar = string.Empty;
+                                                fieldValue.surfaceFieldValueChar = reason.Text;
 
-                                                // The labels show the whole reason text, while the
-                                                // stored value keeps only its last comma segment.
                                                 lblToSortData.Text = HttpUtility.HtmlEncode(reason.Text);
                                                 lblToSort.Text = HttpUtility.HtmlEncode(reason.Text);
                                             }
@@ -473,9 +449,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                                 {
                                                     string sfVCR = fieldValue.surfaceFieldValueChar;
                                                     string clearSFVCR = string.Empty;
-                                                    var txtSFVCR = sfVCR.Split(',').Reverse();
-                                                    var distinctSFVCR = txtSFVCR.Distinct().ToList();
-                                                    if (distinctSFVCR.Count > 0) clearSFVCR = distinctSFVCR[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                                    clearSFVCR = sfVCR;
 
                                                     reasonList.Enabled = true;
                                                     reasonList.Text = clearSFVCR;
@@ -518,14 +492,8 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                             fieldValue.surfaceFieldLookupID = intVal;
                                             if (reasonList != null && reasonList.Text != string.Empty)
                                             {
-                                                var txtS = reasonList.Text.Split(',').Reverse();
-                                                var distinct = txtS.Distinct().ToList();
-                                                if (distinct.Count > 0) fieldValue.surfaceFieldValueChar = distinct[0].Replace(",,,,", "").Replace(",,,,,", "");
-                                                else fieldValue.surfaceFieldValueChar = string.Empty;
+                                                fieldValue.surfaceFieldValueChar = reasonList.Text;
 
-                                                // This type shows the cleaned reason in the labels,
-                                                // whereas the single lookup shows the raw reason
-                                                // text.
                                                 lblToSortData.Text = HttpUtility.HtmlEncode(fieldValue.surfaceFieldValueChar);
                                                 lblToSort.Text = HttpUtility.HtmlEncode(fieldValue.surfaceFieldValueChar);
                                             }
@@ -743,9 +711,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                         roReadOnlyShow.Enabled = !field.isReadOnly;
                                         string txt = string.Empty, clearTxt = string.Empty;
                                         if (source.Rows.Count > 0) txt = source.Rows[0]["surfaceFieldValueChar"].ToString();
-                                        var txtS = txt.Split(',').Reverse();
-                                        var distinct = txtS.Distinct().ToList();
-                                        if (distinct.Count > 0) clearTxt = distinct[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                        clearTxt = txt;
 
                                         roReadOnlyShow.Text = clearTxt;
                                         lblToSortData.Text = HttpUtility.HtmlEncode(clearTxt);
@@ -755,10 +721,7 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                     {
                                         roReadOnlyShow.AddCssClass("noShow");
 
-                                        var txtS = roReadOnlyShow.Text.Split(',').Reverse();
-                                        var distinct = txtS.Distinct().ToList();
-                                        if (distinct.Count > 0) fieldValue.surfaceFieldValueChar = distinct[0].Replace(",,,,", "").Replace(",,,,,", "");
-                                        else fieldValue.surfaceFieldValueChar = string.Empty;
+                                        fieldValue.surfaceFieldValueChar = roReadOnlyShow.Text;
 
                                         lblToSortData.Text = HttpUtility.HtmlEncode(fieldValue.surfaceFieldValueChar);
                                         lblToSort.Text = HttpUtility.HtmlEncode(fieldValue.surfaceFieldValueChar);

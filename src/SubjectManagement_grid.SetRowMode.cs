@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -183,13 +184,8 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                                     txtEMail.RemoveCssClass("noShow");
                                     string sVal = string.Empty;
                                     string text = string.Empty;
-                                    // The value is split on commas and the list is reversed, so
-                                    // the last segment wins. For example "a,b" becomes "b". Input
-                                    // posted twice as a comma-joined value therefore keeps its
-                                    // latest part.
                                     if (surfaceFieldsDataRow.Rows.Count > 0) sVal = surfaceFieldsDataRow.Rows[0]["surfaceFieldValueChar"].ToString();
-                                    List<string> list = sVal.Split(',').Reverse().Distinct().ToList();
-                                    if (list.Count > 0) text = list[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                    text = sVal;
                                     txtEMail.Text = text;
                                     // The label text is HTML-encoded because it is rendered as
                                     // markup, while the TextBox encodes its own value.
@@ -201,8 +197,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                                     txtEMail.AddCssClass("noShow");
                                     // Display mode takes the value from the posted input, not from
                                     // the database, because this is the value that gets saved.
-                                    List<string> list = txtEMail.Text.Split(',').Reverse().Distinct().ToList();
-                                    if (list.Count > 0) thisData.surfaceFieldValueChar = list[0].Replace(",,,,", "").Replace(",,,,,", ""); else thisData.surfaceFieldValueChar = string.Empty;
+                                    thisData.surfaceFieldValueChar = txtEMail.Text;
                                     lbl2.Text = HttpUtility.HtmlEncode(thisData.surfaceFieldValueChar);
                                     lblToSorter.Text = HttpUtility.HtmlEncode(thisData.surfaceFieldValueChar);
                                 }
@@ -229,10 +224,9 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                                 {
                                     txtNumber.AddCssClass("noShow");
                                     int iNum = 0;
-                                    List<string> list = txtNumber.Text.Split(',').Reverse().Distinct().ToList();
                                     // If the text does not parse, iNum stays 0. For example "abc"
                                     // is saved as 0, not rejected.
-                                    if (list.Count > 0) int.TryParse(list[0].Replace(",,,,", "").Replace(",,,,,", ""), out iNum);
+                                    int.TryParse(txtNumber.Text, NumberStyles.Number, CultureInfo.CurrentCulture, out iNum);
                                     thisData.surfaceFieldValueNum = iNum;
                                     lbl2.Text = thisData.surfaceFieldValueNum.ToString();
                                     lblToSorter.Text = thisData.surfaceFieldValueNum.ToString();
@@ -270,8 +264,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                                         string sVal = string.Empty;
                                         string text = string.Empty;
                                         if (surfaceFieldsDataRow.Rows.Count > 0) sVal = surfaceFieldsDataRow.Rows[0]["surfaceFieldValueDecimal"].ToString();
-                                        List<string> list = sVal.Split(',').Reverse().Distinct().ToList();
-                                        if (list.Count > 0) text = list[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                        text = sVal;
                                         string result = text;
 
                                         txtCurrency.Text = result;
@@ -285,12 +278,9 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                                         divlblCurrency.Attributes.Remove("class");
                                         divlblCurrency.Attributes.Add("class", "input-group");
 
-                                        string text = string.Empty;
-                                        List<string> list = txtCurrency.Text.Split(',').Reverse().Distinct().ToList();
-                                        if (list.Count > 0) text = list[0].Replace(",,,,", "").Replace(",,,,,", ""); else text = string.Empty;
                                         decimal amount = 0.00m;
                                         // A value that does not parse is saved as 0.00.
-                                        decimal.TryParse(text, out amount);
+                                        decimal.TryParse(txtCurrency.Text, NumberStyles.Number, CultureInfo.CurrentCulture, out amount);
                                         thisData.surfaceFieldValueDecimal = amount;
                                         // Only the labels are formatted. thisData keeps the raw
                                         // decimal.
@@ -356,8 +346,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                                             {
                                                 string sValReason = thisData.surfaceFieldValueChar;
                                                 string textReason = string.Empty;
-                                                List<string> listReason = sValReason.Split(',').Reverse().Distinct().ToList();
-                                                if (listReason.Count > 0) textReason = listReason[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                                textReason = sValReason;
                                                 txtReasonDdl.Enabled = true;
                                                 txtReasonDdl.Text = textReason;
                                             }
@@ -403,8 +392,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                                         // and the stored reason is cleared.
                                         if(txtReasonDdl != null && txtReasonDdl.Text != string.Empty)
                                         {
-                                            List<string> listReason = txtReasonDdl.Text.Split(',').Reverse().Distinct().ToList();
-                                            if (listReason.Count > 0) thisData.surfaceFieldValueChar = listReason[0].Replace(",,,,", "").Replace(",,,,,", ""); else thisData.surfaceFieldValueChar = string.Empty;
+                                            thisData.surfaceFieldValueChar = txtReasonDdl.Text;
                                             lbl2.Text = HttpUtility.HtmlEncode(txtReasonDdl.Text);
                                             lblToSorter.Text = HttpUtility.HtmlEncode(txtReasonDdl.Text);
                                         }
@@ -618,8 +606,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                                     string sVal = string.Empty;
                                     string text = string.Empty;
                                     if (surfaceFieldsDataRow.Rows.Count > 0) sVal = surfaceFieldsDataRow.Rows[0]["surfaceFieldValueChar"].ToString();
-                                    List<string> list = sVal.Split(',').Reverse().Distinct().ToList();
-                                    if (list.Count > 0) text = list[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                    text = sVal;
                                     txtReadOnly.Text = text;
                                     lbl2.Text = HttpUtility.HtmlEncode(text);
                                     lblToSorter.Text = HttpUtility.HtmlEncode(text);
@@ -627,8 +614,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                                 else
                                 {
                                     txtReadOnly.AddCssClass("noShow");
-                                    List<string> list = txtReadOnly.Text.Split(',').Reverse().Distinct().ToList();
-                                    if (list.Count > 0) thisData.surfaceFieldValueChar = list[0].Replace(",,,,", "").Replace(",,,,,", ""); else thisData.surfaceFieldValueChar = string.Empty;
+                                    thisData.surfaceFieldValueChar = txtReadOnly.Text;
                                     lbl2.Text = HttpUtility.HtmlEncode(thisData.surfaceFieldValueChar);
                                     lblToSorter.Text = HttpUtility.HtmlEncode(thisData.surfaceFieldValueChar);
                                 }
@@ -662,8 +648,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
                                             {
                                                 string sValReason = thisData.surfaceFieldValueChar;
                                                 string textReason = string.Empty;
-                                                List<string> listReason = sValReason.Split(',').Reverse().Distinct().ToList();
-                                                if (listReason.Count > 0) textReason = listReason[0].Replace(",,,,", "").Replace(",,,,,", "");
+                                                textReason = sValReason;
                                                 txtReason.Enabled = true;
                                                 txtReason.Text = textReason;
                                             }
@@ -703,8 +688,7 @@ public partial class controls_surface_custom_SubjectManagement_grid : ISurfaceBa
 
                                         if (txtReason != null && txtReason.Text != string.Empty)
                                         {
-                                            List<string> listReason = txtReason.Text.Split(',').Reverse().Distinct().ToList();
-                                            if (listReason.Count > 0) thisData.surfaceFieldValueChar = listReason[0].Replace(",,,,", "").Replace(",,,,,", ""); else thisData.surfaceFieldValueChar = string.Empty;
+                                            thisData.surfaceFieldValueChar = txtReason.Text;
                                             lbl2.Text = HttpUtility.HtmlEncode(thisData.surfaceFieldValueChar);
                                             lblToSorter.Text = HttpUtility.HtmlEncode(thisData.surfaceFieldValueChar);
                                         }

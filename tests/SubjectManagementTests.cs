@@ -376,7 +376,7 @@ public class SubjectManagementTests
             var editing = site.PostBack(SmGrid.RowTarget(grid, code, "lnkEdit"), SmGrid.NoFilters(grid));
             Assert.Contains("noShow", editing.ById("lnkEdit").GetAttributeValue("class", ""));
             Assert.DoesNotContain("noShow", editing.ById(Name).GetAttributeValue("class", ""));
-            string renamed = Db.Unique("Economic Management ");
+            string renamed = Db.Unique("Economic Management, Paper ");
             var saved = site.PostBack(SmGrid.RowTarget(editing, code, "lnkSaveRow"), SmGrid.NoFilters(editing, SmGrid.RowInput(editing, code, Name), renamed));
             Assert.Equal(renamed, Db.Scalar("SELECT surfaceFieldValueChar FROM pal_surfaceFieldData WHERE surfaceItemId = @p0 AND surfaceFieldID = 1003", item));
             Assert.Contains(renamed, SmGrid.Names(saved));
@@ -394,6 +394,10 @@ public class SubjectManagementTests
             string typed = Db.Unique("Scanned and checked ");
             site.PostBack(site.Page.TargetOf("btnSaveNote"), SmGrid.NoFilters(site.Page, site.Page.NameOf("radNewNote"), typed));
             Assert.Equal(typed, Db.Scalar("SELECT caption FROM pal_note WHERE recId = @p0", note));
+
+            // the name with its comma comes back whole into the row's input
+            var again = site.PostBack(SmGrid.RowTarget(site.Page, code, "lnkEdit"), SmGrid.NoFilters(site.Page));
+            Assert.Equal(renamed, WebUtility.HtmlDecode(again.Node("//input[@name='" + SmGrid.RowInput(again, code, Name) + "']").GetAttributeValue("value", "")));
         }, rowEdit: true);
     }
 
