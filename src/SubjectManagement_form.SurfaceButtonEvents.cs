@@ -352,14 +352,13 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
                         // UpdatePanel.Update. They depend on whichever panel the postback already
                         // refreshes.
                         break;
-                    // The fields are written into the spouse section, but the panel refreshed is
-                    // the patient-details panel. The spouse fields show up only if they render
-                    // inside that panel or one that updates with it.
+                    // The fields are written into the spouse section, and the spouse panel is
+                    // refreshed so they show after a partial postback.
                     case "PatientInformation_SpouseDetailsIfapplicable_CopyPatientAddress":
                         #region CopyPatientAddress
                         ((TextBox)pnlSurfaceForm.FindControl("PatientInformation_SpouseDetailsIfapplicable_ResidentialAddress")).Text = ((TextBox)pnlSurfaceForm.FindControl("PatientInformation_PatientDetails_ResidentialAddress")).Text;
                         ((TextBox)pnlSurfaceForm.FindControl("PatientInformation_SpouseDetailsIfapplicable_PostalAddress")).Text = ((TextBox)pnlSurfaceForm.FindControl("PatientInformation_PatientDetails_PostalAddress")).Text;
-                        ((UpdatePanel)pnlSurfaceForm.FindControl("upPatientInformation_PatientDetails")).Update();
+                        ((UpdatePanel)pnlSurfaceForm.FindControl("upPatientInformation_SpouseDetailsIfapplicable")).Update();
                         #endregion
                         // UpdatePanel.Update is only allowed when the panel's UpdateMode is
                         // Conditional. Otherwise it throws.
@@ -400,8 +399,6 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
                         // above.
                         break;
                     // Also copies the spouse's employer name, which the patient variant does not.
-                    // The panel refreshed afterwards is the spouse's panel, not the main-member
-                    // panel that was written to.
                     case "PatientInformation_PersonResponsibleforAccountPaymentMainMemberofMedicalAid_CopyAllFromSpouse":
                         #region Copy Spouse Details
                         // dropdownlist
@@ -420,11 +417,10 @@ public partial class controls_surface_custom_SubjectManagement_form : framework_
                         ((TextBox)pnlSurfaceForm.FindControl("PatientInformation_PersonResponsibleforAccountPaymentMainMemberofMedicalAid_ResidentialAddress")).Text = ((TextBox)pnlSurfaceForm.FindControl("PatientInformation_SpouseDetailsIfapplicable_ResidentialAddress")).Text;
                         ((TextBox)pnlSurfaceForm.FindControl("PatientInformation_PersonResponsibleforAccountPaymentMainMemberofMedicalAid_PostalAddress")).Text = ((TextBox)pnlSurfaceForm.FindControl("PatientInformation_SpouseDetailsIfapplicable_PostalAddress")).Text;
                         ((TextBox)pnlSurfaceForm.FindControl("PatientInformation_PersonResponsibleforAccountPaymentMainMemberofMedicalAid_EmployerName")).Text = ((TextBox)pnlSurfaceForm.FindControl("PatientInformation_SpouseDetailsIfapplicable_EmployerName")).Text;
-                        ((UpdatePanel)pnlSurfaceForm.FindControl("upPatientInformation_SpouseDetailsIfapplicable")).Update();
+                        ((UpdatePanel)pnlSurfaceForm.FindControl("upPatientInformation_PersonResponsibleforAccountPaymentMainMemberofMedicalAid")).Update();
                         #endregion
-                        // The main-member fields become visible only if they render within the
-                        // refreshed spouse panel or another panel that updates in the same
-                        // postback.
+                        // Refreshes the main-member panel, which holds every target field written
+                        // above.
                         break;
                     // Same report as the LinkButton branch, but reached when the report control is
                     // a plain Button.
