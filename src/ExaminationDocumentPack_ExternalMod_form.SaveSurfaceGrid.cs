@@ -407,10 +407,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                     int _fieldValueDDL = 0;
                                     int.TryParse(ddl.SelectedValue, out _fieldValueDDL);
 
-                                    // A non-positive or non-numeric selection leaves the previous
-                                    // lookup id in place instead of clearing it.
+                                    // A non-positive or non-numeric selection (the empty entry)
+                                    // clears the lookup id.
                                     if (_fieldValueDDL > 0)
                                         _surfaceFieldData.surfaceFieldLookupID = _fieldValueDDL;
+                                    else
+                                        _surfaceFieldData.surfaceFieldLookupID = 0;
 
                                     lblc.Text = ddl.SelectedItem.Text;
                                     lblToSort.Text = ddl.SelectedItem.Text;
