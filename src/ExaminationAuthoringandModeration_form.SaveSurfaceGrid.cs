@@ -404,9 +404,8 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                     ddlDropList.AddCssClass("noShow");
                                     int fieldLookupId = 0;
                                     int.TryParse(ddlDropList.SelectedValue, out fieldLookupId);
-                                    // An unselected or non-positive value leaves the earlier
-                                    // lookup id in place instead of clearing it.
-                                    if (fieldLookupId > 0) sfd.surfaceFieldLookupID = fieldLookupId;
+                                    // An unselected or non-positive value clears the lookup id.
+                                    if (fieldLookupId > 0) sfd.surfaceFieldLookupID = fieldLookupId; else sfd.surfaceFieldLookupID = 0;
                                     // SelectedItem is read directly. A list with no items would
                                     // throw here.
                                     lblToSort.Text = ddlDropList.SelectedItem.Text;
@@ -680,7 +679,7 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_f
                                     htmlDrop.Attributes.Add("class", "noShow");
                                     int fieldLookupId = 0;
                                     int.TryParse(ddlDrop.SelectedValue, out fieldLookupId);
-                                    if (fieldLookupId > 0) sfd.surfaceFieldLookupID = fieldLookupId;
+                                    if (fieldLookupId > 0) sfd.surfaceFieldLookupID = fieldLookupId; else sfd.surfaceFieldLookupID = 0;
 
                                     // An enabled reason box means "other" was chosen, so its text
                                     // is shown and stored. Otherwise the reason text is cleared

@@ -367,10 +367,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 
 									int lookupId = 0;
 									int.TryParse(ddl.SelectedValue, out lookupId);
-									// An unselected or non-numeric choice (0) leaves any
-									// previously stored lookup id unchanged.
+									// An unselected or non-numeric choice (0) clears the
+									// stored lookup id.
 									if (lookupId > 0)
 										fieldDataField.surfaceFieldLookupID = lookupId;
+									else
+										fieldDataField.surfaceFieldLookupID = 0;
 
 									lblField.Text = ddl.SelectedItem.Text;
 									lblSort.Text = ddl.SelectedItem.Text;
@@ -643,7 +645,7 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
 													divUpDownFiles.Attributes.Add("class", "noShow");
 													int detailLookupId = 0;
 													int.TryParse(ddlDetail.SelectedValue, out detailLookupId);
-													if (detailLookupId > 0) fieldDataField.surfaceFieldLookupID = detailLookupId;
+													if (detailLookupId > 0) fieldDataField.surfaceFieldLookupID = detailLookupId; else fieldDataField.surfaceFieldLookupID = 0;
 
 													if (txtBox != null && txtBox.Enabled)
 													{

@@ -745,6 +745,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
 
                                     if (_fieldValueDDLboth > 0)
                                         _surfaceFieldData.surfaceFieldLookupID = _fieldValueDDLboth;
+                                    else
+                                        _surfaceFieldData.surfaceFieldLookupID = 0;
 
                                     //If is enabled, means they've chosen "Other". Store the text input in BD
                                     if (tbxReason != null && tbxReason.Enabled)

@@ -475,10 +475,11 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                     ctrDrop.AddCssClass("noShow");
                                     int selectedLookupId = default(int);
                                     Int32.TryParse(ctrDrop.SelectedValue, out selectedLookupId);
-                                    // A selection of 0 or a non-number leaves the lookup id
-                                    // unchanged, so the previously stored choice is kept.
+                                    // A selection of 0 or a non-number clears the lookup id.
                                     if (selectedLookupId > 0)
                                         data.surfaceFieldLookupID = selectedLookupId;
+                                    else
+                                        data.surfaceFieldLookupID = 0;
 
                                     // SelectedItem is null for an empty list, which would throw
                                     // here.
@@ -772,6 +773,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                     Int32.TryParse(ctrRadio.SelectedValue, out selectedLookupId);
                                     if (selectedLookupId > 0)
                                         data.surfaceFieldLookupID = selectedLookupId;
+                                    else
+                                        data.surfaceFieldLookupID = 0;
 
                                     // An enabled reason box takes priority: its text is both shown
                                     // and stored. Otherwise the stored text is cleared and the

@@ -432,10 +432,12 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                     ddlType.AddCssClass("noShow");
                                     int id = 0;
                                     Int32.TryParse(ddlType.SelectedValue, out id);
-                                    // A selection of 0 or one that does not parse leaves the
-                                    // previously loaded lookup id in place.
+                                    // A selection of 0 or one that does not parse clears the
+                                    // lookup id.
                                     if (id > 0)
                                         surfaceValue.surfaceFieldLookupID = id;
+                                    else
+                                        surfaceValue.surfaceFieldLookupID = 0;
                                     lbl.Text = ddlType.SelectedItem.Text;
                                     lblToSort.Text = ddlType.SelectedItem.Text;
                                 }
@@ -737,6 +739,8 @@ public partial class controls_surface_custom_ExaminationDocumentPack_form : ISur
                                     Int32.TryParse(ddlOther.SelectedValue, out id);
                                     if (id > 0)
                                         surfaceValue.surfaceFieldLookupID = id;
+                                    else
+                                        surfaceValue.surfaceFieldLookupID = 0;
 
                                     // When the "other" description box is enabled, its text is
                                     // both shown and stored. Otherwise the dropdown text is shown

@@ -406,9 +406,11 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                     int newValue = 0;
                                     int.TryParse(ddlDropDown.SelectedValue, out newValue);
                                     // Dropdown value 0 or non-numeric means no selection, so the
-                                    // previous lookup id is kept.
+                                    // lookup id is cleared.
                                     if (newValue > 0)
                                         oSurfaceFieldData.surfaceFieldLookupID = newValue;
+                                    else
+                                        oSurfaceFieldData.surfaceFieldLookupID = 0;
                                     // SelectedItem is null on an empty list, and this line then
                                     // throws.
                                     _lbl.Text = ddlDropDown.SelectedItem.Text;
@@ -672,6 +674,8 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                     int.TryParse(ddlDropDownLookup.SelectedValue, out newValue);
                                     if (newValue > 0)
                                         oSurfaceFieldData.surfaceFieldLookupID = newValue;
+                                    else
+                                        oSurfaceFieldData.surfaceFieldLookupID = 0;
 
                                     // An enabled reason box replaces the dropdown text both as the
                                     // stored text and as the display text.
