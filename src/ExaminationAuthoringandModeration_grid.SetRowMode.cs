@@ -515,8 +515,6 @@ public partial class controls_surface_custom_ExaminationAuthoringandModeration_g
                                         div_CurrencyTxt.Attributes.Add("class", "input-group noShow");
                                         div_Currency.Attributes.Remove("class");
                                         div_Currency.Attributes.Add("class", "input-group");
-                                        string lastSegment = string.Empty;
-                                        lastSegment = txtBoxC.Text.Split(',').Reverse().Distinct().First().Replace(",,,,", "").Replace(",,,,,", "");
                                         decimal amount = 0;
                                         // Text that does not parse as a decimal is stored as 0.
                                         // The labels show the value formatted by

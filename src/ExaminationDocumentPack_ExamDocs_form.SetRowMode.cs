@@ -297,14 +297,6 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExamDocs_fo
                                                 divlbl.Attributes.Remove("class");
                                                 divlbl.Attributes.Add("class", "input-group");
 
-                                                string check = String.Empty;
-                                                List<string> remD = txtDecimal.Text.Split(',').Reverse().Distinct().ToList();
-                                                if (remD.Count > 0)
-                                                    check = remD[0].Replace(",,,,", "").Replace(",,,,,", "");
-
-                                                else
-                                                    check = String.Empty;
-
                                                 decimal decimalValue = 0;
 
                                                 // A failed parse leaves decimalValue at 0, so unparseable

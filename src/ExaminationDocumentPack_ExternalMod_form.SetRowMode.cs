@@ -257,11 +257,6 @@ public partial class controls_surface_custom_ExaminationDocumentPack_ExternalMod
                                                 parent.Attributes.Add("class", "input-group noShow");
                                                 parentLabel.Attributes.Remove("class");
                                                 parentLabel.Attributes.Add("class", "input-group");
-                                                string dValue= string.Empty;
-                                              
-                                                List<string> Values = decimalBox.Text.Split(',').Reverse().Distinct().ToList<string>();
-                                                if (Values.Count > 0) dValue = Values[0].Replace(",,,,", "").Replace(",,,,,", "");
-                                                else dValue = string.Empty;
                                                 decimal value = 0;
                                                 // Unparseable input is stored as 0.
                                                 decimal.TryParse(decimalBox.Text, NumberStyles.Number, CultureInfo.CurrentCulture, out value);

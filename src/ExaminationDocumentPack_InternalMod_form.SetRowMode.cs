@@ -336,12 +336,6 @@ public partial class controls_surface_custom_ExaminationDocumentPack_InternalMod
                                                 cparent.Attributes.Add("class", "input-group noShow");
                                                 cparentLabel.Attributes.Remove("class");
                                                 cparentLabel.Attributes.Add("class", "input-group");
-                                                string val = string.Empty;
-                                                List<string> vals = currencyBox.Text.Split(',').Reverse().Distinct().ToList<string>(); // in case of orphans
-                                                if (vals.Count > 0)
-                                                    val = vals[0].Replace(",,,,", "").Replace(",,,,,", "");
-                                                else
-                                                    val = string.Empty;
                                                 // An unparseable amount is stored as 0 and then
                                                 // shown through returnFormattedDecimal.
                                                 decimal cparsedValue = default(decimal);

@@ -243,12 +243,6 @@ private void SetRowMode(RepeaterItem repeaterItem, oSurfaceItem surfaceItem, Boo
                                         divtxt.Attributes.Add("class", "input-group noShow");
                                         divlbl.Attributes.Remove("class");
                                         divlbl.Attributes.Add("class", "input-group");
-                                        string valueNum = string.Empty;
-                                        List<char> separator = new List<char> { ',' };
-                                        List<string> parts = txt.Text.Split(separator.ToArray()).Reverse().Distinct().ToList();
-                                        if (parts.Count > 0) valueNum = parts[0].Replace(",,,,", "").Replace(",,,,,", "");
-                                        else valueNum = string.Empty;
-
                                         Decimal decVal = 0;
                                         // Text that fails to parse saves 0 rather than keeping the
                                         // old value. The label shows the formatted decimal, not

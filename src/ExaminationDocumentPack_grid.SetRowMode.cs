@@ -347,13 +347,6 @@ public partial class controls_surface_custom_ExaminationDocumentPack_grid : fram
                                             lblPlaceHolder.Attributes.Remove("class");
                                             lblPlaceHolder.Attributes.Add("class", "input-group");
 
-                                            string stringValue = string.Empty;
-                                            List<string> charValues = textbox.Text.Split(',').Reverse().Distinct().ToList();
-                                            if (charValues.Count > 0)
-                                                stringValue = charValues[0].Replace(",,,,", "").Replace(",,,,,", "");
-                                            else
-                                                stringValue = string.Empty;
-
                                             decimal decimalValue = 0;
                                             // Input that does not parse saves as 0. The labels
                                             // show the formatted decimal, not what was typed.

@@ -282,13 +282,6 @@ public partial class controls_surface_custom_SubjectManagement_form : ISurfaceBa
                                                 divPayDisp.Attributes.Remove("class");
                                                 divPayDisp.Attributes.Add("class", "input-group");
 
-                                                string txt = string.Empty;
-
-                                                var txtS = decimalboxToShow.Text.Split(',').Reverse();
-                                                var distinct = txtS.Distinct().ToList();
-                                                if (distinct.Count > 0) txt = distinct[0].Replace(",,,,", "").Replace(",,,,,", "");
-                                                else txt = string.Empty;
-
                                                 decimal decVal = 0;
                                                 // The parse uses the current culture. Unparsable or
                                                 // empty text is saved as 0 and shown formatted.
